@@ -1,0 +1,94 @@
+using System;
+using System.ComponentModel;
+
+namespace AssetPackager
+{
+    /// <summary>
+    /// Settings edited in a property grid; the Editor attributes give file fields a file picker.
+    /// </summary>
+    public class Options
+    {
+        private PackageMethod m_PackageMethod;
+        private bool m_CreateZip;
+        private bool m_RunProcessors;
+        private string m_ArchiverPath;
+        private string m_ResourceRoot;
+        private string m_OutputZipFile;
+        /// <summary>
+        /// Source files are included unless turned off; every other flag starts false.
+        /// </summary>
+        private bool m_AddSource = true;
+        private bool m_CleanUpFiles;
+        private bool m_UseJavaArchiver;
+
+        public Options()
+        {
+        }
+
+        [Editor(typeof(System.Windows.Forms.Design.FileNameEditor),
+           typeof(System.Drawing.Design.UITypeEditor))]
+        public String OutputZipFile
+        {
+            get { return m_OutputZipFile; }
+            set { m_OutputZipFile = value; }
+        }
+
+        /// <summary>
+        /// Hidden from the grid, so it must be set in code.
+        /// </summary>
+        [Browsable(false)]
+        public String ResourceRoot
+        {
+            get { return m_ResourceRoot; }
+            set { m_ResourceRoot = value; }
+        }
+
+        public PackageMethod PackageMethod
+        {
+            get { return m_PackageMethod; }
+            set { m_PackageMethod = value; }
+        }
+        
+        public bool CreateZip
+        {
+            get { return m_CreateZip; }
+            set { m_CreateZip = value; }
+        }
+
+        public bool RunProcessors
+        {
+            get { return m_RunProcessors; }
+            set { m_RunProcessors = value; }
+        }
+
+        public bool AddSource
+        {
+            get { return m_AddSource; }
+            set { m_AddSource = value; }
+        }
+
+        /// <summary>
+        /// Settings with no reader in these files are only stored here; what they do depends on the
+        /// caller.
+        /// </summary>
+        public bool UseJavaArchiver
+        {
+            get { return m_UseJavaArchiver; }
+            set { m_UseJavaArchiver = value; }
+        }
+
+        [Editor(typeof(System.Windows.Forms.Design.FileNameEditor),
+           typeof(System.Drawing.Design.UITypeEditor))]
+        public String ArchiverPath
+        {
+            get { return m_ArchiverPath; }
+            set { m_ArchiverPath = value; }
+        }
+
+        public bool CleanUpFiles
+        {
+            get { return m_CleanUpFiles; }
+            set { m_CleanUpFiles = value; }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Runtime;
+
+namespace Banks
+{
+    /// <summary>
+    /// A null grain.
+    /// </summary>
+    public class NullGrain : Grain
+    {
+        public override byte GetRuntimeType(Platform platform)
+        {
+            return(byte)SfxGrainType.NULL_GRAIN;
+        }
+    }
+}

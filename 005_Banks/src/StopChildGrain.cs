@@ -1,0 +1,13 @@
+namespace Banks
+{
+    /// <summary>
+    /// Has no data of its own; only the runtime type differs from ParentGrain.
+    /// </summary>
+    public class StopChildGrain : ParentGrain
+    {
+        public override byte GetRuntimeType(Platform platform)
+        {
+            return 6;
+        }
+    }
+}

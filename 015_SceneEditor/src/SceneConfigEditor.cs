@@ -1,0 +1,74 @@
+using System;
+using Pridaren.Dom.Editors;
+using Pridaren.Dom;
+using Pridaren.Editors.Plugins;
+using Pridaren.Core;
+using Pridaren.Games;
+
+namespace SceneEditor
+{
+    /// <summary>
+    /// Game editor for scene files. It makes SceneDocument documents and also accepts any object
+    /// that can give IImportable.
+    /// </summary>
+    public class SceneConfigEditor : GameEditor
+    {
+        /// <summary>
+        /// Overriden from the BaseEditor, this sets up the manager in the application
+        /// </summary>
+        /// <param name="plugins"></param>
+        /// <returns></returns>
+        protected override bool Init(PluginDictionary plugins)
+        {
+            // Plugins are stored before base.Init, so they are already set if anything the base
+            // calls needs them.
+            m_plugins = plugins;
+
+            bool result = base.Init(plugins);
+
+            return result;
+        }
+
+        private PluginDictionary m_plugins;
+
+        public SceneConfigEditor(string gameFileExtension) : base(gameFileExtension)
+        {
+        }
+
+        protected override bool CanInsert(DomObject domObject)
+        {
+            // Importable objects can always be inserted, whatever the base editor would decide.
+            if (domObject.CanCreateInterface<IImportable>())
+            {
+                return true;
+            }
+            return base.CanInsert(domObject);
+        }
+
+
+        protected override DomObject Insert(DomObject domObject)
+        {
+            return base.Insert(domObject);
+            
+        }
+
+        /// <summary>
+        /// Uses SceneDocument.CreateCollection for both new and existing files; isNew is ignored.
+        /// </summary>
+        public override DomCollection CreateCollection(Uri uri, bool isNew)
+        {
+            return SceneDocument.CreateCollection(uri);
+        }
+
+        protected override DomDocument CreateDocument(DomCollection collection)
+        {
+            SceneDocument document = new SceneDocument(collection, this);
+            return document;
+        }
+
+        protected override void OnDocumentOpened(DomDocument document, bool read)
+        {
+            base.OnDocumentOpened(document, read);
+        }
+    }
+}

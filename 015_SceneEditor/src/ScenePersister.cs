@@ -1,0 +1,50 @@
+using System.IO;
+using System;
+using Pridaren.Dom;
+using Pridaren.Games;
+using System.Xml;
+using Home.Core;
+using System.Text;
+
+namespace SceneEditor
+{
+    class ScenePersister : Pridaren.Dom.DomXmlPersister
+    {
+        public ScenePersister()
+            : base("scene")
+        { }
+        public ScenePersister(XmlResolver xmlResolver)
+            : base(xmlResolver, "scene")
+        {  }
+
+        /// <summary>
+        /// Model references ending ".velvabex" under an "/intermediate/" folder are stored as the
+        /// ".mdl" under "/build/", e.g. "x/intermediate/a.velvabex" becomes "x/build/a.mdl".
+        /// </summary>
+        protected override string GetPersistentForm(string path)
+        {
+            if (path.EndsWith(".velvabex", StringComparison.InvariantCultureIgnoreCase))
+            {
+                string lower = PathUtils.SimplifyPath(path).ToLower();
+                StringBuilder builder = new StringBuilder();
+                builder.Append(Path.ChangeExtension(path, ".mdl"));
+                string intermediate = "/intermediate/";
+                string build = "/build/";
+                // Index comes from the simplified lower-case path but is applied to the original
+                // path, so both must keep the same length up to that folder; the path must contain
+                // "/intermediate/" or IndexOf returns -1 and Remove throws.
+                int index = lower.IndexOf(intermediate);
+                builder.Remove(index, intermediate.Length);
+                builder.Insert(index, build);
+                path = builder.ToString();
+            }
+            return base.GetPersistentForm(path);
+        }
+
+
+        public override void Write(Stream stream, DomObject rootDomObject)
+        {
+            base.Write(stream, rootDomObject);
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+
+using DccComms;
+using Microsoft.VisualC;
+using System.Runtime.InteropServices;
+
+class MayaDccComms : MarshalByRefObject, IDccComms
+{
+	public void CallAsync(string _func, object[] _args)
+	{
+		IntPtr n1 = Marshal.StringToHGlobalAnsi(_func);
+		int _argc = _args.Length;
+		unsafe
+		{
+			sbyte** _argv = Module1.cx(_args);
+			Module1.CallAsync((sbyte*)n1.ToPointer(), _argc, _argv);
+			Marshal.FreeHGlobal(n1);
+
+			for (int i = 0; i < _argc; ++i)
+			{
+				Marshal.FreeHGlobal(new IntPtr(_argv[i]));
+			}
+			Module1.du(_argv);
+		}
+	}
+}

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using System.IO;
+
+namespace FileUtils
+{
+    /// <summary>
+    /// Figures out what goes where.
+    /// </summary>
+    public class FileCopyMapper
+    {
+        FileCollector mSrcFiles;
+        FileCollector mDestFiles;
+        /// <summary>
+        /// Keyed by destination path, giving the matching source path.
+        /// </summary>
+        Dictionary<string, string> mSrcToDest;
+
+        public void CreateMap( string src, string dest, Regex srcRule, Regex destRule )
+        {
+            mSrcFiles = new FileCollector(srcRule);
+            mSrcFiles.Collect(src);
+
+            mDestFiles = new FileCollector(destRule);
+            mDestFiles.Collect(dest);
+
+            mSrcToDest = new Dictionary<string,string>();
+
+            foreach( FileInfo fInSrc in mSrcFiles.Files )
+            {
+                FileInfo fInDst = FindDest(fInSrc);
+                if (fInDst != null)
+                {
+                    AddToMap(fInSrc, fInDst);
+                }
+            }
+        }
+
+        private void AddToMap(FileInfo fInSrc, FileInfo fInDst)
+        {
+            // A later source with the same destination replaces the earlier one.
+            mSrcToDest[fInDst.FullName] = fInSrc.FullName;
+        }
+
+        /// <summary>
+        /// Finds a destination file with the same name and length.
+        /// </summary>
+        /// <param name="fInSrc"></param>
+        /// <returns></returns>
+        FileInfo FindDest(FileInfo fInSrc)
+        {
+            // The first destination with the same name, ignoring folder, and the same byte length
+            // wins.
+            foreach( FileInfo fInDst in mDestFiles.Files )
+            {
+                if( fInSrc.Name == fInDst.Name )
+                {
+                    if( fInSrc.Length == fInDst.Length )
+                    {
+                        return fInDst;
+                    }
+                }
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,58 @@
+namespace Home.ObjectDB
+{
+	/// <summary>
+	/// Immutable header: values are set once by the public constructor and only exposed through
+	/// getters. The protected constructor leaves every field null.
+	/// </summary>
+	public class HomeObjectHeader
+	{
+		//--- Fields ---
+		private string	m_Name;
+		private string	m_Desc;
+		private string	m_Author;
+		private string	m_ObjectVer;
+
+		//--- Properties ---
+		public string Name
+		{
+			get
+			{
+				return m_Name;
+			}
+		}
+		public string Desc
+		{
+			get
+			{
+				return m_Desc;
+			}
+		}
+		public string Author
+		{
+			get
+			{
+				return m_Author;
+			}
+		}
+		public string ObjectVersion
+		{
+			get
+			{
+				return m_ObjectVer;
+			}
+		}
+
+		//--- Constructor ---
+		protected HomeObjectHeader()
+		{
+		}
+
+		public HomeObjectHeader(string name, string desc, string author, string object_version) : this()
+		{
+			m_Name = name;
+			m_Desc = desc;
+			m_Author = author;
+			m_ObjectVer = object_version;
+		}
+	}
+}

@@ -1,0 +1,202 @@
+namespace MdlViewer
+{
+    public class Material
+    {
+        /// <summary>
+        /// Each value is also an index into m_textures.
+        /// </summary>
+        public enum Textures 
+        {
+            ColourMap,
+            NormalMap,
+            SpecularMap,
+            Lighting0Map,
+            Lighting1Map,
+            Lighting2Map,
+            EmissiveMap,
+            EnvMap
+        }
+
+        // the material data we're going to proxy
+        public ModelData.MaterialData m_materialData;
+
+        // actual textures from this material instance
+        public uint[] m_textures;
+
+        private static System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.BlendingFactorSrc> s_blendSrcTable;
+        private static System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.BlendingFactorDest> s_blendDestTable;
+        private static System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.AlphaFunction> s_alphaFuncTable;
+
+        public Material(ModelData.MaterialData material)
+        {
+            m_materialData = material;
+
+            // new array with number of textures
+            m_textures = new uint[System.Enum.GetValues(typeof(Textures)).Length];
+
+            // textureHashes and textures are read with the same index, so both arrays must be the
+            // same length.
+            for (int i = 0; i < material.textureHashes.Length; i++)
+            {
+                Textures texture = new Textures();
+
+                if (material.textureHashes[i] == 0x64c24dd8) // TX1
+                {
+                    texture = Textures.ColourMap;
+                }
+                else if (material.textureHashes[i] == 0xca02fdf9) // TX2
+                {
+                    texture = Textures.NormalMap;
+                }
+                else if (material.textureHashes[i] == 0xbdc2afc4)// TX3
+                {
+                    texture = Textures.SpecularMap;
+                }
+                else if (material.textureHashes[i] == 0xdd3912d2)// TX4
+                {
+                    texture = Textures.Lighting0Map;
+                }
+                else if (material.textureHashes[i] == 0x658575b7)// TX5
+                {
+                    texture = Textures.Lighting1Map;
+                }
+                else if (material.textureHashes[i] == 0x7730da59)// TX6
+                {
+                    texture = Textures.Lighting2Map;
+                }
+                else if (material.textureHashes[i] == 0x9f4de916)// TX7
+                {
+                    texture = Textures.EmissiveMap;
+                }
+                else if (material.textureHashes[i] == 0x2af3c390)// TX8
+                {
+                    texture = Textures.EnvMap;
+                }
+                else
+                {
+                    // Hashes that match no known slot are ignored and load no texture.
+                    continue;
+                }
+                
+				// The texture's filename is added straight after the base path with no separator,
+				// so it has to begin with one.
+				string filename = "D:\\online\\hub\\Build" + material.textures[i].filename;
+				
+				if ( material.textures[i].filename.IndexOf( "orangetree_rt_orange_c.dds" ) >= 0 )
+				{
+					filename += "";
+				}
+
+                // load texture
+                try
+                {
+					// A failed load leaves the slot at 0 and is logged rather than stopping the
+					// model load.
+					m_textures[ (int)texture ] = Program.m_mainForm.m_textureManager.Load( filename );
+                }
+                catch (System.Exception)
+                {
+                    Program.m_mainForm.Log("error: unable to load texture " + filename + "\n");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Bind this material
+        /// </summary>
+        public bool Activate()
+        {
+            // Render selected texture
+            uint texture = m_textures[(int)Program.m_mainForm.m_sceneInfo.textureDisplay];
+            OpenTK.Graphics.GL.BindTexture(OpenTK.Graphics.TextureTarget.Texture2D, texture);
+            
+            // Set texture state
+            if (m_materialData.IsAlphaTestEnabled())
+            {
+                OpenTK.Graphics.GL.Enable(OpenTK.Graphics.EnableCap.AlphaTest);
+                // alphaTestFunc has to be a key in s_alphaFuncTable (512 to 519), or the lookup
+                // throws KeyNotFoundException.
+                OpenTK.Graphics.GL.AlphaFunc(s_alphaFuncTable[(ushort)m_materialData.alphaTestFunc], m_materialData.alphaTestRef);
+            }
+            else
+            {
+                OpenTK.Graphics.GL.Disable(OpenTK.Graphics.EnableCap.AlphaTest);
+            }
+
+            if (m_materialData.IsAlphaBlendEnabled())
+            {
+                OpenTK.Graphics.GL.Enable(OpenTK.Graphics.EnableCap.Blend);
+
+                // Both blend values have to be keys in their tables, or the lookup throws
+                // KeyNotFoundException.
+                OpenTK.Graphics.GL.BlendFunc(s_blendSrcTable[m_materialData.sourceBlendFunc], s_blendDestTable[m_materialData.destBlendFunc]);
+            }
+            else
+            {
+                OpenTK.Graphics.GL.Disable(OpenTK.Graphics.EnableCap.Blend);
+            }
+
+            // Every state is set on or off on each call, so nothing carries over from the material
+            // drawn before.
+            if (m_materialData.IsCullEnabled())
+            {
+                OpenTK.Graphics.GL.Enable(OpenTK.Graphics.EnableCap.CullFace);
+            }
+            else
+            {
+                OpenTK.Graphics.GL.Disable(OpenTK.Graphics.EnableCap.CullFace);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Initialize static dictionaries
+        /// </summary>
+        public static void Initialize()
+        {
+            // Keys are the raw OpenGL enum numbers stored in the file, so each file value maps
+            // straight to the OpenTK enum.
+            s_blendSrcTable = new System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.BlendingFactorSrc>();
+
+            s_blendSrcTable[0] = OpenTK.Graphics.BlendingFactorSrc.Zero;
+            s_blendSrcTable[1] = OpenTK.Graphics.BlendingFactorSrc.One;
+            s_blendSrcTable[770] = OpenTK.Graphics.BlendingFactorSrc.SrcAlpha;
+            s_blendSrcTable[771] = OpenTK.Graphics.BlendingFactorSrc.OneMinusSrcAlpha;
+            s_blendSrcTable[772] = OpenTK.Graphics.BlendingFactorSrc.DstAlpha;
+            s_blendSrcTable[773] = OpenTK.Graphics.BlendingFactorSrc.OneMinusDstAlpha;
+            s_blendSrcTable[774] = OpenTK.Graphics.BlendingFactorSrc.DstColor;
+            s_blendSrcTable[775] = OpenTK.Graphics.BlendingFactorSrc.OneMinusDstColor;
+            s_blendSrcTable[776] = OpenTK.Graphics.BlendingFactorSrc.SrcAlphaSaturate;
+            s_blendSrcTable[32769] = OpenTK.Graphics.BlendingFactorSrc.ConstantColor;
+            s_blendSrcTable[32770] = OpenTK.Graphics.BlendingFactorSrc.OneMinusConstantColor;
+            s_blendSrcTable[32771] = OpenTK.Graphics.BlendingFactorSrc.ConstantAlpha;
+            s_blendSrcTable[32772] = OpenTK.Graphics.BlendingFactorSrc.OneMinusConstantAlpha;			
+			
+            s_blendDestTable = new System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.BlendingFactorDest>();
+
+            s_blendDestTable[0] = OpenTK.Graphics.BlendingFactorDest.Zero;
+            s_blendDestTable[1] = OpenTK.Graphics.BlendingFactorDest.One;
+            // Src colour keys 768 and 769 are present only for the destination side.
+            s_blendDestTable[768] = OpenTK.Graphics.BlendingFactorDest.SrcColor;
+            s_blendDestTable[769] = OpenTK.Graphics.BlendingFactorDest.OneMinusSrcColor;
+            s_blendDestTable[770] = OpenTK.Graphics.BlendingFactorDest.SrcAlpha;
+            s_blendDestTable[771] = OpenTK.Graphics.BlendingFactorDest.OneMinusSrcAlpha;
+            s_blendDestTable[772] = OpenTK.Graphics.BlendingFactorDest.DstAlpha;
+            s_blendDestTable[773] = OpenTK.Graphics.BlendingFactorDest.OneMinusDstAlpha;
+            s_blendDestTable[32769] = OpenTK.Graphics.BlendingFactorDest.ConstantColor;
+            s_blendDestTable[32770] = OpenTK.Graphics.BlendingFactorDest.OneMinusConstantColor;
+            s_blendDestTable[32771] = OpenTK.Graphics.BlendingFactorDest.ConstantAlpha;
+            s_blendDestTable[32772] = OpenTK.Graphics.BlendingFactorDest.OneMinusConstantAlpha;
+
+            s_alphaFuncTable = new System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.AlphaFunction>();
+            s_alphaFuncTable[512] = OpenTK.Graphics.AlphaFunction.Never;
+            s_alphaFuncTable[513] = OpenTK.Graphics.AlphaFunction.Less;
+            s_alphaFuncTable[514] = OpenTK.Graphics.AlphaFunction.Equal;
+            s_alphaFuncTable[515] = OpenTK.Graphics.AlphaFunction.Lequal;
+            s_alphaFuncTable[516] = OpenTK.Graphics.AlphaFunction.Greater;
+            s_alphaFuncTable[517] = OpenTK.Graphics.AlphaFunction.Notequal;
+            s_alphaFuncTable[518] = OpenTK.Graphics.AlphaFunction.Gequal;
+            s_alphaFuncTable[519] = OpenTK.Graphics.AlphaFunction.Always;
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using Home.ObjEd;
+using Pridaren.Dom;
+
+namespace Home.ObjEd.Dom.Types
+{
+    /// <summary>
+    /// Binds the object schema "bool" type; data is returned unconverted and PrepareData passes
+    /// values through.
+    /// </summary>
+    public class ComponentDataTypeBool : DomObjectInterface, IComponentDataType
+    {
+        [Pridaren.Dom.DomComplexType("bool", "http://home.soltaza.net/schema/object")]
+        public static Pridaren.Dom.DomComplexType Type;
+        
+
+        public object GetData(IParentable parent)
+        {
+            return InternalObject.Value;
+        }
+
+        public object PrepareData(object data)	{ return data; }
+	}
+}

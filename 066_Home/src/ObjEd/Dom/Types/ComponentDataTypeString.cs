@@ -1,0 +1,23 @@
+using System;
+using Home.ObjEd;
+using Pridaren.Dom;
+
+namespace Home.ObjEd.Dom.Types
+{
+    /// <summary>
+    /// Binds the object schema "string" type; data is the node's raw value with no conversion.
+    /// </summary>
+    public class ComponentDataTypeString : DomObjectInterface, IComponentDataType
+    {
+        [Pridaren.Dom.DomComplexType("string", "http://home.soltaza.net/schema/object")]
+        public static Pridaren.Dom.DomComplexType Type;
+        
+
+        public object GetData(IParentable parent)
+        {
+            return InternalObject.Value;
+        }
+
+        public object PrepareData(object data)	{ return data; }
+	}
+}

@@ -1,0 +1,11 @@
+namespace Pridaren.Editors.Models {
+    using System;
+
+    [CLSCompliant(false)]
+    public interface IPaletteControl<T> : IControl {
+        /// <summary>
+        /// Binds the palette to the adaptor that supplies its items and drawing.
+        /// </summary>
+        void Bind(IPaletteAdaptor<T> adaptor);
+    }
+}

@@ -1,0 +1,15 @@
+#region Using Directives
+
+
+#endregion // Using Directives
+
+namespace Pridaren.Dom.Editors.Projects
+{
+    /// <summary>
+    /// A project root that exposes its top file folder.
+    /// </summary>
+    public interface IFileProject : IDomObjectInterface
+    {
+        IFileFolder FileFolder { get; }
+    }
+}

@@ -1,0 +1,16 @@
+#region Using Directives
+
+using System;
+
+#endregion // Using Directives
+
+namespace Pridaren.Dom.Editors.Projects
+{
+    /// <summary>
+    /// A project item that points at a file by its URI.
+    /// </summary>
+    public interface IFileRef : IDomObjectInterface
+    {
+        Uri Uri { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+#region Using Directives
+
+
+#endregion // Using Directives
+
+namespace Pridaren.Dom.Editors.Projects
+{
+    /// <summary>
+    /// A project root exposing its object folder; the lister binds only when this interface exists.
+    /// </summary>
+    public interface IObjectProject : IDomObjectInterface
+    {
+        IObjectFolder ObjectFolder { get; }
+    }
+}

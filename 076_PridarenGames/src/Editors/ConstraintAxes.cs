@@ -1,0 +1,15 @@
+using System;
+
+namespace Pridaren.Games.Editors
+{
+    /// <summary>
+    /// Flags: axes combine, e.g. X | Z is 5.
+    /// </summary>
+    [Flags]
+    public enum ConstraintAxes
+    {
+        X = 1,
+        Y = 2,
+        Z = 4,
+    }
+}

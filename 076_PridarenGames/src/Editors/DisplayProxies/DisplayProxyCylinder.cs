@@ -1,0 +1,82 @@
+using System;
+using Sce.Atf.Rendering;
+using Sce.Atf.Rendering.OpenGL;
+using Sce.Atf.VectorMath;
+using Pridaren.Dom;
+using Pridaren.Dom.Rendering;
+using Tao.OpenGl;
+
+using System.Globalization;
+
+namespace Pridaren.Games.Editors.DisplayProxies
+{
+    /// <summary>
+    /// Displays a simple wireframe cylinder</summary>
+    public class DisplayProxyCylinder : DisplayProxyShape
+    {
+        // this instance's radius
+        private float m_radius;
+
+        // this instance's height
+        private float m_height;
+
+        /// <summary>
+        /// Calculates the bound box of this representation</summary>
+        /// <returns>Bound box</returns>
+        public override Box CalculateBoundingBox()
+        {
+            // The bounding box is centered on the origin, which matches the downward shift applied
+            // in RenderInternal.
+            float halfHeight = m_height / 2.0f;
+
+            return new Box(
+                new Vec3F(-m_radius, -halfHeight, -m_radius),
+                new Vec3F(m_radius, halfHeight, m_radius));
+        }
+
+        /// <summary>
+        /// Loads the display proxy from the given DOM object</summary>
+        /// <param name="domObject">Dom object</param>
+        /// <returns>True if successful</returns>
+        protected internal override bool LoadFrom(DomObject domObject)
+        {
+            // get radius
+            string radiusAnnotation = Annotations.GetRadius(domObject.Type);
+
+            // Radius is required; a missing value rejects the shape.
+            if (radiusAnnotation == null) return false;
+
+            if (!float.TryParse(
+                    radiusAnnotation,
+                    NumberStyles.Float,
+                    CultureInfo.InvariantCulture,
+                    out m_radius))
+                return false;
+
+            // get height
+            string heightAnnotation = Annotations.GetHeight(domObject.Type);
+
+            // A null height annotation makes TryParse return false, so height is required as well.
+            return
+                float.TryParse(
+                    heightAnnotation,
+                    NumberStyles.Float,
+                    CultureInfo.InvariantCulture,
+                    out m_height);
+        }
+
+        /// <summary>
+        /// Renders the display proxy</summary>
+        /// <param name="action">Render action</param>
+        /// <param name="state">Current render state</param>
+        /// <param name="renderStyle">Current render style</param>
+        protected override void RenderInternal(IRenderAction action, RenderState state, Util3D.RenderStyle renderStyle)
+        {
+            // The translate and rotate turn the cylinder's axis to +Y and center it on the origin;
+            // swapping the two calls would move it along Z instead.
+            Gl.glTranslatef(0, -m_height / 2.0f, 0);
+            Gl.glRotatef(-90, 1, 0, 0);
+            Util3D.DrawCylinderDisplayList(m_radius, m_height, renderStyle);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using Pridaren.Dom;
+
+namespace Pridaren.Games.Editors
+{
+	/// <summary>
+	/// References to the statecharts and scripts attached to a behaviour.
+	/// </summary>
+	public interface IBehavior : INameable
+	{
+		IList<IDomObjectReference> Statecharts { get; }
+
+		IList<IDomObjectReference> Scripts { get; } 
+	}
+}

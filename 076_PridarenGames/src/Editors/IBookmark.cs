@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using Sce.Atf.Rendering;
+using Pridaren.Dom;
+
+namespace Pridaren.Games.Editors
+{
+    /// <summary>
+    /// Named bookmark holding a camera; bookmarks nest through SubBookmarks.
+    /// </summary>
+    public interface IBookmark : INameable, IDomObjectInterface
+    {
+        IBookmark CreateBookmark();
+        IList<IBookmark> SubBookmarks { get; }
+        Camera Camera { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+using Sce.Atf.Adaptation;
+using Sce.Atf.Applications;
+using Sce.Atf.Rendering;
+using Sce.Atf.VectorMath;
+
+using Pridaren.Dom;
+using Pridaren.Dom.Editors;
+using Pridaren.Dom.Rendering;
+using Pridaren.Dom.Rendering.ManipulatorRendering;
+
+namespace Pridaren.Games.Editors
+{
+    /// <summary>
+    /// Manipulator that is attached to a DomEditor through Bind.
+    /// </summary>
+    public interface IEditorManipulator : IManipulator
+    {
+        void Bind(DomEditor editor);
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using Pridaren.Dom;
+
+namespace Pridaren.Games.Editors
+{
+	public interface ILayer : INameable
+	{
+		/// <summary>
+		/// Members are references to objects; layers nest through SubLayers.
+		/// </summary>
+		IList<IDomObjectReference> Members { get; }
+        IList<ILayer> SubLayers { get; }
+        bool Visibility { get; set; }
+        
+	}
+}

@@ -1,0 +1,12 @@
+using Pridaren.Dom;
+
+namespace Pridaren.Games.Editors
+{
+    /// <summary>
+    /// Named object that refers to an asset through AssetRef.
+    /// </summary>
+    public interface ILocator : INameable
+    {
+        IDomObjectReference AssetRef { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using Pridaren.Dom;
+
+namespace Pridaren.Games.Editors
+{
+	public interface IPrefab : INameable
+	{
+        /// <summary>
+        /// Prefabs can nest through SubPrefabs, forming a tree.
+        /// </summary>
+        IList<IPrefab> SubPrefabs { get; }
+        
+	}
+}

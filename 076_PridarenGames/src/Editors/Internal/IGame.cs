@@ -1,0 +1,21 @@
+using System.Windows.Forms;
+using Pridaren.Dom;
+using Pridaren.Editors.Plugins.Commands;
+using Pridaren.Graphics.Editors;
+
+namespace Pridaren.Games.Editors.Internal
+{
+	/// <summary>
+	/// Implemented by Game; folders are found by interface type or by toc entry name.
+	/// </summary>
+	public interface IGame : IDomObjectInterface
+	{
+		T GetFolder<T>() where T : class, IDomObjectInterface;
+
+        DomObject GetFolder(string folderName);
+
+        void SetFolder(string folderName, IDomObjectInterface folderInterface);
+
+		Grid GridObject { get; }
+	}
+}
