@@ -9,13 +9,14 @@ namespace SceneUpdaterLib
         /// <summary>
         /// Runs any step that must happen before the stylesheet for this key is applied. It returns
         /// the file the transform should read: either the same file or a temporary merged copy.
+        /// The companion files are found beside scenefile, the scene being upgraded.
         /// </summary>
-        public static string PreTransformConvert(string key, string filename)
+        public static string PreTransformConvert(string key, string filename, string scenefile)
         {
             switch (key)
             {
                 case "0_5_1_to_0_8_0":
-                    return Convert051to080(filename);
+                    return Convert051to080(filename, scenefile);
                 default:
                     return filename;
             }
@@ -26,7 +27,7 @@ namespace SceneUpdaterLib
         /// gap:gameObjectFolder. The result goes to a new temp file, so the input file itself is
         /// never modified.
         /// </summary>
-        private static string Convert051to080(string filename)
+        private static string Convert051to080(string filename, string scenefile)
         {
             //create object model of original file
             XmlDocument doc = new XmlDocument();
@@ -51,7 +52,7 @@ namespace SceneUpdaterLib
             // The name is derived by text replacement, so "level.scene" becomes
             // "level_extras.scene". Every ".scene" in the path is replaced, not only the
             // extension.
-            string extrasFileName = filename.Replace(".scene", "_extras.scene");
+            string extrasFileName = scenefile.Replace(".scene", "_extras.scene");
             // With no companion file there is nothing to merge, and the original file is used
             // unchanged.
             if (!File.Exists(extrasFileName)) return filename;

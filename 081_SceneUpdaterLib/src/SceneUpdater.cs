@@ -119,9 +119,11 @@ namespace SceneUpdaterLib
             //use the xpath document to do the transform, it's faster and
             //simpler (?) than the xmldocument.  hopefully the transforms
             //won't be too complicated, but they might be
+            // Each step reads what the step before it wrote.
+            string source = m_input;
             foreach (string idx in transformroute)
             {
-                string tmpFileName = Converters.PreTransformConvert(idx, m_input);
+                string tmpFileName = Converters.PreTransformConvert(idx, source, m_input);
                 XmlReaderSettings readerSettings = new XmlReaderSettings();
                 // DTDs are parsed but, with no resolver, external entities and DTD files are not
                 // fetched.
@@ -147,6 +149,7 @@ namespace SceneUpdaterLib
                 scenetransform.Transform(data, args, writer);
 
                 writer.Close();
+                source = m_output;
             }
         }
 

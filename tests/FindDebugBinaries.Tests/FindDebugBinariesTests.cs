@@ -1,0 +1,30 @@
+using System.IO;
+using System.Reflection;
+using System.Xml;
+using NUnit.Framework;
+
+namespace FindDebugBinaries.Tests
+{
+    public class FindDebugBinariesTests
+    {
+        [Test]
+        public void ReportsOnlyBinariesNamingADebugRuntime()
+        {
+            string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(Path.Combine(root, "sub"));
+            File.WriteAllText(Path.Combine(root, "sub", "bad.dll"), "MZ msvcp100d.dll");
+            File.WriteAllText(Path.Combine(root, "good.exe"), "MZ msvcp100.dll");
+            File.WriteAllText(Path.Combine(root, "notes.txt"), "msvcr90d.dll");
+            string report = Path.Combine(root, "report.xml");
+
+            typeof(DebugBuildFinder).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "-r", root, "-lf", report } });
+
+            XmlDocument doc = new XmlDocument();
+            doc.Load(report);
+            XmlNodeList files = doc.SelectNodes("/DebugFileReport/file");
+            Assert.AreEqual(1, files.Count);
+            StringAssert.EndsWith("bad.dll", files[0].InnerText);
+            Directory.Delete(root, true);
+        }
+    }
+}
