@@ -40,8 +40,7 @@ namespace ExtractSceneExtras
             XmlDocument velvabexDoc = OpenXmlFile(atgifile);
 
             string upaxis = velvabexDoc.DocumentElement.GetAttribute("upaxis");
-            // Only sets this instance's Rotate; the static Extractor.Rotate used by Screen stays
-            // untouched.
+            // Rotate hands the flag on to the static Extractor.Rotate that the extractors read.
             if (upaxis != null && upaxis == "z")
             {
                 Rotate = true;
@@ -192,6 +191,6 @@ namespace ExtractSceneExtras
             return true;
         }
 
-        public bool Rotate { get { return m_rotate; } set { m_rotate = value; } }
+        public bool Rotate { get { return m_rotate; } set { m_rotate = value; Extractor.Rotate = value; } }
     }
 }
