@@ -11,6 +11,18 @@ namespace MdlViewer
     /// </summary>
     internal class FileView : TreeView
     {
+        /// <summary>
+        /// The folder the tree browses: the HubRoot setting, else the program's own folder.
+        /// </summary>
+        internal static string HubRoot
+        {
+            get
+            {
+                string root = System.Configuration.ConfigurationManager.AppSettings["HubRoot"];
+                return string.IsNullOrEmpty(root) ? Application.StartupPath + "\\" : root;
+            }
+        }
+
         public FileView()
         {
 
@@ -24,7 +36,7 @@ namespace MdlViewer
         public void InitializeComponent()
         {
             ImageList = new ImageList();
-            ImageList.Images.Add(Image.FromFile("D:\\_temp\\MdlViewer\\folder.bmp"));
+            ImageList.Images.Add(Image.FromFile(Path.Combine(Application.StartupPath, "folder.bmp")));
 
             TreeNode actor = Nodes.Add("build");
             actor.Nodes.Add(new TreeNode());
@@ -33,7 +45,7 @@ namespace MdlViewer
 
         public void SelectFile(string filename)
         {
-            String root = "d:\\online\\hub\\";
+            String root = HubRoot;
 
             // Matching is case-insensitive and accepts either separator.
             filename = filename.ToLower();
@@ -124,7 +136,7 @@ namespace MdlViewer
 
             // FullPath joins node texts with "\\", so it maps straight onto the disk path under
             // the root.
-            String root = "d:\\online\\hub\\" + node.FullPath;
+            String root = HubRoot + node.FullPath;
 
             // get directories;
             string[] dirs = Directory.GetDirectories(root);
@@ -168,7 +180,7 @@ namespace MdlViewer
             // as a file and loaded.
             if (e.Node.Nodes.Count == 0)
             {
-                String root = "d:\\online\\hub\\" + e.Node.FullPath;
+                String root = HubRoot + e.Node.FullPath;
                 Program.m_mainForm.LoadModel(root);
             }
         }

@@ -23,9 +23,9 @@ namespace MdlViewer
         // actual textures from this material instance
         public uint[] m_textures;
 
-        private static System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.BlendingFactorSrc> s_blendSrcTable;
-        private static System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.BlendingFactorDest> s_blendDestTable;
-        private static System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.AlphaFunction> s_alphaFuncTable;
+        private static System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.OpenGL.BlendingFactorSrc> s_blendSrcTable;
+        private static System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.OpenGL.BlendingFactorDest> s_blendDestTable;
+        private static System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.OpenGL.AlphaFunction> s_alphaFuncTable;
 
         public Material(ModelData.MaterialData material)
         {
@@ -80,7 +80,7 @@ namespace MdlViewer
                 
 				// The texture's filename is added straight after the base path with no separator,
 				// so it has to begin with one.
-				string filename = "D:\\online\\hub\\Build" + material.textures[i].filename;
+				string filename = FileView.HubRoot + "Build" + material.textures[i].filename;
 				
 				if ( material.textures[i].filename.IndexOf( "orangetree_rt_orange_c.dds" ) >= 0 )
 				{
@@ -108,43 +108,43 @@ namespace MdlViewer
         {
             // Render selected texture
             uint texture = m_textures[(int)Program.m_mainForm.m_sceneInfo.textureDisplay];
-            OpenTK.Graphics.GL.BindTexture(OpenTK.Graphics.TextureTarget.Texture2D, texture);
+            OpenTK.Graphics.OpenGL.GL.BindTexture(OpenTK.Graphics.OpenGL.TextureTarget.Texture2D, texture);
             
             // Set texture state
             if (m_materialData.IsAlphaTestEnabled())
             {
-                OpenTK.Graphics.GL.Enable(OpenTK.Graphics.EnableCap.AlphaTest);
+                OpenTK.Graphics.OpenGL.GL.Enable(OpenTK.Graphics.OpenGL.EnableCap.AlphaTest);
                 // alphaTestFunc has to be a key in s_alphaFuncTable (512 to 519), or the lookup
                 // throws KeyNotFoundException.
-                OpenTK.Graphics.GL.AlphaFunc(s_alphaFuncTable[(ushort)m_materialData.alphaTestFunc], m_materialData.alphaTestRef);
+                OpenTK.Graphics.OpenGL.GL.AlphaFunc(s_alphaFuncTable[(ushort)m_materialData.alphaTestFunc], m_materialData.alphaTestRef);
             }
             else
             {
-                OpenTK.Graphics.GL.Disable(OpenTK.Graphics.EnableCap.AlphaTest);
+                OpenTK.Graphics.OpenGL.GL.Disable(OpenTK.Graphics.OpenGL.EnableCap.AlphaTest);
             }
 
             if (m_materialData.IsAlphaBlendEnabled())
             {
-                OpenTK.Graphics.GL.Enable(OpenTK.Graphics.EnableCap.Blend);
+                OpenTK.Graphics.OpenGL.GL.Enable(OpenTK.Graphics.OpenGL.EnableCap.Blend);
 
                 // Both blend values have to be keys in their tables, or the lookup throws
                 // KeyNotFoundException.
-                OpenTK.Graphics.GL.BlendFunc(s_blendSrcTable[m_materialData.sourceBlendFunc], s_blendDestTable[m_materialData.destBlendFunc]);
+                OpenTK.Graphics.OpenGL.GL.BlendFunc(s_blendSrcTable[m_materialData.sourceBlendFunc], s_blendDestTable[m_materialData.destBlendFunc]);
             }
             else
             {
-                OpenTK.Graphics.GL.Disable(OpenTK.Graphics.EnableCap.Blend);
+                OpenTK.Graphics.OpenGL.GL.Disable(OpenTK.Graphics.OpenGL.EnableCap.Blend);
             }
 
             // Every state is set on or off on each call, so nothing carries over from the material
             // drawn before.
             if (m_materialData.IsCullEnabled())
             {
-                OpenTK.Graphics.GL.Enable(OpenTK.Graphics.EnableCap.CullFace);
+                OpenTK.Graphics.OpenGL.GL.Enable(OpenTK.Graphics.OpenGL.EnableCap.CullFace);
             }
             else
             {
-                OpenTK.Graphics.GL.Disable(OpenTK.Graphics.EnableCap.CullFace);
+                OpenTK.Graphics.OpenGL.GL.Disable(OpenTK.Graphics.OpenGL.EnableCap.CullFace);
             }
             return true;
         }
@@ -156,47 +156,47 @@ namespace MdlViewer
         {
             // Keys are the raw OpenGL enum numbers stored in the file, so each file value maps
             // straight to the OpenTK enum.
-            s_blendSrcTable = new System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.BlendingFactorSrc>();
+            s_blendSrcTable = new System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.OpenGL.BlendingFactorSrc>();
 
-            s_blendSrcTable[0] = OpenTK.Graphics.BlendingFactorSrc.Zero;
-            s_blendSrcTable[1] = OpenTK.Graphics.BlendingFactorSrc.One;
-            s_blendSrcTable[770] = OpenTK.Graphics.BlendingFactorSrc.SrcAlpha;
-            s_blendSrcTable[771] = OpenTK.Graphics.BlendingFactorSrc.OneMinusSrcAlpha;
-            s_blendSrcTable[772] = OpenTK.Graphics.BlendingFactorSrc.DstAlpha;
-            s_blendSrcTable[773] = OpenTK.Graphics.BlendingFactorSrc.OneMinusDstAlpha;
-            s_blendSrcTable[774] = OpenTK.Graphics.BlendingFactorSrc.DstColor;
-            s_blendSrcTable[775] = OpenTK.Graphics.BlendingFactorSrc.OneMinusDstColor;
-            s_blendSrcTable[776] = OpenTK.Graphics.BlendingFactorSrc.SrcAlphaSaturate;
-            s_blendSrcTable[32769] = OpenTK.Graphics.BlendingFactorSrc.ConstantColor;
-            s_blendSrcTable[32770] = OpenTK.Graphics.BlendingFactorSrc.OneMinusConstantColor;
-            s_blendSrcTable[32771] = OpenTK.Graphics.BlendingFactorSrc.ConstantAlpha;
-            s_blendSrcTable[32772] = OpenTK.Graphics.BlendingFactorSrc.OneMinusConstantAlpha;			
+            s_blendSrcTable[0] = OpenTK.Graphics.OpenGL.BlendingFactorSrc.Zero;
+            s_blendSrcTable[1] = OpenTK.Graphics.OpenGL.BlendingFactorSrc.One;
+            s_blendSrcTable[770] = OpenTK.Graphics.OpenGL.BlendingFactorSrc.SrcAlpha;
+            s_blendSrcTable[771] = OpenTK.Graphics.OpenGL.BlendingFactorSrc.OneMinusSrcAlpha;
+            s_blendSrcTable[772] = OpenTK.Graphics.OpenGL.BlendingFactorSrc.DstAlpha;
+            s_blendSrcTable[773] = OpenTK.Graphics.OpenGL.BlendingFactorSrc.OneMinusDstAlpha;
+            s_blendSrcTable[774] = OpenTK.Graphics.OpenGL.BlendingFactorSrc.DstColor;
+            s_blendSrcTable[775] = OpenTK.Graphics.OpenGL.BlendingFactorSrc.OneMinusDstColor;
+            s_blendSrcTable[776] = OpenTK.Graphics.OpenGL.BlendingFactorSrc.SrcAlphaSaturate;
+            s_blendSrcTable[32769] = OpenTK.Graphics.OpenGL.BlendingFactorSrc.ConstantColor;
+            s_blendSrcTable[32770] = OpenTK.Graphics.OpenGL.BlendingFactorSrc.OneMinusConstantColor;
+            s_blendSrcTable[32771] = OpenTK.Graphics.OpenGL.BlendingFactorSrc.ConstantAlpha;
+            s_blendSrcTable[32772] = OpenTK.Graphics.OpenGL.BlendingFactorSrc.OneMinusConstantAlpha;			
 			
-            s_blendDestTable = new System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.BlendingFactorDest>();
+            s_blendDestTable = new System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.OpenGL.BlendingFactorDest>();
 
-            s_blendDestTable[0] = OpenTK.Graphics.BlendingFactorDest.Zero;
-            s_blendDestTable[1] = OpenTK.Graphics.BlendingFactorDest.One;
+            s_blendDestTable[0] = OpenTK.Graphics.OpenGL.BlendingFactorDest.Zero;
+            s_blendDestTable[1] = OpenTK.Graphics.OpenGL.BlendingFactorDest.One;
             // Src colour keys 768 and 769 are present only for the destination side.
-            s_blendDestTable[768] = OpenTK.Graphics.BlendingFactorDest.SrcColor;
-            s_blendDestTable[769] = OpenTK.Graphics.BlendingFactorDest.OneMinusSrcColor;
-            s_blendDestTable[770] = OpenTK.Graphics.BlendingFactorDest.SrcAlpha;
-            s_blendDestTable[771] = OpenTK.Graphics.BlendingFactorDest.OneMinusSrcAlpha;
-            s_blendDestTable[772] = OpenTK.Graphics.BlendingFactorDest.DstAlpha;
-            s_blendDestTable[773] = OpenTK.Graphics.BlendingFactorDest.OneMinusDstAlpha;
-            s_blendDestTable[32769] = OpenTK.Graphics.BlendingFactorDest.ConstantColor;
-            s_blendDestTable[32770] = OpenTK.Graphics.BlendingFactorDest.OneMinusConstantColor;
-            s_blendDestTable[32771] = OpenTK.Graphics.BlendingFactorDest.ConstantAlpha;
-            s_blendDestTable[32772] = OpenTK.Graphics.BlendingFactorDest.OneMinusConstantAlpha;
+            s_blendDestTable[768] = OpenTK.Graphics.OpenGL.BlendingFactorDest.SrcColor;
+            s_blendDestTable[769] = OpenTK.Graphics.OpenGL.BlendingFactorDest.OneMinusSrcColor;
+            s_blendDestTable[770] = OpenTK.Graphics.OpenGL.BlendingFactorDest.SrcAlpha;
+            s_blendDestTable[771] = OpenTK.Graphics.OpenGL.BlendingFactorDest.OneMinusSrcAlpha;
+            s_blendDestTable[772] = OpenTK.Graphics.OpenGL.BlendingFactorDest.DstAlpha;
+            s_blendDestTable[773] = OpenTK.Graphics.OpenGL.BlendingFactorDest.OneMinusDstAlpha;
+            s_blendDestTable[32769] = OpenTK.Graphics.OpenGL.BlendingFactorDest.ConstantColor;
+            s_blendDestTable[32770] = OpenTK.Graphics.OpenGL.BlendingFactorDest.OneMinusConstantColor;
+            s_blendDestTable[32771] = OpenTK.Graphics.OpenGL.BlendingFactorDest.ConstantAlpha;
+            s_blendDestTable[32772] = OpenTK.Graphics.OpenGL.BlendingFactorDest.OneMinusConstantAlpha;
 
-            s_alphaFuncTable = new System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.AlphaFunction>();
-            s_alphaFuncTable[512] = OpenTK.Graphics.AlphaFunction.Never;
-            s_alphaFuncTable[513] = OpenTK.Graphics.AlphaFunction.Less;
-            s_alphaFuncTable[514] = OpenTK.Graphics.AlphaFunction.Equal;
-            s_alphaFuncTable[515] = OpenTK.Graphics.AlphaFunction.Lequal;
-            s_alphaFuncTable[516] = OpenTK.Graphics.AlphaFunction.Greater;
-            s_alphaFuncTable[517] = OpenTK.Graphics.AlphaFunction.Notequal;
-            s_alphaFuncTable[518] = OpenTK.Graphics.AlphaFunction.Gequal;
-            s_alphaFuncTable[519] = OpenTK.Graphics.AlphaFunction.Always;
+            s_alphaFuncTable = new System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.OpenGL.AlphaFunction>();
+            s_alphaFuncTable[512] = OpenTK.Graphics.OpenGL.AlphaFunction.Never;
+            s_alphaFuncTable[513] = OpenTK.Graphics.OpenGL.AlphaFunction.Less;
+            s_alphaFuncTable[514] = OpenTK.Graphics.OpenGL.AlphaFunction.Equal;
+            s_alphaFuncTable[515] = OpenTK.Graphics.OpenGL.AlphaFunction.Lequal;
+            s_alphaFuncTable[516] = OpenTK.Graphics.OpenGL.AlphaFunction.Greater;
+            s_alphaFuncTable[517] = OpenTK.Graphics.OpenGL.AlphaFunction.Notequal;
+            s_alphaFuncTable[518] = OpenTK.Graphics.OpenGL.AlphaFunction.Gequal;
+            s_alphaFuncTable[519] = OpenTK.Graphics.OpenGL.AlphaFunction.Always;
         }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using OpenTK;
 using OpenTK.Graphics;
-using OpenTK.Math;
+using OpenTK.Graphics.OpenGL;
 
 namespace MdlViewer
 {

@@ -1,4 +1,4 @@
-using OpenTK.Graphics;
+using OpenTK.Graphics.OpenGL;
 
 namespace MdlViewer
 {
@@ -14,26 +14,26 @@ namespace MdlViewer
         /// <param name="particles">Initial particle positions</param>
         /// <param name="springs">Spring definitions connecting particles</param>
         /// <param name="fixedArray">Array of indices of particles to pinned into place</param>
-        public void Init(float timeStep, OpenTK.Math.Vector3 gravity, OpenTK.Math.Vector3[] particles, IntPair[] springs, int[] fixedArray)
+        public void Init(float timeStep, OpenTK.Vector3 gravity, OpenTK.Vector3[] particles, IntPair[] springs, int[] fixedArray)
         {
             m_timeStep = timeStep;
             m_gravity = gravity;
             m_origx = particles;
             // m_origx keeps the caller's array, not a copy; Reset and the pinned particles read
             // from it, so changes made by the caller show up there.
-            m_x = new OpenTK.Math.Vector3[particles.Length];
-            m_prevx = new OpenTK.Math.Vector3[particles.Length];
-            m_a = new OpenTK.Math.Vector3[particles.Length];
+            m_x = new OpenTK.Vector3[particles.Length];
+            m_prevx = new OpenTK.Vector3[particles.Length];
+            m_a = new OpenTK.Vector3[particles.Length];
 
             // Reset must run before the spring lengths are measured, because they are read from
             // m_x.
             Reset();
 
             // Initialise "static" plane constraints
-            m_planes = new OpenTK.Math.Vector4[1];
+            m_planes = new OpenTK.Vector4[1];
             // Plane stored as (normal, c) with dot(p, normal) + c = 0; (0,1,0,0) is the ground at
             // y = 0.
-            m_planes[0] = new OpenTK.Math.Vector4(0.0f, 1.0f, 0.0f, 0.0f); // y = 0.0f
+            m_planes[0] = new OpenTK.Vector4(0.0f, 1.0f, 0.0f, 0.0f); // y = 0.0f
 
             // Init springs
             m_springs = springs;
@@ -90,9 +90,9 @@ namespace MdlViewer
             float dtSqrd = m_timeStep * m_timeStep;
             for(uint i=0; i<m_x.Length; ++i)
             {
-                OpenTK.Math.Vector3 tempx = new OpenTK.Math.Vector3(m_x[i]);
-                OpenTK.Math.Vector3 tempPrevx = new OpenTK.Math.Vector3(m_prevx[i]);
-                OpenTK.Math.Vector3 tempA = new OpenTK.Math.Vector3(m_a[i]);
+                OpenTK.Vector3 tempx = new OpenTK.Vector3(m_x[i]);
+                OpenTK.Vector3 tempPrevx = new OpenTK.Vector3(m_prevx[i]);
+                OpenTK.Vector3 tempA = new OpenTK.Vector3(m_a[i]);
                 // Verlet update x' = 2x - prev + a*dt^2; velocity is held only as x - prev, so
                 // changing prev changes velocity.
                 m_x[i] = tempx*2.0f - tempPrevx + tempA*dtSqrd;
@@ -108,32 +108,32 @@ namespace MdlViewer
                 // Surface constraints
                 for(int platformIter=0; platformIter<m_planes.Length; ++platformIter)
                 {
-                    OpenTK.Math.Vector3 platformN = new OpenTK.Math.Vector3(m_planes[platformIter].X,
+                    OpenTK.Vector3 platformN = new OpenTK.Vector3(m_planes[platformIter].X,
                                                                       m_planes[platformIter].Y,
                                                                       m_planes[platformIter].Z);
                     float platformC = m_planes[platformIter].W;
 
                     // Compute abritrary plane basis.
-                    OpenTK.Math.Vector3 up = (1.0f - System.Math.Abs(platformN.Y) < 0.000001f) ? new OpenTK.Math.Vector3(0.0f, 0.0f, 1.0f) : new OpenTK.Math.Vector3(0.0f, 1.0f, 0.0f);
-                    OpenTK.Math.Vector3 planeU = OpenTK.Math.Vector3.Normalize(OpenTK.Math.Vector3.Cross(up, platformN));
-                    OpenTK.Math.Vector3 planeV = OpenTK.Math.Vector3.Normalize(OpenTK.Math.Vector3.Cross(platformN, planeU));
+                    OpenTK.Vector3 up = (1.0f - System.Math.Abs(platformN.Y) < 0.000001f) ? new OpenTK.Vector3(0.0f, 0.0f, 1.0f) : new OpenTK.Vector3(0.0f, 1.0f, 0.0f);
+                    OpenTK.Vector3 planeU = OpenTK.Vector3.Normalize(OpenTK.Vector3.Cross(up, platformN));
+                    OpenTK.Vector3 planeV = OpenTK.Vector3.Normalize(OpenTK.Vector3.Cross(platformN, planeU));
 
                     for(uint particleIter=0; particleIter<m_x.Length; ++particleIter)
                     {
                         // Get distance from particle to plane.
-                        float dist = OpenTK.Math.Vector3.Dot(m_x[particleIter], platformN) + platformC;
+                        float dist = OpenTK.Vector3.Dot(m_x[particleIter], platformN) + platformC;
                         // A negative distance means the particle lies below the plane.
                         if(dist < 0.0f)
                         {
                             // Accumulate penetration velocity and correct position.
                             m_x[particleIter] += platformN * -dist;
-                            OpenTK.Math.Vector3 velocity = (m_x[particleIter] - m_prevx[particleIter]);
+                            OpenTK.Vector3 velocity = (m_x[particleIter] - m_prevx[particleIter]);
 
                             if(velocity.Length > 0.00001)
                             {
                                 // Modify particle's velocity so it's not penetrating the platform any more.
-                                velocity = OpenTK.Math.Vector3.Normalize(velocity);
-                                OpenTK.Math.Vector3 velocityInPlaneSpace = planeU * OpenTK.Math.Vector3.Dot(velocity, planeU) + planeV * OpenTK.Math.Vector3.Dot(velocity, planeV);
+                                velocity = OpenTK.Vector3.Normalize(velocity);
+                                OpenTK.Vector3 velocityInPlaneSpace = planeU * OpenTK.Vector3.Dot(velocity, planeU) + planeV * OpenTK.Vector3.Dot(velocity, planeV);
                                 float velocityLen = velocityInPlaneSpace.Length;
                                 if(velocityLen > 0.00001)
                                 {
@@ -151,10 +151,10 @@ namespace MdlViewer
                 // Update spring particle positions
                 for(uint springIter=0; springIter<m_springs.Length; ++springIter)
                 {
-                    OpenTK.Math.Vector3 p1 = m_x[m_springs[springIter].i0];
-                    OpenTK.Math.Vector3 p2 = m_x[m_springs[springIter].i1];
+                    OpenTK.Vector3 p1 = m_x[m_springs[springIter].i0];
+                    OpenTK.Vector3 p2 = m_x[m_springs[springIter].i1];
 
-                    OpenTK.Math.Vector3 xx = p1 - p2;
+                    OpenTK.Vector3 xx = p1 - p2;
                     float len = xx.Length;
                     // A spring of zero length divides by zero and puts NaN into both particles.
                     float offset = (len - m_springLengths[springIter]) / len;
@@ -209,13 +209,13 @@ namespace MdlViewer
         }
 
         private float m_timeStep;
-        private OpenTK.Math.Vector3 m_gravity;
-        private OpenTK.Math.Vector3[] m_origx;
-        private OpenTK.Math.Vector3[] m_x;
-        private OpenTK.Math.Vector3[] m_prevx;
-        private OpenTK.Math.Vector3[] m_a;
+        private OpenTK.Vector3 m_gravity;
+        private OpenTK.Vector3[] m_origx;
+        private OpenTK.Vector3[] m_x;
+        private OpenTK.Vector3[] m_prevx;
+        private OpenTK.Vector3[] m_a;
 
-        private OpenTK.Math.Vector4[] m_planes;
+        private OpenTK.Vector4[] m_planes;
         private IntPair[] m_springs;
         private float[] m_springLengths;
         private int[] m_fixed;

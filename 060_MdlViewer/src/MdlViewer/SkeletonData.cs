@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using OpenTK;
-using OpenTK.Math;
+using OpenTK.Graphics.OpenGL;
 using OpenTK.Graphics;
 using IO = System.IO;
 
@@ -48,10 +48,12 @@ namespace MdlViewer
                         LoadUtils.ParseHexUInt(strings[0], out j.name);
                         LoadUtils.ParseUInt(strings[1], out j.parent);
 
-                        LoadUtils.ParseFloat(strings[2], out j.bindRotation.XYZ.X);
-                        LoadUtils.ParseFloat(strings[3], out j.bindRotation.XYZ.Y);
-                        LoadUtils.ParseFloat(strings[4], out j.bindRotation.XYZ.Z);
-                        LoadUtils.ParseFloat(strings[5], out j.bindRotation.W);
+                        float qx, qy, qz, qw;
+                        LoadUtils.ParseFloat(strings[2], out qx);
+                        LoadUtils.ParseFloat(strings[3], out qy);
+                        LoadUtils.ParseFloat(strings[4], out qz);
+                        LoadUtils.ParseFloat(strings[5], out qw);
+                        j.bindRotation = new Quaternion(qx, qy, qz, qw);
                         LoadUtils.ParseFloat(strings[6], out j.bindTranslation.X);
                         LoadUtils.ParseFloat(strings[7], out j.bindTranslation.Y);
                         LoadUtils.ParseFloat(strings[8], out j.bindTranslation.Z);

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Drawing;
 using System.Drawing.Imaging;
-using OpenTK.Graphics;
+using OpenTK.Graphics.OpenGL;
 
 namespace TextureLoaders
 {
@@ -51,16 +51,16 @@ namespace TextureLoaders
             {
                 case 0:
                     pixelData = new byte[m_width * m_height * 4];
-                    Array.Copy(filedata, 8, pixelData, 0, pixelData.Length);
+                    Array.Copy(filedata, 16, pixelData, 0, pixelData.Length);
 
                     GL.TexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba8, m_width, m_height, 0,
-                        OpenTK.Graphics.PixelFormat.Rgba, PixelType.Byte, pixelData);
+                        OpenTK.Graphics.OpenGL.PixelFormat.Rgba, PixelType.Byte, pixelData);
                     break;
                 case 1:
                     // DXT1 packs each 4x4 block into 8 bytes, half a byte per pixel: 256x256 gives
                     // 32768 bytes.
                     pixelData = new byte[m_width * m_height / 2];
-                    Array.Copy(filedata, 8, pixelData, 0, pixelData.Length);
+                    Array.Copy(filedata, 16, pixelData, 0, pixelData.Length);
 
                     GL.CompressedTexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.CompressedRgbaS3tcDxt1Ext, m_width, m_height, 0, pixelData.Length, pixelData);
                     break;
@@ -68,13 +68,13 @@ namespace TextureLoaders
                     // DXT3 and DXT5 use 16 bytes per 4x4 block, one byte per pixel: 256x256 gives
                     // 65536 bytes.
                     pixelData = new byte[m_width * m_height];
-                    Array.Copy(filedata, 8, pixelData, 0, pixelData.Length);
+                    Array.Copy(filedata, 16, pixelData, 0, pixelData.Length);
 
                     GL.CompressedTexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.CompressedRgbaS3tcDxt3Ext, m_width, m_height, 0, pixelData.Length, pixelData);
                     break;
                 case 3:
                     pixelData = new byte[m_width * m_height];
-                    Array.Copy(filedata, 8, pixelData, 0, pixelData.Length);
+                    Array.Copy(filedata, 16, pixelData, 0, pixelData.Length);
 
                     // Swaps the two 8-byte halves of each 16-byte block, as the file holds them in
                     // the opposite order to the DXT5 upload.

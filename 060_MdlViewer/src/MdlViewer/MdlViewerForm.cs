@@ -1,0 +1,170 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using OpenTK;
+
+namespace MdlViewer
+{
+    /// <summary>
+    /// The viewer's main window: the file tree and the scene settings on the left, the 3D view and
+    /// the log on the right, and the menus that load models and skeletons, open the texture and
+    /// mesh browser and run the particle springs on the skeleton.
+    /// </summary>
+    public class MdlViewerForm : Form
+    {
+        public ModelData m_modelData;
+        public SkeletonData m_skeletonData;
+        public ParticlePhysics m_particlePhysics;
+        public TextureManager m_textureManager = new TextureManager();
+        public SceneInfo m_sceneInfo = new SceneInfo();
+        public GLView glView;
+
+        private FileView m_fileView = new FileView();
+        private PropertyGrid m_sceneGrid = new PropertyGrid();
+        private TextBox m_log = new TextBox();
+        private BrowserForm m_browserForm;
+        private Timer m_animTimer = new Timer();
+
+        public MdlViewerForm()
+        {
+            Text = "MdlViewer";
+            ClientSize = new Size(1024, 720);
+            m_sceneInfo.backgroundColour = Color.DimGray;
+
+            MenuStrip menu = new MenuStrip();
+            ToolStripMenuItem file = new ToolStripMenuItem("&File");
+            file.DropDownItems.Add("&Open Model...", null, delegate { OpenFile("Models|*.mdl;*.xml;*.hem", LoadModel); });
+            file.DropDownItems.Add("Open &Skeleton...", null, delegate { OpenFile("Skeletons|*.txt;*.*", LoadSkeleton); });
+            file.DropDownItems.Add("E&xit", null, delegate { Close(); });
+            ToolStripMenuItem view = new ToolStripMenuItem("&View");
+            view.DropDownItems.Add("&Browser...", null, delegate { ShowBrowser(); });
+            view.DropDownItems.Add("&Particle Springs", null, delegate { StartParticles(); });
+            menu.Items.Add(file);
+            menu.Items.Add(view);
+
+            glView = new GLView();
+            glView.Dock = DockStyle.Fill;
+            m_log.Multiline = true;
+            m_log.ReadOnly = true;
+            m_log.ScrollBars = ScrollBars.Vertical;
+            m_log.Dock = DockStyle.Bottom;
+            m_log.Height = 100;
+
+            m_fileView.Dock = DockStyle.Fill;
+            m_fileView.InitializeComponent();
+            m_sceneGrid.Dock = DockStyle.Bottom;
+            m_sceneGrid.Height = 300;
+            m_sceneGrid.SelectedObject = m_sceneInfo;
+
+            SplitContainer split = new SplitContainer();
+            split.Dock = DockStyle.Fill;
+            split.Panel1.Controls.Add(m_fileView);
+            split.Panel1.Controls.Add(m_sceneGrid);
+            split.Panel2.Controls.Add(glView);
+            split.Panel2.Controls.Add(m_log);
+
+            Controls.Add(split);
+            split.SplitterDistance = 260;
+            Controls.Add(menu);
+            MainMenuStrip = menu;
+
+            m_animTimer.Interval = 40;
+            m_animTimer.Tick += delegate { Animate(); };
+        }
+
+        public void Log(string text)
+        {
+            m_log.AppendText(text.Replace("\n", Environment.NewLine));
+        }
+
+        public void LoadModel(string filename)
+        {
+            glView.ClearContent();
+            m_textureManager.ClearContent();
+            if (m_browserForm != null)
+                m_browserForm.ClearContent();
+
+            m_modelData = ModelData.Load(filename);
+            if (m_modelData == null)
+            {
+                Log("error: unable to load model " + filename + "\n");
+                return;
+            }
+
+            glView.RefreshContent();
+            if (m_browserForm != null)
+                m_browserForm.RefreshContent();
+            m_sceneGrid.Refresh();
+            Log("loaded " + filename + "\n");
+        }
+
+        public void LoadSkeleton(string filename)
+        {
+            m_skeletonData = SkeletonData.Load(filename);
+            m_particlePhysics = null;
+            Log("loaded skeleton " + filename + " (" + m_skeletonData.m_joints.Count + " joints)\n");
+            glView.Update();
+            glView.InvalidateView();
+        }
+
+        /// <summary>
+        /// Hangs the skeleton's joints on springs to their parents, the root pinned, and lets them
+        /// fall under gravity.
+        /// </summary>
+        public void StartParticles()
+        {
+            if (m_skeletonData == null)
+            {
+                Log("error: load a skeleton first\n");
+                return;
+            }
+
+            int count = m_skeletonData.m_joints.Count;
+            Vector3[] particles = new Vector3[count];
+            IntPair[] springs = new IntPair[count - 1];
+            for (int i = 0; i < count; ++i)
+            {
+                particles[i] = m_skeletonData.m_joints[i].matrix.Row3.Xyz;
+                if (i > 0)
+                {
+                    springs[i - 1].i0 = (uint)i;
+                    springs[i - 1].i1 = m_skeletonData.m_joints[i].parent;
+                }
+            }
+
+            m_particlePhysics = new ParticlePhysics();
+            m_particlePhysics.Init(0.04f, new Vector3(0, -9.8f, 0), particles, springs, new int[] { 0 });
+            m_animTimer.Start();
+        }
+
+        private void Animate()
+        {
+            if (m_particlePhysics == null)
+                return;
+            m_particlePhysics.TimeStep();
+            m_particlePhysics.ApplyTo(m_skeletonData);
+            glView.Update();
+            glView.InvalidateView();
+        }
+
+        private void ShowBrowser()
+        {
+            if (m_browserForm == null || m_browserForm.IsDisposed)
+                m_browserForm = new BrowserForm();
+            m_browserForm.Show(this);
+            m_browserForm.ClearContent();
+            m_browserForm.RefreshContent();
+        }
+
+        private void OpenFile(string filter, Action<string> load)
+        {
+            using (OpenFileDialog dialog = new OpenFileDialog())
+            {
+                dialog.Filter = filter;
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                    load(dialog.FileName);
+            }
+        }
+    }
+}
