@@ -54,11 +54,11 @@ namespace PerforceReleaseNoteFormParser
             if (generatedException)
             {
                 // Send an email with details about the error
-                SmtpClient mailclient = new SmtpClient("mail.example", 25);
+                SmtpClient mailclient = new SmtpClient(Properties.Settings.Default.MailHost, 25);
                 MailMessage message = new MailMessage();
 
                 message.From = new MailAddress("tools.support@example.com");
-                message.To.Add("tools.support@example.com");
+                message.To.Add(Properties.Settings.Default.ErrorReportRecipients);
 
                 message.Body = exceptionInformation;
                 message.BodyEncoding = Encoding.UTF8;

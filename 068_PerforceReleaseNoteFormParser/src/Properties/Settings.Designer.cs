@@ -22,5 +22,14 @@ namespace PerforceReleaseNoteFormParser.Properties {
                 return ((string)(this["ErrorReportRecipients"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("localhost")]
+        public string MailHost {
+            get {
+                return ((string)(this["MailHost"]));
+            }
+        }
     }
 }
