@@ -42,7 +42,7 @@ namespace Home.Video
             m_configFiles = new Dictionary<string, string>();
             m_currentDirectory = Assembly.GetExecutingAssembly().CodeBase;
             m_currentDirectory = m_currentDirectory.Replace('\\', '/');
-            m_currentDirectory = Path.GetDirectoryName(m_currentDirectory.ToLower().Replace("file:///", ""));
+            m_currentDirectory = Path.GetDirectoryName(new Uri(m_currentDirectory).LocalPath);
         }
 
         public static Validator Instance
@@ -290,7 +290,9 @@ namespace Home.Video
         private string GetExifToolOutput(string file)
         {
             // The path is quoted so that paths with spaces reach exiftool as one argument.
-            ProcessStartInfo psi = new ProcessStartInfo(Path.Combine(m_currentDirectory, "exiftool.exe"), @" -all """ + file + @"""");
+            // exiftool.exe beside the assembly is used when present, otherwise the PATH names it.
+            string exifTool = Path.Combine(m_currentDirectory, "exiftool.exe");
+            ProcessStartInfo psi = new ProcessStartInfo(File.Exists(exifTool) ? exifTool : "exiftool", @" -all """ + file + @"""");
             psi.RedirectStandardOutput = true;
             psi.WindowStyle = ProcessWindowStyle.Hidden;
             psi.UseShellExecute = false;
