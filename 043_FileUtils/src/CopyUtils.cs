@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using System.IO;
 using System.Reflection;
 
-namespace FileUtils
+namespace Home.Core.FileUtils
 {
     public class CopyUtils
     {

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using System.IO;
 
 
-namespace FileUtils
+namespace Home.Core.FileUtils
 {
     /// <summary>
     /// Collects a set of files given a regular expression rule!

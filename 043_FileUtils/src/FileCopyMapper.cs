@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.IO;
 
-namespace FileUtils
+namespace Home.Core.FileUtils
 {
     /// <summary>
     /// Figures out what goes where.

@@ -1,6 +1,6 @@
 using System.IO;
 
-namespace FileUtils
+namespace Home.Core.FileUtils
 {
 	/// <summary>
 	/// Encapsulate a file enumeration walker.

@@ -4,8 +4,9 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.IO;
 using System.Xml;
+using Home.Core.FileUtils;
 
-namespace FileUtils
+namespace Home.Core
 {
     /// <summary>
     /// Static helpers that treat "\" and "/" alike and always produce forward slashes.
@@ -308,6 +309,69 @@ namespace FileUtils
 
 
         /// <summary>
+        /// Simplify under the name the editors call.
+        /// </summary>
+        static public string SimplifyPath(string path)
+        {
+            return Simplify(path);
+        }
+
+        /// <summary>
+        /// A form of the path for comparing: simplified, lower case, without a trailing slash.
+        /// </summary>
+        static public string GetComparablePath(string path)
+        {
+            return Simplify(path).TrimEnd('/').ToLowerInvariant();
+        }
+
+        static public string ToWindowsPath(string path)
+        {
+            return path.Replace('/', '\\');
+        }
+
+        /// <summary>
+        /// The "build" folder of the project root, with a trailing slash.
+        /// </summary>
+        static public string GetBuildFolder()
+        {
+            return Simplify(GetProjectRoot() + "/build/");
+        }
+
+        static public bool FileIsInBuildFolder(string path)
+        {
+            return GetComparablePath(path).StartsWith(GetComparablePath(GetBuildFolder()) + "/");
+        }
+
+        static public bool IsReadOnly(string path)
+        {
+            return File.Exists(path) && (File.GetAttributes(path) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly;
+        }
+
+        /// <summary>
+        /// Copies a file, making its folder. With overwrite, a read-only target is replaced too.
+        /// </summary>
+        static public void CopyFile(string source, string dest, bool overwrite)
+        {
+            string folder = Path.GetDirectoryName(dest);
+            if (folder.Length > 0)
+                Directory.CreateDirectory(folder);
+            if (overwrite && IsReadOnly(dest))
+                CopyUtils.SetReadWrite(dest);
+            File.Copy(source, dest, overwrite);
+        }
+
+        /// <summary>
+        /// Deletes a folder, read-only files included; a missing folder is no error.
+        /// </summary>
+        static public void DeleteDirectory(string path, bool recursive)
+        {
+            if (!Directory.Exists(path))
+                return;
+            CopyUtils.SetReadWrite(path);
+            Directory.Delete(path, recursive);
+        }
+
+        /// <summary>
         /// Sets the root of the HDK. Don't use this unless you
         /// really know what you are doing.
         /// </summary>
@@ -347,7 +411,7 @@ namespace FileUtils
             string ToolsRoot = GetToolsRoot();
 
             XmlDocument doc = new XmlDocument();
-            doc.Load(ToolsRoot + "/Configs/HomeToolslConfig.xml");
+            doc.Load(ToolsRoot + "/config/HomeToolsConfig.xml");
             XmlNode profile = doc.SelectSingleNode("HomeToolsConfig/Profile");
 
             // Not currently used, but could be used to selected between several alternative root folders for projects.

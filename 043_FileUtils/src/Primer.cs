@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace FileUtils
+namespace Home.Core.FileUtils
 {
     /// <summary>
     /// Not to be seen.
@@ -60,6 +60,20 @@ namespace FileUtils
             // Records the current directory at the time of the call; later directory changes do
             // not affect it.
             m_Instance._primaryWorkingDir = currentDir;
+        }
+
+        /// <summary>
+        /// Sets the primary working directory to the given folder, for a domain app whose own
+        /// folder is not the one to search from.
+        /// </summary>
+        public static void Initialise(string workingDir)
+        {
+            if (!Directory.Exists(workingDir))
+            {
+                throw new Exception("FileUtils initialisation: Working Directory: " + workingDir + " does not exist.");
+            }
+
+            m_Instance._primaryWorkingDir = workingDir;
         }
 
         internal static void ReInit()

@@ -2,7 +2,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Reflection;
 
-namespace FileUtils
+namespace Home.Core.FileUtils
 {
     internal class RootFindingHelper
     {
@@ -16,7 +16,7 @@ namespace FileUtils
         /// <summary>
         /// A folder counts as the root when this many of its subfolders match these names.
         /// </summary>
-        private string[] _directoryPosts = { "ArtTools", "Configs", "Pipeline" };
+        private string[] _directoryPosts = { "ArtTools", "Config", "Pipeline" };
 
         public string FindRoot()
         {

@@ -2,7 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 
 
-namespace FileUtils
+namespace Home.Core.FileUtils
 {
     /// <summary>
     /// Allows the generation of a wildcard std::string or a simple regexp. A

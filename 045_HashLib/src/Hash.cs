@@ -4,7 +4,7 @@ using System.Text;
 using System.Security.Cryptography;
 using System.IO;
 
-namespace HashLib
+namespace Home.Core.Hash
 {
     public class Hash
     {
@@ -130,6 +130,26 @@ namespace HashLib
             get
             {
                 return m_ChecksumHash;
+            }
+        }
+
+        /// <summary>
+        /// A CRC-16 (CCITT: polynomial 0x1021, start 0xFFFF) of the 16 digest bytes.
+        /// </summary>
+        public ushort UInt16CRC
+        {
+            get
+            {
+                ushort crc = 0xFFFF;
+                foreach (byte b in m_bytes)
+                {
+                    crc ^= (ushort)(b << 8);
+                    for (int bit = 0; bit < 8; bit++)
+                    {
+                        crc = (crc & 0x8000) != 0 ? (ushort)((crc << 1) ^ 0x1021) : (ushort)(crc << 1);
+                    }
+                }
+                return crc;
             }
         }
 
