@@ -19,7 +19,7 @@ namespace AssetPackager
         {
             // Collapses doubled separators before simplifying, so equal files reached by different
             // spellings compare equal in AddChild and as manifest keys.
-            m_Path = FileUtils.PathUtils.Simplify(sourcePath.Replace(@"\\", @"\").Replace("//", "/"));
+            m_Path = Home.Core.PathUtils.Simplify(sourcePath.Replace(@"\\", @"\").Replace("//", "/"));
             m_Children = new List<Asset>();
             m_Repath = null;
 
@@ -31,7 +31,7 @@ namespace AssetPackager
         /// </summary>
         internal Asset(string sourcePath, string repath)
         {
-            m_Path = FileUtils.PathUtils.Simplify(sourcePath.Replace(@"\\", @"\").Replace("//", "/"));
+            m_Path = Home.Core.PathUtils.Simplify(sourcePath.Replace(@"\\", @"\").Replace("//", "/"));
             m_Children = new List<Asset>();
             m_Repath = repath;
         }
@@ -80,7 +80,7 @@ namespace AssetPackager
                 // The comparison is lowercase, but the substring is cut from the original Path.
                 // This assumes the build folder starts the path, so the cut length matches the
                 // prefix.
-                string buildPath = FileUtils.PathUtils.Simplify(System.IO.Path.Combine(m_ResourceRoot, @"build/")).ToLower();
+                string buildPath = Home.Core.PathUtils.Simplify(System.IO.Path.Combine(m_ResourceRoot, @"build/")).ToLower();
                 // Paths outside the build folder come back whole and unchanged, so they end up in
                 // the manifest as absolute disk paths.
                 if (Path.ToLower().IndexOf(buildPath) != -1)
@@ -88,7 +88,7 @@ namespace AssetPackager
                     string inGamePath = Path.Substring(buildPath.Length);
                     if (m_Repath != null)
                     {
-                        return FileUtils.PathUtils.Simplify(System.IO.Path.Combine(m_Repath, inGamePath));
+                        return Home.Core.PathUtils.Simplify(System.IO.Path.Combine(m_Repath, inGamePath));
                     }
                     else
                     {

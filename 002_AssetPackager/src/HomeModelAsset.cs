@@ -31,7 +31,7 @@ namespace AssetPackager
             {
                 buildPath = System.IO.Path.Combine(m_ResourceRoot, @"build/");
                 buildPath = System.IO.Path.Combine(buildPath, str);
-                buildPath = FileUtils.PathUtils.Simplify(buildPath);
+                buildPath = Home.Core.PathUtils.Simplify(buildPath);
                 // The parent's repath passes to each child, so textures land beside the model's
                 // remapped folder.
                 m_Children.Add(AssetFactory.Instance.Create(buildPath, m_Repath, m_Packager, m_ResourceRoot, false));
@@ -71,7 +71,7 @@ namespace AssetPackager
             {
                 buildPath = System.IO.Path.Combine(m_ResourceRoot, @"build/");
                 buildPath = System.IO.Path.Combine(buildPath, str);
-                buildPath = FileUtils.PathUtils.Simplify(buildPath);
+                buildPath = Home.Core.PathUtils.Simplify(buildPath);
                 m_Children.Add(AssetFactory.Instance.Create(buildPath, m_Repath, m_Packager, m_ResourceRoot, false));
                 m_Packager.OnFindAssetsProgress(string.Format("Adding {0} to asset {1}", buildPath, System.IO.Path.GetFileName(m_Path)));
             }
@@ -106,7 +106,7 @@ namespace AssetPackager
             {
                 buildPath = System.IO.Path.Combine(m_ResourceRoot, @"build/");
                 buildPath = System.IO.Path.Combine(buildPath, str);
-                buildPath = FileUtils.PathUtils.Simplify(buildPath);
+                buildPath = Home.Core.PathUtils.Simplify(buildPath);
                 m_Children.Add(AssetFactory.Instance.Create(buildPath, m_Repath, m_Packager, m_ResourceRoot, false));
                 m_Packager.OnFindAssetsProgress(string.Format("Adding {0} to asset {1}", buildPath, System.IO.Path.GetFileName(m_Path)));
             }
@@ -143,7 +143,7 @@ namespace AssetPackager
             {
                 buildPath = System.IO.Path.Combine(m_ResourceRoot, @"build/");
                 buildPath = System.IO.Path.Combine(buildPath, str);
-                buildPath = FileUtils.PathUtils.Simplify(buildPath);
+                buildPath = Home.Core.PathUtils.Simplify(buildPath);
                 m_Children.Add(AssetFactory.Instance.Create(buildPath, m_Repath, m_Packager, m_ResourceRoot, false));
                 m_Packager.OnFindAssetsProgress(string.Format("Adding {0} to asset {1}", buildPath, System.IO.Path.GetFileName(m_Path)));
             }

@@ -192,7 +192,7 @@ namespace AssetPackager
         {
             if (fileName == null || fileName == string.Empty) return;
 
-            HashLib.Hash h = HashLib.Hash.FromFile(fileName);
+            Home.Core.Hash.Hash h = Home.Core.Hash.Hash.FromFile(fileName);
             string filename = Path.GetFileName(fileName);
 
             ManifestFileEntry m = new ManifestFileEntry();
@@ -208,7 +208,7 @@ namespace AssetPackager
         {
             // The file is hashed before the duplicate check, so every visit reads the file even
             // when the entry already exists.
-            HashLib.Hash h = HashLib.Hash.FromFile(asset.Path);
+            Home.Core.Hash.Hash h = Home.Core.Hash.Hash.FromFile(asset.Path);
             ManifestFileEntry m = new ManifestFileEntry();
             m.Name = asset.InGamePath;
             m.HashValue = h;

@@ -6,7 +6,7 @@ namespace AssetPackager
     public class ManifestFileEntry
     {
         private string m_Name;
-        private HashLib.Hash m_Hash;
+        private Home.Core.Hash.Hash m_Hash;
         private bool m_InBAR;
         private string m_Path;
 
@@ -16,7 +16,7 @@ namespace AssetPackager
             m_Name = string.Empty;
             // Starts with an empty hash so the field is never null before HashString is set during
             // deserialisation.
-            m_Hash = new HashLib.Hash();
+            m_Hash = new Home.Core.Hash.Hash();
             m_InBAR = false;
         }
 
@@ -38,7 +38,7 @@ namespace AssetPackager
         /// as it returns a <c>HashLib.Hash</c> class that serialized incorrectly.
         /// To provide the correct value with CRC generations, refer to <c>HashString</c></summary>
         [XmlIgnore]
-        internal HashLib.Hash HashValue
+        internal Home.Core.Hash.Hash HashValue
         {
             get { return m_Hash; }
             set { m_Hash = value; }
@@ -51,7 +51,7 @@ namespace AssetPackager
         {
             get { return m_Hash.ToString(); }
             // A malformed string throws while the manifest loads.
-            set { m_Hash = HashLib.Hash.Parse(value); }
+            set { m_Hash = Home.Core.Hash.Hash.Parse(value); }
         }
 
         /// <summary>Is this entry also a BAR entry?</summary>

@@ -54,7 +54,7 @@ namespace AssetPackager
                 if (localRes.File != "")
                 {
                     // We want to know if this is a clothing object...
-                    Asset newAsset = AssetFactory.Instance.Create(FileUtils.PathUtils.Simplify(localRes.FullFilePath), strRemapPath, this, Options.ResourceRoot, isClothingObject);
+                    Asset newAsset = AssetFactory.Instance.Create(Home.Core.PathUtils.Simplify(localRes.FullFilePath), strRemapPath, this, Options.ResourceRoot, isClothingObject);
                     m_Assets.Add(newAsset);
                 }
             }

@@ -7,7 +7,7 @@ using ExportUtils;
 using System.IO;
 using Home.ObjEd.Search;
 using Pridaren.Dom;
-using FileUtils;
+using Home.Core.FileUtils;
 using Localisation;
 using System.Diagnostics;
 

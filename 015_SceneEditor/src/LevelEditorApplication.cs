@@ -64,7 +64,7 @@ namespace SceneEditor
             InitVersion();
 
             // Initialise the FileUtils prior to app load
-            FileUtils.Primer.Initialise();
+            Home.Core.FileUtils.Primer.Initialise();
 
             // Get the Pridaren application service, which is initalised with us as a plugin now
             Application.EnableVisualStyles();

@@ -56,7 +56,7 @@ namespace SceneEditor
             {
                 // Lowercasing the whole path before replacing makes the build-root match
                 // case-insensitive, at the cost of the original casing.
-                var fixedPath = FileUtils.PathUtils.Simplify(value);
+                var fixedPath = Home.Core.PathUtils.Simplify(value);
                 string basePath = PathUtilities.GetBuildFolder();
                 // For example, with build folder C:\Build, "C:\Build\Img\A.png" is stored as
                 // "[BUILD_ROOT]\img\a.png"; paths outside the build folder are stored lowercased
@@ -88,7 +88,7 @@ namespace SceneEditor
             {
                 // Same normalisation as MakerImage; a null value depends on Simplify's handling of
                 // null.
-                var fixedPath = FileUtils.PathUtils.Simplify(value);
+                var fixedPath = Home.Core.PathUtils.Simplify(value);
                 string basePath = PathUtilities.GetBuildFolder();
                 m_smallImage = fixedPath.ToLower().Replace(basePath.ToLower(), "[BUILD_ROOT]");
             }
@@ -116,7 +116,7 @@ namespace SceneEditor
             set
             {
                 // Same normalisation as MakerImage.
-                var fixedPath = FileUtils.PathUtils.Simplify(value);
+                var fixedPath = Home.Core.PathUtils.Simplify(value);
                 string basePath = PathUtilities.GetBuildFolder();
                 m_largeImage = fixedPath.ToLower().Replace(basePath.ToLower(), "[BUILD_ROOT]");
             }

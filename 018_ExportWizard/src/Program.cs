@@ -22,7 +22,7 @@ namespace ExportWizard
             // #789)
             Config.SetInvariantCulture();
 
-            FileUtils.Primer.Initialise();
+            Home.Core.FileUtils.Primer.Initialise();
 
             bool createdNew = false;
             // The Local\ prefix limits the single-instance check to the current logon session.

@@ -15,7 +15,7 @@ namespace Home.RepertoireEditor
         {
             this.InitializeComponent();
 
-            FileUtils.Primer.Initialise();
+            Home.Core.FileUtils.Primer.Initialise();
 
             // Initialize
             if (resource != null)

@@ -81,7 +81,7 @@ namespace Home.Validation.Zip
           // through the property does not change what Primer was initialised with.
           if (Directory.Exists(this.DevFolder))
           {
-              FileUtils.Primer.Initialise(this.DevFolder);
+              Home.Core.FileUtils.Primer.Initialise(this.DevFolder);
           }
           
             m_sceneValidator = new SceneValidator();

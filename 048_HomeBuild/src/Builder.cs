@@ -80,7 +80,7 @@ namespace Home.Build
 
             // The primer and persister are set up again on every call, once per object and once
             // per scene.
-            FileUtils.Primer.Initialise(); 
+            Home.Core.FileUtils.Primer.Initialise(); 
             Pridaren.Dom.DomPersister.RegisterPersister(new ObjectFilePersister("oxml"));
 
             // This checks if the schema directory exists and if it doesn't, throws an exception

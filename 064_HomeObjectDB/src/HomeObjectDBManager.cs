@@ -118,7 +118,7 @@ namespace Home.ObjectDB
 
         private void CreateLogger()
         {
-            string logDir = Path.Combine(FileUtils.PathUtils.GetProjectRoot(), "log");
+            string logDir = Path.Combine(Home.Core.PathUtils.GetProjectRoot(), "log");
             if (!Directory.Exists(logDir))
             {
                 Directory.CreateDirectory(logDir);

@@ -29,7 +29,7 @@ namespace ObjCatManConsole
         static void Main(string[] args)
         {
             //Initialise fileutils primer
-            FileUtils.Primer.Initialise();
+            Home.Core.FileUtils.Primer.Initialise();
 
             //Check for config file
             LoadConfig();

@@ -291,7 +291,7 @@ namespace Home.ObjEd
             {
                 // A leading slash is stripped first, so "/Build/x.png" becomes relative
                 // "Build/x.png" and is not tested against the build folder.
-                string sanitised = FileUtils.PathUtils.Simplify(value);  // make sanitised file name
+                string sanitised = Home.Core.PathUtils.Simplify(value);  // make sanitised file name
 
                 // if we are given an absolute path convert it to a relative path
                 if (sanitised.StartsWith("\\") || sanitised.StartsWith("/")) { sanitised = sanitised.Substring(1); }
@@ -484,9 +484,9 @@ namespace Home.ObjEd
         private ObjectManager()
         {
             // update paths
-            m_objectFolder = FileUtils.PathUtils.Simplify(Path.Combine(FileUtils.PathUtils.GetProjectRoot(), "build/objects"));
-            m_resourceRoot = FileUtils.PathUtils.Simplify(FileUtils.PathUtils.GetProjectRoot());
-            m_schemaFolder = FileUtils.PathUtils.Simplify(Path.Combine(FileUtils.PathUtils.GetToolsRoot(), "schema"));
+            m_objectFolder = Home.Core.PathUtils.Simplify(Path.Combine(Home.Core.PathUtils.GetProjectRoot(), "build/objects"));
+            m_resourceRoot = Home.Core.PathUtils.Simplify(Home.Core.PathUtils.GetProjectRoot());
+            m_schemaFolder = Home.Core.PathUtils.Simplify(Path.Combine(Home.Core.PathUtils.GetToolsRoot(), "schema"));
 
             //--------------------------------------------------------------------
             // initialisation and setup

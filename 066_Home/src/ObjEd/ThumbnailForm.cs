@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Globalization;
-using FileUtils;
+using Home.Core;
 using System.IO;
 
 namespace Home.ObjEd

@@ -211,11 +211,11 @@ namespace Home.ObjEd
                 // Both sides are normalised and lower-cased before taking the difference, so case
                 // differences in the root do not matter. The stored relative part is therefore
                 // always lower case.
-                string buildRootLower = FileUtils.PathUtils.GetNormalizedPath(buildRoot).ToLower();
-                string pathLower = FileUtils.PathUtils.GetNormalizedPath(path).ToLower();
+                string buildRootLower = Home.Core.PathUtils.GetNormalizedPath(buildRoot).ToLower();
+                string pathLower = Home.Core.PathUtils.GetNormalizedPath(path).ToLower();
                 // The marker is put in front of the root-relative remainder. RemoveBuildRootMarker
                 // swaps it back for the build root.
-                path = "[BUILD_ROOT]" + FileUtils.PathUtils.GetRelativeDifference(
+                path = "[BUILD_ROOT]" + Home.Core.PathUtils.GetRelativeDifference(
                     buildRootLower, pathLower);
             }
 

@@ -8,7 +8,7 @@ using System.Data.SQLite;
 using System.Globalization;
 using System.Text;
 using System.Threading;
-using FileUtils;
+using Home.Core;
 using Home.ObjEd;
 
 

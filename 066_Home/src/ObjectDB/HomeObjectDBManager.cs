@@ -87,7 +87,7 @@ namespace Home.ObjectDB
         /// </summary>
         private void CreateLogger()
         {
-            string log_dir = Path.Combine(FileUtils.PathUtils.GetProjectRoot(), "log");
+            string log_dir = Path.Combine(Home.Core.PathUtils.GetProjectRoot(), "log");
             if (!Directory.Exists(log_dir))
             {
                 Directory.CreateDirectory(log_dir);

@@ -35,7 +35,7 @@ namespace Home.ObjEd.PropertyEditing
 
             if (result == DialogResult.OK)
             {
-                string path = FileUtils.PathUtils.Simplify(dialog.FileName);
+                string path = Home.Core.PathUtils.Simplify(dialog.FileName);
                 // The match ignores case, so a root of "c:\build\" with "C:\Build\a\b.xml" returns
                 // "a\b.xml". The root must match the simplified path form for Substring to cut at
                 // the right place.
@@ -96,7 +96,7 @@ namespace Home.ObjEd.PropertyEditing
 
             if (result == DialogResult.OK)
             {
-                string path = FileUtils.PathUtils.Simplify(dialog.SelectedPath);
+                string path = Home.Core.PathUtils.Simplify(dialog.SelectedPath);
                 // Only the chosen path is lower-cased, so the root must already be lower case for
                 // a match; BuildDirectoryEditor sets it that way.
                 if (path.ToLower().StartsWith(m_root))
