@@ -36,6 +36,14 @@ namespace Home.Core.FileUtils
             }
         }
 
+        /// <summary>
+        /// The map made by CreateMap: destination file path to source file path.
+        /// </summary>
+        public IDictionary<string, string> Map
+        {
+            get { return mSrcToDest; }
+        }
+
         private void AddToMap(FileInfo fInSrc, FileInfo fInDst)
         {
             // A later source with the same destination replaces the earlier one.

@@ -74,14 +74,14 @@ namespace Home.Core.FileUtils
 			bool keepgoing = fnDir(directory);
 
 			if (!keepgoing)
-				return EndTerm.FileProcessSignalledFalse;
+				return EndTerm.DirectoryProcessSignalledFalse;
 
 			foreach (FileInfo fileinfo in directory.GetFiles())
 			{
 				keepgoing = fnFl(fileinfo);
 
 				if (!keepgoing)
-					return EndTerm.DirectoryProcessSignalledFalse;
+					return EndTerm.FileProcessSignalledFalse;
 			}
 
 			// Subfolders are visited depth first, after all files of the current folder.
@@ -138,14 +138,14 @@ namespace Home.Core.FileUtils
 			bool keepgoing = fnDir(directory);
 
 			if (!keepgoing)
-				return EndTerm.FileProcessSignalledFalse;
+				return EndTerm.DirectoryProcessSignalledFalse;
 
 			foreach (FileInfo fileinfo in directory.GetFiles())
 			{
 				keepgoing = fnFl(fileinfo);
 
 				if (!keepgoing)
-					return EndTerm.DirectoryProcessSignalledFalse;
+					return EndTerm.FileProcessSignalledFalse;
 			}
 
 			try

@@ -1,8 +1,7 @@
 using System;
 using NUnit.Framework;
-using NUnit.Framework.SyntaxHelpers;
 
-namespace FileUtils.UnitTests
+namespace Home.Core.FileUtils.UnitTests
 {
     [TestFixture]
     public class PathUtilsTests
@@ -55,7 +54,7 @@ namespace FileUtils.UnitTests
         {
             // Relative to the test run directory; Primer must be set after the change so the
             // search starts here.
-            System.IO.Directory.SetCurrentDirectory(@"../../UnitTests\MockToolsRoot\RandomFolder\RandomSubfolder");
+            System.IO.Directory.SetCurrentDirectory(@"../../UnitTests/MockToolsRoot/RandomFolder/RandomSubfolder");
             Primer.Initialise();
             string TR = PathUtils.GetToolsRoot();
             // Should be a folder called MockTools root.

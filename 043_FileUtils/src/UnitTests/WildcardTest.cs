@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using NUnit.Framework;
 
-namespace FileUtils.UnitTests
+namespace Home.Core.FileUtils.UnitTests
 {
     [TestFixture]
     public class WildcardTest

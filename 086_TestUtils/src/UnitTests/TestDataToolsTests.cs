@@ -10,7 +10,7 @@ namespace TestUtils.UnitTests
 		{
 			// The path is relative to the working directory, which is assumed to sit two levels
 			// below the project.
-			var toks = CommandLine.TokeniseFile("..\\..\\UnitTests\\CommandLineTokeniseTestData.txt");
+			var toks = CommandLine.TokeniseFile("../../UnitTests/CommandLineTokeniseTestData.txt");
 			Assert.AreEqual("-SomeTag", toks[0]);
 			// The surrounding quotes survive only because the data file escapes them with
 			// backslashes.
