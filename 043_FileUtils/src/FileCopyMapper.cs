@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.IO;
 
-namespace FileUtils
+namespace Home.Core.FileUtils
 {
     /// <summary>
     /// Figures out what goes where.
@@ -34,6 +34,14 @@ namespace FileUtils
                     AddToMap(fInSrc, fInDst);
                 }
             }
+        }
+
+        /// <summary>
+        /// The map made by CreateMap: destination file path to source file path.
+        /// </summary>
+        public IDictionary<string, string> Map
+        {
+            get { return mSrcToDest; }
         }
 
         private void AddToMap(FileInfo fInSrc, FileInfo fInDst)
