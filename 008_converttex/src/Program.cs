@@ -55,7 +55,7 @@ namespace convert_tex
            
             ProcessStartInfo psi = new ProcessStartInfo();
             psi.FileName = "mayabatch.exe";
-            psi.Arguments = "-file \"" + filename + "\" -script C:/p4_artistpc/artsource/convert.mel";
+            psi.Arguments = "-file \"" + filename + "\" -script \"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, System.Configuration.ConfigurationManager.AppSettings["ConvertScript"]) + "\"";
             psi.UseShellExecute = false;
             psi.RedirectStandardOutput = true;
             psi.CreateNoWindow = true;
