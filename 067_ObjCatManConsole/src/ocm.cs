@@ -51,7 +51,7 @@ namespace ObjCatManConsole
             {
                 // -u is only recognised as the first argument, and the uuid must be the second.
                 // The other flags can appear anywhere in the list.
-                if (args[0] == "-u")
+                if (args[0] == "-u" && args.Length > 1)
                 {
                     //Update catalogue entry and write back to disk
                     Home.ObjEd.Uuid nextUuid = new Home.ObjEd.Uuid(args[1]);
