@@ -60,7 +60,22 @@ namespace Localisation
     
     public class Tool {
 
+        private string _name;
+
         private List<Page> _dictionary;
+
+        /// <summary>
+        /// The name the lookups query as Tool[@name].
+        /// </summary>
+        [XmlAttribute("name")]
+        public string Name {
+            get {
+                return this._name;
+            }
+            set {
+                this._name = value;
+            }
+        }
         
         /// <summary>
         /// Serialized as a &lt;Dictionary&gt; element whose children are &lt;Page&gt; items, so

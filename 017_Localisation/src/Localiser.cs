@@ -33,6 +33,15 @@ namespace Localisation
 			return true;
 		}
 
+		/// <summary>
+		/// Init for the callers that give the region with each lookup; the lookups without one
+		/// use "English", the region the other callers name.
+		/// </summary>
+		public static bool Init(string filename)
+		{
+			return Init(filename, "English");
+		}
+
 		public static List<KeyValuePair<string, string>> GetLocalisationPairs(string x, string y, List<string> items)
 		{
 			List<KeyValuePair<string, string>> list;
@@ -96,7 +105,12 @@ namespace Localisation
 
 		public static List<string> GetStrings(string toolName, string pageName)
 		{
-			string query = String.Format("/Localisation/Regions/Region[@name={0}]/Tools/Tool[@name={1}]/Dictionary/Page[@name={2}]/Phrases/Phrase/@semantic", XPathLiteral(_region), XPathLiteral(toolName), XPathLiteral(pageName));
+			return GetStrings(_region, toolName, pageName);
+		}
+
+		public static List<string> GetStrings(string region, string toolName, string pageName)
+		{
+			string query = String.Format("/Localisation/Regions/Region[@name={0}]/Tools/Tool[@name={1}]/Dictionary/Page[@name={2}]/Phrases/Phrase/@semantic", XPathLiteral(region), XPathLiteral(toolName), XPathLiteral(pageName));
 			
 			// Unlike the overload with a flag, this throws if Init has not been called.
 			XmlNodeList list = _xmlDocument.SelectNodes(query);
@@ -113,12 +127,17 @@ namespace Localisation
 
 		public static string GetString(string toolName, string pageName, string semanticName)
 		{
+			return GetString(_region, toolName, pageName, semanticName);
+		}
+
+		public static string GetString(string region, string toolName, string pageName, string semanticName)
+		{
 			string queryTranslated = "/Localisation/Regions/Region[@name={0}]/Tools/Tool[@name={1}]/Dictionary/Page[@name={2}]/Phrases/Phrase[@semantic={3}]/Translation/text()";
 
 			string query;
 			XmlNodeList list;
 
-			query = String.Format(queryTranslated, XPathLiteral(_region), XPathLiteral(toolName), XPathLiteral(pageName), XPathLiteral(semanticName));
+			query = String.Format(queryTranslated, XPathLiteral(region), XPathLiteral(toolName), XPathLiteral(pageName), XPathLiteral(semanticName));
 			list = _xmlDocument.SelectNodes(query);
 
 			// A missing phrase, tool, page or region yields a visible marker rather than null.

@@ -6,8 +6,8 @@ namespace Home.Core.Tasks
 {
     public class Task
     {
-        public delegate void TaskSucceded(Object result);
-        public delegate void TaskFailed(Object result);
+        public delegate void TaskSucceded(object result);
+        public delegate void TaskFailed(object result);
 
         private Command m_command;
         private TaskManager.TaskBinder m_binder;
@@ -66,7 +66,7 @@ namespace Home.Core.Tasks
         {
             PreTaskOperation( );
 
-            Object result = m_command.Execute( );
+            object result = m_command.Execute( );
 
             PostTaskOperation( result, false );
         }
@@ -83,7 +83,7 @@ namespace Home.Core.Tasks
         {
 			PreTaskOperation( );
 
-            Object result = m_command.Undo( );
+            object result = m_command.Undo( );
 
             PostTaskOperation( result, true );
         }
@@ -99,7 +99,7 @@ namespace Home.Core.Tasks
 			PreTaskOperation( );
 
             // Redo runs the command's Execute again rather than a separate redo operation.
-            Object result = m_command.Execute( );
+            object result = m_command.Execute( );
 
             PostTaskOperation( result, false );
         }
@@ -117,7 +117,7 @@ namespace Home.Core.Tasks
             m_binder.DisableControls( );
         }
 
-        private void PostTaskOperation( Object result , bool undoing)
+        private void PostTaskOperation( object result , bool undoing)
         {
 
             // Controls are re-enabled before any listener runs, including when the command failed.

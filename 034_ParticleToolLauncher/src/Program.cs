@@ -31,7 +31,7 @@ namespace ParticleToolLauncher
                 // Registry settings are written before the editor starts so it reads the current
                 // project's build folder.
                 SetParticleToolDirectories(projectRoot);
-                RunParticleTool(Home.Core.PathUtils.GetToolsRoot() + @"\External\ZALLENIX\ZALLENIXTools\ZALLENIXParticleTool\", args);
+                RunParticleTool(Home.Core.PathUtils.GetToolsRoot() + "/External/ZALLENIX/ZALLENIXTools/ZALLENIXParticleTool/", args);
             }
             catch (Exception e)
             {

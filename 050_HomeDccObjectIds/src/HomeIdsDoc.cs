@@ -16,7 +16,7 @@ namespace Home.Dcc.Object.Ids
             // same parsed document, so edits to the file are not seen until restart.
             if (ms_doc == null)
             {
-                string fileName = PathUtils.GetToolsRoot() + "/Config/HomeIds.xml";
+                string fileName = PathUtils.GetToolsRoot() + "/config/HomeIds.xml";
                 ms_doc = new XmlDocument();
                 ms_doc.Load(fileName);
             }
