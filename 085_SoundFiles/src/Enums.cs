@@ -7,7 +7,15 @@ namespace SoundFiles
     {
         PCM,
         VAG,
-        VAGL2
+        VAGL2,
+        ATRAC3,
+        BGMV,
+        // Names the bank library gives the same encodings.
+        Unknown = PCM,
+        MonoPcm = PCM,
+        MonoVag = VAG,
+        ADPCM = VAG,
+        CompressedVAG = VAG
     }
 
     public enum FileType
@@ -15,7 +23,10 @@ namespace SoundFiles
         WAV,
         AIFF,
         VAG,
-        XVAG
+        XVAG,
+        // The type from the file name's extension.
+        Unknown,
+        RIFF = WAV
     }
 
     /// <summary>

@@ -51,6 +51,11 @@ namespace SoundFiles
 			return true;
 		}
 
+		public static void SetLeadOut(byte[] data, int offset)
+		{
+			data[offset + 1] = 7;
+		}
+
 		public static unsafe bool IsLeadOut(byte* data)
 		{
 			return *(data + 1) == 7;
