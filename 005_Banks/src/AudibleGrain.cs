@@ -5,7 +5,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Xml;
 using Pridaren.Utilities;
-using Runtime = SfxFile3;
 
 namespace Banks
 {

@@ -8,7 +8,6 @@ using System.ComponentModel;
 using Pridaren.Editors.PropertyEditing;
 using Pridaren.Collections;
 
-using Runtime = SfxRuntime.AssetFile;
 
 namespace Banks
 {

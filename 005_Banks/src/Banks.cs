@@ -215,6 +215,9 @@ namespace Banks
 		PS3 = 1,
 		PC = 2,
 		PS2 = 3,
+		PS2DECI2 = 4,
+		PS3_VAG = 5,
+		None = -1,
 	}
 
 	/// <summary>
@@ -346,6 +349,8 @@ namespace Banks
 		Register2 = -3,
 		Register3 = -4,
 		Random = -5,
+		/// <summary>The lowest value before the global registers (file format 1.21).</summary>
+		Nothing = Random,
 		GlobalRegister1 = -6,
 		GlobalRegister2 = -7,
 		GlobalRegister3 = -8,
@@ -412,7 +417,7 @@ namespace Banks
 		GlobalRegister64 = -69,
 	}
 
-	public static class Runtime
+	public static partial class Runtime
 	{
 		#region old xml based runtime structures
 		/// <summary>
@@ -762,6 +767,11 @@ namespace Banks
 			/// </summary>
 			public fixed sbyte volumes[16]; //this is exposed in global memory as a pointer to the array
 			public float delta_time;
+
+			public void SetVolume(int track, sbyte volume)
+			{
+				fixed (sbyte* v = volumes) v[track] = volume;
+			}
 		}
 
 		public unsafe struct MultiTrackVolumesEx
@@ -774,6 +784,34 @@ namespace Banks
 			public UInt16 track_mask; //indicates which tracks to apply trim to
 			public fixed float volumes[16]; //this is exposed in global memory as a pointer to the array
 			public fixed float delta_times[16]; //this is exposed in global memory as a pointer to the array
+
+			public void SetVolume(int track, float volume)
+			{
+				fixed (float* v = volumes) v[track] = volume;
+			}
+
+			public void SetDelta(int track, float delta)
+			{
+				fixed (float* d = delta_times) d[track] = delta;
+			}
+
+			/// <summary>The track's volume with its bytes in the other order.</summary>
+			public float GetSwappedVolume(int track)
+			{
+				fixed (float* v = volumes) return Swapped(v[track]);
+			}
+
+			public float GetSwappedDelta(int track)
+			{
+				fixed (float* d = delta_times) return Swapped(d[track]);
+			}
+
+			private static float Swapped(float value)
+			{
+				byte[] bytes = BitConverter.GetBytes(value);
+				Array.Reverse(bytes);
+				return BitConverter.ToSingle(bytes, 0);
+			}
 		}
 
 		public unsafe struct PluginParams
@@ -786,6 +824,17 @@ namespace Banks
 			/// takes 6 × 4 = 24 bytes, and Args_16Chars_2Ints takes 16 + 2 × 4 = 24 bytes.
 			/// </summary>
 			public fixed byte data[24];                   ///< the actual data
+
+			/// <summary>Up to 24 bytes of argument; the rest stays zero.</summary>
+			public byte[] Data
+			{
+				set
+				{
+					fixed (byte* d = data)
+						for (int i = 0; i < 24; i++)
+							d[i] = (value != null && i < value.Length) ? value[i] : (byte)0;
+				}
+			}
 		}
 
 		public struct DelayGrainParams
@@ -809,6 +858,14 @@ namespace Banks
 			public fixed sbyte history[16];		///< history of all of the grains played
 			public sbyte history_state;			///< mode flags for regenerating the history
 			public fixed sbyte pad[2];				///< pad data
+
+			/// <summary>Marks every history entry unused (-1).</summary>
+			public void Init()
+			{
+				fixed (sbyte* h = history)
+					for (int i = 0; i < 16; i++)
+						h[i] = -1;
+			}
 		}
 		public unsafe struct RandomMarkerExParams
 		{
@@ -820,6 +877,14 @@ namespace Banks
 			public fixed sbyte history[16];		///< history of all of the markers played
 			public sbyte history_state;			///< mode flags for regenerating the history
 			public fixed sbyte pad[2];				///< pad data
+
+			/// <summary>Marks every history entry unused (-1).</summary>
+			public void Init()
+			{
+				fixed (sbyte* h = history)
+					for (int i = 0; i < 16; i++)
+						h[i] = -1;
+			}
 		};
 
 		// Context for playing sound engine sound.
@@ -836,6 +901,14 @@ namespace Banks
 			/// 16 bytes hold the name. The existing note says sound_id takes precedence over it.
 			/// </summary>
 			public fixed byte snd_name[16];		///< sound name, sound id takes precedence
+
+			public string SoundName
+			{
+				set
+				{
+					fixed (byte* n = snd_name) StringUtil.Copy(value ?? "", n, 16);
+				}
+			}
 		};
 		public struct LFOParams
 		{

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Runtime.InteropServices;
-using Banks.Runtime;
+using static Banks.Runtime;
 using System.Text;
 
 namespace Banks

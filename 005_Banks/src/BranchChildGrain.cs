@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Xml;
 
-using Pridaren.ToolFramework.Utility;
 using Pridaren.Utilities;
 
 namespace Banks

@@ -6,10 +6,7 @@ using System.IO;
 
 using System.Xml;
 
-using UndoFramework;
-using Pridaren.GraphLib;
 using Pridaren.Utilities;
-using Pridaren.ComponentModel;
 using Pridaren.Collections;
 
 namespace Banks

@@ -1,4 +1,3 @@
-using Pridaren.ToolFramework.Utility;
 using Pridaren.Utilities;
 
 namespace Banks

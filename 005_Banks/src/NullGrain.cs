@@ -1,4 +1,4 @@
-using Runtime;
+using static Banks.Runtime;
 
 namespace Banks
 {

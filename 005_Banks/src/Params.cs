@@ -9,7 +9,6 @@ using System.Linq;
 using System.Xml;
 using Pridaren.Editors.PropertyEditing;
 using SoundFiles;
-using Pridaren.Helper;
 using Pridaren.Utilities;
 
 namespace Banks

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Xml;
 using System.ComponentModel;
-using Runtime;
+using static Banks.Runtime;
 
 namespace Banks
 {

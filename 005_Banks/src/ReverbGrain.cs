@@ -5,9 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Xml;
-using Banks.Runtime;
+using static Banks.Runtime;
 using Pridaren.Pipelines;
-using Pridaren.ResourceDatabase;
 using Pridaren.Utilities;
 using SoundFiles;
 

@@ -3,7 +3,7 @@ using System.Xml;
 using System.ComponentModel;
 using System.Collections.Generic;
 using Pridaren.Utilities;
-using Runtime;
+using static Banks.Runtime;
 
 namespace Banks
 {

@@ -51,7 +51,7 @@ namespace Banks {
 				// loop and 0 no loop.
 				if (sound.CalcLooping) {
 					sfx.SFXLoops = -1;
-				} else if (sound.Looping == LoopMode.Yes) {
+				} else if (sound.Looping == LoopState.Looping) {
 					sfx.SFXLoops = 1;
 				} else {
 					sfx.SFXLoops = 0;
@@ -89,12 +89,12 @@ namespace Banks {
 			
 			// When no explicit volume is given, the mode's enum value is written in the volume
 			// slot in its place. Pan uses the same scheme.
-			if (srcGrain.VolumeMode == VolumeMode.Specified) {
+			if (srcGrain.VolumeMode == VolumePanMode.Direct) {
 				dstGrain.Vol = (sbyte)srcGrain.Volume;
 			} else {
 				dstGrain.Vol = (sbyte)srcGrain.VolumeMode;
 			}
-			if (srcGrain.PanMode == PanMode.Specified) {
+			if (srcGrain.PanMode == VolumePanMode.Direct) {
 				dstGrain.Pan = (short)srcGrain.Pan;
 			} else {
 				dstGrain.Pan = (short)srcGrain.PanMode;
@@ -302,12 +302,12 @@ namespace Banks {
 			} else if (srcGrain is StartChildGrain) {
 				StartChildGrain grain = (StartChildGrain)srcGrain;
 				dstGrain.Type = 5;
-				if (grain.VolumeMode == VolumeMode.Specified) {
+				if (grain.VolumeMode == VolumePanMode.Direct) {
 					dstGrain.ChildVol = grain.Volume;
 				} else {
 					dstGrain.ChildVol = (int)grain.VolumeMode;
 				}
-				if (grain.PanMode == PanMode.Specified) {
+				if (grain.PanMode == VolumePanMode.Direct) {
 					dstGrain.ChildPan = grain.Pan;
 				} else {
 					dstGrain.ChildPan = (int)grain.PanMode;

@@ -3,8 +3,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 
-using Banks.Runtime;
-using Pridaren.ToolFramework.Utility;
+using static Banks.Runtime;
 using Pridaren.Utilities;
 
 namespace Banks
@@ -119,7 +118,7 @@ namespace Banks
 				// left unset. Otherwise 0 means off and any other value means on.
 				sound.CalcLooping = (sfx.SFXLoops == -1);
 				if (!sound.CalcLooping)
-					sound.Looping = (sfx.SFXLoops == 0 ? LoopState.LoopOff : LoopState.LoopOn);
+					sound.Looping = (sfx.SFXLoops == 0 ? LoopState.NotLooping : LoopState.Looping);
 				sound.VolumeGroup = sfx.VolGroup;
 				sound.VoiceLimit = sfx.VLimit;
 				sound.Hide = sfx.HiddenInHeaders;
@@ -675,8 +674,8 @@ namespace Banks
 		{
 			// A child sound ID of -1 selects lookup by name. Any other ID that is out of range
 			// gives Guid.Empty. The name is copied in both modes.
-			dstGrain.ChildMode = (srcGrain.ChildSoundID == -1 ? ChildMode.SoundName : ChildMode.SoundGuid);
-			if (dstGrain.ChildMode == ChildMode.SoundGuid)
+			dstGrain.ChildMode = (srcGrain.ChildSoundID == -1 ? ChildMode.ByName : ChildMode.ByIndex);
+			if (dstGrain.ChildMode == ChildMode.ByIndex)
 			{
 				if (srcGrain.ChildSoundID >= 0 && srcGrain.ChildSoundID < bank.Sounds.Count)
 					dstGrain.SoundGuid = bank.Sounds[srcGrain.ChildSoundID].Guid;

@@ -3,7 +3,7 @@ using System.Xml;
 using System.ComponentModel;
 using Pridaren.Utilities;
 using System.Collections.Generic;
-using Runtime;
+using static Banks.Runtime;
 
 namespace Banks
 {

@@ -1,6 +1,5 @@
 using Pridaren.Pipelines;
 using Pridaren.Utilities;
-using Pridaren.ResourceDatabase;
 using SoundFiles;
 
 namespace Banks

@@ -2,11 +2,9 @@ using System;
 using System.Text;
 using System.IO;
 using System.Xml;
-using RuntimeType = Banks.Runtime.StreamRef;
 using SoundFiles;
 using Pridaren.Editors.PropertyEditing;
 using Pridaren.Pipelines;
-using Pridaren.ComponentModel;
 using Pridaren.Editors;
 using Pridaren.Utilities;
 

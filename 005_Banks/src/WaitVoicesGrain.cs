@@ -1,5 +1,5 @@
 using Pridaren.Utilities;
-using Runtime;
+using static Banks.Runtime;
 
 namespace Banks
 {

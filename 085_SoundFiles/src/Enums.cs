@@ -10,6 +10,7 @@ namespace SoundFiles
         VAGL2,
         ATRAC3,
         BGMV,
+        BGMV_MULTI,
         // Names the bank library gives the same encodings.
         Unknown = PCM,
         MonoPcm = PCM,
