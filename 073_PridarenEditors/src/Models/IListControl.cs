@@ -1,5 +1,6 @@
 namespace Pridaren.Editors.Models {
     using System;
+    using Pridaren.Editors.Controls;
     using System.Drawing;
     using Pridaren.Editors.Selection;
 

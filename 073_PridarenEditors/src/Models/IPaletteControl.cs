@@ -1,5 +1,6 @@
 namespace Pridaren.Editors.Models {
     using System;
+    using Pridaren.Editors.Controls;
 
     [CLSCompliant(false)]
     public interface IPaletteControl<T> : IControl {

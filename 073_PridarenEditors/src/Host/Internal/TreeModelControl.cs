@@ -709,6 +709,38 @@ namespace Pridaren.Editors.Host.Internal {
         }
 
         /// <summary>
+        /// Adds a node for the item under each expanded node showing the parent (at the top level
+        /// when the parent is the hidden root); a collapsed parent is only updated so it shows an
+        /// expand box. An index outside the children appends.
+        /// </summary>
+        private void InsertObject(T item, T parent, Int32 index) {
+            if (m_hideRoot && m_adaptor != null && Equals(parent, m_adaptor.Root)) {
+                InsertNode(Nodes, item, index);
+                return;
+            }
+
+            foreach (var node in new List<DotNetMagic.Node>(m_itemToNodeMap[parent])) {
+                if (node.Expanded) {
+                    InsertNode(node.Nodes, item, index);
+                }
+                else {
+                    UpdateNode(node);
+                }
+            }
+        }
+
+        private void InsertNode(DotNetMagic.NodeCollection nodes, T item, Int32 index) {
+            var node = CreateNode(item);
+
+            if (index < 0 || index > nodes.Count) {
+                nodes.Add(node);
+            }
+            else {
+                nodes.Insert(index, node);
+            }
+        }
+
+        /// <summary>
         /// Copies the node list first because Unbind removes entries from the map being iterated.
         /// </summary>
         private void RemoveObject(T obj) {
@@ -767,7 +799,7 @@ namespace Pridaren.Editors.Host.Internal {
 
             var indicator = info.Indicator;
 
-            if (node.Indicator != indicator) {
+            if (!Equals(node.Indicator, indicator)) {
                 node.Indicator = indicator;
             }
 

@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+
+namespace Pridaren.Editors.Selection
+{
+    /// <summary>
+    /// A selection of TTo items kept in step with a selection of TFrom items: each change made on
+    /// either side is converted and applied to the other.
+    /// </summary>
+    public abstract class MultiSelectionAdaptor<TFrom, TTo> : Multiselection<TTo>
+    {
+        protected MultiSelectionAdaptor() : this(new Multiselection<TFrom>()) { }
+
+        protected MultiSelectionAdaptor(Multiselection<TFrom> other)
+        {
+            m_other = other;
+            m_other.SelectionChanged += (s, e) => Pull();
+            Pull();
+        }
+
+        /// <summary>The selection this one adapts.</summary>
+        public Multiselection<TFrom> Adaptee { get { return m_other; } }
+
+        protected abstract TFrom Convert(TTo item);
+        protected abstract TTo Convert(TFrom item);
+
+        protected override void OnChanged()
+        {
+            if (!m_syncing)
+            {
+                m_syncing = true;
+                try
+                {
+                    var items = new List<TFrom>();
+                    foreach (TTo item in this)
+                        items.Add(Convert(item));
+                    m_other.SetRange(items);
+                }
+                finally { m_syncing = false; }
+            }
+            base.OnChanged();
+        }
+
+        private void Pull()
+        {
+            if (m_syncing)
+                return;
+            m_syncing = true;
+            try
+            {
+                var items = new List<TTo>();
+                foreach (TFrom item in m_other)
+                    items.Add(Convert(item));
+                SetRange(items);
+            }
+            finally { m_syncing = false; }
+        }
+
+        private readonly Multiselection<TFrom> m_other;
+        private bool m_syncing;
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace Pridaren.Editors.Services
+{
+    /// <summary>Where a registered command is offered; flags combine.</summary>
+    [Flags]
+    public enum CommandVisibility
+    {
+        None = 0,
+        Menu = 1,
+        Toolbar = 2,
+        ToolBar = Toolbar,
+        ContextMenu = 4,
+        ToolbarAndMenu = Menu | Toolbar,
+    }
+}

@@ -1,0 +1,22 @@
+namespace Pridaren.Editors.Services
+{
+    /// <summary>Groups of commands within the standard menus, in the order they are shown.</summary>
+    public enum StandardCommandGroup
+    {
+        FileNew,
+        File,
+        FileAdd,
+        FileOther,
+        Edit,
+        EditInsert,
+        EditSelectAll,
+        EditOther,
+        EditPreferences,
+        GameInsert,
+        LayerElement,
+        Build,
+        PlugIn,
+        Window,
+        Help,
+    }
+}
