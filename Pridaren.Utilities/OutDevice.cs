@@ -8,7 +8,7 @@ namespace Pridaren.Utilities
     /// </summary>
     public static class OutDevice
     {
-        public static void Set(IOutputDevice device)
+        public static void Set(IOutputService device)
         {
             s_device = device;
         }
@@ -40,6 +40,6 @@ namespace Pridaren.Utilities
                 || type == MessageType.kError || type == MessageType.ERR;
         }
 
-        private static IOutputDevice s_device;
+        private static IOutputService s_device;
     }
 }

@@ -5,10 +5,10 @@ using Pridaren.Utilities;
 namespace Pridaren.Editors.Plugins
 {
     /// <summary>
-    /// The plug-ins of an application, found by type. Start initializes them in the order they
-    /// were added; a plug-in asked for with GetPlugin before its turn is initialized then, and one
-    /// added during Start (from another plug-in's Init) is initialized in the same run. A plug-in
-    /// whose Init returns false is tried again after the others, until no more succeed.
+    /// The plug-ins of an application, found by type. A plug-in is initialized when it is first
+    /// asked for; Start initializes the rest in the order they were added, including those added
+    /// meanwhile (from another plug-in's Init). A plug-in whose Init returns false is tried again
+    /// after the others, until no more succeed.
     /// </summary>
     public class PluginDictionary
     {
@@ -17,9 +17,7 @@ namespace Pridaren.Editors.Plugins
             m_plugins.Add(plugin);
         }
 
-        public bool Started { get { return m_started; } }
-
-        /// <summary>The first plug-in of type T; it is initialized first when the dictionary has started.</summary>
+        /// <summary>The first plug-in of type T, initialized if it was not.</summary>
         public T GetPlugin<T>() where T : class
         {
             T plugin = TryGetPlugin<T>();
@@ -70,7 +68,6 @@ namespace Pridaren.Editors.Plugins
         /// </summary>
         public IList<IPlugin> Start()
         {
-            m_started = true;
             bool progress = true;
             while (progress)
             {
@@ -106,7 +103,7 @@ namespace Pridaren.Editors.Plugins
 
         private void EnsureInitialized(IPlugin plugin)
         {
-            if (m_started && !m_initialized.Contains(plugin) && !m_tried.Contains(plugin))
+            if (!m_initialized.Contains(plugin) && !m_tried.Contains(plugin))
                 Initialize(plugin);
         }
 
@@ -135,6 +132,5 @@ namespace Pridaren.Editors.Plugins
         private readonly HashSet<IPlugin> m_initialized = new HashSet<IPlugin>();
         private readonly HashSet<IPlugin> m_initializing = new HashSet<IPlugin>();
         private readonly List<IPlugin> m_tried = new List<IPlugin>();
-        private bool m_started;
     }
 }
