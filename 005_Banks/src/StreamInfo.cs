@@ -41,8 +41,10 @@ namespace Banks
 			}
 		}
 
-		[DllImport("Mp3Parse.dll")]
-		private static extern bool Mp3Parse(string filename, out int channels, out int duration, out int sampleRate);
+		private static bool Mp3Parse(string filename, out int channels, out int duration, out int sampleRate)
+		{
+			return global::Mp3Parse.Mp3Info.Parse(filename, out channels, out duration, out sampleRate);
+		}
 
 		/// <summary>
 		/// Throws if the file cannot be opened or parsed; use GetInfo for a null-returning probe.

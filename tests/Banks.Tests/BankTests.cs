@@ -117,6 +117,18 @@ namespace Banks.Tests
             Assert.AreNotEqual(bank.Sounds[0].Guid, copy.Guid);
         }
 
+        [Test]
+        public void Mp3StreamInfoCountsItsFrames()
+        {
+            // Ten MPEG 1 layer III frames, 128 kbit/s at 44.1 kHz stereo: 417 bytes and 1152 samples each.
+            var data = new byte[10 * 417];
+            for (var i = 0; i < 10; i++) new byte[] { 0xFF, 0xFB, 0x90, 0x00 }.CopyTo(data, i * 417);
+            System.IO.File.WriteAllBytes(File("a.mp3"), data);
+            var info = new StreamInfo(File("a.mp3"), StreamFormat.MP3);
+            Assert.AreEqual(new[] { 2, 44100 }, new[] { info.Channels, info.SampleRate });
+            Assert.AreEqual(0.261f, info.Duration, 0.001f);
+        }
+
         static System.Xml.XmlReader Reread(Sound sound)
         {
             var text = new StringWriter();
