@@ -3,6 +3,10 @@ using System.Runtime.InteropServices;
 
 namespace SoundFiles {
   public partial class SoundFile {
+    ~SoundFile() {
+      Dispose(false);
+    }
+
     private unsafe void Init(byte[][] data, int sampleRate, Codec codec) {
       if (codec != Codec.PCM && codec != Codec.VAG && codec != Codec.VAGL2)
         throw new ApplicationException("Can't convert " + codec + " data.");
