@@ -5,7 +5,6 @@ using System.IO;
 
 using Sce.Atf.Applications;
 
-using Home.Data.Scripting.Objects;
 using Home.Core.CommandLine;
 using Home.Scripting.ServiceHelper;
 using Home.Scripting.Attributes;
