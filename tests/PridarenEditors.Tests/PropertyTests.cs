@@ -1,0 +1,79 @@
+using System.Drawing.Design;
+using NUnit.Framework;
+using Pridaren.Collections;
+using Pridaren.Editors.Commands;
+using Pridaren.Editors.Host.Internal;
+using Pridaren.Editors.Models;
+using Pridaren.Editors.PropertyEditing;
+using Pridaren.Editors.Selection;
+
+namespace PridarenEditors.Tests
+{
+    public class PropertyTests
+    {
+        public class Light : PropertyOwnerBase
+        {
+            public float Intensity { get; set; }
+        }
+
+        [Test]
+        public void NamedPropertiesGoThroughTypeDescriptor()
+        {
+            var light = new Light();
+            light.SetProperty("Intensity", 2.5f);
+            Assert.AreEqual(2.5f, light.GetProperty("Intensity"));
+            Assert.Throws<System.InvalidOperationException>(() => light.GetProperty("Colour"));
+        }
+
+        [Test]
+        public void PropertyBagHoldsAddedValuesAndReportsSets()
+        {
+            var bag = new PropertyBag();
+            bag.Add("Name", "door");
+            PropertySetEventArgs set = null;
+            bag.PropertySet += (s, e) => set = e;
+
+            System.ComponentModel.TypeDescriptor.GetProperties(bag)["Name"].SetValue(bag, "gate");
+
+            Assert.AreEqual("gate", bag["Name"]);
+            Assert.AreEqual("door", set.OldValue);
+        }
+
+        [Test]
+        public void TreeAndPropertyChangesBecomeUndoableCommands()
+        {
+            var model = new TreeModel<string>("root");
+            var recorder = new LogicalCommandRecorder<string>(new Multiselection<string>());
+            new TreeModelRecorder<string>(model, recorder);
+            var light = new Light();
+
+            recorder.DoLogicalCommand(() =>
+            {
+                ITree<string> child = model.CreateTree("lamp");
+                model.Add(child);
+                child.Add(model.CreateTree("bulb"));
+                light.Intensity = 3;
+                model.OnPropertySet(new PropertySetEventArgs(light, "Intensity", 0f, 3f));
+            }, "Add lamp");
+
+            recorder.CommandQueue.Undo();
+            Assert.AreEqual(0, model.Count);
+            Assert.AreEqual(0f, light.Intensity);
+            recorder.CommandQueue.Redo();
+            Assert.AreEqual("bulb", model[0][0].Value);
+            Assert.AreEqual(3f, light.Intensity);
+        }
+
+        [Test]
+        public void TypeEditorServiceFindsEditorsByTypeName()
+        {
+            var service = new TypeEditorService();
+            var editor = new UITypeEditor();
+            service.AddEditor("colour", value => value == null ? null : editor);
+
+            Assert.AreSame(editor, service.GetEditor("colour", 1));
+            Assert.IsNull(service.GetEditor("colour", null));
+            Assert.IsNull(service.GetEditor("size", 1));
+        }
+    }
+}
