@@ -48,7 +48,7 @@ namespace Pridaren.Editors.Host
         public void RegisterCommand(object commandTag, object menuTag, object groupTag, string menuText,
             string description, Keys shortcut, object image, CommandVisibility visibility, ICommandClient client)
         {
-            CommandInfo info;
+            Registration info;
             if (m_commands.TryGetValue(commandTag, out info))
             {
                 // Another client for a command already shown: it is offered the command too.
@@ -56,7 +56,7 @@ namespace Pridaren.Editors.Host
                     info.Clients.Add(client);
                 return;
             }
-            info = new CommandInfo { Tag = commandTag, Text = menuText };
+            info = new Registration { Tag = commandTag, Text = menuText };
             info.Clients.Add(client);
             m_commands.Add(commandTag, info);
 
@@ -94,7 +94,7 @@ namespace Pridaren.Editors.Host
             var menu = new ContextMenuStrip();
             foreach (object tag in commandTags)
             {
-                CommandInfo info;
+                Registration info;
                 if (tag == null || Equals(tag, CommandContext.PopupControlTags.PopupSeparator))
                 {
                     if (menu.Items.Count > 0 && !(menu.Items[menu.Items.Count - 1] is ToolStripSeparator))
@@ -120,11 +120,11 @@ namespace Pridaren.Editors.Host
         /// <summary>Runs the command with the given tag as its menu item would; false when no client can.</summary>
         public bool DoCommand(object commandTag)
         {
-            CommandInfo info;
+            Registration info;
             return m_commands.TryGetValue(commandTag, out info) && DoCommand(info);
         }
 
-        private bool DoCommand(CommandInfo info)
+        private bool DoCommand(Registration info)
         {
             ICommandClient client = GetClient(info);
             if (client == null)
@@ -133,7 +133,7 @@ namespace Pridaren.Editors.Host
             return true;
         }
 
-        private ICommandClient GetClient(CommandInfo info)
+        private ICommandClient GetClient(Registration info)
         {
             if (m_activeClient != null && info.Clients.Contains(m_activeClient) && m_activeClient.CanDoCommand(info.Tag))
                 return m_activeClient;
@@ -144,7 +144,7 @@ namespace Pridaren.Editors.Host
         }
 
         /// <summary>Sets the item's enabled state, text and check from the command's client.</summary>
-        private void Update(CommandInfo info, ToolStripItem item)
+        private void Update(Registration info, ToolStripItem item)
         {
             ICommandClient client = GetClient(info);
             item.Enabled = client != null;
@@ -167,7 +167,7 @@ namespace Pridaren.Editors.Host
         {
             foreach (ToolStripItem item in m_toolStrip.Items)
             {
-                var info = item.Tag as CommandInfo;
+                var info = item.Tag as Registration;
                 if (info != null)
                     Update(info, item);
             }
@@ -180,7 +180,7 @@ namespace Pridaren.Editors.Host
                 var menuItem = item as ToolStripMenuItem;
                 if (menuItem == null)
                     continue;
-                var info = menuItem.Tag as CommandInfo;
+                var info = menuItem.Tag as Registration;
                 if (info != null)
                     Update(info, menuItem);
                 else
@@ -261,7 +261,7 @@ namespace Pridaren.Editors.Host
             return image as Image;
         }
 
-        private class CommandInfo
+        private class Registration
         {
             public object Tag;
             public string Text;
@@ -296,6 +296,8 @@ namespace Pridaren.Editors.Host
             { StandardCommand.EditPaste, new StandardInfo(StandardMenu.Edit, StandardCommandGroup.EditOther, "&Paste", Keys.Control | Keys.V) },
             { StandardCommand.EditDelete, new StandardInfo(StandardMenu.Edit, StandardCommandGroup.EditOther, "&Delete", Keys.Delete) },
             { StandardCommand.EditSelectAll, new StandardInfo(StandardMenu.Edit, StandardCommandGroup.EditSelectAll, "Select &All", Keys.Control | Keys.A) },
+            { StandardCommand.EditLock, new StandardInfo(StandardMenu.Edit, StandardCommandGroup.EditOther, "&Lock", Keys.None) },
+            { StandardCommand.EditUnlock, new StandardInfo(StandardMenu.Edit, StandardCommandGroup.EditOther, "U&nlock", Keys.None) },
             { StandardCommand.WindowTileHorizontal, new StandardInfo(StandardMenu.Window, StandardCommandGroup.Window, "Tile &Horizontally", Keys.None) },
             { StandardCommand.WindowTileVertical, new StandardInfo(StandardMenu.Window, StandardCommandGroup.Window, "Tile &Vertically", Keys.None) },
             { StandardCommand.WindowTileOverlapping, new StandardInfo(StandardMenu.Window, StandardCommandGroup.Window, "&Cascade", Keys.None) },
@@ -305,7 +307,7 @@ namespace Pridaren.Editors.Host
 
         private readonly MenuStrip m_menuStrip;
         private readonly ToolStrip m_toolStrip;
-        private readonly Dictionary<object, CommandInfo> m_commands = new Dictionary<object, CommandInfo>();
+        private readonly Dictionary<object, Registration> m_commands = new Dictionary<object, Registration>();
         private readonly Dictionary<object, ToolStripMenuItem> m_menus = new Dictionary<object, ToolStripMenuItem>();
         private readonly Dictionary<ToolStripItem, object> m_itemGroups = new Dictionary<ToolStripItem, object>();
         private ICommandClient m_activeClient;

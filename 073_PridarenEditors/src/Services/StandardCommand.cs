@@ -13,6 +13,8 @@ namespace Pridaren.Editors.Services
         EditPaste,
         EditDelete,
         EditSelectAll,
+        EditLock,
+        EditUnlock,
         WindowTileHorizontal,
         WindowTileVertical,
         WindowTileOverlapping,
