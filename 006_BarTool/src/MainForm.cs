@@ -48,6 +48,22 @@ namespace BarTool
 			m_TheBAR.OnLoadComplete += OnLoadComplete;
 			m_TheBAR.OnLoadProgress += OnLoadProgress;
 			m_TheBAR.LoadAsync();
+			AddRecentFile(fileName);
+		}
+
+		private void AddRecentFile(string fileName)
+		{
+			var recent = Properties.Settings.Default.RecentFiles;
+			recent.Remove(fileName);
+			recent.Insert(0, fileName);
+			FillRecentFiles();
+		}
+
+		private void FillRecentFiles()
+		{
+			recentFilesToolStripMenuItem.DropDownItems.Clear();
+			foreach (string fileName in Properties.Settings.Default.RecentFiles)
+				recentFilesToolStripMenuItem.DropDownItems.Add(fileName, null, recentFileItem_Click);
 		}
 
 		private void OnLoadHeader(object sender, BARLoadHeaderEventArgs args)
@@ -177,13 +193,14 @@ namespace BarTool
 
 		private void recentFileItem_Click(object sender, EventArgs e)
 		{
-			
+			LoadBar(((ToolStripItem)sender).Text);
 		}
 
 		private void MainForm_Load(object sender, EventArgs e)
 		{
 			// Output menus stay disabled until an archive is loaded or built.
 			EnableOutputMenus(false);
+			FillRecentFiles();
 		}
 
 		private string SetResourceRoot(string rootDir)
