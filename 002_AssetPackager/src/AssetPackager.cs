@@ -13,13 +13,6 @@ using System.Xml;
 
 namespace AssetPackager
 {
-	#region async delegates
-
-	public delegate void OnAssetFindCompletedDelegate();
-	public delegate void OnAssetFindProgressDelegate(string msg);
-
-	#endregion
-
 	/// <summary>
 	/// Base for packagers: derived classes fill m_Assets in FindAssets and may add extra files in
 	/// HandleNonBarAssets; this class stages, archives and zips them.

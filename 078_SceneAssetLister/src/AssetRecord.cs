@@ -207,6 +207,7 @@ namespace SceneAssetLister
 
             // The root element is the list itself, holding one element per record.
             serializer.Serialize(stream, m_records);
+            stream.Close();
         }
     }
 
