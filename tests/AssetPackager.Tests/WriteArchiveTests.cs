@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Linq;
+using AssetPackager;
+using Home.BAR;
+using ICSharpCode.SharpZipLib.Zip;
+using NUnit.Framework;
+
+namespace AssetPackager.Tests
+{
+	[TestFixture]
+	public class WriteArchiveTests
+	{
+		/// <summary>A packager for a fixed list of build files (the scene and object packagers need the object model).</summary>
+		private class FilesPackager : global::AssetPackager.AssetPackager
+		{
+			private readonly string[] m_Files;
+
+			public FilesPackager(string inPath, string resourceRoot, params string[] files)
+				: base(inPath, resourceRoot)
+			{
+				m_Files = files;
+			}
+
+			public override void FindAssets()
+			{
+				foreach (string file in m_Files)
+					m_Assets.Add(AssetFactory.Instance.Create(file, this, Options.ResourceRoot, false));
+			}
+		}
+
+		[Test]
+		public void PackagesAModelWithItsTexturesIntoBarMapManifestAndZip()
+		{
+			string top = Path.Combine(Path.GetTempPath(), "pkg-" + Guid.NewGuid().ToString("N"));
+			string tools = Path.Combine(top, "Tools");
+			foreach (string dir in new[] { "ArtTools", "config", "Pipeline" })
+				Directory.CreateDirectory(Path.Combine(tools, dir));
+			File.WriteAllText(Path.Combine(tools, "config", "HomeToolsConfig.xml"), "<HomeToolsConfig><HdkVersion>1</HdkVersion><HomeVersion>2</HomeVersion></HomeToolsConfig>");
+			Home.Core.FileUtils.Primer.Initialise(tools);
+			string root = Path.Combine(top, "res");
+			string build = Path.Combine(root, "build");
+			Directory.CreateDirectory(Path.Combine(build, "models"));
+			Directory.CreateDirectory(Path.Combine(build, "textures"));
+			File.WriteAllText(Path.Combine(build, "models", "room.mdl"), "MDL\0textures\\wall.dds\0");
+			File.WriteAllText(Path.Combine(build, "textures", "wall.dds"), "DDS texture");
+			string dest = Path.Combine(top, "out");
+			Directory.CreateDirectory(dest);
+			try
+			{
+				var packager = new FilesPackager(Path.Combine(build, "level.scene"), root, Path.Combine(build, "models", "room.mdl"));
+				packager.Options.AddSource = false;
+				packager.Options.CreateZip = true;
+				packager.FindAssets();
+				packager.WriteArchive(dest);
+
+				var bar = new BARArchive(Path.Combine(dest, "level.BAR"), dest);
+				bar.Load();
+				CollectionAssert.AreEquivalent(new[] { "models/room.mdl", "textures/wall.dds" }, bar.TableOfContents.Select(e => e.Path.ToLower()));
+				Assert.AreEqual("DDS texture", System.Text.Encoding.ASCII.GetString(bar.GetFileData(HashedFileName.FromPath("textures/wall.dds"))));
+				using (var zip = new ZipFile(Path.Combine(dest, "level.zip")))
+					CollectionAssert.AreEquivalent(new[] { "level.BAR", "level.map", "level.manifest" }, zip.Cast<ZipEntry>().Select(e => e.Name));
+			}
+			finally
+			{
+				Directory.Delete(top, true);
+			}
+		}
+	}
+}
