@@ -91,6 +91,10 @@ namespace AssetPackager
 			Options.ResourceRoot = resourceRoot;
 			Options.PackageMethod = PackageMethod.Single;
 			m_Processors = new List<AssetProcessor>();
+			// The texture converter sits beside this program, as the archiver does.
+			DDSToGTFAssetProcessor gtfProcessor = new DDSToGTFAssetProcessor();
+			gtfProcessor.AddOption("toolpath", Path.Combine(Path.GetDirectoryName(typeof(AssetPackager).Assembly.Location), "ddstogtf.exe"));
+			m_Processors.Add(gtfProcessor);
 		}
 		#endregion
 
@@ -296,12 +300,16 @@ namespace AssetPackager
 
 					if (Options.RunProcessors)
 					{
-						// run through the registered post processors
+						// run through the registered post processors; the asset names are
+						// relative to the staging folder, so they run in it
+						string currentDir = Environment.CurrentDirectory;
+						Environment.CurrentDirectory = assetTempFolder;
 						foreach (AssetProcessor processor in m_Processors)
 						{
 							processor.DoIt(allAssets);
 							assetPairings.AddRange(processor.Records);
 						}
+						Environment.CurrentDirectory = currentDir;
 
 						// rename any asset in the bundle if needed (audio mostly).
 						// MUST be done after all processors have completed so that we're ensured

@@ -29,8 +29,9 @@ namespace AssetPackager.Tests
 			}
 		}
 
-		[Test]
-		public void PackagesAModelWithItsTexturesIntoBarMapManifestAndZip()
+		[TestCase(false, "textures/wall.dds")]
+		[TestCase(true, "textures/wall.gtf")]
+		public void PackagesAModelWithItsTexturesIntoBarMapManifestAndZip(bool runProcessors, string texture)
 		{
 			string top = Path.Combine(Path.GetTempPath(), "pkg-" + Guid.NewGuid().ToString("N"));
 			string tools = Path.Combine(top, "Tools");
@@ -43,7 +44,7 @@ namespace AssetPackager.Tests
 			Directory.CreateDirectory(Path.Combine(build, "models"));
 			Directory.CreateDirectory(Path.Combine(build, "textures"));
 			File.WriteAllText(Path.Combine(build, "models", "room.mdl"), "MDL\0textures\\wall.dds\0");
-			File.WriteAllText(Path.Combine(build, "textures", "wall.dds"), "DDS texture");
+			File.WriteAllText(Path.Combine(build, "textures", "wall.dds"), "DDS  texture");
 			string dest = Path.Combine(top, "out");
 			Directory.CreateDirectory(dest);
 			try
@@ -51,13 +52,14 @@ namespace AssetPackager.Tests
 				var packager = new FilesPackager(Path.Combine(build, "level.scene"), root, Path.Combine(build, "models", "room.mdl"));
 				packager.Options.AddSource = false;
 				packager.Options.CreateZip = true;
+				packager.Options.RunProcessors = runProcessors;
 				packager.FindAssets();
 				packager.WriteArchive(dest);
 
 				var bar = new BARArchive(Path.Combine(dest, "level.BAR"), dest);
 				bar.Load();
-				CollectionAssert.AreEquivalent(new[] { "models/room.mdl", "textures/wall.dds" }, bar.TableOfContents.Select(e => e.Path.ToLower()));
-				Assert.AreEqual("DDS texture", System.Text.Encoding.ASCII.GetString(bar.GetFileData(HashedFileName.FromPath("textures/wall.dds"))));
+				CollectionAssert.AreEquivalent(new[] { "models/room.mdl", texture }, bar.TableOfContents.Select(e => e.Path.ToLower()));
+				Assert.AreEqual("DDS  texture", System.Text.Encoding.ASCII.GetString(bar.GetFileData(HashedFileName.FromPath(texture))));
 				using (var zip = new ZipFile(Path.Combine(dest, "level.zip")))
 					CollectionAssert.AreEquivalent(new[] { "level.BAR", "level.map", "level.manifest" }, zip.Cast<ZipEntry>().Select(e => e.Name));
 			}
