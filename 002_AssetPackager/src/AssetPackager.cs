@@ -463,6 +463,12 @@ namespace AssetPackager
 					// those files must still exist at this point.
 					zip.CommitUpdate();
 					zip.Close();
+
+					if (!string.IsNullOrEmpty(Options.ZipCopyDirectory))
+					{
+						Directory.CreateDirectory(Options.ZipCopyDirectory);
+						File.Copy(zipPath, Path.Combine(Options.ZipCopyDirectory, Path.GetFileName(zipPath)), true);
+					}
 				}
 
 				// remove the temp directory

@@ -20,6 +20,7 @@ namespace AssetPackager
         private bool m_AddSource = true;
         private bool m_CleanUpFiles;
         private bool m_UseJavaArchiver;
+        private string m_ZipCopyDirectory;
 
         public Options()
         {
@@ -89,6 +90,15 @@ namespace AssetPackager
         {
             get { return m_CleanUpFiles; }
             set { m_CleanUpFiles = value; }
+        }
+
+        /// <summary>
+        /// Folder that a copy of the finished zip goes to (created if needed); no copy when empty.
+        /// </summary>
+        public string ZipCopyDirectory
+        {
+            get { return m_ZipCopyDirectory; }
+            set { m_ZipCopyDirectory = value; }
         }
     }
 }

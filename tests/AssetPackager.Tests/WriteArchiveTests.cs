@@ -53,6 +53,7 @@ namespace AssetPackager.Tests
 				packager.Options.AddSource = false;
 				packager.Options.CreateZip = true;
 				packager.Options.RunProcessors = runProcessors;
+				packager.Options.ZipCopyDirectory = Path.Combine(top, "packages");
 				packager.FindAssets();
 				packager.WriteArchive(dest);
 
@@ -60,7 +61,7 @@ namespace AssetPackager.Tests
 				bar.Load();
 				CollectionAssert.AreEquivalent(new[] { "models/room.mdl", texture }, bar.TableOfContents.Select(e => e.Path.ToLower()));
 				Assert.AreEqual("DDS  texture", System.Text.Encoding.ASCII.GetString(bar.GetFileData(HashedFileName.FromPath(texture))));
-				using (var zip = new ZipFile(Path.Combine(dest, "level.zip")))
+				using (var zip = new ZipFile(Path.Combine(top, "packages", "level.zip")))
 					CollectionAssert.AreEquivalent(new[] { "level.BAR", "level.map", "level.manifest" }, zip.Cast<ZipEntry>().Select(e => e.Name));
 			}
 			finally
