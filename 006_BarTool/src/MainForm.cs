@@ -564,8 +564,9 @@ namespace BarTool
 		private void addDirectoryToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			FolderBrowserDialog fb = new FolderBrowserDialog();
-			// The folder browser starts in the archive's own directory.
-			fb.SelectedPath = Path.GetDirectoryName(m_TheBAR.FileName);
+			// The folder browser starts in the archive's own directory, once it has one.
+			if (m_TheBAR.FileName != string.Empty)
+				fb.SelectedPath = Path.GetDirectoryName(m_TheBAR.FileName);
 			if (DialogResult.OK == fb.ShowDialog())
 			{
 				var res = MessageBox.Show("Add all sub-directories too?", 
