@@ -39,8 +39,7 @@ namespace XPathViewer
         public void SaveConfig()
         {
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(AppConfig));
-            // Writes to "config.xmlx", so a save never overwrites the file that LoadConfig reads.
-            FileStream fs = new FileStream(ms_configFilePath+"x", FileMode.Create);
+            FileStream fs = new FileStream(ms_configFilePath, FileMode.Create);
             xmlSerializer.Serialize(fs, AppConfig.Get);
             fs.Close();
         }
