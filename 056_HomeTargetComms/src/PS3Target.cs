@@ -179,9 +179,8 @@ namespace Home.TargetComms
 		{
 			uint processId;
 			ulong entryPoint;
-			// The exePath argument is not passed on; the call always names "Home.self". The last
-			// out values are discarded.
-			SNRESULT result = PS3TMAPI.ProcessLoad(this.m_hId, 999, "Home.self", 0, null, 0, null,
+			// The last out values are discarded.
+			SNRESULT result = PS3TMAPI.ProcessLoad(this.m_hId, 999, exePath, 0, null, 0, null,
 			                                       out processId, out entryPoint, 0 );
 			
 			PS3TargetUtils.ThrowOnError(result);
@@ -413,6 +412,7 @@ namespace Home.TargetComms
 			
 			//cache off this last message
 			m_lastMessage = fixedMsg;
+			m_TTYData[m_streamTable[m_outputChannel]].AppendLine(fixedMsg);
 			
 			// The field is copied to a local so a concurrent unsubscribe cannot null it between
 			// the check and the call.
