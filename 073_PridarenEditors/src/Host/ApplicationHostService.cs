@@ -10,11 +10,11 @@ using Pridaren.Editors.Services;
 namespace Pridaren.Editors.Host
 {
     /// <summary>
-    /// The application shell that the editors share: a main window with a menu bar, a toolbar
-    /// and docking areas, and the process-wide plug-in dictionary already holding the host's
-    /// services (commands, control host, controls, images, settings, file and help dialogs,
-    /// plug-in manager, type editors). The program adds its own plug-ins, calls Start, then runs
-    /// MainForm.
+    /// The application shell that the editors share: a main window with a menu bar, a toolbar,
+    /// docking areas and a status bar, and the process-wide plug-in dictionary already holding
+    /// the host's services (commands, control host, controls, images, settings, file and help
+    /// dialogs, plug-in manager, type editors, documents, status bar). The program adds its own
+    /// plug-ins, calls Start, then runs MainForm.
     /// </summary>
     public class ApplicationHostService : PluginBase, IApplicationHostService
     {
@@ -24,6 +24,8 @@ namespace Pridaren.Editors.Host
             var controlHost = new ControlHostService(m_mainForm);
             var toolStrip = new ToolStrip { Dock = DockStyle.Top };
             var menuStrip = new MenuStrip { Dock = DockStyle.Top };
+            var statusStrip = new StatusStrip();
+            m_mainForm.Controls.Add(statusStrip);
             m_mainForm.Controls.Add(toolStrip);
             m_mainForm.Controls.Add(menuStrip);
             m_mainForm.MainMenuStrip = menuStrip;
@@ -43,6 +45,8 @@ namespace Pridaren.Editors.Host
             Plugins.Add(new HelpDialogService(m_mainForm));
             Plugins.Add(m_pluginManager);
             Plugins.Add(new TypeEditorService());
+            Plugins.Add(new DocumentService());
+            Plugins.Add(new StatusService(statusStrip));
         }
 
         public Form MainForm { get { return m_mainForm; } }
