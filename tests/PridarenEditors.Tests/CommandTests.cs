@@ -44,14 +44,18 @@ namespace PridarenEditors.Tests
         }
 
         [Test]
-        public void InvalidCommandIsRolledBackAndReported()
+        public void CommandRejectedAtItsEndIsRolledBackAndReported()
         {
             string reported = null;
+            bool cancelled = false;
             m_recorder.InvalidCommand += (s, e) => reported = e.Message;
+            m_recorder.CommandCancelled += (s, e) => cancelled = true;
+            m_recorder.CommandEnding += (s, e) => { throw new InvalidCommandException("no"); };
 
-            m_recorder.DoLogicalCommand(() => { Insert(0, "z"); throw new InvalidCommandException("no"); }, "Bad");
+            m_recorder.DoLogicalCommand(() => Insert(0, "z"), "Bad");
 
             Assert.AreEqual("no", reported);
+            Assert.IsTrue(cancelled);
             CollectionAssert.AreEqual(new[] { "a", "b" }, m_list);
             Assert.IsFalse(m_recorder.CommandQueue.CanUndo);
         }
