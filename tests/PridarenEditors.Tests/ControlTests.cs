@@ -44,6 +44,9 @@ namespace PridarenEditors.Tests
 
             m_adaptor.Insert("root", 1, "c");
             Assert.AreEqual(new[] { "A", "C", "B" }, Texts(root.Nodes));
+            m_adaptor.Checked.Add("b");
+            m_tree.UpdateItems();
+            Assert.IsTrue(root.Nodes[2].Checked);
             ITree<string> expansion = m_tree.GetExpansion();
             Assert.AreEqual("root", expansion.Value);
             Assert.AreEqual(new[] { "a", "c", "b" }, new[] { expansion[0].Value, expansion[1].Value, expansion[2].Value });

@@ -23,7 +23,16 @@ namespace Pridaren.Editors.Host
             m_right = AddArea(DockStyle.Right, true);
             m_left = AddArea(DockStyle.Left, true);
             m_mainForm.FormClosing += mainForm_FormClosing;
+            foreach (Control area in new Control[] { m_mainForm, m_center })
+            {
+                area.AllowDrop = true;
+                area.DragOver += (s, e) => { if (DragOver != null) DragOver(s, e); };
+                area.DragDrop += (s, e) => { if (DragDrop != null) DragDrop(s, e); };
+            }
         }
+
+        public event DragEventHandler DragOver;
+        public event DragEventHandler DragDrop;
 
         public Form MainForm { get { return m_mainForm; } }
 

@@ -17,12 +17,14 @@ namespace Pridaren.Editors.Models {
         /// </summary>
         ITree<T> GetExpansion();
         T GetItemAt(Point clientPoint);
+        T GetParentItemAt(Point clientPoint);
         Path<T> GetPathAt(Point clientPoint);
         void SelectFirstLeaf();
         void Show(Path<T> path, Boolean select);
         void Expand(T item);
         void Collapse(T item);
         void Refresh(T item);
+        void UpdateItems();
         void BeginLabelEdit(T item);
 
         Int32 VerticalScrollSpeed { get; set; }

@@ -16,5 +16,9 @@ namespace Pridaren.Editors.Services
 
         /// <summary>Brings the control's tab to the front and focuses it.</summary>
         void Show(Control control);
+
+        /// <summary>Raised when something is dragged over, or dropped on, the main window outside the controls.</summary>
+        event DragEventHandler DragOver;
+        event DragEventHandler DragDrop;
     }
 }

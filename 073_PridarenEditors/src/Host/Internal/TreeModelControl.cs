@@ -304,6 +304,32 @@ namespace Pridaren.Editors.Host.Internal {
         }
 
         /// <summary>
+        /// Reads every shown item's display info from the adaptor again (label, font, image,
+        /// indicator, check), leaving the tree's shape as it is.
+        /// </summary>
+        public void UpdateItems() {
+            SuspendUpdates();
+
+            foreach (var node in AllNodes(Nodes)) {
+                if (node.Tag != null) {
+                    UpdateNode(node);
+                }
+            }
+
+            ResumeUpdates();
+        }
+
+        private static IEnumerable<DotNetMagic.Node> AllNodes(DotNetMagic.NodeCollection nodes) {
+            foreach (DotNetMagic.Node node in new List<DotNetMagic.Node>(nodes)) {
+                yield return node;
+
+                foreach (var child in AllNodes(node.Nodes)) {
+                    yield return child;
+                }
+            }
+        }
+
+        /// <summary>
         /// Records only expanded nodes, each as the path of items from the refreshed node's child
         /// down to it; path is used as a stack and restored on return.
         /// </summary>
