@@ -1,0 +1,7 @@
+// Stand-in for an option enum of the Crownwood DotNetMagic tree control (a commercial control suite
+// that no registry serves); only the values the project uses are named.
+namespace Crownwood.DotNetMagic.Controls
+{
+    [System.Flags]
+    public enum TreeControlStyles { StandardThemed = 0, Group = 4, GroupOfficeLight = 8 }
+}
