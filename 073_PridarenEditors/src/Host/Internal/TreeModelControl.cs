@@ -304,6 +304,32 @@ namespace Pridaren.Editors.Host.Internal {
         }
 
         /// <summary>
+        /// Reads every shown item's display info from the adaptor again (label, font, image,
+        /// indicator, check), leaving the tree's shape as it is.
+        /// </summary>
+        public void UpdateItems() {
+            SuspendUpdates();
+
+            foreach (var node in AllNodes(Nodes)) {
+                if (node.Tag != null) {
+                    UpdateNode(node);
+                }
+            }
+
+            ResumeUpdates();
+        }
+
+        private static IEnumerable<DotNetMagic.Node> AllNodes(DotNetMagic.NodeCollection nodes) {
+            foreach (DotNetMagic.Node node in new List<DotNetMagic.Node>(nodes)) {
+                yield return node;
+
+                foreach (var child in AllNodes(node.Nodes)) {
+                    yield return child;
+                }
+            }
+        }
+
+        /// <summary>
         /// Records only expanded nodes, each as the path of items from the refreshed node's child
         /// down to it; path is used as a stack and restored on return.
         /// </summary>
@@ -709,6 +735,38 @@ namespace Pridaren.Editors.Host.Internal {
         }
 
         /// <summary>
+        /// Adds a node for the item under each expanded node showing the parent (at the top level
+        /// when the parent is the hidden root); a collapsed parent is only updated so it shows an
+        /// expand box. An index outside the children appends.
+        /// </summary>
+        private void InsertObject(T item, T parent, Int32 index) {
+            if (m_hideRoot && m_adaptor != null && Equals(parent, m_adaptor.Root)) {
+                InsertNode(Nodes, item, index);
+                return;
+            }
+
+            foreach (var node in new List<DotNetMagic.Node>(m_itemToNodeMap[parent])) {
+                if (node.Expanded) {
+                    InsertNode(node.Nodes, item, index);
+                }
+                else {
+                    UpdateNode(node);
+                }
+            }
+        }
+
+        private void InsertNode(DotNetMagic.NodeCollection nodes, T item, Int32 index) {
+            var node = CreateNode(item);
+
+            if (index < 0 || index > nodes.Count) {
+                nodes.Add(node);
+            }
+            else {
+                nodes.Insert(index, node);
+            }
+        }
+
+        /// <summary>
         /// Copies the node list first because Unbind removes entries from the map being iterated.
         /// </summary>
         private void RemoveObject(T obj) {
@@ -767,7 +825,7 @@ namespace Pridaren.Editors.Host.Internal {
 
             var indicator = info.Indicator;
 
-            if (node.Indicator != indicator) {
+            if (!Equals(node.Indicator, indicator)) {
                 node.Indicator = indicator;
             }
 
