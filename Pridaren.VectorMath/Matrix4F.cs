@@ -84,6 +84,13 @@ namespace Pridaren.VectorMath
             Array.Copy(other.M, M, 16);
         }
 
+        /// <summary>Sets the sixteen elements in the order of M.</summary>
+        public void Set(float m0, float m1, float m2, float m3, float m4, float m5, float m6, float m7,
+            float m8, float m9, float m10, float m11, float m12, float m13, float m14, float m15)
+        {
+            new[] { m0, m1, m2, m3, m4, m5, m6, m7, m8, m9, m10, m11, m12, m13, m14, m15 }.CopyTo(M, 0);
+        }
+
         /// <summary>Makes this a translation.</summary>
         public void Set(Vec3F translation)
         {

@@ -48,6 +48,9 @@ namespace Pridaren.VectorMath
 
         public float[] ToArray() { return new[] { X, Y, Z }; }
 
+        /// <summary>0 is X, 1 is Y, 2 is Z.</summary>
+        public float this[int i] { get { return ToArray()[i]; } }
+
         public static Vec3F Normalize(Vec3F v)
         {
             float length = v.Length;
