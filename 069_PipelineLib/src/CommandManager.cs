@@ -145,6 +145,11 @@ namespace PipelineLib
                 }
             }
 
+            node = processNode.SelectSingleNode("Group");
+            if (node != null)
+            {
+                sp.Group = node.InnerText;
+            }
             node = processNode.SelectSingleNode("Keyword");
             if (node != null)
             {

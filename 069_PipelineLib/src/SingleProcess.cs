@@ -39,6 +39,14 @@ namespace PipelineLib
             set { m_type = value; }
         }
 
+        string m_group;
+        /// The group a step belongs to; a step with no group always runs.
+        public string Group
+        {
+            get { return m_group; }
+            set { m_group = value; }
+        }
+
         string m_key = "";
         public string Key
         {
@@ -106,7 +114,7 @@ namespace PipelineLib
             set { m_buttonSet = value; }
         }
         
-        public Process StartProcess(ProcessOutputParse parse)
+        public System.Diagnostics.Process StartProcess(ProcessOutputParse parse)
         {
             return StartProcess(parse, null);
         }
@@ -114,7 +122,7 @@ namespace PipelineLib
         /// <summary>
         /// Unknown or empty types fall through to Run, matching the default used when loading.
         /// </summary>
-        public Process StartProcess(ProcessOutputParse parse, ManualResetEvent exitEvent)
+        public System.Diagnostics.Process StartProcess(ProcessOutputParse parse, ManualResetEvent exitEvent)
         {
             switch (ProcessType)
             {
@@ -130,7 +138,7 @@ namespace PipelineLib
             }
         }
 
-        public Process StartProcessDeleteFile(ProcessOutputParse parse, ManualResetEvent exitEvent)
+        public System.Diagnostics.Process StartProcessDeleteFile(ProcessOutputParse parse, ManualResetEvent exitEvent)
         {
             File.Delete(Command);
             // File steps finish synchronously, then start a no-op process so callers still receive
@@ -138,7 +146,7 @@ namespace PipelineLib
             return RunProc(GetDummyProcess(), parse, exitEvent);
         }
 
-        public Process StartProcessAppendFile(ProcessOutputParse parse, ManualResetEvent exitEvent)
+        public System.Diagnostics.Process StartProcessAppendFile(ProcessOutputParse parse, ManualResetEvent exitEvent)
         {
             // AppendText creates the file if it does not exist.
             StreamWriter writer = File.AppendText(Command);
@@ -147,7 +155,7 @@ namespace PipelineLib
             return RunProc(GetDummyProcess(), parse, exitEvent);
         }
 
-        public Process StartProcessCreateFile(ProcessOutputParse parse, ManualResetEvent exitEvent)
+        public System.Diagnostics.Process StartProcessCreateFile(ProcessOutputParse parse, ManualResetEvent exitEvent)
         {
             // This StreamWriter constructor overwrites any existing file.
             StreamWriter writer = new StreamWriter(Command);
@@ -156,24 +164,23 @@ namespace PipelineLib
             return RunProc(GetDummyProcess(), parse, exitEvent);
         }
 
-        public Process StartProcessRun(ProcessOutputParse parse, ManualResetEvent exitEvent)
+        public System.Diagnostics.Process StartProcessRun(ProcessOutputParse parse, ManualResetEvent exitEvent)
         {
-            Process proc = new System.Diagnostics.Process();
+            System.Diagnostics.Process proc = new System.Diagnostics.Process();
             proc.StartInfo.FileName = Command;
             proc.StartInfo.Arguments = Arguments;
 
             return RunProc(proc, parse, exitEvent);
         }
 
-        Process GetDummyProcess()
+        System.Diagnostics.Process GetDummyProcess()
         {
-            Process proc = new Process();
-            proc.StartInfo.FileName = "cmd";
-            proc.StartInfo.Arguments = "/c rem do nothing";
+            System.Diagnostics.Process proc = new System.Diagnostics.Process();
+            proc.StartInfo.FileName = "true";
             return proc;
         }
 
-        Process RunProc(Process proc, ProcessOutputParse parse, ManualResetEvent exitEvent)
+        System.Diagnostics.Process RunProc(System.Diagnostics.Process proc, ProcessOutputParse parse, ManualResetEvent exitEvent)
         {
             proc.StartInfo.CreateNoWindow = true;
             // Redirecting standard output and error requires UseShellExecute to be false.

@@ -88,6 +88,9 @@ namespace HomeExporter
                     s = args[++i];
                     GroupList.Add(s);
                     break;
+                  case "-alias":
+                    resolver.AddRawAlias(args[++i]);
+                    break;
                   case "-silent":
                     Silent = true;
                     break;

@@ -149,6 +149,7 @@ namespace HomeExporter
         PipelineLib.StringResolver m_stringResolver;
         System.Threading.ManualResetEvent m_cancelRequested;
         int m_errorCode;
+        bool m_exiting;
         private CommandOptions m_options;
         System.DateTime m_startTime;
         PipelineLog m_log;
@@ -326,7 +327,12 @@ namespace HomeExporter
                 return false;
             }
 
-            Application.Exit();
+            // Application.Exit closes this form, whose closing comes back here: exit only once.
+            if (!m_exiting)
+            {
+                m_exiting = true;
+                Application.Exit();
+            }
 
             return true;
         }
