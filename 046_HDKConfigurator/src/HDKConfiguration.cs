@@ -95,12 +95,7 @@ namespace HDKConfigurator
 			}
 			set
 			{
-				// Stored with backslashes and a trailing separator, e.g. "C:/Proj" becomes
-				// "C:\Proj\".
-				string backslashed = value.Replace( '/', '\\' );
-				if( !backslashed.EndsWith( "\\" ) )
-					backslashed += "\\";
-				LastPathNode.InnerText = backslashed;
+				LastPathNode.InnerText = value;
 			}
 		}
 
@@ -172,10 +167,8 @@ namespace HDKConfigurator
 
 			foreach( string thing in toBeCopied )
 			{
-				// For a folder path ending in a slash, GetDirectoryName gives the folder itself,
-				// so its name is kept at the target; for a file it gives the template folder's
-				// name instead.
-				DirectoryInfo di = new DirectoryInfo( Path.GetDirectoryName( thing ));
+				// A folder (ending in a slash) or a file keeps its own name at the target.
+				DirectoryInfo di = new DirectoryInfo( thing );
 				string thisTarget = CopyUtils.CombinePaths( target, di.Name );
 
 				try
