@@ -348,7 +348,8 @@ namespace Home.Core
         }
 
         /// <summary>
-        /// Copies a file, making its folder. With overwrite, a read-only target is replaced too.
+        /// Copies a file, making its folder. A writable target is replaced; a read-only one only
+        /// with overwrite, else an IOException.
         /// </summary>
         static public void CopyFile(string source, string dest, bool overwrite)
         {
@@ -357,7 +358,7 @@ namespace Home.Core
                 Directory.CreateDirectory(folder);
             if (overwrite && IsReadOnly(dest))
                 CopyUtils.SetReadWrite(dest);
-            File.Copy(source, dest, overwrite);
+            File.Copy(source, dest, !IsReadOnly(dest));
         }
 
         /// <summary>
