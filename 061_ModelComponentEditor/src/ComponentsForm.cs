@@ -66,13 +66,13 @@ namespace ModelComponentEditor
             string avatarType;
             // Case-sensitive prefix test on the normalized path. Any model outside these two
             // folders stops the form from being built.
-            if (modelPath.StartsWith("characters_v2\\female\\female01"))
+            if (modelPath.StartsWith(Path.Combine("characters_v2", "female", "female01")))
             {
                 this.gender = "Female";
                 this.subType = "Female01";
                 avatarType = "HumanFemale";
             }
-            else if (modelPath.StartsWith("characters_v2\\male\\male01"))
+            else if (modelPath.StartsWith(Path.Combine("characters_v2", "male", "male01")))
             {
                 this.gender = "Male";
                 this.subType = "Male01";
@@ -91,17 +91,16 @@ namespace ModelComponentEditor
             // For "HumanFemale" this gives data\avatars\HumanFemale\HumanFemale_Components.xml.
             string manifestFile =
                 BuildPath.AbsolutePath(
-                    string.Format("data\\avatars\\{0}\\{0}_Components.xml", avatarType));
+                    string.Format(Path.Combine("data", "avatars", "{0}", "{0}_Components.xml"), avatarType));
             
             this.componentManifest.Load(manifestFile);
             
+            this._comms = DccComms.DccComms.Get(ipcName);
             this.componentList = this.componentManifest.GetComponentsByModel(this.modelPath);
             this.CreateComponentControls();
             
             // A non-zero handle becomes this form's owner so the form stays above the modelling
             // application's window. Zero leaves the form unowned.
-            this._comms = DccComms.DccComms.Get(ipcName);
-            
             IntPtr parentWindow = (IntPtr)this._comms.Call("HomeGetWindowHandle");
             if (parentWindow.ToInt32() != 0)
             {
