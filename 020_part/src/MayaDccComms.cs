@@ -6,6 +6,11 @@ using System.Runtime.InteropServices;
 
 class MayaDccComms : MarshalByRefObject, IDccComms
 {
+	public object Call(string _func, object[] _args)
+	{
+		return Module1.Mixed_Call(_func, _args);
+	}
+
 	public void CallAsync(string _func, object[] _args)
 	{
 		IntPtr n1 = Marshal.StringToHGlobalAnsi(_func);
