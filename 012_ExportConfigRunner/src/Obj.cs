@@ -61,7 +61,7 @@ namespace ExportConfigRunner
 			}
 		}
 
-		public void AddParams(string[] keys)
+		public void AddParams(params string[] keys)
 		{
 			foreach (string key in keys)
 			{
@@ -73,6 +73,11 @@ namespace ExportConfigRunner
 		public void AddParam(string key, string value)
 		{
 			m_params.Add(new Param(key, value));
+		}
+
+		public void ClearParams()
+		{
+			m_params.Clear();
 		}
 
 		public void AddObject(Obj obj)

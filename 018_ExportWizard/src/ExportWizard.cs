@@ -1,9 +1,8 @@
 using System;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using ObjEd;
+using ExportConfigRunner;
 using SetLib;
-using ExportTask;
 using DccComms;
 
 namespace ExportWizard
@@ -111,7 +110,8 @@ namespace ExportWizard
         }
 
         /// <summary>
-        /// Exit code 0 reports a confirmed export and 1 a cancelled one. The host is notified
+        /// Exit code 0 reports a confirmed export and 1 a cancelled one, sent as the flags
+        /// (save settings, export) that DccCommsHelper sends: 1, 1 or 0, 0. The host is notified
         /// asynchronously, then the form closes.
         /// </summary>
         private void DoIpc(int iExitCode)
@@ -122,7 +122,7 @@ namespace ExportWizard
                 SetForegroundWindow(Options.Get.HostWnd);
             }
             this.Hide();
-            m_comms.CallAsync("HomeOnExportWizardComplete", new object[] { iExitCode } );
+            m_comms.CallAsync("HomeOnExportWizardComplete", new object[] { iExitCode == 0 ? 1 : 0, iExitCode == 0 ? 1 : 0 } );
             this.Close();
         }
 

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.IO;
 using Localisation;
+using SetLib;
 
 namespace ExportWizard
 {

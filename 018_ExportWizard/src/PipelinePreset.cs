@@ -2,6 +2,7 @@ using ExportUtils;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
+using ExportConfigRunner;
 
 namespace ExportWizard
 {

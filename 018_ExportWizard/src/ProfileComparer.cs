@@ -1,5 +1,6 @@
 using ExportUtils;
 using System.Collections.Generic;
+using ExportConfigRunner;
 
 namespace ExportWizard
 {

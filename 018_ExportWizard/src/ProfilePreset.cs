@@ -5,6 +5,8 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.IO;
 using System.ComponentModel;
+using ExportConfigRunner;
+using SetLib;
 
 namespace ExportWizard
 {

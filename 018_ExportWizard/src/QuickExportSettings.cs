@@ -2,6 +2,8 @@ using ExportUtils;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
+using ExportConfigRunner;
+using SetLib;
 
 namespace ExportWizard
 {

@@ -12,21 +12,11 @@ namespace HomeTable.Tests
     [TestFixture, Apartment(ApartmentState.STA)]
     public class HomeTableTests
     {
-        class Recorder : IDccComms
-        {
-            public readonly List<string> Calls = new List<string>();
-            public object Call(string func, object[] args) { return null; }
-            public void CallAsync(string func, object[] args)
-            {
-                lock (Calls) Calls.Add(func + " " + string.Join("|", (string[])args[0]));
-            }
-        }
-
-        static readonly Recorder Host = new Recorder();
+        static TestHosts.RecordingHost Host;
         static string Data(string name) { return Path.Combine(TestContext.CurrentContext.TestDirectory, "data", name); }
 
         [OneTimeSetUp]
-        public void PublishHost() { DccCommsServer.Publish("HomeTableTests", Host); }
+        public void PublishHost() { Host = new TestHosts.RecordingHost("HomeTableTests", null); }
 
         HomeTable Open()
         {
@@ -44,8 +34,7 @@ namespace HomeTable.Tests
                 Assert.AreEqual("Scene objects", table.Text);
                 Assert.AreEqual(3, list.Items.Count);
                 list.Items.Cast<ListViewItem>().First(i => i.Text == "lamp").Selected = true;
-                for (int i = 0; i < 50 && !Host.Calls.Contains("HomeSelectObject lamp"); i++) Thread.Sleep(100);
-                CollectionAssert.Contains(Host.Calls, "HomeSelectObject lamp");
+                Assert.IsTrue(Host.Received("HomeSelectObject lamp"));
             }
         }
 

@@ -12,22 +12,11 @@ namespace ModelComponentEditor.Tests
     [TestFixture, Apartment(ApartmentState.STA)]
     public class ComponentsFormTests
     {
-        class Recorder : IDccComms
-        {
-            public readonly List<string> Calls = new List<string>();
-            public object Call(string func, object[] args)
-            {
-                lock (Calls) Calls.Add(func + " " + string.Join("|", args));
-                return System.IntPtr.Zero;
-            }
-            public void CallAsync(string func, object[] args) { }
-        }
-
-        static readonly Recorder Host = new Recorder();
+        static TestHosts.RecordingHost Host;
         string build;
 
         [OneTimeSetUp]
-        public void PublishHost() { DccCommsServer.Publish("ComponentsFormTests", Host); }
+        public void PublishHost() { Host = new TestHosts.RecordingHost("ComponentsFormTests", System.IntPtr.Zero); }
 
         [SetUp]
         public void CopyBuild()
@@ -57,10 +46,10 @@ namespace ModelComponentEditor.Tests
             Host.Calls.Clear();
             using (Open())
             {
-                CollectionAssert.Contains(Host.Calls, "HomeMaterialChange skin|skinSG|Characters_V2/Male/Male01/Shared textures/Male01_Skin_body_asian_C.dds|"
-                    + "Characters_V2/Male/Male01/Shared textures/Male01_Skin_Body_N.dds|Characters_V2/Male/Male01/Shared textures/Male01_Skin_Body_S.dds");
-                CollectionAssert.Contains(Host.Calls, "HomeMaterialChange cloth|shirtSG|characters_v2/male/male01/tops/textures/shirt_c.dds|"
-                    + "characters_v2/male/male01/tops/textures/shirt_n.dds|characters_v2/male/male01/tops/textures/shirt_s.dds");
+                CollectionAssert.Contains(Host.Calls, "HomeMaterialChange skin,skinSG,Characters_V2/Male/Male01/Shared textures/Male01_Skin_body_asian_C.dds,"
+                    + "Characters_V2/Male/Male01/Shared textures/Male01_Skin_Body_N.dds,Characters_V2/Male/Male01/Shared textures/Male01_Skin_Body_S.dds");
+                CollectionAssert.Contains(Host.Calls, "HomeMaterialChange cloth,shirtSG,characters_v2/male/male01/tops/textures/shirt_c.dds,"
+                    + "characters_v2/male/male01/tops/textures/shirt_n.dds,characters_v2/male/male01/tops/textures/shirt_s.dds");
             }
         }
 

@@ -1,0 +1,49 @@
+using System.Drawing;
+using System.Windows.Forms;
+using ExportUtils;
+using SetLib;
+
+namespace ExportWizard
+{
+    /// <summary>Gives the editor of a pipeline's options: its dynamic arguments in a property grid.</summary>
+    public static class PipelinePresetEditorFactory
+    {
+        public static IPipelinePresetEditor GetEditor(Pipeline pipeline, ExportEnvironment ee, string profileId)
+        {
+            return new DynamicArgsEditor();
+        }
+
+        private class DynamicArgsEditor : IPipelinePresetEditor
+        {
+            private DynaProp _args;
+            private Form _form;
+
+            public void InitGui(Pipeline pipeline, Profile profile)
+            {
+                _args = new DynaProp(pipeline);
+                _form = new Form { Text = pipeline.Name, Size = new Size(420, 400) };
+                PropertyGrid grid = new PropertyGrid { Dock = DockStyle.Fill, SelectedObject = _args, ToolbarVisible = false };
+                Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
+                Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Dock = DockStyle.Bottom };
+                _form.Controls.AddRange(new Control[] { grid, ok, cancel });
+                _form.AcceptButton = ok;
+                _form.CancelButton = cancel;
+            }
+
+            public Form GetForm() { return _form; }
+
+            /// <summary>The arguments start from the preset's aliases; OK gives a preset with the edited values.</summary>
+            public PipelinePreset GetPipelinePreset(Form form, string pipelineId, PipelinePreset preset)
+            {
+                if (preset != null)
+                    _args.OverrideKeyValues(preset.GetAliases());
+                if (form.ShowDialog() != DialogResult.OK)
+                    return null;
+                PipelinePreset edited = new PipelinePreset();
+                edited.Id = pipelineId;
+                edited.SetAliases(_args.GetAliases());
+                return edited;
+            }
+        }
+    }
+}

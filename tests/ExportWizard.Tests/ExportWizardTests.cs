@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using DccComms;
+using NUnit.Framework;
+
+namespace ExportWizard.Tests
+{
+    [TestFixture, Apartment(ApartmentState.STA)]
+    public class ExportWizardTests
+    {
+        static TestHosts.RecordingHost Host;
+        string dir;
+
+        [OneTimeSetUp]
+        public void PublishHost() { Host = new TestHosts.RecordingHost("ExportWizardTests", 0); }
+
+        [SetUp]
+        public void MakeFolder()
+        {
+            dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(Path.Combine(dir, "presets"));
+            foreach (string file in Directory.GetFiles(Data("presets")))
+                File.Copy(file, Path.Combine(dir, "presets", Path.GetFileName(file)));
+        }
+
+        [TearDown]
+        public void DeleteFolder() { Directory.Delete(dir, true); }
+
+        static string Data(string name) { return Path.Combine(TestContext.CurrentContext.TestDirectory, "data", name); }
+
+        ExportWizard Open()
+        {
+            ExportWizard wizard = new ExportWizard(new[] { "-localisationFilePath", Data("localisation.xml"), "-pipelineFile", Data("pipelines.xml"),
+                "-exportWizardConfigFilePath", Data("ExportWizardConfig.xml"), "-presetDir", Path.Combine(dir, "presets"),
+                "-profilePresetFileOut", Path.Combine(dir, "out.xml"), "-defaultProfile", "Prop", "-profile", "internal",
+                "-dccCommsId", "ExportWizardTests", "-hostWnd", "0" });
+            wizard.Show();
+            return wizard;
+        }
+
+        static Dictionary<string, string> PipelinesToRun(string presetFile)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(presetFile);
+            return doc.SelectNodes("/Obj/Objects/Object[@type='pipelineIds']/Param").Cast<XmlElement>()
+                .ToDictionary(p => p.GetAttribute("key"), p => p.GetAttribute("value"));
+        }
+
+        [Test]
+        public void ExportSavesTheCompletedPresetAndTellsTheHost()
+        {
+            using (ExportWizard wizard = Open())
+            {
+                Button export = (Button)wizard.Controls.Find("exportButton", true)[0];
+                export.PerformClick();
+            }
+            Dictionary<string, string> run = PipelinesToRun(Path.Combine(dir, "out.xml"));
+            Assert.AreEqual(new[] { "Export", "Build", "Thumbnail", "Validate", "Checkin" }, run.Keys.ToArray());
+            Assert.AreEqual("1,1,0,1,0", string.Join(",", run.Values));
+            Assert.IsTrue(Host.Received("HomeOnExportWizardComplete 1,1"));
+        }
+
+        [Test]
+        public void TickingAPipelineMakesACustomPresetThatIsExported()
+        {
+            using (ExportWizard wizard = Open())
+            {
+                Control panel = wizard.Controls.Find("pipelineListPanel", true)[0];
+                SinglePipelinePanel thumbnail = panel.Controls.Cast<SinglePipelinePanel>().First(p => p.PipelineId == "Thumbnail");
+                thumbnail.CheckBox.Checked = true;
+                ((Button)wizard.Controls.Find("exportButton", true)[0]).PerformClick();
+            }
+            XmlDocument doc = new XmlDocument();
+            doc.Load(Path.Combine(dir, "out.xml"));
+            Assert.AreEqual("Custom", doc.SelectSingleNode("/Obj/Param[@key='presetName']/@value").Value);
+            Assert.AreEqual("1", PipelinesToRun(Path.Combine(dir, "out.xml"))["Thumbnail"]);
+            Assert.AreEqual("0", PipelinesToRun(Path.Combine(dir, "presets", "Prop_Low.xml"))["Thumbnail"]);
+        }
+    }
+}
