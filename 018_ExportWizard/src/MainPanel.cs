@@ -39,7 +39,7 @@ namespace ExportWizard
 
 			Utils.SelectItemWithKey(profileChooser, presetsCache.CurrentProfileName);
 
-			saveCustomPreset.Visible = (ProfilePreset.PresetName == "internal");
+			saveCustomPreset.Visible = (Options.Get.Profile == "internal");
 		}
 		
 		public ProfilePreset ProfilePreset { get { return _presetsCache.Current; } }
