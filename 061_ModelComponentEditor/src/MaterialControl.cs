@@ -20,15 +20,15 @@ namespace ModelComponentEditor
             this.material = mtl;
 
             this.SuspendLayout();
-            this.AddMapRow("Colour Map:", "ColourMap", 0);
-            this.AddMapRow("Normal Map:", "NormalMap", 1);
-            this.AddMapRow("Specular Map:", "SpecularMap", 2);
+            this.AddMapRow("Colour Map:", () => mtl.ColourMap, v => mtl.ColourMap = v, 0);
+            this.AddMapRow("Normal Map:", () => mtl.NormalMap, v => mtl.NormalMap = v, 1);
+            this.AddMapRow("Specular Map:", () => mtl.SpecularMap, v => mtl.SpecularMap = v, 2);
             this.Name = "MaterialControl";
             this.Size = new Size(603, 81);
             this.ResumeLayout(false);
         }
 
-        private void AddMapRow(string caption, string mapProperty, int row)
+        private void AddMapRow(string caption, Func<string> getMap, Action<string> setMap, int row)
         {
             Label label = new Label();
             label.AutoSize = true;
@@ -38,7 +38,12 @@ namespace ModelComponentEditor
             TextBox mapTextBox = new TextBox();
             mapTextBox.Location = new Point(80, row * 27);
             mapTextBox.Size = new Size(400, 20);
-            mapTextBox.DataBindings.Add(new Binding("Text", this.material, mapProperty, true));
+            mapTextBox.Text = getMap();
+            mapTextBox.Validated += delegate
+            {
+                if (mapTextBox.Text != getMap())
+                    setMap(mapTextBox.Text);
+            };
 
             this.Controls.Add(mapTextBox);
             this.Controls.Add(label);
