@@ -10,15 +10,15 @@ namespace TestHosts
     public class RecordingHost : IDccComms
     {
         public readonly List<string> Calls = new List<string>();
-        public object Answer;
+        public Func<string, object[], object> Answer;
 
-        public RecordingHost(string id, object answer)
+        public RecordingHost(string id, Func<string, object[], object> answer)
         {
             Answer = answer;
             DccCommsServer.Publish(id, this);
         }
 
-        public object Call(string func, object[] args) { Record(func, args); return Answer; }
+        public object Call(string func, object[] args) { Record(func, args); return Answer(func, args); }
         public void CallAsync(string func, object[] args) { Record(func, args); }
 
         private void Record(string func, object[] args)

@@ -1,16 +1,46 @@
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using ExportUtils;
+using ExportWizard.OptionsForms;
 using SetLib;
 
 namespace ExportWizard
 {
-    /// <summary>Gives the editor of a pipeline's options: its dynamic arguments in a property grid.</summary>
+    /// <summary>
+    /// Gives the editor of a pipeline's options: its own options form where OptionsConfig has one
+    /// (non-avatar animation compression), else its dynamic arguments in a property grid.
+    /// </summary>
     public static class PipelinePresetEditorFactory
     {
         public static IPipelinePresetEditor GetEditor(Pipeline pipeline, ExportEnvironment ee, string profileId)
         {
+            if (OptionsConfig.HasOptions(pipeline.Name))
+                return new OptionsFormEditor();
             return new DynamicArgsEditor();
+        }
+
+        private class OptionsFormEditor : IPipelinePresetEditor
+        {
+            private IGroupOptionsForm _options;
+
+            public void InitGui(Pipeline pipeline, Profile profile)
+            {
+                _options = OptionsConfig.GetOptionsDialog(pipeline.Name, DccComms.DccComms.Get(Options.Get.DccCommsId));
+            }
+
+            public Form GetForm() { return _options.GetForm(); }
+
+            public PipelinePreset GetPipelinePreset(Form form, string pipelineId, PipelinePreset preset)
+            {
+                _options.SetAliases(preset == null ? new Dictionary<string, string>() : preset.GetAliases());
+                if (form.ShowDialog() != DialogResult.OK)
+                    return null;
+                PipelinePreset edited = new PipelinePreset();
+                edited.Id = pipelineId;
+                edited.SetAliases(_options.GetAliases());
+                return edited;
+            }
         }
 
         private class DynamicArgsEditor : IPipelinePresetEditor

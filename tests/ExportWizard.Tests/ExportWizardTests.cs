@@ -13,10 +13,13 @@ namespace ExportWizard.Tests
     public class ExportWizardTests
     {
         static TestHosts.RecordingHost Host;
+        static readonly Dictionary<string, string> Paths = new Dictionary<string, string>
+            { { "root", "|root" }, { "spine", "|root|spine" }, { "arm", "|root|spine|arm" }, { "tail", "|root|tail" } };
         string dir;
 
         [OneTimeSetUp]
-        public void PublishHost() { Host = new TestHosts.RecordingHost("ExportWizardTests", 0); }
+        public void PublishHost() { Host = new TestHosts.RecordingHost("ExportWizardTests", (f, a) =>
+                f == "HIPC_GetJoints" ? "root,spine,arm,tail" : f == "HIPC_GetObjectFullPath" ? Paths[(string)a[0]] : (object)0); }
 
         [SetUp]
         public void MakeFolder()
@@ -79,6 +82,22 @@ namespace ExportWizard.Tests
             Assert.AreEqual("Custom", doc.SelectSingleNode("/Obj/Param[@key='presetName']/@value").Value);
             Assert.AreEqual("1", PipelinesToRun(Path.Combine(dir, "out.xml"))["Thumbnail"]);
             Assert.AreEqual("0", PipelinesToRun(Path.Combine(dir, "presets", "Prop_Low.xml"))["Thumbnail"]);
+        }
+    
+        [Test]
+        public void AJointGroupWithDescendantsReachesTheJointsBelowItsJoints()
+        {
+            using (OptionsForms.NonAvatarAnimOptionsForm form = new OptionsForms.NonAvatarAnimOptionsForm(DccComms.DccComms.Get("ExportWizardTests")))
+            {
+                form.SetAliases(new Dictionary<string, string> { { OptionsForms.NonAvatarAnimOptionsForm.NAC,
+                    "num+1|enable+True|include+True|comp+40|joints+spine,;num+0|enable+True|include+False|comp+70|joints+arm,;" } });
+                Dictionary<string, OptionsForms.JointCompInfo> joints = form.GetJointCompInfoList().ToDictionary(j => j.Name);
+                Assert.AreEqual(40, joints["spine"].CompressionValue);
+                Assert.AreEqual(70, joints["arm"].CompressionValue);
+                Assert.IsFalse(joints["tail"].Enable);
+                Assert.AreEqual("num+1|enable+True|include+True|comp+40|joints+spine,;num+0|enable+True|include+False|comp+70|joints+arm,;",
+                    form.GetAliases()[OptionsForms.NonAvatarAnimOptionsForm.NAC]);
+            }
         }
     }
 }

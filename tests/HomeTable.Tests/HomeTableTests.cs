@@ -16,7 +16,7 @@ namespace HomeTable.Tests
         static string Data(string name) { return Path.Combine(TestContext.CurrentContext.TestDirectory, "data", name); }
 
         [OneTimeSetUp]
-        public void PublishHost() { Host = new TestHosts.RecordingHost("HomeTableTests", null); }
+        public void PublishHost() { Host = new TestHosts.RecordingHost("HomeTableTests", (f, a) => null); }
 
         HomeTable Open()
         {

@@ -16,7 +16,7 @@ namespace ModelComponentEditor.Tests
         string build;
 
         [OneTimeSetUp]
-        public void PublishHost() { Host = new TestHosts.RecordingHost("ComponentsFormTests", System.IntPtr.Zero); }
+        public void PublishHost() { Host = new TestHosts.RecordingHost("ComponentsFormTests", (f, a) => System.IntPtr.Zero); }
 
         [SetUp]
         public void CopyBuild()
