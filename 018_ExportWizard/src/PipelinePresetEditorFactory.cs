@@ -34,12 +34,7 @@ namespace ExportWizard
             public PipelinePreset GetPipelinePreset(Form form, string pipelineId, PipelinePreset preset)
             {
                 _options.SetAliases(preset == null ? new Dictionary<string, string>() : preset.GetAliases());
-                if (form.ShowDialog() != DialogResult.OK)
-                    return null;
-                PipelinePreset edited = new PipelinePreset();
-                edited.Id = pipelineId;
-                edited.SetAliases(_options.GetAliases());
-                return edited;
+                return Edited(form, pipelineId, _options.GetAliases);
             }
         }
 
@@ -67,13 +62,19 @@ namespace ExportWizard
             {
                 if (preset != null)
                     _args.OverrideKeyValues(preset.GetAliases());
-                if (form.ShowDialog() != DialogResult.OK)
-                    return null;
-                PipelinePreset edited = new PipelinePreset();
-                edited.Id = pipelineId;
-                edited.SetAliases(_args.GetAliases());
-                return edited;
+                return Edited(form, pipelineId, _args.GetAliases);
             }
+        }
+
+        /// <summary>Shows the form; on OK a preset of the pipeline holding the edited aliases, else null.</summary>
+        private static PipelinePreset Edited(Form form, string pipelineId, System.Func<Dictionary<string, string>> aliases)
+        {
+            if (form.ShowDialog() != DialogResult.OK)
+                return null;
+            PipelinePreset edited = new PipelinePreset();
+            edited.Id = pipelineId;
+            edited.SetAliases(aliases());
+            return edited;
         }
     }
 }
