@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.IO;
 using Localisation;
+using SetLib;
 
 namespace ExportWizard
 {
@@ -38,7 +39,7 @@ namespace ExportWizard
 
 			Utils.SelectItemWithKey(profileChooser, presetsCache.CurrentProfileName);
 
-			saveCustomPreset.Visible = (ProfilePreset.PresetName == "internal");
+			saveCustomPreset.Visible = (Options.Get.Profile == "internal");
 		}
 		
 		public ProfilePreset ProfilePreset { get { return _presetsCache.Current; } }
