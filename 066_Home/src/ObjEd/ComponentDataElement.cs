@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// One named piece of component data; serialises as an element whose "name" attribute holds

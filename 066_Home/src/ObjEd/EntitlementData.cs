@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// Per-territory entitlement and category identifiers. The full lists are kept for editing, but

@@ -1,4 +1,4 @@
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// Interface used by annotated objects of all types</summary>

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// Interface used by named child objects of all types</summary>

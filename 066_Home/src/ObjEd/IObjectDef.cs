@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
 	/// <summary>
 	/// Contract for one object definition being edited. Components, resources, localised items and

@@ -1,6 +1,6 @@
 using System;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// Describes a change to one language's phrase, carrying both the old and the new text.

@@ -8,13 +8,13 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using Pridaren.Dom;
 using Pridaren.Dom.Internal;
-using Home.ObjEd.Mix;
-using Home.ObjEd.Search;
-using Home.ObjEd.Commands;
+using Home.Object.Mix;
+using Home.Object.Search;
+using Home.Object.Commands;
 using Pridaren.Editors.Services;
-using Home.ObjEd.ObjectCatalogue;
+using Home.Object.ObjectCatalogue;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// Arguments for ResourceChanged notifications; which of Type, File, DeferredLoading or
@@ -167,7 +167,7 @@ namespace Home.ObjEd
         }
 
         //-------------------------------------------------------------------
-        [Editor(typeof(Home.ObjEd.PropertyEditing.ResourceTypeEditor), typeof(UITypeEditor))]
+        [Editor(typeof(Home.Object.PropertyEditing.ResourceTypeEditor), typeof(UITypeEditor))]
         public string Type
         {
             get { return m_type; }
@@ -280,7 +280,7 @@ namespace Home.ObjEd
         /// 
         /// If we are unable to do this, an exception will be raised.
         /// </summary>
-        [Editor(typeof(Home.ObjEd.PropertyEditing.RelativePathEditor), typeof(UITypeEditor))]
+        [Editor(typeof(Home.Object.PropertyEditing.RelativePathEditor), typeof(UITypeEditor))]
         public string File
         {
             get
@@ -383,7 +383,7 @@ namespace Home.ObjEd
     }
 }
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// Process-wide singleton; Create may be called once only and Initialise also assigns
@@ -998,13 +998,13 @@ namespace Home.ObjEd
                 DomInterfaceRegistry.RegisterInterface<Dom.DomCatalogueEntry>();
 
                 // ObjEd Extension component Types registration -- dependant on being called before LoadComponents();
-                DomInterfaceRegistry.RegisterInterface<Home.ObjEd.Dom.Types.ComponentDataTypeString>();
-                DomInterfaceRegistry.RegisterInterface<Home.ObjEd.Dom.Types.ComponentDataTypeBool>();
-                DomInterfaceRegistry.RegisterInterface<Home.ObjEd.Dom.Types.ComponentDataTypeInt>();
-                DomInterfaceRegistry.RegisterInterface<Home.ObjEd.Dom.Types.ComponentDataTypeFloat>();
-                DomInterfaceRegistry.RegisterInterface<Home.ObjEd.Dom.Types.ComponentDataTypeVector>();
-                DomInterfaceRegistry.RegisterInterface<Home.ObjEd.Dom.Types.ComponentDataTypeList>();
-                DomInterfaceRegistry.RegisterInterface<Home.ObjEd.Dom.Types.ComponentDataTypeBag>();
+                DomInterfaceRegistry.RegisterInterface<Home.Object.Dom.Types.ComponentDataTypeString>();
+                DomInterfaceRegistry.RegisterInterface<Home.Object.Dom.Types.ComponentDataTypeBool>();
+                DomInterfaceRegistry.RegisterInterface<Home.Object.Dom.Types.ComponentDataTypeInt>();
+                DomInterfaceRegistry.RegisterInterface<Home.Object.Dom.Types.ComponentDataTypeFloat>();
+                DomInterfaceRegistry.RegisterInterface<Home.Object.Dom.Types.ComponentDataTypeVector>();
+                DomInterfaceRegistry.RegisterInterface<Home.Object.Dom.Types.ComponentDataTypeList>();
+                DomInterfaceRegistry.RegisterInterface<Home.Object.Dom.Types.ComponentDataTypeBag>();
 
 
                 DomPersister.RegisterPersister(new DomXmlPersister(new XmlResourceResolver(), "xml"));
@@ -1021,7 +1021,7 @@ namespace Home.ObjEd
         /// </summary>
         private void InitialiseDatabase()
         {	
-            Finder.Create(true);
+            Finder.Create(System.Windows.Forms.Application.MessageLoop);
         }
 
         internal Dictionary<string, ComponentDefinition> GetRegisteredComponentTypes()

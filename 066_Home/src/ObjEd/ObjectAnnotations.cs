@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Pridaren.Dom;
 using Pridaren.Dom.Internal;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// The ObjectAnnotations walks over the annotation nodes provided as part of

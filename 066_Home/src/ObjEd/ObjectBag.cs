@@ -1,19 +1,19 @@
 using System;
 using System.Collections.Generic;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// Represents a metadata bag in the object structure
     /// </summary>
-    public class ObjectBag : IDictionary<String, Object>, System.Collections.IDictionary, IParentable, IAnnotatedObject, INamedChild
+    public class ObjectBag : IDictionary<String, object>, System.Collections.IDictionary, IParentable, IAnnotatedObject, INamedChild
     {
         /// <summary>
         /// Backing store for both dictionary interfaces; every read and write goes straight to it.
         /// </summary>
-        Dictionary<String, Object> m_d;
+        Dictionary<String, object> m_d;
         private String m_name = "";
-        private Object m_parent;
+        private object m_parent;
 
         private bool m_disableEvents;
 
@@ -24,7 +24,7 @@ namespace Home.ObjEd
         internal ObjectBag(String name, IParentable parent, ObjectAnnotations annotations)
         {
             m_name = name;
-            m_d = new Dictionary<String, Object>();
+            m_d = new Dictionary<String, object>();
             m_parent = parent;
             m_annotations = annotations;
             // The walk ends at the first parent whose Parent is null; a null parent means no
@@ -39,7 +39,7 @@ namespace Home.ObjEd
             }
         }
 
-        #region IDictionary<string,Object> Members
+        #region IDictionary<string,object> Members
 
         /// <summary>
         /// Suppresses Changed until EndLoad, so populating a bag does not raise change
@@ -68,7 +68,7 @@ namespace Home.ObjEd
         /// Unlike the string indexer setter, Add raises no Changed event; neither do Remove, Clear
         /// or the object-keyed members.
         /// </summary>
-        public void Add(string key, Object value)
+        public void Add(string key, object value)
         {
             m_d.Add(key, value);
         }
@@ -96,7 +96,7 @@ namespace Home.ObjEd
         /// <summary>
         /// ICollection&lt;Object&gt; Values
         /// </summary>
-        public ICollection<Object> Values
+        public ICollection<object> Values
         {
             get { return m_d.Values; }
         }
@@ -105,7 +105,7 @@ namespace Home.ObjEd
         /// Only this setter raises Changed. It writes the value first, so handlers always see the
         /// new value already stored.
         /// </summary>
-        public Object this[string key]
+        public object this[string key]
         {
             get
             {
@@ -124,11 +124,11 @@ namespace Home.ObjEd
 
         #endregion
 
-        #region ICollection<KeyValuePair<string,Object>> Members
+        #region ICollection<KeyValuePair<string,object>> Members
 
-        public void Add(KeyValuePair<string, Object> item)
+        public void Add(KeyValuePair<string, object> item)
         {
-            ((ICollection<KeyValuePair<string, Object>>)m_d).Add(item);
+            ((ICollection<KeyValuePair<string, object>>)m_d).Add(item);
         }
 
         public void Clear()
@@ -136,14 +136,14 @@ namespace Home.ObjEd
             m_d.Clear();
         }
 
-        public bool Contains(KeyValuePair<string, Object> item)
+        public bool Contains(KeyValuePair<string, object> item)
         {
-            return ((ICollection<KeyValuePair<string, Object>>)m_d).Contains(item);
+            return ((ICollection<KeyValuePair<string, object>>)m_d).Contains(item);
         }
 
-        public void CopyTo(KeyValuePair<string, Object>[] array, int arrayIndex)
+        public void CopyTo(KeyValuePair<string, object>[] array, int arrayIndex)
         {
-            ((ICollection<KeyValuePair<string, Object>>)m_d).CopyTo(array, arrayIndex);
+            ((ICollection<KeyValuePair<string, object>>)m_d).CopyTo(array, arrayIndex);
         }
 
         /// <summary>
@@ -159,16 +159,16 @@ namespace Home.ObjEd
             get { return false; }
         }
 
-        public bool Remove(KeyValuePair<string, Object> item)
+        public bool Remove(KeyValuePair<string, object> item)
         {
-            return ((ICollection<KeyValuePair<string, Object>>)m_d).Remove(item);
+            return ((ICollection<KeyValuePair<string, object>>)m_d).Remove(item);
         }
 
         #endregion
 
-        #region IEnumerable<KeyValuePair<string,Object>> Members
+        #region IEnumerable<KeyValuePair<string,object>> Members
 
-        public IEnumerator<KeyValuePair<string, Object>> GetEnumerator()
+        public IEnumerator<KeyValuePair<string, object>> GetEnumerator()
         {
             return m_d.GetEnumerator();
         }
@@ -189,7 +189,7 @@ namespace Home.ObjEd
         /// <summary>
         /// Add
         /// </summary>
-        public void Add(Object key, Object value)
+        public void Add(object key, object value)
         {
             ((System.Collections.IDictionary)m_d).Add(key, value);
         }
@@ -197,7 +197,7 @@ namespace Home.ObjEd
         /// <summary>
         /// Contains
         /// </summary>
-        public bool Contains(Object key)
+        public bool Contains(object key)
         {
             return ((System.Collections.IDictionary)m_d).Contains(key);
         }
@@ -226,7 +226,7 @@ namespace Home.ObjEd
         /// <summary>
         /// Remove
         /// </summary>
-        public void Remove(Object key)
+        public void Remove(object key)
         {
             ((System.Collections.IDictionary)m_d).Remove(key);
         }
@@ -242,7 +242,7 @@ namespace Home.ObjEd
         /// <summary>
         /// this
         /// </summary>
-        public Object this[Object key]
+        public object this[object key]
         {
             get
             {
@@ -277,14 +277,14 @@ namespace Home.ObjEd
         /// <summary>
         /// SyncRoot
         /// </summary>
-        public Object SyncRoot
+        public object SyncRoot
         {
             get { return ((System.Collections.ICollection)m_d).SyncRoot; }
         }
 
         #endregion
 
-        public delegate void ObjectBagChangedHandler(Object sender, ObjectBagEventArgs e);
+        public delegate void ObjectBagChangedHandler(object sender, ObjectBagEventArgs e);
 
         public event ObjectBagChangedHandler Changed;
 
@@ -292,7 +292,7 @@ namespace Home.ObjEd
         /// Returns without raising anything while loading. The handler is copied to a local first
         /// so that a concurrent unsubscribe cannot null it between the check and the call.
         /// </summary>
-        private void OnChanged(String name, String child, Object value)
+        private void OnChanged(String name, String child, object value)
         {
             if (m_disableEvents)
             {
@@ -319,7 +319,7 @@ namespace Home.ObjEd
         /// <summary>
         /// Retreives the parent object of this bag object as an untyped Object.
         /// </summary>
-        public Object ParentObject
+        public object ParentObject
         {
             get { return m_parent; }
         }

@@ -1,6 +1,6 @@
 using System;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// Carries the bag name, the child key and the new value for a change inside a bag. Any of the

@@ -4,9 +4,9 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
-using Home.ObjEd.Search;
+using Home.Object.Search;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// Thumbnail browser over the finder's results. Each ListView item's Tag holds the object's
@@ -563,13 +563,13 @@ namespace Home.ObjEd
             ComboBox senderComboBox = sender as ComboBox;
 
             // Properly indexed?
-            if (senderComboBox.SelectedItem is Home.ObjEd.Search.SearchFilter)
+            if (senderComboBox.SelectedItem is Home.Object.Search.SearchFilter)
             {
                 this.m_finder.SearchFilters.Clear();
                 this.m_finder.SearchFilters.AddRange(m_searchFilters);
                 
                 // Must have a filter when selecting from component list
-                this.m_finder.SearchFilters.Add(senderComboBox.SelectedItem as Home.ObjEd.Search.SearchFilter);
+                this.m_finder.SearchFilters.Add(senderComboBox.SelectedItem as Home.Object.Search.SearchFilter);
 
                 // Mark as dirty and start a search
                 m_finder.SetDirty();
@@ -599,7 +599,7 @@ namespace Home.ObjEd
             ComboBox senderComboBox = sender as ComboBox;
 
             // Apply the text from the combobox as a name filter
-            if (senderComboBox.SelectedItem == null || (!(senderComboBox.SelectedItem is Home.ObjEd.Search.SearchFilter) && senderComboBox.SelectedItem.ToString() != "None"))
+            if (senderComboBox.SelectedItem == null || (!(senderComboBox.SelectedItem is Home.Object.Search.SearchFilter) && senderComboBox.SelectedItem.ToString() != "None"))
             {
                 this.UpdateNameFilter(sender, e);
             }

@@ -2,9 +2,9 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Home.ObjEd.Search;
+using Home.Object.Search;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// Modal picker. OK means the caller reads SelectedObjectUuid, which can still be null when
@@ -88,7 +88,7 @@ namespace Home.ObjEd
             this.OpenButton = new System.Windows.Forms.Button();
             this.label2 = new System.Windows.Forms.Label();
             this.progressBar = new System.Windows.Forms.ProgressBar();
-            this.ObjectBrowserPane = new Home.ObjEd.ObjectBrowser();
+            this.ObjectBrowserPane = new Home.Object.ObjectBrowser();
             this.SuspendLayout();
             // 
             // label1

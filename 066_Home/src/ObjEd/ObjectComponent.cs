@@ -1,4 +1,4 @@
-namespace Home.ObjEd
+namespace Home.Object
 {
     using System;
     using System.Collections.Generic;

@@ -4,14 +4,14 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
-using Home.ObjEd.Dom;
-using Home.ObjEd.Dom.Types;
+using Home.Object.Dom;
+using Home.Object.Dom.Types;
 using Home.ObjectDB;
 using Pridaren.Dom;
 using Pridaren.Dom.Internal;
 using Pridaren.Editors.Services;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
 	/// <summary>
 	/// This class represents an object definition. It contains the main object definition
@@ -895,8 +895,8 @@ namespace Home.ObjEd
 			
 			// The catalogue is updated and written on every Write, but its entry for this object
 			// is rewritten only when the metadata is dirty.
-			Home.ObjEd.ObjectCatalogue.Manager catman = 
-				new Home.ObjEd.ObjectCatalogue.Manager(System.IO.Path.Combine(ObjectManager.ObjectFolder, "ObjectCatalogue.xml"));
+			Home.Object.ObjectCatalogue.Manager catman = 
+				new Home.Object.ObjectCatalogue.Manager(System.IO.Path.Combine(ObjectManager.ObjectFolder, "ObjectCatalogue.xml"));
 			if (m_metadataFileDirty)
 			{
 				if (ObjectManager.Instance.SourceControlService != null)
@@ -1094,7 +1094,7 @@ namespace Home.ObjEd
 		/// </summary>
 		public Uri CatalogueEntryUri
 		{
-			get { return new Uri(m_uri, Home.ObjEd.ObjectCatalogue.Manager.CatalogueEntryFilename); }
+			get { return new Uri(m_uri, Home.Object.ObjectCatalogue.Manager.CatalogueEntryFilename); }
 		}
 		/// <summary>
 		/// Gets the uri of the ODC XML.

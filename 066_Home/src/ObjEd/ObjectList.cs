@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// List that raises Changed, Added and Removed events, which are wired at construction to every

@@ -1,6 +1,6 @@
 using System;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// Describes one list change: the list or child name, the index and the item involved.

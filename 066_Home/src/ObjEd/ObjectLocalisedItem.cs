@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// A localised text item.

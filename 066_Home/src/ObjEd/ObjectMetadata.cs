@@ -4,9 +4,9 @@ using System.Xml;
 
 using Pridaren.Dom;
 
-using Home.ObjEd.Dom;
+using Home.Object.Dom;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// Only one constructor is used per event: lang is set only by the three-string form, and the

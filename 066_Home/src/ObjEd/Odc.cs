@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// Wrapper class for the odc xml format.

@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// An identifier value tied to one territory, written as text with a "territory" attribute.

@@ -7,7 +7,7 @@ using System.Globalization;
 using Home.Core;
 using System.IO;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
 	/// <summary>
 	/// Edits the small, large and maker thumbnail paths held in a ThumbnailResults. Paths are

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// Used to store a list of Paths to user to make thumbnails.

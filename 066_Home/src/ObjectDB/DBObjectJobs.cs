@@ -1,6 +1,6 @@
 using System;
 
-using Home.ObjEd;
+using Home.Object;
 
 namespace Home.ObjectDB
 {

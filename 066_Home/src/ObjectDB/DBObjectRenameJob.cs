@@ -6,7 +6,7 @@ namespace Home.ObjectDB
 		{
 			// Rename reuses the record update path, passing the UID wrapped in a Uuid rather than
 			// as a string.
-			db.UpdateObjectRecords(new Home.ObjEd.Uuid( objUID ) );
+			db.UpdateObjectRecords(new Home.Object.Uuid( objUID ) );
 		}
 	}
 }

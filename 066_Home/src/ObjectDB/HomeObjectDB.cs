@@ -9,7 +9,7 @@ using System.Globalization;
 using System.Text;
 using System.Threading;
 using Home.Core;
-using Home.ObjEd;
+using Home.Object;
 
 
 namespace Home.ObjectDB
@@ -492,7 +492,7 @@ namespace Home.ObjectDB
                 StringBuilder sb = new StringBuilder();
                 sb.Append("SELECT DISTINCT Object.* FROM  Object INNER JOIN Resource_2_Object ON Object.ID = Resource_2_Object.ObjectID ");
                 sb.Append("INNER JOIN Resource ON Resource.ID = Resource_2_Object.ResourceID ");
-                if (Options == HomeDBSearchOptions.Exact)
+                if (Options == HomeDBSearchOptions.ExactMatch)
                 {
                     sb.Append("WHERE (Resource.Path = ?)");
                     cmd.Parameters[0].Value = searchString;
@@ -537,7 +537,7 @@ namespace Home.ObjectDB
                 SQLiteCommand cmd = new SQLiteCommand(conn);
                 cmd.Parameters.Add((new SQLiteParameter()));
                 string commandText = string.Empty;
-                if (Options == HomeDBSearchOptions.Exact)
+                if (Options == HomeDBSearchOptions.ExactMatch)
                 {
                     cmd.CommandText = "SELECT * FROM Object WHERE Name = ?";
                     cmd.Parameters[0].Value = searchString;
@@ -814,7 +814,7 @@ namespace Home.ObjectDB
                 SQLiteCommand cmd = new SQLiteCommand(conn);
                 cmd.Parameters.Add(new SQLiteParameter());
                 string empty = string.Empty;
-                if (options == HomeDBSearchOptions.Exact)
+                if (options == HomeDBSearchOptions.ExactMatch)
                 {
                     cmd.CommandText = "SELECT * FROM odc WHERE Name = ?";
                     cmd.Parameters[0].Value = sz;
@@ -899,7 +899,7 @@ namespace Home.ObjectDB
                 builder.Append("SELECT DISTINCT Odc.* FROM  Odc INNER JOIN Resource_2_Object ON Object.ID = Resource_2_Object.ObjectID ");
                 builder.Append("INNER JOIN Object ON Object.UID = Odc.UID ");
                 builder.Append("INNER JOIN Resource ON Resource.ID = Resource_2_Object.ResourceID ");
-                if (Options == HomeDBSearchOptions.Exact)
+                if (Options == HomeDBSearchOptions.ExactMatch)
                 {
                     builder.Append("WHERE (Resource.Path = ?)");
                     cmd.Parameters[0].Value = sz;

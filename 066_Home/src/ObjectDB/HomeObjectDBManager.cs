@@ -3,7 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Threading;
 using System.ComponentModel;
-using Home.ObjEd;
+using Home.Object;
 
 namespace Home.ObjectDB
 {

@@ -12,15 +12,15 @@ namespace Home.ObjectDB
     /// </summary>
     public class ObjectCatalogue
     {
-        List<Home.ObjEd.Uuid> m_ObjUIDList;
+        List<Home.Object.Uuid> m_ObjUIDList;
         string m_CataloguePath;
 
         private ObjectCatalogue()
         {
-            m_ObjUIDList = new List<Home.ObjEd.Uuid>();
+            m_ObjUIDList = new List<Home.Object.Uuid>();
         }
 
-        public Home.ObjEd.Uuid[] Entries
+        public Home.Object.Uuid[] Entries
         {
             get { return m_ObjUIDList.ToArray(); }
         }
@@ -35,11 +35,11 @@ namespace Home.ObjectDB
         /// </summary>
         public void AddEntry(string uuidString)
         {
-            Home.ObjEd.Uuid uuid = new Home.ObjEd.Uuid(uuidString);
+            Home.Object.Uuid uuid = new Home.Object.Uuid(uuidString);
             AddEntry(uuid);
         }
 
-        public void AddEntry(Home.ObjEd.Uuid uuid)
+        public void AddEntry(Home.Object.Uuid uuid)
         {
             if (!m_ObjUIDList.Contains(uuid))
             {
@@ -50,14 +50,14 @@ namespace Home.ObjectDB
 
         public void DeleteEntry(string uuidString)
         {
-            Home.ObjEd.Uuid uuid = new Home.ObjEd.Uuid(uuidString);
+            Home.Object.Uuid uuid = new Home.Object.Uuid(uuidString);
             if (m_ObjUIDList.Contains(uuid))
             {
                 m_ObjUIDList.Remove(uuid);
             }
         }
 
-        public void DeleteEntry(Home.ObjEd.Uuid uuid)
+        public void DeleteEntry(Home.Object.Uuid uuid)
         {
 
             if (m_ObjUIDList.Contains(uuid))
@@ -114,7 +114,7 @@ namespace Home.ObjectDB
         /// </summary>
         public void Save()
         {
-            Home.ObjEd.ObjectCatalogue.Manager objCatalogue = new Home.ObjEd.ObjectCatalogue.Manager(m_CataloguePath);
+            Home.Object.ObjectCatalogue.Manager objCatalogue = new Home.Object.ObjectCatalogue.Manager(m_CataloguePath);
             
             objCatalogue.Update(Entries);
             

@@ -2,7 +2,7 @@ using System;
 
 using Pridaren.Dom;
 
-namespace Home.ObjEd.Dom
+namespace Home.Object.Dom
 {
     /// <summary>
     /// Binds the catalogue entry schema type to this interface for DOM registration.

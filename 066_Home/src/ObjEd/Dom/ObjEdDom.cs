@@ -1,8 +1,8 @@
 using System;
 using Pridaren.Dom;
-using Home.ObjEd.Dom.Types;
+using Home.Object.Dom.Types;
 
-namespace Home.ObjEd.Dom
+namespace Home.Object.Dom
 {
     #region ObjEd Primitives
     /// <summary>

@@ -6,7 +6,7 @@ using System.ComponentModel;
 using ClassUtils;
 using System.Drawing.Design;
 
-namespace Home.ObjEd.Facade
+namespace Home.Object.Facade
 {
     /// <summary>
     /// Exposes selected values of one object definition as dynamic properties. Each configured

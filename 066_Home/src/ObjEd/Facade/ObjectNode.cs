@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Home.ObjEd.Dom;
-namespace Home.ObjEd.Facade
+using Home.Object.Dom;
+namespace Home.Object.Facade
 {
     /// <summary>
     /// Wraps one value in an object definition's tree and remembers its parent and the name it was

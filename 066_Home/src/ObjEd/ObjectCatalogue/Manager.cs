@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using Pridaren.Dom;
-using Home.ObjEd.Dom;
+using Home.Object.Dom;
 
-namespace Home.ObjEd.ObjectCatalogue
+namespace Home.Object.ObjectCatalogue
 {
     /// <summary>
     /// A class for updating and creating catalogues.

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using System.Drawing.Design;
 using System.ComponentModel;
 
-namespace Home.ObjEd.PropertyEditing
+namespace Home.Object.PropertyEditing
 {
     /// <summary>
     /// Picks a file and returns its path relative to the root set by SetPath; a file outside the

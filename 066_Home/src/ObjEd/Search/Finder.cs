@@ -9,12 +9,11 @@ using System.ComponentModel;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Serialisable;
-using GUILib;
 using Color = System.Drawing.Color;
 using Home.Shared;
 using Home.ObjectDB;
 
-namespace Home.ObjEd.Search
+namespace Home.Object.Search
 {
 	public class Finder
 	{

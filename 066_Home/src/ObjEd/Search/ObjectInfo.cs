@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using ClassUtils;
 using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
-using GUILib;
 
-namespace Home.ObjEd.Search
+
+namespace Home.Object.Search
 {
     /// <summary>
     /// One search result: uuid, name, thumbnail and metadata, built from an Odc, an object

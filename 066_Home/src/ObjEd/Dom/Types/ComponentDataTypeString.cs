@@ -1,8 +1,8 @@
 using System;
-using Home.ObjEd;
+using Home.Object;
 using Pridaren.Dom;
 
-namespace Home.ObjEd.Dom.Types
+namespace Home.Object.Dom.Types
 {
     /// <summary>
     /// Binds the object schema "string" type; data is the node's raw value with no conversion.

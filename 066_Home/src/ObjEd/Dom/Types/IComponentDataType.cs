@@ -1,6 +1,6 @@
 using System.Drawing;
 
-namespace Home.ObjEd.Dom.Types
+namespace Home.Object.Dom.Types
 {
 	/// <summary>
 	/// Interface signifying special component data string.

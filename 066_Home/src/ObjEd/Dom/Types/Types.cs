@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Pridaren.Dom;
 
-namespace Home.ObjEd.Dom.Types
+namespace Home.Object.Dom.Types
 {
     /// <summary>
     /// Maps the schema "vector" element to editor data, passing the stored value through unchanged.
