@@ -391,7 +391,7 @@ namespace Home.Object
     /// </summary>
     public class ObjectManager
     {
-        public const string ms_objectNamespace       = "http://home.soltaza.net/schema/object";
+        public const string ms_objectNamespace       = "http://home.scedev.net/schema/object";
         private const string ms_objectFilename       = "object.xml";
         private const string ms_resourcesFilename    = "resources.xml";
         private const string ms_localisationFilename = "localisation.xml";
@@ -914,6 +914,51 @@ namespace Home.Object
             get { return Manager.CatalogueEntryFilename; }
         }
 
+        /// <summary>
+        /// The log4net logger that the object tools write to.
+        /// </summary>
+        public const string LoggerName = "Home.Object";
+
+        /// <summary>
+        /// The validation log written beside an object's files.
+        /// </summary>
+        public static string ValidationsFilename
+        {
+            get { return "validations.log"; }
+        }
+
+        /// <summary>
+        /// The files of an object's folder (none for no object), for source control.
+        /// </summary>
+        public static Uri[] GetObjectFilelist(IObjectDef o)
+        {
+            if (o == null)
+            {
+                return new Uri[0];
+            }
+            Uri folder = m_instance.CreateObjectUri(o.Uuid);
+            string[] names = { ObjectFilename, ResourcesFilename, LocalisationFilename, MetadataFilename, EditorFilename, OdcFilename, CatalogueEntryFilename };
+            return Array.ConvertAll(names, name => new Uri(folder, name));
+        }
+
+        /// <summary>
+        /// Sets the name and description of an object's header component.
+        /// </summary>
+        public void SetDefaultHeaderData(IObjectDef o, string name, string description)
+        {
+            ObjectComponent header = o.GetComponent("header");
+            header.SetValue("name", name);
+            header.SetValue("description", description);
+        }
+
+        /// <summary>
+        /// The uuid in a path relative to the build folder, or null when it names no object.
+        /// </summary>
+        public static Uuid GetUuidFromRelativeObjectUri(Uri uri)
+        {
+            return GetUuidFromObjectUri(new Uri(new Uri(BuildFolder), uri));
+        }
+
 
         //--------------------------------------------------------------------
         /// <summary>
@@ -1249,8 +1294,11 @@ namespace Home.Object
                     }
                 }
             }
-            // Unknown phrases return the UnlocalisedContent text plus the reference; if
-            // UnlocalisedContent is itself missing this recursion never ends.
+            // Unknown phrases return the UnlocalisedContent text plus the reference.
+            if (reference == "UnlocalisedContent")
+            {
+                return "";
+            }
             return GetPhrase("UnlocalisedContent") + reference;
         }
 

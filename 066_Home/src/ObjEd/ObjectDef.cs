@@ -52,7 +52,7 @@ namespace Home.Object
 				{
 					// The object file doesn't exist, so generate one
 					XmlQualifiedName st = new XmlQualifiedName("objectdef", 
-					                                           "http://home.soltaza.net/schema/object");
+					                                           "http://home.scedev.net/schema/object");
 					m_objectCollection = new DomCollection(o, st);
 					m_repository.Add(m_objectCollection);
 					m_objectFileDirty = true;
@@ -75,7 +75,7 @@ namespace Home.Object
 				{
 					// The object file doesn't exist, so generate one
 					XmlQualifiedName st = new XmlQualifiedName("resources", 
-					                                           "http://home.soltaza.net/schema/object");
+					                                           "http://home.scedev.net/schema/object");
 					m_resourceCollection = new DomCollection(r, st);
 					// A new resources file always gets both the "local" and "external" containers,
 					// since AddLocalResource, AddExternalResource and RemoveResource look them up
@@ -105,7 +105,7 @@ namespace Home.Object
 				{
 					// The object file doesn't exist, so generate one
 					XmlQualifiedName st = new XmlQualifiedName("LOCALISATION", 
-					                                           "http://home.soltaza.net/schema/object");
+					                                           "http://home.scedev.net/schema/object");
 					m_localisationCollection = new DomCollection(l, st);
 					m_repository.Add(m_localisationCollection);
 					m_localisationFileDirty = true;

@@ -9,7 +9,7 @@ namespace Home.Object.Dom
     /// </summary>
     public class DomCatalogueEntry : Pridaren.Dom.DomObjectInterface
     {
-        [Pridaren.Dom.DomComplexType("catalogueEntryType", "http://home.soltaza.net/schema/objectcatalogue")]
+        [Pridaren.Dom.DomComplexType("catalogueEntryType", "http://home.scedev.net/schema/objectcatalogue")]
         public static Pridaren.Dom.DomComplexType Type;
     }
 }

@@ -10,7 +10,7 @@ namespace Home.Object.Dom.Types
     /// </summary>
     public class ComponentDataTypeBool : DomObjectInterface, IComponentDataType
     {
-        [Pridaren.Dom.DomComplexType("bool", "http://home.soltaza.net/schema/object")]
+        [Pridaren.Dom.DomComplexType("bool", "http://home.scedev.net/schema/object")]
         public static Pridaren.Dom.DomComplexType Type;
         
 

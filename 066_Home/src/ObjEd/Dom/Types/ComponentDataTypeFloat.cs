@@ -10,7 +10,7 @@ namespace Home.Object.Dom.Types
 	/// </summary>
 	public class ComponentDataTypeFloat : DomObjectInterface, IComponentDataType
 	{
-        [Pridaren.Dom.DomComplexType("float", "http://home.soltaza.net/schema/object")]
+        [Pridaren.Dom.DomComplexType("float", "http://home.scedev.net/schema/object")]
         public static Pridaren.Dom.DomComplexType Type;
 
         public object GetData(IParentable parent)

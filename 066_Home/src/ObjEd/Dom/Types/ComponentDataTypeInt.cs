@@ -10,7 +10,7 @@ namespace Home.Object.Dom.Types
     /// </summary>
     public class ComponentDataTypeInt : DomObjectInterface, IComponentDataType
     {
-        [Pridaren.Dom.DomComplexType("int", "http://home.soltaza.net/schema/object")]
+        [Pridaren.Dom.DomComplexType("int", "http://home.scedev.net/schema/object")]
         public static Pridaren.Dom.DomComplexType Type;
         
 

@@ -9,7 +9,7 @@ namespace Home.Object.Dom.Types
     /// </summary>
     public class ComponentDataTypeString : DomObjectInterface, IComponentDataType
     {
-        [Pridaren.Dom.DomComplexType("string", "http://home.soltaza.net/schema/object")]
+        [Pridaren.Dom.DomComplexType("string", "http://home.scedev.net/schema/object")]
         public static Pridaren.Dom.DomComplexType Type;
         
 
