@@ -5,7 +5,6 @@ using System.ComponentModel.Design.Serialization;
 using System.Linq;
 
 using Sce.Atf;
-using Sce.Atf.Dom;
 using Sce.Atf.Applications;
 
 namespace Pridaren.Dom
