@@ -8,10 +8,9 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using Pridaren.Dom;
 using Pridaren.Dom.Internal;
-using Home.Object.Mix;
 using Home.Object.Search;
-using Home.Object.Commands;
 using Pridaren.Editors.Services;
+using Pridaren.Dom.SourceControl;
 using Home.Object.ObjectCatalogue;
 
 namespace Home.Object

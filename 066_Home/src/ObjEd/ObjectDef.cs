@@ -10,6 +10,7 @@ using Home.ObjectDB;
 using Pridaren.Dom;
 using Pridaren.Dom.Internal;
 using Pridaren.Editors.Services;
+using Pridaren.Dom.SourceControl;
 
 namespace Home.Object
 {
@@ -858,7 +859,7 @@ namespace Home.Object
 					SourceControlStatus ss = ObjectManager.Instance.SourceControlService.GetStatus(this.ObjectFileUri);
 					// Files are checked out only when under source control and currently in the
 					// local state.
-					if (ss == SourceControlStatus.ScsLocal)
+					if (ss == SourceControlStatus.CheckedIn)
 					{
 						ObjectManager.Instance.SourceControlService.CheckOut(this.ObjectFileUri);
 					}
@@ -871,7 +872,7 @@ namespace Home.Object
 				if (ObjectManager.Instance.SourceControlService != null)
 				{
 					SourceControlStatus ss = ObjectManager.Instance.SourceControlService.GetStatus(this.ResourceFileUri);
-					if (ss == SourceControlStatus.ScsLocal)
+					if (ss == SourceControlStatus.CheckedIn)
 					{
 						ObjectManager.Instance.SourceControlService.CheckOut(this.ResourceFileUri);
 					}
@@ -884,7 +885,7 @@ namespace Home.Object
 				if (ObjectManager.Instance.SourceControlService != null)
 				{
 					SourceControlStatus ss = ObjectManager.Instance.SourceControlService.GetStatus(this.LocalisationFileUri);
-					if (ss == SourceControlStatus.ScsLocal)
+					if (ss == SourceControlStatus.CheckedIn)
 					{
 						ObjectManager.Instance.SourceControlService.CheckOut(this.LocalisationFileUri);
 					}
@@ -902,13 +903,13 @@ namespace Home.Object
 				if (ObjectManager.Instance.SourceControlService != null)
 				{
 					SourceControlStatus ss = ObjectManager.Instance.SourceControlService.GetStatus(this.MetadataFileUri);
-					if (ss == SourceControlStatus.ScsLocal)
+					if (ss == SourceControlStatus.CheckedIn)
 					{
 						ObjectManager.Instance.SourceControlService.CheckOut(this.MetadataFileUri);
 					}
 					
 					ss = ObjectManager.Instance.SourceControlService.GetStatus(this.CatalogueEntryUri);
-					if (ss == SourceControlStatus.ScsLocal)
+					if (ss == SourceControlStatus.CheckedIn)
 					{
 						ObjectManager.Instance.SourceControlService.CheckOut(this.CatalogueEntryUri);
 					}
@@ -1864,7 +1865,7 @@ namespace Home.Object
 			if (ObjectManager.Instance.SourceControlService != null)
 			{
 				SourceControlStatus ss = ObjectManager.Instance.SourceControlService.GetStatus(this.OdcFileUri);
-				if (ss == SourceControlStatus.ScsLocal)
+				if (ss == SourceControlStatus.CheckedIn)
 				{
 					ObjectManager.Instance.SourceControlService.CheckOut(this.OdcFileUri);
 				}

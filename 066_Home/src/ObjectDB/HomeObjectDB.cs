@@ -2574,7 +2574,7 @@ namespace Home.ObjectDB
             d.EndInvoke(ar);
             // Invoke the progress complete event on the thread attached to calling thread
             SendOrPostCallback sendOrPostCallback;
-            sendOrPostCallback = delegate(Object state)
+            sendOrPostCallback = delegate(object state)
             {
                 if (OnDBRebuildComplete != null)
                 {

@@ -492,7 +492,7 @@ namespace Home.ObjectDB
 
                                             // A busy database is reported on the console as well;
                                             // every SQLite error requeues the job.
-                                            if (ex.ErrorCode == System.Data.SQLite.SQLiteErrorCode.Busy)
+                                            if (ex.ResultCode == System.Data.SQLite.SQLiteErrorCode.Busy)
                                             {
                                                 Console.WriteLine("Database is busy, skipping operation on this loop");
                                             }

@@ -8,7 +8,6 @@ using System.IO;
 using System.ComponentModel;
 
 using Pridaren.Dom;
-using Pridaren.Dom.Serialisable;
 using Color = System.Drawing.Color;
 using Home.Shared;
 using Home.ObjectDB;
