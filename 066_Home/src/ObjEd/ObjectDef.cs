@@ -42,7 +42,7 @@ namespace Home.Object
 			// Attempt to load the collections from the data
 			try
 			{
-				m_objectCollection = m_repository.ReadCollection(o);
+				m_objectCollection = ReadCollection(m_repository, o);
 			}
 			catch (System.SystemException x)
 			{
@@ -67,7 +67,7 @@ namespace Home.Object
 
 			try
 			{
-				m_resourceCollection = m_repository.ReadCollection(r);
+				m_resourceCollection = ReadCollection(m_repository, r);
 			}
 			catch (System.SystemException x)
 			{
@@ -97,7 +97,7 @@ namespace Home.Object
 
 			try
 			{
-				m_localisationCollection = m_repository.ReadCollection(l);
+				m_localisationCollection = ReadCollection(m_repository, l);
 			}
 			catch (System.SystemException x)
 			{
@@ -1688,6 +1688,20 @@ namespace Home.Object
 		#endregion // Private Methods
 		
 		#region Loading Methods
+
+		/// <summary>
+		/// DomRepository.ReadCollection returns null where it cannot read; the callers expect a
+		/// missing file to throw FileNotFoundException, and anything else to throw too.
+		/// </summary>
+		internal static DomCollection ReadCollection(DomRepository repository, Uri uri)
+		{
+			DomCollection collection = repository.ReadCollection(uri);
+			if (collection == null)
+			{
+				throw File.Exists(uri.LocalPath) ? new IOException("Could not read " + uri.LocalPath) : new FileNotFoundException(uri.LocalPath);
+			}
+			return collection;
+		}
 
 		/// <summary>
 		/// Loads the component definitions into the internal data structures from the file.

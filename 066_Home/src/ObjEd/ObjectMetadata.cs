@@ -138,7 +138,7 @@ namespace Home.Object
             {
                 // Only a missing file or folder falls back to the in-memory repository and then to
                 // a new empty collection; any other SystemException is rethrown.
-                m_collection = rep.ReadCollection(uri);
+                m_collection = ObjectDef.ReadCollection(rep, uri);
             }
             catch (SystemException ex)
             {
@@ -162,7 +162,7 @@ namespace Home.Object
                     if (m_collection == null)
                     {
                         // Metadata doesn't exist in the repository - so we will create it.
-                        XmlQualifiedName schema = new XmlQualifiedName("metadataset", "http://objects.example/schema/object");
+                        XmlQualifiedName schema = new XmlQualifiedName("metadataset", "http://home.scedev.net/schema/object");
                         m_collection = new DomCollection(uri, schema);
 
                         // The new collection is added to the repository so a later Write can

@@ -231,7 +231,7 @@ namespace Home.Object.ObjectCatalogue
             }
         }
 
-        private const string ms_kObjectCatalogueNamespace = "http://objectcatalogue.example/schema/objectcatalogue";
+        private const string ms_kObjectCatalogueNamespace = "http://home.scedev.net/schema/objectcatalogue";
         private const string ms_kCatalogueEntryFilename   = "catalogueentry.xml";
 
         public static string CatalogueEntryFilename

@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using Home.Object;
+using NUnit.Framework;
+
+namespace Home.Tests
+{
+    /// <summary>
+    /// One object manager for all tests (it is a process-wide singleton), on a tools tree and a
+    /// project that this fixture makes: Project/build/objects holds the objects and object.db.
+    /// </summary>
+    [SetUpFixture]
+    public class ObjectsFolder
+    {
+        public static string Top;
+        public static string Root;
+        public static string Objects;
+
+        [OneTimeSetUp]
+        public void Create()
+        {
+            Top = Path.Combine(Path.GetTempPath(), "objects-" + Guid.NewGuid().ToString("N"));
+            string tools = Path.Combine(Top, "Tools");
+            foreach (string dir in new[] { "ArtTools", "config", "Pipeline" })
+                Directory.CreateDirectory(Path.Combine(tools, dir));
+            File.WriteAllText(Path.Combine(tools, "config/HomeToolsConfig.xml"),
+                "<HomeToolsConfig><Profile ProfileName=\"Coder\" /><ProjectRoots><Path>[HDKRoot]/../Project/</Path></ProjectRoots></HomeToolsConfig>");
+            Home.Core.FileUtils.Primer.Initialise(tools);
+            Root = Path.Combine(Top, "Project");
+            Objects = Path.Combine(Root, "build", "objects");
+            Directory.CreateDirectory(Objects);
+            ObjectManager.Create(Objects, Root, Path.Combine(TestContext.CurrentContext.TestDirectory, "schema"));
+        }
+
+        [OneTimeTearDown]
+        public void Remove()
+        {
+            Home.Object.Search.Finder.Close();
+            //KEEP Directory.Delete(Top, true);
+        }
+    }
+}
