@@ -36,7 +36,7 @@ namespace Home.Tests
         public void Remove()
         {
             Home.Object.Search.Finder.Close();
-            //KEEP Directory.Delete(Top, true);
+            Directory.Delete(Top, true);
         }
     }
 }
