@@ -8,13 +8,12 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using Pridaren.Dom;
 using Pridaren.Dom.Internal;
-using Home.ObjEd.Mix;
-using Home.ObjEd.Search;
-using Home.ObjEd.Commands;
+using Home.Object.Search;
 using Pridaren.Editors.Services;
-using Home.ObjEd.ObjectCatalogue;
+using Pridaren.Dom.SourceControl;
+using Home.Object.ObjectCatalogue;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// Arguments for ResourceChanged notifications; which of Type, File, DeferredLoading or
@@ -167,7 +166,7 @@ namespace Home.ObjEd
         }
 
         //-------------------------------------------------------------------
-        [Editor(typeof(Home.ObjEd.PropertyEditing.ResourceTypeEditor), typeof(UITypeEditor))]
+        [Editor(typeof(Home.Object.PropertyEditing.ResourceTypeEditor), typeof(UITypeEditor))]
         public string Type
         {
             get { return m_type; }
@@ -280,7 +279,7 @@ namespace Home.ObjEd
         /// 
         /// If we are unable to do this, an exception will be raised.
         /// </summary>
-        [Editor(typeof(Home.ObjEd.PropertyEditing.RelativePathEditor), typeof(UITypeEditor))]
+        [Editor(typeof(Home.Object.PropertyEditing.RelativePathEditor), typeof(UITypeEditor))]
         public string File
         {
             get
@@ -383,7 +382,7 @@ namespace Home.ObjEd
     }
 }
 
-namespace Home.ObjEd
+namespace Home.Object
 {
     /// <summary>
     /// Process-wide singleton; Create may be called once only and Initialise also assigns
@@ -391,7 +390,7 @@ namespace Home.ObjEd
     /// </summary>
     public class ObjectManager
     {
-        public const string ms_objectNamespace       = "http://home.soltaza.net/schema/object";
+        public const string ms_objectNamespace       = "http://home.scedev.net/schema/object";
         private const string ms_objectFilename       = "object.xml";
         private const string ms_resourcesFilename    = "resources.xml";
         private const string ms_localisationFilename = "localisation.xml";
@@ -914,6 +913,51 @@ namespace Home.ObjEd
             get { return Manager.CatalogueEntryFilename; }
         }
 
+        /// <summary>
+        /// The log4net logger that the object tools write to.
+        /// </summary>
+        public const string LoggerName = "Home.Object";
+
+        /// <summary>
+        /// The validation log written beside an object's files.
+        /// </summary>
+        public static string ValidationsFilename
+        {
+            get { return "validations.log"; }
+        }
+
+        /// <summary>
+        /// The files of an object's folder (none for no object), for source control.
+        /// </summary>
+        public static Uri[] GetObjectFilelist(IObjectDef o)
+        {
+            if (o == null)
+            {
+                return new Uri[0];
+            }
+            Uri folder = m_instance.CreateObjectUri(o.Uuid);
+            string[] names = { ObjectFilename, ResourcesFilename, LocalisationFilename, MetadataFilename, EditorFilename, OdcFilename, CatalogueEntryFilename };
+            return Array.ConvertAll(names, name => new Uri(folder, name));
+        }
+
+        /// <summary>
+        /// Sets the name and description of an object's header component.
+        /// </summary>
+        public void SetDefaultHeaderData(IObjectDef o, string name, string description)
+        {
+            ObjectComponent header = o.GetComponent("header");
+            header.SetValue("name", name);
+            header.SetValue("description", description);
+        }
+
+        /// <summary>
+        /// The uuid in a path relative to the build folder, or null when it names no object.
+        /// </summary>
+        public static Uuid GetUuidFromRelativeObjectUri(Uri uri)
+        {
+            return GetUuidFromObjectUri(new Uri(new Uri(BuildFolder), uri));
+        }
+
 
         //--------------------------------------------------------------------
         /// <summary>
@@ -998,13 +1042,13 @@ namespace Home.ObjEd
                 DomInterfaceRegistry.RegisterInterface<Dom.DomCatalogueEntry>();
 
                 // ObjEd Extension component Types registration -- dependant on being called before LoadComponents();
-                DomInterfaceRegistry.RegisterInterface<Home.ObjEd.Dom.Types.ComponentDataTypeString>();
-                DomInterfaceRegistry.RegisterInterface<Home.ObjEd.Dom.Types.ComponentDataTypeBool>();
-                DomInterfaceRegistry.RegisterInterface<Home.ObjEd.Dom.Types.ComponentDataTypeInt>();
-                DomInterfaceRegistry.RegisterInterface<Home.ObjEd.Dom.Types.ComponentDataTypeFloat>();
-                DomInterfaceRegistry.RegisterInterface<Home.ObjEd.Dom.Types.ComponentDataTypeVector>();
-                DomInterfaceRegistry.RegisterInterface<Home.ObjEd.Dom.Types.ComponentDataTypeList>();
-                DomInterfaceRegistry.RegisterInterface<Home.ObjEd.Dom.Types.ComponentDataTypeBag>();
+                DomInterfaceRegistry.RegisterInterface<Home.Object.Dom.Types.ComponentDataTypeString>();
+                DomInterfaceRegistry.RegisterInterface<Home.Object.Dom.Types.ComponentDataTypeBool>();
+                DomInterfaceRegistry.RegisterInterface<Home.Object.Dom.Types.ComponentDataTypeInt>();
+                DomInterfaceRegistry.RegisterInterface<Home.Object.Dom.Types.ComponentDataTypeFloat>();
+                DomInterfaceRegistry.RegisterInterface<Home.Object.Dom.Types.ComponentDataTypeVector>();
+                DomInterfaceRegistry.RegisterInterface<Home.Object.Dom.Types.ComponentDataTypeList>();
+                DomInterfaceRegistry.RegisterInterface<Home.Object.Dom.Types.ComponentDataTypeBag>();
 
 
                 DomPersister.RegisterPersister(new DomXmlPersister(new XmlResourceResolver(), "xml"));
@@ -1021,7 +1065,7 @@ namespace Home.ObjEd
         /// </summary>
         private void InitialiseDatabase()
         {	
-            Finder.Create(true);
+            Finder.Create(System.Windows.Forms.Application.MessageLoop);
         }
 
         internal Dictionary<string, ComponentDefinition> GetRegisteredComponentTypes()
@@ -1249,8 +1293,11 @@ namespace Home.ObjEd
                     }
                 }
             }
-            // Unknown phrases return the UnlocalisedContent text plus the reference; if
-            // UnlocalisedContent is itself missing this recursion never ends.
+            // Unknown phrases return the UnlocalisedContent text plus the reference.
+            if (reference == "UnlocalisedContent")
+            {
+                return "";
+            }
             return GetPhrase("UnlocalisedContent") + reference;
         }
 

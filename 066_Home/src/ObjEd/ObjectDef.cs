@@ -4,14 +4,15 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
-using Home.ObjEd.Dom;
-using Home.ObjEd.Dom.Types;
+using Home.Object.Dom;
+using Home.Object.Dom.Types;
 using Home.ObjectDB;
 using Pridaren.Dom;
 using Pridaren.Dom.Internal;
 using Pridaren.Editors.Services;
+using Pridaren.Dom.SourceControl;
 
-namespace Home.ObjEd
+namespace Home.Object
 {
 	/// <summary>
 	/// This class represents an object definition. It contains the main object definition
@@ -41,7 +42,7 @@ namespace Home.ObjEd
 			// Attempt to load the collections from the data
 			try
 			{
-				m_objectCollection = m_repository.ReadCollection(o);
+				m_objectCollection = ReadCollection(m_repository, o);
 			}
 			catch (System.SystemException x)
 			{
@@ -52,7 +53,7 @@ namespace Home.ObjEd
 				{
 					// The object file doesn't exist, so generate one
 					XmlQualifiedName st = new XmlQualifiedName("objectdef", 
-					                                           "http://home.soltaza.net/schema/object");
+					                                           "http://home.scedev.net/schema/object");
 					m_objectCollection = new DomCollection(o, st);
 					m_repository.Add(m_objectCollection);
 					m_objectFileDirty = true;
@@ -66,7 +67,7 @@ namespace Home.ObjEd
 
 			try
 			{
-				m_resourceCollection = m_repository.ReadCollection(r);
+				m_resourceCollection = ReadCollection(m_repository, r);
 			}
 			catch (System.SystemException x)
 			{
@@ -75,7 +76,7 @@ namespace Home.ObjEd
 				{
 					// The object file doesn't exist, so generate one
 					XmlQualifiedName st = new XmlQualifiedName("resources", 
-					                                           "http://home.soltaza.net/schema/object");
+					                                           "http://home.scedev.net/schema/object");
 					m_resourceCollection = new DomCollection(r, st);
 					// A new resources file always gets both the "local" and "external" containers,
 					// since AddLocalResource, AddExternalResource and RemoveResource look them up
@@ -96,7 +97,7 @@ namespace Home.ObjEd
 
 			try
 			{
-				m_localisationCollection = m_repository.ReadCollection(l);
+				m_localisationCollection = ReadCollection(m_repository, l);
 			}
 			catch (System.SystemException x)
 			{
@@ -105,7 +106,7 @@ namespace Home.ObjEd
 				{
 					// The object file doesn't exist, so generate one
 					XmlQualifiedName st = new XmlQualifiedName("LOCALISATION", 
-					                                           "http://home.soltaza.net/schema/object");
+					                                           "http://home.scedev.net/schema/object");
 					m_localisationCollection = new DomCollection(l, st);
 					m_repository.Add(m_localisationCollection);
 					m_localisationFileDirty = true;
@@ -858,7 +859,7 @@ namespace Home.ObjEd
 					SourceControlStatus ss = ObjectManager.Instance.SourceControlService.GetStatus(this.ObjectFileUri);
 					// Files are checked out only when under source control and currently in the
 					// local state.
-					if (ss == SourceControlStatus.ScsLocal)
+					if (ss == SourceControlStatus.CheckedIn)
 					{
 						ObjectManager.Instance.SourceControlService.CheckOut(this.ObjectFileUri);
 					}
@@ -871,7 +872,7 @@ namespace Home.ObjEd
 				if (ObjectManager.Instance.SourceControlService != null)
 				{
 					SourceControlStatus ss = ObjectManager.Instance.SourceControlService.GetStatus(this.ResourceFileUri);
-					if (ss == SourceControlStatus.ScsLocal)
+					if (ss == SourceControlStatus.CheckedIn)
 					{
 						ObjectManager.Instance.SourceControlService.CheckOut(this.ResourceFileUri);
 					}
@@ -884,7 +885,7 @@ namespace Home.ObjEd
 				if (ObjectManager.Instance.SourceControlService != null)
 				{
 					SourceControlStatus ss = ObjectManager.Instance.SourceControlService.GetStatus(this.LocalisationFileUri);
-					if (ss == SourceControlStatus.ScsLocal)
+					if (ss == SourceControlStatus.CheckedIn)
 					{
 						ObjectManager.Instance.SourceControlService.CheckOut(this.LocalisationFileUri);
 					}
@@ -895,20 +896,20 @@ namespace Home.ObjEd
 			
 			// The catalogue is updated and written on every Write, but its entry for this object
 			// is rewritten only when the metadata is dirty.
-			Home.ObjEd.ObjectCatalogue.Manager catman = 
-				new Home.ObjEd.ObjectCatalogue.Manager(System.IO.Path.Combine(ObjectManager.ObjectFolder, "ObjectCatalogue.xml"));
+			Home.Object.ObjectCatalogue.Manager catman = 
+				new Home.Object.ObjectCatalogue.Manager(System.IO.Path.Combine(ObjectManager.ObjectFolder, "ObjectCatalogue.xml"));
 			if (m_metadataFileDirty)
 			{
 				if (ObjectManager.Instance.SourceControlService != null)
 				{
 					SourceControlStatus ss = ObjectManager.Instance.SourceControlService.GetStatus(this.MetadataFileUri);
-					if (ss == SourceControlStatus.ScsLocal)
+					if (ss == SourceControlStatus.CheckedIn)
 					{
 						ObjectManager.Instance.SourceControlService.CheckOut(this.MetadataFileUri);
 					}
 					
 					ss = ObjectManager.Instance.SourceControlService.GetStatus(this.CatalogueEntryUri);
-					if (ss == SourceControlStatus.ScsLocal)
+					if (ss == SourceControlStatus.CheckedIn)
 					{
 						ObjectManager.Instance.SourceControlService.CheckOut(this.CatalogueEntryUri);
 					}
@@ -1094,7 +1095,7 @@ namespace Home.ObjEd
 		/// </summary>
 		public Uri CatalogueEntryUri
 		{
-			get { return new Uri(m_uri, Home.ObjEd.ObjectCatalogue.Manager.CatalogueEntryFilename); }
+			get { return new Uri(m_uri, Home.Object.ObjectCatalogue.Manager.CatalogueEntryFilename); }
 		}
 		/// <summary>
 		/// Gets the uri of the ODC XML.
@@ -1689,6 +1690,20 @@ namespace Home.ObjEd
 		#region Loading Methods
 
 		/// <summary>
+		/// DomRepository.ReadCollection returns null where it cannot read; the callers expect a
+		/// missing file to throw FileNotFoundException, and anything else to throw too.
+		/// </summary>
+		internal static DomCollection ReadCollection(DomRepository repository, Uri uri)
+		{
+			DomCollection collection = repository.ReadCollection(uri);
+			if (collection == null)
+			{
+				throw File.Exists(uri.LocalPath) ? new IOException("Could not read " + uri.LocalPath) : new FileNotFoundException(uri.LocalPath);
+			}
+			return collection;
+		}
+
+		/// <summary>
 		/// Loads the component definitions into the internal data structures from the file.
 		/// </summary>
 		/// <returns></returns>
@@ -1864,7 +1879,7 @@ namespace Home.ObjEd
 			if (ObjectManager.Instance.SourceControlService != null)
 			{
 				SourceControlStatus ss = ObjectManager.Instance.SourceControlService.GetStatus(this.OdcFileUri);
-				if (ss == SourceControlStatus.ScsLocal)
+				if (ss == SourceControlStatus.CheckedIn)
 				{
 					ObjectManager.Instance.SourceControlService.CheckOut(this.OdcFileUri);
 				}

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using Pridaren.Dom;
-using Home.ObjEd.Dom;
+using Home.Object.Dom;
 
-namespace Home.ObjEd.ObjectCatalogue
+namespace Home.Object.ObjectCatalogue
 {
     /// <summary>
     /// A class for updating and creating catalogues.
@@ -231,7 +231,7 @@ namespace Home.ObjEd.ObjectCatalogue
             }
         }
 
-        private const string ms_kObjectCatalogueNamespace = "http://objectcatalogue.example/schema/objectcatalogue";
+        private const string ms_kObjectCatalogueNamespace = "http://home.scedev.net/schema/objectcatalogue";
         private const string ms_kCatalogueEntryFilename   = "catalogueentry.xml";
 
         public static string CatalogueEntryFilename

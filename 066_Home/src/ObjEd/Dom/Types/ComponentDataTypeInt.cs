@@ -1,8 +1,8 @@
 using System;
-using Home.ObjEd;
+using Home.Object;
 using Pridaren.Dom;
 
-namespace Home.ObjEd.Dom.Types
+namespace Home.Object.Dom.Types
 {
     /// <summary>
     /// Binds the object schema "int" type; data is returned unconverted and PrepareData passes
@@ -10,7 +10,7 @@ namespace Home.ObjEd.Dom.Types
     /// </summary>
     public class ComponentDataTypeInt : DomObjectInterface, IComponentDataType
     {
-        [Pridaren.Dom.DomComplexType("int", "http://home.soltaza.net/schema/object")]
+        [Pridaren.Dom.DomComplexType("int", "http://home.scedev.net/schema/object")]
         public static Pridaren.Dom.DomComplexType Type;
         
 

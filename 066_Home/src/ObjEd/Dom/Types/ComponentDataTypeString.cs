@@ -1,15 +1,15 @@
 using System;
-using Home.ObjEd;
+using Home.Object;
 using Pridaren.Dom;
 
-namespace Home.ObjEd.Dom.Types
+namespace Home.Object.Dom.Types
 {
     /// <summary>
     /// Binds the object schema "string" type; data is the node's raw value with no conversion.
     /// </summary>
     public class ComponentDataTypeString : DomObjectInterface, IComponentDataType
     {
-        [Pridaren.Dom.DomComplexType("string", "http://home.soltaza.net/schema/object")]
+        [Pridaren.Dom.DomComplexType("string", "http://home.scedev.net/schema/object")]
         public static Pridaren.Dom.DomComplexType Type;
         
 
