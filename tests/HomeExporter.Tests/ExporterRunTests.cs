@@ -30,8 +30,12 @@ namespace HomeExporter.Tests
             start.RedirectStandardOutput = true;
             using (Process exporter = Process.Start(start))
             {
-                exporter.StandardOutput.ReadToEnd();
-                exporter.WaitForExit();
+                exporter.StandardOutput.ReadToEndAsync();
+                if (!exporter.WaitForExit(60000))
+                {
+                    exporter.Kill();
+                    Assert.Fail("the exporter did not finish");
+                }
                 return exporter.ExitCode;
             }
         }

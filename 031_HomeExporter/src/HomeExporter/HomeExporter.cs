@@ -70,7 +70,8 @@ namespace HomeExporter
             }
             public override bool OnExecuteTask(PipelineLib.Process proc, string group)
             {
-                m_form.m_treeControl.StartTask(proc.Description);
+                lock (m_form.m_treeControl)
+                    m_form.m_treeControl.StartTask(proc.Description);
                 m_form.StatusReport(proc.Description);
                 
                 bool shouldExclude = ShouldExcludeTask(proc, group);
@@ -200,8 +201,13 @@ namespace HomeExporter
                 return;
             }
 
-            m_statusLabel.Text = message;
-            m_treeControl.AddLogEntry(message, type);
+            // Task output and the pipeline's own reports arrive on different threads; while the
+            // form has no window (silent mode) nothing marshals them, so they take turns here.
+            lock (m_treeControl)
+            {
+                m_statusLabel.Text = message;
+                m_treeControl.AddLogEntry(message, type);
+            }
         }
 
         #region Pipeline Operations
