@@ -1,0 +1,94 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Home.Object;
+using NUnit.Framework;
+
+namespace ObjCatManConsole.Tests
+{
+    /// <summary>
+    /// Makes a tools tree and a project with two objects, then runs the console in a working
+    /// folder whose resources/ocm/ocmconfig.xml points at them.
+    /// </summary>
+    [TestFixture]
+    public class CatalogueTests
+    {
+        string m_top, m_work, m_objects;
+        Uuid[] m_uuids = new Uuid[2];
+
+        [OneTimeSetUp]
+        public void MakeObjects()
+        {
+            m_top = Path.Combine(Path.GetTempPath(), "ocm-" + Guid.NewGuid().ToString("N"));
+            string tools = Path.Combine(m_top, "Tools");
+            foreach (string dir in new[] { "ArtTools", "config", "Pipeline", "work/resources/ocm" })
+                Directory.CreateDirectory(Path.Combine(tools, dir));
+            File.WriteAllText(Path.Combine(tools, "config/HomeToolsConfig.xml"),
+                "<HomeToolsConfig><Profile ProfileName=\"Coder\" /><ProjectRoots><Path>[HDKRoot]/../Project/</Path></ProjectRoots></HomeToolsConfig>");
+            string project = Path.Combine(m_top, "Project") + "/";
+            m_objects = Path.Combine(project, "build/objects");
+            Directory.CreateDirectory(m_objects);
+            string schema = Path.Combine(TestContext.CurrentContext.TestDirectory, "schema");
+            m_work = Path.Combine(tools, "work");
+            File.WriteAllText(Path.Combine(m_work, "resources/ocm/ocmconfig.xml"),
+                "<ocmconfig><resource_root>" + project + "</resource_root><object_folder>build/objects/</object_folder><schema_folder>" + schema + "</schema_folder></ocmconfig>");
+
+            Home.Core.FileUtils.Primer.Initialise(tools);
+            ObjectManager.Create(m_objects, project, schema);
+            for (int i = 0; i < m_uuids.Length; i++)
+            {
+                IObjectDef created = ObjectManager.Instance.CreateObject();
+                created.GetComponent("header").SetValue("author", "Ann");
+                created.Write();
+                m_uuids[i] = created.Uuid;
+            }
+            Home.Object.Search.Finder.Close();
+            // The console builds its own index, so this process's database is out of its way.
+            File.Delete(Path.Combine(m_objects, "object.db"));
+        }
+
+        [OneTimeTearDown]
+        public void Remove()
+        {
+            Directory.Delete(m_top, true);
+        }
+
+        string Run(string args)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(TestContext.CurrentContext.TestDirectory, "ObjCatManConsole.exe") + "\" " + args);
+            start.WorkingDirectory = m_work;
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            using (Process console = Process.Start(start))
+            {
+                System.Threading.Tasks.Task<string> output = console.StandardOutput.ReadToEndAsync();
+                if (!console.WaitForExit(60000))
+                {
+                    console.Kill();
+                    Assert.Fail("the console did not finish");
+                }
+                console.WaitForExit();
+                Assert.AreEqual(0, console.ExitCode, output.Result);
+                return output.Result;
+            }
+        }
+
+        [Test]
+        public void AllWritesTheCatalogueAndTheLuaCatalogueOfEveryObject()
+        {
+            Run("-all");
+            string catalogue = File.ReadAllText(Path.Combine(m_objects, "ObjectCatalogue.xml"));
+            string lua = File.ReadAllText(Path.Combine(m_objects, "luacatalogue.lua"));
+            foreach (Uuid uuid in m_uuids)
+                StringAssert.Contains(uuid.ToString(), catalogue);
+            // The Lua table is keyed by name, and both objects are still "Untitled".
+            StringAssert.Contains("objectId[ \"Not localised: Untitled\" ] = ", lua);
+        }
+
+        [Test]
+        public void UWithoutAUuidShowsTheUsage()
+        {
+            StringAssert.Contains("-u", Run("-u"));
+        }
+    }
+}
