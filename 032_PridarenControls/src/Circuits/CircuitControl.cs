@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using Sce.Atf;
 using Sce.Atf.Controls;
 
-using Pridaren.Editors.Circuits;
+using Pridaren.Editors.Models;
 using Pridaren.Editors.Selection;
 
 namespace Pridaren.Controls.Circuits

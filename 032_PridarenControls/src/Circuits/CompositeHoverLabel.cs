@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Sce.Atf;
 
 using Sce.Atf.Controls;
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 
 namespace Pridaren.Controls.Circuits
 {

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 
 using Sce.Atf;
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 
 namespace Pridaren.Controls.Circuits
 {

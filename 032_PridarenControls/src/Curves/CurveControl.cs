@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 using Sce.Atf;
 using Sce.Atf.Controls;
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 
 using Pridaren.Editors.Models;
 
@@ -592,14 +592,14 @@ namespace Pridaren.Controls.Curves
             Invalidate();
         }
         
-        private void curve_InsertedPoint(object sender, Sce.Atf.ItemInsertedEventArgs<IControlPoint> e)
+        private void curve_InsertedPoint(object sender, ItemInsertedEventArgs<IControlPoint> e)
         {
             EndHover();
             ExpandBounds(e.Item);
             Invalidate();
         }
         
-        private void curve_RemovedPoint(object sender, Sce.Atf.ItemRemovedEventArgs<IControlPoint> e)
+        private void curve_RemovedPoint(object sender, ItemRemovedEventArgs<IControlPoint> e)
         {
             EndHover();
             Invalidate();
