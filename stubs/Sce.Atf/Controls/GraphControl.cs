@@ -121,7 +121,8 @@ namespace Sce.Atf.Controls
         /// <summary>Zooms and pans so that the client rectangle fills the control, with a margin.</summary>
         public void Frame(RectangleF clientRect)
         {
-            if (clientRect.Width <= 0 && clientRect.Height <= 0)
+            // Nothing to frame, or no room yet to frame it in
+            if (clientRect.Width <= 0 && clientRect.Height <= 0 || ClientSize.Width <= 0 || ClientSize.Height <= 0)
                 return;
             Matrix transform = Transform;
             RectangleF graphRect = GdiUtil.InverseTransform(transform, clientRect);
