@@ -13,13 +13,14 @@ namespace Pridaren.Controls.Circuits
     /// Keeps each element's Inputs and Outputs lists in step with the wires in the master
     /// collection, and raises item events for the circuit control.
     /// </summary>
-    public class CircuitDocument : DomDocument, ICircuitDocument
+    public partial class CircuitDocument : DomDocument, ICircuitDocument
     {
         public CircuitDocument(DomCollection collection, CircuitStyle style, DomDocumentEditor editor)
             : base(collection, editor)
         {
             m_elementSelection = new DomSelectionAdaptor<IElement>(Selection);
             m_wireSelection = new DomSelectionAdaptor<IWire>(Selection);
+            RaiseObjectEvents();
 
             // Must run before the control is built, so that element wire lists exist when the
             // control first reads the circuit.
@@ -34,6 +35,7 @@ namespace Pridaren.Controls.Circuits
         {
             m_elementSelection = new DomSelectionAdaptor<IElement>(Selection);
             m_wireSelection = new DomSelectionAdaptor<IWire>(Selection);
+            RaiseObjectEvents();
 
             Reload();
 

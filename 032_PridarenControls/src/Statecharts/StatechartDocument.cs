@@ -15,13 +15,14 @@ namespace Pridaren.Controls.Statecharts
     /// Raises state and transition events for the control, and removes transitions cut off when a
     /// state is deleted.
     /// </summary>
-    public class StatechartDocument : DomDocument, IStatechartDocument
+    public partial class StatechartDocument : DomDocument, IStatechartDocument
     {
         public StatechartDocument(DomCollection masterCollection, StatechartRenderer renderer, DomDocumentEditor editor)
             : base(masterCollection, editor)
         {
             m_stateSelection = new DomSelectionAdaptor<IStateBase>(Selection);
             m_transitionSelection = new DomSelectionAdaptor<ITransition>(Selection);
+            RaiseObjectEvents();
 
             Reload();
 
