@@ -156,7 +156,7 @@ namespace Pridaren.Dom
             if (simpleType == null)
                 return null;
             DomSimpleType valueType = GetSimpleType(simpleType);
-            XmlQualifiedName wrapperName = new XmlQualifiedName(valueType.Name.Name + "_value", valueType.Name.Namespace);
+            XmlQualifiedName wrapperName = new XmlQualifiedName(valueType.Name.Name + "_value", element.QualifiedName.Namespace);
             DomComplexType wrapper = GetComplexType(wrapperName);
             if (wrapper == null)
             {
@@ -191,14 +191,17 @@ namespace Pridaren.Dom
                 valueType = simpleBase != null ? GetSimpleType(simpleBase) : GetBuiltInType(source.Datatype);
             }
 
+            // all attributes and children, inherited ones too, since the type's data layout is
+            // made from these lists; an inherited one is passed as the base type's own object
             List<DomMetaAttribute> attributes = new List<DomMetaAttribute>();
             foreach (XmlSchemaAttribute attribute in source.AttributeUses.Values)
             {
-                if (sourceBase != null && sourceBase.AttributeUses.Contains(attribute.QualifiedName))
+                DomMetaAttribute inherited = baseType != null ? baseType.GetAttribute(attribute.QualifiedName.Name) : null;
+                if (inherited != null && sourceBase.AttributeUses.Contains(attribute.QualifiedName)
+                    && ((XmlSchemaAttribute)sourceBase.AttributeUses[attribute.QualifiedName]).DefaultValue == attribute.DefaultValue)
                 {
-                    XmlSchemaAttribute inherited = (XmlSchemaAttribute)sourceBase.AttributeUses[attribute.QualifiedName];
-                    if (inherited.DefaultValue == attribute.DefaultValue)
-                        continue;
+                    attributes.Add(inherited);
+                    continue;
                 }
                 DomSimpleType attributeType = attribute.AttributeSchemaType != null
                     ? GetSimpleType(attribute.AttributeSchemaType)
@@ -208,14 +211,14 @@ namespace Pridaren.Dom
             }
 
             List<DomMetaElement> children = new List<DomMetaElement>();
-            AddChildren(source.ContentTypeParticle, 1, 1, type, children);
+            AddChildren(source.ContentTypeParticle, 1, 1, type, baseType, children);
 
             type.Define(baseType, valueType, attributes, children, source.IsAbstract);
             return type;
         }
 
         // flattens sequences, choices and groups into child elements; a choice's elements are optional
-        private static void AddChildren(XmlSchemaParticle particle, decimal minOccurs, decimal maxOccurs, DomComplexType parent, List<DomMetaElement> children)
+        private static void AddChildren(XmlSchemaParticle particle, decimal minOccurs, decimal maxOccurs, DomComplexType parent, DomComplexType baseType, List<DomMetaElement> children)
         {
             if (particle == null)
                 return;
@@ -228,6 +231,12 @@ namespace Pridaren.Dom
                 {
                     if (existing.QualifiedName == element.QualifiedName)
                         return;
+                }
+                DomMetaElement inherited = baseType != null ? baseType.GetChild(element.QualifiedName.Name) : null;
+                if (inherited != null)
+                {
+                    children.Add(inherited);
+                    return;
                 }
                 DomComplexType type = GetElementType(element, parent);
                 if (type != null)
@@ -245,7 +254,7 @@ namespace Pridaren.Dom
                 foreach (XmlSchemaObject item in group.Items)
                 {
                     if (item is XmlSchemaParticle)
-                        AddChildren((XmlSchemaParticle)item, min, max, parent, children);
+                        AddChildren((XmlSchemaParticle)item, min, max, parent, baseType, children);
                 }
             }
         }

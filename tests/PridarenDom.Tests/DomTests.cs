@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Xml;
+using NUnit.Framework;
+using Pridaren.Dom;
+
+namespace PridarenDom.Tests
+{
+    [TestFixture]
+    public class DomTests
+    {
+        [Test]
+        public void ReadsDocumentAgainstSchemaAndWritesItBack()
+        {
+            DomCollection collection = TestSchema.ReadDocument(TestSchema.Document);
+            DomObject root = collection.RootDomObject;
+            Assert.AreEqual("root", root.Id);
+            var shapes = root.GetChildren("shape");
+            Assert.AreEqual(2, shapes.Count);
+            Assert.AreEqual("blue", shapes[0].GetAttribute("color"));
+            Assert.AreEqual("red", root.GetAttribute("color"));            // schema default
+            CollectionAssert.AreEqual(new float[] { 1, 2, 3 }, (float[])shapes[0].GetAttribute("position"));
+            Assert.AreEqual("circleType", shapes[1].Type.Name.Name);
+            Assert.AreEqual(2.5f, shapes[1].GetAttribute("radius"));
+            Assert.AreEqual("hello", shapes[1].GetChild("label").Value);
+            Assert.AreSame(collection, shapes[1].Collection);
+
+            shapes[0].SetAttribute("opacity", 50);
+            collection.Write(null);
+            string written = File.ReadAllText(collection.Uri.LocalPath);
+            StringAssert.Contains("opacity=\"50\"", written);
+            StringAssert.Contains("xsi:type=\"circleType\"", written);
+
+            DomCollection again = TestSchema.ReadDocument(written);
+            Assert.IsTrue(DomObject.AreEqual(root, again.RootDomObject));
+        }
+
+        [Test]
+        public void FacetsRefuseValuesOutsideTheSchema()
+        {
+            DomObject shape = TestSchema.ReadDocument(TestSchema.Document).RootDomObject.GetChildren("shape")[0];
+            Assert.Throws<InvalidOperationException>(() => shape.SetAttribute("color", "green"));
+            Assert.Throws<InvalidOperationException>(() => shape.SetAttribute("opacity", 101));
+            Assert.Throws<InvalidOperationException>(() => shape.SetAttribute("opacity", "5"));
+            shape.SetAttribute("opacity", 0);
+            Assert.AreEqual(0, shape.GetAttribute("opacity"));
+        }
+
+        [Test]
+        public void MissingRequiredAttributeFailsTheRead()
+        {
+            string text = TestSchema.Document.Replace(" radius='2.5'", "");
+            Assert.IsNull(TestSchema.ReadDocument(text));
+        }
+
+        [Test]
+        public void UriAttributeResolvesToObjectById()
+        {
+            DomObject root = TestSchema.ReadDocument(TestSchema.Document).RootDomObject;
+            DomUri target = (DomUri)root.GetChildren("shape")[1].GetAttribute("target");
+            Assert.AreSame(root.GetChildren("shape")[0], target.Resolve());
+        }
+
+        [Test]
+        public void XPathSelectsObjectsOfTheTree()
+        {
+            DomObject root = TestSchema.ReadDocument(TestSchema.Document).RootDomObject;
+            var nav = root.CreateNavigator().SelectSingleNode("shape[@name='b']/label") as DomXPathNavigator;
+            Assert.AreEqual("hello", nav.InternalObject.Value);
+        }
+
+        [Test]
+        public void ChildEventsReachTheRepositoryAndNewChildrenJoinTheCollection()
+        {
+            DomCollection collection = TestSchema.ReadDocument(TestSchema.Document);
+            int inserted = 0;
+            collection.Repository.ChildInserted += (s, e) => inserted++;
+            DomObject child = collection.RootDomObject.CreateChild("shape");
+            collection.RootDomObject.AddChild("shape", child);
+            Assert.AreEqual(1, inserted);
+            Assert.AreSame(collection, child.Collection);
+            collection.RootDomObject.RemoveChild(child);
+            Assert.IsNull(child.Collection);
+        }
+    }
+}
