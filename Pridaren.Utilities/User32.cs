@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Pridaren.Utilities
 {
     /// <summary>Window message structures used by controls that handle raw messages.</summary>
-    public static class User32
+    public static partial class User32
     {
         /// <summary>The size limits a window is asked for with WM_GETMINMAXINFO.</summary>
         [StructLayout(LayoutKind.Sequential)]

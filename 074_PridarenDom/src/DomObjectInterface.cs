@@ -54,15 +54,7 @@ namespace Pridaren.Dom
         /// <summary>Adds the child under the first child element of this object's type that takes it</summary>
         public virtual void AddChild(DomObject child)
         {
-            foreach (DomMetaElement element in m_domObject.Type.Children)
-            {
-                if (m_domObject.CanParent(child, element))
-                {
-                    m_domObject.AddChild(element, child);
-                    return;
-                }
-            }
-            throw new System.InvalidOperationException("Incompatible child type");
+            AddToFirstElement(m_domObject, child);
         }
 
         /// <summary>Gets the Dom object of a Dom object or of an interface of one; null for anything else</summary>
@@ -120,6 +112,19 @@ namespace Pridaren.Dom
             DomObject child = m_domObject.CreateChild(metaElement);
             m_domObject.AddChild(metaElement, child);
             return child.CreateInterface<T>();
+        }
+
+        internal static void AddToFirstElement(DomObject parent, DomObject child)
+        {
+            foreach (DomMetaElement element in parent.Type.Children)
+            {
+                if (parent.CanParent(child, element))
+                {
+                    parent.AddChild(element, child);
+                    return;
+                }
+            }
+            throw new System.InvalidOperationException("Incompatible child type");
         }
 
         internal bool Attach(DomObject domObject)

@@ -4,7 +4,7 @@ namespace Pridaren.Editors.Commands
     /// One undoable change, named for the Undo/Redo menu items. Do applies (or re-applies) it and
     /// Undo reverses it.
     /// </summary>
-    public abstract class Command
+    public abstract partial class Command
     {
         protected Command(string name)
         {

@@ -6,7 +6,7 @@ namespace Pridaren.Editors.Commands
     /// Thrown from inside a logical command to reject it; the recorder undoes what the command
     /// did and reports the exception through its InvalidCommand event.
     /// </summary>
-    public class InvalidCommandException : Exception
+    public partial class InvalidCommandException : Exception
     {
         public InvalidCommandException(string message) : base(message) { }
 

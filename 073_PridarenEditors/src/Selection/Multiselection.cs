@@ -10,7 +10,7 @@ namespace Pridaren.Editors.Selection
     /// SelectionChanged is raised once per change, or once at the end of a BeginUpdate/EndUpdate
     /// block that changed it.
     /// </summary>
-    public class Multiselection<T> : ICollection<T>
+    public partial class Multiselection<T> : ICollection<T>
     {
         public event EventHandler SelectionChanged;
 
@@ -33,6 +33,7 @@ namespace Pridaren.Editors.Selection
         /// <summary>Adds the item, moving it to the end when already selected.</summary>
         public void Add(T item)
         {
+            OnChanging();
             m_items.Remove(item);
             m_items.Add(item);
             OnChanged();
@@ -40,8 +41,10 @@ namespace Pridaren.Editors.Selection
 
         public bool Remove(T item)
         {
-            if (!m_items.Remove(item))
+            if (!m_items.Contains(item))
                 return false;
+            OnChanging();
+            m_items.Remove(item);
             OnChanged();
             return true;
         }
@@ -50,6 +53,7 @@ namespace Pridaren.Editors.Selection
         {
             if (m_items.Count == 0)
                 return;
+            OnChanging();
             m_items.Clear();
             OnChanged();
         }
@@ -71,6 +75,7 @@ namespace Pridaren.Editors.Selection
             }
             if (SameAs(list))
                 return;
+            OnChanging();
             m_items = list;
             OnChanged();
         }

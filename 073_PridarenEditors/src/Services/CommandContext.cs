@@ -7,7 +7,7 @@ namespace Pridaren.Editors.Services
     /// An editor whose controls, when focused, make it the active context: every ICommandPlugin
     /// is then pointed at it, and its context menus gather their commands from them.
     /// </summary>
-    public abstract class CommandContext : CommandPlugin
+    public abstract partial class CommandContext : CommandPlugin
     {
         /// <summary>Tags with a fixed meaning in a context menu.</summary>
         public enum PopupControlTags

@@ -3,7 +3,7 @@ using Pridaren.Editors.Plugins;
 namespace Pridaren.Editors.Services
 {
     /// <summary>A plug-in that registers commands and runs them as their client.</summary>
-    public abstract class CommandPlugin : PluginBase, ICommandClient
+    public abstract partial class CommandPlugin : PluginBase, ICommandClient
     {
         public ICommandService CommandService { get; private set; }
 

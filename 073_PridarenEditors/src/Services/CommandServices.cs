@@ -3,7 +3,7 @@ using System.Windows.Forms;
 namespace Pridaren.Editors.Services
 {
     /// <summary>Registration through an ICommandService that hands back what was registered.</summary>
-    public static class CommandServices
+    public static partial class CommandServices
     {
         public static void RegisterCommand(ICommandService service, object commandTag, CommandVisibility visibility, ICommandClient client)
         {

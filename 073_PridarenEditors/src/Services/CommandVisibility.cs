@@ -12,5 +12,6 @@ namespace Pridaren.Editors.Services
         ToolBar = Toolbar,
         ContextMenu = 4,
         ToolbarAndMenu = Menu | Toolbar,
+        Default = Menu | Toolbar,
     }
 }

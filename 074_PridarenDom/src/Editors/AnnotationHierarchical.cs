@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Sce.Atf.Applications;
+using Pridaren.Editors.Models;
 
 namespace Pridaren.Dom.Editors
 {

@@ -1,4 +1,4 @@
-using Sce.Atf.Applications;
+using Pridaren.Editors.Models;
 
 namespace Pridaren.Dom.Editors
 {
@@ -12,7 +12,7 @@ namespace Pridaren.Dom.Editors
         /// <returns>Whether interface can be attached to the given DomObject</returns>
         protected override bool CanAttach(DomObject domObject)
         {
-            string name = domObject.Type.FindAnnotation("pridaren.dom.editors");
+            var name = domObject.Type.FindAnnotation("pridaren.dom.editors");
             return name != null;
         }
 

@@ -1,4 +1,4 @@
-using Sce.Atf;
+using Pridaren.Collections;
 
 namespace Pridaren.Dom.Editors
 {

@@ -4,9 +4,8 @@ using System.Drawing.Design;
 using System.IO;
 using System.Windows.Forms;
 
-using Sce.Atf;
-using Sce.Atf.Dom;
-using Sce.Atf.Applications;
+using Pridaren.Collections;
+using Pridaren.Editors.Models;
 
 using Pridaren.Editors;
 using Pridaren.Editors.Plugins;

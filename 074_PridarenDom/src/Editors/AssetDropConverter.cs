@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 
-using Sce.Atf;
-using Sce.Atf.Dom;
+using Pridaren.Collections;
 using Pridaren.Editors.Plugins;
 
 namespace Pridaren.Dom.Editors

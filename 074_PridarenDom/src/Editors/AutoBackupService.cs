@@ -7,8 +7,8 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
-using Sce.Atf;
-using Sce.Atf.Controls.PropertyEditing;
+using Pridaren.Collections;
+using Pridaren.Editors.PropertyEditing;
 
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
@@ -261,7 +261,7 @@ namespace Pridaren.Dom.Editors
                     catch (Exception ex)
                     {
                         String debugMsg = String.Format("Failed to delete backup file: {0} with {1}", recentFiles[i].FullName, ex.ToString());
-                        Outputs.WriteLine(OutputMessageType.Warning, debugMsg);
+                        Pridaren.Utilities.OutDevice.OutLine(Pridaren.Utilities.MessageType.Warning, debugMsg);
                     }
                 }
             }

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Windows.Forms;
-using Sce.Atf;
-using Sce.Atf.Applications;
+using Pridaren.Collections;
+using Pridaren.Editors.Models;
 
 namespace Pridaren.Dom.Editors
 {

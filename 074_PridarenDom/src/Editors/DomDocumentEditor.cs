@@ -8,11 +8,14 @@ using System.Windows.Forms;
 using Pridaren.Editors;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
-using Sce.Atf;
+using Pridaren.Collections;
+using Pridaren.Editors.Models;
 using Sce.Atf.Applications;
 using IControlHostService = Pridaren.Editors.Services.IControlHostService;
 using IDocumentService = Pridaren.Editors.Services.IDocumentService;
 using IDocument = Pridaren.Editors.Services.IDocument;
+
+using Pridaren.Editors.Selection;
 
 namespace Pridaren.Dom.Editors
 {
@@ -122,7 +125,7 @@ namespace Pridaren.Dom.Editors
                 document = CreateDocument(collection);
                 // The context is opened before Read so that a failed read can still be cleaned up
                 // through CloseDocument below.
-                OpenContext(document);
+                DomEditorContext.OpenContext(document);
                 
                 if (read)
                     readResult = document.Read();
@@ -137,7 +140,7 @@ namespace Pridaren.Dom.Editors
             }
             else
             {
-                ActiveContext = document;
+                DomEditorContext.ActiveContext = document;
 
                 if (document.Control != null)
                     m_controlHostService.Show(document.Control);
@@ -173,7 +176,7 @@ namespace Pridaren.Dom.Editors
             if (masterCollection.Repository != null)
                 masterCollection.Repository.Remove(masterCollection);
 
-            CloseContext(domDocument);
+            DomEditorContext.CloseContext(domDocument);
 
             OnDocumentClosed(domDocument);
         }
@@ -386,11 +389,11 @@ namespace Pridaren.Dom.Editors
 
                     // Copied first, because clearing a selection while enumerating AllSelections
                     // could change that sequence.
-                    List<Selection<Path<DomObject>>> selections = new List<Selection<Path<DomObject>>>();
-                    foreach (Selection<Path<DomObject>> selection in document.AllSelections)
+                    List<Multiselection<Path<DomObject>>> selections = new List<Multiselection<Path<DomObject>>>();
+                    foreach (Multiselection<Path<DomObject>> selection in document.AllSelections)
                         selections.Add(selection);
 
-                    foreach (Selection<Path<DomObject>> selection in selections)
+                    foreach (Multiselection<Path<DomObject>> selection in selections)
                         selection.Clear();
 
                     // Read also clears the dirty flag and the undo history.

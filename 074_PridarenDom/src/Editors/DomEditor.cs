@@ -2,11 +2,13 @@ using System;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Sce.Atf;
+using Pridaren.Collections;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Commands;
 using Pridaren.Editors.Services;
 using System.Collections.ObjectModel;
+
+using Pridaren.Editors.Selection;
 
 namespace Pridaren.Dom.Editors
 {
@@ -80,7 +82,7 @@ namespace Pridaren.Dom.Editors
         /// </summary>
         /// <returns>List containing all of the selections
         /// This list will be empty if no selections have been made</returns>
-        public IEnumerable<Selection<Path<DomObject>>> GetSelections()
+        public IEnumerable<Multiselection<Path<DomObject>>> GetSelections()
         {
             foreach (object selectionKey in SelectionKeys)
                 yield return Context.GetSelection(selectionKey);
@@ -165,7 +167,7 @@ namespace Pridaren.Dom.Editors
                     // Handlers are detached from the old context's selections before m_context
                     // changes. GetSelections reads Context, so after the assignment it would reach
                     // the new context's selections instead.
-                    foreach (Selection<Path<DomObject>> selection in GetSelections())
+                    foreach (Multiselection<Path<DomObject>> selection in GetSelections())
                     {
                         selection.Changing -= context_SelectionChanging;
                         selection.Changed -= context_SelectionChanged;
@@ -178,7 +180,7 @@ namespace Pridaren.Dom.Editors
                 if (context != null)
                 {
                     Bind();
-                    foreach (Selection<Path<DomObject>> selection in GetSelections())
+                    foreach (Multiselection<Path<DomObject>> selection in GetSelections())
                     {
                         selection.Changing += context_SelectionChanging;
                         selection.Changed += context_SelectionChanged;
@@ -230,7 +232,7 @@ namespace Pridaren.Dom.Editors
                 // context.
                 List<Path<DomObject>> list = new List<Path<DomObject>>();
                 if (m_context != null)
-                    foreach (Selection<Path<DomObject>> selection in m_context.GetSelections(SelectionKeys))
+                    foreach (Multiselection<Path<DomObject>> selection in m_context.GetSelections(SelectionKeys))
                         list.AddRange(selection.GetSnapshot());
                 return list;
             }

@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Sce.Atf;
+using Pridaren.Collections;
 
 using Pridaren.Editors.Commands;
+using Pridaren.Utilities;
+
+using Pridaren.Editors.Selection;
 
 namespace Pridaren.Dom.Editors
 {
@@ -157,7 +160,7 @@ namespace Pridaren.Dom.Editors
 
             // The main selection is created first, so it exists before the recorder is built over
             // it and starts at the head of m_recentSelections.
-            Selection<Path<DomObject>> mainSelection = CreateSelection(MainSelectionKey);
+            Multiselection<Path<DomObject>> mainSelection = CreateSelection(MainSelectionKey);
 
             // recorder
             m_recorder = new LogicalCommandRecorder<Path<DomObject>>(mainSelection);
@@ -206,7 +209,7 @@ namespace Pridaren.Dom.Editors
         /// Gets selectable context useful for editing
         /// <see cref="DomCollection"/>
         /// </summary>
-        public Selection<Path<DomObject>> Selection
+        public Multiselection<Path<DomObject>> Selection
         {
             get { return GetSelection(MainSelectionKey); }
         }
@@ -215,9 +218,9 @@ namespace Pridaren.Dom.Editors
         /// Gets or creates a selection for the given key, always returns a valid Selection</summary>
         /// <param name="key">Unique key</param>
         /// <returns>Valid <see cref="Selection"/></returns>
-        public Selection<Path<DomObject>> GetSelection(object key)
+        public Multiselection<Path<DomObject>> GetSelection(object key)
         {
-            Selection<Path<DomObject>> result;
+            Multiselection<Path<DomObject>> result;
             // A missing key creates a selection, so this never returns null; the new selection is
             // also appended to AllSelections.
             if (!m_allSelections.TryGetValue(key, out result))
@@ -232,7 +235,7 @@ namespace Pridaren.Dom.Editors
         /// Gets or creates the list of selections for each key, always returns a valid Selection for each key</summary>
         /// <param name="keys">Enumerable of unique keys</param>
         /// <returns>Enumerable of <see cref="Selection"/>s, one for each key in order specified</returns>
-        public IEnumerable<Selection<Path<DomObject>>> GetSelections(IEnumerable<object> keys)
+        public IEnumerable<Multiselection<Path<DomObject>>> GetSelections(IEnumerable<object> keys)
         {
             // This runs lazily: selections for unseen keys are created only as the result is
             // enumerated.
@@ -244,7 +247,7 @@ namespace Pridaren.Dom.Editors
 
         /// <summary>
         /// Gets an enumerable of all the selections in order of most recently selected</summary>
-        public IEnumerable<Selection<Path<DomObject>>> AllSelections
+        public IEnumerable<Multiselection<Path<DomObject>>> AllSelections
         {
             // This is the live list, reordered on every selection change; enumerating it while a
             // selection changes would throw.
@@ -255,11 +258,11 @@ namespace Pridaren.Dom.Editors
         /// Gets the key corresponding to a given selection or null if argument is not in the dictionary</summary>
         /// <param name="selection">Selection from this context</param>
         /// <returns>Key object</returns>
-        public object GetSelectionKey(Selection<Path<DomObject>> selection)
+        public object GetSelectionKey(Multiselection<Path<DomObject>> selection)
         {
             // This is a linear scan, and null is returned for a selection created by another
             // context.
-            foreach (KeyValuePair<object, Selection<Path<DomObject>>> kvp in m_allSelections)
+            foreach (KeyValuePair<object, Multiselection<Path<DomObject>>> kvp in m_allSelections)
             {
                 if (kvp.Value == selection)
                 {
@@ -351,7 +354,7 @@ namespace Pridaren.Dom.Editors
                 // Selections are visited most recently changed first, and only the first non-empty
                 // one among the requested keys contributes its objects. If all are empty, an empty
                 // array is passed on.
-                foreach (Selection<Path<DomObject>> selection in m_recentSelections)
+                foreach (Multiselection<Path<DomObject>> selection in m_recentSelections)
                 {
                     if (keysList.Contains(GetSelectionKey(selection)))
                     {
@@ -518,7 +521,7 @@ namespace Pridaren.Dom.Editors
             // dependent collection's reload keeps them.
             if (e.NewCollection == MasterCollection)
             {
-                foreach (Selection<Path<DomObject>> selection in m_allSelections.Values)
+                foreach (Multiselection<Path<DomObject>> selection in m_allSelections.Values)
                 {
                     selection.Clear();
                 }
@@ -946,7 +949,7 @@ namespace Pridaren.Dom.Editors
             // Cached property contexts were built from the old selection contents, so any
             // selection change drops them all.
             m_cachedPropertyEditingContexts.Clear();
-            Selection<Path<DomObject>> selection = (Selection<Path<DomObject>>)sender;
+            Multiselection<Path<DomObject>> selection = (Multiselection<Path<DomObject>>)sender;
             // This moves the changed selection to the front, keeping m_recentSelections ordered by
             // most recent change.
             m_recentSelections.Remove(selection);
@@ -974,9 +977,9 @@ namespace Pridaren.Dom.Editors
         }
 
         // CreateSelection adds to both m_allSelections and m_recentSelections, so check for an existing key before calling it
-        private Selection<Path<DomObject>> CreateSelection(object key)
+        private Multiselection<Path<DomObject>> CreateSelection(object key)
         {
-            Selection<Path<DomObject>> selection = new Selection<Path<DomObject>>();
+            Multiselection<Path<DomObject>> selection = new Multiselection<Path<DomObject>>();
             selection.Changed += selection_SelectionChanged;
 
             m_allSelections.Add(key, selection);
@@ -993,8 +996,8 @@ namespace Pridaren.Dom.Editors
         /// context is closed.
         /// </summary>
         private static bool s_initialized;
-        private Dictionary<object, Selection<Path<DomObject>>> m_allSelections = new Dictionary<object, Selection<Path<DomObject>>>();
-        private LinkedList<Selection<Path<DomObject>>> m_recentSelections = new LinkedList<Selection<Path<DomObject>>>();
+        private Dictionary<object, Multiselection<Path<DomObject>>> m_allSelections = new Dictionary<object, Multiselection<Path<DomObject>>>();
+        private LinkedList<Multiselection<Path<DomObject>>> m_recentSelections = new LinkedList<Multiselection<Path<DomObject>>>();
         private List<DomValidator> m_validators = new List<DomValidator>();
         /// <summary>
         /// This cache is per context and holds every key set requested since the last selection

@@ -4,9 +4,9 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Sce.Atf;
-using Sce.Atf.Applications;
-using Sce.Atf.Controls.PropertyEditing;
+using Pridaren.Collections;
+using Pridaren.Editors.Models;
+using Pridaren.Editors.PropertyEditing;
 
 using Pridaren.Controls;
 using Pridaren.Controls.PropertyEditing;

@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
 
-using Sce.Atf;
-using Sce.Atf.Applications;
-using Sce.Atf.Controls.PropertyEditing;
+using Pridaren.Collections;
+using Pridaren.Editors.Models;
+using Pridaren.Editors.PropertyEditing;
 using Sce.Atf.Input;
 
 using Pridaren.Controls.PropertyEditing;
 using Pridaren.Editors.Host.Internal;
-using Pridaren.Editors.Models;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 using Pridaren.Utilities;

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing;
-using Sce.Atf;
-using Sce.Atf.Applications;
-using Sce.Atf.Controls;
 using Pridaren.Collections;
 using Pridaren.Editors.Models;
+using Sce.Atf.Controls;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 

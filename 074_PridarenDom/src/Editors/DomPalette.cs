@@ -5,14 +5,12 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
 
-using Sce.Atf;
-using Sce.Atf.Applications;
-using Sce.Atf.Controls;
-using Sce.Atf.Controls.PropertyEditing;
-
 using Pridaren.Collections;
-using Pridaren.Controls;
 using Pridaren.Editors.Models;
+using Sce.Atf.Controls;
+using Pridaren.Editors.PropertyEditing;
+
+using Pridaren.Controls;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 

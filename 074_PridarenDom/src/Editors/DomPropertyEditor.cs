@@ -10,8 +10,8 @@ using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Selection;
 using Pridaren.Editors.Services;
 
-using Sce.Atf;
-using Sce.Atf.Applications;
+using Pridaren.Collections;
+using Pridaren.Editors.Models;
 
 using PropertyGrid = Pridaren.Controls.PropertyEditing.PropertyGrid;
 
@@ -123,7 +123,7 @@ namespace Pridaren.Dom.Editors
                 settingsService.RegisterSettings(
                     new Guid("{FD6D47E0-CE3C-11DD-AD8B-0800200C9A66}"),
                     new System.ComponentModel.PropertyDescriptorCollection(
-                        new System.ComponentModel.PropertyDescriptor[] { new Sce.Atf.Controls.PropertyEditing.BoundPropertyDescriptor(m_propertyGrid, "Settings", "Settings", "", "") }
+                        new System.ComponentModel.PropertyDescriptor[] { new Pridaren.Editors.PropertyEditing.BoundPropertyDescriptor(m_propertyGrid, "Settings", "Settings", "", "") }
                     )
                 );
 

@@ -2,7 +2,7 @@ using System;
 
 using Pridaren.Editors.Selection;
 
-using Sce.Atf;
+using Pridaren.Collections;
 
 namespace Pridaren.Dom.Editors
 {
@@ -19,7 +19,7 @@ namespace Pridaren.Dom.Editors
         /// <summary>
         /// Constructor from other object</summary>
         /// <param name="other">Other selection object</param>
-        public DomSelectionAdaptor(Sce.Atf.Selection<Path<DomObject>> other)
+        public DomSelectionAdaptor(Multiselection<Path<DomObject>> other)
             : base(other)
         {
         }
@@ -58,7 +58,7 @@ namespace Pridaren.Dom.Editors
         /// <summary>
         /// Constructor from other object</summary>
         /// <param name="other">Other selection object</param>
-        public DomSelectionAdaptor(Sce.Atf.Selection<Path<DomObject>> other)
+        public DomSelectionAdaptor(Multiselection<Path<DomObject>> other)
             : base(other)
         {
         }

@@ -2,17 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Sce.Atf;
-using Sce.Atf.Applications;
-
+using Pridaren.Collections;
 using Pridaren.Editors.Models;
+
 
 namespace Pridaren.Dom.Editors
 {
     /// <summary>
     /// Dom tree adapter
     /// </summary>
-    public class DomTreeAdaptor : ITreeAdaptor<DomObject>
+    public partial class DomTreeAdaptor : ITreeAdaptor<DomObject>
     {
         public DomTreeAdaptor()
         {

@@ -5,7 +5,8 @@ using System.IO;
 using Pridaren.Editors.Commands;
 using Pridaren.Editors.Plugins;
 using Pridaren.Collections;
-using Sce.Atf.Applications;
+using Pridaren.Editors.Models;
+using Pridaren.Editors.Services;
 
 namespace Pridaren.Dom.Editors
 {

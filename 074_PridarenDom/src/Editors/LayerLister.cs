@@ -3,14 +3,13 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Sce.Atf;
-using Sce.Atf.Applications;
+using Pridaren.Collections;
+using Pridaren.Editors.Models;
 using Sce.Atf.Controls;
-using Sce.Atf.Controls.PropertyEditing;
+using Pridaren.Editors.PropertyEditing;
 
 using Pridaren.Editors;
 using Pridaren.Editors.Commands;
-using Pridaren.Editors.Models;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Resources;
 using Pridaren.Editors.Services;

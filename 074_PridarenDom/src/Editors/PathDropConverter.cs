@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Sce.Atf;
+using Pridaren.Collections;
 
 namespace Pridaren.Dom.Editors
 {

@@ -8,18 +8,15 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 
-using Sce.Atf;
-using Sce.Atf.Applications;
-using Sce.Atf.Controls;
-using Sce.Atf.Controls.PropertyEditing;
-using Sce.Atf.Dom;
-
 using Pridaren.Collections;
+using Pridaren.Editors.Models;
+using Sce.Atf.Controls;
+using Pridaren.Editors.PropertyEditing;
+
 using Pridaren.Controls;
 using Pridaren.DataBinding;
 using Pridaren.Editors;
 using Pridaren.Editors.Commands;
-using Pridaren.Editors.Models;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Selection;
 using Pridaren.Editors.Services;

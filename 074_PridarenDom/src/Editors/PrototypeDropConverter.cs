@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Sce.Atf;
-using Sce.Atf.Dom;
+using Pridaren.Collections;
 
 using Pridaren.Editors;
 using Pridaren.Editors.Plugins;

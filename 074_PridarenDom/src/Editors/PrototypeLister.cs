@@ -6,15 +6,14 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 
-using Sce.Atf;
-using Sce.Atf.Applications;
+using Pridaren.Collections;
+using Pridaren.Editors.Models;
 using Sce.Atf.Controls;
-using Sce.Atf.Controls.PropertyEditing;
+using Pridaren.Editors.PropertyEditing;
 
 using Pridaren.Editors;
 using Pridaren.Editors.Commands;
 using Pridaren.Editors.Controls;
-using Pridaren.Editors.Models;
 using Pridaren.Editors.Properties;
 using Pridaren.Editors.Plugins;
 

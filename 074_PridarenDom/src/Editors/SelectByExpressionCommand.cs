@@ -3,8 +3,9 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.XPath;
 using Pridaren.Editors.Plugins;
-using Sce.Atf;
-using Sce.Atf.Applications;
+using Pridaren.Collections;
+using Pridaren.Editors.Models;
+using Pridaren.Editors.Services;
 
 namespace Pridaren.Dom.Editors
 {

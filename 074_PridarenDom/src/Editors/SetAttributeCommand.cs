@@ -1,4 +1,5 @@
 using System;
+using Pridaren.Collections;
 using Sce.Atf;
 using Pridaren.Editors.Commands;
 

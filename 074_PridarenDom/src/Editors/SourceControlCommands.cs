@@ -3,15 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 
-using Sce.Atf;
-using Sce.Atf.Applications;
-using Sce.Atf.Controls.PropertyEditing;
+using Pridaren.Collections;
+using Pridaren.Editors.Models;
+using Pridaren.Editors.PropertyEditing;
 
 using Pridaren.Dom.Editors.Internal;
-using Pridaren.Dom.Editors.Internal.Actions;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
-using Pridaren.Wrappers;
 
 namespace Pridaren.Dom.Editors
 {

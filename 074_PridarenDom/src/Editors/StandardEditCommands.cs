@@ -4,15 +4,15 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 
-using Sce.Atf;
-using Sce.Atf.Applications;
-using Sce.Atf.Dom;
+using Pridaren.Collections;
+using Pridaren.Editors.Models;
 
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
-using Pridaren.Collections;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
+
+using Pridaren.Editors.Selection;
 
 namespace Pridaren.Dom.Editors
 {
@@ -108,8 +108,8 @@ namespace Pridaren.Dom.Editors
             OnDeleting(e);
 
             // remove paths from all selections to get rid of stale paths
-            List<Selection<Path<DomObject>>> selections = new List<Selection<Path<DomObject>>>();
-            foreach (Selection<Path<DomObject>> selection in editor.Context.AllSelections)
+            List<Multiselection<Path<DomObject>>> selections = new List<Multiselection<Path<DomObject>>>();
+            foreach (Multiselection<Path<DomObject>> selection in editor.Context.AllSelections)
             {
                 foreach (Path<DomObject> path in paths)
                 {
@@ -120,7 +120,7 @@ namespace Pridaren.Dom.Editors
                 }
             }
 
-            foreach (Selection<Path<DomObject>> selection in selections)
+            foreach (Multiselection<Path<DomObject>> selection in selections)
             {
                 selection.Clear();
             }
@@ -191,7 +191,7 @@ namespace Pridaren.Dom.Editors
                 paths[i] = new Path<DomObject>(clonesForPasting[i].GetPath());
             }
 
-            foreach (Selection<Path<DomObject>> selection in editor.Context.AllSelections)
+            foreach (Multiselection<Path<DomObject>> selection in editor.Context.AllSelections)
             {
                 // Only the first selection receives the pasted items.
                 selection.SetRange(paths);

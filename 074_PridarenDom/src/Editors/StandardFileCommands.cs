@@ -1,26 +1,26 @@
-using Atf.SyntaxEditor;
 using System;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Windows.Forms;
-using Pridaren.Editors.Type;
 using System.Collections.Generic;
 using System.Xml;
 
-using Sce.Atf;
-using Sce.Atf.Applications;
-using Sce.Atf.Controls.PropertyEditing;
+using Pridaren.Collections;
+using Pridaren.Editors.Models;
+using Pridaren.Editors.PropertyEditing;
 using Pridaren.Editors.Services;
+using Pridaren.Utilities;
+using Sce.Atf;
 
 using IDocument = Pridaren.Editors.Services.IDocument;
 using IDocumentClient = Pridaren.Editors.Services.IDocumentClient;
 using IDocumentService = Pridaren.Editors.Services.IDocumentService;
 using IFileDialogService = Pridaren.Editors.Services.IFileDialogService;
 using ISettingsService = Pridaren.Editors.Services.ISettingsService;
-using ICommandClient = Sce.Atf.Applications.ICommandClient;
-using ISourceControlService = Sce.Atf.Applications.ISourceControlService;
-using SourceControlStatus = Sce.Atf.Applications.SourceControlStatus;
+using ICommandClient = Pridaren.Editors.Services.ICommandClient;
+using ISourceControlService = Pridaren.Dom.Editors.ISourceControlService;
+using SourceControlStatus = Pridaren.Dom.Editors.SourceControlStatus;
 
 namespace Pridaren.Dom.Editors
 {

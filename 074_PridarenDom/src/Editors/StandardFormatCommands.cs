@@ -6,15 +6,13 @@ using System.Drawing;
 
 using Pridaren.Controls;
 
-using Sce.Atf;
-using Sce.Atf.Applications;
-using Sce.Atf.Controls.PropertyEditing;
+using Pridaren.Collections;
+using Pridaren.Editors.Models;
+using Pridaren.Editors.PropertyEditing;
 
 using Pridaren.Dom.Editors.Internal;
-using Pridaren.Dom.Editors.Internal.Actions;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
-using Pridaren.Wrappers;
 
 namespace Pridaren.Dom.Editors
 {

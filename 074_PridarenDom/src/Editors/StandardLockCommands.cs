@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 
-using Sce.Atf;
-using Sce.Atf.Applications;
-
 using Pridaren.Collections;
+using Pridaren.Editors.Models;
+using Pridaren.Editors.Services;
+
 using Pridaren.Editors.Plugins;
+
+using Pridaren.Editors.Selection;
 
 namespace Pridaren.Dom.Editors
 {
@@ -92,7 +94,7 @@ namespace Pridaren.Dom.Editors
             if (commandTag is StandardCommand)
             {
                 DomEditorContext context = editor.Context;
-                Selection<Path<DomObject>> selection = context.Selection;
+                Multiselection<Path<DomObject>> selection = context.Selection;
                 switch ((StandardCommand)commandTag)
                 {
                     case StandardCommand.EditLock:
@@ -221,7 +223,7 @@ namespace Pridaren.Dom.Editors
         /// command and nothing is changed. Lock and unlock share this path, with value deciding the
         /// new IsLocked state.
         /// </summary>
-        private static bool DoLock(Selection<Path<DomObject>> selection, bool doing, bool value)
+        private static bool DoLock(Multiselection<Path<DomObject>> selection, bool doing, bool value)
         {
             bool success = selection.Count > 0;
 

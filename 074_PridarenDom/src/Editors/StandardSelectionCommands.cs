@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 
-using Sce.Atf;
-using Sce.Atf.Applications;
-
 using Pridaren.Collections;
+using Pridaren.Editors.Models;
+using Pridaren.Editors.Services;
+
 using Pridaren.Editors.Plugins;
+
+using Pridaren.Editors.Selection;
 
 namespace Pridaren.Dom.Editors
 {
@@ -72,7 +74,7 @@ namespace Pridaren.Dom.Editors
             bool success = false;
             if (commandTag is StandardCommand)
             {
-                Selection<Path<DomObject>> mainSelection = editor.Context.Selection;
+                Multiselection<Path<DomObject>> mainSelection = editor.Context.Selection;
                 switch ((StandardCommand)commandTag)
                 {
                     case StandardCommand.EditSelectAll:

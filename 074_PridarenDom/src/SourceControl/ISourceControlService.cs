@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Pridaren.Editors.Plugins;
 
-namespace Pridaren.Dom.SourceControl
+namespace Pridaren.Dom.Editors
 {
 	/// <summary>
 	/// Service used for the observation and modification of source controlled files.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Pridaren.Dom.SourceControl
+namespace Pridaren.Dom.Editors
 {
 	/// <summary>
 	/// An interface for a DomObject to be observed and controlled by source control systems.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Pridaren.Dom.SourceControl
+namespace Pridaren.Dom.Editors
 {
 	/// <summary>
 	/// Arguments used when an ISourceControlService's collection's SourceControlStatus changes.

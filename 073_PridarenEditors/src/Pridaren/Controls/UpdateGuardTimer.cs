@@ -7,7 +7,7 @@ namespace Pridaren.Controls
     /// Gathers a burst of update requests into one Update event, raised on the control's thread
     /// once no request has come for the interval. It stops when the control is disposed.
     /// </summary>
-    public class UpdateGuardTimer
+    public partial class UpdateGuardTimer
     {
         public UpdateGuardTimer(Control control, int interval)
         {

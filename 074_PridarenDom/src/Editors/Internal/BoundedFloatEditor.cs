@@ -3,7 +3,7 @@ using System.Globalization;
 
 using Pridaren.Controls.PropertyEditing;
 
-using Sce.Atf;
+using Pridaren.Collections;
 
 namespace Pridaren.Dom.Editors.Internal
 {

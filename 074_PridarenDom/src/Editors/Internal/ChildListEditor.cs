@@ -7,8 +7,8 @@ using System.ComponentModel;
 using System.Windows.Forms.Design;
 using System.Diagnostics.CodeAnalysis;
 
-using Sce.Atf;
-using Sce.Atf.Applications;
+using Pridaren.Collections;
+using Pridaren.Editors.Models;
 
 namespace Pridaren.Dom.Editors.Internal
 {

@@ -5,8 +5,8 @@ using System.Drawing.Design;
 
 using Pridaren.Controls.PropertyEditing;
 
-using Sce.Atf;
-using Sce.Atf.Controls.PropertyEditing;
+using Pridaren.Collections;
+using Pridaren.Editors.PropertyEditing;
 
 namespace Pridaren.Dom.Editors.Internal
 {

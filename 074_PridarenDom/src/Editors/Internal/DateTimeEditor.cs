@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing.Design;
 
-using Sce.Atf.Controls.PropertyEditing;
+using Pridaren.Editors.PropertyEditing;
 
 namespace Pridaren.Dom.Editors.Internal
 {

@@ -1,14 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Sce.Atf;
-using Sce.Atf.Applications;
+using Pridaren.Collections;
+using Pridaren.Editors.Models;
 using Pridaren.Controls.PropertyEditing;
 using System.Collections;
 using System.Drawing;
 using Pridaren.Controls;
 using System.Diagnostics.CodeAnalysis;
 using Pridaren.Widgets.CollectionEditor;
+
+using Pridaren.Editors.Selection;
 
 namespace Pridaren.Dom.Editors.Internal
 {
@@ -241,7 +243,7 @@ namespace Pridaren.Dom.Editors.Internal
 
         private Dictionary<object, ColumnInfo> m_columnInfo = new Dictionary<object, ColumnInfo>();
         private Dictionary<object, float> m_columnPercentages = new Dictionary<object, float>();
-        private Sce.Atf.Selection<object> m_selectedRows;
+        private Multiselection<object> m_selectedRows;
         private Pen m_gridLinePen;
         private Pen m_gridLinePenDark;
         private SolidBrush m_evenRowBrush;
@@ -273,7 +275,7 @@ namespace Pridaren.Dom.Editors.Internal
         {
             m_parentContext = parentContext;
             m_childContexts = new List<PropertyEditingContext>();
-            m_selectedRows = new Sce.Atf.Selection<object>();
+            m_selectedRows = new Multiselection<object>();
             m_selectedRows.Changed += new System.EventHandler(this.selectedRows_Changed);
 
             // Setup column headers

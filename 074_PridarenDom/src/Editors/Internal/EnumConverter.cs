@@ -1,7 +1,7 @@
 using Pridaren.Controls.PropertyEditing;
 using Pridaren.Editors.PropertyEditing;
 
-using Sce.Atf;
+using Pridaren.Collections;
 
 namespace Pridaren.Dom.Editors.Internal
 {

@@ -4,8 +4,8 @@ using System.ComponentModel;
 using System.Windows.Forms.Design;
 using System.Windows.Forms;
 
-using Sce.Atf;
-using Sce.Atf.Controls.PropertyEditing;
+using Pridaren.Collections;
+using Pridaren.Editors.PropertyEditing;
 
 namespace Pridaren.Dom.Editors.Internal
 {

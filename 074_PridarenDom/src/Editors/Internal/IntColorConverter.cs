@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
 using System.ComponentModel;
-using Sce.Atf.Controls.PropertyEditing;
+using Pridaren.Editors.PropertyEditing;
 
 namespace Pridaren.Dom.Editors.Internal
 {

@@ -4,8 +4,8 @@ using System.Drawing.Design;
 
 using System.Windows.Forms;
 
-using Sce.Atf;
-using Sce.Atf.Controls.PropertyEditing;
+using Pridaren.Collections;
+using Pridaren.Editors.PropertyEditing;
 using Pridaren.Controls.PropertyEditing;
 
 namespace Pridaren.Dom.Editors.Internal

@@ -3,7 +3,7 @@
 
 #endregion // Using Directives
 
-namespace Pridaren.Dom.Editors.Projects
+namespace Pridaren.Dom.Editors
 {
     /// <summary>
     /// A project root that exposes its top file folder.

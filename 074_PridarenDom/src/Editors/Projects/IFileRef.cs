@@ -4,7 +4,7 @@ using System;
 
 #endregion // Using Directives
 
-namespace Pridaren.Dom.Editors.Projects
+namespace Pridaren.Dom.Editors
 {
     /// <summary>
     /// A project item that points at a file by its URI.

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 #endregion // Using Directives
 
-namespace Pridaren.Dom.Editors.Projects
+namespace Pridaren.Dom.Editors
 {
     /// <summary>
     /// A named container of layers that can create new ones.

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 #endregion // Using Directives
 
-namespace Pridaren.Dom.Editors.Projects
+namespace Pridaren.Dom.Editors
 {
     /// <summary>
     /// A named folder of DOM objects with subfolders; the lister shows it as its root.

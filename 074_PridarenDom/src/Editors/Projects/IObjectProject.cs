@@ -3,7 +3,7 @@
 
 #endregion // Using Directives
 
-namespace Pridaren.Dom.Editors.Projects
+namespace Pridaren.Dom.Editors
 {
     /// <summary>
     /// A project root exposing its object folder; the lister binds only when this interface exists.

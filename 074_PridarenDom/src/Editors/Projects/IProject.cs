@@ -3,7 +3,7 @@
 
 #endregion // Using Directives
 
-namespace Pridaren.Dom.Editors.Projects
+namespace Pridaren.Dom.Editors
 {
     /// <summary>
     /// A named project whose files sit under ProjectFolder.
