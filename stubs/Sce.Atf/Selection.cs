@@ -1,7 +1,6 @@
 // Stand-in for Sce.Atf.Selection<T> of the Authoring Tools Framework (outside code that no registry
-// serves). Its Pridaren twin is Multiselection<T>; this adds the typed queries, Toggle and the
-// Changed event that the graph controls call.
-using System;
+// serves). Its Pridaren twin is Multiselection<T>; this adds the typed queries and Toggle that the
+// graph controls call.
 using System.Collections.Generic;
 
 using Pridaren.Editors.Selection;
@@ -10,13 +9,6 @@ namespace Sce.Atf
 {
     public class Selection<T> : Multiselection<T>
     {
-        /// <summary>Raised once per change of the selection (the twin's SelectionChanged).</summary>
-        public event EventHandler Changed
-        {
-            add { SelectionChanged += value; }
-            remove { SelectionChanged -= value; }
-        }
-
         /// <summary>The selected items that are of type U, in selection order.</summary>
         public U[] GetSnapshot<U>()
         {

@@ -37,6 +37,7 @@ namespace PridarenControls.Tests
     <xs:attribute name='kind' type='xs:string' default='Start'/>
   </xs:extension></xs:complexContent></xs:complexType>
   <xs:complexType name='transitionType'>
+    <xs:attribute name='from' type='xs:anyURI'/>
     <xs:attribute name='to' type='xs:anyURI'/>
   </xs:complexType>
   <xs:complexType name='circuitType'>
@@ -133,7 +134,7 @@ namespace PridarenControls.Tests
         public PseudostateType Type => (PseudostateType)Enum.Parse(typeof(PseudostateType), (string)InternalObject.GetAttribute("kind"));
     }
 
-    /// <summary>A transition is a child of the state it leaves; "to" names the state it enters.</summary>
+    /// <summary>A transition is a child of the state it leaves; "from" and "to" name its states.</summary>
     public class DomTransition : DomObjectInterface, ITransition
     {
         public string Event { get; set; }
@@ -141,16 +142,18 @@ namespace PridarenControls.Tests
         public string Action { get; set; }
         public IStateBase FromState
         {
-            get => InternalObject.Parent?.CreateInterface<IStateBase>();
-            set { }
+            get => State("from");
+            set => InternalObject.SetAttribute("from", new DomUri(value.InternalObject));
         }
         public float FromPosition { get; set; }
         public IStateBase ToState
         {
-            get => (InternalObject.GetAttribute("to") as DomUri)?.Resolve()?.CreateInterface<IStateBase>();
+            get => State("to");
             set => InternalObject.SetAttribute("to", new DomUri(value.InternalObject));
         }
         public float ToPosition { get; set; }
+
+        private IStateBase State(string name) => (InternalObject.GetAttribute(name) as DomUri)?.Resolve()?.CreateInterface<IStateBase>();
     }
 
     public class DomCircuit : DomObjectInterface, ICircuit
