@@ -104,6 +104,35 @@ namespace PridarenControls.Tests
             Assert.IsEmpty(x.Outputs);
         }
 
+        private class Editor : DomEditor
+        {
+        }
+
+        private class Commands : StatechartCommands
+        {
+            public bool Do(object tag, DomEditor editor) => DoCommand(tag, editor, true);
+        }
+
+        [Test]
+        public void CommandsAddAStatechartToTheSelectedStateAndDeleteEmptyOnes()
+        {
+            var document = Open(new StatechartDocument(DomModel.Read(Chart), new StatechartRenderer(SystemFonts.DefaultFont), null));
+            var editor = new Editor();
+            editor.Rebind();
+            IState a = ((IStatechartDocument)document).Root.States[1].As<IState>();
+            document.Selection.Set(new Path<DomObject>(a.InternalObject.GetPath()));
+            var commands = new Commands();
+            object[] tags = new List<object>(commands.GetPopupCommandTags(null, a.InternalObject)).ToArray();
+            Assert.AreEqual(2, tags.Length);
+
+            Assert.IsTrue(commands.Do(tags[0], editor));
+            Assert.AreEqual(1, a.Statecharts.Count);
+            Assert.AreEqual(32, a.Statecharts[0].Size);
+            Assert.IsTrue(commands.Do(tags[1], editor));
+            Assert.IsEmpty(a.Statecharts);
+            Assert.IsFalse(commands.Do(tags[1], editor), "nothing left to delete");
+        }
+
         [Test]
         public void ValidatorAllowsOneStartFinalOrHistoryAStatechartAndNothingOutOfFinal()
         {
