@@ -4,6 +4,7 @@ using NUnit.Framework;
 using Pridaren.Collections;
 using Pridaren.Controls.Circuits;
 using Pridaren.Controls.Statecharts;
+using Pridaren.Controls.Timelines;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Editors.Commands;
@@ -131,6 +132,22 @@ namespace PridarenControls.Tests
             Assert.IsTrue(commands.Do(tags[1], editor));
             Assert.IsEmpty(a.Statecharts);
             Assert.IsFalse(commands.Do(tags[1], editor), "nothing left to delete");
+        }
+
+        [Test]
+        public void TimelineDocumentReportsItsEventsAndSelectsThem()
+        {
+            var document = Open(new TimelineDocument(DomModel.Read("<timeline xmlns='urn:test:controls'/>"), null, null));
+            Assert.IsInstanceOf<DomTimeline>(document.Timeline);
+            var inserted = new List<DomObject>();
+            document.ObjectInserted += (s, e) => inserted.Add(e.Item);
+            DomObject root = document.MasterCollection.RootDomObject;
+            DomObject ev = root.CreateChild("event");
+            document.DoLogicalCommand(() => root.AddChild("event", ev), "Add Event");
+            CollectionAssert.AreEqual(new[] { ev }, inserted);
+
+            document.Select(ev.CreateInterface<IEvent>() as IDomObjectInterface);
+            Assert.AreSame(ev.CreateInterface<IEvent>(), document.SelectedEvents.LastSelected);
         }
 
         [Test]

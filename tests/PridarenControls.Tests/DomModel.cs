@@ -54,6 +54,11 @@ namespace PridarenControls.Tests
     <xs:attribute name='from' type='xs:anyURI'/>
     <xs:attribute name='to' type='xs:anyURI'/>
   </xs:complexType>
+  <xs:complexType name='timelineType'>
+    <xs:sequence><xs:element name='event' type='eventType' minOccurs='0' maxOccurs='unbounded'/></xs:sequence>
+  </xs:complexType>
+  <xs:complexType name='eventType'><xs:attribute name='name' type='xs:string'/></xs:complexType>
+  <xs:element name='timeline' type='timelineType'/>
   <xs:element name='statechart' type='statechartType'/>
   <xs:element name='circuit' type='circuitType'/>
 </xs:schema>";
@@ -93,6 +98,8 @@ namespace PridarenControls.Tests
             DomInterfaceRegistry.RegisterInterface<DomCircuit>(Type("circuitType"));
             DomInterfaceRegistry.RegisterInterface<DomElement>(Type("elementType"));
             DomInterfaceRegistry.RegisterInterface<DomWire>(Type("wireType"));
+            DomInterfaceRegistry.RegisterInterface<DomTimeline>(Type("timelineType"));
+            DomInterfaceRegistry.RegisterInterface<DomEvent>(Type("eventType"));
         }
 
         private static string s_folder;
@@ -199,5 +206,13 @@ namespace PridarenControls.Tests
         public string Label { get; set; }
 
         private IElement End(string name) => (InternalObject.GetAttribute(name) as DomUri)?.Resolve()?.CreateInterface<IElement>();
+    }
+
+    public class DomTimeline : DomObjectInterface, Pridaren.Controls.Timelines.ITimeline
+    {
+    }
+
+    public class DomEvent : DomObjectInterface, Pridaren.Controls.Timelines.IEvent
+    {
     }
 }
