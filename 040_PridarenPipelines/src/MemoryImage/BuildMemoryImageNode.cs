@@ -183,6 +183,8 @@ namespace Pridaren.Pipelines.MemoryImage
             if (m_schemaToImage == null) throw new InvalidOperationException("Can't find SchemaToImageNode");
 
             TypeSet = new MemoryImageTypeSet(m_schemaToImage.MemoryImageTypes);
+            m_images.Clear();
+            m_pointerTable.Clear();
 
             if (repository.Count > 1)
             {
@@ -199,8 +201,6 @@ namespace Pridaren.Pipelines.MemoryImage
                     writer.Close();
                 }
             }
-            // m_images and m_pointerTable are not cleared here, so running Do a second time on the
-            // same node adds to the previous run's records.
             m_imageMap.Clear();
         }
 
