@@ -24,14 +24,11 @@ namespace PridarenControls.Tests
   </xs:complexType>
   <xs:complexType name='stateBaseType'>
     <xs:annotation><xs:appinfo><pridaren.dom.editors name='name'/></xs:appinfo></xs:annotation>
-    <xs:sequence>
-      <xs:element name='transition' type='transitionType' minOccurs='0' maxOccurs='unbounded'/>
-      <xs:element name='statechart' type='statechartType' minOccurs='0' maxOccurs='unbounded'/>
-    </xs:sequence>
+    <xs:sequence><xs:element name='transition' type='transitionType' minOccurs='0' maxOccurs='unbounded'/></xs:sequence>
     <xs:attribute name='name' type='xs:string'/>
   </xs:complexType>
   <xs:complexType name='stateType'><xs:complexContent><xs:extension base='stateBaseType'>
-    <xs:attribute name='entry' type='xs:string'/>
+    <xs:sequence><xs:element name='statechart' type='statechartType' minOccurs='0' maxOccurs='unbounded'/></xs:sequence>
   </xs:extension></xs:complexContent></xs:complexType>
   <xs:complexType name='pseudoStateType'><xs:complexContent><xs:extension base='stateBaseType'>
     <xs:attribute name='kind' type='xs:string' default='Start'/>
@@ -115,7 +112,7 @@ namespace PridarenControls.Tests
         public IState Parent => InternalObject.Parent?.CreateInterface<IState>();
         public IList<IStateBase> States => new DomObjectInterfaceList<IStateBase>(InternalObject.GetChildren("state"));
         public ITransition CreateTransition() => new DomObject(DomModel.Type("stateBaseType").GetChild("transition")).CreateInterface<ITransition>();
-        public IStatechart CreateStatechart() => new DomObject(DomModel.Type("stateBaseType").GetChild("statechart")).CreateInterface<IStatechart>();
+        public IStatechart CreateStatechart() => new DomObject(DomModel.Type("stateType").GetChild("statechart")).CreateInterface<IStatechart>();
     }
 
     public class DomStateBase : DomObjectInterface, IStateBase
