@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 
-using Home.ObjEd;
-using Home.ObjEd.ObjectCatalogue;
+using Home.Object;
+using Home.Object.ObjectCatalogue;
 
 namespace AssetPackager
 {
@@ -77,7 +77,7 @@ namespace AssetPackager
         public override void HandleNonBarAssets(string archiveDir, Manifest manifest, ICSharpCode.SharpZipLib.Zip.ZipFile zip)
         {
             // copy the catalogue entry file
-            string catFile = Path.Combine(m_objectFolder, ObjectCatalogue.Manager.CatalogueEntryFilename);
+            string catFile = Path.Combine(m_objectFolder, Home.Object.ObjectCatalogue.Manager.CatalogueEntryFilename);
             string catOut = Path.Combine(archiveDir, Path.GetFileName(catFile));
             // Overwrites any earlier copy and clears read-only, so packaging the same object again
             // does not fail.

@@ -3,7 +3,7 @@ using System.IO;
 using System.Xml;
 using System.Collections.Generic;
 
-using Home.ObjEd;
+using Home.Object;
 
 namespace AssetPackager
 {

@@ -11,27 +11,9 @@ namespace AssetPackager.Tests
 	[TestFixture]
 	public class WriteArchiveTests
 	{
-		/// <summary>A packager for a fixed list of build files (the scene and object packagers need the object model).</summary>
-		private class FilesPackager : global::AssetPackager.AssetPackager
-		{
-			private readonly string[] m_Files;
-
-			public FilesPackager(string inPath, string resourceRoot, params string[] files)
-				: base(inPath, resourceRoot)
-			{
-				m_Files = files;
-			}
-
-			public override void FindAssets()
-			{
-				foreach (string file in m_Files)
-					m_Assets.Add(AssetFactory.Instance.Create(file, this, Options.ResourceRoot, false));
-			}
-		}
-
 		[TestCase(false, "textures/wall.dds")]
 		[TestCase(true, "textures/wall.gtf")]
-		public void PackagesAModelWithItsTexturesIntoBarMapManifestAndZip(bool runProcessors, string texture)
+		public void PackagesASceneWithItsModelsAndTexturesIntoBarMapManifestAndZip(bool runProcessors, string texture)
 		{
 			string top = Path.Combine(Path.GetTempPath(), "pkg-" + Guid.NewGuid().ToString("N"));
 			string tools = Path.Combine(top, "Tools");
@@ -45,11 +27,12 @@ namespace AssetPackager.Tests
 			Directory.CreateDirectory(Path.Combine(build, "textures"));
 			File.WriteAllText(Path.Combine(build, "models", "room.mdl"), "MDL\0textures\\wall.dds\0");
 			File.WriteAllText(Path.Combine(build, "textures", "wall.dds"), "DDS  texture");
+			File.WriteAllText(Path.Combine(build, "level.scene"), "<game xmlns='urn:scene'><assetFolder><asset source='file://resource_root/build/models/room.mdl'/></assetFolder></game>");
 			string dest = Path.Combine(top, "out");
 			Directory.CreateDirectory(dest);
 			try
 			{
-				var packager = new FilesPackager(Path.Combine(build, "level.scene"), root, Path.Combine(build, "models", "room.mdl"));
+				var packager = new ScenePackager(Path.Combine(build, "level.scene"), root);
 				packager.Options.AddSource = false;
 				packager.Options.CreateZip = true;
 				packager.Options.RunProcessors = runProcessors;
@@ -59,7 +42,7 @@ namespace AssetPackager.Tests
 
 				var bar = new BARArchive(Path.Combine(dest, "level.BAR"), dest);
 				bar.Load();
-				CollectionAssert.AreEquivalent(new[] { "models/room.mdl", texture }, bar.TableOfContents.Select(e => e.Path.ToLower()));
+				CollectionAssert.AreEquivalent(new[] { "level.scene", "models/room.mdl", texture }, bar.TableOfContents.Select(e => e.Path.ToLower()));
 				Assert.AreEqual("DDS  texture", System.Text.Encoding.ASCII.GetString(bar.GetFileData(HashedFileName.FromPath(texture))));
 				using (var zip = new ZipFile(Path.Combine(top, "packages", "level.zip")))
 					CollectionAssert.AreEquivalent(new[] { "level.BAR", "level.map", "level.manifest" }, zip.Cast<ZipEntry>().Select(e => e.Name));
