@@ -1,5 +1,5 @@
 using System;
-using Home.ObjEd;
+using Home.Object;
 
 namespace DccObjectUpdate
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Home.ObjEd;
-using Home.ObjEd.Search;
+using Home.Object;
+using Home.Object.Search;
 using System.Xml;
 using System.IO;
 
@@ -78,6 +78,11 @@ namespace DccObjectUpdate
             else if (profileId == "Prop")
             {
                 UpdateFurnitureObject.Update(objects, _dccInfo);
+            }
+
+            foreach (IObjectDef obj in objects)
+            {
+                obj.Write();
             }
         }
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Home.ObjEd;
+using Home.Object;
 
 namespace DccObjectUpdate
 {

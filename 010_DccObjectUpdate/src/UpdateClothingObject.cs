@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Home.ObjEd;
+using Home.Object;
 
 namespace DccObjectUpdate
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System.ComponentModel;
 using System.Drawing.Design;
-using Home.ObjEd;
+using Home.Object;
 using GUILibDotNet;
 
 namespace ExportUtils

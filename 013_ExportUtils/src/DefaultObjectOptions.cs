@@ -12,16 +12,16 @@ namespace ExportUtils
         /// </summary>
         public override void LocaliseComponent() {}
         public override void DelocaliseComponent() {}
-        public override void LoadComponent(Home.ObjEd.IObjectDef obj){}
+        public override void LoadComponent(Home.Object.IObjectDef obj){}
              
-        public override void SaveComponent(Home.ObjEd.IObjectDef obj, XmlElement docElement, ExportEnvironment env)
+        public override void SaveComponent(Home.Object.IObjectDef obj, XmlElement docElement, ExportEnvironment env)
         {
         
         }
 
         public override void InferComponentDefaults(ExportEnvironment ee) { }
 
-        public override void UpdateMetadata(Home.ObjEd.IObjectDef obj)
+        public override void UpdateMetadata(Home.Object.IObjectDef obj)
         {
             obj.Metadata.SetData("tags", Name, "lang", "en-GB");
         }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Home.ObjEd;
+using Home.Object;
 using System.Windows.Forms;
 using GUILibDotNet;
 using System.ComponentModel;
@@ -155,6 +155,24 @@ namespace ExportUtils
             resources.Add(sourcePath + sourceFile + ".hkx");
             
             return resources;
+        }
+    }
+
+    internal class Appliances_DropDown : Editor_DropDown
+    {
+        private Appliances_DropDown()
+        {
+            base.Stride = 1;
+            base.SetContents ( UiTypeEditors.GetLocalisedContents ( ExportUtils.FurnitureObjectOptions.Appliances, "Appliance" ) );
+        }
+    }
+
+    internal class Categories_DropDown : Editor_DropDown
+    {
+        private Categories_DropDown()
+        {
+            base.Stride = 1;
+            base.SetContents ( UiTypeEditors.GetLocalisedContents ( ExportUtils.FurnitureObjectOptions.Categories, "Category" ) );
         }
     }
 }

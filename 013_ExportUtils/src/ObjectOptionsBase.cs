@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using MHO = Home.ObjEd;
-using MHSearch = Home.ObjEd.Search;
+using MHO = Home.Object;
+using MHSearch = Home.Object.Search;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Serialization;

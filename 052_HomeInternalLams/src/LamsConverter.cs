@@ -249,10 +249,8 @@ namespace Home.Internal.Lams
             // only one of the two lists. Setting Phrases from outside changes which branch runs.
             if (m_phrases == null)
             {
-                // System.Uri needs an absolute path or URI here. A relative file name throws
-                // UriFormatException.
                 LocalisationDocument doc =
-                    LocalisationDocument.CreateNew(new System.Uri(filename));
+                    LocalisationDocument.CreateNew(new System.Uri(System.IO.Path.GetFullPath(filename)));
 
                 foreach ( LocalisationGroup group in m_groups )
                 {

@@ -257,7 +257,7 @@ namespace Home.Object
         }
     }
 
-    public class ObjectLocalResource : ObjectResource
+    public partial class ObjectLocalResource : ObjectResource
     {
         private string m_file;
 
