@@ -1470,7 +1470,7 @@ namespace Home.ObjectDB
             try
             {
                 // Only the first matching row is read; -1 means no object has this UID.
-                if (results.HasRows)
+                if (results.Read())
                 {
                     retVal = (int)results["ID"];
                 }
@@ -1504,7 +1504,7 @@ namespace Home.ObjectDB
             SQLiteDataReader results = cmd.ExecuteReader();
             try
             {
-                if (results.HasRows)
+                if (results.Read())
                 {
                     retVal = (string)results["UID"];
                 }
@@ -2217,7 +2217,7 @@ namespace Home.ObjectDB
                                 // A new resource takes the next ID from the running counter; an
                                 // existing one reuses its stored ID, so one Resource row can be
                                 // linked to many objects.
-                                if (!getID.HasRows)
+                                if (!getID.Read())
                                 {
                                     rsetID = currentIDcount;
                                     idPrm.Value = rsetID;
@@ -2355,7 +2355,7 @@ namespace Home.ObjectDB
                     SQLiteDataReader getID = comGetID.ExecuteReader();
                     try
                     {
-                        if (!getID.HasRows)
+                        if (!getID.Read())
                         {
                             metaDataID = currentIDcount;
                             cmd.Parameters[0].Value = metaDataID;

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using System.Linq;
+using Home.Object;
+using Home.Object.Search;
+using Home.ObjectDB;
+using NUnit.Framework;
+
+namespace Home.Tests
+{
+    public class DatabaseTests
+    {
+        static List<string> Uids(List<HomeObject> found)
+        {
+            return found.Select(o => o.UID).ToList();
+        }
+
+        [Test]
+        public void WrittenObjectIsFoundByNameAuthorResourceAndCategory()
+        {
+            IObjectDef chair = ObjectTests.CreateNamed("chair_name", "Chair");
+            chair.GetComponent("header").SetValue("author", "Bea");
+            chair.AddLocalResource(chair.CreateLocalResource("model", "furniture/chair.mdl"));
+            chair.Metadata.SetData("category", "seating");
+            chair.Write();
+
+            HomeObjectDB db = HomeObjectDBManager.Instance.ActiveDatabase;
+            string uid = chair.Uuid.ToString();
+            Assert.That(Uids(db.FindObjectsByName("chair_name", HomeDBSearchOptions.ExactMatch)), Does.Contain(uid));
+            Assert.That(Uids(db.FindObjectsByAuthor("Bea")), Does.Contain(uid));
+            Assert.That(Uids(db.FindObjectsByResourcePath("chair.mdl", HomeDBSearchOptions.LikeMatch)), Does.Contain(uid));
+            Assert.That(Uids(db.FindObjectsByResourcePath("chair.mdl", HomeDBSearchOptions.ExactMatch)), Does.Not.Contain(uid));
+            Assert.That(Uids(db.FindObjectsByCategory("category")), Does.Contain(uid));
+            Assert.That(db.FindOdcsByName("Chair", HomeDBSearchOptions.LikeMatch).Select(o => o.UID), Does.Contain(uid));
+        }
+
+        [Test]
+        public void FinderFindsObjectsByNameAsync()
+        {
+            IObjectDef desk = ObjectTests.CreateNamed("desk_name", "Writing desk");
+            desk.Write();
+
+            Finder finder = Finder.Create(false);
+            finder.SearchFilters.Add(new NameFilter("Writing"));
+            var done = new System.Threading.ManualResetEvent(false);
+            finder.FinderComplete += e => done.Set();
+            finder.FindObjectInfosAsync();
+
+            Assert.That(done.WaitOne(10000), Is.True);
+            Assert.That(finder.ObjectInfoList.Select(i => i.Uuid.ToString()), Is.EqualTo(new[] { desk.Uuid.ToString() }));
+        }
+    }
+}
