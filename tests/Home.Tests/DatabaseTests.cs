@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Threading;
 using System.Linq;
 using Home.Object;
 using Home.Object.Search;
@@ -47,6 +49,50 @@ namespace Home.Tests
 
             Assert.That(done.WaitOne(10000), Is.True);
             Assert.That(finder.ObjectInfoList.Select(i => i.Uuid.ToString()), Is.EqualTo(new[] { desk.Uuid.ToString() }));
+        }
+
+        [Test]
+        public void RebuildIndexesTheObjectsOnDisk()
+        {
+            IObjectDef table = ObjectTests.CreateNamed("table_name", "Table");
+            table.Write();
+            HomeObjectDB db = HomeObjectDBManager.Instance.ActiveDatabase;
+
+            db.Rebuild();
+
+            Assert.That(Uids(db.FindAllObjects()), Does.Contain(table.Uuid.ToString()));
+            Assert.That(Uids(db.FindObjectsInCatalogue(true)), Does.Not.Contain(table.Uuid.ToString()));
+        }
+
+        [Test]
+        public void CopiedObjectFolderIsIndexedByTheWatcher()
+        {
+            IObjectDef stool = ObjectTests.CreateNamed("stool_name", "Stool");
+            stool.Write();
+            Uuid copy = Uuid.NewUuid();
+            string from = Path.Combine(ObjectsFolder.Objects, stool.Uuid.ToString());
+            string to = Path.Combine(ObjectsFolder.Objects, copy.ToString());
+            Directory.CreateDirectory(to);
+            var updated = new ManualResetEvent(false);
+            HomeObjectDBManager.UpdateCompleteDelegate onUpdate = (sender, e) => updated.Set();
+            HomeObjectDBManager.Instance.OnUpdateComplete += onUpdate;
+            try
+            {
+                foreach (string file in Directory.GetFiles(from))
+                {
+                    File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+                }
+                HomeObjectDB db = HomeObjectDBManager.Instance.ActiveDatabase;
+                for (int i = 0; i < 30 && !Uids(db.FindAllObjects()).Contains(copy.ToString()); i++)
+                {
+                    updated.WaitOne(1000);
+                }
+                Assert.That(Uids(db.FindAllObjects()), Does.Contain(copy.ToString()));
+            }
+            finally
+            {
+                HomeObjectDBManager.Instance.OnUpdateComplete -= onUpdate;
+            }
         }
     }
 }

@@ -29,6 +29,12 @@ namespace Home.Tests
             Root = Path.Combine(Top, "Project");
             Objects = Path.Combine(Root, "build", "objects");
             Directory.CreateDirectory(Objects);
+            // the published catalogue that a database rebuild reads
+            string published = Path.Combine(Root, "Build", "OfflineContent", "Objects");
+            Directory.CreateDirectory(published);
+            File.WriteAllText(Path.Combine(published, "ObjectCatalogue.xml"), "<object_catalogue xmlns=\"http://home.scedev.net/schema/objectcatalogue\" />");
+            // the database manager checks its update queue this often (its first wait included)
+            Home.ObjectDB.HomeObjectDBManager.Instance.UpdateCheckTime = 500;
             ObjectManager.Create(Objects, Root, Path.Combine(TestContext.CurrentContext.TestDirectory, "schema"));
         }
 

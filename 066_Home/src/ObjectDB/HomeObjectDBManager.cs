@@ -143,7 +143,7 @@ namespace Home.ObjectDB
 
             // Set up watch path for changes in object files
             FileSystemWatcher watcher = new FileSystemWatcher();
-            watcher.Path = Path.Combine(LocalResourceRoot, "build\\objects\\");
+            watcher.Path = Path.Combine(LocalResourceRoot, "build/objects/");
             watcher.IncludeSubdirectories = true;
             watcher.Changed += new FileSystemEventHandler(OnFileChanged);
             watcher.Created += new FileSystemEventHandler(OnFileChanged);
