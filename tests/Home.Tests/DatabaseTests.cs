@@ -73,7 +73,7 @@ namespace Home.Tests
             string from = Path.Combine(ObjectsFolder.Objects, stool.Uuid.ToString());
             string to = Path.Combine(ObjectsFolder.Objects, copy.ToString());
             Directory.CreateDirectory(to);
-            var updated = new ManualResetEvent(false);
+            var updated = new AutoResetEvent(false);
             HomeObjectDBManager.UpdateCompleteDelegate onUpdate = (sender, e) => updated.Set();
             HomeObjectDBManager.Instance.OnUpdateComplete += onUpdate;
             try
