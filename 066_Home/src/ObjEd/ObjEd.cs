@@ -10,7 +10,7 @@ using Pridaren.Dom;
 using Pridaren.Dom.Internal;
 using Home.Object.Search;
 using Pridaren.Editors.Services;
-using Pridaren.Dom.SourceControl;
+using Pridaren.Dom.Editors;
 using Home.Object.ObjectCatalogue;
 
 namespace Home.Object

@@ -10,7 +10,7 @@ using Home.ObjectDB;
 using Pridaren.Dom;
 using Pridaren.Dom.Internal;
 using Pridaren.Editors.Services;
-using Pridaren.Dom.SourceControl;
+using Pridaren.Dom.Editors;
 
 namespace Home.Object
 {
