@@ -102,7 +102,7 @@ namespace AutoObjectEditor
         {
             string arguments = "";
             arguments += "-a 9 ";
-            string objectSourceFolder = Options.Get.ProjectRoot + "/Build/Objects/" + objectDef.Uuid + "/";
+            string objectSourceFolder = Options.Get.ProjectRoot + "/build/objects/" + objectDef.Uuid + "/";
             arguments += "-f \"" + objectSourceFolder + "*\"";
             Console.WriteLine(Options.Get.PerforceManagerPath + " " + arguments);
 
@@ -154,7 +154,7 @@ namespace AutoObjectEditor
             // write files out 
             try
             {
-                string objectFolder = Options.Get.ProjectRoot + "/Build/Objects/" + objectDef.Uuid + "/";
+                string objectFolder = Options.Get.ProjectRoot + "/build/objects/" + objectDef.Uuid + "/";
 
                 DirectoryInfo directoryInfo = new DirectoryInfo(objectFolder);
 

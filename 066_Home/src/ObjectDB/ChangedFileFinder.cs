@@ -97,7 +97,7 @@ namespace Home.ObjectDB
             foreach (DirectoryInfo di in diRoot.GetDirectories())
             {
                 // Recorded before descending, so every subfolder at every depth is listed.
-                m_DirectoriesProcessed.Add(di.FullName.ToLower());
+                m_DirectoriesProcessed.Add(di.FullName.ToLower().Replace("/", "\\"));
                 FindChangedFiles(di);
             }
         }
