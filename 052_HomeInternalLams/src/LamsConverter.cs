@@ -161,7 +161,7 @@ namespace Home.Internal.Lams
         {
             // Names are split on commas only. Spaces around a name stay in it and become part of
             // the XPath match.
-            string[] sections = section.Split(',');
+            string[] sections = section.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             List<string> incList = new List<string>();
             List<string> excList = new List<string>();
 

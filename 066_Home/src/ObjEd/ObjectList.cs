@@ -129,11 +129,16 @@ namespace Home.Object
         }
 
         /// <summary>
-        /// Raises no Removed events for the cleared items.
+        /// Removes the items from the last, each with its Removed event, so an object drops them too.
         /// </summary>
         public void Clear()
         {
-            m_list.Clear();
+            for (int i = m_list.Count - 1; i >= 0; i--)
+            {
+                object o = m_list[i];
+                m_list.RemoveAt(i);
+                OnRemoved(m_childName, i, o);
+            }
         }
 
         public bool Contains(object item)
