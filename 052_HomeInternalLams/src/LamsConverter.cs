@@ -161,7 +161,7 @@ namespace Home.Internal.Lams
         {
             // Names are split on commas only. Spaces around a name stay in it and become part of
             // the XPath match.
-            string[] sections = section.Split(',');
+            string[] sections = section.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             List<string> incList = new List<string>();
             List<string> excList = new List<string>();
 
@@ -249,10 +249,8 @@ namespace Home.Internal.Lams
             // only one of the two lists. Setting Phrases from outside changes which branch runs.
             if (m_phrases == null)
             {
-                // System.Uri needs an absolute path or URI here. A relative file name throws
-                // UriFormatException.
                 LocalisationDocument doc =
-                    LocalisationDocument.CreateNew(new System.Uri(filename));
+                    LocalisationDocument.CreateNew(new System.Uri(System.IO.Path.GetFullPath(filename)));
 
                 foreach ( LocalisationGroup group in m_groups )
                 {
