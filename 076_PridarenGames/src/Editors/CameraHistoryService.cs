@@ -8,7 +8,7 @@ using Sce.Atf;
 using Sce.Atf.Controls.Viewing;
 using Sce.Atf.Controls.PropertyEditing;
 using Sce.Atf.Applications;
-using Sce.Atf.Rendering;
+using Pridaren.Graphics;
 
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Models;

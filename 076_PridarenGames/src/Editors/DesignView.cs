@@ -9,11 +9,11 @@ using System.Windows.Forms;
 
 using Sce.Atf;
 using Sce.Atf.Dom;
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 using Sce.Atf.Applications;
 using Sce.Atf.Controls.PropertyEditing;
-using Sce.Atf.Rendering;
-using Sce.Atf.Rendering.OpenGL;
+using Pridaren.Graphics;
+using Pridaren.Graphics.OpenGL;
 using Sce.Atf.Rendering.Dom;
 using Sce.Atf.Rendering.Controls;
 
@@ -56,8 +56,8 @@ namespace Pridaren.Games.Editors
 
         RenderState m_dropRenderState = new RenderState();
 
-        Sce.Atf.VectorMath.Vec4F m_canDrophighlight = new Sce.Atf.VectorMath.Vec4F(0.26f, 1, 0.63f, 0.6f);
-        Sce.Atf.VectorMath.Vec4F m_cannotDrophighlight = new Sce.Atf.VectorMath.Vec4F(1,0.26f, 0.26f, 0.6f);
+        Pridaren.VectorMath.Vec4F m_canDrophighlight = new Pridaren.VectorMath.Vec4F(0.26f, 1, 0.63f, 0.6f);
+        Pridaren.VectorMath.Vec4F m_cannotDrophighlight = new Pridaren.VectorMath.Vec4F(1,0.26f, 0.26f, 0.6f);
 
         /// <summary>
         /// Subscribes to repository, DOM and pick events, creates the four fixed-view controls and
@@ -86,13 +86,13 @@ namespace Pridaren.Games.Editors
                 m_quadControl = new QuadPanelControl();
 
                 m_designControls[0] = new DesignControl(renderContextService.Scene);
-                m_designControls[0].ViewType = Sce.Atf.Rendering.ViewTypes.Perspective;
+                m_designControls[0].ViewType = Pridaren.Graphics.ViewTypes.Perspective;
                 m_designControls[1] = new DesignControl(renderContextService.Scene);
-                m_designControls[1].ViewType = Sce.Atf.Rendering.ViewTypes.SideOrthographic;
+                m_designControls[1].ViewType = Pridaren.Graphics.ViewTypes.SideOrthographic;
                 m_designControls[2] = new DesignControl(renderContextService.Scene);
-                m_designControls[2].ViewType = Sce.Atf.Rendering.ViewTypes.TopOrthographic;
+                m_designControls[2].ViewType = Pridaren.Graphics.ViewTypes.TopOrthographic;
                 m_designControls[3] = new DesignControl(renderContextService.Scene);
-                m_designControls[3].ViewType = Sce.Atf.Rendering.ViewTypes.FrontOrthographic;
+                m_designControls[3].ViewType = Pridaren.Graphics.ViewTypes.FrontOrthographic;
 
                 m_quadControl.Text = Localization.DesignView;
                 m_quadControl.TopLeft = m_designControls[0];
@@ -1862,7 +1862,7 @@ namespace Pridaren.Games.Editors
             }
             else if (cameraControl &&
                      !dc.DragOverThreshold &&
-                     dc.Camera.ViewType == Sce.Atf.Rendering.ViewTypes.Perspective)
+                     dc.Camera.ViewType == Pridaren.Graphics.ViewTypes.Perspective)
             {   // if clicking with camera button, focus on world intersection point
                 m_scene.StateStack.Push(m_activeControl.RenderState);
                 m_activeControl.PickAction.TypeFilter = null;
@@ -2487,7 +2487,7 @@ namespace Pridaren.Games.Editors
         private void FocusOnHitPoint(Vec3F hitPt)
         {
             Camera cam = m_activeControl.Camera;
-            if (cam.ViewType == Sce.Atf.Rendering.ViewTypes.Perspective)
+            if (cam.ViewType == Pridaren.Graphics.ViewTypes.Perspective)
             {
                 // The hit point is mapped into the camera's axis system. The look-at point is then
                 // placed at the same distance along the current view direction, so the camera does
@@ -2953,8 +2953,8 @@ namespace Pridaren.Games.Editors
                 m_renderGraphMap.Remove(obj);
             }
             // GPU buffers and textures are released per collection after its nodes are gone.
-            Sce.Atf.Rendering.OpenGL.VboManager.TheInstance.ReleaseVboList(collection);
-            Pridaren.Collections.Singleton<Sce.Atf.Rendering.OpenGL.TextureManager>.Instance.DestroyTextures(collection);
+            Pridaren.Graphics.OpenGL.VboManager.TheInstance.ReleaseVboList(collection);
+            Pridaren.Collections.Singleton<Pridaren.Graphics.OpenGL.TextureManager>.Instance.DestroyTextures(collection);
         }
 
         void ClearCollectionSubGraph(SceneNode node, DomCollection collection)

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using Sce.Atf.Applications;
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Editors.Plugins;

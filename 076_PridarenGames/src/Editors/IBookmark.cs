@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Sce.Atf.Rendering;
+using Pridaren.Graphics;
 using Pridaren.Dom;
 
 namespace Pridaren.Games.Editors

@@ -1,7 +1,7 @@
 using Sce.Atf.Adaptation;
 using Sce.Atf.Applications;
-using Sce.Atf.Rendering;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.VectorMath;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;

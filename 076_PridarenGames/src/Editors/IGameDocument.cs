@@ -1,5 +1,5 @@
 using Sce.Atf;
-using Sce.Atf.Rendering;
+using Pridaren.Graphics;
 using Sce.Atf.Adaptation;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;

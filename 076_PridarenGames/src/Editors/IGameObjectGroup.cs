@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Rendering;

@@ -1,4 +1,4 @@
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 using Pridaren.Games.Viewers;
 
 namespace Pridaren.Games.Editors

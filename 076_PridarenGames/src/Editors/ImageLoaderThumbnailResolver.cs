@@ -1,8 +1,8 @@
 using System.Drawing;
 using System.IO;
 
-using Sce.Atf.Rendering;
-using Sce.Atf.Rendering.OpenGL;
+using Pridaren.Graphics;
+using Pridaren.Graphics.OpenGL;
 using Pridaren.Collections;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
@@ -49,7 +49,7 @@ namespace Pridaren.Games.Editors
             // once decoding is done.
             using (StreamReader sr = new StreamReader(path))
             {
-                Sce.Atf.Rendering.Image img = loader.LoadImage(sr.BaseStream);
+                Pridaren.Graphics.Image img = loader.LoadImage(sr.BaseStream);
                 if (img != null)
                 {
                     image = img.CreateBitmap();

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using Sce.Atf.Rendering;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.VectorMath;
 using Pridaren.Dom;
 using Pridaren.Dom.Rendering;
 using Pridaren.Games.Viewers;

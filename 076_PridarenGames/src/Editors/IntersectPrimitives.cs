@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Pridaren.Dom;
 using Pridaren.Dom.Rendering;
 using Pridaren.Pipelines.Geometry;
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 
 namespace Pridaren.Games.Editors
 {
@@ -98,7 +98,7 @@ namespace Pridaren.Games.Editors
         /// <summary>
         /// Backface culling follows the solid-cull render mode, so picking matches what is drawn.
         /// </summary>
-        public bool IntersectRay(Ray3F ray, Sce.Atf.Rendering.Camera camera, Sce.Atf.Rendering.RenderState renderState, Matrix4F localToWorld, IRenderAction renderAction, out Vec3F intersectionPoint, out Vec3F nearestVert, out Vec3F surfaceNormal, List<uint> userData)
+        public bool IntersectRay(Ray3F ray, Pridaren.Graphics.Camera camera, Pridaren.Graphics.RenderState renderState, Matrix4F localToWorld, IRenderAction renderAction, out Vec3F intersectionPoint, out Vec3F nearestVert, out Vec3F surfaceNormal, List<uint> userData)
         {
             // check render mode to see if backface culling is enabled
             bool backfaceCull = (renderState.RenderMode & Pridaren.Dom.Rendering.RenderModes.DrawSolidCull) != 0;
@@ -109,7 +109,7 @@ namespace Pridaren.Games.Editors
         /// Returns on the first polygon the frustum contains. Later polygons are not examined, and
         /// no record of which polygon matched is kept.
         /// </summary>
-        public bool IntersectFrustum(Frustum frustum, Vec3F eye, Sce.Atf.Rendering.RenderState renderState, List<uint> userData)
+        public bool IntersectFrustum(Frustum frustum, Vec3F eye, Pridaren.Graphics.RenderState renderState, List<uint> userData)
         {
             // check render mode to see if backface culling is enabled
             bool backfaceCull = (renderState.RenderMode & Pridaren.Dom.Rendering.RenderModes.DrawSolidCull) != 0;

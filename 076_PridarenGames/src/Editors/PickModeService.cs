@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using Sce.Atf;
 using Sce.Atf.Applications;
 using Sce.Atf.Controls.PropertyEditing;
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 
 using Pridaren.Dom;
 using Pridaren.Editors.Plugins;

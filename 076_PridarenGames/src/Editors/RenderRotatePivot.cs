@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Sce.Atf;
-using Sce.Atf.Rendering;
+using Pridaren.Graphics;
 using Sce.Atf.Rendering.Dom;
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.XPath;
 
-using Sce.Atf.Rendering;
+using Pridaren.Graphics;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
@@ -163,11 +163,11 @@ namespace Pridaren.Games.Editors
             scene.ConstraintManager.Tick();
 
             // Calc vol
-            Sce.Atf.VectorMath.Sphere3F sphere = CalcBoundSphere(root);
+            Pridaren.VectorMath.Sphere3F sphere = CalcBoundSphere(root);
 
             // render state guardian
             RenderStateGuardian guardian = new RenderStateGuardian();
-            Sce.Atf.Rendering.OpenGL.RenderStateGuardianUtils.InitRenderStateGuardian(guardian);
+            Pridaren.Graphics.OpenGL.RenderStateGuardianUtils.InitRenderStateGuardian(guardian);
 
             // action
             IRenderAction action = new RenderAction(guardian);
@@ -189,15 +189,15 @@ namespace Pridaren.Games.Editors
             // The eye is placed diagonally at centre + 1.5·r on each axis. The direction uses Eye
             // as it is after Set assigns it, which relies on how Set evaluates its arguments.
             defaultCam.Set(
-                sphere.Center + new Sce.Atf.VectorMath.Vec3F(sphere.Radius, sphere.Radius, sphere.Radius) * 1.5f,
+                sphere.Center + new Pridaren.VectorMath.Vec3F(sphere.Radius, sphere.Radius, sphere.Radius) * 1.5f,
                 sphere.Center - defaultCam.Eye,
-                new Sce.Atf.VectorMath.Vec3F(0, 1, 0));
+                new Pridaren.VectorMath.Vec3F(0, 1, 0));
 
 
             thumbnailGenerator.Generate(scene, action, defaultCam, thumbnailPath);
             // Textures and the render context are freed before the scene is cleared, while the
             // collection they are keyed to still exists.
-            Singleton<Sce.Atf.Rendering.OpenGL.TextureManager>.Instance.DestroyTextures(collection);
+            Singleton<Pridaren.Graphics.OpenGL.TextureManager>.Instance.DestroyTextures(collection);
             thumbnailGenerator.DestroyRenderContext();
 
             scene.ClearSubGraph();
@@ -208,15 +208,15 @@ namespace Pridaren.Games.Editors
         /// Only the top-level children are measured. Nodes with no bounds, or with zero radius, are
         /// left out so they do not pull the sphere toward the origin.
         /// </summary>
-        Sce.Atf.VectorMath.Sphere3F CalcBoundSphere(SceneNode root)
+        Pridaren.VectorMath.Sphere3F CalcBoundSphere(SceneNode root)
         {
-            Sce.Atf.VectorMath.Sphere3F sphere = Sce.Atf.VectorMath.Sphere3F.Empty;
+            Pridaren.VectorMath.Sphere3F sphere = Pridaren.VectorMath.Sphere3F.Empty;
 
             foreach (SceneNode node in root.Children)
             {
                 IBoundable nodeAtti = node.DomObject.CreateInterface<IBoundable>();
 
-                Sce.Atf.VectorMath.Sphere3F nodeSphere = new Sce.Atf.VectorMath.Sphere3F();
+                Pridaren.VectorMath.Sphere3F nodeSphere = new Pridaren.VectorMath.Sphere3F();
                 if (nodeAtti != null)
                 {
                     nodeSphere.Extend(nodeAtti.BoundingBox);

@@ -4,9 +4,9 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 
 using Sce.Atf;
-using Sce.Atf.Rendering;
-using Sce.Atf.Rendering.OpenGL;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.Graphics.OpenGL;
+using Pridaren.VectorMath;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
@@ -598,7 +598,7 @@ namespace Pridaren.Games.Editors
         /// <param name="origin">Ray origin</param>
         /// <param name="radius">Manipulator rotate ring radius</param>
         /// <returns>Vec3F world intersection with the plane of the manipulator closest to the ray</returns>
-        private static Vec3F IntersectArc(Sce.Atf.VectorMath.Ray3F ray, Vec3F axis, Vec3F origin, float radius)
+        private static Vec3F IntersectArc(Pridaren.VectorMath.Ray3F ray, Vec3F axis, Vec3F origin, float radius)
         {
             Vec3F worldIntersection = new Vec3F();
             Plane3F plane = new Plane3F(axis, origin);

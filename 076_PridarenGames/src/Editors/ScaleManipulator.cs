@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using Tao.OpenGl;
 
 using Sce.Atf;
-using Sce.Atf.VectorMath;
-using Sce.Atf.Rendering;
-using Sce.Atf.Rendering.OpenGL;
+using Pridaren.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.Graphics.OpenGL;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Rendering;
@@ -117,7 +117,7 @@ namespace Pridaren.Games.Editors
         /// <param name="state">The render state</param>
         /// <param name="action">A collection of related objects necessary for drawing</param>
         /// <param name="camera">The camera being used for drawing</param>
-        protected override void Render(Pridaren.Dom.Rendering.SceneNode[] graphPath, Sce.Atf.Rendering.RenderState state, IRenderAction action, Camera camera)
+        protected override void Render(Pridaren.Dom.Rendering.SceneNode[] graphPath, Pridaren.Graphics.RenderState state, IRenderAction action, Camera camera)
         {
             Matrix4F transform = CalcGlobalMatrix(action.TopMatrix);
             float scaleX, scaleY, scaleZ;
@@ -155,7 +155,7 @@ namespace Pridaren.Games.Editors
         /// <param name="state">The render state</param>
         /// <param name="action">A collection of related objects necessary for drawing</param>
         /// <param name="camera">The camera being used for drawing</param>
-        public virtual void PickDispatch(Pridaren.Dom.Rendering.SceneNode[] graphPath, Sce.Atf.Rendering.RenderState state, Pridaren.Dom.Rendering.IRenderAction action, Sce.Atf.Rendering.Camera camera)
+        public virtual void PickDispatch(Pridaren.Dom.Rendering.SceneNode[] graphPath, Pridaren.Graphics.RenderState state, Pridaren.Dom.Rendering.IRenderAction action, Pridaren.Graphics.Camera camera)
         {
             Matrix4F transform = CalcGlobalMatrix(action.TopMatrix);
             float scaleX, scaleY, scaleZ;

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Sce.Atf.VectorMath;
-using Sce.Atf.Rendering;
+using Pridaren.VectorMath;
+using Pridaren.Graphics;
 
 using Pridaren.Editors.Commands;
 using Pridaren.Dom;

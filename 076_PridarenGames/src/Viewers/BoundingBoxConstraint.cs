@@ -28,7 +28,7 @@ namespace Pridaren.Games.Viewers
         public override bool Tick(int nTimeStamp)
         {
             // Recomputes the box on every tick with no change check, and always reports success.
-            Sce.Atf.VectorMath.Box rBox = m_boundable.CalculateBoundingBox();
+            Pridaren.VectorMath.Box rBox = m_boundable.CalculateBoundingBox();
             m_boundable.BoundingBox = rBox; 
             return true;
         }

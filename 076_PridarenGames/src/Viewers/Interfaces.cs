@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
-using Sce.Atf.Rendering;
+using Pridaren.Graphics;
 
 
 namespace Pridaren.Games.Viewers

@@ -1,7 +1,7 @@
 using Sce.Atf;
-using Sce.Atf.Rendering;
+using Pridaren.Graphics;
 using Sce.Atf.Rendering.Dom;
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 
 using Tao.OpenGl;
 
-using Sce.Atf.Rendering;
-using Sce.Atf.Rendering.OpenGL;
+using Pridaren.Graphics;
+using Pridaren.Graphics.OpenGL;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Rendering;

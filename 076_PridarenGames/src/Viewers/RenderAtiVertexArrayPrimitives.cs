@@ -1,6 +1,6 @@
 using System;
-using Sce.Atf.Rendering;
-using Sce.Atf.Rendering.OpenGL;
+using Pridaren.Graphics;
+using Pridaren.Graphics.OpenGL;
 using Pridaren.Dom;
 using Pridaren.Dom.Rendering;
 using Pridaren.Pipelines.Geometry;

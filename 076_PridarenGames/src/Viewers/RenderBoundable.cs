@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using Sce.Atf.Rendering;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.VectorMath;
 using Pridaren.Dom;
 using Pridaren.Dom.Rendering;
-using Sce.Atf.Rendering.OpenGL;
+using Pridaren.Graphics.OpenGL;
 
 using Tao.OpenGl;
 

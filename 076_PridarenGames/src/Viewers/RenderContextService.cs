@@ -3,9 +3,9 @@ using System.Windows.Forms;
 
 using Sce.Atf;
 using Sce.Atf.Dom;
-using Sce.Atf.VectorMath;
-using Sce.Atf.Rendering;
-using Sce.Atf.Rendering.OpenGL;
+using Pridaren.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.Graphics.OpenGL;
 
 using Tao.OpenGl;
 

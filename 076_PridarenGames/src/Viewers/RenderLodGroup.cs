@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Sce.Atf;
-using Sce.Atf.Rendering;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.VectorMath;
 
 using Title.Objects;
 using Title.SceneEditors;
@@ -47,7 +47,7 @@ namespace Pridaren.Games.Viewers
             return m_lodGroup.BoundingBox;
         }
         
-        public override TraverseState Traverse(Stack<Pridaren.Dom.Rendering.SceneNode> graphPath, IRenderAction action, Sce.Atf.Rendering.Camera camera, ICollection<TraverseNode> list)
+        public override TraverseState Traverse(Stack<Pridaren.Dom.Rendering.SceneNode> graphPath, IRenderAction action, Pridaren.Graphics.Camera camera, ICollection<TraverseNode> list)
         {
             //Get the inherited traverse state
             TraverseState renderInheritState = action.TraverseState;
@@ -125,7 +125,7 @@ namespace Pridaren.Games.Viewers
             return TraverseState.Continue;
         }
         
-        public override TraverseState PostTraverse(Stack<Pridaren.Dom.Rendering.SceneNode> graphPath, IRenderAction action, Sce.Atf.Rendering.Camera camera, ICollection<TraverseNode> list)
+        public override TraverseState PostTraverse(Stack<Pridaren.Dom.Rendering.SceneNode> graphPath, IRenderAction action, Pridaren.Graphics.Camera camera, ICollection<TraverseNode> list)
         {
             return TraverseState.Continue;
         }

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Sce.Atf;
 using Sce.Atf.Dom;
-using Sce.Atf.VectorMath;
-using Sce.Atf.Rendering;
-using Sce.Atf.Rendering.OpenGL;
+using Pridaren.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.Graphics.OpenGL;
 using Tao.OpenGl;
 
 using Pridaren.Dom;
@@ -86,7 +86,7 @@ namespace Pridaren.Games.Viewers
             }
         }
 
-        public override Pridaren.Dom.Rendering.TraverseState Traverse(Stack<SceneNode> graphPath, IRenderAction renderAction, Sce.Atf.Rendering.Camera camera, ICollection<TraverseNode> traverseList)
+        public override Pridaren.Dom.Rendering.TraverseState Traverse(Stack<SceneNode> graphPath, IRenderAction renderAction, Pridaren.Graphics.Camera camera, ICollection<TraverseNode> traverseList)
         {
             // A caption shows when visible and either the caption bit is set without ForcedOff or
             // ForcedOn is set. ForcedOn overrides the flag. No node is queued otherwise, so Render
@@ -112,7 +112,7 @@ namespace Pridaren.Games.Viewers
             return renderAction.TraverseState;
         }
 
-        protected override void Render(SceneNode[] graphPath, RenderState state, IRenderAction action, Sce.Atf.Rendering.Camera camera)
+        protected override void Render(SceneNode[] graphPath, RenderState state, IRenderAction action, Pridaren.Graphics.Camera camera)
         {
             // The push and pop keep the caption's translation from affecting later objects.
             Gl.glPushMatrix();

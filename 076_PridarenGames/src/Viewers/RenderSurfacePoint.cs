@@ -5,9 +5,9 @@ using System.Windows.Forms;
 using Tao.OpenGl;
 
 using Sce.Atf;
-using Sce.Atf.VectorMath;
-using Sce.Atf.Rendering;
-using Sce.Atf.Rendering.OpenGL;
+using Pridaren.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.Graphics.OpenGL;
 
 using Title.Objects;
 using Title.SceneEditors;

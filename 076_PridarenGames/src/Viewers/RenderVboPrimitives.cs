@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Sce.Atf.Rendering;
-using Sce.Atf.Rendering.OpenGL;
+using Pridaren.Graphics;
+using Pridaren.Graphics.OpenGL;
 using Pridaren.Dom;
 using Pridaren.Dom.Rendering;
 using Pridaren.Pipelines.Geometry;

@@ -14,8 +14,8 @@ using Pridaren.Games.Plugin;
 
 using Sce.Atf;
 using Sce.Atf.Applications;
-using Sce.Atf.Rendering;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.VectorMath;
 
 namespace Pridaren.Games.Viewers
 {

@@ -6,7 +6,7 @@ using Pridaren.Dom;
 using Pridaren.Dom.Rendering;
 using Pridaren.Games;
 
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 
 namespace Pridaren.Games.Viewers
 {

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Sce.Atf.Rendering;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.VectorMath;
 using Tao.OpenGl;
-using Sce.Atf.Rendering.OpenGL;
+using Pridaren.Graphics.OpenGL;
 using Pridaren.Dom;
 using Pridaren.Dom.Rendering;
 using Pridaren.Games.Viewers;

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using Sce.Atf;
-using Sce.Atf.Rendering;
-using Sce.Atf.Rendering.OpenGL;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.Graphics.OpenGL;
+using Pridaren.VectorMath;
 using Pridaren.Collections;
 using Pridaren.Dom;
 using Pridaren.Dom.Rendering;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
-using Sce.Atf.VectorMath;
-using Sce.Atf.Rendering;
+using Pridaren.VectorMath;
+using Pridaren.Graphics;
 
 using Pridaren.Dom.Rendering;
 

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Sce.Atf;
-using Sce.Atf.Rendering;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.VectorMath;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;

@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
-using Sce.Atf.Rendering;
-using Sce.Atf.Rendering.OpenGL;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.Graphics.OpenGL;
+using Pridaren.VectorMath;
 using Pridaren.Games.Viewers;
 using OpenGl = Tao.OpenGl.Gl;
 using System.Windows.Forms;
@@ -28,7 +28,7 @@ namespace Pridaren.Games.Editors.Linears
             return (s_point != null && curve != null && curve.ControlPoints.Count > 2);
         }
 
-        public override TraverseState Traverse(Stack<SceneNode> graphPath, IRenderAction action, Sce.Atf.Rendering.Camera camera, ICollection<TraverseNode> traverseList)
+        public override TraverseState Traverse(Stack<SceneNode> graphPath, IRenderAction action, Pridaren.Graphics.Camera camera, ICollection<TraverseNode> traverseList)
         {
             RenderState state = new RenderState(action.RenderState);
             state.RenderMode = RenderModes.DrawWireframe | RenderModes.DrawSelected;
@@ -46,7 +46,7 @@ namespace Pridaren.Games.Editors.Linears
             base.Release();
         }
 
-        protected override void Render(SceneNode[] graphPath, RenderState state, IRenderAction action, Sce.Atf.Rendering.Camera camera)
+        protected override void Render(SceneNode[] graphPath, RenderState state, IRenderAction action, Pridaren.Graphics.Camera camera)
         {
             OpenGl.glColor3f(1,1,0);
             for(int i=0; i<s_curve.ControlPoints.Count; ++i)
@@ -86,7 +86,7 @@ namespace Pridaren.Games.Editors.Linears
             }
         }
 
-        public virtual void PickDispatch(SceneNode[] graphPath, RenderState state, IRenderAction action, Sce.Atf.Rendering.Camera camera)
+        public virtual void PickDispatch(SceneNode[] graphPath, RenderState state, IRenderAction action, Pridaren.Graphics.Camera camera)
         {
             for(int i=0; i<s_curve.ControlPoints.Count; ++i)
             {
@@ -133,7 +133,7 @@ namespace Pridaren.Games.Editors.Linears
         #region IRenderGraphManipulator members
 
         public virtual void OnHit(HitRecord[] hits, float x, float y, IRenderAction action,
-            Sce.Atf.Rendering.Camera camera)
+            Pridaren.Graphics.Camera camera)
         {
             if (s_curve.ControlPoints.Count < 3)
                 return;
@@ -195,7 +195,7 @@ namespace Pridaren.Games.Editors.Linears
         }
 
         public virtual void OnDrag(HitRecord[] hits, float x, float y, IRenderAction action,
-            Sce.Atf.Rendering.Camera camera)
+            Pridaren.Graphics.Camera camera)
         {
             Ray3F cameraRay = TransformUtils.CreateRay(x, y, camera);
             // The drag is projected onto the plane of the three points, so the new tangent stays
@@ -243,7 +243,7 @@ namespace Pridaren.Games.Editors.Linears
         }
 
         public virtual void OnEndDrag(HitRecord[] hits, float x, float y, IRenderAction action,
-            Sce.Atf.Rendering.Camera camera)
+            Pridaren.Graphics.Camera camera)
         {
         }
 

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Sce.Atf;
-using Sce.Atf.Rendering;
-using Sce.Atf.Rendering.OpenGL;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.Graphics.OpenGL;
+using Pridaren.VectorMath;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;

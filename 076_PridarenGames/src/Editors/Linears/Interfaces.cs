@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using Pridaren.Games.Viewers;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
-using Sce.Atf.Rendering;
+using Pridaren.Graphics;
 
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 
 namespace Pridaren.Games.Editors.Linears
 {

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
 using Sce.Atf;
-using Sce.Atf.Rendering;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.VectorMath;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;

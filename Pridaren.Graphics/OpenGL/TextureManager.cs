@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using System.IO;
+
+namespace Pridaren.Graphics.OpenGL
+{
+    /// <summary>The size of a loaded texture.</summary>
+    public class TextureInfo
+    {
+        public int Width;
+        public int Height;
+    }
+
+    /// <summary>
+    /// Loads texture files once each and names them (1, 2, ...; -1 for a file that can't be
+    /// loaded). Textures are handed to the OpenGL stand-in by name only.
+    /// </summary>
+    public class TextureManager
+    {
+        public ImageLoaderRegistry ImageLoaderRegistry { get { return m_registry; } }
+
+        public int GetTextureName(string path)
+        {
+            int name;
+            if (path == null)
+                return -1;
+            if (m_names.TryGetValue(path, out name))
+                return name;
+            IImageLoader loader = m_registry.TryGetLoader(Path.GetExtension(path));
+            if (loader == null || !File.Exists(path))
+                return -1;
+            Image image;
+            using (FileStream stream = File.OpenRead(path))
+                image = loader.LoadImage(stream);
+            if (image == null)
+                return -1;
+            name = ++m_lastName;
+            m_names[path] = name;
+            m_infos[name] = new TextureInfo { Width = image.Width, Height = image.Height };
+            return name;
+        }
+
+        public TextureInfo GetTextureInfo(int name)
+        {
+            TextureInfo info;
+            m_infos.TryGetValue(name, out info);
+            return info;
+        }
+
+        /// <summary>
+        /// Frees the textures loaded for the collection's objects. Textures are kept by file, not
+        /// by collection, so all are freed; they load again when next asked for.
+        /// </summary>
+        public void DestroyTextures(object collection)
+        {
+            m_names.Clear();
+            m_infos.Clear();
+        }
+
+        private readonly ImageLoaderRegistry m_registry = new ImageLoaderRegistry();
+        private readonly Dictionary<string, int> m_names = new Dictionary<string, int>();
+        private readonly Dictionary<int, TextureInfo> m_infos = new Dictionary<int, TextureInfo>();
+        private int m_lastName;
+    }
+}
