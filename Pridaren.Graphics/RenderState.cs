@@ -42,5 +42,22 @@ namespace Pridaren.Graphics
         public Vec4F WireframeColor { get; set; }
         public float LineThickness { get; set; }
         public int TextureName { get; set; }
+
+        /// <summary>
+        /// Layers this state under the parent state: the parent's inherited flags are added,
+        /// its overriding flags (and their colours) replace this state's.
+        /// </summary>
+        public void ComposeFrom(RenderState parent)
+        {
+            RenderMode mode = RenderMode | (parent.RenderMode & parent.InheritState);
+            RenderMode = (mode & ~parent.OverrideChildState) | (parent.RenderMode & parent.OverrideChildState);
+            if ((parent.OverrideChildState & RenderMode.SolidColor) != 0)
+                SolidColor = parent.SolidColor;
+            if ((parent.OverrideChildState & (RenderMode.Wireframe | RenderMode.WireframeColor)) != 0)
+            {
+                WireframeColor = parent.WireframeColor;
+                LineThickness = parent.LineThickness;
+            }
+        }
     }
 }

@@ -43,6 +43,37 @@ namespace Pridaren.VectorMath
             SetDepth(near, far);
         }
 
+        /// <summary>A perspective whose near rectangle has the given sides (which need not be centred).</summary>
+        public void SetPerspective(float left, float right, float bottom, float top, float near, float far)
+        {
+            IsOrtho = false;
+            FovY = (float)(Math.Atan(top / near) - Math.Atan(bottom / near));
+            Left = left;
+            Right = right;
+            Bottom = bottom;
+            Top = top;
+            Near = near;
+            Far = far;
+            m_planes[0] = new Plane3F(new Vec3F(near, 0, left), 0);
+            m_planes[1] = new Plane3F(new Vec3F(-near, 0, -right), 0);
+            m_planes[2] = new Plane3F(new Vec3F(0, near, bottom), 0);
+            m_planes[3] = new Plane3F(new Vec3F(0, -near, -top), 0);
+            SetDepth(near, far);
+        }
+
+        /// <summary>Moves the planes by the matrix (for example from view space into an object's space).</summary>
+        public void Transform(Matrix4F m)
+        {
+            for (int i = 0; i < m_planes.Length; i++)
+            {
+                Vec3F normal = m_planes[i].Normal;
+                Vec3F point = normal * (m_planes[i].Distance / normal.LengthSquared);
+                Vec3F newNormal;
+                m.TransformNormal(normal, out newNormal);
+                m_planes[i] = new Plane3F(newNormal, m.Transform(point));
+            }
+        }
+
         /// <summary>A box-shaped volume with the given sides.</summary>
         public void SetOrtho(float left, float right, float bottom, float top, float near, float far)
         {

@@ -33,6 +33,10 @@ namespace Tao.OpenGl
         public const int GL_TEXTURE_COORD_ARRAY = 0x8078;
         public const int GL_ARRAY_BUFFER = 0x8892;
         public const int GL_ENABLE_BIT = 0x00002000;
+        public const int GL_DEPTH_BUFFER_BIT = 0x00000100;
+        public const int GL_COLOR_BUFFER_BIT = 0x00004000;
+        public const int GL_MODELVIEW = 0x1700;
+        public const int GL_PROJECTION = 0x1701;
 
         static readonly HashSet<int> s_enabled = new HashSet<int>();
         static readonly Stack<HashSet<int>> s_attribStack = new Stack<HashSet<int>>();
@@ -72,6 +76,12 @@ namespace Tao.OpenGl
         public static void glColor3d(double red, double green, double blue) { }
         public static void glColor4d(double red, double green, double blue, double alpha) { }
 
+        public static void glMatrixMode(int mode) { }
+        public static void glViewport(int x, int y, int width, int height) { }
+        public static void glClearColor(float red, float green, float blue, float alpha) { }
+        public static void glClear(int mask) { }
+        public static void glLineWidth(float width) { }
+        public static void glDepthMask(int flag) { }
         public static void glPushMatrix() { }
         public static void glPopMatrix() { }
         public static void glLoadIdentity() { }

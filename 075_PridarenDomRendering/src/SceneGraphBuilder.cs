@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+
+namespace Pridaren.Dom.Rendering
+{
+    /// <summary>
+    /// Builds scene nodes for Dom objects: a node gets the object's render objects (those the
+    /// builder makes, optionally only those of a given type), initialised, in dependency order,
+    /// and the object's IBuildSceneNode interfaces are told of it.
+    /// </summary>
+    public class SceneGraphBuilder
+    {
+        public SceneGraphBuilder()
+        {
+        }
+
+        /// <summary>A builder that makes only render objects that are of the given type.</summary>
+        public SceneGraphBuilder(Type renderObjectFilter)
+        {
+            m_filter = renderObjectFilter;
+        }
+
+        /// <summary>
+        /// Builds the node for the object under parent; an object with no render object gets no
+        /// node of its own, and parent is returned.
+        /// </summary>
+        public SceneNode BuildNode(DomObject domObject, SceneNode parent)
+        {
+            SceneNode node = new SceneNode(domObject);
+            foreach (RenderObject renderObject in Sort(domObject.CreateInterfaces<RenderObject>()))
+            {
+                if (!renderObject.CreateByGraphBuilder || (m_filter != null && !m_filter.IsInstanceOfType(renderObject)))
+                    continue;
+                node.AddRenderObject(renderObject);
+            }
+            if (node.RenderObjects.Count == 0)
+                return parent;
+            foreach (RenderObject renderObject in new List<RenderObject>(node.RenderObjects))
+                if (!renderObject.Init(node))
+                    node.RenderObjects.Remove(renderObject);
+            foreach (IBuildSceneNode builder in domObject.CreateInterfaces<IBuildSceneNode>())
+                if (builder.CreateByGraphBuilder)
+                    builder.OnBuildNode(node);
+            if (parent != null)
+                parent.Children.Add(node);
+            return node;
+        }
+
+        /// <summary>Builds the subgraph of the object and its children under parent; returns the object's node.</summary>
+        public SceneNode Build(DomObject domObject, SceneNode parent)
+        {
+            bool cancel = false;
+            return Build(domObject, parent, ref cancel);
+        }
+
+        public SceneNode Build(DomObject domObject, SceneNode parent, ref bool cancel)
+        {
+            if (cancel)
+                return null;
+            SceneNode node = BuildNode(domObject, parent);
+            foreach (DomObject child in domObject.Children)
+                Build(child, node, ref cancel);
+            return node;
+        }
+
+        /// <summary>Orders render objects so that each comes after the types it depends on.</summary>
+        private static List<RenderObject> Sort(IEnumerable<RenderObject> renderObjects)
+        {
+            List<RenderObject> pending = new List<RenderObject>(renderObjects);
+            List<RenderObject> sorted = new List<RenderObject>();
+            while (pending.Count > 0)
+            {
+                int before = pending.Count;
+                for (int i = 0; i < pending.Count; i++)
+                {
+                    bool ready = true;
+                    foreach (Type dependency in pending[i].GetDependencies())
+                        foreach (RenderObject other in pending)
+                            if (other != pending[i] && dependency.IsInstanceOfType(other))
+                                ready = false;
+                    if (!ready)
+                        continue;
+                    sorted.Add(pending[i]);
+                    pending.RemoveAt(i--);
+                }
+                if (pending.Count == before)
+                {
+                    sorted.AddRange(pending);
+                    break;
+                }
+            }
+            return sorted;
+        }
+
+        private readonly Type m_filter;
+    }
+}
