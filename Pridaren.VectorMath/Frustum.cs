@@ -27,23 +27,14 @@ namespace Pridaren.VectorMath
         /// <summary>A perspective of the given vertical angle (radians) and width/height ratio.</summary>
         public void SetPerspective(float fovY, float aspect, float near, float far)
         {
-            IsOrtho = false;
-            FovY = fovY;
-            Near = near;
-            Far = far;
-            Top = near * (float)Math.Tan(fovY / 2);
-            Bottom = -Top;
-            Right = Top * aspect;
-            Left = -Right;
-            // The side planes pass through the eye and the edges of the near rectangle.
-            m_planes[0] = new Plane3F(new Vec3F(near, 0, Left), 0);
-            m_planes[1] = new Plane3F(new Vec3F(-near, 0, -Right), 0);
-            m_planes[2] = new Plane3F(new Vec3F(0, near, Bottom), 0);
-            m_planes[3] = new Plane3F(new Vec3F(0, -near, -Top), 0);
-            SetDepth(near, far);
+            float top = near * (float)Math.Tan(fovY / 2);
+            SetPerspective(-top * aspect, top * aspect, -top, top, near, far);
         }
 
-        /// <summary>A perspective whose near rectangle has the given sides (which need not be centred).</summary>
+        /// <summary>
+        /// A perspective whose near rectangle has the given sides (which need not be centred): the
+        /// side planes pass through the eye and the edges of the near rectangle.
+        /// </summary>
         public void SetPerspective(float left, float right, float bottom, float top, float near, float far)
         {
             IsOrtho = false;
