@@ -167,25 +167,15 @@ namespace Pridaren.Graphics
         }
 
         /// <summary>
-        /// The world-space ray through a point of the view, given as x and y from -1 (left,
-        /// bottom) to 1 (right, top).
+        /// The view-space ray through a point of the view, given as x and y from -1 (left,
+        /// bottom) to 1 (right, top); the inverse of ViewMatrix takes it into world space.
         /// </summary>
         public Ray3F CreateRay(float x, float y)
         {
             Frustum f = m_frustum;
-            Vec3F origin, direction;
             if (f.IsOrtho)
-            {
-                origin = new Vec3F(x * f.Right, y * f.Top, 0);
-                direction = -Vec3F.ZAxis;
-            }
-            else
-            {
-                origin = Vec3F.ZeroVector;
-                direction = Vec3F.Normalize(new Vec3F(x * f.Right, y * f.Top, -f.Near));
-            }
-            Matrix4F viewToWorld = Matrix4F.Inverse(ViewMatrix);
-            return new Ray3F(viewToWorld.Transform(origin), Vec3F.Normalize(viewToWorld.TransformVector(direction)));
+                return new Ray3F(new Vec3F(x * f.Right, y * f.Top, 0), -Vec3F.ZAxis);
+            return new Ray3F(Vec3F.ZeroVector, Vec3F.Normalize(new Vec3F(x * f.Right, y * f.Top, -f.Near)));
         }
 
         /// <summary>Moves the eye back along the view direction until the world-space sphere fills the view.</summary>

@@ -4,35 +4,37 @@ namespace Pridaren.Graphics
 {
     /// <summary>
     /// How a node is drawn: fill style, lighting, depth and colour flags, and what the view shows.
-    /// Several names stand for the same flag (Fill/Shaded/Smooth, Lit/EnableLighting, ...).
+    /// Several names stand for the same flag (Fill/Shaded/Smooth, Lit/EnableLighting, ...). The
+    /// values fit the numbers the files use: 98 (wireframe highlight in its colour, over the
+    /// depth buffer), 272 (translucent solid colour), 290 (translucent coloured wireframe).
     /// </summary>
     [Flags]
     public enum RenderMode
     {
         None = 0,
-        Wireframe = 1 << 0,
-        Smooth = 1 << 1,
+        Smooth = 1,
         Fill = Smooth,
         Shaded = Smooth,
         SmoothShaded = Smooth,
-        Lit = 1 << 2,
+        Wireframe = 2,
+        Outline = 4,
+        Lit = 8,
         EnableLighting = Lit,
-        Textured = 1 << 3,
-        Alpha = 1 << 4,
-        SolidColor = 1 << 5,
-        WireframeColor = 1 << 6,
-        CullBackFace = 1 << 7,
-        BackFaceCull = CullBackFace,
-        DoubleSided = 1 << 8,
-        DisableZBuffer = 1 << 9,
+        SolidColor = 16,
+        WireframeColor = 32,
+        DisableZBuffer = 64,
         IgnoreZBuffer = DisableZBuffer,
-        DisableZBufferWrite = 1 << 10,
-        ClearZBuffer = 1 << 11,
-        DepthTest = 1 << 12,
-        Outline = 1 << 13,
-        ShowSelected = 1 << 14,
-        ShowManipulators = 1 << 15,
-        ShowAnnotations = 1 << 16,
+        Textured = 128,
+        Alpha = 256,
+        CullBackFace = 512,
+        BackFaceCull = CullBackFace,
+        DisableZBufferWrite = 1024,
+        ClearZBuffer = 2048,
+        DepthTest = 4096,
+        DoubleSided = 8192,
+        ShowSelected = 16384,
+        ShowManipulators = 32768,
+        ShowAnnotations = 65536,
         WireframeOverShadedWithHiddenLines = Wireframe | Smooth | Outline
     }
 }

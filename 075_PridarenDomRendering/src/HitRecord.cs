@@ -11,7 +11,7 @@ namespace Pridaren.Dom.Rendering
     /// </summary>
     public class HitRecord
     {
-        public HitRecord(SceneNode[] graphPath, RenderObject renderObject, Matrix4F transform, float zMin, float zMax, IList<uint> renderObjectData)
+        public HitRecord(SceneNode[] graphPath, IRenderObject renderObject, Matrix4F transform, float zMin, float zMax, IList<uint> renderObjectData)
         {
             GraphPath = graphPath;
             RenderObject = renderObject;
@@ -22,7 +22,7 @@ namespace Pridaren.Dom.Rendering
         }
 
         public SceneNode[] GraphPath { get; private set; }
-        public RenderObject RenderObject { get; private set; }
+        public IRenderObject RenderObject { get; private set; }
         public Matrix4F Transform { get; private set; }
         public float ZMin { get; set; }
         public float ZMax { get; set; }

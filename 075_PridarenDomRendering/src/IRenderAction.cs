@@ -11,7 +11,7 @@ namespace Pridaren.Dom.Rendering
     /// </summary>
     public interface IRenderAction
     {
-        RenderObject RenderObject { get; }
+        IRenderObject RenderObject { get; }
         Matrix4F TopMatrix { get; }
         RenderState RenderState { get; }
         TraverseState TraverseState { get; }

@@ -4,15 +4,23 @@ using Pridaren.VectorMath;
 
 namespace Pridaren.Dom.Rendering
 {
-    /// <summary>The render object side that picking asks for its intersectable geometry.</summary>
-    public interface IRenderObject
+    /// <summary>What the scene graph holds on a node and traverses (RenderObject is the base of the classes).</summary>
+    public interface IRenderObject : IDomObjectInterface
     {
+        bool CreateByGraphBuilder { get; }
+        bool Init(SceneNode node);
+        void Release();
+        TraverseState Traverse(Stack<SceneNode> graphPath, IRenderAction action, Camera camera, ICollection<TraverseNode> traverseList);
+        TraverseState PostTraverse(Stack<SceneNode> graphPath, IRenderAction action, Camera camera, ICollection<TraverseNode> traverseList);
+        System.Type[] GetDependencies();
         IIntersectable GetIntersectable();
+        void Dispatch(SceneNode[] graphPath, RenderState state, IRenderAction action, Camera camera);
     }
 
     /// <summary>Geometry that a ray can be tested against, in its local space.</summary>
     public interface IIntersectable : IDomObjectInterface
     {
+        bool IntersectRay(Ray3F ray, bool backfaceCull, out Vec3F intersectionPoint);
         bool IntersectRay(Ray3F ray, bool backfaceCull, out Vec3F intersectionPoint, out Vec3F nearestVert, out Vec3F normal);
     }
 
@@ -31,7 +39,7 @@ namespace Pridaren.Dom.Rendering
     }
 
     /// <summary>A render object that a view's mouse drags: hit, dragged and let go, with the view's x and y from -1 to 1.</summary>
-    public interface IManipulator : IRenderPick, IDomObjectInterface
+    public interface IManipulator : IRenderPick, IRenderObject
     {
         void OnHit(HitRecord[] hits, float x, float y, IRenderAction action, Camera camera);
         void OnDrag(HitRecord[] hits, float x, float y, IRenderAction action, Camera camera);

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using Pridaren.Graphics;
+using Pridaren.Graphics.OpenGL;
 using Pridaren.VectorMath;
+using Tao.OpenGl;
 
 namespace Pridaren.Dom.Rendering
 {
@@ -10,7 +12,9 @@ namespace Pridaren.Dom.Rendering
     /// Picks the objects of a scene under a point (by ray) or inside a rectangle (by frustum) of
     /// a view of ViewportWidth by ViewportHeight pixels. Render objects that implement
     /// IGeometricPick pick themselves; others are tested through their IIntersectable, or by the
-    /// world-space bounds their traverse nodes carry. Hits come nearest first.
+    /// world-space bounds their traverse nodes carry; IRenderPick objects with none of these
+    /// (manipulators) draw themselves with pick names in OpenGL selection mode, when a context is
+    /// current. Hits come nearest first.
     /// </summary>
     public class PickAction : RenderAction, IPickAction
     {
@@ -26,14 +30,24 @@ namespace Pridaren.Dom.Rendering
         public bool Intersect(Camera camera, int x, int y, Scene scene, ref Vec3F hitPoint)
         {
             Ray3F ray = camera.CreateRay(2f * x / Math.Max(1, ViewportWidth) - 1, 1 - 2f * y / Math.Max(1, ViewportHeight));
+            ray.Transform(Matrix4F.Inverse(camera.ViewMatrix));
             Traverse(scene, camera);
             m_hits.Clear();
+            List<TraverseNode> rendered = new List<TraverseNode>();
             foreach (TraverseNode node in TraverseList)
             {
+                if (node.RenderObject is IRenderPick && !(node.RenderObject is IGeometricPick) && node.RenderObject.GetIntersectable() == null && node.WorldSpaceBoundingBox == null)
+                {
+                    rendered.Add(node);
+                    continue;
+                }
                 HitRecord hit = IntersectRay(node, ray, camera);
                 if (hit != null && PassesFilter(hit))
                     m_hits.Add(hit);
             }
+            foreach (HitRecord hit in PickRendered(camera, x, y, rendered))
+                if (PassesFilter(hit))
+                    m_hits.Add(hit);
             m_hits.Sort(new HitRecordComparer());
             foreach (HitRecord hit in m_hits)
             {
@@ -87,6 +101,66 @@ namespace Pridaren.Dom.Rendering
             if (!sort)
                 hits.Sort((a, b) => TraverseList.IndexOf(FindNode(a)) - TraverseList.IndexOf(FindNode(b)));
             return hits.ToArray();
+        }
+
+        /// <summary>Picks the manipulators of the scene at pixel (x, y): their hits carry the pick names they drew with.</summary>
+        public HitRecord[] PickManipulators(Camera camera, int x, int y, Scene scene)
+        {
+            Traverse(scene, camera);
+            List<TraverseNode> manipulators = new List<TraverseNode>();
+            foreach (TraverseNode node in TraverseList)
+                if (node.RenderObject is IManipulator)
+                    manipulators.Add(node);
+            List<HitRecord> hits = PickRendered(camera, x, y, manipulators);
+            hits.Sort(new HitRecordComparer());
+            return hits.ToArray();
+        }
+
+        /// <summary>
+        /// Draws the nodes in OpenGL selection mode through a small window around the pixel; each
+        /// hit's first name is its node, the rest are the names its render object pushed. The
+        /// depth is turned back into a distance from the eye.
+        /// </summary>
+        private List<HitRecord> PickRendered(Camera camera, int x, int y, List<TraverseNode> nodes)
+        {
+            List<HitRecord> hits = new List<HitRecord>();
+            if (nodes.Count == 0 || !Gl.Live)
+                return hits;
+            uint[] buffer = new uint[16384];
+            Gl.glSelectBuffer(buffer.Length, buffer);
+            Gl.glRenderMode(Gl.GL_SELECT);
+            Gl.glInitNames();
+            Gl.glMatrixMode(Gl.GL_PROJECTION);
+            Gl.glLoadIdentity();
+            Glu.gluPickMatrix(x, ViewportHeight - y, PickSize, PickSize, new[] { 0, 0, ViewportWidth, ViewportHeight });
+            Util3D.glMultMatrixf(camera.ProjectionMatrix);
+            Gl.glMatrixMode(Gl.GL_MODELVIEW);
+            Util3D.glLoadMatrixf(camera.ViewMatrix);
+            for (int i = 0; i < nodes.Count; i++)
+            {
+                Gl.glPushName(i);
+                Draw(nodes[i], camera);
+                Gl.glPopName();
+            }
+            int count = Gl.glRenderMode(Gl.GL_RENDER);
+            Frustum f = camera.Frustum;
+            for (int h = 0, p = 0; h < count && p + 3 <= buffer.Length; h++)
+            {
+                int names = (int)buffer[p];
+                float z = 2 * (buffer[p + 1] / (float)uint.MaxValue) - 1;
+                float depth = f.IsOrtho ? f.Near + (z + 1) / 2 * (f.Far - f.Near)
+                    : 2 * f.Far * f.Near / ((f.Far + f.Near) - z * (f.Far - f.Near));
+                if (names > 0 && buffer[p + 3] < nodes.Count)
+                {
+                    TraverseNode node = nodes[(int)buffer[p + 3]];
+                    List<uint> data = new List<uint>();
+                    for (int n = 1; n < names; n++)
+                        data.Add(buffer[p + 3 + n]);
+                    hits.Add(new HitRecord(node.GraphPath, node.RenderObject, node.Transform, depth, depth, data));
+                }
+                p += 3 + names;
+            }
+            return hits;
         }
 
         private TraverseNode FindNode(HitRecord hit)
@@ -190,6 +264,7 @@ namespace Pridaren.Dom.Rendering
             return result;
         }
 
+        private const int PickSize = 5;
         private readonly List<HitRecord> m_hits = new List<HitRecord>();
     }
 }

@@ -19,7 +19,7 @@ namespace Pridaren.Dom.Rendering
             m_matrices.Push(new Matrix4F());
         }
 
-        public RenderObject RenderObject { get; protected set; }
+        public IRenderObject RenderObject { get; protected set; }
         public Matrix4F TopMatrix { get { return m_matrices.Peek(); } }
         public RenderState RenderState { get; protected set; }
         public TraverseState TraverseState { get { return TraverseState.Continue; } }
@@ -78,7 +78,7 @@ namespace Pridaren.Dom.Rendering
 
         public void TraverseSubGraph(Camera camera, ICollection<TraverseNode> traverseList, SceneNode node, Matrix4F parentTransform)
         {
-            RenderObject current = RenderObject;
+            IRenderObject current = RenderObject;
             PushMatrix(parentTransform, false);
             TraverseNode(node, new Stack<SceneNode>(), camera, traverseList);
             PopMatrix();
@@ -100,15 +100,24 @@ namespace Pridaren.Dom.Rendering
                 return;
             path.Push(node);
             int depth = m_matrices.Count;
-            List<RenderObject> order = new List<RenderObject>();
-            foreach (RenderObject renderObject in node.RenderObjects)
+            RenderState parentState = RenderState;
+            if (node.StateStack.Count > 0)
+            {
+                RenderState state = new RenderState(parentState);
+                RenderState[] states = node.StateStack.ToArray();
+                for (int i = states.Length - 1; i >= 0; i--)
+                    state.ComposeFrom(states[i]);
+                RenderState = state;
+            }
+            List<IRenderObject> order = new List<IRenderObject>();
+            foreach (IRenderObject renderObject in node.RenderObjects)
                 if (renderObject is IBeforeLocalTransform)
                     order.Add(renderObject);
-            foreach (RenderObject renderObject in node.RenderObjects)
+            foreach (IRenderObject renderObject in node.RenderObjects)
                 if (!(renderObject is IBeforeLocalTransform))
                     order.Add(renderObject);
             bool descend = true;
-            foreach (RenderObject renderObject in order)
+            foreach (IRenderObject renderObject in order)
             {
                 RenderObject = renderObject;
                 if (renderObject.Traverse(path, this, camera, traverseList) != TraverseState.Continue)
@@ -124,6 +133,7 @@ namespace Pridaren.Dom.Rendering
             }
             while (m_matrices.Count > depth)
                 m_matrices.Pop();
+            RenderState = parentState;
             path.Pop();
         }
 

@@ -27,7 +27,7 @@ namespace Pridaren.Dom.Rendering
         public SceneNode BuildNode(DomObject domObject, SceneNode parent)
         {
             SceneNode node = new SceneNode(domObject);
-            foreach (RenderObject renderObject in Sort(domObject.CreateInterfaces<RenderObject>()))
+            foreach (IRenderObject renderObject in Sort(domObject.CreateInterfaces<IRenderObject>()))
             {
                 if (!renderObject.CreateByGraphBuilder || (m_filter != null && !m_filter.IsInstanceOfType(renderObject)))
                     continue;
@@ -35,7 +35,7 @@ namespace Pridaren.Dom.Rendering
             }
             if (node.RenderObjects.Count == 0)
                 return parent;
-            foreach (RenderObject renderObject in new List<RenderObject>(node.RenderObjects))
+            foreach (IRenderObject renderObject in new List<IRenderObject>(node.RenderObjects))
                 if (!renderObject.Init(node))
                     node.RenderObjects.Remove(renderObject);
             foreach (IBuildSceneNode builder in domObject.CreateInterfaces<IBuildSceneNode>())
@@ -64,10 +64,10 @@ namespace Pridaren.Dom.Rendering
         }
 
         /// <summary>Orders render objects so that each comes after the types it depends on.</summary>
-        private static List<RenderObject> Sort(IEnumerable<RenderObject> renderObjects)
+        private static List<IRenderObject> Sort(IEnumerable<IRenderObject> renderObjects)
         {
-            List<RenderObject> pending = new List<RenderObject>(renderObjects);
-            List<RenderObject> sorted = new List<RenderObject>();
+            List<IRenderObject> pending = new List<IRenderObject>(renderObjects);
+            List<IRenderObject> sorted = new List<IRenderObject>();
             while (pending.Count > 0)
             {
                 int before = pending.Count;
@@ -75,7 +75,7 @@ namespace Pridaren.Dom.Rendering
                 {
                     bool ready = true;
                     foreach (Type dependency in pending[i].GetDependencies())
-                        foreach (RenderObject other in pending)
+                        foreach (IRenderObject other in pending)
                             if (other != pending[i] && dependency.IsInstanceOfType(other))
                                 ready = false;
                     if (!ready)

@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using Pridaren.Collections;
+using Pridaren.Graphics;
 
 namespace Pridaren.Dom.Rendering
 {
     /// <summary>
-    /// A node of the scene graph: the Dom object it shows, the render objects that draw it and
-    /// its child nodes. A node may stand under more than one parent (an object referenced twice).
+    /// A node of the scene graph: the Dom object it shows, the render objects that draw it, its
+    /// child nodes and a stack of render states laid over the node and its subgraph (for
+    /// example a selection highlight). A node may stand under more than one parent.
     /// </summary>
     public class SceneNode
     {
@@ -17,7 +20,8 @@ namespace Pridaren.Dom.Rendering
 
         public DomObject DomObject { get; private set; }
         public IList<SceneNode> Children { get { return m_children; } }
-        public IList<RenderObject> RenderObjects { get { return m_renderObjects; } }
+        public IList<IRenderObject> RenderObjects { get { return m_renderObjects; } }
+        public Stack<RenderState> StateStack { get { return m_stateStack; } }
 
         /// <summary>Whether the traversal visits the node (and its subgraph).</summary>
         public bool IsVisibile { get; set; }
@@ -25,7 +29,7 @@ namespace Pridaren.Dom.Rendering
         /// <summary>The render object of type T on this node, else the Dom object's interface T.</summary>
         public T CreateInterface<T>() where T : class
         {
-            foreach (RenderObject renderObject in m_renderObjects)
+            foreach (IRenderObject renderObject in m_renderObjects)
             {
                 T result = renderObject as T;
                 if (result != null)
@@ -39,7 +43,7 @@ namespace Pridaren.Dom.Rendering
             return CreateInterface<T>() != null;
         }
 
-        public void AddRenderObject(RenderObject renderObject)
+        public void AddRenderObject(IRenderObject renderObject)
         {
             m_renderObjects.Add(renderObject);
         }
@@ -71,14 +75,44 @@ namespace Pridaren.Dom.Rendering
             return null;
         }
 
-        /// <summary>Releases the render objects of the subgraph below this node and removes its children.</summary>
+        /// <summary>
+        /// The node of the path's last object, found by following the path down from this node
+        /// (objects on the path without a node of their own are passed over).
+        /// </summary>
+        public SceneNode FindNode(Path<DomObject> path)
+        {
+            SceneNode node = this;
+            foreach (DomObject domObject in path)
+            {
+                foreach (SceneNode child in node.m_children)
+                {
+                    if (child.DomObject == domObject)
+                    {
+                        node = child;
+                        break;
+                    }
+                }
+            }
+            return node != this && node.DomObject == path.Last ? node : FindNode(path.Last);
+        }
+
+        /// <summary>Releases and drops this node's render objects, states and children.</summary>
+        public void Clear()
+        {
+            foreach (IRenderObject renderObject in m_renderObjects)
+                renderObject.Release();
+            m_renderObjects.Clear();
+            m_stateStack.Clear();
+            m_children.Clear();
+        }
+
+        /// <summary>Clears every node below this one and removes this node's children.</summary>
         public void ClearSubGraph()
         {
             foreach (SceneNode child in m_children)
             {
                 child.ClearSubGraph();
-                foreach (RenderObject renderObject in child.m_renderObjects)
-                    renderObject.Release();
+                child.Clear();
             }
             m_children.Clear();
         }
@@ -89,13 +123,13 @@ namespace Pridaren.Dom.Rendering
         }
 
         private readonly List<SceneNode> m_children = new List<SceneNode>();
-        private readonly List<RenderObject> m_renderObjects = new List<RenderObject>();
+        private readonly List<IRenderObject> m_renderObjects = new List<IRenderObject>();
+        private readonly Stack<RenderState> m_stateStack = new Stack<RenderState>();
     }
 
     /// <summary>
-    /// The root of a scene graph. StateStack holds the render states that the views push for a
-    /// pass (the top one is the state traversal starts with); ConstraintManager ticks the
-    /// constraints of the objects shown.
+    /// The root of a scene graph. The top of its StateStack is the render state a pass starts
+    /// with (the views push theirs); ConstraintManager ticks the constraints of the objects shown.
     /// </summary>
     public class Scene : SceneNode
     {
@@ -105,16 +139,6 @@ namespace Pridaren.Dom.Rendering
             ConstraintManager = new DomConstraintManager();
         }
 
-        public Stack<Pridaren.Graphics.RenderState> StateStack { get { return m_stateStack; } }
         public DomConstraintManager ConstraintManager { get; set; }
-
-        /// <summary>Releases the whole graph and forgets the pushed states.</summary>
-        public void Clear()
-        {
-            ClearSubGraph();
-            m_stateStack.Clear();
-        }
-
-        private readonly Stack<Pridaren.Graphics.RenderState> m_stateStack = new Stack<Pridaren.Graphics.RenderState>();
     }
 }

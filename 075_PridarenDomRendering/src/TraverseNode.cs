@@ -14,12 +14,12 @@ namespace Pridaren.Dom.Rendering
         {
         }
 
-        public TraverseNode(RenderObject renderObject, Matrix4F transform, Stack<SceneNode> graphPath, RenderState renderState)
+        public TraverseNode(IRenderObject renderObject, Matrix4F transform, Stack<SceneNode> graphPath, RenderState renderState)
         {
             Init(renderObject, transform, graphPath, renderState);
         }
 
-        public void Init(RenderObject renderObject, Matrix4F transform, Stack<SceneNode> graphPath, RenderState renderState)
+        public void Init(IRenderObject renderObject, Matrix4F transform, Stack<SceneNode> graphPath, RenderState renderState)
         {
             RenderObject = renderObject;
             Transform = new Matrix4F(transform);
@@ -28,7 +28,7 @@ namespace Pridaren.Dom.Rendering
             WorldSpaceBoundingBox = null;
         }
 
-        public RenderObject RenderObject { get; private set; }
+        public IRenderObject RenderObject { get; private set; }
         public Matrix4F Transform { get; private set; }
         public SceneNode[] GraphPath { get; private set; }
         public RenderState RenderState { get; set; }

@@ -23,10 +23,12 @@ namespace Pridaren.Graphics.Tests
             AreClose(new Vec3F(0, -10, 0), camera.WorldEye);
             AreClose(Vec3F.ZeroVector, camera.ViewMatrix.Transform(camera.WorldEye));
             Ray3F centre = camera.CreateRay(0, 0);
+            centre.Transform(Matrix4F.Inverse(camera.ViewMatrix));
             AreClose(camera.WorldEye, centre.Origin);
             AreClose(Vec3F.YAxis, centre.Direction);
             // The top edge of the view is half the field of view above the centre.
             Ray3F top = camera.CreateRay(0, 1);
+            top.Transform(Matrix4F.Inverse(camera.ViewMatrix));
             Assert.AreEqual(camera.PerspectiveFovY / 2, System.Math.Acos(Vec3F.Dot(top.Direction, centre.Direction)), 1e-4);
             Assert.Greater(top.Direction.Z, 0);
         }
@@ -38,7 +40,9 @@ namespace Pridaren.Graphics.Tests
             camera.ViewType = ViewTypes.TopOrthographic;
             Assert.IsTrue(camera.Frustum.IsOrtho);
             camera.ZoomOnSphere(new Sphere3F(new Vec3F(5, 0, 5), 2));
-            AreClose(new Vec3F(5, 0, 5), camera.CreateRay(0, 0).ProjectPoint(new Vec3F(5, 0, 5)));
+            Ray3F ray = camera.CreateRay(0, 0);
+            ray.Transform(Matrix4F.Inverse(camera.ViewMatrix));
+            AreClose(new Vec3F(5, 0, 5), ray.ProjectPoint(new Vec3F(5, 0, 5)));
             Assert.AreEqual(2, camera.Frustum.Top, 1e-4);
 
             XmlDocument doc = new XmlDocument();
