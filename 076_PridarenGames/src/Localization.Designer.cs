@@ -1216,5 +1216,553 @@ namespace Pridaren.Games {
                 return ResourceManager.GetString("WorldCoordinateSystem", resourceCulture);
             }
         }
+            /// <summary>
+        ///   Looks up a localized string similar to Add Asset.
+        /// </summary>
+        internal static string AddAsset {
+            get {
+                return ResourceManager.GetString("AddAsset", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Add Existing Asset.
+        /// </summary>
+        internal static string AddExistingAsset {
+            get {
+                return ResourceManager.GetString("AddExistingAsset", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Add Layer.
+        /// </summary>
+        internal static string AddLayer {
+            get {
+                return ResourceManager.GetString("AddLayer", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Align Settings.
+        /// </summary>
+        internal static string AlignSettings {
+            get {
+                return ResourceManager.GetString("AlignSettings", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Adds an asset.
+        /// </summary>
+        internal static string AnAsset {
+            get {
+                return ResourceManager.GetString("AnAsset", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Asset Folder.
+        /// </summary>
+        internal static string AssetFolder {
+            get {
+                return ResourceManager.GetString("AssetFolder", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Assets.
+        /// </summary>
+        internal static string Assets {
+            get {
+                return ResourceManager.GetString("Assets", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Behavior.
+        /// </summary>
+        internal static string Behavior {
+            get {
+                return ResourceManager.GetString("Behavior", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Behavior Folder.
+        /// </summary>
+        internal static string BehaviorFolder {
+            get {
+                return ResourceManager.GetString("BehaviorFolder", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Behaviors.
+        /// </summary>
+        internal static string BehaviorFolderName {
+            get {
+                return ResourceManager.GetString("BehaviorFolderName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to New Category.
+        /// </summary>
+        internal static string CategoryName {
+            get {
+                return ResourceManager.GetString("CategoryName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Create Reference.
+        /// </summary>
+        internal static string CreateReference {
+            get {
+                return ResourceManager.GetString("CreateReference", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Creates a new sub-document.
+        /// </summary>
+        internal static string Docuemnt {
+            get {
+                return ResourceManager.GetString("Docuemnt", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Document.
+        /// </summary>
+        internal static string Document {
+            get {
+                return ResourceManager.GetString("Document", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Existing Asset.
+        /// </summary>
+        internal static string ExistingAsset {
+            get {
+                return ResourceManager.GetString("ExistingAsset", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Files.
+        /// </summary>
+        internal static string Files {
+            get {
+                return ResourceManager.GetString("Files", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Folder.
+        /// </summary>
+        internal static string Folder {
+            get {
+                return ResourceManager.GetString("Folder", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Folders.
+        /// </summary>
+        internal static string Folders {
+            get {
+                return ResourceManager.GetString("Folders", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Game.
+        /// </summary>
+        internal static string Game {
+            get {
+                return ResourceManager.GetString("Game", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Game.
+        /// </summary>
+        internal static string GameEditorType {
+            get {
+                return ResourceManager.GetString("GameEditorType", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Game.
+        /// </summary>
+        internal static string GameName {
+            get {
+                return ResourceManager.GetString("GameName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Game Objects.
+        /// </summary>
+        internal static string GameObjects {
+            get {
+                return ResourceManager.GetString("GameObjects", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Game Objects.
+        /// </summary>
+        internal static string GameObjectsView {
+            get {
+                return ResourceManager.GetString("GameObjectsView", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Grid.
+        /// </summary>
+        internal static string Grid2 {
+            get {
+                return ResourceManager.GetString("Grid2", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Height.
+        /// </summary>
+        internal static string Height {
+            get {
+                return ResourceManager.GetString("Height", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Height of the grid.
+        /// </summary>
+        internal static string HeightOfGrid {
+            get {
+                return ResourceManager.GetString("HeightOfGrid", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Invalid game object name.
+        /// </summary>
+        internal static string InvalidGameObjectName {
+            get {
+                return ResourceManager.GetString("InvalidGameObjectName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rename.
+        /// </summary>
+        internal static string Label {
+            get {
+                return ResourceManager.GetString("Label", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Layer.
+        /// </summary>
+        internal static string Layer {
+            get {
+                return ResourceManager.GetString("Layer", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Layers.
+        /// </summary>
+        internal static string Layers {
+            get {
+                return ResourceManager.GetString("Layers", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Prototypes.
+        /// </summary>
+        internal static string List {
+            get {
+                return ResourceManager.GetString("List", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to New .
+        /// </summary>
+        internal static string New {
+            get {
+                return ResourceManager.GetString("New", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to New Behavior.
+        /// </summary>
+        internal static string NewBehavior {
+            get {
+                return ResourceManager.GetString("NewBehavior", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Number of grid subdivisions.
+        /// </summary>
+        internal static string NumberOfGridSubdivisions {
+            get {
+                return ResourceManager.GetString("NumberOfGridSubdivisions", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Object scale.
+        /// </summary>
+        internal static string ObjectScale {
+            get {
+                return ResourceManager.GetString("ObjectScale", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The override path is not valid.
+        /// </summary>
+        internal static string Path {
+            get {
+                return ResourceManager.GetString("Path", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Prefabs.
+        /// </summary>
+        internal static string PrefabFolderName {
+            get {
+                return ResourceManager.GetString("PrefabFolderName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Prototypes.
+        /// </summary>
+        internal static string PrototypeFolderName {
+            get {
+                return ResourceManager.GetString("PrototypeFolderName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Reference.
+        /// </summary>
+        internal static string Reference {
+            get {
+                return ResourceManager.GetString("Reference", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to References.
+        /// </summary>
+        internal static string References {
+            get {
+                return ResourceManager.GetString("References", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to  has unresolved references. Unresolve them?.
+        /// </summary>
+        internal static string Res {
+            get {
+                return ResourceManager.GetString("Res", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rotate Pivot.
+        /// </summary>
+        internal static string RotatePivot {
+            get {
+                return ResourceManager.GetString("RotatePivot", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rotation.
+        /// </summary>
+        internal static string Rotation {
+            get {
+                return ResourceManager.GetString("Rotation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rotation.
+        /// </summary>
+        internal static string Rotation2 {
+            get {
+                return ResourceManager.GetString("Rotation2", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Scale Pivot.
+        /// </summary>
+        internal static string ScalePivot {
+            get {
+                return ResourceManager.GetString("ScalePivot", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Vertical scrolling speed, in pixels.
+        /// </summary>
+        internal static string ScrollingInPixels {
+            get {
+                return ResourceManager.GetString("ScrollingInPixels", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Size.
+        /// </summary>
+        internal static string Size {
+            get {
+                return ResourceManager.GetString("Size", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Size of a grid step.
+        /// </summary>
+        internal static string SizeOfGridStep {
+            get {
+                return ResourceManager.GetString("SizeOfGridStep", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Snap.
+        /// </summary>
+        internal static string Snap {
+            get {
+                return ResourceManager.GetString("Snap", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Sub Document.
+        /// </summary>
+        internal static string SubDocument {
+            get {
+                return ResourceManager.GetString("SubDocument", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Subdivisions.
+        /// </summary>
+        internal static string Subdivisions {
+            get {
+                return ResourceManager.GetString("Subdivisions", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to This document.
+        /// </summary>
+        internal static string ThisDocument {
+            get {
+                return ResourceManager.GetString("ThisDocument", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Whether objects snap to the grid.
+        /// </summary>
+        internal static string ToSnapToGrid {
+            get {
+                return ResourceManager.GetString("ToSnapToGrid", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Transform.
+        /// </summary>
+        internal static string Transform {
+            get {
+                return ResourceManager.GetString("Transform", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Translation.
+        /// </summary>
+        internal static string Translation {
+            get {
+                return ResourceManager.GetString("Translation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Translation.
+        /// </summary>
+        internal static string Translation2 {
+            get {
+                return ResourceManager.GetString("Translation2", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Unresolve Reference.
+        /// </summary>
+        internal static string UnresolveReference {
+            get {
+                return ResourceManager.GetString("UnresolveReference", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Unresolve References.
+        /// </summary>
+        internal static string UnresolveReferences {
+            get {
+                return ResourceManager.GetString("UnresolveReferences", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Unresolved references.
+        /// </summary>
+        internal static string UnresolveReferencesRes {
+            get {
+                return ResourceManager.GetString("UnresolveReferencesRes", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Untitled.
+        /// </summary>
+        internal static string Untitled {
+            get {
+                return ResourceManager.GetString("Untitled", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Vertical scroll speed.
+        /// </summary>
+        internal static string VerticalScrollSpeed {
+            get {
+                return ResourceManager.GetString("VerticalScrollSpeed", resourceCulture);
+            }
+        }
     }
 }

@@ -25,10 +25,29 @@ namespace Pridaren.Editors.Host
             m_imageList.Images.Add(name, image);
         }
 
+        /// <summary>A registered image; else an image embedded in a loaded assembly under that name, registered on first use.</summary>
         public Image GetImage(string name)
         {
             Image image;
-            return name != null && m_images.TryGetValue(name, out image) ? image : null;
+            if (name == null)
+                return null;
+            if (m_images.TryGetValue(name, out image))
+                return image;
+            foreach (System.Reflection.Assembly assembly in System.AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (assembly.IsDynamic)
+                    continue;
+                using (System.IO.Stream stream = assembly.GetManifestResourceStream(name))
+                {
+                    if (stream == null)
+                        continue;
+                    using (Bitmap loaded = new Bitmap(stream))
+                        image = new Bitmap(loaded);
+                    RegisterImage(name, image);
+                    return image;
+                }
+            }
+            return null;
         }
 
         public ImageList GetImageList16()

@@ -14,8 +14,8 @@ using Sce.Atf.Applications;
 using Sce.Atf.Controls.PropertyEditing;
 using Pridaren.Graphics;
 using Pridaren.Graphics.OpenGL;
-using Sce.Atf.Rendering.Dom;
-using Sce.Atf.Rendering.Controls;
+using Pridaren.Dom.Rendering;
+using Pridaren.Graphics.OpenGL;
 
 using Pridaren.Editors.Services;
 using Pridaren.Editors.Selection;

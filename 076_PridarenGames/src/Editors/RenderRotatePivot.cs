@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Sce.Atf;
 using Pridaren.Graphics;
-using Sce.Atf.Rendering.Dom;
+using Pridaren.Dom.Rendering;
 using Pridaren.VectorMath;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;

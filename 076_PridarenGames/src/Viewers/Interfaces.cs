@@ -4,6 +4,7 @@ using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
 using Pridaren.Graphics;
+using Pridaren.Games.Editors;
 
 
 namespace Pridaren.Games.Viewers

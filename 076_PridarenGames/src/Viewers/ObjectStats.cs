@@ -1,6 +1,6 @@
 using Sce.Atf;
 using Pridaren.Graphics;
-using Sce.Atf.Rendering.Dom;
+using Pridaren.Dom.Rendering;
 using Pridaren.VectorMath;
 
 using Pridaren.Dom;

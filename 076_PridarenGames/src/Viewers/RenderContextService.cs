@@ -14,7 +14,6 @@ using Pridaren.Dom.Rendering;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Sce;
 
-using DotNetUtilities;
 
 namespace Pridaren.Games.Viewers
 {

@@ -6,11 +6,6 @@ using Sce.Atf;
 using Pridaren.Graphics;
 using Pridaren.VectorMath;
 
-using Title.Objects;
-using Title.SceneEditors;
-using Title.SceneViewer;
-using Title.Utilities;
-using Title.Utilities.Rendering;
 using Pridaren.Core;
 using Pridaren.Dom;
 using Pridaren.Dom.Rendering;

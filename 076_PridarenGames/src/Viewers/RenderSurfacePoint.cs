@@ -9,10 +9,6 @@ using Pridaren.VectorMath;
 using Pridaren.Graphics;
 using Pridaren.Graphics.OpenGL;
 
-using Title.Objects;
-using Title.SceneEditors;
-using Title.SceneViewer;
-using Title.Utilities.Rendering;
 
 using Pridaren.Core;
 using Pridaren.Dom;
