@@ -7,8 +7,9 @@ using Tao.OpenGl;
 namespace Pridaren.Dom.Rendering
 {
     /// <summary>
-    /// Draws a scene: a traversal queues the TraverseNodes of the visible nodes (render objects
-    /// that implement IBeforeLocalTransform first on each node), then the queue is drawn, opaque
+    /// Draws a scene: a traversal queues the TraverseNodes of the visible nodes (on each node the
+    /// render objects that implement IBeforeLocalTransform first, then those that set the local
+    /// transform (ISetsLocalTransform), then the rest), then the queue is drawn, opaque
     /// nodes before those with Alpha, each with its state committed to the guardian.
     /// </summary>
     public class RenderAction : IRenderAction
@@ -114,7 +115,10 @@ namespace Pridaren.Dom.Rendering
                 if (renderObject is IBeforeLocalTransform)
                     order.Add(renderObject);
             foreach (IRenderObject renderObject in node.RenderObjects)
-                if (!(renderObject is IBeforeLocalTransform))
+                if (!(renderObject is IBeforeLocalTransform) && renderObject is ISetsLocalTransform)
+                    order.Add(renderObject);
+            foreach (IRenderObject renderObject in node.RenderObjects)
+                if (!(renderObject is IBeforeLocalTransform) && !(renderObject is ISetsLocalTransform))
                     order.Add(renderObject);
             bool descend = true;
             foreach (IRenderObject renderObject in order)

@@ -7,6 +7,7 @@ namespace Pridaren.Games.Viewers
     {
         Pivot,
         Origin,
-        BottomCenter
+        BottomCenter,
+        BoundingBoxCenter
     }
 }
