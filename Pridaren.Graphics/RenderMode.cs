@@ -3,38 +3,62 @@ using System;
 namespace Pridaren.Graphics
 {
     /// <summary>
-    /// How a node is drawn: fill style, lighting, depth and colour flags, and what the view shows.
-    /// Several names stand for the same flag (Fill/Shaded/Smooth, Lit/EnableLighting, ...). The
-    /// values fit the numbers the files use: 98 (wireframe highlight in its colour, over the
+    /// How a render object is drawn: flags that combine (Solid | Textured | Lit ...) and that the
+    /// render gatherer sorts objects by. Several names stand for one flag (Solid, Smooth, Fill,
+    /// Shaded; Lit, EnableLighting; CullBackFace, BackFaceCull, BackFaceCulling; ...). The low
+    /// flags fit the numbers the files use: 98 (wireframe highlight in its colour, over the
     /// depth buffer), 272 (translucent solid colour), 290 (translucent coloured wireframe).
     /// </summary>
     [Flags]
-    public enum RenderMode
+    public enum RenderMode : long
     {
         None = 0,
-        Smooth = 1,
-        Fill = Smooth,
-        Shaded = Smooth,
-        SmoothShaded = Smooth,
-        Wireframe = 2,
-        Outline = 4,
-        Lit = 8,
+        Solid = 1L << 0,
+        Smooth = Solid,
+        Fill = Solid,
+        Shaded = Solid,
+        SmoothShaded = Solid,
+        Wireframe = 1L << 1,
+        Outline = 1L << 2,
+        Lit = 1L << 3,
         EnableLighting = Lit,
-        SolidColor = 16,
-        WireframeColor = 32,
-        DisableZBuffer = 64,
+        SolidColor = 1L << 4,
+        WireframeColor = 1L << 5,
+        DisableZBuffer = 1L << 6,
         IgnoreZBuffer = DisableZBuffer,
-        Textured = 128,
-        Alpha = 256,
-        CullBackFace = 512,
+        Textured = 1L << 7,
+        Alpha = 1L << 8,
+        CullBackFace = 1L << 9,
         BackFaceCull = CullBackFace,
-        DisableZBufferWrite = 1024,
-        ClearZBuffer = 2048,
-        DepthTest = 4096,
-        DoubleSided = 8192,
-        ShowSelected = 16384,
-        ShowManipulators = 32768,
-        ShowAnnotations = 65536,
-        WireframeOverShadedWithHiddenLines = Wireframe | Smooth | Outline
+        BackFaceCulling = CullBackFace,
+        DisableZBufferWrite = 1L << 10,
+        ClearZBuffer = 1L << 11,
+        DepthTest = 1L << 12,
+        DoubleSided = 1L << 13,
+        ShowSelected = 1L << 14,
+        ShowManipulators = 1L << 15,
+        ShowAnnotations = 1L << 16,
+        Edge = 1L << 17,
+        Face = 1L << 18,
+        Vertex = 1L << 19,
+        VertexColor = 1L << 20,
+        WireframeOnShaded = 1L << 21,
+        Selected = 1L << 22,
+        Highlight = 1L << 23,
+        DoShading = 1L << 24,
+        ColourBlended = 1L << 25,
+        TextureWithAlpha = 1L << 26,
+        TextureMapping = 1L << 27,
+        Textures = 1L << 28,
+        Culling = 1L << 29,
+        FrontFaceCulling = 1L << 30,
+        DepthWrite = 1L << 31,
+        Deferred = 1L << 32,
+        UsingPatches = 1L << 33,
+        RenderNurbs = 1L << 34,
+        RenderSolid = 1L << 35,
+        RenderWireframe = 1L << 36,
+        Wire = 1L << 37,
+        WireframeOverShadedWithHiddenLines = Wireframe | Solid | Outline
     }
 }

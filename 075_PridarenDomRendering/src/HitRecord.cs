@@ -11,6 +11,11 @@ namespace Pridaren.Dom.Rendering
     /// </summary>
     public class HitRecord
     {
+        public HitRecord()
+        {
+            RenderObjectData = new List<uint>();
+        }
+
         public HitRecord(SceneNode[] graphPath, IRenderObject renderObject, Matrix4F transform, float zMin, float zMax, IList<uint> renderObjectData)
         {
             GraphPath = graphPath;
