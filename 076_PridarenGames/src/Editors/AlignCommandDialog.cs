@@ -8,10 +8,11 @@ using System.Windows.Forms;
 using System.Xml;
 
 using Sce.Atf;
-using Sce.Atf.Adaptation;
 using Sce.Atf.Applications;
 
 using Pridaren.Dom;
+using Pridaren.Utilities;
+using Pridaren.Collections;
 
 namespace Pridaren.Games.Editors
 {

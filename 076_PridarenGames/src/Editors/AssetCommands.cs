@@ -4,13 +4,11 @@ using System.IO;
 using System.Text;
 using Pridaren.Collections;
 using Pridaren.Dom;
-using Pridaren.Diagnostics;
 using Pridaren.Editors.Services;
 using Pridaren.Utilities;
 using Pridaren.Dom.Editors;
 using System.Windows.Forms;
 using Pridaren.Games.Editors;
-using Pridaren.Dom.Rendering.Services;
 using System.Xml.XPath;
 
 namespace Pridaren.Games.Editors

@@ -1,9 +1,10 @@
 using Pridaren.Dom.Editors;
 using Sce.Atf.Applications;
 using Sce.Atf;
-using Sce.Atf.Controls;
 using System.Windows.Forms;
 using Pridaren.Dom;
+using Pridaren.Collections;
+using Pridaren.Editors.Services;
 using System.Drawing;
 using System.Collections.Generic;
 
@@ -361,7 +362,7 @@ namespace Pridaren.Games.Editors
 		#region Private classes
 		private class BookmarkTreeAdaptor : DomTreeAdaptor
 		{
-            public override void GetInfo(DomObject item, Sce.Atf.Applications.ItemInfo info)
+            public override void GetInfo(DomObject item, Pridaren.Editors.Models.ItemInfo info)
 			{
 				base.GetInfo(item, info);
 				IBookmark b = item.CreateInterface<IBookmark>();

@@ -5,8 +5,6 @@ using System.Xml;
 using System.Xml.Serialization;
 
 using Sce.Atf;
-using Sce.Atf.Controls.Viewing;
-using Sce.Atf.Controls.PropertyEditing;
 using Sce.Atf.Applications;
 using Pridaren.Graphics;
 

@@ -8,10 +8,8 @@ using System.Threading;
 using System.Windows.Forms;
 
 using Sce.Atf;
-using Sce.Atf.Dom;
 using Pridaren.VectorMath;
 using Sce.Atf.Applications;
-using Sce.Atf.Controls.PropertyEditing;
 using Pridaren.Graphics;
 using Pridaren.Graphics.OpenGL;
 using Pridaren.Dom.Rendering;
@@ -658,7 +656,7 @@ namespace Pridaren.Games.Editors
         #endregion
         #endregion
 
-        Selection<Path<DomObject>> m_selection;
+        Multiselection<Path<DomObject>> m_selection;
         ICommandService m_commandService;
         PickModeService m_pickModeService;
         IControlHostService m_controlHostService;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Xml;
-using Pridaren.Core.Controls;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Editors.PropertyEditing;

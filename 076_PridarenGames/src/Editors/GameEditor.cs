@@ -1,11 +1,8 @@
 using System;
 using System.IO;
-using Pridaren.Diagnostics;
 using Pridaren.Dom;
-using Pridaren.Dom.Collections;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
-using Pridaren.Dom.Rendering.Elements;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 using Pridaren.Games.Editors.DisplayProxies;

@@ -4,7 +4,6 @@ namespace Pridaren.Games.Editors
     using Pridaren.Dom;
     using Pridaren.Dom.Editors;
     using Pridaren.Editors.Commands;
-    using Pridaren.Editors.Diagnostics;
     using Pridaren.Editors.Plugins;
     using Pridaren.Games.Viewers;
     using Pridaren.Games.Editors.Internal;

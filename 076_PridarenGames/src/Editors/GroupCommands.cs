@@ -34,7 +34,7 @@ namespace Pridaren.Games.Editors
             {
                 return false;
             }
-            ICollection<Sce.Atf.Path<DomObject>> selection = editor.LogicalSelection;
+            ICollection<Pridaren.Collections.Path<DomObject>> selection = editor.LogicalSelection;
             if (selection.Count == 0)
             {
                 return false;
@@ -57,7 +57,7 @@ namespace Pridaren.Games.Editors
                             // with each later one.
                             Box box = null;
                             List<IGameObject> objs = new List<IGameObject>();
-                            foreach (Sce.Atf.Path<DomObject> path in selection)
+                            foreach (Pridaren.Collections.Path<DomObject> path in selection)
                             {
                                 // Selected items that are not game objects are skipped and stay
                                 // where they are.
@@ -107,7 +107,7 @@ namespace Pridaren.Games.Editors
                     // Ungroup is disabled if any selected item is not a group.
                     if (!doing)
                     {
-                        foreach (Sce.Atf.Path<DomObject> path in selection)
+                        foreach (Pridaren.Collections.Path<DomObject> path in selection)
                         {
                             IGameObjectGroup group = path.Last.CreateInterface<IGameObjectGroup>();
                             if (group == null)
@@ -121,9 +121,9 @@ namespace Pridaren.Games.Editors
                     {
                         // The selection is copied first because ungrouping removes the selected
                         // groups from the document.
-                        Sce.Atf.Path<DomObject>[] paths = new Sce.Atf.Path<DomObject>[selection.Count];
+                        Pridaren.Collections.Path<DomObject>[] paths = new Pridaren.Collections.Path<DomObject>[selection.Count];
                         selection.CopyTo(paths, 0);
-                        foreach (Sce.Atf.Path<DomObject> path in paths)
+                        foreach (Pridaren.Collections.Path<DomObject> path in paths)
                         {
                             IGameObjectGroup group = path.Last.CreateInterface<IGameObjectGroup>();
                             Ungroup(game, group);

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Pridaren.Collections;
 using Pridaren.Dom;
-using Pridaren.Editors.Plugins.Commands;
 
 namespace Pridaren.Games.Editors
 {

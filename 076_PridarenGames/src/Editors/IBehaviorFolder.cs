@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Pridaren.Dom;
-using Pridaren.Editors.Plugins.Commands;
+using Pridaren.Dom.Editors;
 
 namespace Pridaren.Games.Editors
 {

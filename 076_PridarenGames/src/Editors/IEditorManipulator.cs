@@ -1,4 +1,3 @@
-using Sce.Atf.Adaptation;
 using Sce.Atf.Applications;
 using Pridaren.Graphics;
 using Pridaren.VectorMath;
@@ -6,7 +5,6 @@ using Pridaren.VectorMath;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
-using Pridaren.Dom.Rendering.ManipulatorRendering;
 
 namespace Pridaren.Games.Editors
 {

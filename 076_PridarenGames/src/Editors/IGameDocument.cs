@@ -1,6 +1,5 @@
 using Sce.Atf;
 using Pridaren.Graphics;
-using Sce.Atf.Adaptation;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Editors.Services;
@@ -14,7 +13,7 @@ namespace Pridaren.Games.Editors
     public interface IGameDocument : IDomDocument
     {
         IGame Game { get; }
-        Sce.Atf.Selection<Sce.Atf.Path<DomObject>> Selection { get; }
-        LogicalCommandRecorder<Sce.Atf.Path<DomObject>> Recorder { get; }
+        Pridaren.Editors.Selection.Multiselection<Pridaren.Collections.Path<DomObject>> Selection { get; }
+        LogicalCommandRecorder<Pridaren.Collections.Path<DomObject>> Recorder { get; }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Pridaren.Dom;
+using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
 
 namespace Pridaren.Games.Editors

@@ -1,4 +1,5 @@
 using Pridaren.Dom;
+using Pridaren.Dom.Editors;
 
 namespace Pridaren.Games.Editors
 {

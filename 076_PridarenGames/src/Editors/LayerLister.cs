@@ -12,7 +12,6 @@ using Pridaren.Editors.Commands;
 using Pridaren.Editors.Controls;
 using Pridaren.Editors.Models;
 using Pridaren.Editors.Plugins;
-using Pridaren.Editors.Rendering;
 using Pridaren.Editors.Services;
 
 using Pridaren.Games.Editors.Internal;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Pridaren.Dom;
+using Pridaren.Dom.Editors;
 using Pridaren.VectorMath;
 
 namespace Pridaren.Games.Editors

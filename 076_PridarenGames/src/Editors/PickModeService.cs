@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 using Sce.Atf;
 using Sce.Atf.Applications;
-using Sce.Atf.Controls.PropertyEditing;
 using Pridaren.VectorMath;
 
 using Pridaren.Dom;

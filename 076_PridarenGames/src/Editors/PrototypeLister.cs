@@ -8,7 +8,6 @@ using Pridaren.Editors.Commands;
 using Pridaren.Editors.Models;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
-using Pridaren.Options;
 using Pridaren.Dom.Rendering;
 using System.Windows.Forms;
 using Pridaren.Utilities;

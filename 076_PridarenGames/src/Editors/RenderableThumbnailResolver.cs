@@ -9,7 +9,6 @@ using Pridaren.Graphics;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
-using Pridaren.Dom.Pipelines;
 using Pridaren.Dom.Rendering;
 using Pridaren.Games.Viewers;
 

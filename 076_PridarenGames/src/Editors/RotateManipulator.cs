@@ -12,7 +12,6 @@ using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
 using Pridaren.Editors.Commands;
-using Pridaren.Games.Graph;
 using Pridaren.Games.Viewers;
 
 using Tao.OpenGl;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Pridaren.Dom;
-using Pridaren.Dom.Constraints;
 
 namespace Pridaren.Games.Viewers
 {

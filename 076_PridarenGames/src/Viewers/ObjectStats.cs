@@ -6,7 +6,6 @@ using Pridaren.VectorMath;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
-using Pridaren.Pipelines.Geometry;
 
 namespace Pridaren.Games.Viewers
 {

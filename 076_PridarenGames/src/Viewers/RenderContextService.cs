@@ -2,17 +2,14 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 
 using Sce.Atf;
-using Sce.Atf.Dom;
 using Pridaren.VectorMath;
 using Pridaren.Graphics;
 using Pridaren.Graphics.OpenGL;
 
 using Tao.OpenGl;
 
-using ModelComponent = Pridaren.Dom.Model.Component;
 using Pridaren.Dom.Rendering;
 using Pridaren.Editors.Plugins;
-using Pridaren.Editors.Sce;
 
 
 namespace Pridaren.Games.Viewers

@@ -5,7 +5,6 @@ using System.Globalization;
 using Pridaren.Graphics;
 using Pridaren.VectorMath;
 
-using Pridaren.Core;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;

@@ -2,20 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Sce.Atf;
-using Sce.Atf.Dom;
 using Pridaren.VectorMath;
 using Pridaren.Graphics;
 using Pridaren.Graphics.OpenGL;
 using Tao.OpenGl;
 
 using Pridaren.Dom;
-using Pridaren.Dom.Model;
 using Pridaren.Dom.Rendering;
 using Pridaren.Dom.Editors;
 using Pridaren.Editors.Plugins;
-using Pridaren.Editors.Sce;
-using SceEditors = Pridaren.Editors.Sce.Controls;
-using Library = Pridaren.Editors.Sce.Controls.Library;
 
 
 namespace Pridaren.Games.Viewers

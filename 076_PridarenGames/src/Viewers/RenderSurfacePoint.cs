@@ -10,11 +10,9 @@ using Pridaren.Graphics;
 using Pridaren.Graphics.OpenGL;
 
 
-using Pridaren.Core;
 using Pridaren.Dom;
 using Pridaren.Dom.Rendering;
 using Pridaren.Dom.Editors;
-using Pridaren.Pipelines.Rendering;
 
 namespace Pridaren.Games.Viewers
 {
@@ -282,8 +280,8 @@ namespace Pridaren.Games.Viewers
         private Matrix4F GetWorldToLocal()
         {
             // find global transform as it is at the time when surface point is valid
-            Sce.Atf.Path<DomObject> path = 
-                new Sce.Atf.Path<DomObject>(base.InternalObject.GetPath());
+            Pridaren.Collections.Path<DomObject> path = 
+                new Pridaren.Collections.Path<DomObject>(base.InternalObject.GetPath());
             Matrix4F mat = TransformUtils.CalcPathTransform(path, path.Count - 1);
 
             // calculate inverted matrix
@@ -298,8 +296,8 @@ namespace Pridaren.Games.Viewers
         private Matrix4F GetLocalToWorld()
         {
             // find global transform as it is at the time when surface point is valid
-            Sce.Atf.Path<DomObject> path =
-                new Sce.Atf.Path<DomObject>(base.InternalObject.GetPath());
+            Pridaren.Collections.Path<DomObject> path =
+                new Pridaren.Collections.Path<DomObject>(base.InternalObject.GetPath());
             Matrix4F mat = TransformUtils.CalcPathTransform(path, path.Count - 1);
 
             return mat;

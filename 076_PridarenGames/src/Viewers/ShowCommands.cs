@@ -10,7 +10,6 @@ using Pridaren.Dom.Rendering;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 using Pridaren.Games;
-using Pridaren.Games.Plugin;
 
 using Sce.Atf;
 using Sce.Atf.Applications;

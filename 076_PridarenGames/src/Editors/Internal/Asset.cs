@@ -5,8 +5,6 @@ namespace Pridaren.Games.Editors.Internal
     using Pridaren.Collections;
     using Pridaren.Dom;
     using Pridaren.Dom.Editors;
-    using Pridaren.Dom.Logging;
-    using Pridaren.Dom.SourceControl;
     using Pridaren.Editors.Commands;
     using Pridaren.Editors.Plugins;
 

@@ -282,37 +282,37 @@ namespace Pridaren.Games.Editors.Internal
 			}
 		}
 
-		public void Add(Pridaren.Dom.SourceControl.ISourceControlService service)
+		public void Add(Pridaren.Dom.Editors.ISourceControlService service)
 		{
 			service.Add(FilePath);
 		}
 
-		public void Delete(Pridaren.Dom.SourceControl.ISourceControlService service)
+		public void Delete(Pridaren.Dom.Editors.ISourceControlService service)
 		{
 			service.Delete(FilePath);
 		}
 
-		public void CheckIn(Pridaren.Dom.SourceControl.ISourceControlService service, string description)
+		public void CheckIn(Pridaren.Dom.Editors.ISourceControlService service, string description)
 		{
 			service.CheckIn(new System.Uri[] { FilePath }, description);
 		}
 
-		public void CheckOut(Pridaren.Dom.SourceControl.ISourceControlService service)
+		public void CheckOut(Pridaren.Dom.Editors.ISourceControlService service)
 		{
 			service.CheckOut(FilePath);
 		}
 
-		public void GetLatestVersion(Pridaren.Dom.SourceControl.ISourceControlService service)
+		public void GetLatestVersion(Pridaren.Dom.Editors.ISourceControlService service)
 		{
 			service.GetLatestVersion(FilePath);
 		}
 
-		public void Revert(Pridaren.Dom.SourceControl.ISourceControlService service)
+		public void Revert(Pridaren.Dom.Editors.ISourceControlService service)
 		{
 			service.Revert(FilePath);
 		}
 
-		public Pridaren.Dom.SourceControl.SourceControlStatus GetStatus(Pridaren.Dom.SourceControl.ISourceControlService service)
+		public Pridaren.Dom.Editors.SourceControlStatus GetStatus(Pridaren.Dom.Editors.ISourceControlService service)
 		{
 			// Reports None instead of querying the service when there is no path.
 			System.Uri myUri = FilePath;
@@ -320,7 +320,7 @@ namespace Pridaren.Games.Editors.Internal
 			{
 				return service.GetStatus(myUri);
 			}
-			return Pridaren.Dom.SourceControl.SourceControlStatus.None;
+			return Pridaren.Dom.Editors.SourceControlStatus.None;
 		}
 
 		#endregion

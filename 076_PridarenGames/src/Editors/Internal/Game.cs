@@ -3,16 +3,9 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Pridaren.Dom;
-using Pridaren.Dom.Actions;
 using Pridaren.Dom.Editors;
-using Pridaren.Editors.Plugins.Commands;
 using Pridaren.Editors.Services;
-using Pridaren.Editors.Services.FileExplorer;
-using Pridaren.Dom.SourceControl;
-using Pridaren.Editors.Services.Undo;
-using Pridaren.Graphics.Editors;
 using Pridaren.Collections;
-using Pridaren.Pipelines.QualityAssurance;
 
 namespace Pridaren.Games.Editors.Internal
 {

@@ -5,7 +5,6 @@ namespace Pridaren.Games.Editors.Internal
     using Pridaren.Dom;
     using Pridaren.Dom.Editors;
     using Pridaren.Dom.Rendering;
-    using Pridaren.Dom.SourceControl;
     using Pridaren.Editors.Commands;
     using Pridaren.Editors.Models;
     using Pridaren.Editors.Plugins;

@@ -1,7 +1,5 @@
 using System.Windows.Forms;
 using Pridaren.Dom;
-using Pridaren.Editors.Plugins.Commands;
-using Pridaren.Graphics.Editors;
 
 namespace Pridaren.Games.Editors.Internal
 {

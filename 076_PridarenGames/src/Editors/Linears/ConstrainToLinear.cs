@@ -2,8 +2,6 @@ using System;
 using System.Xml.Serialization;
 using Pridaren.Collections;
 using Pridaren.Dom;
-using Pridaren.Dom.Actions;
-using Pridaren.Dom.Factories;
 using Pridaren.Dom.Rendering;
 using Pridaren.Games.Viewers;
 using Pridaren.VectorMath;

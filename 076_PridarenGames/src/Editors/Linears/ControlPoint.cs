@@ -8,7 +8,6 @@ using Pridaren.Dom.Rendering;
 using Pridaren;
 using Pridaren.Graphics;
 using Pridaren.Games.Viewers;
-using Pridaren.Games.Editors.Models;
 
 namespace Pridaren.Games.Editors.Linears {
     /// <summary>

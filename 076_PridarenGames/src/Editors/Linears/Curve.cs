@@ -2,13 +2,10 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using Pridaren.Collections;
 using Pridaren.Dom;
-using Pridaren.Dom.Actions;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
-using Pridaren.Editors.Services.Properties;
 using Pridaren.Graphics;
 using Pridaren.Graphics.OpenGL;
-using Pridaren.Pipelines.QualityAssurance;
 using Pridaren.VectorMath;
 using Tao.OpenGl;
 

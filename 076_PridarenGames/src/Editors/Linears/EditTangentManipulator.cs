@@ -8,7 +8,6 @@ using Pridaren.VectorMath;
 using Pridaren.Games.Viewers;
 using OpenGl = Tao.OpenGl.Gl;
 using System.Windows.Forms;
-using AtfDom=Sce.Atf.Dom;
 
 namespace Pridaren.Games.Editors.Linears
 {

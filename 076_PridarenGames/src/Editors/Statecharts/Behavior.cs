@@ -3,10 +3,9 @@ using System.Collections.Generic;
 
 using Pridaren.VectorMath;
 using Pridaren.Dom;
-using Pridaren.Core.Conditioning;
+using Pridaren.Dom.Editors;
 using Pridaren.Editors;
 using Pridaren.Editors.Plugins;
-using Pridaren.Games.Editors.States;
 
 namespace Pridaren.Games.Editors.Statecharts
 {

@@ -6,12 +6,10 @@ using System.Windows.Forms;
 using Pridaren.Collections;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
-using Pridaren.Dom.SourceControl;
 using Pridaren.Editors.Controls;
 using Pridaren.Editors.Models;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
-using Pridaren.XmlUtility;
 using Pridaren.Utilities;
 using Pridaren.Games.Editors.Statecharts;
 
