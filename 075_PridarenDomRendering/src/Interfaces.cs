@@ -18,7 +18,7 @@ namespace Pridaren.Dom.Rendering
     }
 
     /// <summary>Geometry that a ray can be tested against, in its local space.</summary>
-    public interface IIntersectable : IDomObjectInterface
+    public interface IIntersectable
     {
         bool IntersectRay(Ray3F ray, bool backfaceCull, out Vec3F intersectionPoint);
         bool IntersectRay(Ray3F ray, bool backfaceCull, out Vec3F intersectionPoint, out Vec3F nearestVert, out Vec3F normal);

@@ -9,6 +9,12 @@ namespace Pridaren.Games.Editors
 {
 	public class DdsThumbnailResolver : IThumbnailResolver
 	{
+		/// <summary>DDS files are decoded here.</summary>
+		public bool CanResolve(IAsset asset)
+		{
+			return ThumbnailService.HasExtension(asset, ".dds");
+		}
+
 		public Image Resolve(IAsset asset)
 		{
 			// Now find the file in the repository

@@ -57,7 +57,7 @@ namespace Pridaren.Games.Editors
         /// <summary>
         /// Returns the underlying shape's IntersectableObject object </summary>
         /// <returns>Returns the underlying shape's IntersectableObject object</returns>
-        public override IIntersectable GetIntersectable()
+        public override Pridaren.Dom.Rendering.IIntersectable GetIntersectable()
         {
             return m_shape.GetIntersectable();
         }

@@ -5,7 +5,7 @@ namespace Pridaren.Games.Editors
     /// <summary>
     /// Defines a set of interface methods for intersectable geometric primitives
     /// </summary>
-    public interface IIntersectable : IDomObjectInterface
+    public interface IIntersectable : Pridaren.Dom.Rendering.IIntersectable
     {
 
         /// <summary>
@@ -18,9 +18,9 @@ namespace Pridaren.Games.Editors
         bool IntersectRay(Pridaren.VectorMath.Ray3F ray, bool backfaceCull, out Pridaren.VectorMath.Vec3F intersectionPoint);
         /// <summary>
         /// Same test as the overload above, but also reports the vertex nearest the intersection
-        /// through nearestVert.
+        /// through nearestVert and the surface normal there through normal.
         /// </summary>
-        bool IntersectRay(Pridaren.VectorMath.Ray3F ray, bool backfaceCull, out Pridaren.VectorMath.Vec3F intersectionPoint, out Pridaren.VectorMath.Vec3F nearestVert);
+        bool IntersectRay(Pridaren.VectorMath.Ray3F ray, bool backfaceCull, out Pridaren.VectorMath.Vec3F intersectionPoint, out Pridaren.VectorMath.Vec3F nearestVert, out Pridaren.VectorMath.Vec3F normal);
       
     }
 }

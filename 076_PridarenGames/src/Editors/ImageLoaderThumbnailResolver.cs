@@ -13,6 +13,14 @@ namespace Pridaren.Games.Editors
     /// Class for displaying Asset thumbnail images.</summary>
     public class ImageLoaderThumbnailResolver : IThumbnailResolver
     {
+        /// <summary>Files that a texture image loader reads, DDS files aside, are decoded here.</summary>
+        public bool CanResolve(IAsset asset)
+        {
+            string extension = ThumbnailService.GetExtension(asset);
+            return extension != null && !ThumbnailService.HasExtension(asset, ".dds") &&
+                Singleton<TextureManager>.Instance.ImageLoaderRegistry.TryGetLoader(extension) != null;
+        }
+
         /// <summary>
         /// Return an thumbnail image from an IAsset object.</summary>
         /// <param name="asset">IAsset object from which to get path name of asset and attempt to create thumbnail.</param>

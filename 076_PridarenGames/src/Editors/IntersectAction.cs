@@ -89,7 +89,7 @@ namespace Pridaren.Games.Editors
             IRenderObject renderObject = obj.CreateInterface<IRenderObject>();
             if (renderObject != null)
             {
-                IIntersectable intersectObject = renderObject.GetIntersectable();
+                Pridaren.Dom.Rendering.IIntersectable intersectObject = renderObject.GetIntersectable();
                 if (intersectObject != null)
                 {
                     Vec3F intersection = new Vec3F();

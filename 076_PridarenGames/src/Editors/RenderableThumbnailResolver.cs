@@ -33,7 +33,14 @@ namespace Pridaren.Games.Editors
         /// A thumbnail is rebuilt when it is missing or older than the asset, and it is then loaded
         /// from disk. Assets with another extension return null.
         /// </summary>
-        public virtual Image Resolve(IAsset asset)
+        /// <summary>Documents of this resolver's extension are drawn here.</summary>
+        public virtual bool CanResolve(IAsset asset)
+        {
+            string extension = ThumbnailService.GetExtension(asset);
+            return extension != null && extension.EndsWith(m_extension, StringComparison.InvariantCultureIgnoreCase);
+        }
+
+        public virtual System.Drawing.Image Resolve(IAsset asset)
         {
             DomRepository repository = (asset as IDomObjectInterface).InternalObject.Repository;
             if (repository == null)

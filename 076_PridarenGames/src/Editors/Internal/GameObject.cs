@@ -235,6 +235,17 @@ namespace Pridaren.Games.Editors.Internal
                 return GetChildren<Constraint>(ConstraintsElement);
             }
         }
+
+        /// <summary>A referenced object is rendered under this one when this one's type could hold it as a child.</summary>
+        public bool IsRenderableChild(DomObject child)
+        {
+            return InternalObject.CanParent(child);
+        }
+
+        IList<IConstraint> IGameObject.Constraints
+        {
+            get { return new List<IConstraint>(Constraints); }
+        }
         #endregion
 
         #region Render Geometry Information
@@ -569,6 +580,8 @@ namespace Pridaren.Games.Editors.Internal
                 return LockedAttribute.Name;
             }
         }
+
+        DomMetaAttribute ILockable.LockedAttribute { get { return InternalObject.Type.GetAttribute(LockAttributeName); } }
 
         public void GetInfo(ItemInfo info)
         {

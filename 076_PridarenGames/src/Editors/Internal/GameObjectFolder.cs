@@ -102,6 +102,12 @@ namespace Pridaren.Games.Editors.Internal
             get { return this.GetChildren<IGameObjectFolder>(FolderElement); }
         }
 
+        /// <summary>The folders of this folder (its Folders).</summary>
+        public IList<IGameObjectFolder> GameObjectFolders
+        {
+            get { return Folders; }
+        }
+
         /// <summary>
         /// Gets the folders parent of this folder
         /// </summary>
@@ -301,6 +307,8 @@ namespace Pridaren.Games.Editors.Internal
         /// Gets the name of the locking attribute
         /// </summary>
         public string LockAttributeName { get { return "locked"; } }
+
+        DomMetaAttribute ILockable.LockedAttribute { get { return InternalObject.Type.GetAttribute(LockAttributeName); } }
 
         #endregion
 

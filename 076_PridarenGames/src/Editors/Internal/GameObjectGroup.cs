@@ -74,6 +74,17 @@ namespace Pridaren.Games.Editors.Internal
             get { return this.GetChildren<Constraint>("constraints"); }
         }
 
+        /// <summary>A referenced object is rendered under this one when this one's type could hold it as a child.</summary>
+        public bool IsRenderableChild(DomObject child)
+        {
+            return InternalObject.CanParent(child);
+        }
+
+        IList<IConstraint> IGameObject.Constraints
+        {
+            get { return new List<IConstraint>(Constraints); }
+        }
+
         /// <summary>
         /// Determines whether the game object reference is renderable or not in this editor
         /// </summary>
@@ -131,6 +142,8 @@ namespace Pridaren.Games.Editors.Internal
         /// Gets the name of the locking attribute
         /// </summary>
         public string LockAttributeName { get { return "locked"; } }
+
+        DomMetaAttribute ILockable.LockedAttribute { get { return InternalObject.Type.GetAttribute(LockAttributeName); } }
 
         #endregion
 

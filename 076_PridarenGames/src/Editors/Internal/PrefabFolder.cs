@@ -4,7 +4,7 @@ using Pridaren.Dom.Editors;
 
 namespace Pridaren.Games.Editors.Internal
 {
-	public class PrefabFolder : DomObjectInterface, IPrefabFolder
+	public class PrefabFolder : DomObjectInterface, IPrefabFolder, IHierarchical
 	{
 		[DomComplexType("prefabFolderType", "gap")]
 		public static DomComplexType Type;

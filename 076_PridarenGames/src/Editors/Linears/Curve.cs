@@ -63,6 +63,16 @@ namespace Pridaren.Games.Editors.Linears
 			return point;
 		}
 
+        IList<IControlPoint> ILinear.ControlPoints
+        {
+            get { return GetChildren<IControlPoint>(PointsElement); }
+        }
+
+        IControlPoint ILinear.CreatePoint()
+        {
+            return CreatePoint();
+        }
+
         public IList<IModifier> Modifiers
         {
             get
