@@ -15,6 +15,9 @@ namespace Pridaren.Graphics
             return Enum.IsDefined(typeof(ViewTypes), camera.ViewType);
         }
 
+        /// <summary>Whether orthographic views keep their direction (an orbit drag pans them); else they orbit too.</summary>
+        public static bool LockOrthographic = true;
+
         public void Drag(Camera camera, CameraDrag drag, int dx, int dy, int viewHeight)
         {
             float distance = camera.DistanceFromLookAt;
@@ -23,7 +26,7 @@ namespace Pridaren.Graphics
             switch (drag)
             {
                 case CameraDrag.Orbit:
-                    if (camera.ViewType != ViewTypes.Perspective)
+                    if (camera.ViewType != ViewTypes.Perspective && LockOrthographic)
                         goto case CameraDrag.Pan;
                     Matrix4F yaw = Matrix4F.RotAxisRH(Vec3F.YAxis, -dx * 0.01f);
                     Matrix4F pitch = Matrix4F.RotAxisRH(right, -dy * 0.01f);

@@ -17,6 +17,11 @@ namespace Pridaren.Graphics
         /// <summary>What dragging with these buttons and keys does to the camera.</summary>
         public abstract CameraDrag GetCameraDrag(Keys modifiers, MouseButtons buttons);
 
+        /// <summary>The keys that, held while picking, toggle, add to or remove from the selection.</summary>
+        public virtual Keys ToggleSelection { get { return Keys.Shift; } }
+        public virtual Keys AddSelection { get { return Keys.Control | Keys.Shift; } }
+        public virtual Keys RemoveSelection { get { return Keys.Control; } }
+
         /// <summary>Whether the mouse event (with these keys) moves the camera rather than picking or manipulating.</summary>
         public bool IsControllingCamera(Keys modifiers, MouseEventArgs e)
         {

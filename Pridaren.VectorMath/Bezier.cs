@@ -29,6 +29,9 @@ namespace Pridaren.VectorMath
 
         public Vec3F P0, P1, P2, P3;
 
+        /// <summary>P0 to P3.</summary>
+        public Vec3F[] ControlPoints { get { return new[] { P0, P1, P2, P3 }; } }
+
         /// <summary>The point at t from 0 (P0) to 1 (P3).</summary>
         public Vec3F Evaluate(float t)
         {

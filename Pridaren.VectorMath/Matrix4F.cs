@@ -117,6 +117,12 @@ namespace Pridaren.VectorMath
         }
 
         /// <summary>Makes this a rotation of angle radians about X.</summary>
+        /// <summary>Sets this to the rotation of the angles (radians) about X, then Y, then Z.</summary>
+        public void Rotation(Vec3F angles)
+        {
+            Set(new EulerAngles3F(angles, EulerAngleOrder.XYZ).GetMatrix());
+        }
+
         public void RotX(double angle)
         {
             float c = (float)Math.Cos(angle), s = (float)Math.Sin(angle);

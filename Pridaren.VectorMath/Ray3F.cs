@@ -93,6 +93,18 @@ namespace Pridaren.VectorMath
             return true;
         }
 
+        /// <summary>How far along the ray the point's projection onto it lies.</summary>
+        public float GetDistanceToProjection(Vec3F p)
+        {
+            return Vec3F.Dot(p - Origin, Direction) / Direction.LengthSquared;
+        }
+
+        /// <summary>Moves the ray sideways (its direction kept) so that it passes through the point.</summary>
+        public void MoveToIncludePoint(Vec3F p)
+        {
+            Origin += p - ProjectPoint(p);
+        }
+
         /// <summary>The ray carried by the transform.</summary>
         public void Transform(Matrix4F m)
         {

@@ -76,6 +76,15 @@ namespace Pridaren.Dom.Rendering
             m_manipulatorParentToLocal = parentToLocal;
         }
 
+        /// <summary>Forgets the manipulator and the last pick (the scene is being emptied).</summary>
+        public void Clear()
+        {
+            SetManipulatorNode(null, null, new Matrix4F());
+            m_manipulatorHits = null;
+            m_pickAction.Clear();
+            Invalidate();
+        }
+
         protected override void Render()
         {
             m_renderAction.ViewportWidth = Width;

@@ -29,6 +29,12 @@ namespace Pridaren.Dom.Rendering
         /// <summary>Traverses the subgraph at node under the given parent transform, queueing into traverseList.</summary>
         void TraverseSubGraph(Camera camera, ICollection<TraverseNode> traverseList, SceneNode node, Matrix4F parentTransform);
 
+        /// <summary>Takes the other action's viewport size.</summary>
+        void Set(IRenderAction other);
+
+        /// <summary>Traverses the scene and gives the nodes it queued.</summary>
+        ICollection<TraverseNode> BuildTraverseList(Camera camera, Scene scene);
+
         /// <summary>Traverses the scene, then draws (or picks) what was queued.</summary>
         void Dispatch(Scene scene, Camera camera);
     }

@@ -63,6 +63,11 @@ namespace Pridaren.Dom.Rendering
     {
     }
 
+    /// <summary>A render object that also draws in thumbnails (the thumbnail graph builder makes only these).</summary>
+    public interface IRenderThumbnail
+    {
+    }
+
     /// <summary>An object that decides which children are rendered under it.</summary>
     public interface IRenderableParent : IDomObjectInterface
     {

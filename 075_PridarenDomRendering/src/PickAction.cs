@@ -60,6 +60,30 @@ namespace Pridaren.Dom.Rendering
             return m_hits.Count > 0;
         }
 
+        /// <summary>As above; normal gets the surface normal at the nearest point hit, where it is known.</summary>
+        public bool Intersect(Camera camera, int x, int y, Scene scene, ref Vec3F hitPoint, ref Vec3F normal)
+        {
+            if (!Intersect(camera, x, y, scene, ref hitPoint))
+                return false;
+            foreach (HitRecord hit in m_hits)
+            {
+                if (hit.HasWorldIntersection)
+                {
+                    if (hit.HasNormal)
+                        normal = hit.Normal;
+                    break;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>Forgets the last pick.</summary>
+        public void Clear()
+        {
+            m_hits.Clear();
+            TraverseList.Clear();
+        }
+
         /// <summary>Picks the objects inside the pixel rectangle.</summary>
         public bool Intersect(Camera camera, Rectangle rectangle, Scene scene)
         {

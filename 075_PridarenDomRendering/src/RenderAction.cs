@@ -43,6 +43,18 @@ namespace Pridaren.Dom.Rendering
             m_matrices.Pop();
         }
 
+        public void Set(IRenderAction other)
+        {
+            ViewportWidth = other.ViewportWidth;
+            ViewportHeight = other.ViewportHeight;
+        }
+
+        public ICollection<TraverseNode> BuildTraverseList(Camera camera, Scene scene)
+        {
+            Traverse(scene, camera);
+            return new List<TraverseNode>(m_traverseList);
+        }
+
         /// <summary>The nodes queued by the last traversal.</summary>
         public IList<TraverseNode> TraverseList { get { return m_traverseList; } }
 
@@ -105,9 +117,8 @@ namespace Pridaren.Dom.Rendering
             if (node.StateStack.Count > 0)
             {
                 RenderState state = new RenderState(parentState);
-                RenderState[] states = node.StateStack.ToArray();
-                for (int i = states.Length - 1; i >= 0; i--)
-                    state.ComposeFrom(states[i]);
+                foreach (RenderState layer in node.StateStack.BottomUp)
+                    state.ComposeFrom(layer);
                 RenderState = state;
             }
             List<IRenderObject> order = new List<IRenderObject>();

@@ -21,7 +21,7 @@ namespace Pridaren.Dom.Rendering
         public DomObject DomObject { get; private set; }
         public IList<SceneNode> Children { get { return m_children; } }
         public IList<IRenderObject> RenderObjects { get { return m_renderObjects; } }
-        public Stack<RenderState> StateStack { get { return m_stateStack; } }
+        public RenderStateStack StateStack { get { return m_stateStack; } }
 
         /// <summary>Whether the traversal visits the node (and its subgraph).</summary>
         public bool IsVisibile { get; set; }
@@ -124,7 +124,7 @@ namespace Pridaren.Dom.Rendering
 
         private readonly List<SceneNode> m_children = new List<SceneNode>();
         private readonly List<IRenderObject> m_renderObjects = new List<IRenderObject>();
-        private readonly Stack<RenderState> m_stateStack = new Stack<RenderState>();
+        private readonly RenderStateStack m_stateStack = new RenderStateStack();
     }
 
     /// <summary>

@@ -8,6 +8,7 @@ namespace Pridaren.Games.Editors
     [Flags]
     public enum ConstraintAxes
     {
+        None = 0,
         X = 1,
         Y = 2,
         Z = 4,

@@ -15,6 +15,9 @@ namespace Pridaren.Games.Editors
 		ScalePivotTranslation = 1 << 4, 
 		RotatePivot           = 1 << 5, 
 		RotatePivotTranslation= 1 << 6, 
-		UniformScale          = 1 << 7  
+		UniformScale          = 1 << 7, 
+		RotateLocal           = Rotation,
+		FreeformRotational    = Rotation | RotatePivot | RotatePivotTranslation,
+		TranslateAny          = Translation | ScalePivotTranslation | RotatePivotTranslation
 	}
 }

@@ -70,6 +70,7 @@ namespace Pridaren.Games.Viewers
     public enum AxisSystemType
     {
         YIsUp,
+        Yup = YIsUp,
         ZIsUp
     }
 }

@@ -8,6 +8,7 @@ namespace Pridaren.Games.Viewers
         Pivot,
         Origin,
         BottomCenter,
-        BoundingBoxCenter
+        BoundingBoxCenter,
+        Center = BoundingBoxCenter
     }
 }

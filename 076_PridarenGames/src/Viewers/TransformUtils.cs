@@ -124,10 +124,16 @@ namespace Pridaren.Games.Viewers
         /// <summary>The offset from the node's origin (in its parent's space) to the point that snapping measures from.</summary>
         public static Vec3F CalcSnapFromOffset(IRenderableNode node, SnapFromMode mode, AxisSystemType axisSystem)
         {
+            return CalcSnapFromOffset(node, mode, axisSystem, node.RotatePivot);
+        }
+
+        /// <summary>As above, with the pivot (in the node's space) that Pivot mode measures from.</summary>
+        public static Vec3F CalcSnapFromOffset(IRenderableNode node, SnapFromMode mode, AxisSystemType axisSystem, Vec3F pivot)
+        {
             switch (mode)
             {
                 case SnapFromMode.Pivot:
-                    return node.Transform.TransformVector(node.RotatePivot);
+                    return node.Transform.TransformVector(pivot);
                 case SnapFromMode.BottomCenter:
                 case SnapFromMode.BoundingBoxCenter:
                     Box box = node.BoundingBox;
