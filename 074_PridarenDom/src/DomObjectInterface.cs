@@ -45,6 +45,12 @@ namespace Pridaren.Dom
             }
         }
 
+        /// <summary>Gets the children of the element as a live list of their interfaces T</summary>
+        protected IList<T> GetChildren<T>(DomMetaElement metaElement) where T : class
+        {
+            return DomInterfaceRegistry.CreateInterfaces<T>(m_domObject.GetChildren(metaElement));
+        }
+
         /// <summary>Gets whether the child could be added under this object</summary>
         public virtual bool CanAddChild(DomObject child)
         {

@@ -17,7 +17,7 @@ namespace Pridaren.Dom.Editors
     /// Additional search filters may added so that this class may search
     /// for loose definition of elements, or certain enum string matches.
     /// This class presumes that all Dom objects handed to it are attached to Dom object documents</remarks>
-    public class DomObjectFinder : Sce.Atf.Applications.IControlHostClient
+    public class DomObjectFinder : Pridaren.Editors.Services.IControlHostClient
     {
         /// <summary>dom property editor to use if we find dom object matches</summary>
         private DomPropertyEditor m_domPropertyEditor;
@@ -727,6 +727,8 @@ namespace Pridaren.Dom.Editors
         #region TreeAdaptor
         private class TreeAdaptor : ITreeAdaptor<object>
         {
+            public ImageList Images { get { return ResourceUtil.GetImageList16(); } }
+
             public TreeAdaptor(DomRepository repository, TreeControl treeControl)
             {
                 m_repository = repository;

@@ -14,7 +14,7 @@ using Pridaren.Controls;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 
-using DomObjectFinder;
+using static Pridaren.Dom.Editors.DomObjectFinder;
 
 namespace Pridaren.Dom.Editors
 {
@@ -23,6 +23,9 @@ namespace Pridaren.Dom.Editors
     /// User may drag instances of these types onto a DomEditor control.</summary>
     public class DomPalette : CommandContext, ITreeAdaptor<object>, IDisposable
     {
+        /// <summary>Gets the images the palette items refer to</summary>
+        public ImageList Images { get { return ResourceUtil.GetImageList16(); } }
+
         /// <inheritdoc/>
         protected override bool Init(PluginDictionary plugins)
         {

@@ -4,7 +4,13 @@ namespace Pridaren.Dom.Editors
 {
     public partial class DomTreeAdaptor
     {
-        /// <summary>Gets or sets the images that items' ItemInfo.ImageIndex refers to (null: none)</summary>
-        public ImageList Images { get; set; }
+        /// <summary>Gets or sets the images that items' ItemInfo.ImageIndex refers to (the shared 16 pixel list unless set)</summary>
+        public ImageList Images
+        {
+            get { return m_images ?? Pridaren.Controls.ResourceUtil.GetImageList16(); }
+            set { m_images = value; }
+        }
+
+        private ImageList m_images;
     }
 }

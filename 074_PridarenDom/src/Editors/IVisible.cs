@@ -1,7 +1,7 @@
 namespace Pridaren.Dom.Editors
 {
     /// <summary>An object that can be shown or hidden in views</summary>
-    public interface IVisible
+    public interface IVisible : IDomObjectInterface
     {
         /// <summary>Gets or sets whether the object is shown</summary>
         bool Visible { get; set; }

@@ -6,12 +6,12 @@ using System.Windows.Forms;
 using Pridaren.Collections;
 using Pridaren.Editors.Models;
 using Sce.Atf.Controls;
+using Pridaren.Controls;
 using Pridaren.Editors.PropertyEditing;
 
 using Pridaren.Editors;
 using Pridaren.Editors.Commands;
 using Pridaren.Editors.Plugins;
-using Pridaren.Editors.Resources;
 using Pridaren.Editors.Services;
 
 namespace Pridaren.Dom.Editors

@@ -20,7 +20,6 @@ using Pridaren.Editors.Commands;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Selection;
 using Pridaren.Editors.Services;
-using Pridaren.Util;
 
 namespace Pridaren.Dom.Editors
 {
@@ -669,6 +668,8 @@ namespace Pridaren.Dom.Editors
 
 		protected class ProjectAdaptor : ITreeAdaptor<object>
 		{
+			public ImageList Images { get { return ResourceUtil.GetImageList16(); } }
+
 			private static DomObject[] s_emptyDomObjectList = new DomObject[0];
 			private static object[] s_emptyChildList = new object[0];
 			private object m_lock = new Object();

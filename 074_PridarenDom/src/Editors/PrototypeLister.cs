@@ -8,13 +8,14 @@ using System.Drawing;
 
 using Pridaren.Collections;
 using Pridaren.Editors.Models;
+using Pridaren.Editors.Services;
 using Sce.Atf.Controls;
+using Pridaren.Controls;
 using Pridaren.Editors.PropertyEditing;
 
 using Pridaren.Editors;
 using Pridaren.Editors.Commands;
 using Pridaren.Editors.Controls;
-using Pridaren.Editors.Properties;
 using Pridaren.Editors.Plugins;
 
 
@@ -48,7 +49,7 @@ namespace Pridaren.Dom.Editors
         protected override bool Init(PluginDictionary plugins)
         {
             // Kept for the right-click context menu in treeControl_MouseUp.
-            m_commandService = plugins.GetPlugin<Sce.Atf.Applications.ICommandService>();            
+            m_commandService = plugins.GetPlugin<Pridaren.Editors.Services.ICommandService>();            
             var debuggerService = plugins.GetPlugin<Pridaren.Editors.Services.IControlHostService>();
 
             m_treeAdaptor = new PrototypeTreeAdaptor();

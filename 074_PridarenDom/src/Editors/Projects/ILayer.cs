@@ -13,5 +13,7 @@ namespace Pridaren.Dom.Editors
     {
         IList<IDomObjectReference> References { get; }
         IList<ILayer> Layers { get; }
+        IDomObjectReference<IDomObjectInterface> CreateReference();
+        ILayer CreateLayer();
     }
 }

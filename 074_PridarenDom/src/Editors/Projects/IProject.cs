@@ -11,5 +11,6 @@ namespace Pridaren.Dom.Editors
     public interface IProject : INameable, IDomObjectInterface
     {
         IFileFolder ProjectFolder { get; }
+        T GetFolder<T>() where T : class, IDomObjectInterface;
     }
 }

@@ -11,6 +11,6 @@ namespace Pridaren.Dom.Editors
     /// </summary>
     public interface IPrototypeCategory : INameable, IDomObjectInterface
     {
-        IList<DomObject> Prototypes { get; }
+        IList<IInstantiable> Prototypes { get; }
     }
 }

@@ -11,7 +11,7 @@ namespace Pridaren.Dom.Editors
     /// </summary>
     public interface IPrototypeFolder : INameable, IDomObjectInterface
     {
-        IPrototypeCategory CreatePrototypeCategory();
-        IList<IPrototypeCategory> PrototypeCategories { get; }
+        IPrototypeCategory CreateCategory();
+        IList<IPrototypeCategory> Categories { get; }
     }
 }
