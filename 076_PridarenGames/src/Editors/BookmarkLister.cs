@@ -1,6 +1,7 @@
 using Pridaren.Dom.Editors;
 using Sce.Atf.Applications;
 using Sce.Atf;
+using Sce.Atf.Controls;
 using System.Windows.Forms;
 using Pridaren.Dom;
 using Pridaren.Collections;
@@ -33,7 +34,7 @@ namespace Pridaren.Games.Editors
 		private TreeControl m_treeControl;
 
 		// adaptors for syncing to tree control
-		private Pridaren.Editors.Models.TreeControlAdaptor<DomObject> m_treeControlAdaptor;
+		private Sce.Atf.Controls.TreeControlAdaptor<DomObject> m_treeControlAdaptor;
 		private BookmarkTreeAdaptor m_treeAdaptor;
 		private IBookmark m_rootBookmark;
 
@@ -77,7 +78,7 @@ namespace Pridaren.Games.Editors
 			m_treeControl.MouseUp += new MouseEventHandler(treeControl_MouseUp);
 			m_treeControl.NodeLabelEdited += new EventHandler<TreeControl.NodeEventArgs>(treeControl_NodeLabelEdited);
 
-			m_treeControlAdaptor = new Pridaren.Editors.Models.TreeControlAdaptor<DomObject>(m_treeControl);
+			m_treeControlAdaptor = new Sce.Atf.Controls.TreeControlAdaptor<DomObject>(m_treeControl);
 
 			// register the tree control with the bookmark icon
 			Image bookmarkImage = imageService.GetImage16(Resources.BookmarkImage);

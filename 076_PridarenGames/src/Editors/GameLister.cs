@@ -161,8 +161,9 @@ namespace Pridaren.Games.Editors
         /// sets up the tree control to show all the game objects in that context.
         /// </summary>
         /// <param name="context">The context to bind to</param>
-        public override void Bind(DomEditorContext context)
+        protected override void Bind()
         {
+            DomEditorContext context = Context;
             // The context must be a GameDocument
             GameDocument doc = context as GameDocument;
             if (doc != null)
@@ -178,7 +179,7 @@ namespace Pridaren.Games.Editors
                     this.Unload();
                 }
 
-                base.Bind(context);
+                base.Bind();
 
                 // Store game document and selection
                 m_gameDocument = doc;
@@ -199,7 +200,7 @@ namespace Pridaren.Games.Editors
         /// </summary>
         /// <param name="domObject">The object to insert</param>
         /// <returns><c>true</c> if it can be inserted or <c>false</c> it it can't</returns>
-        public override bool CanInsert(DomObject domObject)
+        protected override bool CanInsert(DomObject domObject)
         {
             // If the last hit was on a dom object
             DomObject last = m_lastHit as DomObject;
@@ -263,7 +264,7 @@ namespace Pridaren.Games.Editors
 			return false;
 		}
 
-		public override DomObject Insert(DomObject domObject)
+		protected override DomObject Insert(DomObject domObject)
 		{
             DomObject last = m_lastHit as DomObject;
 			if (last != null)

@@ -85,8 +85,9 @@ namespace Pridaren.Games.Editors
         /// Binds the editor to the document.
         /// </summary>
         /// <param name="context">The document.</param>
-        public override void Bind(DomEditorContext context)
+        protected override void Bind()
         {
+            DomEditorContext context = Context;
             if (context is GameDocument)
             {
                 // Repository events are subscribed only on the first bind, so rebinding to another
@@ -107,7 +108,7 @@ namespace Pridaren.Games.Editors
                 }
                 // The base bind must run before Load, because Load reads Context.Selection through
                 // the base class.
-                base.Bind(context);
+                base.Bind();
                 m_gameDocument = context as GameDocument;
                 // Subscribe only after m_gameDocument points at the new document, so the handler
                 // is tied to the selection being shown.
@@ -142,7 +143,7 @@ namespace Pridaren.Games.Editors
         /// </summary>
         /// <param name="domObject">The object.</param>
         /// <returns>True if it can be inserted, false otherwise.</returns>
-        public override bool CanInsert(DomObject domObject)
+        protected override bool CanInsert(DomObject domObject)
         {
             // Insertion needs a drop target, and that target must be a layer. m_lastHit is set by
             // the drag, drop and mouse handlers just before an insert is asked for.
@@ -161,7 +162,7 @@ namespace Pridaren.Games.Editors
         /// </summary>
         /// <param name="domObject">The object.</param>
         /// <returns>The object added.</returns>
-        public override DomObject Insert(DomObject domObject)
+        protected override DomObject Insert(DomObject domObject)
         {
             // m_lastHit is the layer under the pointer when the drop happened, as checked in
             // CanInsert.

@@ -58,14 +58,15 @@ namespace Pridaren.Games.Editors
         /// Only game documents are accepted, and other contexts are ignored. The old document is
         /// unloaded before the base bind so the adaptor does not keep the previous folder.
         /// </summary>
-        public override void Bind(DomEditorContext context)
+        protected override void Bind()
         {
+            DomEditorContext context = Context;
             GameDocument doc = context as GameDocument;
             if (doc != null)
             {
                 if (m_gameDocument != null)
                     Unload();
-                base.Bind(context);
+                base.Bind();
                 m_gameDocument = doc;
                 Load();
             }
@@ -75,14 +76,14 @@ namespace Pridaren.Games.Editors
         /// <summary>
         /// Accepts categories and anything that can act as a game object.
         /// </summary>
-        public override bool CanInsert(DomObject domObject)
+        protected override bool CanInsert(DomObject domObject)
         {
             DomComplexType type = domObject.Type;
             return type == PrototypeCategory.Type ||
                 domObject.CanCreateInterface<IGameObject>();
         }
 
-        public override DomObject Insert(DomObject domObject)
+        protected override DomObject Insert(DomObject domObject)
         {
             // Objects moved from a category are detached and re-added. Anything else is cloned,
             // leaving the source unchanged.

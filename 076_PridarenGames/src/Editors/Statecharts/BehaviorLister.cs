@@ -92,8 +92,9 @@ namespace Pridaren.Games.Editors.Statecharts
         /// Only GameDocument contexts are handled; any other context leaves the current binding
         /// untouched.
         /// </summary>
-        public override void Bind(DomEditorContext context)
+        protected override void Bind()
         {
+            DomEditorContext context = Context;
             GameDocument gameDocument = context as GameDocument;
 
             if (gameDocument != null)
@@ -117,7 +118,7 @@ namespace Pridaren.Games.Editors.Statecharts
                 }
                 // base.Bind runs before m_gameDocument is replaced, so Load below sees the new
                 // document.
-                base.Bind(context);
+                base.Bind();
                 m_gameDocument = gameDocument;
                 m_gameDocument.Selection.SelectionChanged += new EventHandler(Selection_SelectionChanged);
                 Load();
@@ -128,7 +129,7 @@ namespace Pridaren.Games.Editors.Statecharts
         /// Inserting needs a drop target from the last drag or mouse hit that can act as a
         /// behavior; m_lastHit is null when the pointer was over empty space.
         /// </summary>
-        public override bool CanInsert(Pridaren.Dom.DomObject domObject)
+        protected override bool CanInsert(Pridaren.Dom.DomObject domObject)
         {
             if (m_lastHit == null || !m_lastHit.CanCreateInterface<IBehavior>())
                 return false;
@@ -148,7 +149,7 @@ namespace Pridaren.Games.Editors.Statecharts
         /// <summary>
         /// Relies on CanInsert having passed: m_lastHit is not null and the asset interface exists.
         /// </summary>
-        public override Pridaren.Dom.DomObject Insert(Pridaren.Dom.DomObject domObject)
+        protected override Pridaren.Dom.DomObject Insert(Pridaren.Dom.DomObject domObject)
         {
 
             IAsset asset = domObject.CreateInterface<IAsset>();
