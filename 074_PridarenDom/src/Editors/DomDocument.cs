@@ -91,7 +91,7 @@ namespace Pridaren.Dom.Editors
         /// <summary>
         /// Gets and sets the path name of the underlying document DOM collection.
         /// Setting this property marks the document as dirty.</summary>
-        public string PathName
+        public virtual string PathName
         {
             get { return MasterCollection.Uri.LocalPath; }
             set
@@ -198,7 +198,7 @@ namespace Pridaren.Dom.Editors
 
         /// <summary>
         /// Writes the document contents to a file/storage at path</summary>
-        public bool Write()
+        public virtual bool Write()
         {
             // Locking on the persister type serializes writes from every document, including
             // writes made during a backup.
@@ -270,7 +270,7 @@ namespace Pridaren.Dom.Editors
             }
         }
 
-        private void UpdateUri()
+        protected virtual void UpdateUri()
         {
             // Compares local paths, so only a real path change replaces the URI, here built as
             // absolute.

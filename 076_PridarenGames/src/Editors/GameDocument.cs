@@ -154,7 +154,7 @@ namespace Pridaren.Games.Editors
 
 		/// <summary>
 		///   Writes all sub-files as necessary then writes the document using the base behavior</summary>
-		protected override void Write()
+		public override bool Write()
 		{
 			// write all needed sub-files
 			List<DomCollection> subCollections = new List<DomCollection>();
@@ -187,7 +187,7 @@ namespace Pridaren.Games.Editors
 			}
 
 			// write the active game
-			base.Write();
+			return base.Write();
 		}
 
 		/// <summary>

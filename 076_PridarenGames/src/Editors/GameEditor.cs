@@ -90,9 +90,17 @@ namespace Pridaren.Games.Editors
         }
 
         /// <summary>
+        /// Gets the file type, extensions, icons and document mode of the editor's documents.
+        /// </summary>
+        public override Sce.Atf.Applications.DocumentClientInfo EditorInfo
+        {
+            get { return new Sce.Atf.Applications.DocumentClientInfo { FileType = Type, Extensions = Extensions, NewIconName = NewIconName, OpenIconName = OpenIconName, MultiDocument = MultiDocument }; }
+        }
+
+        /// <summary>
         /// Gets the editor's type, as it appears in the Choose Template dialog.
         /// </summary>
-        public override string Type
+        public string Type
         {
             get { return Localization.GameEditorType; }
         }
@@ -100,7 +108,7 @@ namespace Pridaren.Games.Editors
         /// <summary>
         /// Gets the editor's file filter extensions.
         /// </summary>
-        public override string[] Extensions
+        public string[] Extensions
         {
             // A new array is built on each call, so callers may change it without affecting the
             // editor.
@@ -110,7 +118,7 @@ namespace Pridaren.Games.Editors
         /// <summary>
         /// Gets the editor's new-file icon name.
         /// </summary>
-        public override string NewIconName
+        public string NewIconName
         {
             get { return "Pridaren.Editors.Host.Resources.Document"; }
         }
@@ -118,7 +126,7 @@ namespace Pridaren.Games.Editors
         /// <summary>
         /// Gets the editor's open-file icon name.
         /// </summary>
-        public override string OpenIconName
+        public string OpenIconName
         {
             get { return "Pridaren.Editors.Host.Resources.Folder"; }
         }
@@ -126,7 +134,7 @@ namespace Pridaren.Games.Editors
         /// <summary>
         /// Indicates whether the editor handles multiple documents (concurrently) per collection.
         /// </summary>
-        public override bool MultiDocument
+        public bool MultiDocument
         {
             // False means the editor opens only one document per collection at a time.
             get { return false; }
