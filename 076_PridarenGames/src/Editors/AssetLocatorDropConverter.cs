@@ -4,6 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 using Sce.Atf;
 using Pridaren.Dom;
+using Pridaren.Collections;
 using Pridaren.Dom.Editors;
 using Pridaren.Editors.Plugins;
 

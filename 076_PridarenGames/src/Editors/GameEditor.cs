@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Pridaren.Dom;
+using Sce.Atf;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
 using Pridaren.Editors.Plugins;

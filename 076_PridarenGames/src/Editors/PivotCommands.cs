@@ -7,6 +7,7 @@ using Sce.Atf.Applications;
 using Pridaren.VectorMath;
 
 using Pridaren.Dom;
+using Pridaren.Collections;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 using Pridaren.Dom.Editors;

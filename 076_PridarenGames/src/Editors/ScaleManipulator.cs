@@ -9,6 +9,7 @@ using Pridaren.Graphics;
 using Pridaren.Graphics.OpenGL;
 
 using Pridaren.Dom;
+using Pridaren.Collections;
 using Pridaren.Dom.Rendering;
 using Pridaren.Dom.Editors;
 using Pridaren.Games.Viewers;

@@ -8,6 +8,7 @@ using Pridaren.Graphics;
 using Pridaren.VectorMath;
 
 using Pridaren.Dom;
+using Pridaren.Collections;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
 using Pridaren.Games.Viewers;
