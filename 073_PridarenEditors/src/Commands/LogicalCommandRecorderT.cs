@@ -27,8 +27,10 @@ namespace Pridaren.Editors.Commands
 
         public Multiselection<T> Selection { get { return m_selection; } }
 
-        /// <summary>True while a logical command's action runs.</summary>
-        public bool IsRecordingCommand { get { return m_depth > 0; } }
+        /// <summary>
+        /// True while a recorded command runs (the queue undoes or redoes it): the Dom changes it
+        /// makes are not recorded again. Changes made inside a logical command are recorded.</summary>
+        public bool IsRecordingCommand { get { return CommandQueue.IsUndoingOrRedoing; } }
 
         public new void DoLogicalCommand(ThreadStart command, string commandName)
         {

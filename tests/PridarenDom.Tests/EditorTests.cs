@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using NUnit.Framework;
+using Pridaren.Collections;
+using Pridaren.Dom;
+using Pridaren.Dom.Editors;
+using Pridaren.Editors.Host;
+using Pridaren.Editors.Services;
+using Sce.Atf.Applications;
+
+namespace PridarenDom.Tests
+{
+    /// <summary>The editor of the test's shape documents, as an application would write one</summary>
+    public class ShapeEditor : DomDocumentEditor
+    {
+        public override DocumentClientInfo EditorInfo
+        {
+            get { return new DocumentClientInfo { FileType = "Shapes", Extensions = new[] { "xml" }, MultiDocument = true }; }
+        }
+
+        public override DomCollection CreateCollection(Uri uri, bool isNew)
+        {
+            return isNew ? new DomCollection(uri, new System.Xml.XmlQualifiedName("scene", TestSchema.Ns)) : Repository.ReadCollection(uri);
+        }
+
+        protected override DomDocument CreateDocument(DomCollection collection)
+        {
+            return new DomDocument(collection, this);
+        }
+
+        protected override Type DocumentType
+        {
+            get { return typeof(DomDocument); }
+        }
+    }
+
+    [TestFixture]
+    public class EditorTests
+    {
+        [Test]
+        public void HostedPluginsOpenEditUndoSelectAndSaveADocument()
+        {
+            string path = Path.Combine(TestSchema.Folder, "edited.xml");
+            File.WriteAllText(path, TestSchema.Document);
+            var host = new ApplicationHostService("PridarenDomTests");
+            var editor = new ShapeEditor();
+            var fileCommands = new StandardFileCommands();
+            var editCommands = new StandardEditCommands();
+            host.Plugins.Add(editor);
+            host.Plugins.Add(fileCommands);
+            host.Plugins.Add(editCommands);
+            host.Plugins.Add(new StandardLockCommands());
+            host.Plugins.Add(new SelectByExpressionCommand());
+            host.Plugins.Add(new DomPropertyEditor());
+            host.Start();
+
+            DomCollection collection = editor.CreateCollection(new Uri(path), false);
+            DomEditor.Repository.Add(collection);
+            IDomDocument document = editor.OpenDocument(collection, false);
+            DomDocument domDocument = (DomDocument)document;
+            editor.Activate(new System.Windows.Forms.Control { Tag = domDocument });   // as the document window does
+            Assert.AreSame(domDocument, editor.Context);
+
+            // select shape "a" and delete it through the Edit menu's command, then undo
+            DomObject root = collection.RootDomObject;
+            DomObject a = root.GetChildren("shape")[0];
+            domDocument.Selection.Set(new Path<DomObject>(new[] { root, a }));
+            Assert.IsTrue(editCommands.CanDoCommand(StandardCommand.EditDelete));
+            editCommands.DoCommand(StandardCommand.EditDelete);
+            Assert.AreEqual(1, root.GetChildren("shape").Count);
+            Assert.IsTrue(document.Dirty);
+            editCommands.DoCommand(StandardCommand.EditUndo);
+            Assert.AreEqual(2, root.GetChildren("shape").Count);
+
+            // an attribute change in a logical command is one undoable step
+            domDocument.Recorder.DoLogicalCommand(() => a.SetAttribute("opacity", 50), "Opacity");
+            domDocument.Recorder.DoLogicalCommand(() => a.SetAttribute("opacity", 60), "Opacity");
+            editCommands.DoCommand(StandardCommand.EditUndo);
+            Assert.AreEqual(50, a.GetAttribute("opacity"));
+
+            // the property grid shows the attributes both selected shapes have and sets them undoably
+            domDocument.Selection.SetRange(new[] { new Path<DomObject>(new[] { root, a }), new Path<DomObject>(new[] { root, root.GetChildren("shape")[1] }) });
+            var grid = new Pridaren.Controls.PropertyEditing.PropertyGrid();
+            DomPropertyEditingContext properties = domDocument.GetPropertyEditingContext();
+            grid.Bind(properties);
+            var names = new System.Collections.Generic.List<string>();
+            foreach (System.ComponentModel.PropertyDescriptor descriptor in properties.GetProperties())
+                names.Add(descriptor.Name);
+            CollectionAssert.AreEqual(new[] { "name", "color", "opacity", "position", "target" }, names);   // not the circle's radius
+            properties.DoLogicalCommand(() => properties.GetProperties()["opacity"].ResetValue(a), "Reset");
+            Assert.AreEqual(100, a.GetAttribute("opacity"));
+            editCommands.DoCommand(StandardCommand.EditUndo);
+
+            Assert.IsTrue(fileCommands.Save(document));
+            StringAssert.Contains("opacity=\"50\"", File.ReadAllText(path));
+            Assert.IsFalse(document.Dirty);
+            host.MainForm.Dispose();
+        }
+    }
+}
