@@ -7,7 +7,7 @@ namespace Pridaren.Editors.Models
     /// How a control shows one item; an adaptor fills it in GetInfo. Images index into
     /// ImageList.
     /// </summary>
-    public class ItemInfo
+    public partial class ItemInfo
     {
         public ItemInfo() : this(null) { }
 

@@ -6,14 +6,14 @@ namespace Pridaren.Editors.Selection
     /// A selection of TTo items kept in step with a selection of TFrom items: each change made on
     /// either side is converted and applied to the other.
     /// </summary>
-    public abstract class MultiSelectionAdaptor<TFrom, TTo> : Multiselection<TTo>
+    public abstract partial class MultiSelectionAdaptor<TFrom, TTo> : Multiselection<TTo>
     {
         protected MultiSelectionAdaptor() : this(new Multiselection<TFrom>()) { }
 
         protected MultiSelectionAdaptor(Multiselection<TFrom> other)
         {
             m_other = other;
-            m_other.SelectionChanged += (s, e) => Pull();
+            m_other.SelectionChanged += other_SelectionChanged;
             Pull();
         }
 
@@ -55,7 +55,7 @@ namespace Pridaren.Editors.Selection
             finally { m_syncing = false; }
         }
 
-        private readonly Multiselection<TFrom> m_other;
+        private Multiselection<TFrom> m_other;
         private bool m_syncing;
     }
 }

@@ -6,6 +6,7 @@ using System.Drawing;
 using Pridaren.Collections;
 using Pridaren.Editors.Models;
 using Sce.Atf.Controls;
+using Pridaren.Controls;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 

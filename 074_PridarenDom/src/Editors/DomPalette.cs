@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.Xml;
 
 using Pridaren.Collections;
+using Sce.Atf;
 using Pridaren.Editors.Models;
 using Sce.Atf.Controls;
 using Pridaren.Editors.PropertyEditing;

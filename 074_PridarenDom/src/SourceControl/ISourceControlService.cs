@@ -19,6 +19,11 @@ namespace Pridaren.Dom.Editors
 		event EventHandler<SourceControlEventArgs> CollectionStatusChanged;
 
 		/// <summary>
+		/// Event raised when the status of any file the service watches changes.
+		/// </summary>
+		event EventHandler<SourceControlEventArgs> StatusChanged;
+
+		/// <summary>
 		/// Synonymous to "Add to Source Control".
 		/// Use this to bring a file being observed outside of source control into source control.
 		/// Use this to make a new file part of a source control database.
@@ -123,5 +128,12 @@ namespace Pridaren.Dom.Editors
 		/// A file that is about to be deleted from the repository's version.
 		/// </summary>
 		Delete,
+		CheckedOut,
+		Added,
+		Deleted,
+		Unknown,
+		NotManaged,
+		Locked,
+		ModifyConflict,
 	}
 }

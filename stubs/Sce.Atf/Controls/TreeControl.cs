@@ -39,6 +39,25 @@ namespace Sce.Atf.Controls
         /// <summary>Raised after the user checked or unchecked a node</summary>
         public event EventHandler<NodeEventArgs> NodeCheckStateEdited;
 
+        /// <summary>Which keys move through the tree</summary>
+        public enum KeyboardShortcuts
+        {
+            None,
+            All,
+        }
+
+        /// <summary>Gets or sets which keys move through the tree (the TreeView handles the arrow keys)</summary>
+        public KeyboardShortcuts NavigationKeyBehavior { get; set; } = KeyboardShortcuts.All;
+
+        /// <summary>Gets or sets whether a click on a node expands or collapses it</summary>
+        public bool ExpandOnSingleClick { get; set; }
+
+        /// <summary>Gets or sets whether a double click on a node expands or collapses it</summary>
+        public bool ToggleOnDoubleClick { get; set; } = true;
+
+        /// <summary>Raised when a node becomes selected or unselected</summary>
+        public event EventHandler<NodeEventArgs> NodeSelectedChanged;
+
         /// <summary>Raised when nodes become selected or unselected</summary>
         public event EventHandler SelectionChanged;
 
@@ -119,6 +138,14 @@ namespace Sce.Atf.Controls
             base.OnDrawNode(e);
         }
 
+        protected override void OnNodeMouseDoubleClick(TreeNodeMouseClickEventArgs e)
+        {
+            base.OnNodeMouseDoubleClick(e);
+            // the TreeView toggles on a double click; undo that when it is not wanted
+            if (!ToggleOnDoubleClick && e.Node.Nodes.Count > 0)
+                e.Node.Toggle();
+        }
+
         protected override void OnBeforeExpand(TreeViewCancelEventArgs e)
         {
             Node node = (Node)e.Node.Tag;
@@ -158,7 +185,11 @@ namespace Sce.Atf.Controls
         {
             base.OnNodeMouseClick(e);
             Node node = (Node)e.Node.Tag;
-            if (e.Button != MouseButtons.Left || !node.AllowSelect)
+            if (e.Button != MouseButtons.Left)
+                return;
+            if (ExpandOnSingleClick && e.Node.Nodes.Count > 0)
+                e.Node.Toggle();
+            if (!node.AllowSelect)
                 return;
             if (SelectionMode != SelectionMode.One && (ModifierKeys & Keys.Control) != 0)
             {
@@ -298,6 +329,8 @@ namespace Sce.Atf.Controls
                     m_owner.m_selected.Add(this);
                 else
                     m_owner.m_selected.Remove(this);
+                if (m_owner.NodeSelectedChanged != null)
+                    m_owner.NodeSelectedChanged(m_owner, new NodeEventArgs(this));
                 if (notify)
                     m_owner.OnSelectionChanged();
             }

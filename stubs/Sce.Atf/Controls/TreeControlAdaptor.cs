@@ -29,6 +29,12 @@ namespace Sce.Atf.Controls
         /// <summary>Gets or sets whether the parent of an inserted item is expanded to show it</summary>
         public bool AutoExpand { get; set; }
 
+        /// <summary>Shows the adaptor's tree (null: nothing), without a selection to follow</summary>
+        public void Bind(ITreeAdaptor<T> adaptor)
+        {
+            Bind(adaptor, null);
+        }
+
         /// <summary>Shows the adaptor's tree (null: nothing) and follows the selection (may be null)</summary>
         public void Bind(ITreeAdaptor<T> adaptor, Multiselection<Path<T>> selection)
         {
@@ -124,16 +130,26 @@ namespace Sce.Atf.Controls
             return false;
         }
 
-        /// <summary>Gets the expanded items</summary>
-        public IEnumerable<T> GetExpansion()
+        /// <summary>
+        /// Gets the expansion: a tree of the root's children, where a node holds its children's
+        /// trees only when it is expanded</summary>
+        public ITree<T> GetExpansion()
         {
-            var items = new List<T>();
-            foreach (KeyValuePair<TreeControl.Node, bool> entry in m_filled)
-            {
-                if (entry.Key.Expanded && entry.Key.Tag is T)
-                    items.Add((T)entry.Key.Tag);
-            }
-            return items;
+            TreeControl.Node root = m_treeControl.Root;
+            var result = new Tree<T>(root != null ? (T)root.Tag : null);
+            if (root != null)
+                foreach (TreeControl.Node child in root.Children)
+                    result.Add(GetExpansion(child));
+            return result;
+        }
+
+        private ITree<T> GetExpansion(TreeControl.Node node)
+        {
+            var tree = new Tree<T>((T)node.Tag);
+            if (node.Expanded)
+                foreach (TreeControl.Node child in node.Children)
+                    tree.Add(GetExpansion(child));
+            return tree;
         }
 
         private void Reload()

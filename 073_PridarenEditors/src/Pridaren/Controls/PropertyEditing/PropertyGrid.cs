@@ -72,7 +72,7 @@ namespace Pridaren.Controls.PropertyEditing
             m_grid.SelectedObjects = items.ToArray();
         }
 
-        /// <summary>Gets the descriptor of the selected grid row, or null</summary>
+        /// <summary>Gets or sets the descriptor of the selected grid row (null: none)</summary>
         public PropertyDescriptor SelectedPropertyDescriptor
         {
             get
@@ -81,6 +81,29 @@ namespace Pridaren.Controls.PropertyEditing
                 ContextPropertyDescriptor descriptor = item != null ? item.PropertyDescriptor as ContextPropertyDescriptor : null;
                 return descriptor != null ? descriptor.Inner : (item != null ? item.PropertyDescriptor : null);
             }
+            set
+            {
+                GridItem root = m_grid.SelectedGridItem;
+                while (root != null && root.Parent != null)
+                    root = root.Parent;
+                GridItem item = root != null ? FindItem(root, value) : null;
+                if (item != null)
+                    m_grid.SelectedGridItem = item;
+            }
+        }
+
+        private static GridItem FindItem(GridItem parent, PropertyDescriptor descriptor)
+        {
+            foreach (GridItem item in parent.GridItems)
+            {
+                ContextPropertyDescriptor wrapper = item.PropertyDescriptor as ContextPropertyDescriptor;
+                if (item.PropertyDescriptor != null && (wrapper != null ? wrapper.Inner : item.PropertyDescriptor).Equals(descriptor))
+                    return item;
+                GridItem found = FindItem(item, descriptor);
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
 
         /// <summary>Gets whether the selected property can be reset on any edited object</summary>
