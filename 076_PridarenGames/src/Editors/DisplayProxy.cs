@@ -30,7 +30,7 @@ namespace Pridaren.Games.Editors
 
         private void ParseBoundingBoxElementName(DomObject domObject)
         {
-            string boundingBoxElementName = Annotations.GetBoundingBoxElementName(domObject.Type);
+            string boundingBoxElementName = DisplayProxies.Annotations.GetBoundingBoxElementName(domObject.Type);
             if (boundingBoxElementName != null)
             {
                 // The default "boundingBox" is kept when the annotation is absent.
