@@ -35,7 +35,7 @@ namespace PridarenDomRendering.Tests
         {
             var hits = new List<HitRecord> { new HitRecord { ZMin = 30 }, new HitRecord { ZMin = 10 }, new HitRecord { ZMin = 20 } };
             hits.Sort(new HitRecordComparer());
-            Assert.AreEqual(new uint[] { 10, 20, 30 }, hits.ConvertAll(h => h.ZMin).ToArray());
+            Assert.AreEqual(new float[] { 10, 20, 30 }, hits.ConvertAll(h => h.ZMin).ToArray());
         }
     }
 }

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.Xml;
 
 using Pridaren.Collections;
+using Sce.Atf;
 using Pridaren.Editors.Models;
 using Sce.Atf.Controls;
 using Pridaren.Editors.PropertyEditing;
@@ -14,7 +15,7 @@ using Pridaren.Controls;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 
-using DomObjectFinder;
+using static Pridaren.Dom.Editors.DomObjectFinder;
 
 namespace Pridaren.Dom.Editors
 {
@@ -23,6 +24,9 @@ namespace Pridaren.Dom.Editors
     /// User may drag instances of these types onto a DomEditor control.</summary>
     public class DomPalette : CommandContext, ITreeAdaptor<object>, IDisposable
     {
+        /// <summary>Gets the images the palette items refer to</summary>
+        public ImageList Images { get { return ResourceUtil.GetImageList16(); } }
+
         /// <inheritdoc/>
         protected override bool Init(PluginDictionary plugins)
         {

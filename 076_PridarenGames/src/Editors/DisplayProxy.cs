@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using Sce.Atf.Rendering;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.VectorMath;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
@@ -30,7 +30,7 @@ namespace Pridaren.Games.Editors
 
         private void ParseBoundingBoxElementName(DomObject domObject)
         {
-            string boundingBoxElementName = Annotations.GetBoundingBoxElementName(domObject.Type);
+            string boundingBoxElementName = DisplayProxies.Annotations.GetBoundingBoxElementName(domObject.Type);
             if (boundingBoxElementName != null)
             {
                 // The default "boundingBox" is kept when the annotation is absent.
@@ -57,7 +57,7 @@ namespace Pridaren.Games.Editors
         /// <summary>
         /// Returns the underlying shape's IntersectableObject object </summary>
         /// <returns>Returns the underlying shape's IntersectableObject object</returns>
-        public override IIntersectable GetIntersectable()
+        public override Pridaren.Dom.Rendering.IIntersectable GetIntersectable()
         {
             return m_shape.GetIntersectable();
         }

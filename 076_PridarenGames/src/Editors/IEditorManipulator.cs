@@ -1,12 +1,10 @@
-using Sce.Atf.Adaptation;
 using Sce.Atf.Applications;
-using Sce.Atf.Rendering;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.VectorMath;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
-using Pridaren.Dom.Rendering.ManipulatorRendering;
 
 namespace Pridaren.Games.Editors
 {

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Sce.Atf;
-using Sce.Atf.Rendering;
-using Sce.Atf.Rendering.Dom;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.Dom.Rendering;
+using Pridaren.VectorMath;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Pridaren.Dom;
-using Pridaren.Dom.Constraints;
 
 namespace Pridaren.Games.Viewers
 {
@@ -28,7 +27,7 @@ namespace Pridaren.Games.Viewers
         public override bool Tick(int nTimeStamp)
         {
             // Recomputes the box on every tick with no change check, and always reports success.
-            Sce.Atf.VectorMath.Box rBox = m_boundable.CalculateBoundingBox();
+            Pridaren.VectorMath.Box rBox = m_boundable.CalculateBoundingBox();
             m_boundable.BoundingBox = rBox; 
             return true;
         }

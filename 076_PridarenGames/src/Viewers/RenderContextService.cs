@@ -2,19 +2,15 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 
 using Sce.Atf;
-using Sce.Atf.Dom;
-using Sce.Atf.VectorMath;
-using Sce.Atf.Rendering;
-using Sce.Atf.Rendering.OpenGL;
+using Pridaren.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.Graphics.OpenGL;
 
 using Tao.OpenGl;
 
-using ModelComponent = Pridaren.Dom.Model.Component;
 using Pridaren.Dom.Rendering;
 using Pridaren.Editors.Plugins;
-using Pridaren.Editors.Sce;
 
-using DotNetUtilities;
 
 namespace Pridaren.Games.Viewers
 {

@@ -10,12 +10,11 @@ using Pridaren.Dom.Rendering;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 using Pridaren.Games;
-using Pridaren.Games.Plugin;
 
 using Sce.Atf;
 using Sce.Atf.Applications;
-using Sce.Atf.Rendering;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.VectorMath;
 
 namespace Pridaren.Games.Viewers
 {

@@ -7,6 +7,8 @@ namespace Pridaren.Games.Viewers
     {
         Pivot,
         Origin,
-        BottomCenter
+        BottomCenter,
+        BoundingBoxCenter,
+        Center = BoundingBoxCenter
     }
 }

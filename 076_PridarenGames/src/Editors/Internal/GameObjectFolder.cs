@@ -5,7 +5,6 @@ namespace Pridaren.Games.Editors.Internal
     using Pridaren.Dom;
     using Pridaren.Dom.Editors;
     using Pridaren.Dom.Rendering;
-    using Pridaren.Dom.SourceControl;
     using Pridaren.Editors.Commands;
     using Pridaren.Editors.Models;
     using Pridaren.Editors.Plugins;
@@ -101,6 +100,12 @@ namespace Pridaren.Games.Editors.Internal
         public IList<IGameObjectFolder> Folders
         {
             get { return this.GetChildren<IGameObjectFolder>(FolderElement); }
+        }
+
+        /// <summary>The folders of this folder (its Folders).</summary>
+        public IList<IGameObjectFolder> GameObjectFolders
+        {
+            get { return Folders; }
         }
 
         /// <summary>
@@ -302,6 +307,8 @@ namespace Pridaren.Games.Editors.Internal
         /// Gets the name of the locking attribute
         /// </summary>
         public string LockAttributeName { get { return "locked"; } }
+
+        DomMetaAttribute ILockable.LockedAttribute { get { return InternalObject.Type.GetAttribute(LockAttributeName); } }
 
         #endregion
 
