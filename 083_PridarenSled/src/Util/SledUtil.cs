@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace Pridaren.Sled.Util
+{
+    /// <summary>
+    /// Path and string helpers shared by the IDE and its plug-ins. Paths inside a project are
+    /// kept relative to the asset directory with '\' separators (as the debug target reports
+    /// them); absolute paths use this machine's separator.
+    /// </summary>
+    public static class SledUtil
+    {
+        /// <summary>
+        /// Gives a folder path this machine's separators and no trailing separator.
+        /// </summary>
+        public static string FixSlashes(string path)
+        {
+            if (path == null)
+                return null;
+            string fixedPath = ToLocal(path);
+            if (fixedPath.Length > 1)
+                fixedPath = fixedPath.TrimEnd(Path.DirectorySeparatorChar);
+            return fixedPath;
+        }
+
+        public static string GetAbsolutePath(string path, string baseDirectory)
+        {
+            if (string.IsNullOrEmpty(path))
+                return path;
+            string local = ToLocal(path);
+            if (Path.IsPathRooted(local) || string.IsNullOrEmpty(baseDirectory))
+                return local;
+            return Path.GetFullPath(Path.Combine(ToLocal(baseDirectory), local));
+        }
+
+        /// <summary>
+        /// The part of an absolute path below the base directory; a path outside it stays whole.
+        /// </summary>
+        public static string GetRelativePath(string path, string baseDirectory)
+        {
+            if (string.IsNullOrEmpty(path) || string.IsNullOrEmpty(baseDirectory))
+                return path;
+            string full = Path.GetFullPath(ToLocal(path));
+            string root = FixSlashes(Path.GetFullPath(ToLocal(baseDirectory))) + Path.DirectorySeparatorChar;
+            if (!full.StartsWith(root, StringComparison.OrdinalIgnoreCase))
+                return path;
+            return full.Substring(root.Length).Replace(Path.DirectorySeparatorChar, '\\');
+        }
+
+        public static int[] IndicesOf(string text, char ch)
+        {
+            List<int> indices = new List<int>();
+            for (int i = text.IndexOf(ch); i != -1; i = text.IndexOf(ch, i + 1))
+                indices.Add(i);
+            return indices.ToArray();
+        }
+
+        private static string ToLocal(string path)
+        {
+            return path.Replace('\\', Path.DirectorySeparatorChar).Replace('/', Path.DirectorySeparatorChar);
+        }
+    }
+}
