@@ -15,5 +15,6 @@ namespace Pridaren.Utilities
         kWarning,
         kError,
         ERR,
+        Diagnostic,
     }
 }

@@ -1,4 +1,3 @@
-using System.Xml.Schema;
 using Pridaren.Dom;
 
 namespace Pridaren.Sled.Shared
@@ -13,7 +12,7 @@ namespace Pridaren.Sled.Shared
         public static string SchemaPath;
         public static string IconPath;
         public static string SledXmlNamespace;
-        public static XmlSchema Schema;
+        public static DomSchema Schema;
         public static DomRepository ProjectRepository;
         public static string ProjectName;
         public static string ProjectDirectory;

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace Pridaren.Sled.Util
 {
@@ -54,6 +56,13 @@ namespace Pridaren.Sled.Util
             for (int i = text.IndexOf(ch); i != -1; i = text.IndexOf(ch, i + 1))
                 indices.Add(i);
             return indices.ToArray();
+        }
+
+        /// <summary>The same text always gives the same Guid (its MD5 hash), so settings keep their key.</summary>
+        public static Guid GuidFromString(string text)
+        {
+            using (MD5 md5 = MD5.Create())
+                return new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes(text)));
         }
 
         private static string ToLocal(string path)
