@@ -2870,6 +2870,11 @@ namespace Pridaren.Sled
         {
             return null;
         }
+
+        public IDocument OpenDocument(string pathName, string type)
+        {
+            return FileOpen(pathName);
+        }
         
         public void Update(object controlTag, object value)
         {

@@ -13,7 +13,7 @@ namespace Pridaren.Editors.Host
     /// whenever the application is idle. A tag registered by several clients goes to the active
     /// client first, then to the first that can do it.
     /// </summary>
-    public class CommandService : PluginBase, ICommandService
+    public partial class CommandService : PluginBase, ICommandService
     {
         public CommandService(MenuStrip menuStrip, ToolStrip toolStrip)
         {

@@ -8,7 +8,7 @@ namespace Pridaren.Editors.Services
     /// Holds the application's commands and shows them in its menus, toolbar and context menus.
     /// A command's image is an Image or the name of one registered with IImageService.
     /// </summary>
-    public interface ICommandService
+    public partial interface ICommandService
     {
         void RegisterMenu(object menuTag, string menuText, string description);
 

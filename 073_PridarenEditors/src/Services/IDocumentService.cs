@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Pridaren.Editors.Services
 {
     /// <summary>The open documents, the active one and the recently used ones.</summary>
-    public interface IDocumentService
+    public partial interface IDocumentService
     {
         IEnumerable<IDocument> OpenDocuments { get; }
         IDocument ActiveDocument { get; set; }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using Pridaren.Sled.Util;
 
 namespace Pridaren.Sled.Shared
 {
@@ -15,7 +16,7 @@ namespace Pridaren.Sled.Shared
         private const int MarginWidth = 18;
         private static readonly Regex s_tokens = new Regex(@"[A-Za-z_]\w*|\d+(\.\d+)?|""[^""]*""?|'[^']*'?|--.*|\S");
 
-        private class Marker : IBreakpoint
+        private class BreakpointMarker : IBreakpoint
         {
             public int LineNumber { get; set; }
             public bool Enabled { get; set; }
@@ -26,7 +27,7 @@ namespace Pridaren.Sled.Shared
         private readonly Panel m_margin = new Panel();
         private readonly RichTextBox m_text = new RichTextBox();
         private readonly Timer m_hoverTimer = new Timer();
-        private readonly List<Marker> m_breakpoints = new List<Marker>();
+        private readonly List<BreakpointMarker> m_breakpoints = new List<BreakpointMarker>();
         private readonly List<int> m_currentStatements = new List<int>();
         private int m_lineCount = 1;
         private Point m_hoverPoint;
@@ -58,6 +59,10 @@ namespace Pridaren.Sled.Shared
         public Control Control { get { return m_panel; } }
         public string CurrentLanguageId { get; private set; }
         public string Selection { get { return m_text.SelectedText; } }
+        public bool ReadOnly { get { return m_text.ReadOnly; } set { m_text.ReadOnly = value; } }
+        public bool CanUndo { get { return m_text.CanUndo; } }
+        public bool CanRedo { get { return m_text.CanRedo; } }
+        public bool CanPaste { get { return !m_text.ReadOnly && Clipboard.ContainsText(); } }
         public IEnumerable<int> CurrentStatements { get { return m_currentStatements.ToArray(); } }
 
         public string Text
@@ -66,6 +71,8 @@ namespace Pridaren.Sled.Shared
             set
             {
                 m_text.Text = value;
+                if (CurrentLanguageId == "Lua")
+                    Highlight();
                 m_lineCount = LineCount;
                 m_text.Modified = false;
             }
@@ -75,6 +82,26 @@ namespace Pridaren.Sled.Shared
         {
             get { return m_text.Modified; }
             set { m_text.Modified = value; }
+        }
+
+        /// <summary>Colours the keywords (SledUtil.LuaKeywords), strings and comments of the text.</summary>
+        private void Highlight()
+        {
+            foreach (Match match in s_tokens.Matches(m_text.Text))
+            {
+                Color color;
+                if (match.Value.StartsWith("--"))
+                    color = Color.Green;
+                else if (match.Value[0] == '"' || match.Value[0] == '\'')
+                    color = Color.Brown;
+                else if (SledUtil.LuaKeywords.Contains(match.Value))
+                    color = Color.Blue;
+                else
+                    continue;
+                m_text.Select(match.Index, match.Length);
+                m_text.SelectionColor = color;
+            }
+            m_text.Select(0, 0);
         }
 
         public int LineCount
@@ -153,14 +180,14 @@ namespace Pridaren.Sled.Shared
 
             if (set)
             {
-                Marker marker = new Marker { LineNumber = line, Enabled = true };
+                BreakpointMarker marker = new BreakpointMarker { LineNumber = line, Enabled = true };
                 m_breakpoints.Add(marker);
                 if (BreakpointAdded != null)
                     BreakpointAdded(this, marker);
             }
             else
             {
-                m_breakpoints.Remove((Marker)existing);
+                m_breakpoints.Remove((BreakpointMarker)existing);
                 if (BreakpointRemoved != null)
                     BreakpointRemoved(this, existing);
             }
@@ -234,7 +261,7 @@ namespace Pridaren.Sled.Shared
         private void Margin_Paint(object sender, PaintEventArgs e)
         {
             int height = m_text.Font.Height;
-            foreach (Marker bp in m_breakpoints)
+            foreach (BreakpointMarker bp in m_breakpoints)
             {
                 int y = Top(bp.LineNumber);
                 if (y < -height || y > m_margin.Height)
@@ -292,7 +319,7 @@ namespace Pridaren.Sled.Shared
 
             int caretLine = CurrentLineNumber;
             int changedFrom = delta > 0 ? caretLine - delta : caretLine;
-            foreach (Marker bp in m_breakpoints.ToArray())
+            foreach (BreakpointMarker bp in m_breakpoints.ToArray())
             {
                 if (bp.LineNumber > changedFrom)
                     bp.LineNumber = Math.Max(changedFrom, bp.LineNumber + delta);

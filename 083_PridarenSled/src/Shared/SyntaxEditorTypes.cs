@@ -101,6 +101,10 @@ namespace Pridaren.Sled.Shared
         string Text { get; set; }
         string CurrentLanguageId { get; }
         string Selection { get; }
+        bool ReadOnly { get; set; }
+        bool CanUndo { get; }
+        bool CanRedo { get; }
+        bool CanPaste { get; }
         int CurrentLineNumber { get; set; }
         IEnumerable<int> CurrentStatements { get; }
 

@@ -58,6 +58,15 @@ namespace Pridaren.Sled.Util
             return indices.ToArray();
         }
 
+        /// <summary>The words the script editor shows as Lua keywords; InitSyntaxEditorHashes fills it.</summary>
+        public static readonly HashSet<string> LuaKeywords = new HashSet<string>();
+
+        public static void InitSyntaxEditorHashes()
+        {
+            foreach (string keyword in "and break do else elseif end false for function if in local nil not or repeat return then true until while".Split(' '))
+                LuaKeywords.Add(keyword);
+        }
+
         /// <summary>The same text always gives the same Guid (its MD5 hash), so settings keep their key.</summary>
         public static Guid GuidFromString(string text)
         {

@@ -12,7 +12,7 @@ namespace Pridaren.Editors.Host.Internal
     /// (&lt;RecentDocuments&gt;&lt;info path="..." type="..."/&gt;...), most recent first, which
     /// the settings service saves between runs.
     /// </summary>
-    public class DocumentService : PluginBase, IDocumentService
+    public partial class DocumentService : PluginBase, IDocumentService
     {
         public const int MaxRecentDocuments = 10;
 
