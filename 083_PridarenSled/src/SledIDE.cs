@@ -15,6 +15,7 @@ namespace Pridaren.Sled
     using Pridaren.Sled.Plugin;
     using Pridaren.Sled.Properties;
     using Pridaren.Sled.Resources;
+    using Localization = Pridaren.Sled.Resources.Localization;
     using Pridaren.Sled.Shared;
     using Pridaren.Sled.Util;
     using Pridaren.Utilities;

@@ -2434,7 +2434,7 @@ namespace Pridaren.Sled.Plugin.Lua
 					LuaWatch_AddGlobal(watches.Name, null);
 				else if (temp[1] == "L")
 					LuaWatch_AddLocal(watches.Name, null);
-				else if (temp[1] == "L")
+				else if (temp[1] == "U")
 					LuaWatch_AddUpvalue(watches.Name, null);
 			}
 			m_bLoadingWatches = false;

@@ -81,11 +81,11 @@ namespace Pridaren.Sled.Shared
 
         [DomMetaElement("Files", kDomComplexType, "lua")]
         public static DomMetaElement FilesElement = null;
-        public IList<ISledProjectFilesFileType> Files { get { return GetChildren<ISledProjectFilesFileType>(FilesElement); } }
+        public IList<ISledProjectFilesFileType> Files { get { return this.GetChildren<ISledProjectFilesFileType>(FilesElement); } }
 
         [DomMetaElement("Folders", kDomComplexType, "lua")]
         public static DomMetaElement FoldersElement = null;
-        public IList<ISledProjectFilesFolderType> Folders { get { return GetChildren<ISledProjectFilesFolderType>(FoldersElement); } }
+        public IList<ISledProjectFilesFolderType> Folders { get { return this.GetChildren<ISledProjectFilesFolderType>(FoldersElement); } }
     }
 
     public class SledProjectFilesType : SledProjectFilesFolderType, ISledProjectFilesType
@@ -100,11 +100,11 @@ namespace Pridaren.Sled.Shared
 
         [DomMetaElement("Languages", kDomComplexType, "lua")]
         public static DomMetaElement LanguagesElement = null;
-        public IList<ISledProjectFilesLanguageType> Languages { get { return GetChildren<ISledProjectFilesLanguageType>(LanguagesElement); } }
+        public IList<ISledProjectFilesLanguageType> Languages { get { return this.GetChildren<ISledProjectFilesLanguageType>(LanguagesElement); } }
 
         [DomMetaElement("Watches", kDomComplexType, "lua")]
         public static DomMetaElement WatchesElement = null;
-        public IList<ISledProjectFilesWatchType> Watches { get { return GetChildren<ISledProjectFilesWatchType>(WatchesElement); } }
+        public IList<ISledProjectFilesWatchType> Watches { get { return this.GetChildren<ISledProjectFilesWatchType>(WatchesElement); } }
     }
 
     public class SledProjectFilesFileType : SledProjectFilesBaseType, ISledProjectFilesFileType
@@ -119,7 +119,7 @@ namespace Pridaren.Sled.Shared
 
         [DomMetaElement("Breakpoints", kDomComplexType, "lua")]
         public static DomMetaElement BreakpointsElement = null;
-        public IList<ISledProjectFilesBreakpointType> Breakpoints { get { return GetChildren<ISledProjectFilesBreakpointType>(BreakpointsElement); } }
+        public IList<ISledProjectFilesBreakpointType> Breakpoints { get { return this.GetChildren<ISledProjectFilesBreakpointType>(BreakpointsElement); } }
 
         public ISledDocument SledDocument { get; set; }
 

@@ -9,9 +9,12 @@ namespace Pridaren.Sled.Shared
     /// </summary>
     public abstract class SledListTreeNodeType : DomObjectInterface
     {
-        public bool NodeVisible { get; set; }
+        public bool NodeVisible { get; set; } = true;
         public string NodeUniqueName { get; set; }
         public object NodeTag { get; set; }
+
+        /// <summary>The row's text in the columns of its window.</summary>
+        public abstract string[] ColumnValues { get; }
     }
 
     /// <summary>Where a variable is used: file, line and which occurrence of its name on the line.</summary>
@@ -53,7 +56,9 @@ namespace Pridaren.Sled.Shared
 
         [DomMetaElement("Locations", kDomComplexType, "lua")]
         public static DomMetaElement LocationsElement = null;
-        public IList<SledVarLocationType> Locations { get { return GetChildren<SledVarLocationType>(LocationsElement); } }
+        public IList<SledVarLocationType> Locations { get { return this.GetChildren<SledVarLocationType>(LocationsElement); } }
+
+        public override string[] ColumnValues { get { return new string[] { Name }; } }
     }
 
     /// <summary>The root of a watch list; each language adds its own lists.</summary>
@@ -109,6 +114,8 @@ namespace Pridaren.Sled.Shared
         [DomMetaAttribute("level", kDomComplexType, "lua")]
         public static DomMetaAttribute LevelAttribute = null;
         public int Level { get { return (int)InternalObject.GetAttribute(LevelAttribute); } set { InternalObject.SetAttribute(LevelAttribute, value); } }
+
+        public override string[] ColumnValues { get { return new string[] { Function, File, LineDefined.ToString(), LineEnd.ToString() }; } }
     }
 
     public class SledCallStackListType : DomObjectInterface
@@ -123,7 +130,7 @@ namespace Pridaren.Sled.Shared
 
         [DomMetaElement("CallStack", kDomComplexType, "lua")]
         public static DomMetaElement CallStackElement = null;
-        public IList<ISledCallStackType> CallStack { get { return GetChildren<ISledCallStackType>(CallStackElement); } }
+        public IList<ISledCallStackType> CallStack { get { return this.GetChildren<ISledCallStackType>(CallStackElement); } }
     }
 
     /// <summary>The profiler's figures for one function; the times stay as the target sent them.</summary>
@@ -175,6 +182,11 @@ namespace Pridaren.Sled.Shared
         public string File { get { return Get(FileAttribute); } set { InternalObject.SetAttribute(FileAttribute, value); } }
         public int Line { get { return (int)InternalObject.GetAttribute(LineAttribute); } set { InternalObject.SetAttribute(LineAttribute, value); } }
 
+        public override string[] ColumnValues
+        {
+            get { return new string[] { Function, NumCalls.ToString(), TimeTotal, TimeAverage, TimeMin, TimeMax, TimeTotalInner, TimeAverageInner, TimeMinInner, TimeMaxInner, File, Line.ToString() }; }
+        }
+
         private string Get(DomMetaAttribute attribute)
         {
             return InternalObject.GetAttribute(attribute) as string;
@@ -193,7 +205,7 @@ namespace Pridaren.Sled.Shared
 
         [DomMetaElement("ProfileInfo", kDomComplexType, "lua")]
         public static DomMetaElement ProfileInfoElement = null;
-        public IList<SledProfileInfoType> ProfileInfo { get { return GetChildren<SledProfileInfoType>(ProfileInfoElement); } }
+        public IList<SledProfileInfoType> ProfileInfo { get { return this.GetChildren<SledProfileInfoType>(ProfileInfoElement); } }
     }
 
     /// <summary>One allocation, reallocation or release that the target's memory tracer saw.</summary>
@@ -229,6 +241,8 @@ namespace Pridaren.Sled.Shared
         public string NewAddress { get { return InternalObject.GetAttribute(NewAddressAttribute) as string; } set { InternalObject.SetAttribute(NewAddressAttribute, value); } }
         public int OldSize { get { return (int)InternalObject.GetAttribute(OldSizeAttribute); } set { InternalObject.SetAttribute(OldSizeAttribute, value); } }
         public int NewSize { get { return (int)InternalObject.GetAttribute(NewSizeAttribute); } set { InternalObject.SetAttribute(NewSizeAttribute, value); } }
+
+        public override string[] ColumnValues { get { return new string[] { Order, What, OldAddress, NewAddress, OldSize.ToString(), NewSize.ToString() }; } }
     }
 
     public class SledMemoryTraceListType : DomObjectInterface
@@ -243,6 +257,6 @@ namespace Pridaren.Sled.Shared
 
         [DomMetaElement("MemoryTrace", kDomComplexType, "lua")]
         public static DomMetaElement MemoryTraceElement = null;
-        public IList<SledMemoryTraceType> MemoryTrace { get { return GetChildren<SledMemoryTraceType>(MemoryTraceElement); } }
+        public IList<SledMemoryTraceType> MemoryTrace { get { return this.GetChildren<SledMemoryTraceType>(MemoryTraceElement); } }
     }
 }

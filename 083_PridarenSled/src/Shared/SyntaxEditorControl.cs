@@ -27,6 +27,7 @@ namespace Pridaren.Sled.Shared
         private readonly Panel m_margin = new Panel();
         private readonly RichTextBox m_text = new RichTextBox();
         private readonly Timer m_hoverTimer = new Timer();
+        private readonly ToolTip m_toolTip = new ToolTip();
         private readonly List<BreakpointMarker> m_breakpoints = new List<BreakpointMarker>();
         private readonly List<int> m_currentStatements = new List<int>();
         private int m_lineCount = 1;
@@ -356,7 +357,10 @@ namespace Pridaren.Sled.Shared
             {
                 if (column >= token.Column && column < token.Column + token.Text.Length)
                 {
-                    MouseHoveringOverToken(this, new MouseHoverOverTokenEventArgs(token, line));
+                    MouseHoverOverTokenEventArgs args = new MouseHoverOverTokenEventArgs(token, line);
+                    MouseHoveringOverToken(this, args);
+                    if (args.TooltipText != null)
+                        m_toolTip.Show(args.TooltipText.Replace("<br/>", Environment.NewLine), m_text, m_hoverPoint.X, m_hoverPoint.Y + m_text.Font.Height, 5000);
                     return;
                 }
             }

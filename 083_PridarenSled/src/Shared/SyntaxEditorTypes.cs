@@ -77,6 +77,9 @@ namespace Pridaren.Sled.Shared
 
         public Token Token { get; private set; }
         public int LineNumber { get; private set; }
+
+        /// <summary>What a handler wants shown at the mouse; lines are separated by "&lt;br/&gt;".</summary>
+        public string TooltipText { get; set; }
     }
 
     public class DocumentLineCountChangedArgs : EventArgs

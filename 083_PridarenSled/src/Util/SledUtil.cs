@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
+using Pridaren.Sled.Shared;
 
 namespace Pridaren.Sled.Util
 {
@@ -65,6 +66,26 @@ namespace Pridaren.Sled.Util
         {
             foreach (string keyword in "and break do else elseif end false for function if in local nil not or repeat return then true until while".Split(' '))
                 LuaKeywords.Add(keyword);
+        }
+
+        /// <summary>
+        /// The dotted name a token of a line ends: "a.b.c" for c in "x = a.b.c + 1" ('.' and ':'
+        /// join names); just the token when it is not part of one.
+        /// </summary>
+        public static string FindAndConcatTokens(Token token, Token[] tokens)
+        {
+            int index = Array.FindIndex(tokens, t => t.Column == token.Column);
+            if (index < 0 || !IsName(token.Text))
+                return null;
+            string name = token.Text;
+            for (int i = index - 1; i >= 1 && (tokens[i].Text == "." || tokens[i].Text == ":") && IsName(tokens[i - 1].Text); i -= 2)
+                name = tokens[i - 1].Text + "." + name;
+            return name;
+        }
+
+        private static bool IsName(string text)
+        {
+            return text.Length > 0 && (char.IsLetter(text[0]) || text[0] == '_') && !LuaKeywords.Contains(text);
         }
 
         /// <summary>The same text always gives the same Guid (its MD5 hash), so settings keep their key.</summary>
