@@ -9,7 +9,7 @@ namespace Pridaren.Sled.Plugin.Lua
 {
     /// <summary>
     /// A debugger window (call stack, profiler, memory trace) showing the objects under the
-    /// root of the collection it is bound to; it shows them again after each change it makes.
+    /// root of the collection it is bound to.
     /// </summary>
     public class SledDomListTreeEditor : IControlHostClient
     {
@@ -37,9 +37,27 @@ namespace Pridaren.Sled.Plugin.Lua
             plugins.GetPlugin<IControlHostService>().RegisterControl(m_view, m_group, this);
         }
 
+        /// <summary>Shows a collection, and again after each change to it; null shows nothing.</summary>
         public void Bind(DomEditorContext context)
         {
+            if (Context != null)
+            {
+                Context.MasterCollection.ChildInserted -= Collection_Changed;
+                Context.MasterCollection.ChildRemoved -= Collection_Changed;
+                Context.MasterCollection.AttributeChanged -= Collection_Changed;
+            }
             Context = context;
+            if (Context != null)
+            {
+                Context.MasterCollection.ChildInserted += Collection_Changed;
+                Context.MasterCollection.ChildRemoved += Collection_Changed;
+                Context.MasterCollection.AttributeChanged += Collection_Changed;
+            }
+            Refresh();
+        }
+
+        private void Collection_Changed(object sender, System.EventArgs e)
+        {
             Refresh();
         }
 
@@ -61,14 +79,12 @@ namespace Pridaren.Sled.Plugin.Lua
                 return;
             DomObject root = Context.MasterCollection.RootDomObject;
             root.AddChild(root.Type.Children[0], domObject);
-            Refresh();
         }
 
         public void Remove(DomObject domObject)
         {
             if (domObject.Parent != null)
                 domObject.Parent.RemoveChild(domObject);
-            Refresh();
         }
 
         public void Refresh()
@@ -97,11 +113,7 @@ namespace Pridaren.Sled.Plugin.Lua
             if (Context is SledDomLightLuaVarContext)
                 ((SledDomLightLuaVarContext)Context).Insert(domObject, true);
             else
-            {
                 base.Insert(domObject);
-                return;
-            }
-            Refresh();
         }
     }
 
