@@ -27,7 +27,7 @@ namespace Pridaren.Sled.Shared
     /// TargetMessage as its fields. The IDE sends "{bp:file,line,condition}" to toggle a
     /// breakpoint, "{fn:file,name,line}" per function of the project's scripts, and "{start}",
     /// "{step}", "{stepover}", "{stepout}", "{stop}", "{disconnect}"; the plug-ins send their own.
-    /// Events are raised on the thread that called Initialize (the UI thread).
+    /// Events are raised on the thread that called Initialize (the UI thread), in order.
     /// </summary>
     public static class SledTargetConnection
     {
@@ -56,7 +56,7 @@ namespace Pridaren.Sled.Shared
 
         public static void Initialize()
         {
-            s_context = SynchronizationContext.Current ?? new SynchronizationContext();
+            s_context = SynchronizationContext.Current;
         }
 
         public static void Connect(Target target)
@@ -230,9 +230,13 @@ namespace Pridaren.Sled.Shared
             });
         }
 
+        /// <summary>Runs an event on the thread of Initialize, in order; on the calling thread where that has no context.</summary>
         private static void Raise(Action action)
         {
-            s_context.Post(state => action(), null);
+            if (s_context == null)
+                action();
+            else
+                s_context.Post(state => action(), null);
         }
 
         private static void Fire(EventHandler<SledTargetConnectionEventArgs> handler, string[] message)
