@@ -85,7 +85,9 @@ namespace Pridaren.Sled
             SledUtil.InitSyntaxEditorHashes();
 
             // add the OutputWindow service to the list of services
-            plugins.Add(new OutputService());
+            OutputService outputService = new OutputService();
+            plugins.Add(outputService);
+            OutDevice.Set(outputService);
 
             plugins.Add(new SledTTYService());
 
