@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Pridaren.Dom;
+using Pridaren.Dom.Editors;
 
 namespace Pridaren.Sled.Shared
 {
@@ -44,7 +45,7 @@ namespace Pridaren.Sled.Shared
     }
 
     /// <summary>A variable of a script, with the places it is used.</summary>
-    public class SledVarBaseType : SledListTreeNodeType, ISledVarBaseType
+    public class SledVarBaseType : SledListTreeNodeType, ISledVarBaseType, INameable
     {
         private const string kDomComplexType = "SledVarBaseType";
         [DomComplexType(kDomComplexType, "lua")]
