@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
 using Pridaren.Dom.Editors.Internal;
-using Pridaren.Dom.Plugins;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 

@@ -3,7 +3,7 @@ using System.Globalization;
 
 using Pridaren.Controls.PropertyEditing;
 
-using Pridaren.Collections;
+using Sce.Atf;
 
 namespace Pridaren.Dom.Editors.Internal
 {

@@ -4,7 +4,7 @@ using System.ComponentModel.Design;
 
 using Pridaren.Controls.PropertyEditing;
 
-using Pridaren.Collections;
+using Sce.Atf;
 using Pridaren.Editors.PropertyEditing;
 
 namespace Pridaren.Dom.Editors.Internal

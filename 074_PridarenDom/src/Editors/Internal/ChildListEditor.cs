@@ -7,7 +7,7 @@ using System.ComponentModel;
 using System.Windows.Forms.Design;
 using System.Diagnostics.CodeAnalysis;
 
-using Pridaren.Collections;
+using Sce.Atf;
 using Pridaren.Editors.Models;
 
 namespace Pridaren.Dom.Editors.Internal

@@ -5,7 +5,7 @@ using System.Drawing.Design;
 
 using Pridaren.Controls.PropertyEditing;
 
-using Pridaren.Collections;
+using Sce.Atf;
 using Pridaren.Editors.PropertyEditing;
 
 namespace Pridaren.Dom.Editors.Internal

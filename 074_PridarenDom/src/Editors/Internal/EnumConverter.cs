@@ -1,7 +1,7 @@
 using Pridaren.Controls.PropertyEditing;
 using Pridaren.Editors.PropertyEditing;
 
-using Pridaren.Collections;
+using Sce.Atf;
 
 namespace Pridaren.Dom.Editors.Internal
 {

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms.Design;
 using System.Windows.Forms;
 
-using Pridaren.Collections;
+using Sce.Atf;
 using Pridaren.Editors.PropertyEditing;
 
 namespace Pridaren.Dom.Editors.Internal

@@ -4,7 +4,7 @@ using System.Drawing.Design;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-using Pridaren.Collections;
+using Sce.Atf;
 using Pridaren.Editors.PropertyEditing;
 
 using Pridaren.Controls.PropertyEditing;
