@@ -13,5 +13,6 @@ namespace Pridaren.Editors.Services
         ContextMenu = 4,
         ToolbarAndMenu = Menu | Toolbar,
         Default = Menu | Toolbar,
+        ApplicationMenu = Menu,
     }
 }

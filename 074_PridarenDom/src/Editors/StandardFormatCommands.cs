@@ -13,6 +13,7 @@ using Pridaren.Editors.PropertyEditing;
 using Pridaren.Dom.Editors.Internal;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
+using Pridaren.Utilities;
 
 namespace Pridaren.Dom.Editors
 {
