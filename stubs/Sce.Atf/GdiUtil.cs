@@ -1,22 +1,17 @@
-<<<<<<< HEAD
 // Stand-in for Sce.Atf.GdiUtil of the Authoring Tools Framework (outside code that no registry
-// serves); written from its callers: points and rectangles through a GDI+ matrix and its inverse.
+// serves); written from its callers: points and rectangles through a GDI+ matrix and its inverse,
+// and images embedded in the calling assembly.
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-=======
-// Stands in for the application framework's GdiUtil (Sce.Atf): the called member only.
-using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
->>>>>>> issue-7
 
 namespace Sce.Atf
 {
     public static class GdiUtil
     {
-<<<<<<< HEAD
         /// <summary>A matrix that scales by the factor, then moves by the offset.</summary>
         public static Matrix GetTransform(Point offset, float scale)
         {
@@ -76,7 +71,8 @@ namespace Sce.Atf
             Matrix inverse = m.Clone();
             inverse.Invert();
             return inverse;
-=======
+        }
+
         /// <summary>The image embedded under that name in the calling assembly (or any loaded one); null if there is none.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Image GetImage(string name)
@@ -104,7 +100,6 @@ namespace Sce.Atf
                 using (Bitmap loaded = new Bitmap(stream))
                     return new Bitmap(loaded);
             }
->>>>>>> issue-7
         }
     }
 }
