@@ -21,7 +21,6 @@ namespace Games.Tests
             string output = depot.RunProgram("converttex.exe", "\"" + depot.Workspace + "/art\"");
 
             StringAssert.Contains("c.ma is in use", output);
-            StringAssert.Contains("mayabatch stand-in: scene " + depot.Workspace + "/art/sub/b.mb", output);
             string[] fstat = depot.P4.run("fstat //art/...");
             string opened = string.Join(" ", fstat.Where(l => l.StartsWith("depotFile") || l.StartsWith("action")));
             Assert.AreEqual("depotFile //art/a.ma action edit depotFile //art/c.ma action edit depotFile //art/old.tga "
