@@ -143,6 +143,12 @@ namespace Pridaren.Dom
             return true;
         }
 
+        /// <summary>Reads the collection again from its URI (see Read)</summary>
+        public bool Reload()
+        {
+            return Read(null);
+        }
+
         /// <summary>Writes the collection to its URI, or into the stream if it isn't null</summary>
         public void Write(Stream stream)
         {

@@ -97,6 +97,16 @@ namespace Pridaren.Dom.Editors
 		/// </summary>
 		/// <param name="uri"></param>
 		void RefreshStatus(Uri uri);
+
+		/// <summary>
+		/// Refreshes the status of several files at once.
+		/// </summary>
+		void RefreshStatus(IEnumerable<Uri> uris);
+
+		/// <summary>
+		/// Gets whether files may be checked in through this service.
+		/// </summary>
+		bool AllowCheckIn { get; }
 	}
 
 	/// <summary>
