@@ -96,5 +96,27 @@ namespace PridarenDom.Tests
             Assert.IsFalse(document.Dirty);
             host.MainForm.Dispose();
         }
+
+        [Test]
+        public void ScriptEditorShowsAndSavesTheFileText()
+        {
+            string path = Path.Combine(TestSchema.Folder, "hello.lua");
+            File.WriteAllText(path, "print('hi')");
+            var host = new ApplicationHostService("PridarenDomScripts");
+            var editor = new Pridaren.Dom.Editors.Scripting.LuaEditor();
+            host.Plugins.Add(editor);
+            host.Start();
+
+            DomCollection collection = editor.CreateCollection(new Uri(path), false);
+            DomEditor.Repository.Add(collection);
+            var document = (Pridaren.Dom.Editors.Scripting.ScriptDocument)editor.OpenDocument(collection, false);
+            Assert.AreEqual("print('hi')", document.EditorControl.Text);
+
+            document.EditorControl.Control.Controls[0].Text = "print('bye')";      // as the user types
+            Assert.IsTrue(document.Dirty);
+            Assert.IsTrue(document.Write());
+            Assert.AreEqual("print('bye')", File.ReadAllText(path));
+            host.MainForm.Dispose();
+        }
     }
 }

@@ -1,4 +1,4 @@
-using Pridaren.Editors.Models;
+using Sce.Atf.Applications;
 using Sce.Atf.Controls.SyntaxEditorControl;
 
 namespace Pridaren.Dom.Editors.Scripting

@@ -1,5 +1,5 @@
 using Pridaren.Collections;
-using Pridaren.Editors.Models;
+using Sce.Atf.Applications;
 using Sce.Atf.Controls.SyntaxEditorControl;
 
 namespace Pridaren.Dom.Editors.Scripting
