@@ -33,6 +33,27 @@ namespace Pridaren.Dom
         {
         }
 
+        /// <summary>Constructor making an empty root, naming the attribute that identifies objects</summary>
+        /// <param name="uri">URI of the collection</param>
+        /// <param name="rootElementName">Name of a root element of a loaded schema</param>
+        /// <param name="idAttribute">Name of the attribute that identifies objects (see FindId)</param>
+        public DomCollection(Uri uri, XmlQualifiedName rootElementName, string idAttribute)
+            : this(uri, rootElementName)
+        {
+            m_idAttribute = idAttribute;
+        }
+
+        /// <summary>Gets the name of the attribute that identifies objects: the one given, else the root type's id attribute</summary>
+        public string IdAttribute
+        {
+            get
+            {
+                if (m_idAttribute != null)
+                    return m_idAttribute;
+                return m_root.Type.IdAttribute != null ? m_root.Type.IdAttribute.Name : null;
+            }
+        }
+
         #region Events
 
         public event EventHandler<AttributeEventArgs> AttributeChanging;
@@ -83,11 +104,16 @@ namespace Pridaren.Dom
             }
         }
 
-        /// <summary>Gets or sets the namer that keeps ids unique as objects are added; may be null</summary>
+        /// <summary>Gets or sets the namer that keeps ids unique as objects are added (it is given the objects already there); may be null</summary>
         public DomNamer Namer
         {
             get { return m_namer; }
-            set { m_namer = value; }
+            set
+            {
+                m_namer = value;
+                if (value != null)
+                    Adopt(m_root);
+            }
         }
 
         /// <summary>Gets or sets whether the editors may write this collection</summary>
@@ -105,7 +131,8 @@ namespace Pridaren.Dom
             DomObject result = null;
             DomObject.For(m_root, delegate(DomObject domObject)
             {
-                if (result == null && domObject.Id == id)
+                string objectId = m_idAttribute != null ? domObject.TryGetAttribute(m_idAttribute) as string : domObject.Id;
+                if (result == null && objectId == id)
                     result = domObject;
             });
             return result;
@@ -309,5 +336,6 @@ namespace Pridaren.Dom
         private DomRepository m_repository;
         private DomNamer m_namer;
         private bool m_isReadOnly;
+        private string m_idAttribute;
     }
 }

@@ -82,5 +82,23 @@ namespace PridarenDom.Tests
             collection.RootDomObject.RemoveChild(child);
             Assert.IsNull(child.Collection);
         }
+
+        [Test]
+        public void UniqueNamerKeepsIdsUniqueInTheCollection()
+        {
+            DomCollection collection = TestSchema.ReadDocument(TestSchema.Document);
+            collection.Namer = new DomUniqueNamer();
+            DomObject root = collection.RootDomObject;
+
+            DomObject copy = root.GetChildren("shape")[0].Clone();
+            root.AddChild("shape", copy);
+            Assert.AreEqual("a_1", copy.Id);
+            Assert.AreSame(copy, collection.FindId("a_1"));
+
+            copy.SetAttribute("name", "b");
+            Assert.AreEqual("b_1", copy.Id);
+            Assert.AreSame(copy, collection.FindId("b_1"));
+            Assert.IsNull(collection.FindId("a_1"));
+        }
     }
 }
