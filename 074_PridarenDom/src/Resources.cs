@@ -34,6 +34,7 @@ namespace Pridaren.Dom
         public static readonly string ReferenceImage = Register("Reference");
         public static readonly string ReferenceOverrideImage = Register("ReferenceOverride");
         public static readonly string LayerImage = Register("Layer");
+        public static readonly string Asset = Register("Asset");
 
         static Resources()
         {

@@ -100,6 +100,5 @@ namespace PridarenDom.Tests
             Assert.AreSame(copy, collection.FindId("b_1"));
             Assert.IsNull(collection.FindId("a_1"));
         }
-
     }
 }

@@ -18,5 +18,6 @@ namespace Pridaren.Editors.Services
         PlugIn,
         Window,
         Help,
+        ContextOther,
     }
 }

@@ -11,5 +11,6 @@ namespace Pridaren.Editors.Services
         Game,
         Window,
         Help,
+        Context,
     }
 }

@@ -10,7 +10,6 @@ using Pridaren.Editors.Models;
 using Pridaren.Editors;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
-using Pridaren.Util;
 
 
 namespace Pridaren.Dom.Editors
@@ -145,7 +144,7 @@ namespace Pridaren.Dom.Editors
 
             // Only the last selected path counts; with several items selected, the earlier ones
             // are ignored.
-            Sce.Atf.Path<DomObject> path = context.Selection.LastSelected;
+            Path<DomObject> path = context.Selection.LastSelected;
             if (path != null)
             {
                 // If the last selected object is an IAssetFolder or its subclass (IAssets),
