@@ -35,15 +35,15 @@ namespace ObjCatManConsole
             LoadConfig();
 
             //Fire up object manager
-            if (Home.ObjEd.ObjectManager.Instance == null)
+            if (Home.Object.ObjectManager.Instance == null)
             {
                 // The manager is only created when no instance exists yet. It gets the folder
                 // values as they stand after LoadConfig.
-                Home.ObjEd.ObjectManager.Create(m_objectFolder, m_resourceRoot, m_schemaFolder);
+                Home.Object.ObjectManager.Create(m_objectFolder, m_resourceRoot, m_schemaFolder);
             }
 
             //Create catalogue using manager.
-            Home.ObjEd.ObjectCatalogue.Manager catalogue = new Home.ObjEd.ObjectCatalogue.Manager(Path.Combine(m_objectFolder, "ObjectCatalogue.xml"));
+            Home.Object.ObjectCatalogue.Manager catalogue = new Home.Object.ObjectCatalogue.Manager(Path.Combine(m_objectFolder, "ObjectCatalogue.xml"));
 
             // With no arguments, or with an argument that matches no flag, execution falls through
             // to the usage text at the end.
@@ -54,10 +54,10 @@ namespace ObjCatManConsole
                 if (args[0] == "-u" && args.Length > 1)
                 {
                     //Update catalogue entry and write back to disk
-                    Home.ObjEd.Uuid nextUuid = new Home.ObjEd.Uuid(args[1]);
+                    Home.Object.Uuid nextUuid = new Home.Object.Uuid(args[1]);
                     // The object is looked up through the manager, so the uuid must belong to a
                     // folder under the manager's object folder.
-                    Home.ObjEd.IObjectDef objectdef = Home.ObjEd.ObjectManager.Instance.GetObject(nextUuid);
+                    Home.Object.IObjectDef objectdef = Home.Object.ObjectManager.Instance.GetObject(nextUuid);
                     catalogue.UpdateObject(objectdef);
                     catalogue.Write();
                     return;
@@ -71,7 +71,7 @@ namespace ObjCatManConsole
                     if (((ICollection<string>)args).Contains("-all"))
                     {
                         string[] directories = Directory.GetDirectories(m_objectFolder);
-                        List<Home.ObjEd.Uuid> uuids = new List<Home.ObjEd.Uuid>();
+                        List<Home.Object.Uuid> uuids = new List<Home.Object.Uuid>();
 
                         foreach (string directory in directories)
                         {
@@ -82,7 +82,7 @@ namespace ObjCatManConsole
                                 // A null uuid means the folder name is not an object uuid. new Uri
                                 // needs an absolute path, which GetDirectories gives when the
                                 // object folder is absolute.
-                                Home.ObjEd.Uuid directoryUuid = Home.ObjEd.ObjectManager.GetUuidFromObjectUri(new Uri(directory));
+                                Home.Object.Uuid directoryUuid = Home.Object.ObjectManager.GetUuidFromObjectUri(new Uri(directory));
                                 if (directoryUuid != null)
                                 {
                                     uuids.Add(directoryUuid);
@@ -113,13 +113,13 @@ namespace ObjCatManConsole
                     if (((ICollection<string>)args).Contains("-e"))
                     {
                         string[] directories = Directory.GetDirectories(m_objectFolder);
-                        List<Home.ObjEd.Uuid> uuids = new List<Home.ObjEd.Uuid>();
+                        List<Home.Object.Uuid> uuids = new List<Home.Object.Uuid>();
 
                         foreach (string directory in directories)
                         {
                             try
                             {
-                                Home.ObjEd.Uuid directoryUuid = Home.ObjEd.ObjectManager.GetUuidFromObjectUri(new Uri(directory));
+                                Home.Object.Uuid directoryUuid = Home.Object.ObjectManager.GetUuidFromObjectUri(new Uri(directory));
                                 if (directoryUuid != null)
                                 {
                                     uuids.Add(directoryUuid);
@@ -139,14 +139,14 @@ namespace ObjCatManConsole
                         // branch.
                         QuickSC sc = new QuickSC();
 
-                        foreach (Home.ObjEd.Uuid uuid in uuids)
+                        foreach (Home.Object.Uuid uuid in uuids)
                         {
-                            Home.ObjEd.IObjectDef objectdef = Home.ObjEd.ObjectManager.Instance.GetObject(uuid);
+                            Home.Object.IObjectDef objectdef = Home.Object.ObjectManager.Instance.GetObject(uuid);
                             if (objectdef != null)
                             {
                                 // The entry path is taken from the object's URI, so it follows the
                                 // manager's folder layout rather than m_objectFolder.
-                                string filename = Path.Combine(Home.ObjEd.ObjectManager.Instance.CreateObjectUri(uuid).AbsolutePath,
+                                string filename = Path.Combine(Home.Object.ObjectManager.Instance.CreateObjectUri(uuid).AbsolutePath,
                                     "catalogueentry.xml");
                                 // A file with no fstat records, or any fstat error, is treated as
                                 // not under version control, so it is added instead of checked
@@ -194,13 +194,13 @@ namespace ObjCatManConsole
                             {
                                 try
                                 {
-                                    Home.ObjEd.Uuid directoryUuid = Home.ObjEd.ObjectManager.GetUuidFromObjectUri(new Uri(directory));
+                                    Home.Object.Uuid directoryUuid = Home.Object.ObjectManager.GetUuidFromObjectUri(new Uri(directory));
                                     if (directoryUuid != null)
                                     {
                                         string filename = Path.Combine(
-                                            Home.ObjEd.ObjectManager.ObjectFolder,
+                                            Home.Object.ObjectManager.ObjectFolder,
                                             Path.Combine(directoryUuid.ToString(),
-                                            Home.ObjEd.ObjectManager.OdcFilename));
+                                            Home.Object.ObjectManager.OdcFilename));
                                         sc.CheckOut(filename);
                                         Console.WriteLine("Check out: " + filename);
                                     }
@@ -218,12 +218,12 @@ namespace ObjCatManConsole
                             {
                                 // This sits outside the try, so a folder path that is not a valid
                                 // Uri ends the whole run.
-                                Home.ObjEd.Uuid directoryUuid = Home.ObjEd.ObjectManager.GetUuidFromObjectUri(new Uri(directory));
+                                Home.Object.Uuid directoryUuid = Home.Object.ObjectManager.GetUuidFromObjectUri(new Uri(directory));
                                 if (directoryUuid != null)
                                 {
                                     try
                                     {
-                                        Home.ObjEd.IObjectDef objectdef = Home.ObjEd.ObjectManager.Instance.GetObject(directoryUuid);
+                                        Home.Object.IObjectDef objectdef = Home.Object.ObjectManager.Instance.GetObject(directoryUuid);
                                         if (objectdef != null)
                                         {
                                             // Only dirty objects also have their metadata and
@@ -233,13 +233,13 @@ namespace ObjCatManConsole
                                             {
                                                 //Check out metadata and catalogueentry
                                                 string filenamemeta = Path.Combine(
-                                                    Home.ObjEd.ObjectManager.ObjectFolder,
+                                                    Home.Object.ObjectManager.ObjectFolder,
                                                     Path.Combine(directoryUuid.ToString(),
-                                                    Home.ObjEd.ObjectManager.MetadataFilename));
+                                                    Home.Object.ObjectManager.MetadataFilename));
                                                 string filenamecat = Path.Combine(
-                                                    Home.ObjEd.ObjectManager.ObjectFolder,
+                                                    Home.Object.ObjectManager.ObjectFolder,
                                                     Path.Combine(directoryUuid.ToString(),
-                                                    Home.ObjEd.ObjectCatalogue.Manager.CatalogueEntryFilename));
+                                                    Home.Object.ObjectCatalogue.Manager.CatalogueEntryFilename));
                                                 sc.CheckOut(filenamemeta);
                                                 sc.CheckOut(filenamecat);
                                                 Console.WriteLine("Check out: " + filenamemeta);
@@ -251,7 +251,7 @@ namespace ObjCatManConsole
                                             objectdef.ForceWrite(false, false, false, false, true);
                                         }
                                     }
-                                    catch (Home.ObjEd.ObjEdMissingHeaderException e)
+                                    catch (Home.Object.ObjEdMissingHeaderException e)
                                     {
                                         Console.WriteLine(e.Message + "\n");
                                     }
@@ -272,17 +272,17 @@ namespace ObjCatManConsole
                         {
                             // An invalid uuid string, or an unknown object, ends in one of the
                             // catch blocks. It does not crash the tool.
-                            Home.ObjEd.Uuid uuid = new Home.ObjEd.Uuid(optional_object);
+                            Home.Object.Uuid uuid = new Home.Object.Uuid(optional_object);
                             string filename = Path.Combine(
-                                Home.ObjEd.ObjectManager.ObjectFolder,
+                                Home.Object.ObjectManager.ObjectFolder,
                                 Path.Combine(uuid.ToString(),
-                                Home.ObjEd.ObjectManager.OdcFilename));
+                                Home.Object.ObjectManager.OdcFilename));
                             //Check out odc
                             sc.CheckOut(filename);
-                            Home.ObjEd.IObjectDef objectdef = Home.ObjEd.ObjectManager.Instance.GetObject(uuid);
+                            Home.Object.IObjectDef objectdef = Home.Object.ObjectManager.Instance.GetObject(uuid);
                             objectdef.ForceWrite(false, false, false, false, true);
                         }
-                        catch (Home.ObjEd.ObjEdMissingHeaderException e)
+                        catch (Home.Object.ObjEdMissingHeaderException e)
                         {
                             Console.WriteLine(e.Message);
                         }
@@ -303,13 +303,13 @@ namespace ObjCatManConsole
                         {
                             try
                             {
-                                Home.ObjEd.Uuid directoryUuid = Home.ObjEd.ObjectManager.GetUuidFromObjectUri(new Uri(directory));
+                                Home.Object.Uuid directoryUuid = Home.Object.ObjectManager.GetUuidFromObjectUri(new Uri(directory));
                                 if (directoryUuid != null)
                                 {
                                     string filename = Path.Combine(
-                                        Home.ObjEd.ObjectManager.ObjectFolder,
+                                        Home.Object.ObjectManager.ObjectFolder,
                                         Path.Combine(directoryUuid.ToString(),
-                                        Home.ObjEd.ObjectManager.OdcFilename));
+                                        Home.Object.ObjectManager.OdcFilename));
                                     if (File.Exists(filename))
                                     {
                                         // Clearing the attributes removes read-only, which
@@ -333,17 +333,17 @@ namespace ObjCatManConsole
                         {
                             try
                             {
-                                Home.ObjEd.Uuid directoryUuid = Home.ObjEd.ObjectManager.GetUuidFromObjectUri(new Uri(directory));
+                                Home.Object.Uuid directoryUuid = Home.Object.ObjectManager.GetUuidFromObjectUri(new Uri(directory));
                                 if (directoryUuid != null)
                                 {
                                     string filenameLong = Path.Combine(
-                                        Home.ObjEd.ObjectManager.ObjectFolder,
+                                        Home.Object.ObjectManager.ObjectFolder,
                                         Path.Combine(directoryUuid.ToString(),
                                         directoryUuid.ToString() + ".odc"));
                                     string filename = Path.Combine(
-                                        Home.ObjEd.ObjectManager.ObjectFolder,
+                                        Home.Object.ObjectManager.ObjectFolder,
                                         Path.Combine(directoryUuid.ToString(),
-                                        Home.ObjEd.ObjectManager.OdcFilename));
+                                        Home.Object.ObjectManager.OdcFilename));
                                     // The per-uuid "<uuid>.odc" file is the source. It is copied
                                     // to the short name and then marked for delete in Perforce.
                                     if (File.Exists(filenameLong))

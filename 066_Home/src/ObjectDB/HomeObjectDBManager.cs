@@ -159,6 +159,8 @@ namespace Home.ObjectDB
             ThreadStart threadStart = new ThreadStart(UpdateActiveDatabaseJob);
             m_UpdateThread = new Thread(threadStart);
             m_UpdateThread.Name = "Real time DB Update Thread";
+            // A background thread, so a program that never calls Close can still end.
+            m_UpdateThread.IsBackground = true;
 
             // And the Aync Operation class for firing events
             m_AsyncOp = AsyncOperationManager.CreateOperation(null);
