@@ -29,6 +29,7 @@ namespace Home.Tests
             string uid = chair.Uuid.ToString();
             Assert.That(Uids(db.FindObjectsByName("chair_name", HomeDBSearchOptions.ExactMatch)), Does.Contain(uid));
             Assert.That(Uids(db.FindObjectsByAuthor("Bea")), Does.Contain(uid));
+            Assert.That(db.GetObjectHeaderByUuid(chair.Uuid).Author, Is.EqualTo("Bea"));
             Assert.That(Uids(db.FindObjectsByResourcePath("chair.mdl", HomeDBSearchOptions.LikeMatch)), Does.Contain(uid));
             Assert.That(Uids(db.FindObjectsByResourcePath("chair.mdl", HomeDBSearchOptions.ExactMatch)), Does.Not.Contain(uid));
             Assert.That(Uids(db.FindObjectsByCategory("category")), Does.Contain(uid));

@@ -14,7 +14,7 @@ using Home.Object;
 
 namespace Home.ObjectDB
 {
-    public class HomeObjectDB
+    public partial class HomeObjectDB
     {
         private delegate void MethodInvokeDelegate();
 
@@ -264,7 +264,7 @@ namespace Home.ObjectDB
                 SQLiteDataReader results = cmd.ExecuteReader();
                 try
                 {
-                    
+                    results.Read();
                     // Each column that is NULL is replaced by a fixed placeholder text, so a
                     // header is returned even when fields were never set.
                     String Name = "None"; //prefill some 'default' values

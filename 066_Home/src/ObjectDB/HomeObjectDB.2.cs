@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using Home.Object;
+
+namespace Home.ObjectDB
+{
+    /// <summary>
+    /// The lookups and the delete that the other copy of this class (053) added.
+    /// </summary>
+    public partial class HomeObjectDB
+    {
+        public HomeObjectHeader GetObjectHeaderByUuid(Uuid uuid)
+        {
+            int id = GetIDForObject(uuid.ToString());
+            return GetHeaderForObject(id);
+        }
+
+        /// <summary>
+        /// Each UUID opens two connections of its own. An unknown UUID adds a null entry, so the
+        /// result keeps the input's length and order.
+        /// </summary>
+        public List<HomeObjectHeader> FindHeadersById(List<Uuid> ids)
+        {
+            List<HomeObjectHeader> list = new List<HomeObjectHeader>();
+            foreach (Uuid uuid in ids)
+            {
+                list.Add(GetObjectHeaderByUuid(uuid));
+            }
+            return list;
+        }
+
+        public void DeleteObject(string objUID)
+        {
+            DeleteObjectRecords(objUID);
+        }
+    }
+}
