@@ -6,7 +6,7 @@ using System.Xml;
 namespace Home.Inventory
 {
     /// <summary>
-    /// A list of object uuids kept in build/OfflineContent/Inventory/&lt;type&gt;.xml under a resource
+    /// A list of object uuids kept in Build/OfflineContent/Inventory/&lt;type&gt;.xml under a resource
     /// root: &lt;INVENTORY&gt;&lt;ITEM uuid="..."/&gt;...&lt;/INVENTORY&gt;. A missing file is an empty
     /// inventory; Save writes the file, making its folder.
     /// </summary>
@@ -32,7 +32,7 @@ namespace Home.Inventory
 
         public static Inventory CreateFromLocalType(string resourceRoot, LocalInventoryType type)
         {
-            Inventory inventory = new Inventory(System.IO.Path.Combine(resourceRoot, "build", "OfflineContent", "Inventory", type + ".xml"));
+            Inventory inventory = new Inventory(System.IO.Path.Combine(resourceRoot, "Build", "OfflineContent", "Inventory", type + ".xml"));
             if (File.Exists(inventory.m_path))
             {
                 XmlDocument doc = new XmlDocument();
