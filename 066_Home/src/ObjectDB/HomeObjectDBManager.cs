@@ -159,7 +159,7 @@ namespace Home.ObjectDB
             ThreadStart threadStart = new ThreadStart(UpdateActiveDatabaseJob);
             m_UpdateThread = new Thread(threadStart);
             m_UpdateThread.Name = "Real time DB Update Thread";
-            // A program whose work is done (a console run) may end while the thread still waits.
+            // A background thread, so a program that never calls Close can still end.
             m_UpdateThread.IsBackground = true;
 
             // And the Aync Operation class for firing events
