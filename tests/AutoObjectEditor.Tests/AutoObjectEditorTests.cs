@@ -82,7 +82,7 @@ namespace AutoObjectEditor.Tests
             Assert.That(Seats(folder).Count, Is.EqualTo(2));
             Assert.That(File.ReadAllText(Path.Combine(folder, "metadata.xml")), Does.Contain(">Chair<"));
             Assert.That(File.ReadAllText(Path.Combine(m_top, "files.txt")), Does.Contain(Path.Combine(folder, "object.xml")));
-            Assert.That(File.ReadAllText(Path.Combine(m_top, "Project/build/OfflineContent/Inventory/Default.xml")), Does.Contain(uuid));
+            Assert.That(File.ReadAllText(Path.Combine(m_top, "Project/Build/OfflineContent/Inventory/Default.xml")), Does.Contain(uuid));
 
             string options = Path.Combine(m_top, "options.xml");
             File.WriteAllText(options, File.ReadAllText(Here("data/chair_options.xml")).Replace(">New<", ">" + uuid + "<"));
