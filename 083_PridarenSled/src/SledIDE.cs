@@ -15,6 +15,7 @@ namespace Pridaren.Sled
     using Pridaren.Sled.Plugin;
     using Pridaren.Sled.Properties;
     using Pridaren.Sled.Resources;
+    using Localization = Pridaren.Sled.Resources.Localization;
     using Pridaren.Sled.Shared;
     using Pridaren.Sled.Util;
     using Pridaren.Utilities;
@@ -84,7 +85,9 @@ namespace Pridaren.Sled
             SledUtil.InitSyntaxEditorHashes();
 
             // add the OutputWindow service to the list of services
-            plugins.Add(new OutputService());
+            OutputService outputService = new OutputService();
+            plugins.Add(outputService);
+            OutDevice.Set(outputService);
 
             plugins.Add(new SledTTYService());
 
@@ -2869,6 +2872,11 @@ namespace Pridaren.Sled
         public IDocument NewDocument(string pathName, Stream stream)
         {
             return null;
+        }
+
+        public IDocument OpenDocument(string pathName, string type)
+        {
+            return FileOpen(pathName);
         }
         
         public void Update(object controlTag, object value)

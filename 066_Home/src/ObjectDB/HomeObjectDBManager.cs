@@ -143,7 +143,7 @@ namespace Home.ObjectDB
 
             // Set up watch path for changes in object files
             FileSystemWatcher watcher = new FileSystemWatcher();
-            watcher.Path = Path.Combine(LocalResourceRoot, "build\\objects\\");
+            watcher.Path = Path.Combine(LocalResourceRoot, "build/objects/");
             watcher.IncludeSubdirectories = true;
             watcher.Changed += new FileSystemEventHandler(OnFileChanged);
             watcher.Created += new FileSystemEventHandler(OnFileChanged);
@@ -159,7 +159,7 @@ namespace Home.ObjectDB
             ThreadStart threadStart = new ThreadStart(UpdateActiveDatabaseJob);
             m_UpdateThread = new Thread(threadStart);
             m_UpdateThread.Name = "Real time DB Update Thread";
-            // A program whose work is done (a console run) may end while the thread still waits.
+            // A background thread, so a program that never calls Close can still end.
             m_UpdateThread.IsBackground = true;
 
             // And the Aync Operation class for firing events

@@ -13,7 +13,7 @@ namespace Pridaren.Editors.Host
     /// whenever the application is idle. A tag registered by several clients goes to the active
     /// client first, then to the first that can do it.
     /// </summary>
-    public class CommandService : PluginBase, ICommandService
+    public partial class CommandService : PluginBase, ICommandService
     {
         public CommandService(MenuStrip menuStrip, ToolStrip toolStrip)
         {
@@ -301,6 +301,17 @@ namespace Pridaren.Editors.Host
             { StandardCommand.EditInvertSelection, new StandardInfo(StandardMenu.Edit, StandardCommandGroup.EditSelectAll, "&Invert Selection", Keys.None) },
             { StandardCommand.EditLock, new StandardInfo(StandardMenu.Edit, StandardCommandGroup.EditOther, "&Lock", Keys.None) },
             { StandardCommand.EditUnlock, new StandardInfo(StandardMenu.Edit, StandardCommandGroup.EditOther, "U&nlock", Keys.None) },
+            { StandardCommand.TransformAlignLeft, new StandardInfo(StandardMenu.Modify, StandardCommandGroup.EditOther, "Align &Lefts", Keys.None) },
+            { StandardCommand.TransformAlignTop, new StandardInfo(StandardMenu.Modify, StandardCommandGroup.EditOther, "Align &Tops", Keys.None) },
+            { StandardCommand.TransformAlignRight, new StandardInfo(StandardMenu.Modify, StandardCommandGroup.EditOther, "Align &Rights", Keys.None) },
+            { StandardCommand.TransformAlignCenter, new StandardInfo(StandardMenu.Modify, StandardCommandGroup.EditOther, "Align &Centers", Keys.None) },
+            { StandardCommand.TransformAlignBottom, new StandardInfo(StandardMenu.Modify, StandardCommandGroup.EditOther, "Align &Bottoms", Keys.None) },
+            { StandardCommand.TransformAlignMiddle, new StandardInfo(StandardMenu.Modify, StandardCommandGroup.EditOther, "Align &Middles", Keys.None) },
+            { StandardCommand.TransformSnapToGrid, new StandardInfo(StandardMenu.Modify, StandardCommandGroup.EditOther, "&Snap to Grid", Keys.None) },
+            { StandardCommand.TransformMatchWidth, new StandardInfo(StandardMenu.Modify, StandardCommandGroup.EditOther, "Make Same &Width", Keys.None) },
+            { StandardCommand.TransformMatchHeight, new StandardInfo(StandardMenu.Modify, StandardCommandGroup.EditOther, "Make Same &Height", Keys.None) },
+            { StandardCommand.TransformMatchSize, new StandardInfo(StandardMenu.Modify, StandardCommandGroup.EditOther, "Make Same Si&ze", Keys.None) },
+            { StandardCommand.TransformSizeToGrid, new StandardInfo(StandardMenu.Modify, StandardCommandGroup.EditOther, "Size to &Grid", Keys.None) },
             { StandardCommand.WindowTileHorizontal, new StandardInfo(StandardMenu.Window, StandardCommandGroup.Window, "Tile &Horizontally", Keys.None) },
             { StandardCommand.WindowTileVertical, new StandardInfo(StandardMenu.Window, StandardCommandGroup.Window, "Tile &Vertically", Keys.None) },
             { StandardCommand.WindowTileOverlapping, new StandardInfo(StandardMenu.Window, StandardCommandGroup.Window, "&Cascade", Keys.None) },

@@ -19,6 +19,11 @@ namespace Pridaren.Dom.Editors
 		event EventHandler<SourceControlEventArgs> CollectionStatusChanged;
 
 		/// <summary>
+		/// Event raised when the status of any file the service watches changes.
+		/// </summary>
+		event EventHandler<SourceControlEventArgs> StatusChanged;
+
+		/// <summary>
 		/// Synonymous to "Add to Source Control".
 		/// Use this to bring a file being observed outside of source control into source control.
 		/// Use this to make a new file part of a source control database.
@@ -92,6 +97,16 @@ namespace Pridaren.Dom.Editors
 		/// </summary>
 		/// <param name="uri"></param>
 		void RefreshStatus(Uri uri);
+
+		/// <summary>
+		/// Refreshes the status of several files at once.
+		/// </summary>
+		void RefreshStatus(IEnumerable<Uri> uris);
+
+		/// <summary>
+		/// Gets whether files may be checked in through this service.
+		/// </summary>
+		bool AllowCheckIn { get; }
 	}
 
 	/// <summary>
@@ -123,5 +138,12 @@ namespace Pridaren.Dom.Editors
 		/// A file that is about to be deleted from the repository's version.
 		/// </summary>
 		Delete,
+		CheckedOut,
+		Added,
+		Deleted,
+		Unknown,
+		NotManaged,
+		Locked,
+		ModifyConflict,
 	}
 }

@@ -4,6 +4,8 @@ using Sce.Atf;
 using Sce.Atf.Controls;
 using System.Windows.Forms;
 using Pridaren.Dom;
+using Pridaren.Collections;
+using Pridaren.Editors.Services;
 using System.Drawing;
 using System.Collections.Generic;
 
@@ -32,7 +34,7 @@ namespace Pridaren.Games.Editors
 		private TreeControl m_treeControl;
 
 		// adaptors for syncing to tree control
-		private Pridaren.Editors.Models.TreeControlAdaptor<DomObject> m_treeControlAdaptor;
+		private Sce.Atf.Controls.TreeControlAdaptor<DomObject> m_treeControlAdaptor;
 		private BookmarkTreeAdaptor m_treeAdaptor;
 		private IBookmark m_rootBookmark;
 
@@ -76,7 +78,7 @@ namespace Pridaren.Games.Editors
 			m_treeControl.MouseUp += new MouseEventHandler(treeControl_MouseUp);
 			m_treeControl.NodeLabelEdited += new EventHandler<TreeControl.NodeEventArgs>(treeControl_NodeLabelEdited);
 
-			m_treeControlAdaptor = new Pridaren.Editors.Models.TreeControlAdaptor<DomObject>(m_treeControl);
+			m_treeControlAdaptor = new Sce.Atf.Controls.TreeControlAdaptor<DomObject>(m_treeControl);
 
 			// register the tree control with the bookmark icon
 			Image bookmarkImage = imageService.GetImage16(Resources.BookmarkImage);
@@ -361,7 +363,7 @@ namespace Pridaren.Games.Editors
 		#region Private classes
 		private class BookmarkTreeAdaptor : DomTreeAdaptor
 		{
-            public override void GetInfo(DomObject item, Sce.Atf.Applications.ItemInfo info)
+            public override void GetInfo(DomObject item, Pridaren.Editors.Models.ItemInfo info)
 			{
 				base.GetInfo(item, info);
 				IBookmark b = item.CreateInterface<IBookmark>();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Xml;
-using Pridaren.Core.Controls;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Editors.PropertyEditing;
@@ -155,7 +154,7 @@ namespace Pridaren.Games.Editors
 
 		/// <summary>
 		///   Writes all sub-files as necessary then writes the document using the base behavior</summary>
-		protected override void Write()
+		public override bool Write()
 		{
 			// write all needed sub-files
 			List<DomCollection> subCollections = new List<DomCollection>();
@@ -188,7 +187,7 @@ namespace Pridaren.Games.Editors
 			}
 
 			// write the active game
-			base.Write();
+			return base.Write();
 		}
 
 		/// <summary>

@@ -1,11 +1,9 @@
 using System;
 using System.IO;
-using Pridaren.Diagnostics;
 using Pridaren.Dom;
-using Pridaren.Dom.Collections;
+using Sce.Atf;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
-using Pridaren.Dom.Rendering.Elements;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 using Pridaren.Games.Editors.DisplayProxies;
@@ -93,9 +91,17 @@ namespace Pridaren.Games.Editors
         }
 
         /// <summary>
+        /// Gets the file type, extensions, icons and document mode of the editor's documents.
+        /// </summary>
+        public override Sce.Atf.Applications.DocumentClientInfo EditorInfo
+        {
+            get { return new Sce.Atf.Applications.DocumentClientInfo { FileType = Type, Extensions = Extensions, NewIconName = NewIconName, OpenIconName = OpenIconName, MultiDocument = MultiDocument }; }
+        }
+
+        /// <summary>
         /// Gets the editor's type, as it appears in the Choose Template dialog.
         /// </summary>
-        public override string Type
+        public string Type
         {
             get { return Localization.GameEditorType; }
         }
@@ -103,7 +109,7 @@ namespace Pridaren.Games.Editors
         /// <summary>
         /// Gets the editor's file filter extensions.
         /// </summary>
-        public override string[] Extensions
+        public string[] Extensions
         {
             // A new array is built on each call, so callers may change it without affecting the
             // editor.
@@ -113,7 +119,7 @@ namespace Pridaren.Games.Editors
         /// <summary>
         /// Gets the editor's new-file icon name.
         /// </summary>
-        public override string NewIconName
+        public string NewIconName
         {
             get { return "Pridaren.Editors.Host.Resources.Document"; }
         }
@@ -121,7 +127,7 @@ namespace Pridaren.Games.Editors
         /// <summary>
         /// Gets the editor's open-file icon name.
         /// </summary>
-        public override string OpenIconName
+        public string OpenIconName
         {
             get { return "Pridaren.Editors.Host.Resources.Folder"; }
         }
@@ -129,7 +135,7 @@ namespace Pridaren.Games.Editors
         /// <summary>
         /// Indicates whether the editor handles multiple documents (concurrently) per collection.
         /// </summary>
-        public override bool MultiDocument
+        public bool MultiDocument
         {
             // False means the editor opens only one document per collection at a time.
             get { return false; }

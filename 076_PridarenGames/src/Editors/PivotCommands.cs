@@ -4,9 +4,10 @@ using System.Windows.Forms;
 
 using Sce.Atf;
 using Sce.Atf.Applications;
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 
 using Pridaren.Dom;
+using Pridaren.Collections;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 using Pridaren.Dom.Editors;

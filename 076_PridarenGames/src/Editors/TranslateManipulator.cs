@@ -4,10 +4,11 @@ using System.Threading;
 using System.Windows.Forms;
 
 using Sce.Atf;
-using Sce.Atf.Rendering;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.VectorMath;
 
 using Pridaren.Dom;
+using Pridaren.Collections;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
 using Pridaren.Games.Viewers;

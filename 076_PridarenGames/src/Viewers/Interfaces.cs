@@ -1,9 +1,10 @@
 using System.Collections.Generic;
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
-using Sce.Atf.Rendering;
+using Pridaren.Graphics;
+using Pridaren.Games.Editors;
 
 
 namespace Pridaren.Games.Viewers
@@ -69,6 +70,7 @@ namespace Pridaren.Games.Viewers
     public enum AxisSystemType
     {
         YIsUp,
+        Yup = YIsUp,
         ZIsUp
     }
 }

@@ -1,12 +1,11 @@
 using Sce.Atf;
-using Sce.Atf.Rendering;
-using Sce.Atf.Rendering.Dom;
-using Sce.Atf.VectorMath;
+using Pridaren.Graphics;
+using Pridaren.Dom.Rendering;
+using Pridaren.VectorMath;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
-using Pridaren.Pipelines.Geometry;
 
 namespace Pridaren.Games.Viewers
 {

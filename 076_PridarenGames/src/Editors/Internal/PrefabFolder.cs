@@ -1,9 +1,10 @@
 using System.Collections.Generic;
 using Pridaren.Dom;
+using Pridaren.Dom.Editors;
 
 namespace Pridaren.Games.Editors.Internal
 {
-	public class PrefabFolder : DomObjectInterface, IPrefabFolder
+	public class PrefabFolder : DomObjectInterface, IPrefabFolder, IHierarchical
 	{
 		[DomComplexType("prefabFolderType", "gap")]
 		public static DomComplexType Type;
