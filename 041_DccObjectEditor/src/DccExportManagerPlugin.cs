@@ -8,8 +8,6 @@ using Home.Dcc.Object.Handlers;
 using Home.Object;
 using Home.Object.Controls;
 using Home.Object.Controls.ObjectListEditor;
-using Home.Object.Controls.PropertyGrid;
-using Home.Object.Controls.MessageBox;
 
 
 namespace DccObjectEditor
@@ -97,8 +95,8 @@ namespace DccObjectEditor
             String updateMessage = "";
             if (m_objectHandler.AutoUpdate(uuid, m_sceneInfo, ref updateMessage))
             {
-                (sender as EditManager).SetExportType(uuid, EditType.EDIT_TYPE_UPDATABLE);
-                (sender as EditManager).SetExtraInfo(uuid, ExtraInfoType.EXTRA_INFO_TYPE_MANUAL_FIX, updateMessage);
+                (sender as EditManager).SetExportType(uuid, EditType.Edit);
+                (sender as EditManager).SetExtraInfo(uuid, ExtraInfoType.ManualFix, updateMessage);
             }
             //Report back as a normal problem
             String manualEditMessage = "";
@@ -106,7 +104,7 @@ namespace DccObjectEditor
             // flagged with a problem.
             if (m_objectHandler.NeedsManualUpdate(uuid, m_sceneInfo, ref manualEditMessage))
             {
-                (sender as EditManager).SetExtraInfo(uuid, ExtraInfoType.EXTRA_INFO_TYPE_PROBLEM, manualEditMessage);
+                (sender as EditManager).SetExtraInfo(uuid, ExtraInfoType.Problem, manualEditMessage);
             }
             IObjectDef objDef = ObjectManager.Instance.GetObject(uuid);
             // Falls back to an empty string, the same name new objects get.

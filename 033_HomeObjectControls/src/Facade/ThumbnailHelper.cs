@@ -70,7 +70,7 @@ namespace Home.Object.Controls.Facade
             Odc odcComponent = objectDef.Odc;
 
             ThumbnailResults thumbnailResults = new ThumbnailResults(odcComponent);
-            ThumbnailForm form = new ThumbnailForm(ThumbnailForm.GameObjectType.OBJECT, thumbnailResults, Core.Config.Instance.SupportedLanguages);
+            ThumbnailForm form = new ThumbnailForm(ThumbnailForm.GameObjectType.kObject, thumbnailResults);
 
             if (form.ShowDialog() == DialogResult.OK)
             {

@@ -19,7 +19,7 @@ namespace Home.Object.Controls.FacadeTable
                 return new SummaryFacade();
             case FacadeType.Clothing:
                 return new ClothingFacade();
-            case FacadeType.Models:
+            case FacadeType.ClothingModel:
                 return new ModelFacade();
             case FacadeType.Materials:
                 return new MaterialsFacade();

@@ -12,6 +12,7 @@ namespace Home.Object.Controls.FacadeTable
         Furniture,
         Clothing,
         Materials,
-        ClothingModel
+        ClothingModel,
+        Localisation
     }
 }

@@ -1025,7 +1025,7 @@ namespace Home.Object.Controls.ObjectListEditor
             Edit export = Find(uuid);
             // A uuid that is not in the list gets the default resource image.
             if (export == null)
-                return Resources.WinLogo32;
+                return Properties.Resources.WinLogo32;
 
             return export.ExtraInfoTypeImage;
         }

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using Home.Dcc.Object;
-using Home.Object.UserInterface;
 
 
 namespace Home.Object.Controls.ObjectListEditor

@@ -8,7 +8,6 @@ using Home.Editors;
 using Home.Inventory;
 using Home.Object.Controls.Properties;
 using Home.Object.Attributes;
-using Home.Validation.Object;
 
 using LocalisedString = Home.Core.Localisation.LocalisedString;
 

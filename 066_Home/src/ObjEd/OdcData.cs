@@ -10,7 +10,7 @@ namespace Home.Object
     /// <remarks>
     /// This class can be serialised and deserialised using the XMLSerializer class.
     /// </remarks>
-    public class OdcData
+    public partial class OdcData
     {
         /// <summary>
         /// One language section of the catalogue record; each setter marks the parent record dirty
@@ -208,6 +208,7 @@ namespace Home.Object
                 }
 
                 Dirty = true;
+                if (SmallImageChanged != null) SmallImageChanged(this);
             }
         }
 
