@@ -258,29 +258,6 @@ namespace Home.Object.Controls.ObjectListEditor
         {
             // This call is required by the Windows.Forms Designer.
             InitializeComponent();
-
-            // The bound getters call into m_editManager, which is assigned only in Init. Init must
-            // therefore run before these bindings first read their values.
-            uuidTextBox.DataBindings.Add( new Binding( "Text", this, "UuidDisplayName"));
-            nameTextBox.DataBindings.Add( new Binding( "Text", this, "LocalisedDisplayName"));
-            nameTextBox.DataBindings.Add( new Binding( "Enabled", this, "NameTextBoxEnabled"));
-
-            statusLabel.DataBindings.Add( new Binding( "Text", this, "StatusDisplayName"));
-            statusLabel.DataBindings.Add( new Binding( "Visible", this, "StatusDisplayVisible"));
-            statusLabel.DataBindings.Add( new Binding( "BackColor", this, "StatusDisplayBackColor"));
-
-
-            linkLabel.DataBindings.Add( new Binding( "Image", this, "LinkDisplayImage"));
-
-            thumbnailChip.DataBindings.Add( new Binding( "ThumbnailImage", this, "ThumbnailDisplayImage"));
-
-            extraInfoLabel.DataBindings.Add( new Binding( "Text", this, "ExtraInfoDisplayString"));
-            extraInfoPanel.DataBindings.Add( new Binding( "Visible", this, "ExtraInfoVisible"));
-            extraInfoIconLabel.DataBindings.Add( new Binding( "Visible", this, "ExtraInfoVisible"));
-            extraInfoIconLabel.DataBindings.Add( new Binding( "Image", this, "ExtraInfoIconImage")) ;
-
-            // The folder button is hidden while the object is marked New.
-            exploreButton.DataBindings.Add(new Binding( "Visible", this, "ObjectIsNotNew")) ;
         }
 
         public void Init( EditManager editManager, Uuid uuid, SceneInfo sceneInfo, ToolTip b)
@@ -310,6 +287,29 @@ namespace Home.Object.Controls.ObjectListEditor
                 new EventHandler(hackToMakeTooltipsStillAbleToAppearAfterTheyAreClicked);
             thumbnailChip.MouseEnter +=
                 new EventHandler(hackToMakeTooltipsStillAbleToAppearAfterTheyAreClicked);
+
+            // The bound getters call into m_editManager, which is assigned only in Init, so the
+            // bindings are added here, after it (Mono reads a binding's value when it is added).
+            uuidTextBox.DataBindings.Add( new Binding( "Text", this, "UuidDisplayName"));
+            nameTextBox.DataBindings.Add( new Binding( "Text", this, "LocalisedDisplayName"));
+            nameTextBox.DataBindings.Add( new Binding( "Enabled", this, "NameTextBoxEnabled"));
+
+            statusLabel.DataBindings.Add( new Binding( "Text", this, "StatusDisplayName"));
+            statusLabel.DataBindings.Add( new Binding( "Visible", this, "StatusDisplayVisible"));
+            statusLabel.DataBindings.Add( new Binding( "BackColor", this, "StatusDisplayBackColor"));
+
+
+            linkLabel.DataBindings.Add( new Binding( "Image", this, "LinkDisplayImage"));
+
+            thumbnailChip.DataBindings.Add( new Binding( "ThumbnailImage", this, "ThumbnailDisplayImage"));
+
+            extraInfoLabel.DataBindings.Add( new Binding( "Text", this, "ExtraInfoDisplayString"));
+            extraInfoPanel.DataBindings.Add( new Binding( "Visible", this, "ExtraInfoVisible"));
+            extraInfoIconLabel.DataBindings.Add( new Binding( "Visible", this, "ExtraInfoVisible"));
+            extraInfoIconLabel.DataBindings.Add( new Binding( "Image", this, "ExtraInfoIconImage")) ;
+
+            // The folder button is hidden while the object is marked New.
+            exploreButton.DataBindings.Add(new Binding( "Visible", this, "ObjectIsNotNew")) ;
         }
 
       
