@@ -20,7 +20,7 @@ namespace DccEditorExample
             ObjectManager.Create();
             SceneInfo sceneInfo = new SceneInfo(sceneFile, "HomeIpc");
             Text = "Objects of " + sceneInfo.SceneName;
-            Size = new System.Drawing.Size(860, 700);
+            Size = new System.Drawing.Size(1000, 700);
             Button commit = new Button { Text = "Commit all", Dock = DockStyle.Bottom };
             commit.Click += delegate { m_editor.CommitAll(); };
             m_editor.Dock = DockStyle.Fill;
@@ -34,7 +34,7 @@ namespace DccEditorExample
             ObjectType type = ObjectTypeCore.GetFromProfileId(objectType);
             Shown += delegate
             {
-                m_editor.DoSearch(new SearchInfo { ObjectType = type, FilterString = sceneFile }, sceneInfo);
+                m_editor.DoSearch(new SearchInfo { ObjectType = type, FilterString = sceneInfo.GetRelativeFilename(sceneInfo.SceneName + ".mdl") }, sceneInfo);
             };
         }
     }
