@@ -84,9 +84,9 @@ namespace Home.Object.Controls.Facade
         internal void InitializeBindings()
         {
             string configFilename = Core.PathUtils.GetToolsRoot() + "/Config/Localisation.xml";
-            Localisation.Localiser.Init( configFilename, "English" );
+            global::Localisation.Localiser.Init( configFilename, "English" );
 
-            List<KeyValuePair<string, string>> clothingTypeValues = Localisation.Localiser.GetLocalisationPairs( "ObjectOptions", "Component", Home.Dcc.Object.Ids.Ids.GetComponentIds() );
+            List<KeyValuePair<string, string>> clothingTypeValues = global::Localisation.Localiser.GetLocalisationPairs( "ObjectOptions", "Component", Home.Dcc.Object.Ids.Ids.GetComponentIds() );
             BindingHelper.BindComboBox( componentComboBox, this, "ClothingType", clothingTypeValues );
             // Each id string pairs with the display name at the same position.
             BindingHelper.BindComboBox( rigComboBox, this, "ClothingRig",

@@ -166,9 +166,9 @@ namespace Home.Object.Controls.Facade
         internal void InitializeBindings()
         {
             string configFilename = Core.PathUtils.GetToolsRoot() + "/Config/Localisation.xml";
-            Localisation.Localiser.Init( configFilename, "English" );
+            global::Localisation.Localiser.Init( configFilename, "English" );
 
-            List<KeyValuePair<string, string>> categoryValues = Localisation.Localiser.GetLocalisationPairs(
+            List<KeyValuePair<string, string>> categoryValues = global::Localisation.Localiser.GetLocalisationPairs(
                                                                         "ObjectOptions",
                                                                         "Category",
                                                                         Home.Dcc.Object.Ids.Ids.GetFurnitureCategoryIds() );
@@ -178,7 +178,7 @@ namespace Home.Object.Controls.Facade
                     "Category",
                     categoryValues );
 
-            List<KeyValuePair<string, string>> applianceValues = Localisation.Localiser.GetLocalisationPairs(
+            List<KeyValuePair<string, string>> applianceValues = global::Localisation.Localiser.GetLocalisationPairs(
                                                                         "ObjectOptions",
                                                                         "Appliance",
                                                                         Home.Dcc.Object.Ids.Ids.GetFurnitureApplianceIds() );
