@@ -144,5 +144,61 @@ namespace Home.Project
 			return GetEnumerator();
 		}
 
+		/// <summary>
+		/// The image indexes the view marks a node's state with (indexes of ImageType).
+		/// </summary>
+		public enum NodeType
+		{
+			OBJECT = ImageType.Object,
+			NodeDiff = ImageType.Dirty,
+			TemplateMismatch = ImageType.Broken,
+			MissingObject = ImageType.New
+		}
+
+		/// <summary>
+		/// The image the view shows for this node, taken from its image list at ImageIndex.
+		/// </summary>
+		[NonSerialized]
+		private System.Drawing.Image m_icon;
+
+		public System.Drawing.Image Icon
+		{
+			get { return m_icon; }
+			set { m_icon = value; }
+		}
+
+		/// <summary>
+		/// Setting the parent moves the node under it, unless it is there already.
+		/// </summary>
+		public new Node Parent
+		{
+			get { return base.Parent as Node; }
+			set
+			{
+				if (base.Parent == value)
+				{
+					return;
+				}
+				Remove();
+				if (value != null)
+				{
+					value.Nodes.Add(this);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Whether a direct child has this Name (compared as TreeNodeCollection keys are).
+		/// </summary>
+		public bool ContainsKey(string name)
+		{
+			return Nodes.ContainsKey(name);
+		}
+
+		public Node GetNodeByName(string name)
+		{
+			return Nodes[name] as Node;
+		}
+
     }
 }

@@ -24,6 +24,11 @@ namespace Home.Project
 		}
 
 		protected ObjectNode(SerializationInfo info, StreamingContext ctx) : base(info, ctx) { }
+
+		/// <summary>
+		/// Set by the view when the object's template is newer than the object.
+		/// </summary>
+		public bool TemplateMismatch { get; set; }
 		  
 	}// End of class
 
