@@ -18,7 +18,7 @@ namespace Home.Object
 	/// This class represents an object definition. It contains the main object definition
 	/// and a resource definition.
 	/// </summary>
-	internal class ObjectDef : IObjectDef, IParentable
+	internal partial class ObjectDef : IObjectDef, IParentable
 	{
 		/// <summary>
 		/// Constructor for when the object is being read from the filesystem.
