@@ -14,7 +14,6 @@ namespace Home.Project.View
     using Core;
     using Editors;
     using Editors.Interfaces;
-    using Interfaces;
     using Object;
     using Object.Templates;
     using Object.Controls.Browser;
@@ -256,6 +255,14 @@ namespace Home.Project.View
             // CollectProcess is a public field, so the collection step can be replaced without
             // changing the callers.
             CollectProcess = m_collectLibrary.Collect;
+
+            // One image per ImageType value, in value order, from the resource each one names.
+            m_imgList = new ImageList();
+            foreach (ImageType type in Enum.GetValues(typeof(ImageType)))
+            {
+                object[] name = typeof(ImageType).GetField(type.ToString()).GetCustomAttributes(typeof(Core.Attributes.StringValueAttribute), false);
+                m_imgList.Images.Add(System.Drawing.Image.FromStream(typeof(BaseView).Assembly.GetManifestResourceStream(((Core.Attributes.StringValueAttribute)name[0]).Value)));
+            }
         }
 
         internal void pv_HighlightNotSyncedFiles()

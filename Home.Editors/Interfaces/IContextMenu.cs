@@ -1,0 +1,9 @@
+namespace Home.Editors.Interfaces
+{
+    /// <summary>
+    /// The context menu a host gives a view; the view only keeps it for the host.
+    /// </summary>
+    public interface IContextMenu
+    {
+    }
+}
