@@ -14,12 +14,15 @@ namespace ObjCatManConsole.Tests
     public class CatalogueTests
     {
         string m_top, m_work, m_objects;
+        Games.Tests.TestDepot m_depot;
         Uuid[] m_uuids = new Uuid[2];
 
         [OneTimeSetUp]
         public void MakeObjects()
         {
-            m_top = Path.Combine(Path.GetTempPath(), "ocm-" + Guid.NewGuid().ToString("N"));
+            // The project sits in a Perforce workspace (the stand-in's depot) for the source-control jobs.
+            m_depot = new Games.Tests.TestDepot();
+            m_top = m_depot.Workspace;
             string tools = Path.Combine(m_top, "Tools");
             foreach (string dir in new[] { "ArtTools", "config", "Pipeline", "work/resources/ocm" })
                 Directory.CreateDirectory(Path.Combine(tools, dir));
@@ -50,7 +53,7 @@ namespace ObjCatManConsole.Tests
         [OneTimeTearDown]
         public void Remove()
         {
-            Directory.Delete(m_top, true);
+            Directory.Delete(m_depot.Root, true);
         }
 
         string Run(string args)
@@ -59,6 +62,8 @@ namespace ObjCatManConsole.Tests
             start.WorkingDirectory = m_work;
             start.UseShellExecute = false;
             start.RedirectStandardOutput = true;
+            start.EnvironmentVariables["P4PORT"] = m_depot.P4.Port;
+            start.EnvironmentVariables["P4CLIENT"] = m_depot.P4.Client;
             using (Process console = Process.Start(start))
             {
                 System.Threading.Tasks.Task<string> output = console.StandardOutput.ReadToEndAsync();
@@ -89,6 +94,29 @@ namespace ObjCatManConsole.Tests
         public void UWithoutAUuidShowsTheUsage()
         {
             StringAssert.Contains("-u", Run("-u"));
+        }
+    
+
+        [Test]
+        public void EAddsEachCatalogueEntryToSourceControl()
+        {
+            Run("-e");
+            string entry = Path.Combine(m_objects, m_uuids[0].ToString(), "catalogueentry.xml");
+            string[] fstat = m_depot.P4.run("fstat " + entry);
+            CollectionAssert.Contains(fstat, "action add");
+        }
+    
+
+        [Test]
+        public void OdcChecksOutTheObjectsOdcAndWritesItAgain()
+        {
+            string odc = Path.Combine(m_objects, m_uuids[1].ToString(), "object.odc");
+            m_depot.P4.run("add " + odc);
+            m_depot.P4.run("submit -d odc");
+            File.Delete(odc);
+            Run("-odc " + m_uuids[1]);
+            CollectionAssert.Contains(m_depot.P4.run("fstat " + odc), "action edit");
+            Assert.That(File.Exists(odc));
         }
     }
 }
