@@ -9,6 +9,9 @@ namespace Home.Editors.RepertoireEditor.Runtime
 	/// </summary>
 	public class Output
 	{
+		private List<OutputItem> m_onEntry;
+		private List<OutputItem> m_onExit;
+
 		public Output()
 		{
 			m_onEntry = new List<OutputItem>();
