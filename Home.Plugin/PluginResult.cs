@@ -15,7 +15,7 @@ namespace Home.Plugin
         public List<PluginMessage> Warnings { get { return m_warnings; } }
 
         /// <summary>Every message, errors first.</summary>
-        public IEnumerable<PluginMessage> All { get { return m_errors.Concat(m_warnings); } }
+        public PluginMessages All { get { return new PluginMessages(m_errors, m_warnings); } }
 
         public void Error(string message)
         {

@@ -17,7 +17,7 @@ namespace Home.RepertoireEditor
         public AttributePreset(String name)
         {
             Name = name;
-            Type = Attribute.AttributeType.String;
+            Type = Attribute.AttributeType.STRING;
             Values = new List<string>();
         }
     }

@@ -89,12 +89,12 @@ namespace Home.RepertoireEditor {
 
         private void PopulateComparisonTypeComboBox() {
             EnumSet<Condition.ComparisonType> set = new EnumSet<Condition.ComparisonType>();
-            set.AddItem( Condition.ComparisonType.EQUAL_TO, "Equal" );
+            set.AddItem( Condition.ComparisonType.EQUAL, "Equal" );
             set.AddItem( Condition.ComparisonType.GREATER_THAN, "Greater than" );
-            set.AddItem( Condition.ComparisonType.GREATER_THAN_OR_EQUAL, "Greater than or Equal to" );
+            set.AddItem( Condition.ComparisonType.GREATER_THAN_OR_EQUAL_TO, "Greater than or Equal to" );
             set.AddItem( Condition.ComparisonType.LESS_THAN, "Less than" );
-            set.AddItem( Condition.ComparisonType.LESS_THAN_OR_EQUAL, "Less than or Equal to" );
-            set.AddItem( Condition.ComparisonType.NOT_EQUAL_TO, "Not Equal" );
+            set.AddItem( Condition.ComparisonType.LESS_THAN_OR_EQUAL_TO, "Less than or Equal to" );
+            set.AddItem( Condition.ComparisonType.NOT_EQUAL, "Not Equal" );
             ComparisonTypeComboBox.Tag = set;
             ComparisonTypeComboBox.Items.Clear();
             foreach ( EnumItem<Condition.ComparisonType> item in set.Items ) {
@@ -214,7 +214,7 @@ namespace Home.RepertoireEditor {
                     targetLabel.Text = "State Age";
                     targetTypeComboBox.Enabled = false;
                     targetTypeComboBox.Visible = false;
-                    targetTypeComboBox.SelectedItem = targetTypeSet.GetItem( Condition.ValueType.FLOAT );
+                    targetTypeComboBox.SelectedItem = targetTypeSet.GetItem( Condition.ValueType.NUMBER );
                     ResizeForm();
                     break;
                 case Condition.ConditionType.COMPARE_BEHAVIOUR_AGE:
@@ -227,7 +227,7 @@ namespace Home.RepertoireEditor {
                     targetLabel.Text = "Behaviour Age";
                     targetTypeComboBox.Enabled = false;
                     targetTypeComboBox.Visible = false;
-                    targetTypeComboBox.SelectedItem = targetTypeSet.GetItem( Condition.ValueType.FLOAT );
+                    targetTypeComboBox.SelectedItem = targetTypeSet.GetItem( Condition.ValueType.NUMBER );
                     ResizeForm();
                     break;
                 case Condition.ConditionType.COMPARE_NETWORK_AGE:
@@ -240,7 +240,7 @@ namespace Home.RepertoireEditor {
                     targetLabel.Text = "Network Age";
                     targetTypeComboBox.Enabled = false;
                     targetTypeComboBox.Visible = false;
-                    targetTypeComboBox.SelectedItem = targetTypeSet.GetItem( Condition.ValueType.FLOAT );
+                    targetTypeComboBox.SelectedItem = targetTypeSet.GetItem( Condition.ValueType.NUMBER );
                     ResizeForm();
                     break;
             }   
@@ -263,7 +263,7 @@ namespace Home.RepertoireEditor {
         private void PopulateSourceTypeComboBox() {
             EnumSet<Condition.ValueType> set = new EnumSet<Condition.ValueType>();
             set.AddItem( Condition.ValueType.INTEGER, "Integer" );
-            set.AddItem( Condition.ValueType.FLOAT, "Floating point" );
+            set.AddItem( Condition.ValueType.NUMBER, "Floating point" );
             set.AddItem( Condition.ValueType.BOOLEAN, "Boolean" );
             set.AddItem( Condition.ValueType.STRING, "String" );
             sourceTypeComboBox.Tag = set;
@@ -310,13 +310,13 @@ namespace Home.RepertoireEditor {
         private void PopulateTargetTypeComboBox() {
             EnumSet<Condition.ValueType> set = new EnumSet<Condition.ValueType>();
             set.AddItem( Condition.ValueType.INTEGER, "Integer" );
-            set.AddItem( Condition.ValueType.FLOAT, "Floating-point" );
+            set.AddItem( Condition.ValueType.NUMBER, "Floating-point" );
             set.AddItem( Condition.ValueType.BOOLEAN, "Boolean" );
             set.AddItem( Condition.ValueType.STRING, "String" );
             set.AddItem( Condition.ValueType.INTEGER_RANGE, "Integer Range" );
-            set.AddItem( Condition.ValueType.FLOAT_RANGE, "Floating-point Range" );
+            set.AddItem( Condition.ValueType.NUMBER_RANGE, "Floating-point Range" );
             set.AddItem( Condition.ValueType.INTEGER_SELECTION, "Integer Selection" );
-            set.AddItem( Condition.ValueType.FLOAT_SELECTION, "Floating point Selection" );
+            set.AddItem( Condition.ValueType.NUMBER_SELECTION, "Floating point Selection" );
             set.AddItem( Condition.ValueType.STRING_SELECTION, "String Selection" );
             targetTypeComboBox.Tag = set;
             targetTypeComboBox.Items.Clear();
@@ -336,12 +336,12 @@ namespace Home.RepertoireEditor {
             if ( condition.TargetValues.Count != 0 ) {
                 switch ( condition.TargetType ) {
                     case Condition.ValueType.INTEGER_RANGE:
-                    case Condition.ValueType.FLOAT_RANGE:
+                    case Condition.ValueType.NUMBER_RANGE:
                         // Range types assume at least two stored values.
                         target = "(" + condition.TargetValues[0] + ":" + condition.TargetValues[1] + ")";
                         break;
                     case Condition.ValueType.INTEGER_SELECTION:
-                    case Condition.ValueType.FLOAT_SELECTION:
+                    case Condition.ValueType.NUMBER_SELECTION:
                     case Condition.ValueType.STRING_SELECTION:
                         target = "(";
                         foreach ( string val in condition.TargetValues ) {
@@ -401,7 +401,7 @@ namespace Home.RepertoireEditor {
                         }
                         break;
                     }
-                    case Condition.ValueType.FLOAT_RANGE: {
+                    case Condition.ValueType.NUMBER_RANGE: {
                         string trimmedText = val.Trim( new char[] { '(', ')' } );
                         string[] values = trimmedText.Split( new char[] { ':' } );
                         if (values.Length != 2) {
@@ -455,7 +455,7 @@ namespace Home.RepertoireEditor {
                         }
                         break;
                     }
-                    case Condition.ValueType.FLOAT_SELECTION: {
+                    case Condition.ValueType.NUMBER_SELECTION: {
                         string trimmedText = val.Trim( new char[] { '(', ')' } );
                         string[] values = trimmedText.Split( new char[] { ',' } );
                         if (values.Length == 0) {
@@ -485,7 +485,7 @@ namespace Home.RepertoireEditor {
                         }
                         break;
                     }
-                    case Condition.ValueType.FLOAT: {
+                    case Condition.ValueType.NUMBER: {
                         float f;
                         bool floatParse = float.TryParse( val, out f );
                         if ( !floatParse ) {
@@ -659,7 +659,7 @@ namespace Home.RepertoireEditor {
 
             switch ( condition.TargetType ) {
                 case Condition.ValueType.INTEGER_RANGE:
-                case Condition.ValueType.FLOAT_RANGE: {
+                case Condition.ValueType.NUMBER_RANGE: {
                     string[] valuesVal = targetTextBox.Text.Trim( new char[] { '(', ')' } ).Split( new char[] { ':' } );
                     condition.TargetValues.Clear();
                     condition.TargetValues.Add( valuesVal[0] );
@@ -667,7 +667,7 @@ namespace Home.RepertoireEditor {
                     break;
                 }
                 case Condition.ValueType.INTEGER_SELECTION:
-                case Condition.ValueType.FLOAT_SELECTION:
+                case Condition.ValueType.NUMBER_SELECTION:
                 case Condition.ValueType.STRING_SELECTION: {
                     string[] valueStrs = targetTextBox.Text.Trim( new char[] { '(', ')' } ).Split( new char[] { ',' } );
                     condition.TargetValues.Clear();

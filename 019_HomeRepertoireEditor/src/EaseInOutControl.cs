@@ -109,11 +109,11 @@ namespace Home.RepertoireEditor
             // "0.5:1.5" a range.
             if (splits.Length == 1)
             {
-                (Tag as EaseInOut).Duration.Type = Duration.DurationType.single;
+                (Tag as EaseInOut).Duration.Type = Duration.DurationType.NUMBER;
             }
             else
             {
-                (Tag as EaseInOut).Duration.Type = Duration.DurationType.range;
+                (Tag as EaseInOut).Duration.Type = Duration.DurationType.NUMBER_RANGE;
             }
 
             (Tag as EaseInOut).Duration.Values.Clear();
@@ -173,11 +173,11 @@ namespace Home.RepertoireEditor
 
                 if (splits.Length == 1)
                 {
-                    (Tag as EaseInOut).Duration.Type = Duration.DurationType.single;
+                    (Tag as EaseInOut).Duration.Type = Duration.DurationType.NUMBER;
                 }
                 else
                 {
-                    (Tag as EaseInOut).Duration.Type = Duration.DurationType.range;
+                    (Tag as EaseInOut).Duration.Type = Duration.DurationType.NUMBER_RANGE;
                 }
 
                 (Tag as EaseInOut).Duration.Values.Clear();

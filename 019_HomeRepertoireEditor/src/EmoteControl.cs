@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Objects = Home.Objects;
+using Objects = Home.Object;
 
 using Home.Anim.Emotes;
 using Home.Anim.Repertoire;

@@ -44,14 +44,14 @@ namespace Home.RepertoireEditor
     private void PopulateTypeComboBox()
     {
       EnumSet<OutputItem.OutputItemType> itemSet = new EnumSet<OutputItem.OutputItemType>();
-      itemSet.AddItem(OutputItem.OutputItemType.SetRegister, "Set Register Value");
-      itemSet.AddItem(OutputItem.OutputItemType.ClearRegister, "Clear Register");
-      itemSet.AddItem(OutputItem.OutputItemType.SendEvent, "Trigger Event");
-      itemSet.AddItem(OutputItem.OutputItemType.SpawnAction, "Spawn Action");
+      itemSet.AddItem(OutputItem.OutputItemType.SET_REGISTER, "Set Register Value");
+      itemSet.AddItem(OutputItem.OutputItemType.CLEAR_REGISTER, "Clear Register");
+      itemSet.AddItem(OutputItem.OutputItemType.TRIGGER_EVENT, "Trigger Event");
+      itemSet.AddItem(OutputItem.OutputItemType.SPAWN_ACTION, "Spawn Action");
 
       if (Config.Instance.Profile == Config.ProfileType.Anim)
       {
-        itemSet.AddItem(OutputItem.OutputItemType.SetNextBehaviour, "Set Next Behaviour");
+        itemSet.AddItem(OutputItem.OutputItemType.SET_NEXT_BEHAVIOUR, "Set Next Behaviour");
       }
 
       TypeComboBox.Tag = itemSet;
@@ -76,7 +76,7 @@ namespace Home.RepertoireEditor
 
       switch (itemType)
       {
-        case OutputItem.OutputItemType.SetRegister:
+        case OutputItem.OutputItemType.SET_REGISTER:
           NameLabel.Enabled = true;
           NameLabel.Text = "Register Name";
           NameTextBox.Enabled = true;
@@ -96,7 +96,7 @@ namespace Home.RepertoireEditor
           ValueTextBox.Visible = true;
           break;
 
-        case OutputItem.OutputItemType.ClearRegister:
+        case OutputItem.OutputItemType.CLEAR_REGISTER:
           NameLabel.Enabled = true;
           NameLabel.Text = "Register Name";
           NameTextBox.Enabled = true;
@@ -115,7 +115,7 @@ namespace Home.RepertoireEditor
           
           break;
 
-        case OutputItem.OutputItemType.SendEvent:
+        case OutputItem.OutputItemType.TRIGGER_EVENT:
           NameLabel.Enabled = true;
           NameLabel.Text = "Event Name";
           toolTip1.SetToolTip(NameLabel, "Enter the name of the animation event to be triggered");
@@ -135,7 +135,7 @@ namespace Home.RepertoireEditor
           ValueTextBox.Visible = true;
           break;
 
-        case OutputItem.OutputItemType.SpawnAction:
+        case OutputItem.OutputItemType.SPAWN_ACTION:
           NameLabel.Text = "";
           NameLabel.Enabled = false;
           NameTextBox.Enabled = false;
@@ -148,7 +148,7 @@ namespace Home.RepertoireEditor
           // StringList and hidden. Once InitValueTypeComboBox has wired its handler, this
           // selection also stores StringList as the ValueType and revalidates the current text,
           // which may show a message box.
-          ValueTypeComboBox.SelectedItem = types.GetItem(OutputItem.DataType.StringList);
+          ValueTypeComboBox.SelectedItem = types.GetItem(OutputItem.DataType.STRING_SELECTION);
           ValueTypeComboBox.Enabled = false;
           ValueTypeComboBox.Visible = false;
 
@@ -159,7 +159,7 @@ namespace Home.RepertoireEditor
           toolTip1.SetToolTip(ValueLabel, "Enter the action(s) to be spawned (an action is chosen at random if several are specified)");
           break;
 
-        case OutputItem.OutputItemType.SetNextBehaviour:
+        case OutputItem.OutputItemType.SET_NEXT_BEHAVIOUR:
           NameLabel.Text = "";
           NameLabel.Enabled = false;
           NameTextBox.Enabled = false;
@@ -168,7 +168,7 @@ namespace Home.RepertoireEditor
           ValueTypeLabel.Text = "";
           ValueTypeLabel.Enabled = false;
           ValueTypeLabel.Visible = false;
-          ValueTypeComboBox.SelectedItem = types.GetItem(OutputItem.DataType.StringList);
+          ValueTypeComboBox.SelectedItem = types.GetItem(OutputItem.DataType.STRING_SELECTION);
           ValueTypeComboBox.Enabled = false;
 
           ValueTypeComboBox.Enabled = false;
@@ -219,15 +219,15 @@ namespace Home.RepertoireEditor
     private void PopulateValueTypeComboBox()
     {
       EnumSet<OutputItem.DataType> types = new EnumSet<OutputItem.DataType>();
-      types.AddItem(OutputItem.DataType.String, "String");
-      types.AddItem(OutputItem.DataType.Integer, "Integer");
-      types.AddItem(OutputItem.DataType.Float, "Floating point");
-      types.AddItem(OutputItem.DataType.Bool, "Boolean");
-      types.AddItem(OutputItem.DataType.StringList, "String Selection");
-      types.AddItem(OutputItem.DataType.IntegerList, "Integer Selection");
-      types.AddItem(OutputItem.DataType.FloatList, "Floating point Selection");
-      types.AddItem(OutputItem.DataType.IntegerRange, "Integer Range");
-      types.AddItem(OutputItem.DataType.FloatRange, "Floating point Range");
+      types.AddItem(OutputItem.DataType.STRING, "String");
+      types.AddItem(OutputItem.DataType.INTEGER, "Integer");
+      types.AddItem(OutputItem.DataType.NUMBER, "Floating point");
+      types.AddItem(OutputItem.DataType.BOOLEAN, "Boolean");
+      types.AddItem(OutputItem.DataType.STRING_SELECTION, "String Selection");
+      types.AddItem(OutputItem.DataType.INTEGER_SELECTION, "Integer Selection");
+      types.AddItem(OutputItem.DataType.NUMBER_SELECTION, "Floating point Selection");
+      types.AddItem(OutputItem.DataType.INTEGER_RANGE, "Integer Range");
+      types.AddItem(OutputItem.DataType.NUMBER_RANGE, "Floating point Range");
       
       ValueTypeComboBox.Tag = types;
       ValueTypeComboBox.Items.Clear();
@@ -245,7 +245,7 @@ namespace Home.RepertoireEditor
       OutputItem outputItem = m_outputItem.Tag as OutputItem;
       string text = "";
       string delimiter = ",";
-      if (outputItem.ValueType == OutputItem.DataType.IntegerRange || outputItem.ValueType == OutputItem.DataType.FloatRange)
+      if (outputItem.ValueType == OutputItem.DataType.INTEGER_RANGE || outputItem.ValueType == OutputItem.DataType.NUMBER_RANGE)
         delimiter = ":";
       text = string.Join(delimiter, outputItem.Values.ToArray());
       ValueTextBox.Text = text;
@@ -275,8 +275,8 @@ namespace Home.RepertoireEditor
       OutputItem outputItem = m_outputItem.Tag as OutputItem;
       switch (outputItem.ValueType)
       {
-        case OutputItem.DataType.IntegerRange:
-        case OutputItem.DataType.FloatRange:
+        case OutputItem.DataType.INTEGER_RANGE:
+        case OutputItem.DataType.NUMBER_RANGE:
           string[] parts = ValueTextBox.Text.Split(':');
           if (parts.Length != 2)
           {
@@ -288,9 +288,9 @@ namespace Home.RepertoireEditor
           outputItem.Values.Add(parts[1]);
           break;
 
-        case OutputItem.DataType.StringList:
-        case OutputItem.DataType.IntegerList:
-        case OutputItem.DataType.FloatList:
+        case OutputItem.DataType.STRING_SELECTION:
+        case OutputItem.DataType.INTEGER_SELECTION:
+        case OutputItem.DataType.NUMBER_SELECTION:
           string[] values = ValueTextBox.Text.Split(',');
           outputItem.Values.Clear();
           foreach (string value in values)
@@ -340,7 +340,7 @@ namespace Home.RepertoireEditor
       // so callers just return false or stop.
       if (string.IsNullOrEmpty(val))
       {
-        if (type == OutputItem.DataType.String)
+        if (type == OutputItem.DataType.STRING)
         {
           return true;
         }
@@ -352,7 +352,7 @@ namespace Home.RepertoireEditor
       }
       switch (type)
       {
-        case OutputItem.DataType.IntegerRange:
+        case OutputItem.DataType.INTEGER_RANGE:
           {
             // Surrounding parentheses are optional, so "(0:2)" and "0:2" both pass. "0:1:2" fails
             // on the part count.
@@ -380,7 +380,7 @@ namespace Home.RepertoireEditor
           }
           break;
 
-        case OutputItem.DataType.FloatRange:
+        case OutputItem.DataType.NUMBER_RANGE:
           {
             string[] parts = val.Trim(new char[] { '(', ')' }).Split(':');
 
@@ -409,7 +409,7 @@ namespace Home.RepertoireEditor
           }
           break;
 
-        case OutputItem.DataType.StringList:
+        case OutputItem.DataType.STRING_SELECTION:
           string[] parts1 = val.Trim(new char[] { '(', ')' }).Split(',');
           if (parts1.Length == 0)
           {
@@ -428,7 +428,7 @@ namespace Home.RepertoireEditor
           }
           break;
 
-        case OutputItem.DataType.IntegerList:
+        case OutputItem.DataType.INTEGER_SELECTION:
           string[] parts2 = val.Trim(new char[] { '(', ')' }).Split(',');
           if (parts2.Length == 0)
           {
@@ -448,7 +448,7 @@ namespace Home.RepertoireEditor
           }
           break;
 
-        case OutputItem.DataType.FloatList:
+        case OutputItem.DataType.NUMBER_SELECTION:
           string[] parts3 = val.Trim(new char[] { '(', ')' }).Split(',');
           if (parts3.Length == 0)
           {
@@ -466,7 +466,7 @@ namespace Home.RepertoireEditor
           }
           break;
 
-        case OutputItem.DataType.Integer:
+        case OutputItem.DataType.INTEGER:
           {
             int i;
             if (!int.TryParse(val, out i))
@@ -482,7 +482,7 @@ namespace Home.RepertoireEditor
           }
           break;
 
-        case OutputItem.DataType.Float:
+        case OutputItem.DataType.NUMBER:
           {
             float f;
             // The same culture and thousands-separator rule as for range ends applies here.
@@ -498,7 +498,7 @@ namespace Home.RepertoireEditor
             }
           }
           break;
-        case OutputItem.DataType.Bool:
+        case OutputItem.DataType.BOOLEAN:
           bool b;
           // bool.TryParse accepts "true" or "false" in any letter case. "1" and "yes" are
           // rejected.
@@ -526,7 +526,7 @@ namespace Home.RepertoireEditor
           MessageBox.Show("Please enter a name");
           return;
         }
-        if (!ValidateTypeValue(OutputItem.DataType.String, NameTextBox.Text))
+        if (!ValidateTypeValue(OutputItem.DataType.STRING, NameTextBox.Text))
           return;
       }
       if (ValueTextBox.Enabled)
@@ -572,8 +572,8 @@ namespace Home.RepertoireEditor
 
       switch (outputItem.ValueType)
       {
-        case OutputItem.DataType.IntegerRange:
-        case OutputItem.DataType.FloatRange:
+        case OutputItem.DataType.INTEGER_RANGE:
+        case OutputItem.DataType.NUMBER_RANGE:
           string[] parts = ValueTextBox.Text.Split(':');
           if (parts.Length != 2)
           {
@@ -585,9 +585,9 @@ namespace Home.RepertoireEditor
           outputItem.Values.Add(parts[1]);
           break;
 
-        case OutputItem.DataType.StringList:
-        case OutputItem.DataType.IntegerList:
-        case OutputItem.DataType.FloatList:
+        case OutputItem.DataType.STRING_SELECTION:
+        case OutputItem.DataType.INTEGER_SELECTION:
+        case OutputItem.DataType.NUMBER_SELECTION:
           string[] values = ValueTextBox.Text.Split(',');
           outputItem.Values.Clear();
           foreach (string value in values)
@@ -612,7 +612,7 @@ namespace Home.RepertoireEditor
     {
       switch (type)
       {
-        case OutputItem.OutputItemType.SpawnAction:
+        case OutputItem.OutputItemType.SPAWN_ACTION:
           if (string.IsNullOrEmpty(value))
           {
             MessageBox.Show("You need to specify at least one action");

@@ -114,6 +114,11 @@ namespace Home.Object
 		/// </summary>
 		Odc Odc
 		{ get; }
+
+		/// <summary>
+		/// The object's name in the given language (from its ODC data), or null.
+		/// </summary>
+		string GetName(string language);
 		#endregion Object Data
 
 

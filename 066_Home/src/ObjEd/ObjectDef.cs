@@ -838,6 +838,12 @@ namespace Home.Object
 			set { m_odc = value; }
 		}
 
+		public string GetName(string language)
+		{
+			OdcData data = m_odc == null ? null : m_odc.GetLanguageData(language);
+			return data == null ? null : data.Name;
+		}
+
 		/// <summary>
 		/// Write the object to the filesystem, overwriting and existing definition.
 		/// </summary>

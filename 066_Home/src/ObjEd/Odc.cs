@@ -250,6 +250,13 @@ namespace Home.Object
         /// </summary>
         /// <param name="lang"></param>
         /// <returns></returns>
+        /// <summary>The language whose data every ODC holds (see Update).</summary>
+        [XmlIgnore]
+        public String DefaultLanguage
+        {
+            get { return "en-GB"; }
+        }
+
         public OdcData GetLanguageData(String lang)
         {
             foreach (OdcData data in m_odcData)
