@@ -301,7 +301,8 @@ namespace Home.Object
                 string sanitised = Home.Core.PathUtils.Simplify(value);  // make sanitised file name
 
                 // if we are given an absolute path convert it to a relative path
-                if (sanitised.StartsWith("\\") || sanitised.StartsWith("/")) { sanitised = sanitised.Substring(1); }
+                // (A path inside the build folder keeps its slash: on Linux that is its root.)
+                if ((sanitised.StartsWith("\\") || sanitised.StartsWith("/")) && !sanitised.ToLower().StartsWith(ObjectManager.BuildFolder.ToLower())) { sanitised = sanitised.Substring(1); }
                 if (Path.IsPathRooted(sanitised))
                 {
                     // Prefix match is case-insensitive; with BuildFolder "C:\proj\Build/" and
