@@ -97,11 +97,12 @@ namespace Home.RepertoireEditor
         }
 
         /// <summary>
-        /// Writes every repertoire and emote file, then the object's resources and component.
+        /// Writes every repertoire and emote file, then the object's resources and component; on
+        /// errors it asks first.
         /// </summary>
         private void Save()
         {
-            if (!Validate(false))
+            if (!Validate(false) && MessageBox.Show(this, "There are errors. Save anyway?", "Save", MessageBoxButtons.YesNo) != DialogResult.Yes)
                 return;
             foreach (RepertoireResource rep in RepertoireManager.Instance.Repertoires)
             {
