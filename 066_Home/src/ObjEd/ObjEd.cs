@@ -271,14 +271,6 @@ namespace Home.Object
             File = file;
         }
 
-        /// <summary>
-        /// As above; the owning object may be null (a resource not yet added to an object).
-        /// </summary>
-        public ObjectLocalResource(string name, string type, string file, bool deferredLoading, IObjectDef owner)
-            : this(name, type, file, deferredLoading)
-        {
-        }
-
         //--------------------------------------------------------------------
 
         /// <summary>
