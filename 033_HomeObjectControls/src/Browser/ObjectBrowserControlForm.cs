@@ -16,6 +16,7 @@ namespace Home.Object.Controls.Browser
         {
             InitializeComponent();
             AbortButton.Click += new EventHandler( AbortButton_Click );
+            m_ObjectBrowserControl.BrowserObjectDoubleClicked += new EventHandler( objectBrowser1_DoubleClick );
         }
 
         /// <summary>

@@ -388,7 +388,7 @@ namespace Home.Object
     /// Process-wide singleton; Create may be called once only and Initialise also assigns
     /// m_instance, so the paths are static and shared by every caller.
     /// </summary>
-    public class ObjectManager
+    public partial class ObjectManager
     {
         public const string ms_objectNamespace       = "http://home.scedev.net/schema/object";
         private const string ms_objectFilename       = "object.xml";

@@ -14,7 +14,7 @@ using Home.ObjectDB;
 
 namespace Home.Object.Search
 {
-	public class Finder
+	public partial class Finder
 	{
 		private const string ms_kObjectDBFilename = "object.db";
 		private const string ms_kObjectDBBackupFilename = "object.db.bak";
