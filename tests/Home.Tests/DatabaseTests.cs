@@ -53,6 +53,18 @@ namespace Home.Tests
         }
 
         [Test]
+        public void ObjectServiceFindsTheBrowsersQueryAndRereadsByUuid()
+        {
+            IObjectDef stand = ObjectTests.CreateNamed("stand_name", "Lamp stand");
+            stand.Write();
+            var query = new Home.Object.Database.SearchQuery();
+            query.Filters.Add(new NameFilter("Lamp st"));
+
+            Assert.That(ObjectManager.ObjectService.Find(query).Select(i => i.Uuid.ToString()), Is.EqualTo(new[] { stand.Uuid.ToString() }));
+            Assert.That(ObjectManager.ObjectService.FindByUuids(new List<Uuid> { stand.Uuid }).Select(i => i.Name), Is.EqualTo(new[] { "stand_name" }));
+        }
+
+        [Test]
         public void RebuildIndexesTheObjectsOnDisk()
         {
             IObjectDef table = ObjectTests.CreateNamed("table_name", "Table");
