@@ -1,4 +1,5 @@
 using Home.Model.Load;
+using MdlViewer;
 using System.Drawing;
 
 /// <summary>

@@ -146,6 +146,7 @@ namespace MdlViewer
 
             W = oldW;
             H = oldH;
+            SaveScreenshot?.Invoke(this, bmp);
             return bmp;
         }
 
@@ -169,6 +170,15 @@ namespace MdlViewer
                     InvalidateView();
                 }
             }
+        }
+
+        /// <summary>
+        /// Shows the model file at this path: the path every later load and texture lookup reads.
+        /// </summary>
+        public void DisplayData(string pathname)
+        {
+            Settings.m_curPathname = pathname;
+            DisplayData();
         }
 
         public void DisplayData()

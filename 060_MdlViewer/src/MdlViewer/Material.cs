@@ -23,6 +23,21 @@ namespace MdlViewer
         // actual textures from this material instance
         public uint[] m_textures;
 
+        public enum Type { Default, Glass }
+
+        // Glass materials (a "glass" material file) get the view's glass shader.
+        public Type m_type;
+
+        /// <summary>
+        /// Copies the four floats of the constant with this name hash into data, or fills data with def.
+        /// </summary>
+        public void GetConstant(uint hash, float[] data, float def)
+        {
+            int i = m_materialData.constantHashes == null ? -1 : System.Array.IndexOf(m_materialData.constantHashes, hash);
+            for (int j = 0; j < data.Length; j++)
+                data[j] = (i >= 0 && i * 4 + j < m_materialData.constantData.Length) ? m_materialData.constantData[i * 4 + j] : def;
+        }
+
         private static System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.OpenGL.BlendingFactorSrc> s_blendSrcTable;
         private static System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.OpenGL.BlendingFactorDest> s_blendDestTable;
         private static System.Collections.Generic.Dictionary<ushort, OpenTK.Graphics.OpenGL.AlphaFunction> s_alphaFuncTable;
@@ -30,6 +45,7 @@ namespace MdlViewer
         public Material(ModelData.MaterialData material)
         {
             m_materialData = material;
+            m_type = (material.filename ?? "").ToLower().Contains("glass") ? Type.Glass : Type.Default;
 
             // new array with number of textures
             m_textures = new uint[System.Enum.GetValues(typeof(Textures)).Length];

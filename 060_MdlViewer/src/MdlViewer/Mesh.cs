@@ -17,7 +17,7 @@ namespace MdlViewer
 
         uint[] m_VBOid;
 
-        float[] m_positions;
+        internal float[] m_positions;
         float[] m_uvs;
         float[] m_normals;
         float[] m_tangents;

@@ -16,6 +16,7 @@ namespace MdlViewer
 
 			ModelData mdlData = new ModelData();
 			BinReader reader = new BinReader(data, 4);
+			mdlData.tag = new byte[] { data[0], data[1], data[2], data[3] };
 			mdlData.majorVersion = (char)data[2];
 			mdlData.minorVersion = (char)data[3];
 			mdlData.skeletonKey = reader.ReadUInt();

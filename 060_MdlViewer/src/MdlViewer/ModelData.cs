@@ -33,6 +33,8 @@ namespace MdlViewer
 		public MaterialData[] materials;
 		public float[] bound;
 		public LodNodeData[] lodNodes;
+		public byte[] tag;
+		public static Home.Model.Load.HashMap hashMap;
 
 		public static ModelData Load(string filename)
 		{

@@ -1,0 +1,42 @@
+extern alias mdl060;
+
+namespace MdlViewer
+{
+    /// <summary>
+    /// The view's mesh: 060's Mesh (vertex buffers, skinning, draw) with the local bound and the newer skeleton.
+    /// </summary>
+    class RenderMesh : mdl060::MdlViewer.Mesh
+    {
+        private RenderMesh(ModelData.ElementData element, ModelData.MaterialData material)
+            : base(element, material)
+        {
+        }
+
+        public static RenderMesh Create(ModelData.ElementData element, ModelData.MaterialData material)
+        {
+            return new RenderMesh(element, material);
+        }
+
+        /// <summary>
+        /// Alpha-blended meshes are drawn in the second pass.
+        /// </summary>
+        public bool IsSemitrans()
+        {
+            return m_material.m_materialData.IsAlphaBlendEnabled();
+        }
+
+        public void CalcLocalBound(ref BoxBound bound)
+        {
+            for (int i = 0; i + 2 < m_positions.Length; i += 3)
+                bound.Add(m_positions[i], m_positions[i + 1], m_positions[i + 2]);
+        }
+
+        public void ApplySkinning(SkeletonData skeleton)
+        {
+            var joints = new mdl060::MdlViewer.SkeletonData { m_joints = new System.Collections.Generic.List<mdl060::MdlViewer.SkeletonData.Joint>() };
+            foreach (SkeletonData.Joint joint in skeleton.m_joints)
+                joints.m_joints.Add(new mdl060::MdlViewer.SkeletonData.Joint { skinningMatrix = joint.skinningMatrix });
+            base.ApplySkinning(joints);
+        }
+    }
+}
