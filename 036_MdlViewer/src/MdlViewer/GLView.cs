@@ -243,14 +243,14 @@ namespace MdlViewer
         public void RefreshContent()
         {
             ModelData ast = Settings.m_modelData;
-            FileInfo fileinfo = new FileInfo(Settings.m_curPathname);
-            // A missing file clears the meshes and returns before any statistics or camera values
-            // are touched. FileInfo itself does not throw when the file is absent.
+            // A missing file (or no path yet) clears the meshes and returns before any statistics or
+            // camera values are touched.
             if (!File.Exists(Settings.m_curPathname))
             {
                 ClearContent();
                 return;
             }
+            FileInfo fileinfo = new FileInfo(Settings.m_curPathname);
 
             if (ast == null)
             {

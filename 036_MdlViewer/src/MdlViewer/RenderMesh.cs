@@ -25,6 +25,14 @@ namespace MdlViewer
             return m_material.m_materialData.IsAlphaBlendEnabled();
         }
 
+        protected override bool ActivateMaterial()
+        {
+            Settings.glView.SetShaderModelStates(m_material);
+            return true;
+        }
+
+        protected override int UvSet { get { return Settings.uvSet; } }
+
         public void CalcLocalBound(ref BoxBound bound)
         {
             for (int i = 0; i + 2 < m_positions.Length; i += 3)

@@ -101,12 +101,12 @@ namespace MdlViewer
         public void Draw()
         {
             // Nothing is drawn when the material cannot be activated.
-            if (m_material == null || !m_material.Activate())
+            if (m_material == null || !ActivateMaterial())
                 return;
 
             // Clamped to 0..1 because the layout holds exactly two UV sets. Set 1 reads from byte
             // 20, set 0 from byte 12.
-            int uvSet = Program.m_mainForm.m_sceneInfo.uvSet;
+            int uvSet = UvSet;
             if (uvSet < 0)
                 uvSet = 0;
             else if (uvSet > 1)
@@ -123,6 +123,11 @@ namespace MdlViewer
 
             GL.DrawElements(BeginMode.TriangleStrip, m_numIndices, DrawElementsType.UnsignedShort, (IntPtr)0);
         }
+
+        // The program's form holds the material view and UV set; the model view (036) has its own.
+        protected virtual bool ActivateMaterial() { return m_material.Activate(); }
+
+        protected virtual int UvSet { get { return Program.m_mainForm.m_sceneInfo.uvSet; } }
 
         public void Dispose()
         {
