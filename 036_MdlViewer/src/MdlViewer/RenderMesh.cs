@@ -28,6 +28,10 @@ namespace MdlViewer
         protected override bool ActivateMaterial()
         {
             Settings.glView.SetShaderModelStates(m_material);
+            // The shaders read the vertex arrays that Mesh.Draw points at.
+            OpenTK.Graphics.OpenGL.GL.EnableClientState(OpenTK.Graphics.OpenGL.ArrayCap.VertexArray);
+            OpenTK.Graphics.OpenGL.GL.EnableClientState(OpenTK.Graphics.OpenGL.ArrayCap.TextureCoordArray);
+            OpenTK.Graphics.OpenGL.GL.EnableClientState(OpenTK.Graphics.OpenGL.ArrayCap.NormalArray);
             return true;
         }
 
