@@ -56,7 +56,7 @@ namespace ObjCatManConsole.Tests
             Directory.Delete(m_depot.Root, true);
         }
 
-        string Run(string args)
+        string Run(string args, string path = null)
         {
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(TestContext.CurrentContext.TestDirectory, "ObjCatManConsole.exe") + "\" " + args);
             start.WorkingDirectory = m_work;
@@ -64,6 +64,8 @@ namespace ObjCatManConsole.Tests
             start.RedirectStandardOutput = true;
             start.EnvironmentVariables["P4PORT"] = m_depot.P4.Port;
             start.EnvironmentVariables["P4CLIENT"] = m_depot.P4.Client;
+            if (path != null)
+                start.EnvironmentVariables["PATH"] = path + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH");
             using (Process console = Process.Start(start))
             {
                 System.Threading.Tasks.Task<string> output = console.StandardOutput.ReadToEndAsync();
@@ -117,6 +119,22 @@ namespace ObjCatManConsole.Tests
             Run("-odc " + m_uuids[1]);
             CollectionAssert.Contains(m_depot.P4.run("fstat " + odc), "action edit");
             Assert.That(File.Exists(odc));
+        }
+    
+
+        [Test]
+        public void RodcRenamesTheUuidOdcToObjectOdcThroughTheCommandLine()
+        {
+            string folder = Path.Combine(m_objects, m_uuids[0].ToString());
+            string longName = Path.Combine(folder, m_uuids[0] + ".odc");
+            File.Copy(Path.Combine(folder, "object.odc"), longName);
+            m_depot.P4.run("add " + longName);
+            m_depot.P4.run("submit -d long");
+            // The p4 command line (stubs/Perforce/p4) is started for each file and not waited for.
+            string output = Run("-rodc", Path.GetFullPath(Path.Combine(TestContext.CurrentContext.TestDirectory, "../../../../../stubs/Perforce/p4")));
+            StringAssert.Contains(m_uuids[0] + ".odc#1 - opened for delete", output);
+            StringAssert.Contains("object.odc#1 - opened for add", output);
+            Assert.That(File.Exists(Path.Combine(folder, "object.odc")));
         }
     }
 }
