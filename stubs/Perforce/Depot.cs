@@ -186,7 +186,8 @@ namespace Perforce
             {
                 try
                 {
-                    return new FileStream(Path.Combine(m_folder, "depot.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+                    // CreateNew fails while another process holds the lock (Mono does not enforce FileShare across processes).
+                    return new FileStream(Path.Combine(m_folder, "depot.lock"), FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None, 1, FileOptions.DeleteOnClose);
                 }
                 catch (IOException)
                 {
