@@ -1,6 +1,5 @@
 using System;
 using Pridaren.Editors.PropertyEditing;
-using Pridaren.Editors.Attributes;
 using System.ComponentModel;
 using System.Collections;
 

@@ -8,15 +8,14 @@ using Pridaren.Editors.Services;
 using Pridaren.Editors.Commands;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
-using Pridaren.Dom.Commands;
 using Home.Object;
 using Home.Localisation;
 using Home.ObjectEditor.Commands;
 using AgeRating;
 using Home.RepertoireEditor;
 using LocalisationExport;
-using Pridaren.Dom.Models;
 using Home.Plugin;
+using IPlugin = Home.Plugin.IPlugin;
 using Home.Validation.Object;
 using Home.Core;
 using System.Diagnostics;
@@ -290,7 +289,7 @@ namespace Home.ObjectEditor
 					Odc odc = ObjectManager.GetOdc(ObjectEditorApplication.Editor.CurrentObject.Uuid);
 					ThumbnailResults results = new ThumbnailResults(odc);
 
-					ThumbnailForm form = new ThumbnailForm(ThumbnailForm.GameObjectType.Normal, results);
+					ThumbnailForm form = new ThumbnailForm(ThumbnailForm.GameObjectType.kObject, results);
 					if (form.ShowDialog() == DialogResult.OK)
 					{
 						string language = form.SelectedLanguage;

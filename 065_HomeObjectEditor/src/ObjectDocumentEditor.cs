@@ -4,6 +4,7 @@ using Pridaren.Editors.Services;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Home.Object;
+using Home.Object.Controls.Browser;
 using Home.ObjectEditor.Commands;
 
 namespace Home.ObjectEditor
@@ -58,7 +59,7 @@ namespace Home.ObjectEditor
         /// <summary>
         /// Editor info.
         /// </summary>
-        private DomDocumentEditorInfo m_editorInfo = null;
+        private Sce.Atf.Applications.DocumentClientInfo m_editorInfo = null;
 
         #endregion
         #region Initialization
@@ -69,14 +70,14 @@ namespace Home.ObjectEditor
         public ObjectDocumentEditor()
             {
             // Create editor info object
-            m_editorInfo = new DomDocumentEditorInfo();
+            m_editorInfo = new Sce.Atf.Applications.DocumentClientInfo();
             // MultiDocument is false, matching the single m_currentObject field this editor keeps
             // for the open object.
             m_editorInfo.Extensions = new string[] { FileExtension };
             m_editorInfo.MultiDocument = false;
             m_editorInfo.NewIconName = StandardIcon.Document;
             m_editorInfo.OpenIconName = StandardIcon.Folder;
-            m_editorInfo.Type = ApplicationLocalisation.Instance.GetPhrase("Object");
+            m_editorInfo.FileType = ApplicationLocalisation.Instance.GetPhrase("Object");
             }
 
         /// <summary>
@@ -305,7 +306,7 @@ namespace Home.ObjectEditor
         /// <summary>
         /// Get editor info. Used by editor to get information about the editor.
         /// </summary>
-        public override DomDocumentEditorInfo EditorInfo
+        public override Sce.Atf.Applications.DocumentClientInfo EditorInfo
             {
             get { return m_editorInfo; }
             }

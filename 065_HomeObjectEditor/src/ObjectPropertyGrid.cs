@@ -2,13 +2,9 @@ using System;
 using System.ComponentModel;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Pridaren.Dom.Controls;
 using Pridaren.Dom.Editors;
 using Pridaren.Editors.Plugins;
-using Pridaren.Editors.LogicTree;
-using Home.ObjectEditor.Settings;
 using Home.ObjectEditor.PropertyEditing;
-using Home.ObjectEditor.Resources;
 using Home.ObjectEditor.Commands;
 using Home.Object;
 

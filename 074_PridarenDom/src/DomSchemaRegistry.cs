@@ -29,6 +29,12 @@ namespace Pridaren.Dom
             XmlResolver resolver = s_schemaResolver ?? new XmlUrlResolver();
             Uri uri = resolver.ResolveUri(null, path);
             XmlSchema schema;
+            // a file read before (named again, in any case) is not read twice
+            lock (s_lock)
+            {
+                if (s_loaded.TryGetValue(uri.AbsoluteUri, out schema))
+                    return schema;
+            }
             using (Stream stream = (Stream)resolver.GetEntity(uri, null, typeof(Stream)))
             {
                 schema = XmlSchema.Read(stream, null);
@@ -36,6 +42,7 @@ namespace Pridaren.Dom
             schema.SourceUri = uri.AbsoluteUri;
             lock (s_lock)
             {
+                s_loaded[uri.AbsoluteUri] = schema;
                 s_schemaSet.XmlResolver = resolver;
                 s_schemaSet.Add(schema);
                 RegisterTypes();
@@ -452,5 +459,6 @@ namespace Pridaren.Dom
         private static readonly Dictionary<XmlQualifiedName, DomMetaElement> s_rootElements = new Dictionary<XmlQualifiedName, DomMetaElement>();
         private static readonly XmlQualifiedName s_anyType = new XmlQualifiedName("anyType", XmlSchema.Namespace);
         private static readonly object s_lock = new object();
+        private static readonly Dictionary<string, XmlSchema> s_loaded = new Dictionary<string, XmlSchema>(StringComparer.OrdinalIgnoreCase);
     }
 }

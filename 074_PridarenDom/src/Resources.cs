@@ -24,6 +24,7 @@ namespace Pridaren.Dom
         public static readonly string DocumentGetLatestImage = Register("DocumentGetLatest");
         public static readonly string DocumentRevertImage = Register("DocumentRevert");
         public static readonly string DocumentRefreshImage = Register("DocumentRefresh");
+        public static readonly string DocumentWarningImage = Register("DocumentWarning");
         public static readonly string FactoryImage = Register("Factory");
         public static readonly string DomRepositoryImage = Register("DomRepository");
         public static readonly string DomCollectionImage = Register("DomCollection");

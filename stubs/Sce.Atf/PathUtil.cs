@@ -45,5 +45,20 @@ namespace Sce.Atf
             }
             return string.Join(separator.ToString(), kept.ToArray());
         }
+
+        /// <summary>Gets the file's copy for the current UI culture ("dir/fr-FR/name", then
+        /// "dir/fr/name") when there is one, else the path itself</summary>
+        public static string GetCulturePath(string path)
+        {
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentUICulture;
+            string dir = Path.GetDirectoryName(path) ?? "";
+            foreach (string name in new[] { culture.Name, culture.TwoLetterISOLanguageName })
+            {
+                string candidate = Path.Combine(Path.Combine(dir, name), Path.GetFileName(path));
+                if (name.Length > 0 && File.Exists(candidate))
+                    return candidate;
+            }
+            return path;
+        }
     }
 }

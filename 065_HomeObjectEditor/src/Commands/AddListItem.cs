@@ -1,12 +1,8 @@
 using System.Windows.Forms;
-using Home.Commands;
 using Home.Object;
-using Pridaren.Editors.ControlHost;
 using Pridaren.Utilities;
 using Pridaren.Dom;
 using Pridaren.Editors.Controls;
-using Pridaren.Editors.Forms;
-using Pridaren.Editors.Explorer;
 
 namespace Home.ObjectEditor.Commands
 {

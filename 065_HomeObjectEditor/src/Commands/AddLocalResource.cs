@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Pridaren.Utilities;
 using Home.Object;
-using Home.Commands;
 
 
 namespace Home.ObjectEditor.Commands

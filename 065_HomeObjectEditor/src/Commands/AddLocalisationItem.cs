@@ -1,7 +1,5 @@
 using System.Windows.Forms;
-using Home.Commands;
 using Home.Object;
-using Pridaren.Editors.ControlHost;
 using Pridaren.Utilities;
 using Pridaren.Dom;
 using Pridaren.Editors.Controls;

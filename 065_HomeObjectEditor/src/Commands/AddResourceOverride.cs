@@ -1,9 +1,7 @@
 using System.Windows.Forms;
 
 using Home.Object;
-using Home.Commands;
 
-using Pridaren.Editors.ControlHost;
 
 
 namespace Home.ObjectEditor.Commands

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Home.Commands;
 using Home.Object;
-using Pridaren.Editors.ControlHost;
-using Pridaren.Editors.Forms;
 using Pridaren.Utilities;
 using Pridaren.Dom;
 

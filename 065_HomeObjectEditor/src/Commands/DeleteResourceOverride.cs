@@ -1,9 +1,7 @@
 using System.Windows.Forms;
 
-using Pridaren.Editors.ControlHost;
 
 using Home.Object;
-using Home.Commands;
 
 namespace Home.ObjectEditor.Commands
 {

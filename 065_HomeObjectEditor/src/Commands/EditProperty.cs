@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-using Home.Commands;
 using Home.Object;
-using Pridaren.Editors.ControlHost;
 using Pridaren.Utilities;
 using Pridaren.Dom;
 

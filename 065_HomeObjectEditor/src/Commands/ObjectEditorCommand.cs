@@ -1,8 +1,5 @@
 using Pridaren.Editors.Commands;
 using Home.Object;
-using Home.Commands;
-using Pridaren.Editors.ControlHost;
-using Pridaren.Editors.Forms;
 using Pridaren.Utilities;
 using Pridaren.Dom;
 

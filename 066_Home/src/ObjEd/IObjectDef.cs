@@ -150,6 +150,12 @@ namespace Home.Object
 		/// <param name="com"></param>
 		void AddComponent(ObjectComponent com);
 
+		void AddComponentWithExclusions(ObjectComponent com, string[] exclusions);
+
+		void AddExistingComponent(ObjectComponent com);
+
+		ObjectBag AddExistingObjectBag(ObjectBag bag, IParentable parent);
+
 		/// <summary>
 		/// Create a new ObjectListItem that can be added to an ObjectList.
 		/// Calling this does not automatically add the new item to the list provided in the args.

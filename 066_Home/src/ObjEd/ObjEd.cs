@@ -27,7 +27,8 @@ namespace Home.Object
             kTypeChanged,
             kInternalResourceChanged,
             kExternalResourceChanged,
-            kDeferredLoadingChanged
+            kDeferredLoadingChanged,
+            kOverridesChanged
         }
         
         /// <summary>
@@ -41,8 +42,9 @@ namespace Home.Object
         }
 
         /// <summary>
-        /// Only internal-resource, type and deferred-loading kinds store value; any other kind
-        /// passed here leaves EventType at its default, kNameChanged, and drops value.
+        /// Only internal-resource, type and deferred-loading kinds store value; an overrides change
+        /// keeps its kind only; any other kind passed here leaves EventType at its default,
+        /// kNameChanged, and drops value.
         /// </summary>
         public ResourceEventArgs(string oldName, string newName, string value, ResourceChangedEventType type)
         {
@@ -64,6 +66,10 @@ namespace Home.Object
             {
                 m_eventType = type;
                 m_deferredLoading = value;
+            }
+            else if (type == ResourceChangedEventType.kOverridesChanged)
+            {
+                m_eventType = type;
             }
         }
 
@@ -140,7 +146,7 @@ namespace Home.Object
     /// Base for named, typed resources; bound object definitions hear every property change through
     /// Changed.
     /// </summary>
-    public abstract class ObjectResource 
+    public abstract partial class ObjectResource 
     {
         public delegate void ResourceChangedHandler(object sender, ResourceEventArgs e);
         private ResourceChangedHandler m_resourceChanged;
@@ -220,11 +226,13 @@ namespace Home.Object
             // Bind and Unbind must be paired per object; each Bind adds one handler and an
             // unmatched one delivers duplicate events.
             m_resourceChanged += new ResourceChangedHandler(o.ResourceChanged);
+            m_owner = o;
         }
 
         internal void Unbind(ObjectDef o)
         {
             m_resourceChanged -= new ResourceChangedHandler(o.ResourceChanged);
+            m_owner = null;
         }
 
         public event ResourceChangedHandler Changed
@@ -1111,7 +1119,7 @@ namespace Home.Object
                     // component name throw on Add.
                     m_componentDefinitions.Add(componentAnnotation, new ComponentDefinition(type,
                                                                                             displayNameAnnotation,
-                                                                                            descriptionAnnotation));
+                                                                                            descriptionAnnotation) { Component = componentAnnotation });
                 }
             }
         }
@@ -1165,6 +1173,9 @@ namespace Home.Object
         {
             get { return m_complexType; }
         }
+
+        /// <summary>The component's name (its home.objed component annotation).</summary>
+        public string Component { get; internal set; }
 
         public string DisplayName
         {

@@ -9,7 +9,7 @@ namespace Home.Object
     /// The ObjectAnnotations walks over the annotation nodes provided as part of
     /// schema and stores them in a form that's accessible at runtime.
     /// </summary>
-    public class ObjectAnnotations
+    public partial class ObjectAnnotations
     {
         /// <summary>
         /// Reads the schema annotations for a type once, into lookup lists keyed by element name.
@@ -17,6 +17,7 @@ namespace Home.Object
         /// </summary>
         public ObjectAnnotations(DomComplexType type)
         {
+            m_type                      = type;
             m_localised                 = new List<string>();
             m_enumerations              = new Dictionary<string,string[]>();
             m_propertyDetails           = new Dictionary<string, PropertyDetails>();

@@ -274,6 +274,15 @@ namespace Home.Object
 		/// <param name="com"></param>
 		public void AddComponent(ObjectComponent com)
 		{
+			AddComponentWithExclusions(com, null);
+		}
+
+		/// <summary>
+		/// Adds a component like AddComponent, leaving out the members named in exclusions (null:
+		/// none).
+		/// </summary>
+		public void AddComponentWithExclusions(ObjectComponent com, string[] exclusions)
+		{
 			// See if the component type is already registered
 			if (m_components.ContainsKey(com.Type))
 			{
@@ -293,6 +302,10 @@ namespace Home.Object
 			// And create default nodes for this component
 			foreach (DomMetaElement e in comp.MetaElement.Type.Children)
 			{
+				if (exclusions != null && Array.IndexOf(exclusions, ((DomMetaRef)e).Name) >= 0)
+				{
+					continue;
+				}
 				DomObject domchild = comp.CreateChild(e);
 				comp.AddChild(e, domchild);
 				// Every node which defines extra data (and not containers)
@@ -1241,6 +1254,24 @@ namespace Home.Object
 				// loaders.
 				old_res.SetAttribute("deferred_loading", e.DeferredLoading.ToLower());
 			}
+			else if (e.EventType == ResourceEventArgs.ResourceChangedEventType.kOverridesChanged)
+			{
+				// The resource's override children are written again from its list, in order.
+				DomObject res_dom = m_resourceCollection.FindId(e.OldName);
+				foreach (DomObject old in new List<DomObject>(res_dom.Children))
+				{
+					res_dom.RemoveChild(old);
+				}
+				foreach (ResourceOverride o in ((ObjectResource)sender).Overrides)
+				{
+					DomObject dom_override = res_dom.CreateChild("override");
+					dom_override.SetAttribute("locale", o.Locale ?? "");
+					dom_override.SetAttribute("file", o.Filename ?? "");
+					dom_override.SetAttribute("min_age", o.MinAge.ToString());
+					dom_override.SetAttribute("parental_control_level", o.ParentalControlLevel.ToString());
+					res_dom.AddChild("override", dom_override);
+				}
+			}
 			else if (e.EventType == ResourceEventArgs.ResourceChangedEventType.kExternalResourceChanged)
 			{
 				DomObject old_res = m_resourceCollection.FindId(e.OldName);
@@ -1782,6 +1813,11 @@ namespace Home.Object
 					
 					// Create the resource
 					ObjectResource or = new ObjectLocalResource(name, type, file, deferredLoading);
+					foreach (DomObject o_dom in ch.Children)
+					{
+						or.LoadOverride(o_dom.GetAttribute("locale").ToString(), o_dom.GetAttribute("file").ToString(),
+							o_dom.GetAttribute("min_age").ToString(), o_dom.GetAttribute("parental_control_level").ToString());
+					}
 					or.Bind(this);
 					res.Add(or);
 				}

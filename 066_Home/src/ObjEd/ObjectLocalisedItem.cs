@@ -6,7 +6,7 @@ namespace Home.Object
     /// <summary>
     /// A localised text item.
     /// </summary>
-    public class ObjectLocalisedItem
+    public partial class ObjectLocalisedItem
     {
         /// <summary>
         /// Maps a language code to its phrase; the key "REF" holds the reference string and is
@@ -40,6 +40,7 @@ namespace Home.Object
             // Changes to any phrase or to the reference are forwarded to the owning object;
             // binding twice would raise the handler twice per change.
             this.Changed += new LocalisedItemChangedHandler(o.LocalisedItemChanged);
+            m_owner = o;
         }
 
         /// <summary>

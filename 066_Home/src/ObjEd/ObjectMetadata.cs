@@ -72,7 +72,7 @@ namespace Home.Object
     /// Holds one metadata item per type name, or per type plus language or territory, alongside the
     /// DOM collection they are read from and written to.
     /// </summary>
-    public class ObjectMetadata
+    public partial class ObjectMetadata
     {
         /// <summary>
         /// List of all the metadata objects.
@@ -518,6 +518,7 @@ namespace Home.Object
         internal void Bind(IObjectDef o)
         {
             this.Changed += new MetadataChangedHandler(o.MetadataChanged);
+            m_owner = o;
         }
 
         /// <summary>

@@ -75,6 +75,11 @@ namespace Pridaren.Dom.Editors
 		SourceControlStatus GetStatus(Uri uri);
 
 		/// <summary>
+		/// Get the status of several files, in the order given.
+		/// </summary>
+		SourceControlStatus[] GetStatus(IEnumerable<Uri> uris);
+
+		/// <summary>
 		/// Check whether a local file already exists in the source control database.
 		/// </summary>
 		/// <param name="uri"></param>
@@ -142,6 +147,12 @@ namespace Pridaren.Dom.Editors
 		Added,
 		Deleted,
 		Unknown,
+		// the states the object editor (065) asks for: not in the depot, in the depot and not
+		// opened, older than the depot's head, not on disk
+		NotChecked,
+		Tracked,
+		OutOfDate,
+		DoesNotExist,
 		NotManaged,
 		Locked,
 		ModifyConflict,

@@ -14,6 +14,8 @@ namespace Home.Object.PropertyEditing
     public class RelativePathEditor : UITypeEditor
     {
         private string m_root = "";
+        protected bool m_checkFileExists = true;
+        protected bool m_mustBeUnderRoot = true;
 
         public RelativePathEditor()
         {
@@ -31,6 +33,7 @@ namespace Home.Object.PropertyEditing
         {
             OpenFileDialog dialog = new OpenFileDialog();
             dialog.Multiselect = false;
+            dialog.CheckFileExists = m_checkFileExists;
             DialogResult result = dialog.ShowDialog();
 
             if (result == DialogResult.OK)
@@ -43,7 +46,7 @@ namespace Home.Object.PropertyEditing
                 {
                     path = path.Substring(m_root.Length);
                 }
-                else
+                else if (m_mustBeUnderRoot)
                 {
                     MessageBox.Show(ApplicationLocalisation.Instance.GetPhrase("FileNotInBuildFolder") + " " + m_root);
                     path = "";
@@ -69,6 +72,14 @@ namespace Home.Object.PropertyEditing
             // The root is lower-cased here because RelativeDirectoryEditor compares against a
             // lower-cased path.
             SetPath(ObjectManager.BuildFolder.ToLower());
+        }
+
+        /// <summary>Whether the picked file must exist, and whether one outside the build folder
+        /// is refused (else its full path is kept).</summary>
+        public BuildPathEditor(bool checkFileExists, bool mustBeInBuildFolder) : this()
+        {
+            m_checkFileExists = checkFileExists;
+            m_mustBeUnderRoot = mustBeInBuildFolder;
         }
     }
 
