@@ -1,6 +1,6 @@
 // Stands in for the native audio library that SoundFiles wraps (its svag* functions), written in
-// C#: loads and saves 16-bit WAV, AIFF and VAG files, converts 16-bit PCM to and from VAG ADPCM,
-// filters, normalises and resamples. XVAG files are not read or written.
+// C#: loads and saves 16-bit WAV, AIFF, VAG and XVAG files (XVAG in a layout of its own, see
+// LoadXvag), converts 16-bit PCM to and from VAG ADPCM, filters, normalises and resamples.
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -206,7 +206,7 @@ public static unsafe class Module1
         return 0;
     }
 
-    /// <summary>Loads a WAV (type 0), AIFF (1) or VAG (2) file; AIFF samples stay big-endian.</summary>
+    /// <summary>Loads a WAV (type 0), AIFF (1), VAG (2) or XVAG (3) file; AIFF samples stay big-endian.</summary>
     public static int svagWave_Load(string path, int type, _SvagInfoArray** result)
     {
         try
@@ -217,6 +217,7 @@ public static unsafe class Module1
                 case 0: *result = LoadWav(bytes); return 0;
                 case 1: *result = LoadAiff(bytes); return 0;
                 case 2: *result = LoadVag(bytes); return 0;
+                case 3: *result = LoadXvag(bytes); return 0;
                 default: return ErrFormat;
             }
         }
@@ -226,7 +227,7 @@ public static unsafe class Module1
         catch (ArgumentException) { return ErrFormat; }
     }
 
-    /// <summary>Saves as WAV (type 0), AIFF (1) or VAG (2), converting the data as each needs.</summary>
+    /// <summary>Saves as WAV (type 0), AIFF (1), VAG (2) or XVAG (3), converting the data as each needs.</summary>
     public static int svagWave_Save(_SvagInfoArray* a, string path, int type)
     {
         byte[] bytes;
@@ -238,6 +239,7 @@ public static unsafe class Module1
                 if (a->channels != 1) return ErrChannels;
                 bytes = SaveVag(a, Path.GetFileNameWithoutExtension(path));
                 break;
+            case 3: bytes = SaveXvag(a); break;
             default: return ErrFormat;
         }
         try { File.WriteAllBytes(path, bytes); }
@@ -616,6 +618,61 @@ public static unsafe class Module1
         w.Write(data);
         w.Write(new byte[] { 0, 7 });
         w.Write(new byte[14]);
+        w.Flush();
+        return ms.ToArray();
+    }
+
+    /// <summary>
+    /// An XVAG file: a 32-byte big-endian header ("XVAG", header size, channels, sample rate,
+    /// codec 1 or 2, interleave, bytes a channel, 0), then the channels' VAG blocks taken in turn,
+    /// interleave bytes of each. Each channel starts with a silent lead-in block and ends with a
+    /// lead-out block, as in a VAG file, and carries the loop in its block flags.
+    /// </summary>
+    static _SvagInfoArray* LoadXvag(byte[] b)
+    {
+        if (Tag(b, 0) != "XVAG" || b.Length < 32) throw new BadFormatException();
+        int at = Be(b, 4, 4), channels = Be(b, 8, 4), codec = Be(b, 16, 4), interleave = Be(b, 20, 4), size = Be(b, 24, 4);
+        if (channels <= 0 || codec < 1 || codec > 2 || interleave <= 0 || interleave % 16 != 0 || size % interleave != 0
+            || at + (long)size * channels > b.Length) throw new BadFormatException();
+        var a = svagWave_Create(channels, Be(b, 12, 4));
+        var data = new byte[size];
+        for (var c = 0; c < channels; c++)
+        {
+            for (var k = 0; k < size / interleave; k++)
+                Buffer.BlockCopy(b, at + (k * channels + c) * interleave, data, k * interleave, interleave);
+            fixed (byte* p = data) svagWave_SetData(&a->infos[c], p, size, codec);
+        }
+        a->dataSize = a->infos->dataSize;
+        return a;
+    }
+
+    /// <summary>Encodes PCM channels first, each with the first channel's loop; one block an interleave.</summary>
+    static byte[] SaveXvag(_SvagInfoArray* a)
+    {
+        int start, end;
+        Loop(a->infos, out start, out end);
+        var codec = a->infos->compressed != 0 ? a->infos->compressed : 1;
+        var size = 0;
+        var ch = new byte[a->channels][];
+        for (var c = 0; c < a->channels; c++)
+        {
+            var e = &a->infos[c];
+            ch[c] = e->compressed != 0 ? Bytes(e) : Encode(Pcm(e), start, end, false, false);
+            size = Math.Max(size, ch[c].Length + 32);
+        }
+        var ms = new MemoryStream();
+        var w = new BinaryWriter(ms);
+        w.Write(Encoding.ASCII.GetBytes("XVAG"));
+        PutBe(w, 32, 4); PutBe(w, a->channels, 4); PutBe(w, a->sampleRate, 4);
+        PutBe(w, codec, 4); PutBe(w, 16, 4); PutBe(w, size, 4); PutBe(w, 0, 4);
+        for (var k = 0; k < size / 16; k++)
+            for (var c = 0; c < a->channels; c++)
+            {
+                var block = new byte[16];
+                if (k > 0 && k - 1 < ch[c].Length / 16) Buffer.BlockCopy(ch[c], (k - 1) * 16, block, 0, 16);
+                else if (k == size / 16 - 1) block[1] = 7;
+                w.Write(block);
+            }
         w.Flush();
         return ms.ToArray();
     }

@@ -129,6 +129,16 @@ namespace Banks.Tests
             Assert.AreEqual(0.261f, info.Duration, 0.001f);
         }
 
+        [Test]
+        public void XvagStreamInfoComesFromItsSoundFile()
+        {
+            using (var sf = new SoundFile(new[] { new byte[5600], new byte[5600] }, 28000, Codec.PCM))
+                sf.Save(File("a.xvag"));
+            var info = new StreamRef(File("a.xvag")).StreamInfo;
+            Assert.AreEqual(new[] { 2, 28000 }, new[] { info.Channels, info.SampleRate });
+            Assert.AreEqual(0.1f, info.Duration, 0.0001f);
+        }
+
         static System.Xml.XmlReader Reread(Sound sound)
         {
             var text = new StringWriter();

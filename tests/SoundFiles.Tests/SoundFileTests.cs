@@ -90,6 +90,26 @@ namespace SoundFiles.Tests
         }
 
         [Test]
+        public void XvagFileKeepsEveryChannelAndTheLoop()
+        {
+            var path = Path.Combine(m_dir, "a.xvag");
+            var left = Sine(2800, 12000);
+            var right = Sine(2800, 3000);
+            using (var sf = new SoundFile(new[] { left, right }, 32000, Codec.PCM))
+            {
+                sf.SetLoop(56, 280);
+                sf.Save(path);
+            }
+            using (var sf = new SoundFile(path))
+            {
+                Assert.AreEqual(new[] { 2, 2800, 32000, 56, 280 }, new[] { sf.Channels, sf.Frames, sf.SampleRate, sf.LoopStart, sf.LoopEnd });
+                sf.Decompress();
+                Assert.Less(Rms(left, sf.GetData(0)), 200);
+                Assert.Less(Rms(right, sf.GetData(1)), 200);
+            }
+        }
+
+        [Test]
         public void ResampleToAlignMakesTheLoopWholeBlocks()
         {
             using (var sf = new SoundFile(Sine(44100, 12000), 44100, Codec.PCM))
