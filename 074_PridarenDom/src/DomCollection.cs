@@ -52,6 +52,7 @@ namespace Pridaren.Dom
                     return m_idAttribute;
                 return m_root.Type.IdAttribute != null ? m_root.Type.IdAttribute.Name : null;
             }
+            internal set { m_idAttribute = value; }
         }
 
         #region Events

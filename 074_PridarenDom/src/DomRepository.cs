@@ -138,6 +138,19 @@ namespace Pridaren.Dom
         }
 
         /// <summary>
+        /// Reads a Dom document from storage, naming the attribute that identifies its objects</summary>
+        /// <param name="uri">Document file Uri</param>
+        /// <param name="idAttribute">Name of the attribute that identifies objects (see DomCollection.FindId)</param>
+        /// <returns>DomCollection, or null if the document can't be loaded</returns>
+        public DomCollection ReadCollection(Uri uri, string idAttribute)
+        {
+            DomCollection collection = ReadCollection(uri);
+            if (collection != null)
+                collection.IdAttribute = idAttribute;
+            return collection;
+        }
+
+        /// <summary>
         /// Write the DomCollection</summary>
         /// <param name="collection">DomCollection to write</param>
         /// <exception cref="DomException">Thrown if document can't be written</exception>

@@ -258,7 +258,7 @@ namespace Pridaren.Sled
 
         private void RegisterLanguagePlugins()
         {
-            string[] pluginFiles = Directory.GetFiles(SledShared.DirectoryPath + "\\plugins", "*.dll");
+            string[] pluginFiles = Directory.GetFiles(Path.Combine(SledShared.DirectoryPath, "plugins"), "*.dll");
             foreach (string pluginFile in pluginFiles)
             {
                 try

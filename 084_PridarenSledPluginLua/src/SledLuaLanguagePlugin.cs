@@ -9,8 +9,6 @@ using System.Xml;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
-using Pridaren.Dom.Meta;
-using Pridaren.Dom.Utilities;
 using Pridaren.Editors;
 using Pridaren.Editors.Models;
 using Pridaren.Editors.Plugins;

@@ -118,5 +118,27 @@ namespace PridarenDom.Tests
             Assert.AreEqual("print('bye')", File.ReadAllText(path));
             host.MainForm.Dispose();
         }
+
+        private class ListContext : DomEditorContext
+        {
+            public ListContext(DomCollection collection) : base(collection) { }
+        }
+
+        [Test]
+        public void DisposedContextLetsItsFileBeOpenedAgain()
+        {
+            string path = Path.Combine(TestSchema.Folder, "reopened.xml");
+            File.WriteAllText(path, TestSchema.Document);
+            Uri uri = new Uri(path);
+            DomRepository reader = new DomRepository();
+            var context = new ListContext(reader.ReadCollection(uri, "color"));
+            Assert.AreEqual("a", context.MasterCollection.FindId("blue").GetAttribute("name"));
+            Assert.Throws<InvalidOperationException>(() => new ListContext(reader.ReadCollection(uri, "color")));
+
+            context.Dispose();
+            var again = new ListContext(reader.ReadCollection(uri, "color"));
+            Assert.AreSame(again.MasterCollection, DomEditor.Repository[uri]);
+            again.Dispose();
+        }
     }
 }

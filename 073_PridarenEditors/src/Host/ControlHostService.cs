@@ -62,6 +62,7 @@ namespace Pridaren.Editors.Host
             }
             area.TabPages.Add(page);
             m_clients[control] = client;
+            m_pages[control] = page;
             if (client != null)
             {
                 control.Enter += (s, e) => client.Activate(control);
@@ -72,7 +73,10 @@ namespace Pridaren.Editors.Host
 
         public void UnregisterControl(Control control)
         {
-            var page = control.Parent as TabPage;
+            // the page is looked up, not taken from control.Parent: a disposed control has left its page
+            TabPage page;
+            m_pages.TryGetValue(control, out page);
+            m_pages.Remove(control);
             m_clients.Remove(control);
             if (page == null)
                 return;
@@ -155,5 +159,6 @@ namespace Pridaren.Editors.Host
         private readonly TabControl m_center, m_bottom, m_top, m_right, m_left;
         private readonly Dictionary<TabControl, Splitter> m_splitters = new Dictionary<TabControl, Splitter>();
         private readonly Dictionary<Control, IControlHostClient> m_clients = new Dictionary<Control, IControlHostClient>();
+        private readonly Dictionary<Control, TabPage> m_pages = new Dictionary<Control, TabPage>();
     }
 }

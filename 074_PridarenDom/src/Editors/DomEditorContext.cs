@@ -13,7 +13,7 @@ namespace Pridaren.Dom.Editors
 {
     /// <summary>
     /// Abstract class containing a list of opened <see cref="DomEditorContext"/> objects, and methods to modify the list</summary>
-    public abstract class DomEditorContext
+    public abstract class DomEditorContext : IDisposable
     {
         /// <summary>
         /// Gets the 
@@ -464,6 +464,17 @@ namespace Pridaren.Dom.Editors
             {
                 info.CommandCount.Revert(info.OwningContext.Recorder.CommandQueue);
             }
+        }
+
+        /// <summary>
+        /// Closes this context if it is open and takes its master collection out of the editors' repository,
+        /// so a collection of the same URI can be edited again</summary>
+        public virtual void Dispose()
+        {
+            if (s_contexts.Contains(this))
+                CloseContext(this);
+            if (m_masterCollection.Repository == DomEditor.Repository)
+                DomEditor.Repository.Remove(m_masterCollection);
         }
 
         /// <summary>

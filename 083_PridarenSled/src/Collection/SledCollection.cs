@@ -12,7 +12,7 @@ namespace Pridaren.Sled.Collection
     /// A DOM collection the IDE edits and keeps in a file of its own: the project, or one of
     /// the debugger's lists. Write saves it to its URI.
     /// </summary>
-    public class SledCollection : DomEditorContext, IDisposable
+    public class SledCollection : DomEditorContext
     {
         public SledCollection(DomCollection masterCollection)
             : base(masterCollection)
@@ -48,12 +48,6 @@ namespace Pridaren.Sled.Collection
                 MasterCollection.Write(outputStream);
             Dirty = false;
             IsNew = false;
-        }
-
-        public void Dispose()
-        {
-            if (MasterCollection.Repository != null)
-                MasterCollection.Repository.Remove(MasterCollection);
         }
 
         private static DomObject Find(DomObject parent, DomObject item, bool recursive)
