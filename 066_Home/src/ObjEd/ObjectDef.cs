@@ -766,6 +766,12 @@ namespace Home.Object
 		/// <param name="item">The localised item to add.</param>
 		public void AddLocalisedItem(ObjectLocalisedItem item)
 		{
+			// Check we don't already have an item of this reference (as resources do by name)
+			if (GetLocalisedItem(item.Reference) != null)
+			{
+				throw new ObjEdObjectAlreadyExistsException(item.Reference);
+			}
+
 			m_localisedItems.Add(item);
 			item.Bind(this);
 			
