@@ -3,6 +3,7 @@ namespace Home.Plugin
     /// <summary>
     /// One message reported by a plug-in or a validation step.
     /// </summary>
+    [System.Serializable]
     public class PluginMessage
     {
         public PluginMessage(string message)

@@ -12,7 +12,7 @@ namespace Home.Object
     /// part first. Names are read and written in English (en-GB) through the header's "name"
     /// reference.
     /// </summary>
-    public static class SafeObjectAccess
+    public static partial class SafeObjectAccess
     {
         private const string kLanguage = "en-GB";
         private const int kThumbnailSize = 64;

@@ -1,0 +1,18 @@
+namespace Home.Plugin
+{
+    /// <summary>
+    /// One check of a plug-in: its key (an enum value of the plug-in) and what it checks.
+    /// </summary>
+    [System.Serializable]
+    public class PluginComponent
+    {
+        public PluginComponent(object key, string description)
+        {
+            Key = key;
+            Description = description;
+        }
+
+        public object Key { get; private set; }
+        public string Description { get; private set; }
+    }
+}
