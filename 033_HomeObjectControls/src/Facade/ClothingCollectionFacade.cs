@@ -9,6 +9,7 @@ using Home.Validation.Object;
 using Home.Core;
 using Home.Object.Controls.Selecter;
 using Home.Object.Search;
+using NameFilter = Home.Object.Controls.Selecter.NameFilter;
 
 namespace Home.Object.Controls.Facade
 {

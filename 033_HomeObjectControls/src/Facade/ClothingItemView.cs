@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using Home.Object;
 using Home.Object.Controls.Selecter;
 using Home.Object.Search;
+using NameFilter = Home.Object.Controls.Selecter.NameFilter;
 using Home.Core;
 
 namespace Home.Object.Controls.Facade
