@@ -18,8 +18,17 @@ namespace ExportWizard.Tests
         string dir;
 
         [OneTimeSetUp]
-        public void PublishHost() { Host = new TestHosts.RecordingHost("ExportWizardTests", (f, a) =>
-                f == "HIPC_GetJoints" ? "root,spine,arm,tail" : f == "HIPC_GetObjectFullPath" ? Paths[(string)a[0]] : (object)0); }
+        public void PublishHost()
+        {
+            Host = new TestHosts.RecordingHost("ExportWizardTests", (f, a) =>
+                f == "HIPC_GetJoints" ? "root,spine,arm,tail" : f == "HIPC_GetObjectFullPath" ? Paths[(string)a[0]] : (object)0);
+            // The options forms run inside a tools tree (found from the working folder) whose config names the user's profile.
+            string tools = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            foreach (string folder in new[] { "ArtTools", "config", "Pipeline" })
+                Directory.CreateDirectory(Path.Combine(tools, folder));
+            File.WriteAllText(Path.Combine(tools, "config/HomeToolsConfig.xml"), "<HomeToolsConfig><Profile ProfileName=\"Internal\" /></HomeToolsConfig>");
+            Directory.SetCurrentDirectory(tools);
+        }
 
         [SetUp]
         public void MakeFolder()
@@ -97,6 +106,22 @@ namespace ExportWizard.Tests
                 Assert.IsFalse(joints["tail"].Enable);
                 Assert.AreEqual("num+1|enable+True|include+True|comp+40|joints+spine,;num+0|enable+True|include+False|comp+70|joints+arm,;",
                     form.GetAliases()[OptionsForms.NonAvatarAnimOptionsForm.NAC]);
+            }
+        }
+
+        [Test]
+        public void TheAvatarFormReadsAndWritesItsOptionsAndAFilterPresetSetsItsJoints()
+        {
+            OptionsForms.IGroupOptionsForm form = OptionsForms.OptionsConfig.GetOptionsDialog(OptionsForms.OptionsConfig.AvatarAnimation, null);
+            using (form.GetForm())
+            {
+                form.SetAliases(new Dictionary<string, string> { { OptionsForms.AnimOptionsForm.ACP, "HeadNeck, 2, True; Hips,3,true" },
+                    { OptionsForms.AnimOptionsForm.PRESET, "LowerBody" } });
+                Dictionary<string, string> aliases = form.GetAliases();
+                Assert.AreEqual("headneck,2,True;leftarm,0,False;lefthand,0,False;leftfingers,0,False;leftleg,0,False;rightarm,0,False;"
+                    + "righthand,0,False;rightfingers,0,False;rightleg,0,False;hips,3,True;spine,0,False;pelvis,0,False;", aliases[OptionsForms.AnimOptionsForm.ACP]);
+                Assert.AreEqual(new[] { "LowerBody", "Pelvis", "Spine3", "" }, new[] { OptionsForms.AnimOptionsForm.PRESET, OptionsForms.AnimOptionsForm.SETROOT,
+                    OptionsForms.AnimOptionsForm.PRUNE, OptionsForms.AnimOptionsForm.IGNORE }.Select(k => aliases[k]).ToArray());
             }
         }
     }
