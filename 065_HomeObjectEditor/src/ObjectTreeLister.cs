@@ -294,10 +294,12 @@ namespace Home.ObjectEditor
 		public void ClearBinding()
 		{
 			m_previousObject = m_object;
-			m_object = null;
+			// Mono selects the next node while clearing (AfterSelect), so the object stays bound
+			// until the nodes are gone.
 			this.BeginUpdate();
 			this.Nodes.Clear();
 			this.EndUpdate();
+			m_object = null;
 			m_propertyGrid = null;
 		}
 
