@@ -54,6 +54,24 @@ namespace Home.ObjectEditor
 		}
 
 		/// <summary>
+		/// A right click selects the node under the mouse and shows the object commands (those
+		/// registered for the context menu among them).
+		/// </summary>
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			base.OnMouseUp(e);
+			if(e.Button == MouseButtons.Right && m_object != null)
+			{
+				TreeNode node = GetNodeAt(e.X, e.Y);
+				if(node != null) SelectedNode = node;
+				ICommandService commandService = ((PluginBase)ObjectEditorApplication.Editor).Plugins.GetPlugin<ICommandService>();
+				List<object> tags = new List<object>();
+				foreach(object tag in Enum.GetValues(typeof(ObjectCommands.Command))) tags.Add(tag);
+				commandService.RunContextMenu(tags, PointToScreen(e.Location));
+			}
+		}
+
+		/// <summary>
 		/// Only the first non-null editor selection is deleted. Bags and lists share the same
 		/// list-item delete command.
 		/// </summary>

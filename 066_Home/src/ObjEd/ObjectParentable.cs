@@ -10,13 +10,17 @@ namespace Home.Object
 		private IObjectDef m_owner;
 		private readonly List<ResourceOverride> m_overrides = new List<ResourceOverride>();
 
+		[System.ComponentModel.Browsable(false)]
 		public IParentable Parent { get { return m_owner as IParentable; } }
 
+		[System.ComponentModel.Browsable(false)]
 		public object ParentObject { get { return m_owner; } }
 
 		/// <summary>The resource's overrides, in the order they are tried.</summary>
+		[System.ComponentModel.Browsable(false)]
 		public IList<ResourceOverride> Overrides { get { return m_overrides.AsReadOnly(); } }
 
+		[System.ComponentModel.Browsable(false)]
 		public bool HasOverrides { get { return m_overrides.Count > 0; } }
 
 		public void AddResourceOverride(ResourceOverride o)
@@ -80,8 +84,10 @@ namespace Home.Object
 	{
 		private IObjectDef m_owner;
 
+		[System.ComponentModel.Browsable(false)]
 		public IParentable Parent { get { return m_owner as IParentable; } }
 
+		[System.ComponentModel.Browsable(false)]
 		public object ParentObject { get { return m_owner; } }
 
 		public IParentable Clone(IObjectDef owner)
@@ -99,8 +105,10 @@ namespace Home.Object
 	{
 		private IObjectDef m_owner;
 
+		[System.ComponentModel.Browsable(false)]
 		public IParentable Parent { get { return m_owner as IParentable; } }
 
+		[System.ComponentModel.Browsable(false)]
 		public object ParentObject { get { return m_owner; } }
 	}
 }
