@@ -138,9 +138,8 @@ namespace AssetPackager
 			{
 				try
 				{
-					// Post throws once the operation has completed or is null, so a late progress
-					// message is written to the console instead of reaching handlers.
-					m_AsyncOpProgressFind.Post(FireAssetFindProgress, msg);
+					// A synchronous FindAssets (no operation) tells the handlers directly.
+					if (m_AsyncOpProgressFind == null) FireAssetFindProgress(msg); else m_AsyncOpProgressFind.Post(FireAssetFindProgress, msg);
 				}
 				catch (Exception e)
 				{
@@ -173,7 +172,7 @@ namespace AssetPackager
 			{
 				try
 				{
-					m_AsyncOpProgressWrite.Post(FireArchiveWriteProgress, msg);
+					if (m_AsyncOpProgressWrite == null) FireArchiveWriteProgress(msg); else m_AsyncOpProgressWrite.Post(FireArchiveWriteProgress, msg);
 				}
 				catch (Exception e)
 				{
@@ -209,11 +208,13 @@ namespace AssetPackager
 
 			// The zip is named after the input script, e.g. destination C:\out and input
 			// scripts\level1.txt give C:\out\level1.zip.
-			string zipPath = string.Format(@"{0}\{1}.zip", destPath, Path.GetFileNameWithoutExtension(m_InPath));
+			string zipDir = string.IsNullOrEmpty(Options.ZipOutputDirectory) ? destPath : Options.ZipOutputDirectory;
+			string zipPath = string.Format(@"{0}\{1}.zip", zipDir, Path.GetFileNameWithoutExtension(m_InPath));
 			ZipFile zip = null;
 
 			if (Options.CreateZip)
 			{
+				Directory.CreateDirectory(zipDir);
 				// Any earlier zip is deleted so the new one starts with no stale entries.
 				if (File.Exists(zipPath))
 				{
@@ -281,6 +282,10 @@ namespace AssetPackager
 					}
 				}
 
+				// the assets chosen for BARs of their own leave the main one
+				List<Asset> individualAssets = bundledAssets.FindAll(a => Options.PackageMethod == PackageMethod.eIndividualBars && Options.IndividualBarSource.Contains(Path.GetFileName(a.Path).ToLower()));
+				bundledAssets.RemoveAll(individualAssets.Contains);
+
 				AssetSorter assetSorter = new AssetSorter();
 				// Sorting happens on the original names, before processors may rename files. That
 				// is why the renames below wait until every processor has run.
@@ -289,8 +294,8 @@ namespace AssetPackager
 				string assetTempFolder = Path.Combine(destPath, "Temp");
 				// Empties and refills the Temp staging folder. Every BAR below reads its files
 				// relative to this folder.
-				PrepareAssets(assetTempFolder, bundledAssets);
-				if (Options.PackageMethod == PackageMethod.Single)
+				PrepareAssets(assetTempFolder, m_Assets);
+				if (Options.PackageMethod == PackageMethod.Single || Options.PackageMethod == PackageMethod.eIndividualBars)
 				{
 					// By foregoing the names within the archive the BAR we can find a file quickly
 					// given the hash and it's faster to compare hashes than actual filenames.
@@ -354,6 +359,18 @@ namespace AssetPackager
 					else
 					{
 						HandleDescriptionFile(destPath, manifest, null, mainBar);
+					}
+
+					foreach (Asset asset in individualAssets)
+					{
+						AssetSorter individualSorter = new AssetSorter();
+						individualSorter.Sort(new List<Asset> { asset });
+						string individualBar = CreateBarWithName(destPath, Path.GetFileNameWithoutExtension(asset.Path), individualSorter.GetAllAssets(), assetTempFolder);
+						if (Options.CreateZip)
+						{
+							zip.Add(new FileDataSource(individualBar), Path.GetFileName(individualBar));
+							zip.Add(new FileDataSource(individualBar.Replace(".BAR", ".map")), Path.GetFileName(individualBar.Replace(".BAR", ".map")));
+						}
 					}
 				}
 				else

@@ -4,7 +4,11 @@ namespace AssetPackager
     {
         Single,
         Multiple,
-        Dual
+        Dual,
+        /// <summary>Every asset in the one BAR (the scene editor's default).</summary>
+        eIncludeBundles = Single,
+        /// <summary>As Single, but each asset named in Options.IndividualBarSource gets a BAR of its own.</summary>
+        eIndividualBars = Dual + 1
     }
 
     /// <summary>

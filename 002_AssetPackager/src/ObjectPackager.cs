@@ -10,6 +10,12 @@ namespace AssetPackager
     {
         private string m_objectFolder = "";
         public ObjectPackager(string infile, string resourceRoot)
+            : this(infile, resourceRoot, Path.Combine(resourceRoot, @"tools/schema"))
+        {
+        }
+
+        /// <param name="schemaFolder">Object schemas, for the object manager if none is created yet.</param>
+        public ObjectPackager(string infile, string resourceRoot, string schemaFolder)
             : base(infile, resourceRoot)
         {
             m_objectFolder = Path.GetDirectoryName(infile);
@@ -19,7 +25,7 @@ namespace AssetPackager
             {
                 ObjectManager.Create(Path.Combine(resourceRoot, @"build/objects"),
                                      resourceRoot,
-                                     Path.Combine(resourceRoot, @"tools/schema"));
+                                     schemaFolder);
             }
 
             

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 
 namespace AssetPackager
@@ -21,6 +22,9 @@ namespace AssetPackager
         private bool m_CleanUpFiles;
         private bool m_UseJavaArchiver;
         private string m_ZipCopyDirectory;
+        private List<string> m_IndividualBarSource = new List<string>();
+        private bool m_DeleteArchive;
+        private string m_ZipOutputDirectory;
 
         public Options()
         {
@@ -99,6 +103,34 @@ namespace AssetPackager
         {
             get { return m_ZipCopyDirectory; }
             set { m_ZipCopyDirectory = value; }
+        }
+
+        /// <summary>
+        /// File names (lower case, no folder) of the assets that PackageMethod.eIndividualBars packs
+        /// into BARs of their own.
+        /// </summary>
+        [Browsable(false)]
+        public List<string> IndividualBarSource
+        {
+            get { return m_IndividualBarSource; }
+        }
+
+        /// <summary>
+        /// Folder the zip is written to instead of the archive folder (created if needed).
+        /// </summary>
+        public string ZipOutputDirectory
+        {
+            get { return m_ZipOutputDirectory; }
+            set { m_ZipOutputDirectory = value; }
+        }
+
+        /// <summary>
+        /// Packager.Create removes the archive folder (BARs, maps, manifest, staging) once the zip is written.
+        /// </summary>
+        public bool DeleteArchive
+        {
+            get { return m_DeleteArchive; }
+            set { m_DeleteArchive = value; }
         }
     }
 }

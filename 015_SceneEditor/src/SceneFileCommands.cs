@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Serialization;
 using AgeRating;
-using Home.Assets;
+using AssetPackager;
 using Home.Core;
 using Home.Core.FileUtils;
 using Home.Object;

@@ -7,7 +7,7 @@ using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Editors.Services;
 using Home.Plugin;
-using Home.Assets;
+using AssetPackager;
 using Home.Object;
 using Home.Validation.Object;
 using Home.Core;
