@@ -71,11 +71,11 @@ namespace Home.Build
             // instead of reusing state from the previous package.
             Home.Object.ObjectManager.Instance = null;
 
-            string gameRoot = "D:\\HomeHDK";
-            string buildRoot = @"D:\HomeHDK\build";
-            string buildObjectsDir = @"D:\HomeHDK\build\objects";
-            string archiveTempDir = @"D:\HDK_ArchiveTemp\";
-            string finalOutputZipDir = @"D:\Packages\";
+            string gameRoot = this.m_projectRoot;
+            string buildRoot = Path.Combine(gameRoot, "build");
+            string buildObjectsDir = Path.Combine(buildRoot, "objects");
+            string archiveTempDir = Path.Combine(Path.GetTempPath(), "HDK_ArchiveTemp");
+            string finalOutputZipDir = Config.Instance.PackageOutputFolder;
 
 
             // The primer and persister are set up again on every call, once per object and once
@@ -91,13 +91,13 @@ namespace Home.Build
             }
             
             // Schema lookups are resolved from the tools schema folder checked just above.
-            DomSchemaRegistry.SchemaResolver = new Sce.Atf.FileStreamResolver(schemaDir);
+            DomSchemaRegistry.SchemaResolver = new Pridaren.Utilities.FileStreamResolver(schemaDir);
 
             ObjectManager.Create(buildObjectsDir, gameRoot, schemaDir, false);
 
             Project.Project currentProject = new Project.Project();
             currentProject.Location = this.m_projectRoot;
-            currentProject.ProjectRoot = this.m_projectRoot;
+            currentProject.ProjectRoot = this.m_projectPath;
             // The node tag holds the item path relative to the project root.
             string path = Project.Project.ToAbsolutePath(currentProject, obj.Tag.ToString());
             // A node that is neither an object nor a scene leaves p null, and setting its options
@@ -137,7 +137,7 @@ namespace Home.Build
                 // Create an XMlReaderSettings object and set the schema 
                 XmlReaderSettings schemaSettings = new XmlReaderSettings();
                 // Only elements in this namespace are checked against the fixed schema file.
-                schemaSettings.Schemas.Add("http://home.hdk", "D:\\Online\\hts\\Tools\\HDKBranches\\User\\jdoe\\SourceCode\\Libraries\\Home.Project\\Home.Project\\Project.xsd");
+                schemaSettings.Schemas.Add("http://home.hdk", Path.Combine(Path.Combine(PathUtils.GetToolsRoot(), "schema"), "Project.xsd"));
                 schemaSettings.ValidationType = ValidationType.Schema;
                 
                 XmlReader reader = XmlReader.Create(this.m_projectPath, schemaSettings);

@@ -408,6 +408,7 @@ namespace Home.Object
         private static Dictionary<string, string> ms_resourceTypeExtensions = null;
 
         private static ObjectManager m_instance;
+        private static bool ms_registered;
 
         private Dictionary<string, ComponentDefinition> m_componentDefinitions;
         private Dictionary<string, DomComplexType> m_componentComplexTypes;
@@ -451,11 +452,24 @@ namespace Home.Object
                                                string resourceRoot,
                                                string schemaFolder)
         {
+            return Create(objectFolder, resourceRoot, schemaFolder, true);
+        }
+
+        /// <param name="initialiseDatabase">False leaves the object database (the finder) closed, as a batch build does.</param>
+        public static ObjectManager Create(string objectFolder,
+                                               string resourceRoot,
+                                               string schemaFolder,
+                                               bool initialiseDatabase)
+        {
             if (m_instance == null)
             {
                 m_instance = new ObjectManager(objectFolder,
                                                resourceRoot,
                                                schemaFolder);
+                if (initialiseDatabase)
+                {
+                    m_instance.InitialiseDatabase();
+                }
             }
             else
             {
@@ -476,9 +490,6 @@ namespace Home.Object
             //--------------------------------------------------------------------
             // initialisation and setup
             Initialise();
-
-            //--------------------------------------------------------------------
-            InitialiseDatabase();
         }
 
         private ObjectManager()
@@ -500,6 +511,7 @@ namespace Home.Object
         public static ObjectManager Instance
         {
             get { return m_instance; }
+            set { m_instance = value; }
         }
 
         //--------------------------------------------------------------------
@@ -1021,12 +1033,13 @@ namespace Home.Object
         internal void Initialise()
         {            
             // The cache is replaced on every call, dropping cached objects; schema, interface and
-            // persister registration run only for the first instance.
+            // persister registration run only for the first instance of the process.
             m_loadedObjects = new Dictionary<string, IObjectDef>();
-            
-            if (m_instance == null)
+            m_instance = this;
+
+            if (!ms_registered)
             {
-                m_instance = this;
+                ms_registered = true;
 
                 m_localisation = new ApplicationLocalisation();
 
