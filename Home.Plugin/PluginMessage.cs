@@ -1,8 +1,11 @@
+using System;
+
 namespace Home.Plugin
 {
     /// <summary>
     /// One message reported by a plug-in or a validation step.
     /// </summary>
+    [Serializable]
     public class PluginMessage
     {
         public PluginMessage(string message)

@@ -5,28 +5,31 @@ using System.Linq;
 namespace Home.Plugin
 {
     /// <summary>
-    /// Every message of a result, errors first; Clear empties the result.
+    /// Every message of a result, the most severe first; Clear empties the result.
     /// </summary>
     public class PluginMessages : IEnumerable<PluginMessage>
     {
-        private readonly List<PluginMessage> m_errors;
-        private readonly List<PluginMessage> m_warnings;
+        private readonly List<PluginMessage>[] m_lists;
 
-        internal PluginMessages(List<PluginMessage> errors, List<PluginMessage> warnings)
+        internal PluginMessages(params List<PluginMessage>[] lists)
         {
-            m_errors = errors;
-            m_warnings = warnings;
+            m_lists = lists;
+        }
+
+        public int Count
+        {
+            get { return m_lists.Sum(list => list.Count); }
         }
 
         public void Clear()
         {
-            m_errors.Clear();
-            m_warnings.Clear();
+            foreach (List<PluginMessage> list in m_lists)
+                list.Clear();
         }
 
         public IEnumerator<PluginMessage> GetEnumerator()
         {
-            return m_errors.Concat(m_warnings).GetEnumerator();
+            return m_lists.SelectMany(list => list).GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
