@@ -10,13 +10,16 @@ namespace AssetPackager
     public class Options
     {
         private PackageMethod m_PackageMethod;
-        private bool m_CreateZip;
+        /// <summary>
+        /// The editors (015, 065) copy the zip to their package folder without asking for one.
+        /// </summary>
+        private bool m_CreateZip = true;
         private bool m_RunProcessors;
         private string m_ArchiverPath;
         private string m_ResourceRoot;
         private string m_OutputZipFile;
         /// <summary>
-        /// Source files are included unless turned off; every other flag starts false.
+        /// Source files are included unless turned off; every other flag but CreateZip starts false.
         /// </summary>
         private bool m_AddSource = true;
         private bool m_CleanUpFiles;

@@ -22,7 +22,6 @@ namespace AssetPackager.Tests
 			{
 				var packager = new ScenePackager(Path.Combine(build, "level.scene"), Path.Combine(top, "res"));
 				packager.Options.AddSource = false;
-				packager.Options.CreateZip = true;
 				packager.Options.RunProcessors = runProcessors;
 				packager.Options.ZipCopyDirectory = Path.Combine(top, "packages");
 				packager.FindAssets();
@@ -50,7 +49,6 @@ namespace AssetPackager.Tests
 			{
 				var packager = new ScenePackager(Path.Combine(top, "res", "build", "level.scene"), Path.Combine(top, "res"));
 				packager.Options.AddSource = false;
-				packager.Options.CreateZip = true;
 				packager.Options.PackageMethod = PackageMethod.eIndividualBars;
 				packager.Options.IndividualBarSource.Add("room.mdl");
 				packager.FindAssets();

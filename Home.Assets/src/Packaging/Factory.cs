@@ -46,7 +46,6 @@ namespace Home.Assets.Packaging
         {
             packager.OnAssetFindProgress += findProgress;
             packager.OnArchiveProgress += archiveProgress;
-            packager.Options.CreateZip = true;
             packager.Options.CleanUpFiles = true;
             packager.Options.ZipCopyDirectory = zipCopyDirectory;
             packager.Options.AddSource = addSource;
