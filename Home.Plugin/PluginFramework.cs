@@ -1,12 +1,10 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace Home.Plugin
 {
     /// <summary>
-    /// Runs each plug-in of a configuration over the input path; with logging on, writes every
-    /// message to the log file ("Severity: message" per line).
+    /// Runs the configured plug-ins on one input and collects their results; with logging on,
+    /// the results are also written to the log file.
     /// </summary>
     public class PluginFramework
     {
@@ -21,8 +19,11 @@ namespace Home.Plugin
         }
 
         public string InputPath { get; set; }
+
         public PluginConfiguration Configuration { get; set; }
+
         public bool EnableLogging { get; set; }
+
         public string LogFile { get; set; }
 
         public PluginResultsSet ProcessPlugins()
@@ -30,34 +31,14 @@ namespace Home.Plugin
             PluginResultsSet set = new PluginResultsSet();
             foreach (PluginConfiguration.Entry entry in Configuration.Entries)
             {
+                // each run gets its own copy: a plug-in may drop keys from it
                 set.Results.Add(entry.Plugin.Run(InputPath, entry.ResourceRoot, new List<object>(entry.Keys)));
             }
-            if (EnableLogging && !string.IsNullOrEmpty(LogFile))
+            if (EnableLogging)
             {
-                WriteLog(set);
+                set.Write(LogFile, InputPath);
             }
             return set;
-        }
-
-        private void WriteLog(PluginResultsSet set)
-        {
-            using (StreamWriter writer = new StreamWriter(LogFile))
-            {
-                writer.WriteLine("Validation of " + InputPath + " at " + DateTime.Now);
-                foreach (PluginResult result in set.Results)
-                {
-                    Write(writer, "Fatal", result.Fatals);
-                    Write(writer, "Error", result.Errors);
-                    Write(writer, "Warning", result.Warnings);
-                    Write(writer, "Message", result.Messages);
-                }
-            }
-        }
-
-        private static void Write(StreamWriter writer, string severity, List<PluginMessage> messages)
-        {
-            foreach (PluginMessage message in messages)
-                writer.WriteLine(severity + ": " + message.Message);
         }
     }
 }
