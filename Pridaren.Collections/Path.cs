@@ -14,6 +14,14 @@ namespace Pridaren.Collections
 
         public Path(T item) : base(new List<T> { item }) { }
 
+        /// <summary>The path extended by one item below its last.</summary>
+        public static Path<T> operator +(Path<T> path, T item)
+        {
+            var items = new List<T>(path);
+            items.Add(item);
+            return new Path<T>(items);
+        }
+
         public T First { get { return this[0]; } }
 
         public T Last { get { return this[Count - 1]; } }

@@ -22,7 +22,7 @@ namespace Pridaren.VectorMath
             Set(other);
         }
 
-        public Matrix4F(float[] values)
+        public Matrix4F(params float[] values)
         {
             Array.Copy(values, M, 16);
         }
@@ -300,6 +300,15 @@ namespace Pridaren.VectorMath
             Vec3F result;
             TransformVector(v, out result);
             return result;
+        }
+
+        /// <summary>The plane transformed: its normal by the inverse transpose, a point of it as a point.</summary>
+        public void Transform(Plane3F plane, out Plane3F result)
+        {
+            Vec3F normal, point;
+            TransformNormal(plane.Normal, out normal);
+            Transform(plane.Normal * plane.Distance, out point);
+            result = new Plane3F(normal, point);
         }
 
         /// <summary>The surface normal transformed (by the inverse transpose), not made unit length.</summary>

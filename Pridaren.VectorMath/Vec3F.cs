@@ -19,6 +19,8 @@ namespace Pridaren.VectorMath
 
         public Vec3F(float[] values) : this(values[0], values[1], values[2]) { }
 
+        public Vec3F(Vec3F v) : this(v.X, v.Y, v.Z) { }
+
         public static readonly Vec3F ZeroVector = new Vec3F(0, 0, 0);
         public static readonly Vec3F XAxis = new Vec3F(1, 0, 0);
         public static readonly Vec3F YAxis = new Vec3F(0, 1, 0);

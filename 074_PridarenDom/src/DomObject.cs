@@ -1277,6 +1277,13 @@ namespace Pridaren.Dom
         }
 
         /// <summary>
+        /// Gets whether any of the given interface types can be created for this DomObject</summary>
+        public bool CanCreateInterface(ICollection<Type> types)
+        {
+            return DomInterfaceRegistry.CanCreateInterface(this, types);
+        }
+
+        /// <summary>
         /// Creates an instance of the interface type for this DomObject.
         /// Requires the DomInterface method-attribute to search for appropriate
         /// types. See DomInterfaceAttribute for a list of available types.

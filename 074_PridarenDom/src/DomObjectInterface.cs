@@ -51,6 +51,12 @@ namespace Pridaren.Dom
             return DomInterfaceRegistry.CreateInterfaces<T>(m_domObject.GetChildren(metaElement));
         }
 
+        /// <summary>Gets the children of the named element as a live list of their interfaces T</summary>
+        protected IList<T> GetChildren<T>(string childName) where T : class
+        {
+            return DomInterfaceRegistry.CreateInterfaces<T>(m_domObject.GetChildren(childName));
+        }
+
         /// <summary>Gets whether the child could be added under this object</summary>
         public virtual bool CanAddChild(DomObject child)
         {
@@ -112,12 +118,41 @@ namespace Pridaren.Dom
                 OnChildValueChanged(e);
         }
 
-        /// <summary>Makes a child of the given element, adds it and gives its interface T</summary>
-        protected T CreateChild<T>(DomMetaElement metaElement) where T : class
+        /// <summary>Gets whether the Dom object has the interface T</summary>
+        public bool Is<T>() where T : class
         {
-            DomObject child = m_domObject.CreateChild(metaElement);
-            m_domObject.AddChild(metaElement, child);
-            return child.CreateInterface<T>();
+            return m_domObject.CanCreateInterface<T>();
+        }
+
+        /// <summary>Makes a child of the given element (not yet added; the caller adds it) and gives its interface T</summary>
+        public T CreateChild<T>(DomMetaElement metaElement) where T : class
+        {
+            return m_domObject.CreateChild(metaElement).CreateInterface<T>();
+        }
+
+        /// <summary>Makes a child of the named element (not yet added; the caller adds it) and gives its interface T</summary>
+        public T CreateChild<T>(string childName) where T : class
+        {
+            return m_domObject.CreateChild(childName).CreateInterface<T>();
+        }
+
+        /// <summary>Gets the interface T of the first child of the element; null if there is none</summary>
+        protected T GetChild<T>(DomMetaElement metaElement) where T : class
+        {
+            DomObject child = m_domObject.GetChild(metaElement);
+            return child != null ? child.CreateInterface<T>() : null;
+        }
+
+        /// <summary>Gets the interface T of the first child of the named element; null if there is none</summary>
+        protected T GetChild<T>(string childName) where T : class
+        {
+            return GetChild<T>(m_domObject.Type.GetChild(childName));
+        }
+
+        /// <summary>Gets the interface T of the first child of the element, made and added if there is none</summary>
+        protected T GetOrCreateChild<T>(DomMetaElement metaElement) where T : class
+        {
+            return m_domObject.GetOrCreateChild(metaElement).CreateInterface<T>();
         }
 
         internal static void AddToFirstElement(DomObject parent, DomObject child)

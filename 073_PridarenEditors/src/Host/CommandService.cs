@@ -19,6 +19,7 @@ namespace Pridaren.Editors.Host
         {
             m_menuStrip = menuStrip;
             m_toolStrip = toolStrip;
+            MenuInfo.Edit.ToolStrip = toolStrip;
             Application.Idle += (s, e) => UpdateToolbar();
         }
 
@@ -301,6 +302,9 @@ namespace Pridaren.Editors.Host
             { StandardCommand.EditInvertSelection, new StandardInfo(StandardMenu.Edit, StandardCommandGroup.EditSelectAll, "&Invert Selection", Keys.None) },
             { StandardCommand.EditLock, new StandardInfo(StandardMenu.Edit, StandardCommandGroup.EditOther, "&Lock", Keys.None) },
             { StandardCommand.EditUnlock, new StandardInfo(StandardMenu.Edit, StandardCommandGroup.EditOther, "U&nlock", Keys.None) },
+            { StandardCommand.Group, new StandardInfo(StandardMenu.Edit, StandardCommandGroup.EditOther, "&Group", Keys.Control | Keys.G) },
+            { StandardCommand.Ungroup, new StandardInfo(StandardMenu.Edit, StandardCommandGroup.EditOther, "U&ngroup", Keys.Control | Keys.Shift | Keys.G) },
+            { StandardCommand.FitAll, new StandardInfo(StandardMenu.View, StandardCommandGroup.EditOther, "&Fit All", Keys.None) },
             { StandardCommand.TransformAlignLeft, new StandardInfo(StandardMenu.Modify, StandardCommandGroup.EditOther, "Align &Lefts", Keys.None) },
             { StandardCommand.TransformAlignTop, new StandardInfo(StandardMenu.Modify, StandardCommandGroup.EditOther, "Align &Tops", Keys.None) },
             { StandardCommand.TransformAlignRight, new StandardInfo(StandardMenu.Modify, StandardCommandGroup.EditOther, "Align &Rights", Keys.None) },

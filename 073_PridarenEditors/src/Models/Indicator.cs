@@ -7,5 +7,9 @@ namespace Pridaren.Editors.Models
         CheckedIn,
         CheckedOut,
         Locked,
+        SourceCheckedIn = CheckedIn,
+        SourceCheckedOut = CheckedOut,
+        // checked out by another user: locked for this one
+        SourceCheckedOutOther = Locked,
     }
 }

@@ -16,5 +16,29 @@ namespace Pridaren.Editors.Models
         SuppressAutoExpand = 64,
         GroupStyle = 128,
         Editable = Multiselect | StartDragAndDrop | AllowLabelEdit,
+
+        // Names other listers use for the same modes.
+        HandlesDrag = StartDragAndDrop,
+        AllowDrag = StartDragAndDrop,
+        HandlesLabelEdit = AllowLabelEdit,
+        AllowEditing = AllowLabelEdit,
+        HandlesMultiSelect = Multiselect,
+        AllowMultiSelect = Multiselect,
+        Indicator = ShowIndicators,
+        // the adaptor's status indicators are shown in place of the control's own
+        SuppressStatusIndicator = ShowIndicators,
+        // What the tree control always does: labels, icons, the hierarchy, references and files
+        // as the adaptor resolves them, focus, hot tracking and mouse selection.
+        Label = 0,
+        Image = 0,
+        ShowIcons = 0,
+        ShowHierarchy = 0,
+        ResolveReferences = 0,
+        ResolveFiles = 0,
+        HandlesFocus = 0,
+        HandlesHotTrack = 0,
+        HandlesMouseSelection = 0,
+        HandlesMouseToggle = 0,
+        HandlesSelection = 0,
     }
 }

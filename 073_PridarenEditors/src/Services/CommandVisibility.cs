@@ -10,6 +10,7 @@ namespace Pridaren.Editors.Services
         Menu = 1,
         Toolbar = 2,
         ToolBar = Toolbar,
+        Buttons = Toolbar,
         ContextMenu = 4,
         ToolbarAndMenu = Menu | Toolbar,
         Default = Menu | Toolbar,

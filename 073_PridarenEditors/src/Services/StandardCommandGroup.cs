@@ -9,6 +9,7 @@ namespace Pridaren.Editors.Services
         FileOther,
         Edit,
         EditInsert,
+        EditAdd,
         EditSelectAll,
         EditOther,
         EditPreferences,

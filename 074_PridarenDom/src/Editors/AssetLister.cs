@@ -85,6 +85,35 @@ namespace Pridaren.Dom.Editors
         protected override void OnChildInserted(object sender, ChildEventArgs e) { m_treeAdaptor.OnChildInserted(sender, e); }
         protected override void OnChildRemoved(object sender, ChildEventArgs e) { m_treeAdaptor.OnChildRemoved(sender, e); }
 
+        /// <summary>
+        /// Unloads the documents of the assets under the folder that nothing outside the folder
+        /// refers to any more (in a collection still in the repository).</summary>
+        public static void UnloadUnusedAssets(IDomObjectInterface assetFolder)
+        {
+            DomObject folder = assetFolder != null ? assetFolder.InternalObject : null;
+            DomRepository repository = folder != null ? folder.Repository : null;
+            if (repository == null)
+                return;
+            var unused = new List<DomCollection>();
+            DomObject.For(folder, asset =>
+            {
+                foreach (DomUri reference in asset.GetReferences())
+                {
+                    DomObject holder = reference.Parent;
+                    if (holder != null && !holder.IsDescendantOf(folder) && repository.Contains(holder.Collection))
+                        return;
+                }
+                foreach (Sce.Atf.Pair<DomMetaAttribute, object> attribute in asset.GetAttributes())
+                {
+                    DomUri source = attribute.Second as DomUri;
+                    if (source != null && source.IsResolvedExternal && repository.Contains(source.ResolvedObject.Collection))
+                        unused.Add(source.ResolvedObject.Collection);
+                }
+            });
+            foreach (DomCollection collection in unused)
+                repository.Remove(collection);
+        }
+
         private static IAssetFolder GetAssetFolder(DomCollection collection)
         {
             IProject project = collection.RootDomObject.CreateInterface<IProject>();

@@ -66,6 +66,10 @@ namespace Pridaren.Dom.Editors
         }
 
         /// <summary>
+        /// Gets or sets how the stored value is shown to the user (e.g. radians as degrees); null shows it as stored</summary>
+        public DomPropertyTransform PropertyTransform { get; set; }
+
+        /// <summary>
         /// Returns whether resetting an object changes its value</summary>
         /// <param name="component">The component to test for resetting</param>
         /// <returns>Whether resetting the component changes its value</returns>
@@ -109,6 +113,8 @@ namespace Pridaren.Dom.Editors
             {
                 // The value is read from the resolved object itself, not from an attribute on it.
                 value = domObject.Value;
+                if (PropertyTransform != null)
+                    value = PropertyTransform.TransformToUserValue(value);
             }
             else
             {
@@ -129,7 +135,7 @@ namespace Pridaren.Dom.Editors
             if (domObject != null)
             {
                 // With no matching object, the assignment is silently dropped.
-                domObject.Value = value;
+                domObject.Value = PropertyTransform != null ? PropertyTransform.TransformFromUserValue(value) : value;
             }
         }
 

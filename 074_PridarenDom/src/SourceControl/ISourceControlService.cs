@@ -145,5 +145,13 @@ namespace Pridaren.Dom.Editors
 		NotManaged,
 		Locked,
 		ModifyConflict,
+		/// <summary>
+		/// A file that another user has checked out.
+		/// </summary>
+		CheckedOutOther,
+		/// <summary>
+		/// A file that another user has checked in since it was synced (checked in by someone else).
+		/// </summary>
+		CheckedInOther,
 	}
 }

@@ -14,6 +14,7 @@ using Pridaren.Dom.Rendering;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 using Pridaren.Games.Viewers;
+using Pridaren.Editors.PropertyEditing;
 
 namespace Pridaren.Games.Editors
 {
@@ -229,12 +230,12 @@ namespace Pridaren.Games.Editors
                 {
                     double ang = Math.Acos(cosUp);
                     var axis = Vec3F.Cross(source_n, up);
-                    normalRotMatrix = Matrix4F.RotAxisRH(axis, ang);
+                    normalRotMatrix = Matrix4F.RotAxisRH(axis, (float)ang);
                 }
                 Matrix4F tmpMatrix = new Matrix4F();
                 tmpMatrix.Rotation(source.Rotation);
                 var newMatrix = Matrix4F.Multiply(tmpMatrix, normalRotMatrix);
-                newMatrix.GetEulerAngles(ref euler.X, ref euler.Y, ref euler.Z);
+                newMatrix.GetEulerAngles(out euler.X, out euler.Y, out euler.Z);
             }
             else if (options.UseTargetNormal)
             {

@@ -70,7 +70,7 @@ namespace Pridaren.Games.Editors
                   docEditor,
                   StandardMenu.File,
                   StandardCommandGroup.FileNew,
-                  Localization.Add + Localization.New + docEditor.Type + "...", Localization.AnAsset,
+                  Localization.Add + Localization.New + docEditor.EditorInfo.FileType + "...", Localization.AnAsset,
                   this);
               // Editors are added after the two fixed commands, so the popup lists those first.
               m_commands.Add(docEditor);

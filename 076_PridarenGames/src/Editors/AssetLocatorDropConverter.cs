@@ -67,7 +67,7 @@ namespace Pridaren.Games.Editors
                 {
                     // Reading Source throws when the asset cannot be resolved or parsed; any such
                     // failure rejects the entire drop, including items already converted.
-                    string query = asset.Source;		//force this - we use it below, but will get a chance to try {} catch here
+                    DomObject query = asset.Source;		//force this - we use it below, but will get a chance to try {} catch here
                 }
                 catch (Exception)
                 {

@@ -1,3 +1,5 @@
+using System;
+using Pridaren.Controls;
 using Pridaren.Dom.Editors;
 using Sce.Atf.Applications;
 using Sce.Atf;
@@ -81,7 +83,7 @@ namespace Pridaren.Games.Editors
 			m_treeControlAdaptor = new Sce.Atf.Controls.TreeControlAdaptor<DomObject>(m_treeControl);
 
 			// register the tree control with the bookmark icon
-			Image bookmarkImage = imageService.GetImage16(Resources.BookmarkImage);
+			Image bookmarkImage = imageService.GetImage(Resources.BookmarkImage);
 			// Passing this as the client ties the control's activation to this editor's command
 			// handling.
 			controlHostService.RegisterControl(m_treeControl, m_controlGroup, bookmarkImage, this);

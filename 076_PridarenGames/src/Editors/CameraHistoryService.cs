@@ -12,6 +12,7 @@ using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Models;
 using Pridaren.Editors.Services;
 using Pridaren.Dom.Editors;
+using Pridaren.Editors.PropertyEditing;
 
 namespace Pridaren.Games.Editors
 {

@@ -5,7 +5,7 @@ using Pridaren.Games.Editors.Internal;
 
 namespace Pridaren.Games.Editors
 {
-	public class Constraint : DomConstraint
+	public class Constraint : DomConstraint, IConstraint
 	{
 		/// <summary>
 		/// The constraint object itself is always the first input, so changes to it also run the
@@ -78,6 +78,16 @@ namespace Pridaren.Games.Editors
 					break;
 				}
 			}
+		}
+
+		IList<IDomObjectReference> IConstraint.InputList
+		{
+			get { return GetChildren<IDomObjectReference>("input"); }
+		}
+
+		IList<IDomObjectReference> IConstraint.OutputList
+		{
+			get { return GetChildren<IDomObjectReference>("output"); }
 		}
 
 		public IList<ObjectRef> InputList {

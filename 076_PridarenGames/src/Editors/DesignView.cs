@@ -25,6 +25,8 @@ using Pridaren.Collections;
 using Pridaren.Dom;
 using Pridaren.Dom.Rendering;
 using Pridaren.Dom.Editors;
+using Pridaren.Utilities;
+using Pridaren.Editors.PropertyEditing;
 
 
 namespace Pridaren.Games.Editors
@@ -100,7 +102,7 @@ namespace Pridaren.Games.Editors
                 m_quadControl.SplitterDragged += new System.EventHandler<QuadPanelSplitterEventArgs>(quadCtrl_SplitterDragged);
                 m_activeControl = m_designControls[0];
                 IImageService imageService = plugins.GetPlugin<IImageService>();
-                m_controlIcon = imageService.GetImage16(global::Pridaren.Games.Editors.Resources.CubesImage);
+                m_controlIcon = imageService.GetImage(global::Pridaren.Games.Editors.Resources.CubesImage);
                 m_controlHostService.RegisterControl(m_activeControl, StandardControlGroup.Document, m_controlIcon, this);
                 m_visibleControls.Add(m_activeControl);
                 m_layout = Command.SingleView;
@@ -1018,7 +1020,7 @@ namespace Pridaren.Games.Editors
 
                 AddSelectablePaths(new Path<DomObject>(root.GetPath()), listPath);
 
-                List<DomCollection> collections = Context.DependentCollections;
+                IEnumerable<DomCollection> collections = Context.DependentCollections;
 
                 foreach (DomCollection collection in collections)
                 {
@@ -2490,7 +2492,7 @@ namespace Pridaren.Games.Editors
                 // The hit point is mapped into the camera's axis system. The look-at point is then
                 // placed at the same distance along the current view direction, so the camera does
                 // not turn.
-                cam.AxisSystem.Transform(ref hitPt);
+                cam.AxisSystem.Transform(hitPt, out hitPt);
                 float dist = (cam.Eye - hitPt).Length;
                 Vec3F newLookAt = cam.Eye + cam.LookAt * dist;
                 cam.Set(cam.Eye, newLookAt, cam.Up);

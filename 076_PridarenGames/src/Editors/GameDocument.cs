@@ -41,7 +41,7 @@ namespace Pridaren.Games.Editors
 			// named through it.
 			collection.Namer = new DomUniqueNamer();
 
-			IGame game = collection.RootDomObject.CreateInterface<IGame>();
+			Internal.IGame game = collection.RootDomObject.CreateInterface<Internal.IGame>();
 			game.Name = Localization.GameName;
 
 			// create and add game objects folder
@@ -107,7 +107,7 @@ namespace Pridaren.Games.Editors
 			DomCollection newCollection = null;
 
 			// find the folder in the master collection
-			IGame masterGame = MasterCollection.RootDomObject.CreateInterface<IGame>();
+			Internal.IGame masterGame = MasterCollection.RootDomObject.CreateInterface<Internal.IGame>();
 			if (masterGame != null)
 			{
 				// create URI from path
@@ -118,7 +118,7 @@ namespace Pridaren.Games.Editors
 				newCollection = new DomCollection(gameUri.InternalUri, gameQualifiedName);
 
 				// create sub-game object
-				IGame game = newCollection.RootDomObject.CreateInterface<IGame>();
+				Internal.IGame game = newCollection.RootDomObject.CreateInterface<Internal.IGame>();
 				game.Name = Localization.GameName;
 
 				// create and add game objects folder
@@ -177,12 +177,12 @@ namespace Pridaren.Games.Editors
 			{
 				// Read-only sub-files are never written, even when dirty.
 				bool writeable = !collection.IsReadOnly;
-				if (writeable && DomEditor.IsCollectionDirty(collection))
+				if (writeable && DomEditorContext.IsCollectionDirty(collection))
 				{
 					collection.Write(null);
 					// Clearing the dirty flag stops the next save from writing an unchanged
 					// sub-file again.
-					DomEditor.SetDirty(collection, false);
+					DomEditorContext.SetDirty(collection, false);
 				}
 			}
 
@@ -228,7 +228,7 @@ namespace Pridaren.Games.Editors
 
         private PropertyDescriptor[] GetDocumentProperties()
         {
-            IGame game = MasterCollection.RootDomObject.CreateInterface<IGame>();
+            Internal.IGame game = MasterCollection.RootDomObject.CreateInterface<Internal.IGame>();
             Grid grid = game.GridObject;
             if (grid != null)
             {

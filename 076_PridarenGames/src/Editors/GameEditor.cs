@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Pridaren.Dom;
-using Sce.Atf;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
 using Pridaren.Editors.Plugins;

@@ -73,7 +73,7 @@ namespace Pridaren.Games.Editors
 
             // Register the tree control with the control host and set controlGroup.
             controlHost.RegisterControl(m_treeControl.Control, m_controlGroup, 
-                imageService.GetImage16(
+                imageService.GetImage(
                     "Pridaren.Games.Editors.Resources.package.png"), this);
 
             // Register the settings for this lister.

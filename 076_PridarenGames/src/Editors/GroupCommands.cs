@@ -5,6 +5,7 @@ using Pridaren.VectorMath;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Editors.Plugins;
+using Pridaren.Editors.Services;
 
 namespace Pridaren.Games.Editors
 {

@@ -7,7 +7,7 @@ namespace Pridaren.Games.Editors
 	/// <summary>
 	/// References to the statecharts and scripts attached to a behaviour.
 	/// </summary>
-	public interface IBehavior : INameable
+	public interface IBehavior : INameable, IDomObjectInterface
 	{
 		IList<IDomObjectReference> Statecharts { get; }
 

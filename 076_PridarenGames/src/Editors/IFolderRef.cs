@@ -6,7 +6,7 @@ namespace Pridaren.Games.Editors
     /// <summary>
     /// Interface Definition for Folder Reference Clases
     /// </summary>
-    public interface IFolderRef : INameable
+    public interface IFolderRef : INameable, IDomObjectInterface
     {
         /// <summary>
         /// Gets or sets the ref.

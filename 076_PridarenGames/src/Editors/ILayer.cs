@@ -4,7 +4,7 @@ using Pridaren.Dom.Editors;
 
 namespace Pridaren.Games.Editors
 {
-	public interface ILayer : INameable
+	public interface ILayer : INameable, IDomObjectInterface
 	{
 		/// <summary>
 		/// Members are references to objects; layers nest through SubLayers.

@@ -6,7 +6,7 @@ namespace Pridaren.Games.Editors
     /// <summary>
     /// Named object that refers to an asset through AssetRef.
     /// </summary>
-    public interface ILocator : INameable
+    public interface ILocator : INameable, IDomObjectInterface
     {
         IDomObjectReference AssetRef { get; set; }
     }

@@ -4,7 +4,7 @@ using Pridaren.Dom.Editors;
 
 namespace Pridaren.Games.Editors
 {
-	public interface IPrefab : INameable
+	public interface IPrefab : INameable, IDomObjectInterface
 	{
         /// <summary>
         /// Prefabs can nest through SubPrefabs, forming a tree.

@@ -75,7 +75,7 @@ namespace Pridaren.Games.Editors
             m_treeControl.LabelEdited += new EventHandler<LabelEditedEventArgs<DomObject>>(treeControl_LabelEdited);
             m_treeControl.TreeNodeChecked += new EventHandler<ItemCheckedEventArgs<DomObject>>(treeControl_ItemChecked);
             //Register the control with the control service
-            controlHost.RegisterControl(m_treeControl.Control, m_controlGroup, imageList.GetImage16("Pridaren.Games.Editors.Resources.layer.png"), this);
+            controlHost.RegisterControl(m_treeControl.Control, m_controlGroup, imageList.GetImage("Pridaren.Games.Editors.Resources.layer.png"), this);
             //Build and register commands
             RegisterCommands(m_commandService);
             //Call the base class

@@ -11,7 +11,7 @@ namespace Pridaren.Games.Editors
 	/// Wraps a DOM object of the locator type, exposing its name attribute and its single asset
 	/// reference child.
 	/// </summary>
-	public class Locator : DomObjectInterface
+	public class Locator : DomObjectInterface, ILocator
 	{
 		[DomComplexType("locatorType", "gap")]
 		public static DomComplexType Type;

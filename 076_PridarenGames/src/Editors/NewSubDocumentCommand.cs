@@ -150,7 +150,7 @@ namespace Pridaren.Games.Editors
 			foreach (IFolderRef folder in selectedRefs)
 			{
 				DomCollection collection = folder.InternalReference.Collection;
-				if (DomEditor.IsCollectionDirty(collection) && !collection.IsReadOnly)
+				if (DomEditorContext.IsCollectionDirty(collection) && !collection.IsReadOnly)
 				{
 					DialogResult result = MessageBox.Show (collection.Uri + Localization.Res, Localization.UnresolveReferencesRes, MessageBoxButtons.YesNoCancel);
 					if (result == DialogResult.Yes)

@@ -12,6 +12,7 @@ using Pridaren.Dom;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 using Pridaren.Games.Editors.Linears;
+using Pridaren.Editors.PropertyEditing;
 
 namespace Pridaren.Games.Editors
 {

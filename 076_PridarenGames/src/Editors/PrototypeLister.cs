@@ -50,7 +50,7 @@ namespace Pridaren.Games.Editors
             ((IControl)m_treeControl).Control.MouseUp += new MouseEventHandler(treeControl_MouseUp);
             m_treeControl.LabelEdited += new EventHandler<LabelEditedEventArgs<DomObject>>(treeControl_LabelEdited);
             controlHostService.RegisterControl(((IControl)m_treeControl).Control, StandardControlGroup.Hierarchy,
-                imageService.GetImage16("Pridaren.Games.Editors.Resources.factory.png"), this);
+                imageService.GetImage("Pridaren.Games.Editors.Resources.factory.png"), this);
             return base.Init(plugins);
         }
 

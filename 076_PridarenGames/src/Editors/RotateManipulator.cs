@@ -25,7 +25,7 @@ namespace Pridaren.Games.Editors
         protected override bool CanAttach(DomObject obj)
         {
             IRenderableNode node = As<IRenderableNode>();
-            return node != null && (node.TransformationType & Pridaren.Games.Graph.ETransformationType.Rotate) != 0;
+            return node != null && (node.TransformationType & TransformationTypes.Rotation) != 0;
         }
 
         /// <summary>
@@ -558,7 +558,7 @@ namespace Pridaren.Games.Editors
             Ray3F translationRay = camera.CreateRay(x, y);
 
             Vec3F worldHit = hit.WorldIntersection;
-            camera.ViewMatrix.Transform(ref worldHit);
+            camera.ViewMatrix.Transform(worldHit, out worldHit);
             // The ring radius is the distance from the gizmo center to the picked point in view
             // space, so dragging keeps to the ring size the user picked.
             float radius = (worldHit - origin).Length;

@@ -63,7 +63,7 @@ namespace Pridaren.Games.Editors
         protected override bool CanAttach(DomObject obj)
         {
             IRenderableNode renderNode = As<IRenderableNode>();
-            return renderNode != null && (renderNode.TransformationType & TransformType.Scale) != 0;
+            return renderNode != null && (renderNode.TransformationType & TransformationTypes.Scale) != 0;
         }
 
         /// <summary>
@@ -391,12 +391,12 @@ namespace Pridaren.Games.Editors
                 IRenderableNode renderableNode = path.Last.CreateInterface<IRenderableNode>();
                 if (renderableNode != null)
                 {
-                    if ((renderableNode.TransformationType & TransformType.UniformScale) != 0)
+                    if ((renderableNode.TransformationType & TransformationTypes.UniformScale) != 0)
                     {
                         s_isUniformScaling = true;
                     }
 
-                    if ((renderableNode.TransformationType & TransformType.Scale) == 0)
+                    if ((renderableNode.TransformationType & TransformationTypes.Scale) == 0)
                     {
                         return;
                     }

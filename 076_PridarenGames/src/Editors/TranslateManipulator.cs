@@ -212,7 +212,7 @@ namespace Pridaren.Games.Editors
                 Vec3F pickOrigin = s_totalTranslation[ManipulatorIndex];
                 // The saved world translation is taken through the parent matrix and shifted by
                 // the snap offset. The result is the world point the ray should pass through.
-                parentMatrix.Transform(ref pickOrigin);
+                parentMatrix.Transform(pickOrigin, out pickOrigin);
                 pickOrigin += snapOffset;
 
                 Plane3F nearPlane;
@@ -225,7 +225,7 @@ namespace Pridaren.Games.Editors
                     // The axis is flipped to point the way the mouse has moved since OnHit, so the
                     // projected ray heads in the drag direction.
                     if (Vec3F.Dot(axisScreen, axisRay) < 0)
-                        axisRay.Neg();
+                        axisRay = -axisRay;
 
                     // On an axis handle, the ray runs along the axis from the pick origin, and the
                     // clamp plane is perpendicular to it there.
@@ -298,7 +298,7 @@ namespace Pridaren.Games.Editors
                                     int mCenterX = pickAction.ViewportWidth >> 1;
                                     int mCenterY = pickAction.ViewportHeight >> 1;
                                     HitRecord cameraHit = null;
-                                    if (pickAction.Intersect(cam, mCenterX, mCenterY, scene, out intersection))
+                                    if (pickAction.Intersect(cam, mCenterX, mCenterY, scene, ref intersection))
                                     {
                                         HitRecord[] allCameraHits = pickAction.GetHits(true);
                                         cameraHit = FilterHits(allCameraHits);

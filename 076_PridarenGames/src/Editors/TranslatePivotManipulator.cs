@@ -257,7 +257,7 @@ namespace Pridaren.Games.Editors
                     Vec3F t = s_translatorControl.OnDrag(hits[0], x, y, action, camera, s_globalTransform);
                     // Only the direction and length of the delta are converted, not a position, so
                     // the translation of world-to-local is not applied to it.
-                    s_worldToLocal.TransformVector(t, ref t);
+                    s_worldToLocal.TransformVector(t, out t);
                     TranslateBy(s_rotatePivot + t);
                 } 
                 s_DontPickSelf = false;
@@ -266,7 +266,7 @@ namespace Pridaren.Games.Editors
 			{
 				// Standard pivot translation via translator.
 				Vec3F t = s_translatorControl.OnDrag(hits[0], x, y, action, camera,s_globalTransform);
-				s_worldToLocal.TransformVector(t, ref t);
+				s_worldToLocal.TransformVector(t, out t);
 				TranslateBy(s_rotatePivot + t);
 			}
 		}

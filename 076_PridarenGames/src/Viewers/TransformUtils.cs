@@ -1,6 +1,8 @@
 using System;
 using Pridaren.Collections;
 using Pridaren.Dom;
+using Pridaren.Dom.Rendering;
+using System.Collections.Generic;
 using Pridaren.Graphics;
 using Pridaren.VectorMath;
 using Pridaren.Games.Editors;
@@ -56,6 +58,15 @@ namespace Pridaren.Games.Viewers
                     m = node.Transform * m;
             }
             return m;
+        }
+
+        /// <summary>The transform of the scene graph path's nodes 0..index, as for a path of their objects.</summary>
+        public static Matrix4F CalcPathTransform(SceneNode[] graphPath, int index)
+        {
+            var objects = new List<DomObject>();
+            for (int i = 0; i <= index && i < graphPath.Length; i++)
+                objects.Add(graphPath[i].DomObject);
+            return CalcPathTransform(new Path<DomObject>(objects), index);
         }
 
         /// <summary>The world bounds of the path's last object.</summary>

@@ -239,7 +239,7 @@ namespace Pridaren.Games.Editors.DisplayProxies
                     // planes bound a cube of side m_length.
                     offsetPlane.Distance = halfLength;
 
-                    if (ray.IntersectPlane(offsetPlane, ref temp))
+                    if (ray.IntersectPlane(offsetPlane, out temp))
                     {
                         if (Math.Abs(temp.X) <= halfLength + edgeThickness &&
                             Math.Abs(temp.Y) <= halfLength + edgeThickness &&

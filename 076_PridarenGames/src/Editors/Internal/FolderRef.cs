@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors.Internal;
+using Pridaren.Dom.Internal;
 using Pridaren.Dom.Rendering;
 using Pridaren.Editors;
 using Pridaren.VectorMath;

@@ -13,7 +13,7 @@ namespace Pridaren.Games.Editors.Internal
 	/// Document root. Its toc holds "entry" children, each with a "name" and a "location" that
 	/// resolves to a folder object.
 	/// </summary>
-	public class Game : DomObjectInterface, IGame, ISourceControlled
+	public class Game : DomObjectInterface, IGame, Pridaren.Games.Editors.IGame, ISourceControlled
 	{
         [DomComplexType("gameType", "gap")]
 		public static DomComplexType Type;
@@ -109,6 +109,43 @@ namespace Pridaren.Games.Editors.Internal
                 return GetChild<Grid>("grid");
             }
         }
+
+		IGrid Pridaren.Games.Editors.IGame.GridObject
+		{
+			get { return GridObject; }
+		}
+
+		/// <summary>
+		/// The bookmark folder and the file folder are found through the toc, like the other folders.
+		/// </summary>
+		public IBookmark RootBookmark
+		{
+			get { return GetFolder<IBookmark>(); }
+		}
+
+		public IFileFolder ProjectFolder
+		{
+			get { return GetFolder<IFileFolder>(); }
+		}
+
+		/// <summary>
+		/// A new locator (not yet added) named after the asset and referring to it.
+		/// </summary>
+		public ILocator CreateLocator(IAsset asset)
+		{
+			ILocator locator = new DomObject(GameObjectFolder.GameObjectElement, Locator.Type).CreateInterface<ILocator>();
+			locator.Name = asset.Name;
+			locator.AssetRef.InternalReference = asset.InternalObject;
+			return locator;
+		}
+
+		/// <summary>
+		/// A new, empty group (not yet added to a folder).
+		/// </summary>
+		public IGameObjectGroup CreateGroup()
+		{
+			return new DomObject(GameObjectFolder.GameObjectElement, GameObjectGroup.Type).CreateInterface<IGameObjectGroup>();
+		}
 
 		#endregion
 

@@ -8,6 +8,8 @@ namespace Pridaren.Games.Editors.Internal
 	/// </summary>
 	public interface IGame : IDomObjectInterface
 	{
+		string Name { get; set; }
+
 		T GetFolder<T>() where T : class, IDomObjectInterface;
 
         DomObject GetFolder(string folderName);

@@ -21,7 +21,7 @@ namespace Pridaren.Games.Editors.Linears
     /// <summary>
     ///  Renders and controls the position of points along a piecewise linear curve.
     /// </summary>
-    public class InsertPointManipulator : RenderObject, IEditorManipulator
+    public class InsertPointManipulator : RenderObject, ICustomManipulator
     {        
         /// <summary>
         /// Pick name for the start-of-path insert handle; it is negative so it can never collide
