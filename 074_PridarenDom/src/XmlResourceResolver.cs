@@ -86,14 +86,9 @@ namespace Pridaren.Dom
                 filename = uri.LocalPath;
                 if (uri.Host == "resource_root")
                 {
-                    // Replaces every occurrence of the name in the path, not just the leading one,
-                    // so a folder of the same name further down is rewritten too.
-                    filename = filename.Replace("resource_root", m_resourceRoot);
-                    // Collapses the doubled separator left where the root is joined to the rest of
-                    // the path.
-                    filename = filename.Replace("\\\\", "\\");
-					// Strips the leading slash that the local path keeps for a host-based link.
-					filename = filename.TrimStart('/','\\');
+                    // The link's path below the root, joined to the root with this system's
+                    // separators.
+                    filename = Path.Combine(m_resourceRoot, Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/'));
                 }
             }
             return filename;
@@ -107,11 +102,11 @@ namespace Pridaren.Dom
 		public static DomUri MakeUriFromPath(string path)
 		{
             path = Path.GetFullPath(path);
-			// A path that already names resource_root is wrapped as it is, without checking it
-			// against the root.
+			// A path that already names resource_root (a link's local path, \\resource_root\...,
+			// which is no rooted path on every system) keeps what follows the name.
 			if (path.Contains("resource_root"))
 			{
-				return new DomUri(path);
+				path = path.Substring(path.IndexOf("resource_root") + "resource_root".Length).Replace('\\', '/');
 			}
 			else if ( path.StartsWith(m_resourceRoot, StringComparison.OrdinalIgnoreCase ) )
 			{

@@ -48,6 +48,16 @@ namespace Pridaren.Dom.Rendering
             m_renderObjects.Add(renderObject);
         }
 
+        /// <summary>Adds the Dom object's render object T, first initialised on this node if asked; null when the object has none (or it fails to initialise).</summary>
+        public T AddRenderObject<T>(bool init) where T : class, IRenderObject
+        {
+            T renderObject = DomObject != null ? DomObject.CreateInterface<T>() : null;
+            if (renderObject == null || (init && !renderObject.Init(this)))
+                return null;
+            m_renderObjects.Add(renderObject);
+            return renderObject;
+        }
+
         /// <summary>Removes the render objects that are of the given type, releasing them if asked.</summary>
         public void RemoveRenderObject(Type type, bool release)
         {

@@ -37,8 +37,8 @@ namespace Pridaren.Editors.Commands
         /// <summary>The command that Undo would reverse, or null.</summary>
         public Command LastDone { get { return CanUndo ? m_commands[m_current - 1] : null; } }
 
-        /// <summary>True while Undo or Redo is running the command.</summary>
-        public bool IsUndoingOrRedoing { get; private set; }
+        /// <summary>True while Undo or Redo of a queue is running the command (queues run one at a time, on the UI thread).</summary>
+        public static bool IsUndoingOrRedoing { get; private set; }
 
         public bool Dirty
         {
@@ -84,6 +84,7 @@ namespace Pridaren.Editors.Commands
 
         private void Run(Command command, bool doing)
         {
+            bool wasRunning = IsUndoingOrRedoing;
             IsUndoingOrRedoing = true;
             try
             {
@@ -94,7 +95,7 @@ namespace Pridaren.Editors.Commands
             }
             finally
             {
-                IsUndoingOrRedoing = false;
+                IsUndoingOrRedoing = wasRunning;
             }
         }
 

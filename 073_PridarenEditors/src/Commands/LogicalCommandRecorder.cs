@@ -39,7 +39,7 @@ namespace Pridaren.Editors.Commands
             {
                 // Never records during undo or redo. With recordAny false, it records only inside
                 // DoLogicalCommand.
-                return (!this.m_commandQueue.IsUndoingOrRedoing
+                return (!CommandQueue.IsUndoingOrRedoing
                         && (this.m_recordAny || (this.m_logicalCommand != null)));
             }
         }
@@ -75,18 +75,26 @@ namespace Pridaren.Editors.Commands
             }
         }
 
-        public void DoLogicalCommand(ThreadStart command, string commandName)
+        public Command DoLogicalCommand(ThreadStart command, string commandName)
         {
-            this.DoLogicalCommand<object>(command, commandName, null);
+            return this.DoLogicalCommand<object>(command, commandName, null);
+        }
+
+        /// <summary>Does the command and records it (queued, or buffered inside a logical command).</summary>
+        public void RecordAndDo(Command command)
+        {
+            command.Do();
+            Record(command);
         }
 
         /// <summary>
         /// Snapshots the selection, runs the action, and queues everything it recorded as one
         /// optimized composite. An action that records nothing and leaves the selection unchanged
-        /// queues nothing.
+        /// queues nothing. Gives the queued command, or null.
         /// </summary>
-        public void DoLogicalCommand<T>(ThreadStart command, string commandName, Multiselection<T> selection)
+        public Command DoLogicalCommand<T>(ThreadStart command, string commandName, Multiselection<T> selection)
         {
+            Command queued = null;
             try
             {
                 this.m_logicalCommand = new List<Command>();
@@ -107,6 +115,7 @@ namespace Pridaren.Editors.Commands
                     var compositeCommand = new CompositeCommand(commandName, this.m_logicalCommand);
                     Command optimized = compositeCommand.Optimize();
                     this.m_commandQueue.Add(optimized);
+                    queued = optimized;
                 }
                 // Clearing the buffer on success makes the rollback in finally do nothing.
                 this.m_logicalCommand = null;
@@ -124,6 +133,7 @@ namespace Pridaren.Editors.Commands
                 // commands are undone newest first and nothing is queued.
                 this.RollbackInvalidCommand();
             }
+            return queued;
         }
 
         protected virtual void OnInvalidCommand(object sender, InvalidCommandEventArgs e)

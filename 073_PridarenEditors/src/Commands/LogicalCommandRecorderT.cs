@@ -32,13 +32,14 @@ namespace Pridaren.Editors.Commands
         /// makes are not recorded again. Changes made inside a logical command are recorded.</summary>
         public bool IsRecordingCommand { get { return CommandQueue.IsUndoingOrRedoing; } }
 
-        public new void DoLogicalCommand(ThreadStart command, string commandName)
+        public new Command DoLogicalCommand(ThreadStart command, string commandName)
         {
+            Command queued;
             bool ended = false;
             m_depth++;
             try
             {
-                DoLogicalCommand(() =>
+                queued = DoLogicalCommand(() =>
                 {
                     Raise(CommandBegan);
                     command();
@@ -59,6 +60,7 @@ namespace Pridaren.Editors.Commands
             // An InvalidCommandException was caught and rolled back by the base.
             if (!ended)
                 Raise(CommandCancelled);
+            return queued;
         }
 
         private void Raise(EventHandler handler)

@@ -110,6 +110,9 @@ namespace Pridaren.Dom.Editors
         }
                                                                      
         public event EventHandler PathNameChanged;
+
+        /// <summary>Gets or sets what the opener keeps with the document</summary>
+        public object Tag { get; set; }
         protected virtual void OnPathNameChanged(EventArgs e)
         {
             // The caption is refreshed before handlers run, so listeners see the control already

@@ -6,7 +6,7 @@ namespace Pridaren.Dom.Editors
     /// <summary>
     /// The property descriptors of Dom objects, as the property grid shows them. A type can have
     /// its own rows: a subclass registered for it (DomInterfaceRegistry) gives them.</summary>
-    public abstract class DomTypeDescriptorInterface : DomObjectInterface
+    public abstract class DomTypeDescriptorInterface : DomObjectInterface, IEditableProperties
     {
         /// <summary>Gets the rows of this interface's object</summary>
         public abstract IEnumerable<PropertyDescriptor> GetPropertyDescriptors();

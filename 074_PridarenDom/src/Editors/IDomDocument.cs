@@ -12,6 +12,9 @@ namespace Pridaren.Dom.Editors
         /// <summary>Gets the document's own collection</summary>
         DomCollection MasterCollection { get; }
 
+        /// <summary>Gets or sets what the opener keeps with the document (e.g. the asset it was opened for)</summary>
+        object Tag { get; set; }
+
         /// <summary>Raised when the document's path changes</summary>
         event EventHandler PathNameChanged;
 

@@ -13,8 +13,15 @@ namespace Pridaren.Games.Editors
 	/// <summary>
 	///   The EditorDocument for an open game (.gap) file.  Abstracts away a lot of the operations
 	///		necessary for dealing with the file system, undo/redo, etc.</summary>
-	public class GameDocument : DomDocument
+	public class GameDocument : DomDocument, IGameDocument
 	{
+		/// <summary>
+		/// Gets the game at the root of the master collection.</summary>
+		public IGame Game
+		{
+			get { return MasterCollection.RootDomObject.CreateInterface<IGame>(); }
+		}
+
 		/// <summary>
 		///   Constructor where MasterCollection contains the root
 		///		game object</summary>

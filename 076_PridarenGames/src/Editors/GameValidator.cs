@@ -7,6 +7,7 @@ namespace Pridaren.Games.Editors
     using Pridaren.Editors.Plugins;
     using Pridaren.Games.Viewers;
     using Pridaren.Games.Editors.Internal;
+    using Localization = Pridaren.Games.Localization;
 
     /// <summary>
     /// Vetoes DOM edits by throwing InvalidCommandException while a child is being inserted or

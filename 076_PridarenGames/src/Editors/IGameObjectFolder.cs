@@ -15,5 +15,6 @@ namespace Pridaren.Games.Editors
     {
         IList<IGameObject> GameObjects { get; }
         IList<IGameObjectFolder> GameObjectFolders { get; }
+        IList<IFolderRef> FolderRefs { get; }
     }
 }

@@ -149,7 +149,7 @@ namespace Pridaren.Games.Editors
             // the drag, drop and mouse handlers just before an insert is asked for.
             if (m_lastHit == null) return false;
             if (!m_lastHit.CanCreateInterface<ILayer>()) return false;
-            string type = domObject.Type;
+            var type = domObject.Type;
             // An object without a parent cannot be dropped here.
             if (domObject.Parent == null) return false;
             return domObject.CanCreateInterface<ILayer>() ||

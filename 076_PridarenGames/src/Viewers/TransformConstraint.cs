@@ -50,7 +50,7 @@ namespace Pridaren.Games.Viewers
                 // The pivot object is always added as an input, but it is listened to only when
                 // the node's transformation type includes that pivot. Otherwise pivot edits are
                 // not synced.
-                if ((m_node.TransformationType & TransformationTypes.ScalePivot) != 0)
+                if ((m_node.TransformationType & Games.Editors.TransformationTypes.ScalePivot) != 0)
                 {
                     m_scalePivot = connectionPointList[0];
                     m_scalePivot.AddListener(InternalObject);
@@ -67,7 +67,7 @@ namespace Pridaren.Games.Viewers
                     throw new NotSupportedException("only one DomObject currently allowed for the rotate pivot");
                 }
                 Inputs.Add(connectionPointList[0]);
-                if ((m_node.TransformationType & TransformationTypes.RotatePivot) != 0)
+                if ((m_node.TransformationType & Games.Editors.TransformationTypes.RotatePivot) != 0)
                 {
                     m_rotatePivot = connectionPointList[0];
                     m_rotatePivot.AddListener(InternalObject);

@@ -27,11 +27,11 @@ namespace Pridaren.Games.Editors.Internal
 
 			// Descriptors come from each prefab in this list, so a property can appear once per
 			// prefab, distinguished only by its category.
-			IList<DomObject> prefabs = instance.GetPrefabs(instance.PrefabReference);
+			IEnumerable<DomObject> prefabs = instance.GetPrefabs(instance.PrefabReference);
 			
 			foreach (DomObject prefab in prefabs)
 			{
-				IList<IEditableProperties> interfaces = prefab.CreateInterfaces<IEditableProperties>();
+				IEnumerable<IEditableProperties> interfaces = prefab.CreateInterfaces<IEditableProperties>();
 				foreach (IEditableProperties props in interfaces)
 				{
 					foreach (PropertyDescriptor descriptor in props.GetPropertyDescriptors())

@@ -14,7 +14,7 @@ namespace Pridaren.Games.Editors.Linears {
     /// A spline control point that has a position and two tangents. It can only be moved; rotation,
     /// scale and pivots throw when used.
     /// </summary>
-    public class ControlPoint : RenderObject, IRenderableNode, IBoundable {
+    public class ControlPoint : RenderObject, IControlPoint, IBoundable {
         #region Type Information
 
         [DomComplexType("controlPointType","gap")]

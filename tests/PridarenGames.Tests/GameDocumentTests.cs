@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using NUnit.Framework;
+using Pridaren.Collections;
+using Pridaren.Dom;
+using Pridaren.Dom.Editors;
+using Pridaren.Editors.Host;
+using Pridaren.Editors.Services;
+using Pridaren.Games.Editors;
+using Pridaren.Games.Editors.Internal;
+using IGame = Pridaren.Games.Editors.IGame;
+using ILayer = Pridaren.Games.Editors.ILayer;
+using Pridaren.Games.Viewers;
+using Pridaren.VectorMath;
+
+namespace PridarenGames.Tests
+{
+    [TestFixture]
+    public class GameDocumentTests
+    {
+        private static string s_folder;
+        private static GameEditor s_editor;
+        private static StandardEditCommands s_editCommands;
+        private static GroupCommands s_groupCommands;
+
+        [OneTimeSetUp]
+        public void StartHost()
+        {
+            s_folder = Path.Combine(Path.GetTempPath(), "PridarenGamesTests" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(s_folder);
+            XmlResourceResolver.ResourceRoot = s_folder;   // as the scene editor sets it
+            DomSchemaRegistry.SchemaResolver = new Pridaren.Utilities.FileStreamResolver(Path.Combine(TestContext.CurrentContext.TestDirectory, "schemas"));
+            DomSchemaRegistry.Load("gap.xsd");
+            DomFilePersister.DefaultXmlResolver = new XmlResourceResolver();   // resource_root links resolve under the root
+            var host = new ApplicationHostService("PridarenGamesTests");
+            s_editor = new GameEditor("gap");
+            s_editCommands = new StandardEditCommands();
+            s_groupCommands = new GroupCommands();
+            host.Plugins.Add(s_editor);
+            host.Plugins.Add(s_editCommands);
+            host.Plugins.Add(s_groupCommands);
+            host.Start();
+        }
+
+        private static GameDocument NewDocument(string name)
+        {
+            DomCollection collection = s_editor.CreateCollection(new Uri(Path.Combine(s_folder, name)), true);
+            DomEditor.Repository.Add(collection);
+            var document = (GameDocument)s_editor.OpenDocument(collection, false);
+            s_editor.Activate(new System.Windows.Forms.Control { Tag = document });
+            return document;
+        }
+
+        private static IGameObject AddObject(IGameObjectFolder folder, Vec3F min, Vec3F max)
+        {
+            var obj = new DomObject(GameObjectFolder.GameObjectElement, GameObject.Type).CreateInterface<IGameObject>();
+            obj.As<IBoundable>().BoundingBox = new Box(min, max);
+            folder.GameObjects.Add(obj);
+            return obj;
+        }
+
+        [Test]
+        public void NewGameGroupsObjectsUndoablyAndSaves()
+        {
+            GameDocument document = NewDocument("level.gap");
+            IGame game = document.Game;
+            IGameObjectFolder objects = game.GetFolder<IGameObjectFolder>();
+            Assert.IsNotNull(objects);
+            Assert.IsNotNull(game.GetFolder<ILayer>());
+            Assert.AreEqual(100f, game.GridObject.Size);
+
+            DomObject root = document.MasterCollection.RootDomObject;
+            IGameObject a = null, b = null;
+            document.Recorder.DoLogicalCommand(() =>
+            {
+                a = AddObject(objects, new Vec3F(0, 0, 0), new Vec3F(2, 2, 2));
+                b = AddObject(objects, new Vec3F(8, 0, 0), new Vec3F(10, 2, 2));
+            }, "Add");
+            document.Selection.SetRange(new[] { new Path<DomObject>(a.InternalObject.GetPath()), new Path<DomObject>(b.InternalObject.GetPath()) });
+
+            // the group takes both objects and stands at the centre of their bounds
+            Assert.IsTrue(s_groupCommands.CanDoCommand(StandardCommand.Group));
+            s_groupCommands.DoCommand(StandardCommand.Group);
+            Assert.AreEqual(1, objects.GameObjects.Count);
+            var group = objects.GameObjects[0].As<IGameObjectGroup>();
+            Assert.IsNotNull(group);
+            CollectionAssert.AreEquivalent(new[] { a, b }, group.GameObjects);
+            Assert.AreEqual(new Vec3F(5, 1, 1), group.As<IRenderableNode>().Translation);
+
+            s_editCommands.DoCommand(StandardCommand.EditUndo);
+            Assert.AreEqual(2, objects.GameObjects.Count);
+
+            s_editCommands.DoCommand(StandardCommand.EditRedo);
+            Assert.IsTrue(document.Write());
+            DomCollection reread = new DomRepository().ReadCollection(document.MasterCollection.Uri);
+            IGame readGame = reread.RootDomObject.CreateInterface<IGame>();
+            Assert.AreEqual(2, readGame.GetFolder<IGameObjectFolder>().GameObjects[0].As<IGameObjectGroup>().GameObjects.Count);
+        }
+
+        [Test]
+        public void GridSnapsToItsSubdivisionsInItsPlane()
+        {
+            Grid grid = (Grid)NewDocument("snap.gap").Game.GridObject;
+            grid.Subdivisions = 4;   // 100 / 4: steps of 25
+            Assert.AreEqual(new Vec3F(25, 13, -50), grid.SnapPoint(new Vec3F(14, 13, -40)));
+        }
+    }
+}
