@@ -1,11 +1,9 @@
-extern alias mdl060;
-
 namespace MdlViewer
 {
     /// <summary>
-    /// The view's mesh: 060's Mesh (vertex buffers, skinning, draw) with the local bound and the newer skeleton.
+    /// The view's mesh: 060's Mesh (vertex buffers, skinning, draw) with the view's shaders, UV set and local bound.
     /// </summary>
-    class RenderMesh : mdl060::MdlViewer.Mesh
+    class RenderMesh : Mesh
     {
         private RenderMesh(ModelData.ElementData element, ModelData.MaterialData material)
             : base(element, material)
@@ -41,14 +39,6 @@ namespace MdlViewer
         {
             for (int i = 0; i + 2 < m_positions.Length; i += 3)
                 bound.Add(m_positions[i], m_positions[i + 1], m_positions[i + 2]);
-        }
-
-        public void ApplySkinning(SkeletonData skeleton)
-        {
-            var joints = new mdl060::MdlViewer.SkeletonData { m_joints = new System.Collections.Generic.List<mdl060::MdlViewer.SkeletonData.Joint>() };
-            foreach (SkeletonData.Joint joint in skeleton.m_joints)
-                joints.m_joints.Add(new mdl060::MdlViewer.SkeletonData.Joint { skinningMatrix = joint.skinningMatrix });
-            base.ApplySkinning(joints);
         }
     }
 }

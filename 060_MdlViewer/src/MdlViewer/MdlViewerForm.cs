@@ -56,6 +56,8 @@ namespace MdlViewer
             m_sceneGrid.Dock = DockStyle.Bottom;
             m_sceneGrid.Height = 300;
             m_sceneGrid.SelectedObject = m_sceneInfo;
+            m_sceneGrid.PropertyValueChanged += delegate { ApplySceneInfo(); };
+            ApplySceneInfo();
 
             SplitContainer split = new SplitContainer();
             split.Dock = DockStyle.Fill;
@@ -71,6 +73,18 @@ namespace MdlViewer
 
             m_animTimer.Interval = 40;
             m_animTimer.Tick += delegate { Animate(); };
+        }
+
+        /// <summary>
+        /// The view (036's) draws from the global Settings: the scene switches go there.
+        /// </summary>
+        private void ApplySceneInfo()
+        {
+            Settings.lighting = m_sceneInfo.lighting;
+            Settings.wireframe = m_sceneInfo.wireframe;
+            Settings.uvSet = m_sceneInfo.uvSet;
+            Settings.backgroundColour = m_sceneInfo.backgroundColour;
+            glView.InvalidateView();
         }
 
         public void Log(string text)
@@ -92,7 +106,13 @@ namespace MdlViewer
                 return;
             }
 
+            Settings.m_curPathname = filename;
+            Settings.m_modelData = m_modelData;
             glView.RefreshContent();
+            m_sceneInfo.numMeshes = Settings.numMeshes;
+            m_sceneInfo.numMaterials = Settings.numMaterials;
+            m_sceneInfo.numTriangles = Settings.numTriangles;
+            m_sceneInfo.numVertices = Settings.numVertices;
             if (m_browserForm != null)
                 m_browserForm.RefreshContent();
             m_sceneGrid.Refresh();
@@ -103,8 +123,11 @@ namespace MdlViewer
         {
             m_skeletonData = SkeletonData.Load(filename);
             m_particlePhysics = null;
+            Settings.m_skeletonData = m_skeletonData;
+            Settings.m_particlePhysics = null;
+            Settings.doSkinning = true;
             Log("loaded skeleton " + filename + " (" + m_skeletonData.m_joints.Count + " joints)\n");
-            glView.Update();
+            glView.UpdateMeshes();
             glView.InvalidateView();
         }
 
@@ -135,6 +158,7 @@ namespace MdlViewer
 
             m_particlePhysics = new ParticlePhysics();
             m_particlePhysics.Init(0.04f, new Vector3(0, -9.8f, 0), particles, springs, new int[] { 0 });
+            Settings.m_particlePhysics = m_particlePhysics;   // the view steps and draws it when idle
             m_animTimer.Start();
         }
 
@@ -142,9 +166,8 @@ namespace MdlViewer
         {
             if (m_particlePhysics == null)
                 return;
-            m_particlePhysics.TimeStep();
             m_particlePhysics.ApplyTo(m_skeletonData);
-            glView.Update();
+            glView.UpdateMeshes();
             glView.InvalidateView();
         }
 

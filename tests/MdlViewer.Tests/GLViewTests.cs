@@ -6,7 +6,7 @@ using MdlViewer;
 using Newtonsoft.Json;
 using NUnit.Framework;
 
-namespace MdlViewer.View.Tests
+namespace MdlViewer.Tests
 {
     [TestFixture]
     public class GLViewTests
