@@ -48,6 +48,8 @@ namespace MdlViewer.Tests
                 Assert.AreEqual(0.0f, state.State.Focus.X, 1e-5f);
                 Bitmap shot = view.TakeScreenshot(new Size(32, 24));
                 Assert.AreSame(shot, saved);
+                // The frame is read back, not the black of a swapped buffer: background at the rim.
+                Assert.AreEqual(Settings.backgroundColour.ToArgb(), shot.GetPixel(0, 0).ToArgb());
                 form.Close();
             }
         }

@@ -23,6 +23,7 @@ namespace MdlViewer
         private int H;
 
         private bool m_viewDirty;
+        private bool m_takingScreenshot;
 
         private float m_time;
 
@@ -128,15 +129,17 @@ namespace MdlViewer
             // This calls OnPaint directly with a null argument so the frame is drawn at the
             // screenshot size right now, instead of waiting for the message loop. OnPaint never
             // reads its argument.
+            m_takingScreenshot = true;
             OnPaint(null);
+            m_takingScreenshot = false;
 
             Bitmap bmp = new Bitmap(size.Width, size.Height);
             System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, size.Width, size.Height);
             BitmapData bmpData = bmp.LockBits(rect, ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
 
             // Bgr with UnsignedByte matches Format24bppRgb, which GDI+ stores as blue, green, red
-            // bytes. This reads from whatever is currently bound for reading after the forced
-            // paint above.
+            // bytes. This reads the back buffer, which holds the frame just drawn: OnPaint does not
+            // swap it for a screenshot (after a swap its contents are undefined, black on Mesa).
             GL.ReadPixels(0, 0, size.Width, size.Height, OpenTK.Graphics.OpenGL.PixelFormat.Bgr, PixelType.UnsignedByte, bmpData.Scan0);
             bmp.UnlockBits(bmpData);
             // GL.ReadPixels returns rows bottom-up while a Bitmap stores them top-down. Rotating
@@ -459,9 +462,10 @@ namespace MdlViewer
                 m_viewDirty = false;
             }
 
-            // The buffers are swapped even when nothing was redrawn. The back buffer then holds
-            // the previous frame.
-            this.SwapBuffers();
+            // The buffers are swapped even when nothing was redrawn, but not under a screenshot,
+            // which reads the frame back first.
+            if (!m_takingScreenshot)
+                this.SwapBuffers();
         }
 
         /// <summary>
