@@ -6,8 +6,8 @@ using System.Windows.Forms;
 namespace Home.Editors.Viewer
 {
     /// <summary>
-    /// Shows one file of a project: an image as a picture, a text file (XML, scripts, scenes) as
-    /// read-only text, anything else by its path. 3D models wait for the model view (036).
+    /// Shows one file of a project: a model in 036's 3D view, an image as a picture, a text file
+    /// (XML, scripts, scenes) as read-only text, anything else by its path.
     /// </summary>
     public class Viewer : UserControl
     {
@@ -31,6 +31,11 @@ namespace Home.Editors.Viewer
             {
                 view = new Label { Text = "Missing: " + path };
             }
+            else if (ext == ".mdl")
+            {
+                global::Settings.m_curPathname = path;   // the path the model view loads
+                view = new MdlViewer.GLView();
+            }
             else if (System.Array.IndexOf(kImages, ext) >= 0)
             {
                 view = new PictureBox { Image = Image.FromStream(new MemoryStream(File.ReadAllBytes(path))), SizeMode = PictureBoxSizeMode.Zoom };
@@ -45,6 +50,7 @@ namespace Home.Editors.Viewer
             }
             view.Dock = DockStyle.Fill;
             Controls.Add(view);
+            (view as Views.IDisplay)?.DisplayData();
         }
 
         public void RemoveContent()

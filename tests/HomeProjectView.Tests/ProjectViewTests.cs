@@ -206,5 +206,21 @@ namespace Home.Tests
             Assert.That(browsed.ToString(), Is.EqualTo(s_lamp.ToString()));
             Assert.That(m_view.m_viewer.ViewedPath, Is.EqualTo(Path.Combine(LampFolder, "object.xml")));
         }
+
+        [Test]
+        public void SelectingAModelShowsItInTheModelView()
+        {
+            File.Copy(Path.Combine(TestContext.CurrentContext.TestDirectory, "quad.mdl"), Path.Combine(LampFolder, "lamp.mdl"), true);
+            FileNode model = new FileNode("build/objects/" + s_lamp + "/lamp.mdl") { Uuid = s_lamp.ToString() };
+            m_lampFile.Parent.Nodes.Add(model);
+
+            m_view.pv_SelectedNode = model;
+
+            var display = (Home.Editors.Viewer.Views.IDisplay)m_view.m_viewer.Controls[0];
+            Assert.That(global::Settings.numVertices, Is.EqualTo(4));
+            // The model at the centre, the background at the rim.
+            Bitmap shot = display.TakeScreenshot(new Size(40, 30));
+            Assert.That(shot.GetPixel(20, 15).ToArgb(), Is.Not.EqualTo(shot.GetPixel(0, 0).ToArgb()));
+        }
     }
 }

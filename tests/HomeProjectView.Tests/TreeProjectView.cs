@@ -34,6 +34,9 @@ namespace Home.Tests
             Tree.ImageList = m_imgList;
             Tree.Nodes.Add(prj.Root);
             Controls.Add(Tree);
+            m_viewer.Dock = DockStyle.Right;
+            m_viewer.Width = 150;
+            Controls.Add(m_viewer);
             Tree.ItemDrag += (s, e) => Tree.DoDragDrop(new DataObject(new[] { new TreeNodeAdv(e.Item) }), DragDropEffects.Move);
             Tree.DragEnter += pv_DragEnter;
             Tree.DragOver += pv_DragOver;

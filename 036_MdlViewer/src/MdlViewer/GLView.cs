@@ -55,7 +55,8 @@ namespace MdlViewer
             Material.Initialize();
 
             Settings.glView = this;
-            Settings.TexFolderBase = ObjectManager.BuildFolder;
+            // The stand-alone program (060) has no object manager; its materials find textures themselves.
+            Settings.TexFolderBase = ObjectManager.ResourceRoot != null ? ObjectManager.BuildFolder : "";
             ModelData.hashMap = new HashMap();
             Settings.m_particlePhysics = new ParticlePhysics();
             Settings.m_textureManager = new TextureManager();

@@ -44,6 +44,7 @@ namespace MdlViewer
             menu.Items.Add(view);
 
             glView = new GLView();
+            Settings.m_particlePhysics = m_particlePhysics;   // none until the springs start
             glView.Dock = DockStyle.Fill;
             m_log.Multiline = true;
             m_log.ReadOnly = true;
