@@ -31,6 +31,18 @@ namespace MdlViewer.Tests
         }
 
         [Test]
+        public void MaterialInAHostViewLoadsItsTexturesWithoutTheProgramsForm()
+        {
+            using (new GLView())
+            {
+                Settings.m_curPathname = "room.mdl";
+                var data = new ModelData.MaterialData { textureHashes = new uint[] { 0x64c24dd8 },
+                    textures = new[] { new ModelData.TextureData { filename = "/textures/missing.dds" } } };
+                Assert.AreEqual(0u, new Material(data).m_textures[(int)Material.Textures.ColourMap]);
+            }
+        }
+
+        [Test]
         public void ShownViewLoadsTheModelAndFramesIt()
         {
             using (var form = new Form { ClientSize = new Size(160, 120) })

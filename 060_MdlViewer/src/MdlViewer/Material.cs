@@ -96,7 +96,7 @@ namespace MdlViewer
                 
 				// The texture's filename is added straight after the base path with no separator,
 				// so it has to begin with one.
-				string filename = FileView.HubRoot + "Build" + material.textures[i].filename;
+				string filename = Settings.m_textureManager.PathnameFromFilename(material.textures[i].filename);
 				
 				if ( material.textures[i].filename.IndexOf( "orangetree_rt_orange_c.dds" ) >= 0 )
 				{
@@ -108,11 +108,11 @@ namespace MdlViewer
                 {
 					// A failed load leaves the slot at 0 and is logged rather than stopping the
 					// model load.
-					m_textures[ (int)texture ] = Program.m_mainForm.m_textureManager.Load( filename );
+					m_textures[ (int)texture ] = Settings.m_textureManager.Load( filename );
                 }
                 catch (System.Exception)
                 {
-                    Program.m_mainForm.Log("error: unable to load texture " + filename + "\n");
+                    Program.m_mainForm?.Log("error: unable to load texture " + filename + "\n");
                 }
             }
         }

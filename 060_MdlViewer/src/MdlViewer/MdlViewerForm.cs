@@ -24,7 +24,6 @@ namespace MdlViewer
         private PropertyGrid m_sceneGrid = new PropertyGrid();
         private TextBox m_log = new TextBox();
         private BrowserForm m_browserForm;
-        private Timer m_animTimer = new Timer();
 
         public MdlViewerForm()
         {
@@ -45,6 +44,8 @@ namespace MdlViewer
 
             glView = new GLView();
             Settings.m_particlePhysics = m_particlePhysics;   // none until the springs start
+            Settings.m_textureManager = m_textureManager;     // the materials load through it, the browser lists it
+            Settings.TexFolderBase = FileView.HubRoot + "Build";
             glView.Dock = DockStyle.Fill;
             m_log.Multiline = true;
             m_log.ReadOnly = true;
@@ -72,8 +73,8 @@ namespace MdlViewer
             Controls.Add(menu);
             MainMenuStrip = menu;
 
-            m_animTimer.Interval = 40;
-            m_animTimer.Tick += delegate { Animate(); };
+            // After the view's own idle step of the springs (a timer would starve behind its redraws).
+            Application.Idle += delegate { Animate(); };
         }
 
         /// <summary>
@@ -160,7 +161,6 @@ namespace MdlViewer
             m_particlePhysics = new ParticlePhysics();
             m_particlePhysics.Init(0.04f, new Vector3(0, -9.8f, 0), particles, springs, new int[] { 0 });
             Settings.m_particlePhysics = m_particlePhysics;   // the view steps and draws it when idle
-            m_animTimer.Start();
         }
 
         private void Animate()
