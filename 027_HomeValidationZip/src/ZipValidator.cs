@@ -45,8 +45,9 @@ namespace Home.Validation.Zip
 
         public PluginResultsSet RunValidations()
         {
-            // This local version runs no checks and always returns an empty result set.
-            return new PluginResultsSet();
+            PluginConfiguration config = new PluginConfiguration();
+            config.Add(this, ComponentKeys, Path.GetDirectoryName(m_zipFile));
+            return new PluginFramework(m_zipFile, config).ProcessPlugins();
         }
 
         public string DevFolder
@@ -57,7 +58,7 @@ namespace Home.Validation.Zip
                 // On a real server the folder will be set by the ZipValidationServer
                 if (string.IsNullOrEmpty(m_devFolder))
                 {
-                    string tmpFolder = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+                    string tmpFolder = Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
 
                     // In VSTS the path is given as follows, we want to convert it to a normal file path
                     m_devFolder = tmpFolder.Replace("file:\\", "");
@@ -142,10 +143,8 @@ namespace Home.Validation.Zip
         public List<object> GetKeysForValidation() {
             List<object> keys = this.ComponentKeys;
 
-            // This reads the field, not the DevFolder property, so the folder must have been set
-            // or read once before; otherwise Path.Combine is given null and throws.
-            string objectValidationConfig = readConfigLine(Path.Combine(this.m_devFolder, "ObjectValidation.config"));
-            string sceneValidationConfig = readConfigLine(Path.Combine(this.m_devFolder, "SceneValidation.config"));
+            string objectValidationConfig = readConfigLine(Path.Combine(this.DevFolder, "ObjectValidation.config"));
+            string sceneValidationConfig = readConfigLine(Path.Combine(this.DevFolder, "SceneValidation.config"));
 
             string[] objectValidationArray;
             string[] sceneValidationArray;
@@ -314,12 +313,12 @@ namespace Home.Validation.Zip
             // below so the cleanup removes only what this run adds there.
             m_resourceRoot = Directory.GetParent(buildDir).FullName;
 
-            string tempObjectDir = Path.Combine(buildDir, "Objects");
+            string tempObjectDir = Path.Combine(buildDir, "objects");
 
             string schemaDir = Path.Combine(PathUtils.GetToolsRoot(), "schema");
-            string globalSchemaDir = Path.Combine(schemaDir, @"../Schema");
+            string globalSchemaDir = schemaDir;
 
-            DomSchemaRegistry.SchemaResolver = new Sce.Atf.FileStreamResolver(globalSchemaDir);
+            DomSchemaRegistry.SchemaResolver = new Pridaren.Utilities.FileStreamResolver(globalSchemaDir);
             DomSchemaRegistry.Load("ObjectEditor.xsd");
 
 

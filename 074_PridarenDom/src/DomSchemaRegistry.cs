@@ -29,6 +29,12 @@ namespace Pridaren.Dom
             XmlResolver resolver = s_schemaResolver ?? new XmlUrlResolver();
             Uri uri = resolver.ResolveUri(null, path);
             XmlSchema schema;
+            // a file read before is not declared twice
+            foreach (XmlSchema loaded in s_schemaSet.Schemas())
+            {
+                if (loaded.SourceUri == uri.AbsoluteUri)
+                    return loaded;
+            }
             using (Stream stream = (Stream)resolver.GetEntity(uri, null, typeof(Stream)))
             {
                 schema = XmlSchema.Read(stream, null);

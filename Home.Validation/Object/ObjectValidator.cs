@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Home.Object;
 using Home.Plugin;
 
@@ -76,7 +77,7 @@ namespace Home.Validation.Object
             foreach (ObjectResource resource in objectDef.LocalResources)
             {
                 ObjectLocalResource local = (ObjectLocalResource)resource;
-                if (!string.IsNullOrEmpty(local.File) && !File.Exists(local.FullFilePath))
+                if (!string.IsNullOrEmpty(local.File) && !FileExists(local.FullFilePath))
                     result.Error(string.Format("The file '{0}' of the resource '{1}' does not exist.", local.File, local.Name));
             }
         }
@@ -88,9 +89,32 @@ namespace Home.Validation.Object
             string[] names = { "small", "large" };
             for (int i = 0; i < images.Length; i++)
             {
-                if (string.IsNullOrEmpty(images[i]) || !File.Exists(images[i]))
+                if (string.IsNullOrEmpty(images[i]) || !FileExists(images[i]))
                     result.Error(string.Format("The English {0} thumbnail '{1}' does not exist.", names[i], images[i]));
             }
+        }
+
+        /// <summary>
+        /// Whether the file exists, its path's case aside: the object model names paths as on a
+        /// case-blind file system (its "Build/" folder, lowered thumbnail paths).
+        /// </summary>
+        private static bool FileExists(string path)
+        {
+            if (File.Exists(path))
+                return true;
+            string found = Path.GetPathRoot(path);
+            foreach (string part in path.Substring(found.Length).Split('/', '\\'))
+            {
+                if (part.Length == 0)
+                    continue;
+                if (!Directory.Exists(found))
+                    return false;
+                string match = Directory.GetFileSystemEntries(found).FirstOrDefault(e => string.Equals(Path.GetFileName(e), part, StringComparison.OrdinalIgnoreCase));
+                if (match == null)
+                    return false;
+                found = match;
+            }
+            return File.Exists(found);
         }
 
         /// <summary>Links (item groups) are for previews in the tools only: they cannot be packaged.</summary>
