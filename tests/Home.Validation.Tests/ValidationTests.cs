@@ -39,11 +39,17 @@ namespace Home.Tests.Validation
         {
             IObjectDef chair = Named("Chair");
             chair.AddLocalResource(chair.CreateLocalResource("model", "furniture/chair.mdl"));
+            string folder = Path.Combine(ObjectsFolder.Objects, chair.Uuid.ToString());
+            Directory.CreateDirectory(folder);
+            foreach (string size in new[] { "small", "large" })
+                File.WriteAllText(Path.Combine(folder, size + ".png"), "");
+            chair.Odc.GetLanguageData("en-GB").SmallImage = Path.Combine(folder, "small.png");    // kept lowered
+            chair.Odc.GetLanguageData("en-GB").LargeImage = Path.Combine(folder, "large.png");
             chair.Write();
             IPlugin validator = new ObjectValidator();
             PluginConfiguration configuration = new PluginConfiguration();
-            configuration.Add(validator, new List<object> { ObjectValidator.ComponentKey.Header, ObjectValidator.ComponentKey.Resources }, ObjectsFolder.Root);
-            PluginFramework framework = new PluginFramework(Path.Combine(ObjectsFolder.Objects, chair.Uuid.ToString()), configuration);
+            configuration.Add(validator, new List<object> { ObjectValidator.ComponentKey.Header, ObjectValidator.ComponentKey.Resources, ObjectValidator.ComponentKey.Thumbnails }, ObjectsFolder.Root);
+            PluginFramework framework = new PluginFramework(folder, configuration);
 
             PluginResult result = framework.ProcessPlugins().Results[0];
 
