@@ -34,6 +34,14 @@ namespace Pridaren.VectorMath
             return this;
         }
 
+        /// <summary>Grows to hold the points given as x, y, z triples.</summary>
+        public Box Extend(float[] points)
+        {
+            for (int i = 0; i + 2 < points.Length; i += 3)
+                Extend(new Vec3F(points[i], points[i + 1], points[i + 2]));
+            return this;
+        }
+
         /// <summary>Grows to hold the other box; an empty box adds nothing.</summary>
         public Box Extend(Box other)
         {

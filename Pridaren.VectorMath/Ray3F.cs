@@ -80,6 +80,15 @@ namespace Pridaren.VectorMath
             return true;
         }
 
+        /// <summary>As the first overload, giving the nearest vertex itself.</summary>
+        public bool IntersectPolygon(Vec3F[] vertices, out Vec3F intersection, out Vec3F nearestVertex, bool backfaceCull)
+        {
+            int index;
+            bool hit = IntersectPolygon(vertices, out intersection, out index, backfaceCull);
+            nearestVertex = hit ? vertices[index] : new Vec3F();
+            return hit;
+        }
+
         /// <summary>As the other overload, giving the nearest vertex itself and the polygon's unit normal.</summary>
         public bool IntersectPolygon(Vec3F[] vertices, ref Vec3F intersection, ref Vec3F nearestVertex, ref Vec3F normal, bool backfaceCull)
         {

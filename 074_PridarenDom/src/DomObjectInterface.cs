@@ -170,10 +170,12 @@ namespace Pridaren.Dom
 
         internal bool Attach(DomObject domObject)
         {
-            if (!CanAttach(domObject))
-                return false;
+            // set first: CanAttach may look at the object through InternalObject or As<T>
             m_domObject = domObject;
-            return true;
+            if (CanAttach(domObject))
+                return true;
+            m_domObject = null;
+            return false;
         }
 
         private DomObject m_domObject;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Pridaren.Graphics;
+using Pridaren.VectorMath;
 
 namespace Pridaren.Dom.Rendering
 {
@@ -32,8 +33,17 @@ namespace Pridaren.Dom.Rendering
         {
             TraverseNode node = action.GetUnusedNode();
             node.Init(this, action.TopMatrix, graphPath, action.RenderState);
+            Box box = GetBoundingBoxObjectSpace();
+            if (box != null && !box.IsEmpty)
+                node.WorldSpaceBoundingBox = new Box(box).Transform(action.TopMatrix);
             traverseList.Add(node);
             return action.TraverseState;
+        }
+
+        /// <summary>The bounds of what Render draws, in the object's own space; null when not known.</summary>
+        protected virtual Box GetBoundingBoxObjectSpace()
+        {
+            return null;
         }
 
         public virtual TraverseState PostTraverse(Stack<SceneNode> graphPath, IRenderAction action, Camera camera, ICollection<TraverseNode> traverseList)
@@ -47,9 +57,10 @@ namespace Pridaren.Dom.Rendering
             return Type.EmptyTypes;
         }
 
+        /// <summary>This object, or else the Dom object's own IIntersectable interface (registered beside the renderer).</summary>
         public virtual IIntersectable GetIntersectable()
         {
-            return this as IIntersectable;
+            return this as IIntersectable ?? InternalObject.CreateInterface<IIntersectable>();
         }
 
         /// <summary>Draws this object (under picking, IRenderPick objects draw with pick names instead).</summary>

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 
 using Pridaren.Dom;
+using Pridaren.Dom.Editors;
 using Pridaren.Graphics;
 using Pridaren.Graphics.OpenGL;
 using Pridaren.VectorMath;

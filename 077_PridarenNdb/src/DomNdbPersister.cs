@@ -101,9 +101,9 @@ namespace Pridaren.Ndb
 
         public override System.IO.Stream GetReadStream(System.Uri uri)
         {
-            // Returns no stream; Read opens the file itself through the path remembered by
-            // ResolveUri.
-            return null;
+            // Read closes this stream and opens the file itself through the path remembered by
+            // ResolveUri; without a stream the persister's caller never calls Read.
+            return File.Exists(uri.LocalPath) ? File.OpenRead(uri.LocalPath) : null;
         }
 
         public override System.IO.Stream GetWriteStream(System.Uri uri)

@@ -7,6 +7,7 @@ using Pridaren.VectorMath;
 using Pridaren.Games.Editors;
 using Pridaren.Dom.Rendering;
 using Pridaren.Graphics;
+using IIntersectable = Pridaren.Games.Editors.IIntersectable;
 
 namespace Pridaren.Ndb
 {
@@ -20,6 +21,7 @@ namespace Pridaren.Ndb
         /// </summary>
         private float[] m_position;
         private Region m_region;
+        private Vec3F m_normal;
 
         /// <summary>
         /// Attaches to region objects and caches their position data
@@ -79,17 +81,27 @@ namespace Pridaren.Ndb
             return IntersectRay(ray, backfaceCull, out intersectionPoint, out nearestVert, userData);
         }
 
+        /// <summary>As above, with the unit normal of the polygon hit nearest the ray's origin.</summary>
+        public bool IntersectRay(Ray3F ray, bool backfaceCull, out Vec3F intersectionPoint, out Vec3F nearestVert, out Vec3F normal)
+        {
+            bool hit = IntersectRay(ray, backfaceCull, out intersectionPoint, out nearestVert);
+            normal = m_normal;
+            return hit;
+        }
+
         public bool IntersectRay(Ray3F ray, bool backfaceCull, out Vec3F intersectionPoint, out Vec3F nearestVert, List<uint> userData)
         {
+            m_normal = new Vec3F(0, 0, 0);
             // Zero vectors are the out values returned when nothing is hit.
             intersectionPoint = new Vec3F(0, 0, 0);
             nearestVert = new Vec3F(0, 0, 0);
             List<Vec3F> intersections = new List<Vec3F>();
             List<Vec3F> nearestVerts = new List<Vec3F>();
+            List<Vec3F> normals = new List<Vec3F>();
            
             foreach (PrimSet ps in m_region.PrimSets)
             {
-                AddIntersections(ps, ray, intersections, nearestVerts);
+                AddIntersections(ps, ray, intersections, nearestVerts, normals);
             }
 
             float distIntersect = float.MaxValue;
@@ -103,6 +115,7 @@ namespace Pridaren.Ndb
                 {
                     intersectionPoint = p;
                     nearestVert = nearestVerts[index];
+                    m_normal = normals[index];
                     distIntersect = (ray.Origin - p).LengthSquared;
                 }
                 index++;
@@ -180,7 +193,7 @@ namespace Pridaren.Ndb
         /// Uses the same index walk as IntersectFrustum, adding one entry per polygon the ray
         /// crosses.
         /// </summary>
-        private void AddIntersections(PrimSet ps, Ray3F ray, List<Vec3F> intersections, List<Vec3F> nearestVerts)
+        private void AddIntersections(PrimSet ps, Ray3F ray, List<Vec3F> intersections, List<Vec3F> nearestVerts, List<Vec3F> normals)
         {
 
             int itemSize = ps.ItemSize;
@@ -209,6 +222,7 @@ namespace Pridaren.Ndb
                 {
                     intersections.Add(intersectVec);
                     nearestVerts.Add(nearestVert);
+                    normals.Add(Vec3F.Normalize(Vec3F.Cross(iVerts[1] - iVerts[0], iVerts[2] - iVerts[0])));
                 }
 
             }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Tao.OpenGl;
 using Pridaren.VectorMath;
 using Pridaren.Dom;
+using Pridaren.Dom.Editors;
 using Pridaren.Games.Viewers;
 using Pridaren.Dom.Rendering;
 
@@ -96,12 +97,12 @@ namespace Pridaren.Ndb
             get
             {
                 DomObject box = InternalObject.GetOrCreateChild("boundingBox");
-                return Pridaren.Dom.Rendering.DomObjectUtil.GetBox(box);
+                return DomObjectUtil.GetBox(box);
             }
             set
             {
                 DomObject box = InternalObject.GetOrCreateChild("boundingBox");
-                Pridaren.Dom.Rendering.DomObjectUtil.SetBox(box, value);
+                DomObjectUtil.SetBox(box, value);
             }
         }
 

@@ -31,12 +31,19 @@ namespace Pridaren.Ndb
 
             RegisterInterfaces();
 
+            // The .ndb file is the importer's binary: its collections are read-only, so saving a
+            // document never writes this persister's XML over it.
+            DomEditor.Repository.CollectionInserted += (sender, e) =>
+            {
+                if (e.NewCollection.RootDomObject.CanCreateInterface<SceneDb>())
+                    e.NewCollection.IsReadOnly = true;
+            };
 
             //--- Initialize the thumbnailing
             ThumbnailService ts = plugins.TryGetPlugin<ThumbnailService>();
             if (ts != null)
             {
-                ts.RegisterResolver(new RenderableThumbnailResolver(new string[] { "ndb" }));
+                ts.RegisterResolver(new RenderableThumbnailResolver("ndb"));
             }
 
             //--- Initialize the Content Type information

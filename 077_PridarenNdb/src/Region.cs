@@ -104,12 +104,12 @@ namespace Pridaren.Ndb
             get
             {
                 DomObject box = InternalObject.GetOrCreateChild("boundingBox");
-                return Pridaren.Dom.Rendering.DomObjectUtil.GetBox(box);
+                return DomObjectUtil.GetBox(box);
             }
             set
             {
                 DomObject box = InternalObject.GetOrCreateChild("boundingBox");
-                Pridaren.Dom.Rendering.DomObjectUtil.SetBox(box, value);
+                DomObjectUtil.SetBox(box, value);
             }
         }
 

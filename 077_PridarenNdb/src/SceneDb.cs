@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Pridaren.Dom;
+using Pridaren.Dom.Editors;
 using Pridaren.Games.Viewers;
 using Pridaren.VectorMath;
 
@@ -73,12 +74,12 @@ namespace Pridaren.Ndb
 			get
 			{
 				DomObject box = InternalObject.GetOrCreateChild("boundingBox");
-				return Dom.Rendering.DomObjectUtil.GetBox(box);
+				return DomObjectUtil.GetBox(box);
 			}
 			set
 			{
 				DomObject box = InternalObject.GetOrCreateChild("boundingBox");
-				Dom.Rendering.DomObjectUtil.SetBox(box, value);
+				DomObjectUtil.SetBox(box, value);
 			}
 		}
 		/// <summary>

@@ -1,5 +1,6 @@
 using System;
 using Pridaren.Dom;
+using Pridaren.Dom.Editors;
 
 namespace Pridaren.Ndb
 {

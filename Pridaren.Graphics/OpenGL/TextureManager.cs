@@ -8,6 +8,8 @@ namespace Pridaren.Graphics.OpenGL
     {
         public int Width;
         public int Height;
+        /// <summary>4 when some pixel is not fully opaque (the texture carries alpha), else 3.</summary>
+        public int Components;
     }
 
     /// <summary>
@@ -35,7 +37,11 @@ namespace Pridaren.Graphics.OpenGL
                 return -1;
             name = ++m_lastName;
             m_names[path] = name;
-            m_infos[name] = new TextureInfo { Width = image.Width, Height = image.Height };
+            int components = 3;
+            for (int i = 3; i < image.Pixels.Length && components == 3; i += 4)
+                if (image.Pixels[i] != 255)
+                    components = 4;
+            m_infos[name] = new TextureInfo { Width = image.Width, Height = image.Height, Components = components };
             return name;
         }
 
@@ -44,6 +50,17 @@ namespace Pridaren.Graphics.OpenGL
             TextureInfo info;
             m_infos.TryGetValue(name, out info);
             return info;
+        }
+
+        /// <summary>As GetTextureName; the collection that asks is not needed (textures are kept by file).</summary>
+        public int GetTextureName(string path, object collection)
+        {
+            return GetTextureName(path);
+        }
+
+        public TextureInfo GetTextureInfo(int name, object collection)
+        {
+            return GetTextureInfo(name);
         }
 
         /// <summary>
