@@ -3,13 +3,13 @@ using System.Collections.Generic;
 
 using Sce.Atf;
 using Sce.Atf.Applications;
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Games;
 using Pridaren.Games.Viewers;
-using Pridaren.Games.ViewableModels.Validators;
+using Pridaren.Editors.Models;
 using Pridaren.Editors.Services;
 
 namespace Pridaren.Velvabex

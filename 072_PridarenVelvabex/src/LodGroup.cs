@@ -3,16 +3,17 @@ using System.Collections.Generic;
 
 using Sce.Atf;
 using Sce.Atf.Applications;
-using Sce.Atf.VectorMath;
-using Sce.Atf.Rendering;
+using Pridaren.VectorMath;
+using Pridaren.Graphics;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
+using Pridaren.Editors.Models;
 using Pridaren.Editors.Services;
 using Pridaren.Games;
+using Pridaren.Games.Editors;
 using Pridaren.Games.Viewers;
-using Pridaren.Games.ViewableModels.Validators;
 using Pridaren.Pipelines.Geometry;
 
 namespace Pridaren.Velvabex
@@ -393,8 +394,7 @@ namespace Pridaren.Velvabex
 
         protected override void OnAfterAttach()
         {
-            // Caches the transform children once on attach; a child created later through
-            // SetVector is not stored back into these fields.
+            // Caches the transform children; SetVector calls this again when it creates one.
             m_translate = InternalObject.GetChild(TranslateElement);
             m_rotation = InternalObject.GetChild(RotationElement);
             m_rotationAxis = InternalObject.GetChild(RotationAxisElement);
@@ -418,13 +418,16 @@ namespace Pridaren.Velvabex
             // Setting a value on an absent part creates the child element, so writing a default
             // vector still adds it to the document.
             if(domObject == null)
+            {
                 domObject = InternalObject.GetOrCreateChild(metaElement);
+                OnAfterAttach();
+            }
 
             domObject.SetVector(v);
         }
 
         private Box m_box = null;
-        private Sce.Atf.VectorMath.Matrix4F m_transform;
+        private Pridaren.VectorMath.Matrix4F m_transform;
 
         private DomObject m_translate;
         private DomObject m_rotation;
