@@ -87,9 +87,7 @@ namespace Pridaren.Velvabex
 
         public virtual void GetInfo(ItemInfo info)
         {
-            // The label reads Node's name attribute, not this type's, so it depends on Node
-            // metadata being initialized.
-            info.Label = (string)InternalObject.GetAttribute(Node.NameAttribute);
+            info.Label = (string)InternalObject.GetAttribute(NameAttribute);
             info.ImageIndex = info.ImageList.Images.IndexOfKey(StandardIcon.Data);
         }
         #endregion

@@ -75,6 +75,10 @@ namespace PridarenVelvabex.Tests
             Assert.AreEqual(new[] { "seat", "legs" }, children.ConvertAll(c => (string)c.GetAttribute("name")));
             Assert.AreEqual(new Vec3F(0, 1, 2), instance.BoundingBox.Min);
             Assert.AreEqual(new Vec3F(2, 3, 4), instance.BoundingBox.Max);
+
+            var info = new Pridaren.Editors.Models.ItemInfo(new System.Windows.Forms.ImageList());
+            instance.GetInfo(info);
+            Assert.AreEqual("chair1", info.Label);
         }
 
         [Test]
