@@ -199,6 +199,30 @@ namespace Pridaren.Graphics
             SetFrustum(NearZ, Math.Max(FarZ, distance + sphere.Radius));
         }
 
+        /// <summary>The camera's view as values: the look-at direction and the distance to the point looked at (focus radius).</summary>
+        public void GetState(out ViewTypes viewType, out Vec3F eye, out Vec3F lookAt, out Vec3F up,
+            out float yFov, out float nearZ, out float farZ, out float focusRadius)
+        {
+            viewType = m_viewType;
+            eye = m_eye;
+            lookAt = m_lookAt;
+            up = m_up;
+            yFov = m_fovY;
+            nearZ = NearZ;
+            farZ = FarZ;
+            focusRadius = m_distance;
+        }
+
+        /// <summary>Sets the view from the values GetState gives.</summary>
+        public void SetState(ViewTypes viewType, Vec3F eye, Vec3F lookAt, Vec3F up,
+            float yFov, float nearZ, float farZ, float focusRadius)
+        {
+            m_viewType = viewType;
+            Set(eye, eye + lookAt * focusRadius, up);
+            m_fovY = yFov;
+            SetFrustum(nearZ, farZ);
+        }
+
         public void GetState(XmlElement element, XmlDocument xmlDoc)
         {
             element.SetAttribute("viewType", m_viewType.ToString());

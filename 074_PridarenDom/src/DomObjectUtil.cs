@@ -39,6 +39,13 @@ namespace Pridaren.Dom
             domObject.Value = (float[])matrix.M.Clone();
         }
 
+        /// <summary>Runs the Construct of each of the object's IConstructible interfaces (a new object's initial children and values)</summary>
+        public static void Construct(this DomObject domObject)
+        {
+            foreach (IConstructible constructible in domObject.CreateInterfaces<IConstructible>())
+                constructible.Construct();
+        }
+
         /// <summary>Gets another interface of the Dom object that the interface views, or null</summary>
         public static T As<T>(this IDomObjectInterface domInterface) where T : class
         {

@@ -2,16 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-using Pridaren.Core;
 using Pridaren.Collections;
 using Pridaren.Dom;
 using Pridaren.Editors;
-using Pridaren.Editors.Actions;
 using Pridaren.Editors.Models;
 using Pridaren.Editors.Plugins;
-using Pridaren.Dom.Blends;
 using Pridaren.Dom.Editors;
-using Pridaren.Games.Editors.Actions;
 using Pridaren.Games.Editors;
 
 namespace SceneInterfaces

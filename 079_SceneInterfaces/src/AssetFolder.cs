@@ -2,17 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Pridaren.Core;
 using Pridaren.Collections;
 using Pridaren.Editors;
-using Pridaren.Editors.Actions;
 using Pridaren.Editors.Models;
 using Pridaren.Editors.Plugins;
 using Pridaren.Dom;
-using Pridaren.Dom.Blends;
 using Pridaren.Dom.Editors;
+using IAsset = Pridaren.Dom.Editors.IAsset;
+using IAssetFolder = Pridaren.Dom.Editors.IAssetFolder;
 using Pridaren.Games.Editors;
-using Pridaren.Games.Editors.Actions;
 
 namespace SceneInterfaces
 {

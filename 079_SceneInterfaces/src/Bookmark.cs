@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
 
-using Pridaren.Editors.Actions;
 using Pridaren.Editors.Models;
 using Pridaren.Dom;
 using Pridaren.Dom.Rendering;
 using Pridaren.VectorMath;
 using Pridaren.Games.Editors;
 using Pridaren.Graphics;
-using Pridaren.Games.Editors.Actions;
-using Pridaren.Collections.Graphs;
-using Pridaren.Dom.Blends;
 using Pridaren.Dom.Editors;
 
 namespace SceneInterfaces

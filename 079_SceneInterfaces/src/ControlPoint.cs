@@ -3,16 +3,13 @@ using System.Collections.Generic;
 using System.Drawing;
 
 using Pridaren.VectorMath;
-using Pridaren.Core;
 using Pridaren.Dom;
-using Pridaren.Dom.Blends;
 using Pridaren.Dom.Rendering;
 using Pridaren.Games.Editors;
 using Pridaren.Games.Editors.Linears;
 using Pridaren.Games.Viewers;
 using Tao.OpenGl;
 using Pridaren.Graphics;
-using Pridaren.Collections.Graphs;
 using Pridaren.Dom.Editors;
 
 namespace SceneInterfaces

@@ -13,7 +13,7 @@ namespace SceneInterfaces
     /// <summary>
     /// A folder reference.
     /// </summary>
-    public class FolderRef : DomObjectInterface, IInstanceFolderRef, INameable, IConstructible, IBoundable, IVisible, IHierarchical, ISourceControlled, ILockable
+    public class FolderRef : SourceControlledFile, IInstanceFolderRef, INameable, IConstructible, IBoundable, IVisible, IHierarchical, ISourceControlled, ILockable
     {
         #region Construction
         /// <summary>

@@ -6,6 +6,9 @@ using Pridaren.Graphics;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
+using IAsset = Pridaren.Games.Editors.IAsset;
+using IAssetFolder = Pridaren.Dom.Editors.IAssetFolder;
+using ILayer = Pridaren.Dom.Editors.ILayer;
 using Pridaren.Games.Viewers;
 using Pridaren.Games.Editors;
 
@@ -14,7 +17,7 @@ namespace SceneInterfaces
     /// <summary>
     /// Interface representing the game root.
     /// </summary>
-    public class Game : DomObjectInterface, IGame, IProject, IConstructible, IHierarchical, ISourceControlled
+    public class Game : SourceControlledFile, IGame, IProject, IConstructible, IHierarchical, ISourceControlled
     {
         #region Construction
 
@@ -47,6 +50,14 @@ namespace SceneInterfaces
         /// supports T. Returns null when there is no toc, no match, or no entry resolves. Each call
         /// resolves every entry's location.
         /// </summary>
+        /// <summary>
+        /// The file folder is found through the toc, like the other folders.
+        /// </summary>
+        public IFileFolder ProjectFolder
+        {
+            get { return GetFolder<IFileFolder>(); }
+        }
+
         public T GetFolder<T>() where T : class, IDomObjectInterface
         {
             T result = default(T);
@@ -148,15 +159,15 @@ namespace SceneInterfaces
         {
             get
             {
-                // The bookmarks folder is created only when the toc has no bookmark entry. The new
-                // folder is added as a child but not registered in the toc, so each later call
-                // that misses it creates another.
+                // The bookmarks folder is created only when the toc has no bookmark entry; the new
+                // folder is added as a child and registered in the toc, where later calls find it.
                 IBookmark rootBookmark = GetFolder<IBookmark>();
                 if (rootBookmark == null)
                 {
                     rootBookmark = CreateChild<IBookmark>("bookmarks");
                     rootBookmark.Name = ApplicationLocalisation.Instance.GetPhrase("Bookmarks");
                     InternalObject.AddChild("bookmarks", rootBookmark.InternalObject);
+                    SetFolder("bookmarks", rootBookmark);
                 }
 
                 return rootBookmark;

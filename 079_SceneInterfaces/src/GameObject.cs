@@ -6,6 +6,8 @@ namespace SceneInterfaces
     using System.Xml;
     using Pridaren.Dom;
     using Pridaren.Dom.Editors;
+    using ObjectSlot = Pridaren.Dom.Editors.ObjectSlot;
+    using Annotations = Pridaren.Games.Editors.DisplayProxies.Annotations;
     using Pridaren.Dom.Internal;
     using Pridaren.Dom.Rendering;
     using Pridaren.Editors.Commands;
@@ -17,7 +19,7 @@ namespace SceneInterfaces
     using Pridaren.VectorMath;
     
     [SuppressMessage( "Microsoft.Maintainability", "CA1506: Avoid excessive class coupling" )]
-    public class GameObject : DomObjectInterface, IGameObject, IRenderableNode, IListable, ILockable
+    public class GameObject : DomObjectInterface, IGameObject, IRenderableNode, IListable, ILockable, IHierarchical
     {
         [DomComplexType( "gameObjectType", "gap" )]
         public static DomComplexType Type;
@@ -522,6 +524,12 @@ namespace SceneInterfaces
             }
         }
         [SuppressMessage( "Microsoft.Design", "CA1006: Do not nest generic types in member signatures" )]
+        /// <summary>A referenced object is rendered under this one when this one's type could hold it as a child.</summary>
+        public bool IsRenderableChild(DomObject child)
+        {
+            return InternalObject.CanParent(child);
+        }
+
         public virtual IEnumerable<ObjectSlot> GetSlots()
         {
             var slots = new List<ObjectSlot>();

@@ -6,7 +6,6 @@ using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
 using Pridaren.Editors.Models;
 using Pridaren.Editors.PropertyEditing;
-using Pridaren.Games.EditorValues;
 using Pridaren.Games.Viewers;
 using Pridaren.VectorMath;
 

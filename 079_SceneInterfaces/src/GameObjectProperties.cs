@@ -6,7 +6,7 @@ using Pridaren.Dom;
 using Pridaren.Editors.PropertyEditing;
 using Pridaren.Editors.Services;
 using Pridaren.Games.Viewers;
-using Pridaren.Games.EditorValues;
+using Pridaren.Games.Editors;
 using Pridaren.Controls.PropertyEditing;
 using Pridaren.VectorMath;
 using Pridaren.Editors.Models;

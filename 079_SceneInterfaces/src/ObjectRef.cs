@@ -1,5 +1,6 @@
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
+using Pridaren.Games.Editors;
 using Pridaren.Editors.Models;
 
 namespace SceneInterfaces

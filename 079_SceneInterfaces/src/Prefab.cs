@@ -4,6 +4,7 @@ namespace SceneInterfaces
     using System.Collections.Generic;
     using Pridaren.Dom;
     using Pridaren.Dom.Editors;
+    using Pridaren.Games.Editors;
 
     /// <summary>
     /// Reusable prefab: holds nested sub prefabs plus object reference children, and makes
@@ -48,6 +49,11 @@ namespace SceneInterfaces
             {
                 return this.GetChildren<IPrefab>(SubPrefabElement);
             }
+        }
+
+        IList<IPrefab> IPrefab.SubPrefabs
+        {
+            get { return Children; }
         }
 
         /// <summary>

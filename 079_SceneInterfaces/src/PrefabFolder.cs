@@ -4,11 +4,12 @@ namespace SceneInterfaces
     using System.Collections.Generic;
     using Pridaren.Dom;
     using Pridaren.Dom.Editors;
+    using Pridaren.Games.Editors;
 
     /// <summary>
     /// Folder in the prefab library holding prefabs and nested folders.
     /// </summary>
-    public class PrefabFolder : DomObjectInterface, IPrefabFolder
+    public class PrefabFolder : DomObjectInterface, IPrefabFolder, IHierarchical
     {
         /// <summary>
         /// Definition of a PrefabFolder object type

@@ -4,6 +4,7 @@ namespace SceneInterfaces
     using System.Collections.Generic;
     using Pridaren.Dom;
     using Pridaren.Dom.Editors;
+    using Pridaren.Games.Editors;
 
     /// <summary>
     /// Placed copy of a prefab; the prefab link and its reference overrides live in a single

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
+using Pridaren.Games.Editors;
+using ObjectSlot = Pridaren.Dom.Editors.ObjectSlot;
 using Pridaren.Dom.Internal;
 using Pridaren.Editors.Commands;
 using Pridaren.Editors.Models;
@@ -62,7 +64,7 @@ namespace SceneInterfaces
 
 				// Builds one sub-override per child prefab, recursively, because setting a
 				// sub-override's Prefab repeats this loop one level down.
-				foreach (var child in value.Children)
+				foreach (var child in value.SubPrefabs)
 				{
 					var subOverride = CreateChild<PrefabOverride>(SubOverrideElement);
 					subOverride.Prefab = child;
@@ -317,7 +319,7 @@ namespace SceneInterfaces
 
 			removables.AddRange(InternalObject.GetChildren(SubOverrideElement));
 
-			foreach (var child in prefab.Children)
+			foreach (var child in prefab.SubPrefabs)
 			{
 				var existing = FindSubOverride(child);
 

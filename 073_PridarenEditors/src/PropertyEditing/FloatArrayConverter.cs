@@ -5,9 +5,12 @@ using System.Linq;
 
 namespace Pridaren.Editors.PropertyEditing
 {
-    /// <summary>Shows an array of floats as one line of numbers ("1 2.5 0") and reads it back</summary>
+    /// <summary>Shows an array of floats as one line of numbers ("1 2.5 0"), each times ScaleFactor, and reads it back</summary>
     public class FloatArrayConverter : TypeConverter
     {
+        /// <summary>Gets or sets what the stored values are multiplied by to be shown (e.g. 180/pi: radians as degrees)</summary>
+        public double ScaleFactor { get; set; } = 1;
+
         public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
         {
             return sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
@@ -19,14 +22,14 @@ namespace Pridaren.Editors.PropertyEditing
             if (text == null)
                 return base.ConvertFrom(context, culture, value);
             return text.Split(new[] { ' ', ',', ';' }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+                .Select(s => (float)(float.Parse(s, CultureInfo.InvariantCulture) / ScaleFactor)).ToArray();
         }
 
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
             float[] floats = value as float[];
             if (destinationType == typeof(string) && floats != null)
-                return string.Join(" ", floats.Select(f => f.ToString("R", CultureInfo.InvariantCulture)));
+                return string.Join(" ", floats.Select(f => ((float)(f * ScaleFactor)).ToString("R", CultureInfo.InvariantCulture)));
             return base.ConvertTo(context, culture, value, destinationType);
         }
     }

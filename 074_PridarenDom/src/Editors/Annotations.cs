@@ -50,7 +50,7 @@ namespace Pridaren.Dom.Editors
         /// Gets the Description for the type, from a type annotation</summary>
         /// <param name="type">The DomComplexType to inspect for the Annotation</param>
         /// <returns>The description text</returns>
-        public static String GetDescription(DomComplexType type)
+        public static String GetDescription(this DomComplexType type)
         {
             return type.FindAnnotationLocal(TypeElement, DescriptionAttribute);
         }

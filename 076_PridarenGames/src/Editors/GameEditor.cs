@@ -286,13 +286,7 @@ namespace Pridaren.Games.Editors
             // Grid's type and attribute metadata are read from the "grid" child of the game type;
             // they must be set before Grid is registered, and a schema without that child or these
             // attributes breaks this step.
-            Grid.Type = Game.Type.GetChild("grid").Type;
-            Grid.SizeMeta = Grid.Type.GetAttribute("size");
-            Grid.SubdivisionsMeta = Grid.Type.GetAttribute("subdivisions");
-            Grid.VerticesMeta = Grid.Type.GetChild("vertices");
-            Grid.SnapMeta = Grid.Type.GetAttribute("snap");
-            Grid.HeightMeta = Grid.Type.GetAttribute("height");
-            DomInterfaceRegistry.RegisterInterface<Grid>(Grid.Type);
+            Grid.Register(Game.Type);
             DomInterfaceRegistry.RegisterInterface<GameObjectProperties>(GameObject.Type);
             DomInterfaceRegistry.RegisterInterface<TransformConstraint>(GameObject.Type);
             DomInterfaceRegistry.RegisterInterface<BoundingBoxConstraint>(GameObject.Type);

@@ -23,6 +23,18 @@ namespace Pridaren.Games.Editors
         public static DomMetaAttribute SnapMeta;
         public static DomMetaAttribute HeightMeta;
 
+        /// <summary>Reads the grid's type and attributes from the game type's "grid" child and registers Grid for it.</summary>
+        public static void Register(DomComplexType gameType)
+        {
+            Type = gameType.GetChild("grid").Type;
+            SizeMeta = Type.GetAttribute("size");
+            SubdivisionsMeta = Type.GetAttribute("subdivisions");
+            VerticesMeta = Type.GetChild("vertices");
+            SnapMeta = Type.GetAttribute("snap");
+            HeightMeta = Type.GetAttribute("height");
+            DomInterfaceRegistry.RegisterInterface<Grid>(Type);
+        }
+
         /// <summary>Sets a new grid's defaults: 100 units, 10 subdivisions, at height 0, no snapping.</summary>
         public void Construct()
         {

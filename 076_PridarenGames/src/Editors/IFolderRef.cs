@@ -6,7 +6,7 @@ namespace Pridaren.Games.Editors
     /// <summary>
     /// Interface Definition for Folder Reference Clases
     /// </summary>
-    public interface IFolderRef : INameable, IDomObjectInterface
+    public interface IFolderRef : IInstanceFolderRef
     {
         /// <summary>
         /// Gets or sets the ref.
@@ -18,7 +18,7 @@ namespace Pridaren.Games.Editors
         /// Gets or sets the ref_object.
         /// </summary>
         /// <value>The ref_object.</value>
-        IGameObjectFolder Reference { get; set; }
+        new IGameObjectFolder Reference { get; set; }
 
         /// <summary>
         /// Resolves a FolderRef by seting the ref_object.

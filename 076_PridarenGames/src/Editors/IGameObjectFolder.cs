@@ -15,6 +15,5 @@ namespace Pridaren.Games.Editors
     {
         IList<IGameObject> GameObjects { get; }
         IList<IGameObjectFolder> GameObjectFolders { get; }
-        IList<IFolderRef> FolderRefs { get; }
     }
 }

@@ -17,7 +17,11 @@ namespace Pridaren.Games.Editors
 		RotatePivotTranslation= 1 << 6, 
 		UniformScale          = 1 << 7, 
 		RotateLocal           = Rotation,
+		Translate             = Translation,
+		Rotate                = Rotation,
 		FreeformRotational    = Rotation | RotatePivot | RotatePivotTranslation,
-		TranslateAny          = Translation | ScalePivotTranslation | RotatePivotTranslation
+		TranslateAny          = Translation | ScalePivotTranslation | RotatePivotTranslation,
+		Components            = Translation | Rotation | Scale,
+		All                   = Components | ScalePivot | ScalePivotTranslation | RotatePivot | RotatePivotTranslation
 	}
 }

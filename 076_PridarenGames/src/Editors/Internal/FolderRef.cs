@@ -77,6 +77,11 @@ namespace Pridaren.Games.Editors.Internal
 			}
 		}
 
+		IInstanceFolder IInstanceFolderRef.Reference
+		{
+			get { return Reference; }
+		}
+
 		public IGameObjectFolder Reference
 		{
 			get

@@ -116,6 +116,21 @@ namespace Pridaren.Games.Editors.Internal
             get { return this.GetChildren<IFolderRef>(FolderRefElement); }
         }
 
+        IList<IInstanceFolderRef> IInstanceFolder.FolderRefs
+        {
+            get { return this.GetChildren<IInstanceFolderRef>(FolderRefElement); }
+        }
+
+        IList<IInstantiable> IInstanceFolder.Instances
+        {
+            get { return this.GetChildren<IInstantiable>(GameObjectElement); }
+        }
+
+        IList<IInstanceFolder> IInstanceFolder.Folders
+        {
+            get { return this.GetChildren<IInstanceFolder>(FolderElement); }
+        }
+
         #endregion
 
         #region IConstructible Members

@@ -27,6 +27,9 @@ namespace Pridaren.Controls.PropertyEditing
             m_names = names;
         }
 
+        /// <summary>Gets or sets what the stored values are multiplied by to be shown (e.g. 180/pi: radians as degrees)</summary>
+        public double ScaleFactor { get; set; } = 1;
+
         public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
         {
             return UITypeEditorEditStyle.DropDown;
@@ -46,13 +49,13 @@ namespace Pridaren.Controls.PropertyEditing
                 panel.Controls.Add(new Label { Text = m_names[i], AutoSize = true });
                 boxes[i] = new NumericUpDown { Minimum = decimal.MinValue, Maximum = decimal.MaxValue, DecimalPlaces = integral ? 0 : 3, Width = 70 };
                 if (old != null && i < old.Length)
-                    boxes[i].Value = Convert.ToDecimal(old.GetValue(i), CultureInfo.InvariantCulture);
+                    boxes[i].Value = Convert.ToDecimal(Convert.ToDouble(old.GetValue(i), CultureInfo.InvariantCulture) * ScaleFactor);
                 panel.Controls.Add(boxes[i]);
             }
             service.DropDownControl(panel);
             Array result = Array.CreateInstance(m_numericType, m_names.Length);
             for (int i = 0; i < boxes.Length; i++)
-                result.SetValue(Convert.ChangeType(boxes[i].Value, m_numericType, CultureInfo.InvariantCulture), i);
+                result.SetValue(Convert.ChangeType((double)boxes[i].Value / ScaleFactor, m_numericType, CultureInfo.InvariantCulture), i);
             return result;
         }
 
