@@ -17,7 +17,7 @@ namespace SceneValidation
 		public SceneValidatorOptions()
 		{
 			m_time = Validation.ValidateTime.Always;
-			m_namespace = "http://home.soltaza.net/schema/sceneeditor/0_8_1";
+			m_namespace = "http://home.soltaza.net/schema/sceneeditor/1_3_0";
 		}
 
 		#region Properties
@@ -96,8 +96,7 @@ namespace SceneValidation
 		#region Constructors
 		/// <summary>
 		/// The collection is kept only when its root is a gameType from the gap schema. Any other
-		/// collection leaves m_collection null, and that null is what every validation receives
-		/// from Validate.
+		/// collection leaves m_collection null, and Validate then has nothing to check.
 		/// </summary>
 		public SceneValidator(DomCollection collection, SceneValidatorOptions options)
 			: this()
@@ -134,6 +133,8 @@ namespace SceneValidation
 		public SceneValidatorResult Validate()
 		{
 			SceneValidatorResult results = new SceneValidatorResult();
+			if (m_collection == null)
+				return results;
 
 			foreach (Validation validation in m_validations)
 			{
