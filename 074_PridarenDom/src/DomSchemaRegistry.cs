@@ -29,11 +29,11 @@ namespace Pridaren.Dom
             XmlResolver resolver = s_schemaResolver ?? new XmlUrlResolver();
             Uri uri = resolver.ResolveUri(null, path);
             XmlSchema schema;
-            // a file read before (named again, in any case) is not read twice
-            lock (s_lock)
+            // a file read before (named again, in any case) is not declared twice
+            foreach (XmlSchema loaded in s_schemaSet.Schemas())
             {
-                if (s_loaded.TryGetValue(uri.AbsoluteUri, out schema))
-                    return schema;
+                if (string.Equals(loaded.SourceUri, uri.AbsoluteUri, StringComparison.OrdinalIgnoreCase))
+                    return loaded;
             }
             using (Stream stream = (Stream)resolver.GetEntity(uri, null, typeof(Stream)))
             {
@@ -42,7 +42,6 @@ namespace Pridaren.Dom
             schema.SourceUri = uri.AbsoluteUri;
             lock (s_lock)
             {
-                s_loaded[uri.AbsoluteUri] = schema;
                 s_schemaSet.XmlResolver = resolver;
                 s_schemaSet.Add(schema);
                 RegisterTypes();
@@ -459,6 +458,5 @@ namespace Pridaren.Dom
         private static readonly Dictionary<XmlQualifiedName, DomMetaElement> s_rootElements = new Dictionary<XmlQualifiedName, DomMetaElement>();
         private static readonly XmlQualifiedName s_anyType = new XmlQualifiedName("anyType", XmlSchema.Namespace);
         private static readonly object s_lock = new object();
-        private static readonly Dictionary<string, XmlSchema> s_loaded = new Dictionary<string, XmlSchema>(StringComparer.OrdinalIgnoreCase);
     }
 }

@@ -24,7 +24,6 @@ namespace MdlViewer
         private PropertyGrid m_sceneGrid = new PropertyGrid();
         private TextBox m_log = new TextBox();
         private BrowserForm m_browserForm;
-        private Timer m_animTimer = new Timer();
 
         public MdlViewerForm()
         {
@@ -44,6 +43,9 @@ namespace MdlViewer
             menu.Items.Add(view);
 
             glView = new GLView();
+            Settings.m_particlePhysics = m_particlePhysics;   // none until the springs start
+            Settings.m_textureManager = m_textureManager;     // the materials load through it, the browser lists it
+            Settings.TexFolderBase = FileView.HubRoot + "Build";
             glView.Dock = DockStyle.Fill;
             m_log.Multiline = true;
             m_log.ReadOnly = true;
@@ -56,6 +58,8 @@ namespace MdlViewer
             m_sceneGrid.Dock = DockStyle.Bottom;
             m_sceneGrid.Height = 300;
             m_sceneGrid.SelectedObject = m_sceneInfo;
+            m_sceneGrid.PropertyValueChanged += delegate { ApplySceneInfo(); };
+            ApplySceneInfo();
 
             SplitContainer split = new SplitContainer();
             split.Dock = DockStyle.Fill;
@@ -69,8 +73,20 @@ namespace MdlViewer
             Controls.Add(menu);
             MainMenuStrip = menu;
 
-            m_animTimer.Interval = 40;
-            m_animTimer.Tick += delegate { Animate(); };
+            // After the view's own idle step of the springs (a timer would starve behind its redraws).
+            Application.Idle += delegate { Animate(); };
+        }
+
+        /// <summary>
+        /// The view (036's) draws from the global Settings: the scene switches go there.
+        /// </summary>
+        private void ApplySceneInfo()
+        {
+            Settings.lighting = m_sceneInfo.lighting;
+            Settings.wireframe = m_sceneInfo.wireframe;
+            Settings.uvSet = m_sceneInfo.uvSet;
+            Settings.backgroundColour = m_sceneInfo.backgroundColour;
+            glView.InvalidateView();
         }
 
         public void Log(string text)
@@ -92,7 +108,13 @@ namespace MdlViewer
                 return;
             }
 
+            Settings.m_curPathname = filename;
+            Settings.m_modelData = m_modelData;
             glView.RefreshContent();
+            m_sceneInfo.numMeshes = Settings.numMeshes;
+            m_sceneInfo.numMaterials = Settings.numMaterials;
+            m_sceneInfo.numTriangles = Settings.numTriangles;
+            m_sceneInfo.numVertices = Settings.numVertices;
             if (m_browserForm != null)
                 m_browserForm.RefreshContent();
             m_sceneGrid.Refresh();
@@ -103,8 +125,11 @@ namespace MdlViewer
         {
             m_skeletonData = SkeletonData.Load(filename);
             m_particlePhysics = null;
+            Settings.m_skeletonData = m_skeletonData;
+            Settings.m_particlePhysics = null;
+            Settings.doSkinning = true;
             Log("loaded skeleton " + filename + " (" + m_skeletonData.m_joints.Count + " joints)\n");
-            glView.Update();
+            glView.UpdateMeshes();
             glView.InvalidateView();
         }
 
@@ -135,16 +160,15 @@ namespace MdlViewer
 
             m_particlePhysics = new ParticlePhysics();
             m_particlePhysics.Init(0.04f, new Vector3(0, -9.8f, 0), particles, springs, new int[] { 0 });
-            m_animTimer.Start();
+            Settings.m_particlePhysics = m_particlePhysics;   // the view steps and draws it when idle
         }
 
         private void Animate()
         {
             if (m_particlePhysics == null)
                 return;
-            m_particlePhysics.TimeStep();
             m_particlePhysics.ApplyTo(m_skeletonData);
-            glView.Update();
+            glView.UpdateMeshes();
             glView.InvalidateView();
         }
 

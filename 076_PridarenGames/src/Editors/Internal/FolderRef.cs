@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors.Internal;
+using Pridaren.Dom.Internal;
 using Pridaren.Dom.Rendering;
 using Pridaren.Editors;
 using Pridaren.VectorMath;
@@ -74,6 +75,11 @@ namespace Pridaren.Games.Editors.Internal
 				// Moves this object's listener from the previous folder to the new one.
 				PropagateEvents();
 			}
+		}
+
+		IInstanceFolder IInstanceFolderRef.Reference
+		{
+			get { return Reference; }
 		}
 
 		public IGameObjectFolder Reference

@@ -6,7 +6,7 @@ using MdlViewer;
 using Newtonsoft.Json;
 using NUnit.Framework;
 
-namespace MdlViewer.View.Tests
+namespace MdlViewer.Tests
 {
     [TestFixture]
     public class GLViewTests
@@ -31,6 +31,18 @@ namespace MdlViewer.View.Tests
         }
 
         [Test]
+        public void MaterialInAHostViewLoadsItsTexturesWithoutTheProgramsForm()
+        {
+            using (new GLView())
+            {
+                Settings.m_curPathname = "room.mdl";
+                var data = new ModelData.MaterialData { textureHashes = new uint[] { 0x64c24dd8 },
+                    textures = new[] { new ModelData.TextureData { filename = "/textures/missing.dds" } } };
+                Assert.AreEqual(0u, new Material(data).m_textures[(int)Material.Textures.ColourMap]);
+            }
+        }
+
+        [Test]
         public void ShownViewLoadsTheModelAndFramesIt()
         {
             using (var form = new Form { ClientSize = new Size(160, 120) })
@@ -48,6 +60,8 @@ namespace MdlViewer.View.Tests
                 Assert.AreEqual(0.0f, state.State.Focus.X, 1e-5f);
                 Bitmap shot = view.TakeScreenshot(new Size(32, 24));
                 Assert.AreSame(shot, saved);
+                // The frame is read back, not the black of a swapped buffer: background at the rim.
+                Assert.AreEqual(Settings.backgroundColour.ToArgb(), shot.GetPixel(0, 0).ToArgb());
                 form.Close();
             }
         }
