@@ -81,6 +81,9 @@ namespace Home.Object
 			// The current culture name is used both as the key into m_results.Paths and as the
 			// initial combo box selection.
 			string lang = CultureInfo.CurrentCulture.Name;
+			// A culture that is no object language (the object editor runs in the invariant
+			// culture) starts on the first language, so a language is always selected.
+			if (Array.IndexOf(ObjectManager.SupportedLanguages, lang) < 0) lang = ObjectManager.SupportedLanguages[0];
 			InitialisePictureBoxes(lang);
 			
 			LanguageComboBox.Items.AddRange(ObjectManager.SupportedLanguages);
