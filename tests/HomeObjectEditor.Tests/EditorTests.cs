@@ -182,5 +182,34 @@ namespace HomeObjectEditor.Tests
             });
             StringAssert.Contains("<override locale=\"de-DE\" file=\"furniture/chair_de.mdl\" min_age=\"12\" parental_control_level=\"3\"", resources);
         }
+    
+        [Test]
+        public void PreviewOnTargetStartsTheRunToolWithTheObject()
+        {
+            string sn = Path.Combine(Path.GetDirectoryName(m_tools), "sn");
+            Directory.CreateDirectory(Path.Combine(sn, "bin"));
+            File.Copy(Path.Combine(TestContext.CurrentContext.TestDirectory, "ps3run.exe"), Path.Combine(sn, "bin/ps3run.exe"));
+            Environment.SetEnvironmentVariable("SN_PS3_PATH", sn);
+            OnUi(() => { ObjectEditorApplication.Host.Plugins.GetPlugin<ObjectCommands>().DoCommand(ObjectCommands.Command.kViewOnPS3); return 0; });
+            string log = Path.Combine(sn, "bin/ps3run.log");
+            for (int i = 0; i < 100 && !File.Exists(log); i++) Thread.Sleep(100);
+            StringAssert.Contains("--object " + m_chair + " --context furniture", File.ReadAllText(log));
+        }
+
+        [Test]
+        public void ImportingLocalisationSetsThePhrasesOfTheTable()
+        {
+            string table = Path.Combine(m_project, "phrases.xml");
+            File.WriteAllText(table, "<PHRASES><PHRASE><TEXT ID=\"REF\">chair_name</TEXT><TEXT ID=\"fr-FR\">Chaise</TEXT></PHRASE></PHRASES>");
+            Home.Localisation.Localisation phrases = new Home.Localisation.Localisation();
+            phrases.LoadLocalisationsFromFile(table);
+            string french = OnUi(() =>
+            {
+                IObjectDef o = ObjectEditorApplication.Editor.CurrentObject;
+                LocalisationExport.LocalisationExportCommandClient.Import(o, phrases);
+                return o.GetLocalisedItem("chair_name").GetLocalisedPhrase("fr-FR");
+            });
+            Assert.AreEqual("Chaise", french);
+        }
     }
 }
