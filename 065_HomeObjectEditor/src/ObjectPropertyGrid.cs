@@ -32,6 +32,13 @@ namespace Home.ObjectEditor
 
 		private ToolTip toolTip1;
 		private bool m_highlighted;
+		private object m_selectedItemValue;
+
+		protected override void OnSelectedGridItemChanged(SelectedGridItemChangedEventArgs e)
+		{
+			base.OnSelectedGridItemChanged(e);
+			m_selectedItemValue = e.NewSelection == null ? null : e.NewSelection.Value;
+		}
 
 		/// <summary>
 		/// Constructor
@@ -263,7 +270,11 @@ namespace Home.ObjectEditor
 				selected = m_selectedMetadata;
 			}
 
-			EditProperty command = new EditProperty(selected, e.ChangedItem.Label, e.OldValue, e.ChangedItem.Value);
+			// Mono's grid reports the new value as the old one; the row's value when it was selected
+			// (or last changed) stands in for it.
+			object oldValue = Equals(e.OldValue, e.ChangedItem.Value) ? m_selectedItemValue : e.OldValue;
+			m_selectedItemValue = e.ChangedItem.Value;
+			EditProperty command = new EditProperty(selected, e.ChangedItem.Label, oldValue, e.ChangedItem.Value);
 
 			command.Do();
 
