@@ -9,6 +9,12 @@ namespace Pridaren.VectorMath
         public Vec3F Center;
         public float Radius;
 
+        /// <summary>An empty sphere, as the callers' `new Sphere3F()` expects before Extend.</summary>
+        public Sphere3F()
+            : this(Vec3F.ZeroVector, -1)
+        {
+        }
+
         public Sphere3F(Vec3F center, float radius)
         {
             Center = center;

@@ -6,7 +6,8 @@ namespace Pridaren.Dom.Rendering
     /// <summary>
     /// Builds scene nodes for Dom objects: a node gets the object's render objects (those the
     /// builder makes, optionally only those of a given type), initialised, in dependency order,
-    /// and the object's IBuildSceneNode interfaces are told of it.
+    /// and the object's IBuildSceneNode interfaces are told of it (constraints among them are
+    /// bound and added to the constraint manager).
     /// </summary>
     public class SceneGraphBuilder
     {
@@ -26,6 +27,16 @@ namespace Pridaren.Dom.Rendering
         /// </summary>
         public SceneNode BuildNode(DomObject domObject, SceneNode parent)
         {
+            // Constraints that the builder makes are bound and joined to the repository's
+            // constraint manager (the one the scene ticks), node or not.
+            foreach (DomConstraint constraint in domObject.CreateInterfaces<DomConstraint>())
+            {
+                IBuildSceneNode built = constraint as IBuildSceneNode;
+                if (built == null || !built.CreateByGraphBuilder || constraint.ConstraintManager == null)
+                    continue;
+                constraint.Bind();
+                constraint.ConstraintManager.AddConstraint(constraint);
+            }
             SceneNode node = new SceneNode(domObject);
             foreach (IRenderObject renderObject in Sort(domObject.CreateInterfaces<IRenderObject>()))
             {

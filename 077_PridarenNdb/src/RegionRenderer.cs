@@ -11,7 +11,7 @@ using Tao.OpenGl;
 
 namespace Pridaren.Ndb
 {
-    public class RegionRenderer : RenderObject
+    public class RegionRenderer : RenderObject, IRenderThumbnail
     {
         protected int m_bindingCount;
         /// <summary>

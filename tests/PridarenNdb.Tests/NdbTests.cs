@@ -115,6 +115,44 @@ namespace PridarenNdb.Tests
         }
 
         [Test]
+        public void TheBoxConstraintsSetTheRegionBoxThatARectanglePicksBy()
+        {
+            var repository = new DomRepository();
+            DomCollection collection = repository.ReadCollection(new Uri(WriteSquare()));
+            repository.Add(collection);
+            var scene = new Scene { ConstraintManager = repository.ConstraintManager };
+            new SceneGraphBuilder().Build(collection.RootDomObject, scene);
+            scene.ConstraintManager.Tick();
+
+            SceneDb db = collection.RootDomObject.CreateInterface<SceneDb>();
+            Assert.AreEqual(new Vec3F(1, 1, -10), db.Meshes[0].BoundingBox.Max);
+            Assert.AreEqual(new Vec3F(-1, -1, -10), db.BoundingBox.Min);
+            var camera = new Camera();
+            camera.Set(Vec3F.ZeroVector, new Vec3F(0, 0, -1), Vec3F.YAxis);
+            var pick = new PickAction(new RenderStateGuardian()) { ViewportWidth = 200, ViewportHeight = 200 };
+            Assert.IsTrue(pick.Intersect(camera, new System.Drawing.Rectangle(0, 0, 200, 200), scene));
+            Assert.IsInstanceOf<RegionRenderer>(pick.GetHits(true)[0].RenderObject);
+        }
+
+        private class NdbThumbnails : RenderableThumbnailResolver
+        {
+            public NdbThumbnails() : base("ndb") { }
+            public void Make(string asset, string png) { GenThumbnail(null, asset, png); }
+        }
+
+        [Test]
+        public void AnNdbThumbnailShowsItsRegions()
+        {
+            string png = Path.Combine(s_folder, "thumbnail.png");
+            new NdbThumbnails().Make(WriteSquare(), png);
+            using (var image = new System.Drawing.Bitmap(png))
+            {
+                Assert.AreNotEqual(0, image.GetPixel(48, 48).A);   // the square, centred in view
+                Assert.AreEqual(0, image.GetPixel(1, 1).A);
+            }
+        }
+
+        [Test]
         public void TheRegionDrawsItsDisplayList()
         {
             Camera camera;

@@ -192,11 +192,10 @@ namespace Pridaren.Games.Editors
                 sphere.Radius * 4.0f
                 );
 
-            // The eye is placed diagonally at centre + 1.5·r on each axis. The direction uses Eye
-            // as it is after Set assigns it, which relies on how Set evaluates its arguments.
+            // The eye is placed diagonally at centre + 1.5·r on each axis, looking at the centre.
             defaultCam.Set(
                 sphere.Center + new Pridaren.VectorMath.Vec3F(sphere.Radius, sphere.Radius, sphere.Radius) * 1.5f,
-                sphere.Center - defaultCam.Eye,
+                sphere.Center,
                 new Pridaren.VectorMath.Vec3F(0, 1, 0));
 
 
