@@ -17,6 +17,7 @@ namespace PridarenNdb.Tests
     public class NdbTests
     {
         private static string s_folder;
+        private static PluginDictionary s_plugins;
 
         [OneTimeSetUp]
         public void LoadPlugin()
@@ -24,11 +25,11 @@ namespace PridarenNdb.Tests
             s_folder = Path.Combine(Path.GetTempPath(), "PridarenNdbTests" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(s_folder);
             DomSchemaRegistry.SchemaResolver = new Pridaren.Utilities.FileStreamResolver(Path.Combine(TestContext.CurrentContext.TestDirectory, "schemas"));
-            var plugins = new PluginDictionary();
-            plugins.Add(new ThumbnailService());
-            plugins.Add(new ContentTypeService());
-            plugins.Add(new NdbPlugin());
-            Assert.IsEmpty(plugins.Start());
+            s_plugins = new PluginDictionary();
+            s_plugins.Add(new ThumbnailService());
+            s_plugins.Add(new ContentTypeService());
+            s_plugins.Add(new NdbPlugin());
+            Assert.IsEmpty(s_plugins.Start());
         }
 
         private static void Write(BinaryWriter w, string s)
@@ -134,22 +135,18 @@ namespace PridarenNdb.Tests
             Assert.IsInstanceOf<RegionRenderer>(pick.GetHits(true)[0].RenderObject);
         }
 
-        private class NdbThumbnails : RenderableThumbnailResolver
-        {
-            public NdbThumbnails() : base("ndb") { }
-            public void Make(string asset, string png) { GenThumbnail(null, asset, png); }
-        }
-
         [Test]
-        public void AnNdbThumbnailShowsItsRegions()
+        public void AnNdbAssetGetsAThumbnailOfItsRegions()
         {
-            string png = Path.Combine(s_folder, "thumbnail.png");
-            new NdbThumbnails().Make(WriteSquare(), png);
-            using (var image = new System.Drawing.Bitmap(png))
-            {
-                Assert.AreNotEqual(0, image.GetPixel(48, 48).A);   // the square, centred in view
-                Assert.AreEqual(0, image.GetPixel(1, 1).A);
-            }
+            DomSchemaRegistry.Load("gap.xsd");
+            DomInterfaceRegistry.RegisterInterface<Pridaren.Games.Editors.Internal.Asset>();   // as GameEditor does
+            var asset = new DomObject(Pridaren.Games.Editors.Internal.Asset.Type).CreateInterface<Pridaren.Games.Editors.Internal.Asset>();
+            new DomRepository().Add(new DomCollection(new Uri(Path.Combine(s_folder, "assets.gap")), asset.InternalObject));
+            asset.SourceUri = new DomUri(new Uri(WriteSquare()).AbsoluteUri);
+
+            var image = (System.Drawing.Bitmap)s_plugins.GetPlugin<ThumbnailService>().ResolveThumbnail(asset);
+            Assert.AreNotEqual(0, image.GetPixel(48, 48).A);   // the square, centred in view
+            Assert.AreEqual(0, image.GetPixel(1, 1).A);
         }
 
         [Test]
