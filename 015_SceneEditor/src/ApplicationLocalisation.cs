@@ -61,7 +61,9 @@ namespace SceneEditor
             }
 
             // An unmatched reference such as "Foo" comes back as the "UnlocalisedContent" phrase
-            // followed by "Foo".
+            // followed by "Foo"; a missing "UnlocalisedContent" phrase adds nothing.
+            if (reference == "UnlocalisedContent")
+                return "";
             return GetPhrase("UnlocalisedContent") + reference;
         }
 

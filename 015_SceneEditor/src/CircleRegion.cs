@@ -12,7 +12,7 @@ namespace SceneEditor
         /// The type is bound by schema name and namespace. RenderCircleRegion attaches only where
         /// this wrapper is available.
         /// </summary>
-        [DomComplexType("circleRegionType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+        [DomComplexType("circleRegionType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomComplexType Type;
     }
 }

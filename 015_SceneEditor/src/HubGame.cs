@@ -14,22 +14,22 @@ namespace SceneEditor
 		/// <summary>
 		/// The Dom complex type for hub game.
 		/// </summary>
-		[DomComplexType("hubGameType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+		[DomComplexType("hubGameType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
 		public static DomComplexType Type;
         
-        [DomMetaElement("trigger", "hubGameType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+        [DomMetaElement("trigger", "hubGameType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaElement TriggerElement;
 
-        [DomMetaAttribute("min_players", "hubGameType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("min_players", "hubGameType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute MinPlayers;
 
-        [DomMetaAttribute("max_players", "hubGameType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("max_players", "hubGameType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute MaxPlayers;
 
-        [DomMetaAttribute("num_player_slots", "hubGameType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("num_player_slots", "hubGameType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute NumPlayerSlots;
 
-        [DomMetaAttribute("used_for_game_launching", "hubGameType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("used_for_game_launching", "hubGameType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute UsedForGameLaunching;
 
         protected override bool CanAttach(DomObject obj)

@@ -45,10 +45,9 @@ namespace SceneEditor
         private static SceneEditorSettingsPlugin m_settings;
 
         /// <summary>
-        /// starts the editor
+        /// starts the editor; Program.Main chooses the mode from the command line
         /// </summary>
-        [STAThread]
-        static void Main()
+        public static void Run(ApplicationMode mode, string path)
         {
             // The user's culture is kept in Config before the thread switches to the invariant
             // culture, so the original stays available.
@@ -90,6 +89,15 @@ namespace SceneEditor
 
             // Create the object manager
             InitObjects();
+
+            // A scene named on the command line opens once the host has started.
+            if (mode != ApplicationMode.NewScene)
+                m_plugins.GetPlugin<SceneFileCommands>().OpenDocument(Path.GetFullPath(path), "scene");
+            if (mode == ApplicationMode.Testing)
+            {
+                Finder.Close();
+                return;
+            }
      
             // Initialising is cleared just before the message loop, so events during startup can
             // be told apart.

@@ -22,13 +22,13 @@ namespace SceneEditor
 		// remember to update Velvabex/LuaGame.velvabex when this changes
 		const string m_proxyPath = @"Velvabex\LuaGame.velvabex";
 
-		[DomComplexType("luaGameType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+		[DomComplexType("luaGameType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
 		public static DomComplexType Type = null;
 
-		[DomMetaAttribute("game", "luaGameType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+		[DomMetaAttribute("game", "luaGameType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
 		public static DomMetaAttribute GameId = null;
 
-		[DomMetaAttribute("gameName", "luaGameType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+		[DomMetaAttribute("gameName", "luaGameType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
 		public static DomMetaAttribute GameName = null;
 
 		private string m_velvabexFile;

@@ -20,10 +20,10 @@ namespace SceneEditor
 	/// </summary>
   public class ParticleEffect : DomObjectInterface
 	{
-		[DomComplexType("ZALLENIXParticleEffectType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+		[DomComplexType("ZALLENIXParticleEffectType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
 		public static DomComplexType Type = null;
 
-		[DomMetaAttribute("editor", "ZALLENIXParticleEffectType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+		[DomMetaAttribute("editor", "ZALLENIXParticleEffectType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
 		public static DomMetaAttribute EditorAttribute = null;
 
 		/// <summary>

@@ -16,10 +16,10 @@ namespace SceneEditor
 	/// </summary>
 	public class PictureHook : DomObjectInterface, IHierarchical
 	{
-		[DomComplexType("pictureHookType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+		[DomComplexType("pictureHookType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
 		public static DomComplexType Type = null;
 
-		[DomMetaElement("camera", "pictureHookType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+		[DomMetaElement("camera", "pictureHookType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
 		public static DomMetaElement CameraElement = null;
 
 		/// <summary>

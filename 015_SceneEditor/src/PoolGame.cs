@@ -11,7 +11,7 @@ namespace SceneEditor
 	/// </summary>
 	public class PoolGame : HubGame
 	{
-		[DomComplexType("poolGameType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+		[DomComplexType("poolGameType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
 		public static DomComplexType Type = null;
 
 		/// <summary>

@@ -41,7 +41,7 @@ namespace SceneEditor
 			// Allows rotation and removes scaling, so the marker keeps its 0.5 length. m_node is
 			// used before the null check on the return line.
 			m_node.TransformationType |= TransformationTypes.Rotation; 
-			m_node.TransformationType &= ~TransformationTypes.Scaling; 
+			m_node.TransformationType &= ~TransformationTypes.Scale; 
 
 			return ( m_node != null );
 		}

@@ -65,7 +65,7 @@ namespace SceneEditor
 			m_node = this.As<IRenderableNode>();
 			// Uniform scaling is turned off so the fixed footprint sizes stay true to the game
 			// dimensions.
-			m_node.TransformationType &= ~TransformationTypes.UniformScaling;
+			m_node.TransformationType &= ~TransformationTypes.UniformScale;
 
 			m_boundable = this.As<IGameObject>() as IBoundable;
 			// GameType is null when the type has no such annotation; Render then draws nothing and

@@ -67,7 +67,7 @@ namespace SceneEditor
 			m_boundable = this.As<IGameObject>() as IBoundable;
 
 			m_node.TransformationType |= TransformationTypes.Rotation; 
-			m_node.TransformationType &= ~TransformationTypes.Scaling; 
+			m_node.TransformationType &= ~TransformationTypes.Scale; 
 			
 			// The annotation path is taken as relative to the application folder; the Uri round
 			// trip turns the combined path into a local file path.

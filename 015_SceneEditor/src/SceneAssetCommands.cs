@@ -45,7 +45,7 @@ namespace SceneEditor
         
         
         /// <summary>
-        /// Only kAddFiles on an AssetLister is handled here; everything else goes to the base
+        /// Only the add-asset command on an AssetLister is handled here; everything else goes to the base
         /// class.
         /// </summary>
         protected override bool DoCommand(object commandTag, DomEditor editor, bool doing)
@@ -54,7 +54,7 @@ namespace SceneEditor
             {
                 AssetCommands.Command command = (AssetCommands.Command)commandTag;
 
-                if (command == AssetCommands.Command.kAddFiles)
+                if (command == AssetCommands.Command.AddAsset)
                 {
                     AssetLister assetLister = editor as AssetLister;
                     if (assetLister != null)
@@ -128,7 +128,7 @@ namespace SceneEditor
         {
             if (m_commandList == null)
             {
-                m_commandList = new List<object>(new object[] { AssetCommands.Command.kAddFiles });
+                m_commandList = new List<object>(new object[] { AssetCommands.Command.AddAsset });
             }
             return m_commandList;
         }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-using Home.ObjEd;
+using Home.Object;
 
 namespace SceneEditor
 {
@@ -15,6 +15,7 @@ namespace SceneEditor
         // fields
         private string m_version;
         private List<SdcData> m_data;
+        private List<LegalData> m_legal = new List<LegalData>();
 
         // constructor
         public SceneDescription()
@@ -58,5 +59,21 @@ namespace SceneEditor
 
         [XmlElement("LANGUAGE")]
         public List<SdcData> Data { get { return m_data; } set { m_data = value; } }
+
+        [XmlElement("LEGAL")]
+        public List<LegalData> Legal { get { return m_legal; } set { m_legal = value; } }
+
+        /// <summary>
+        /// Writes the description through an XmlDocument, which encodes entities in attributes.
+        /// </summary>
+        public void Save(string path)
+        {
+            System.Xml.XmlDocument document = new System.Xml.XmlDocument();
+            using (System.Xml.XmlWriter writer = document.CreateNavigator().AppendChild())
+            {
+                new XmlSerializer(typeof(SceneDescription)).Serialize(writer, this);
+            }
+            document.Save(path);
+        }
     }
 }

@@ -11,7 +11,7 @@ using Home.Core;
 using Home.Core.FileUtils;
 using Home.Object;
 using Home.Scene.Interfaces;
-using Home.Scene.Updater;
+using SceneUpdaterLib;
 using Home.Plugin;
 using Home.Validation.Scene;
 using Pridaren.Dom;
@@ -627,7 +627,9 @@ namespace SceneEditor
                             String tempFile = Path.GetTempFileName();
                             SceneUpdater updater = new SceneUpdater(versionException.DocumentPath, tempFile);
                             updater.Convert();
-                            File.Copy(tempFile, versionException.DocumentPath, true);
+                            // No step written leaves the temp file empty; the scene is then kept.
+                            if (new FileInfo(tempFile).Length > 0)
+                                File.Copy(tempFile, versionException.DocumentPath, true);
 
                             SceneConfigEditor cfgEditor = LevelEditorApplication.Plugins.GetPlugin<SceneConfigEditor>();
                             Uri newURI = new Uri(versionException.DocumentPath, UriKind.RelativeOrAbsolute);

@@ -1,6 +1,6 @@
 using System;
 using System.Xml.Serialization;
-using Home.ObjEd;
+using Home.Object;
 
 namespace SceneEditor
 {

@@ -13,13 +13,13 @@ namespace SceneEditor
         /// Type, SeatElement and CameraElement are bound by the attribute's schema name and
         /// namespace, so these strings must match the schema exactly.
         /// </summary>
-        [DomComplexType("sitDownGameType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+        [DomComplexType("sitDownGameType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomComplexType Type;
 
-        [DomMetaElement("seat", "sitDownGameType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+        [DomMetaElement("seat", "sitDownGameType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaElement SeatElement;
 
-        [DomMetaElement("camera", "sitDownGameType", "http://home.scedev.net/schema/sceneeditor/1_3_0")]
+        [DomMetaElement("camera", "sitDownGameType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaElement CameraElement;
 
         /// <summary>

@@ -3,7 +3,7 @@ using System.IO;
 
 using Home.Core.CommandLine;
 
-namespace SceneEditor.Application
+namespace SceneEditor
 {
   static class Program
   {

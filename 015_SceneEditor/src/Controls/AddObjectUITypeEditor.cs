@@ -82,7 +82,7 @@ namespace SceneEditor.Controls
             }
 
             // Create the child using the DataComplexType from the values in the combobox
-            DomObject dataChild = new DomObject(DomSchemaRegistry.GetComplexType(new XmlQualifiedName(m_dataDictionary[m_comboBox.SelectedItem.ToString()], "http://home.scedev.net/schema/sceneeditor/1_3_0")));
+            DomObject dataChild = new DomObject(DomSchemaRegistry.GetComplexType(new XmlQualifiedName(m_dataDictionary[m_comboBox.SelectedItem.ToString()], "http://home.soltaza.net/schema/sceneeditor/1_3_0")));
             dataChild.SetAttribute("name", m_descriptor.Name);
 
             // Initialise with defaults

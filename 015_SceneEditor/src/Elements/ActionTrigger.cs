@@ -46,7 +46,7 @@ namespace SceneEditor.Elements
 				{
 					// Sphere: free per-axis scaling is replaced by uniform scaling, taking X as
 					// the shared factor.
-					irn.TransformationType = irn.TransformationType & ~TransformationTypes.Scaling; //remove S from SRT
+					irn.TransformationType = irn.TransformationType & ~TransformationTypes.Scale; //remove S from SRT
 					irn.TransformationType = irn.TransformationType | TransformationTypes.Uniform_Scale; //make sure we have this (we want it)
 					float newScale = irn.Scale.X;
 					irn.Scale = new Vec3F( newScale, newScale, newScale );  //make X,Y,Z the same for the uniform scale.
@@ -54,7 +54,7 @@ namespace SceneEditor.Elements
 				else
 				{ // e.g. "box"
 					// Box and any other shape get per-axis scaling back and lose uniform scaling.
-					irn.TransformationType = irn.TransformationType | TransformationTypes.Scaling; //make sure S is there.
+					irn.TransformationType = irn.TransformationType | TransformationTypes.Scale; //make sure S is there.
 					irn.TransformationType = irn.TransformationType & ~TransformationTypes.Uniform_Scale;//remove it
 				}
 

@@ -12,33 +12,33 @@ namespace SceneEditor.Settings
     /// </summary>
     public class AgeRatingSettings : DomObjectInterface
     {
-        [DomComplexType("legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomComplexType("legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomComplexType Type;
 
         //age rating elements
         //age rating
-        [DomMetaAttribute("name", "legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("name", "legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute NameAttribute;
 
-        [DomMetaAttribute("country", "legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("country", "legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute CountryAttribute;
 
-        [DomMetaAttribute("rating_system", "legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("rating_system", "legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute RatingSystemAttribute;
 
-        [DomMetaAttribute("rating", "legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("rating", "legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute RatingAttribute;
 
-        [DomMetaAttribute("minimum_age", "legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("minimum_age", "legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute MinimumAgeAttribute;
 
-        [DomMetaAttribute("parental_control_level", "legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("parental_control_level", "legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute ParentalLevelAttribute;
 
-        [DomMetaAttribute("content_type", "legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("content_type", "legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute ContentTypeAttribute;
 
-        [DomMetaAttribute("additional_data", "legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("additional_data", "legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute AdditionalDataAttribute;
 
         public string Name

@@ -6,7 +6,7 @@ namespace SceneEditor.Sound
 {
     public class AmbientSound : DomObjectInterface, IVisibleInMode
     {
-        [DomComplexType("ambientSoundType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomComplexType("ambientSoundType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomComplexType Type;
 
         protected override bool CanAttach(DomObject domObject)

@@ -7,7 +7,7 @@ using Tao.OpenGl;
 using Pridaren.Dom;
 using Pridaren.Graphics.OpenGL;
 using System.Xml;
-using LevelEditorApplication;
+using SceneEditor;
 using Pridaren.Dom.Editors;
 using Home.Object.Interfaces;
 using Pridaren.Dom.Application;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Pridaren.Dom.Rendering;
 using Pridaren.Dom;
 using Pridaren.Games.Viewers;
-using LevelEditorApplication;
+using SceneEditor;
 using Pridaren.Dom.Application;
 using Pridaren.Graphics;
 using Pridaren.Graphics.OpenGL;

@@ -1,6 +1,6 @@
 using System;
 using Pridaren.Dom;
-using LevelEditorApplication;
+using SceneEditor;
 using Pridaren.Dom.GameData;
 using Pridaren.Dom.Editors;
 
@@ -11,10 +11,10 @@ namespace SceneEditor.Sound
     /// </summary>
     public class SoundBank : DomObjectInterface, IVisibleInMode 
     {
-        [DomComplexType("soundBankType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomComplexType("soundBankType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         new public static DomComplexType Type;
 
-        [DomMetaElement("file", "soundBankType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaElement("file", "soundBankType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         new public static DomMetaElement FileElement;
 
         public string VisibleInMode

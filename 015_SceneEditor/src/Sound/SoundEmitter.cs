@@ -9,7 +9,7 @@ namespace SceneEditor.Sound
     /// </summary>
     public class SoundEmitter : DomObjectInterface, IVisibleInMode
     {
-        [DomComplexType("soundEmitterType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomComplexType("soundEmitterType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         new public static DomComplexType Type;
 
         public string VisibleInMode

@@ -1,5 +1,5 @@
 using System;
-using LevelEditorApplication;
+using SceneEditor;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Home.Scene.Interfaces;
@@ -11,7 +11,7 @@ namespace SceneEditor.Sound
     /// </summary>
     public class SoundPortal : DomObjectInterface, IVisibleInMode
     {
-        [DomComplexType("soundPortalType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomComplexType("soundPortalType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         new public static DomComplexType Type;
 
         public string VisibleInMode

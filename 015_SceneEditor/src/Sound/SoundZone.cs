@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Pridaren.Dom;
-using LevelEditorApplication;
+using SceneEditor;
 using Pridaren.Dom.Editors;
 using Pridaren.Games.Editors;
 
@@ -12,7 +12,7 @@ namespace SceneEditor.Sound
 	/// </summary>
 	public class SubSoundZone : DomObjectInterface, IVisibleInMode
 	{
-		[DomComplexType("subSoundZoneType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+		[DomComplexType("subSoundZoneType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
 		new public static DomComplexType Type;
 
 		public string VisibleInMode
@@ -30,7 +30,7 @@ namespace SceneEditor.Sound
 
 	public class SoundZone : DomObjectInterface, IHierarchical, IVisibleInMode
     {
-        [DomComplexType("soundZone2Type", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomComplexType("soundZone2Type", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         new public static DomComplexType Type;
 
         protected override void OnAfterAttach()

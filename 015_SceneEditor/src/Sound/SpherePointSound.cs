@@ -7,10 +7,10 @@ namespace SceneEditor.Sound
 {
     public class SpherePointSound : PointSound
     {
-        [DomComplexType("spherePointSoundType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomComplexType("spherePointSoundType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         new public static DomComplexType Type;
 
-        [DomMetaElement("emitter", "spherePointSoundType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaElement("emitter", "spherePointSoundType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         new public static DomMetaElement Emitter;
 
         /// <summary>

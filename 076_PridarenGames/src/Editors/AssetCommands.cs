@@ -20,7 +20,7 @@ namespace Pridaren.Games.Editors
     public class AssetCommands : EditorCommandPlugin
     {
         #region Enumerations
-        private enum Command
+        protected enum Command
         {
             AddAsset,
             AddAssetFolder
