@@ -3,13 +3,13 @@ using System.Collections.Generic;
 
 using Sce.Atf;
 using Sce.Atf.Applications;
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Games;
 using Pridaren.Games.Viewers;
-using Pridaren.Games.ViewableModels.Validators;
+using Pridaren.Editors.Models;
 using Pridaren.Editors.Services;
 
 namespace Pridaren.Velvabex
@@ -87,9 +87,7 @@ namespace Pridaren.Velvabex
 
         public virtual void GetInfo(ItemInfo info)
         {
-            // The label reads Node's name attribute, not this type's, so it depends on Node
-            // metadata being initialized.
-            info.Label = (string)InternalObject.GetAttribute(Node.NameAttribute);
+            info.Label = (string)InternalObject.GetAttribute(NameAttribute);
             info.ImageIndex = info.ImageList.Images.IndexOfKey(StandardIcon.Data);
         }
         #endregion
