@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using Pridaren.Dom;
 using Pridaren.Graphics;
 using Pridaren.VectorMath;
-using Home.Scene;
-using Home.Scene.Interfaces;
+using SceneInterfaces;
+using SceneInterfaces;
 using Home.Object;
 using SceneEditor.Internal;
 

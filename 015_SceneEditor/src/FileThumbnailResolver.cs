@@ -5,21 +5,11 @@ using System.IO;
 using System.Windows.Forms;
 using System.Drawing;
 using Pridaren.Dom.Rendering;
-using Pridaren.Dom.Rendering.Content;
-using Pridaren.Dom.Rendering.Content.Primitives;
-using Pridaren.Dom.Rendering.Content.Animation;
-using Pridaren.Dom.Rendering.Content.Skinning;
-using Pridaren.Dom.Rendering.Content.MeshInstances;
-using Pridaren.Dom.Rendering.Content.MaterialInstances;
-using Pridaren.Dom.Rendering.Devices;
-using Pridaren.Dom.Rendering.Drawing;
-using Pridaren.Dom.Rendering.Internal;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Editors;
-using Pridaren.Editors.Internal;
 using Pridaren.Dom.Internal;
-using Pridaren.Collections.Internal;
+using Pridaren.Games.Editors;
 
 #endregion
 

@@ -4,6 +4,7 @@ using Pridaren.Dom;
 using Pridaren.Graphics;
 using Pridaren.VectorMath;
 using Home.Object;
+using Pridaren.Dom.Editors;
 
 namespace SceneEditor
 {

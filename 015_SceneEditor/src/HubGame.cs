@@ -2,7 +2,8 @@ using System.Collections.Generic;
 
 using Pridaren.Dom;
 
-using Home.Scene;
+using SceneInterfaces;
+using Pridaren.Dom.Editors;
 
 namespace SceneEditor
 {

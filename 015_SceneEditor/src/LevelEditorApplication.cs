@@ -17,7 +17,6 @@ using Pridaren.Editors.Host;
 using Pridaren.Games.Editors;
 using Pridaren.Games.Viewers;
 using Pridaren.Dom.Editors;
-using Pridaren.Dom.Presentation;
 using Pridaren.Utilities;
 
 namespace SceneEditor

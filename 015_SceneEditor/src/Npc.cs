@@ -5,6 +5,7 @@ namespace SceneEditor
 
 	using Pridaren;
 	using Pridaren.Dom;
+	using Pridaren.Dom.Editors;
 
 	/// <summary>
 	/// A character whose hierarchy children are only its speech elements.

@@ -8,10 +8,8 @@ namespace SceneEditor
 	using Pridaren.Dom;
 	using Pridaren.Dom.Rendering;
 	using Pridaren.Dom.Internal;
-	using Pridaren.Games.Serializers;
 	using Pridaren.Games.Editors;
 	using Pridaren.Games.Viewers;
-	using Pridaren.Games.Characters;
 	using Pridaren.Graphics;
 	using Pridaren.Graphics.OpenGL;
 	using Pridaren.Dom.Editors;

@@ -2,8 +2,8 @@ using System;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom;
 using Pridaren.Editors.Plugins;
-using Pridaren.Core;
 using Pridaren.Games;
+using Pridaren.Games.Editors;
 
 namespace SceneEditor
 {

@@ -7,22 +7,17 @@ using Pridaren.Dom.Rendering;
 using Pridaren.Dom.Editors;
 using Pridaren.Editors.Services;
 using Pridaren.Editors.PropertyEditing;
-using Pridaren.Editors.Undo;
-using Pridaren.Dom.Rendering.Devices;
-using Pridaren.Dom.Rendering.Content.MeshInstances;
-using Pridaren.Dom.Rendering.Content.Primitives;
 using Pridaren.Editors.Plugins;
-using Pridaren.Test;
 using Pridaren.Games;
 using System.Xml;
 using System.IO;
 using System.Text.RegularExpressions;
-using SchemaGenerator.ScheduledEvents;
 using Home.Core;
 
 #endregion
 
 using SceneEditor.Sound;
+using Pridaren.Games.Editors;
 
 namespace SceneEditor
 {

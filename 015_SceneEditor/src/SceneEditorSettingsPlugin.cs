@@ -4,13 +4,10 @@ using System.Drawing.Design;
 using Pridaren.Dom.Editors;
 using Pridaren.Editors.PropertyEditing;
 using Pridaren.Editors.Plugins;
-using Pridaren.Diagnostics;
 using Pridaren.Editors.Services;
 using Pridaren.Editors;
-using Pridaren.Editors.Internal;
 using SceneEditor.Internal;
 using Pridaren.Controls;
-using Pridaren.Controls.Logging;
 using SceneEditor.Modes;
 
 namespace SceneEditor

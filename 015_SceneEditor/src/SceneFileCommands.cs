@@ -10,7 +10,7 @@ using AssetPackager;
 using Home.Core;
 using Home.Core.FileUtils;
 using Home.Object;
-using Home.Scene.Interfaces;
+using SceneInterfaces;
 using SceneUpdaterLib;
 using Home.Plugin;
 using Home.Validation.Scene;

@@ -6,14 +6,10 @@ using System.IO;
 using System.Windows.Forms;
 using System.Xml;
 
-using Pridaren.Core;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
-using Pridaren.Dom.Rendering.Framework;
-using Pridaren.Dom.Rendering.Framework.Resources;
 using Pridaren.Editors;
-using Pridaren.Editors.Delegates;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 using Pridaren.Editors.Controls;
@@ -21,9 +17,8 @@ using Pridaren.Graphics;
 using Pridaren.Pipelines;
 using DockContent = Pridaren.UI.DockContent;
 
-using Home.Profile;
 using Home.Plugin;
-using Home.Scene;
+using SceneInterfaces;
 using Home.Assets;
 using Home.Object;
 

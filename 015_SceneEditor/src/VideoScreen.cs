@@ -5,6 +5,7 @@ using Pridaren.Dom.Rendering;
 using Pridaren.Games.Viewers;
 using Pridaren.VectorMath;
 using System.Windows.Forms;
+using Pridaren.Dom.Editors;
 
 namespace SceneEditor
 {

@@ -9,15 +9,22 @@ namespace Home.Validation.Scene
 {
     /// <summary>
     /// The scene checks as a plug-in: reads the scene file (its schemas must be loaded, as they are
-    /// in the scene editor) and runs 082's checks over it; their errors and warnings become the
+    /// in the scene editor) and runs 082's checks (sound banks, screens, particle effects, objects) over it; their errors and warnings become the
     /// plug-in's.
     /// </summary>
     [Serializable]
     public class SceneValidator : PluginBase
     {
+        /// <summary>
+        /// Scene: 082's checks. 027 leaves the Lighthouse and texture checks out by scene type;
+        /// no check here performs them, so no component is registered for them.
+        /// </summary>
         public enum ComponentKey
         {
-            Scene
+            Scene,
+            LighthouseGeometryCheck,
+            LighthouseNameCheck,
+            TextureComplianceScan
         }
 
         public SceneValidator()

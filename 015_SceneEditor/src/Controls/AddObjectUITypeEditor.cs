@@ -11,7 +11,8 @@ using Pridaren.Dom.Editors;
 using Pridaren.Dom.Editors.Internal;
 using Pridaren.Dom.Internal;
 
-using Home.Scene.Interfaces;
+using SceneInterfaces;
+using Sce.Atf;
 
 namespace SceneEditor.Controls
 {

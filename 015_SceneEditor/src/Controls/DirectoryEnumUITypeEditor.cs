@@ -3,6 +3,7 @@ using System.IO;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Editors.Internal;
 using Pridaren.Editors.PropertyEditing;
+using Sce.Atf;
 
 namespace SceneEditor.Controls
 {

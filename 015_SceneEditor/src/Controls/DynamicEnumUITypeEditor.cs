@@ -4,6 +4,7 @@ using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Editors.Internal;
 using Pridaren.Editors.PropertyEditing;
+using Sce.Atf;
 
 namespace SceneEditor.Controls
 {

@@ -4,9 +4,9 @@ using System.Drawing.Design;
 using System.Windows.Forms.Design;
 
 using Pridaren.Dom.Editors.Internal;
+using Sce.Atf;
+using Home.Object;
 
-using Home.ObjEd;
-using Home.ObjEd.Search;
 
 namespace SceneEditor.Controls
 {

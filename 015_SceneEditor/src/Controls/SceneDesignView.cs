@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Pridaren.Controls.ListView;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
-using Pridaren.Dom.Editors.Paths;
-using Pridaren.Dom.Editors.Tools;
 using Pridaren.Editors.Controls;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
@@ -14,7 +11,7 @@ using Pridaren.Graphics;
 using Pridaren.Games.Editors;
 using Pridaren.VectorMath;
 
-using Home.Scene.Interfaces;
+using SceneInterfaces;
 
 namespace SceneEditor.Controls
 {

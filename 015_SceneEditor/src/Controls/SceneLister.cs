@@ -1,14 +1,12 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Pridaren.Controls.ListView;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Editors.Plugins;
 using Pridaren.Games.Editors;
-using Pridaren.Validation;
 
-using Home.Scene.Interfaces;
+using SceneInterfaces;
 
 namespace SceneEditor.Controls
 {

@@ -4,7 +4,6 @@ using System.Drawing.Design;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Internal;
-using Pridaren.Validation;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Pridaren.Dom;
+using Pridaren.Dom.Editors;
 
 namespace SceneEditor.Elements
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Pridaren.Editors.Services;
-using Pridaren.UI;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom;
 using SceneEditor.Controls;

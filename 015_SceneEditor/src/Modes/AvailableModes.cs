@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using Pridaren.Graphics;
 using Pridaren.Dom;
-using Pridaren.Commands;
 using Pridaren.Dom.Rendering;
 
 namespace SceneEditor.Modes

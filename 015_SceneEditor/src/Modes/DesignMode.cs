@@ -1,5 +1,5 @@
 using System;
-using Home.Scene.Interfaces;
+using SceneInterfaces;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom;
 

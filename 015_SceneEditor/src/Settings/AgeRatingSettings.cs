@@ -2,7 +2,7 @@ using System;
 
 using Pridaren.Dom;
 using AgeRating;
-using Home.Scene.Interfaces;
+using SceneInterfaces;
 
 namespace SceneEditor.Settings
 {

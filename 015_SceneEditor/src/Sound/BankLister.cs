@@ -13,9 +13,9 @@ using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using System.Windows.Forms;
 using SceneEditor.Elements;
-using Home.Scene.Interfaces;
+using SceneInterfaces;
 using SceneEditor.Sound;
-using Pridaren.Graphics.Common.Interfaces;
+using Pridaren.Games.Editors;
 
 namespace SceneEditor.Sound
 {

@@ -4,13 +4,13 @@ using System.Drawing;
 using System.Windows.Forms;
 using Pridaren.Collections;
 using Pridaren.Dom;
-using Pridaren.Editors.Adaptors;
 using Pridaren.Editors.Models;
 using SceneInterfaces;
 using SceneInterfaces.Sound.SCREAM;
 using SceneEditor.Properties;
 using System;
 using Pridaren.Dom.Editors;
+using Pridaren.Games.Editors;
 
 namespace SceneEditor.Sound
 {

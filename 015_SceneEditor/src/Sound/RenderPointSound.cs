@@ -9,8 +9,6 @@ using Pridaren.Graphics.OpenGL;
 using System.Xml;
 using SceneEditor;
 using Pridaren.Dom.Editors;
-using Home.Object.Interfaces;
-using Pridaren.Dom.Application;
 using Pridaren.Graphics;
 
 namespace SceneEditor.Sound

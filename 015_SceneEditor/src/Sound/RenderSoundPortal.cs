@@ -3,15 +3,12 @@ using Pridaren.Dom.Rendering;
 using Pridaren.Dom;
 using Pridaren.Games.Viewers;
 using SceneEditor;
-using Pridaren.Dom.Application;
 using Pridaren.Graphics;
 using Pridaren.Graphics.OpenGL;
 using Tao.OpenGl;
 using Pridaren.VectorMath;
 using Pridaren.Dom.Editors;
-using Home.Scene.ContentCreation;
-using Home.Scene.Interfaces;
-using Home.Object.Interfaces;
+using SceneInterfaces;
 
 
 namespace SceneEditor.Sound

@@ -3,7 +3,6 @@ using Pridaren.Dom.Rendering;
 using Pridaren.Dom;
 using Pridaren.Games.Viewers;
 using SceneEditor;
-using Pridaren.Dom.Application;
 using Pridaren.Graphics;
 using Pridaren.Graphics.OpenGL;
 using Tao.OpenGl;

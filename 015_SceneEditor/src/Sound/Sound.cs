@@ -1,20 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Home.Scene.Interfaces.Sound.SCREAM;
+using SceneInterfaces.Sound.SCREAM;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Dom.Rendering;
-using Pridaren.Editors.Actions;
 using Pridaren.Editors.Models;
 using Pridaren.VectorMath;
 using System.IO;
 using System.Windows.Forms;
 using System.Drawing;
-using Home.Scene.Interfaces;
+using SceneInterfaces;
 using Tao.OpenGl;
 using Pridaren.Graphics.OpenGL;
 using SceneEditor.Internal;
+using Pridaren.Games.Editors;
 
 namespace SceneEditor.Sound
 {

@@ -1,7 +1,6 @@
 using System;
 using Pridaren.Dom;
 using SceneEditor;
-using Pridaren.Dom.GameData;
 using Pridaren.Dom.Editors;
 
 namespace SceneEditor.Sound

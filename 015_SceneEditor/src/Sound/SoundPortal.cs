@@ -2,7 +2,7 @@ using System;
 using SceneEditor;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
-using Home.Scene.Interfaces;
+using SceneInterfaces;
 
 namespace SceneEditor.Sound
 {

@@ -1,7 +1,7 @@
 using System;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
-using Home.Scene.Interfaces;
+using SceneInterfaces;
 
 namespace SceneEditor.Sound
 {

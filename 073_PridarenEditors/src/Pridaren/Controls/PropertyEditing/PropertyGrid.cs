@@ -224,7 +224,13 @@ namespace Pridaren.Controls.PropertyEditing
 
             public override void SetValue(object component, object value)
             {
-                m_context.DoLogicalCommand(() => Inner.SetValue(component, value), DisplayName);
+                try
+                {
+                    m_context.DoLogicalCommand(() => Inner.SetValue(component, value), DisplayName);
+                }
+                catch (Exception e) when (PropertyUtils.OnPropertyError(this, e))
+                {
+                }
             }
 
             private readonly PropertyEditingContext m_context;
