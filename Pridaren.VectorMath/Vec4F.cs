@@ -21,6 +21,20 @@ namespace Pridaren.VectorMath
 
         public Vec4F(Vec3F v, float w) : this(v.X, v.Y, v.Z, w) { }
 
+        /// <summary>Gets a component by index (0: X, 1: Y, 2: Z, 3: W)</summary>
+        public float this[int i]
+        {
+            get { return i == 0 ? X : i == 1 ? Y : i == 2 ? Z : i == 3 ? W : throw new IndexOutOfRangeException(); }
+            set
+            {
+                if (i == 0) X = value;
+                else if (i == 1) Y = value;
+                else if (i == 2) Z = value;
+                else if (i == 3) W = value;
+                else throw new IndexOutOfRangeException();
+            }
+        }
+
         public float Length { get { return (float)Math.Sqrt(X * X + Y * Y + Z * Z + W * W); } }
 
         public static float Dot(Vec4F a, Vec4F b) { return a.X * b.X + a.Y * b.Y + a.Z * b.Z + a.W * b.W; }

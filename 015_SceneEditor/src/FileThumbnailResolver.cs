@@ -10,6 +10,7 @@ using Pridaren.Dom.Editors;
 using Pridaren.Editors;
 using Pridaren.Dom.Internal;
 using Pridaren.Games.Editors;
+using IAsset = Pridaren.Games.Editors.IAsset;
 
 #endregion
 

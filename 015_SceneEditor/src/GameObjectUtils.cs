@@ -1,5 +1,5 @@
 using Pridaren.VectorMath;
-using GameObject = Pridaren.Games.Editors.Internal.GameObject;
+using GameObject = SceneInterfaces.GameObject;
 
 namespace SceneEditor
 {

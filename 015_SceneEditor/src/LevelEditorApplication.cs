@@ -18,6 +18,10 @@ using Pridaren.Games.Editors;
 using Pridaren.Games.Viewers;
 using Pridaren.Dom.Editors;
 using Pridaren.Utilities;
+using LayerLister = Pridaren.Games.Editors.LayerLister;
+using PrototypeLister = Pridaren.Games.Editors.PrototypeLister;
+using AssetDropConverter = Pridaren.Games.Editors.AssetDropConverter;
+using PrototypeDropConverter = Pridaren.Games.Editors.PrototypeDropConverter;
 
 namespace SceneEditor
 {

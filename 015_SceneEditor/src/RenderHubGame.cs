@@ -126,7 +126,7 @@ namespace SceneEditor
 				// The solid pass drops textures, wireframe and back-face culling, and drops depth
 				// write unless this object's own state asks for it.
 				newState.RenderMode &= ~( RenderMode.Textures | RenderMode.Wireframe | RenderMode.BackFaceCulling );
-				if( ( ( int )this.RenderState.RenderMode & ( int )RenderMode.DepthWrite ) == 0 )
+				if( ( ( int )this.RenderState.RenderMode & unchecked( ( int )RenderMode.DepthWrite ) ) == 0 )
 					newState.RenderMode &= ~( RenderMode.DepthWrite );
 
 				// m_solidColor has alpha 0.5, so the solid footprint can show as translucent.

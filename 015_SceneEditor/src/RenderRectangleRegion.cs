@@ -101,7 +101,7 @@ namespace SceneEditor
 			{
 				RenderState newState = new RenderState( renderState );
 				newState.RenderMode &= ~( RenderMode.Textures | RenderMode.Wireframe | RenderMode.BackFaceCulling );
-				if( ( ( int )this.RenderState.RenderMode & ( int )RenderMode.DepthWrite ) == 0 )
+				if( ( ( int )this.RenderState.RenderMode & unchecked( ( int )RenderMode.DepthWrite ) ) == 0 )
 					newState.RenderMode &= ~( RenderMode.DepthWrite );
 
 				newState.SolidColor = m_solidColor;

@@ -23,12 +23,12 @@ namespace SceneEditor
             {
                 switch ( (StandardCommand)commandTag )
                 {
-                    case StandardCommand.Delete:
+                    case StandardCommand.EditDelete:
                         if ( !CanDelete( editor ) )
                             return false;
                         break;
 
-                    case StandardCommand.Cut:
+                    case StandardCommand.EditCut:
                         if ( !CanDelete( editor ) )
                             return false;
                         break;

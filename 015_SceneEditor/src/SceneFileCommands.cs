@@ -93,7 +93,7 @@ namespace SceneEditor
 
             CommandService.RegisterCommand(Command.kExportScene,
                                StandardMenu.File,
-                               StandardCommandGroup.PlugIn1,
+                               StandardCommandGroup.PlugIn,
                                "Package Scene",
                                "Package the scene data into an archive.",
                                Keys.None,
@@ -103,7 +103,7 @@ namespace SceneEditor
 
             CommandService.RegisterCommand(Command.kExplore,
                                StandardMenu.File,
-                               StandardCommandGroup.PlugIn1,
+                               StandardCommandGroup.PlugIn,
                                "Explore...",
                                "Open the folder where the scene is located",
                                this);
@@ -609,7 +609,7 @@ namespace SceneEditor
                                     status = service.GetStatus(uri);
                                     // Only a file checked in unchanged is checked out; other
                                     // states are left as they are before overwriting.
-                                    if (status == SourceControlStatus.CheckedInUnchanged)
+                                    if (status == SourceControlStatus.CheckedIn)
                                     {
                                         service.CheckOut(uri);
                                     }

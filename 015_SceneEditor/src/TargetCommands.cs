@@ -15,12 +15,13 @@ using Pridaren.Editors.Services;
 using Pridaren.Editors.Controls;
 using Pridaren.Graphics;
 using Pridaren.Pipelines;
-using DockContent = Pridaren.UI.DockContent;
 
 using Home.Plugin;
 using SceneInterfaces;
 using Home.Assets;
 using Home.Object;
+using IPlugin = Home.Plugin.IPlugin;
+using Home.Profile;
 
 
 namespace SceneEditor

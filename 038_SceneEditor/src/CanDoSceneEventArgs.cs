@@ -1,8 +1,6 @@
 using Pridaren.Editors.PropertyEditing;
 using Pridaren.Editors.Services;
 using Pridaren.Dom;
-using Pridaren.Dom.Services;
-using Pridaren.Dom.Components;
 using Pridaren.Dom.Rendering;
 using System;
 

@@ -4,8 +4,6 @@ using Pridaren.Editors.Plugins;
 using Pridaren.Editors.PropertyEditing;
 using Pridaren.Editors.Services;
 using Pridaren.Dom;
-using Pridaren.Dom.Services;
-using Pridaren.Dom.Components;
 using Pridaren.Dom.Rendering;
 
 namespace SceneEditor

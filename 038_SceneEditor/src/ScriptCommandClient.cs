@@ -1,15 +1,11 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Atf;
-using Atf.Gui;
 using Pridaren.Editors;
 using Pridaren.Editors.PropertyEditing;
 using Pridaren.Editors.Plugins;
 using Pridaren.Editors.Services;
 using Pridaren.Dom;
-using Pridaren.Dom.Components;
 using Pridaren.Dom.Rendering;
-using Pridaren.Dom.Services;
 using Pridaren.Games;
 
 namespace SceneEditor

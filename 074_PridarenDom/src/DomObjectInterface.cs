@@ -46,7 +46,7 @@ namespace Pridaren.Dom
         }
 
         /// <summary>Gets the children of the element as a live list of their interfaces T</summary>
-        protected IList<T> GetChildren<T>(DomMetaElement metaElement) where T : class
+        public IList<T> GetChildren<T>(DomMetaElement metaElement) where T : class
         {
             return DomInterfaceRegistry.CreateInterfaces<T>(m_domObject.GetChildren(metaElement));
         }

@@ -79,6 +79,27 @@ namespace Pridaren.Graphics.OpenGL
             DrawFrustum(radius, radius, height, slices, style);
         }
 
+        public static void DrawCone(float baseRadius, float height, int slices, int stacks, RenderStyle style)
+        {
+            DrawFrustum(baseRadius, 0, height, slices, style);
+        }
+
+        /// <summary>Draws a line in the current colour</summary>
+        public static void DrawLine(Vec3F start, Vec3F end)
+        {
+            Gl.glBegin(Gl.GL_LINES);
+            Gl.glVertex3f(start.X, start.Y, start.Z);
+            Gl.glVertex3f(end.X, end.Y, end.Z);
+            Gl.glEnd();
+        }
+
+        /// <summary>Draws a line in the given colour</summary>
+        public static void DrawLine(Vec3F start, Vec3F end, System.Drawing.Color color)
+        {
+            Gl.glColor4f(color.R / 255f, color.G / 255f, color.B / 255f, color.A / 255f);
+            DrawLine(start, end);
+        }
+
         public static void DrawCubeDisplayList(float size, RenderStyle style) { DrawCube(size, style); }
         public static void DrawSphereDisplayList(float radius, RenderStyle style) { DrawSphere(radius, 16, 16, style); }
         public static void DrawCylinderDisplayList(float radius, float height, RenderStyle style) { DrawCylinder(radius, height, 16, 1, style); }

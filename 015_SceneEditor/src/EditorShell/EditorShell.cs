@@ -12,6 +12,7 @@ using Pridaren.Editors.Services;
 
 using SceneEditor;
 using SceneEditor.Properties;
+using Resources = SceneEditor.Properties.Resources;
 
 namespace EditorShell
 {

@@ -11,6 +11,7 @@ using Pridaren.Games.Viewers;
 using Pridaren.Graphics;
 using Pridaren.Graphics.OpenGL;
 using Pridaren.VectorMath;
+using Pridaren.Games.Editors;
 namespace SceneEditor.Elements
 {
 	/// <summary>
@@ -47,7 +48,7 @@ namespace SceneEditor.Elements
 					// Sphere: free per-axis scaling is replaced by uniform scaling, taking X as
 					// the shared factor.
 					irn.TransformationType = irn.TransformationType & ~TransformationTypes.Scale; //remove S from SRT
-					irn.TransformationType = irn.TransformationType | TransformationTypes.Uniform_Scale; //make sure we have this (we want it)
+					irn.TransformationType = irn.TransformationType | TransformationTypes.UniformScale; //make sure we have this (we want it)
 					float newScale = irn.Scale.X;
 					irn.Scale = new Vec3F( newScale, newScale, newScale );  //make X,Y,Z the same for the uniform scale.
 				}
@@ -55,7 +56,7 @@ namespace SceneEditor.Elements
 				{ // e.g. "box"
 					// Box and any other shape get per-axis scaling back and lose uniform scaling.
 					irn.TransformationType = irn.TransformationType | TransformationTypes.Scale; //make sure S is there.
-					irn.TransformationType = irn.TransformationType & ~TransformationTypes.Uniform_Scale;//remove it
+					irn.TransformationType = irn.TransformationType & ~TransformationTypes.UniformScale;//remove it
 				}
 
 				//Do bad reload to get rs manipulator changes behaviour
@@ -108,7 +109,7 @@ namespace SceneEditor.Elements
 			// runs.
 			if( m_actionTrigger.Shape == "box" )
 			{
-				Pridaren.Graphics.OpenGL.Util3D.DrawCube( 1.0, Pridaren.Graphics.OpenGL.Util3D.RenderStyle.Solid );
+				Pridaren.Graphics.OpenGL.Util3D.DrawCube( 1.0f, Pridaren.Graphics.OpenGL.Util3D.RenderStyle.Solid );
 			}
 			else if( m_actionTrigger.Shape == "sphere" )
 			{
@@ -116,7 +117,7 @@ namespace SceneEditor.Elements
 			}
 			else if( m_actionTrigger.Shape == "cylinder" )
 			{
-				Pridaren.Graphics.OpenGL.Util3D.DrawCylinder( 1.0, 1.0, 20, 20, Pridaren.Graphics.OpenGL.Util3D.RenderStyle.Solid );
+				Pridaren.Graphics.OpenGL.Util3D.DrawCylinder( 1.0f, 1.0f, 20, 20, Pridaren.Graphics.OpenGL.Util3D.RenderStyle.Solid );
 			}
 			Tao.OpenGl.Gl.glPopMatrix();
 			base.Render( graphPath, renderState, renderAction, camera );

@@ -3,7 +3,7 @@ using Pridaren.Dom;
 
 namespace SceneEditor.Elements
 {
-    public class ScriptedAsset : Home.Scene.Interfaces.Asset
+    public class ScriptedAsset : SceneInterfaces.Asset
     {
         [DomComplexType("scriptedAssetType", "gap")]
         public static DomComplexType Type;

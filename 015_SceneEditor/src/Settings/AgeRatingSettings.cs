@@ -151,8 +151,8 @@ namespace SceneEditor.Settings
             Country = item.CountryCode;
             RatingSystem = item.RatingSystem;
             Rating = item.Rating;
-            ParentalControlLevel = item.ParentalControlLevel;
-            MinimumAge = item.MinimumAge;
+            ParentalControlLevel = item.ParentalControlLevel.GetValueOrDefault();
+            MinimumAge = item.MinimumAge.GetValueOrDefault();
 
             // Reset first so descriptors from an earlier value are not kept.
             ContentType = "";

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Drawing;
 using Pridaren.Collections;
@@ -16,6 +17,8 @@ using SceneEditor.Elements;
 using SceneInterfaces;
 using SceneEditor.Sound;
 using Pridaren.Games.Editors;
+using Sce.Atf.Controls;
+using IAssetFolder = Pridaren.Dom.Editors.IAssetFolder;
 
 namespace SceneEditor.Sound
 {

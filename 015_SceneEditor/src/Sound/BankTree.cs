@@ -11,6 +11,7 @@ using SceneEditor.Properties;
 using System;
 using Pridaren.Dom.Editors;
 using Pridaren.Games.Editors;
+using Resources = SceneEditor.Properties.Resources;
 
 namespace SceneEditor.Sound
 {

@@ -10,6 +10,7 @@ using System.Xml;
 using SceneEditor;
 using Pridaren.Dom.Editors;
 using Pridaren.Graphics;
+using Pridaren.Games.Editors;
 
 namespace SceneEditor.Sound
 {
@@ -47,8 +48,7 @@ namespace SceneEditor.Sound
                 // Shaped point sounds allow no rotation, scaling or skew, because their shapes are
                 // sized from attributes, not from the node transform.
                 m_node.TransformationType &= ~TransformationTypes.Rotation;
-                m_node.TransformationType &= ~TransformationTypes.Scalation;
-                m_node.TransformationType &= ~TransformationTypes.Skew;
+                m_node.TransformationType &= ~TransformationTypes.Scale;
                 domObject.CreateInterface<PointSound>().VisibleInMode = "Audio Mode";
                 // Returning false here leaves m_boundable, the shape list and the bounding box
                 // unset for these types.
@@ -70,7 +70,7 @@ namespace SceneEditor.Sound
                 {
                     // Under a video screen the point can be moved and scaled uniformly so it
                     // follows the screen.
-                    m_node.TransformationType = TransformationTypes.Translation | TransformationTypes.UniformScalation;
+                    m_node.TransformationType = TransformationTypes.Translation | TransformationTypes.UniformScale;
                 }
             }
             

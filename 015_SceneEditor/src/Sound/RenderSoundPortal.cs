@@ -9,6 +9,7 @@ using Tao.OpenGl;
 using Pridaren.VectorMath;
 using Pridaren.Dom.Editors;
 using SceneInterfaces;
+using Pridaren.Games.Editors;
 
 
 namespace SceneEditor.Sound
@@ -25,7 +26,7 @@ namespace SceneEditor.Sound
         {
             IRenderableNode node = this.As<IRenderableNode>();
             // Pivot editing is added to the existing transform types, not replacing them.
-            node.TransformationType |= TransformationTypes.Pivot;
+            node.TransformationType |= TransformationTypes.RotatePivot | TransformationTypes.ScalePivot;
 
 			m_portal = o.CreateInterface<SoundPortal>();
 
@@ -99,7 +100,7 @@ namespace SceneEditor.Sound
                         Gl.glPushMatrix();
                         Gl.glMultMatrixf(matrix.M);
 			// Unit sphere with 10 slices and 10 stacks; its size comes from the node matrix.
-			Util3D.DrawSphere(1.0, 10, 10, Util3D.RenderStyle.WIRE);
+			Util3D.DrawSphere(1.0, 10, 10, Util3D.RenderStyle.Wireframe);
 
 			Gl.glPopMatrix();
 
@@ -110,13 +111,13 @@ namespace SceneEditor.Sound
 			// are skipped.
 			IList<DomObject> electedDomObjects = m_portal.InternalObject.GetChildren("zone");
 	
-			Home.Scene.Interfaces.GameObject portal = InternalObject.CreateInterface<Home.Scene.Interfaces.GameObject>();
+			SceneInterfaces.GameObject portal = InternalObject.CreateInterface<SceneInterfaces.GameObject>();
 			foreach (DomObject childDomObject in electedDomObjects)
 			{
 				IDomObjectReference obref = childDomObject.CreateInterface<IDomObjectReference>();
 				if (obref.InternalReference != null)
 				{
-					Home.Scene.Interfaces.GameObject zone = obref.InternalReference.CreateInterface<Home.Scene.Interfaces.GameObject>();
+					SceneInterfaces.GameObject zone = obref.InternalReference.CreateInterface<SceneInterfaces.GameObject>();
 					if (zone != null)
 					{
 			        	Gl.glPushMatrix();

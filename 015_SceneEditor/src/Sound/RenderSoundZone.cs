@@ -7,6 +7,7 @@ using Pridaren.Graphics;
 using Pridaren.Graphics.OpenGL;
 using Tao.OpenGl;
 using Pridaren.VectorMath;
+using Pridaren.Games.Editors;
 
 namespace SceneEditor.Sound
 {
@@ -20,7 +21,7 @@ namespace SceneEditor.Sound
         protected override bool CanAttach(DomObject o)
         {
             IRenderableNode node = this.As<IRenderableNode>();
-            node.TransformationType |= TransformationTypes.Pivot;
+            node.TransformationType |= TransformationTypes.RotatePivot | TransformationTypes.ScalePivot;
 
             m_zone = o.CreateInterface<SubSoundZone>() as SubSoundZone;
 
@@ -86,7 +87,7 @@ namespace SceneEditor.Sound
             Gl.glPushMatrix();
             Gl.glMultMatrixf(matrix.M);
 			// A unit cube scaled by the node matrix gives the zone's extent.
-			Util3D.DrawCube(1.0, Util3D.RenderStyle.WIRE);
+			Util3D.DrawCube(1.0f, Util3D.RenderStyle.Wireframe);
 
 			Gl.glPopMatrix();
 

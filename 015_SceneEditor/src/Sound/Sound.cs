@@ -23,6 +23,9 @@ namespace SceneEditor.Sound
         private TreeNode m_root;
         private GameDocument m_gameDocument;
 
+        /// <summary>The tree control's own image list is used (bank, sound, mp3, ...)</summary>
+        public ImageList Images { get { return null; } }
+
         private string[] m_rootLevelTitles = { "ScreamBank", "ShoutCast", "MP3" };
 
         public BankTreeAdaptor()
@@ -510,7 +513,7 @@ namespace SceneEditor.Sound
             {
                 defaultEmitter.SetAttributeIfDefault(defaultEmitter.Type.GetAttribute("name"), "Emitter");
 
-                Home.Scene.Interfaces.GameObject render = this.InternalObject.CreateInterface<Home.Scene.Interfaces.GameObject>();
+                SceneInterfaces.GameObject render = this.InternalObject.CreateInterface<SceneInterfaces.GameObject>();
                 // The object is turned -90° about X; the cylinder shape is drawn along z, so this
                 // stands the emitter upright.
                 render.Rotation = new Vec3F(-(float)Math.PI/2.0f, 0, 0);
@@ -528,7 +531,7 @@ namespace SceneEditor.Sound
         public void Render()
         {
             Gl.glColor4d(Colour.X, Colour.Y, Colour.Z, Colour.W);
-            Util3D.DrawSphere(Radius, 12, 12, Util3D.RenderStyle.SOLID);
+            Util3D.DrawSphere(Radius, 12, 12, Util3D.RenderStyle.Solid);
         }
 
         public void OnAttributeChanged(AttributeEventArgs e)
@@ -601,7 +604,7 @@ namespace SceneEditor.Sound
             scaleMatrix.Scale(new Vec3F(m_extents[0], m_extents[1], m_extents[2]));
             Gl.glPushMatrix();
             Gl.glMultMatrixf(scaleMatrix.M);
-            Util3D.DrawCube(1.0, Util3D.RenderStyle.SOLID);
+            Util3D.DrawCube(1.0f, Util3D.RenderStyle.Solid);
             Gl.glPopMatrix();
         }
 
@@ -667,7 +670,7 @@ namespace SceneEditor.Sound
             // switched back on afterwards. Render leaves culling enabled even if it was off before
             // the call.
             Gl.glDisable(Gl.GL_CULL_FACE);
-            Util3D.DrawCone(m_baseRadius, m_length, 20, 1, Util3D.RenderStyle.SOLID);
+            Util3D.DrawCone(m_baseRadius, m_length, 20, 1, Util3D.RenderStyle.Solid);
             Gl.glEnable(Gl.GL_CULL_FACE);
 
             Gl.glPopMatrix();
@@ -718,7 +721,7 @@ namespace SceneEditor.Sound
         public void Render()
         {
             Gl.glColor4d(m_colour.X, m_colour.Y, m_colour.Z, m_colour.W);
-            Util3D.DrawCylinder(m_radius, m_height, 20, 1, Util3D.RenderStyle.SOLID);
+            Util3D.DrawCylinder(m_radius, m_height, 20, 1, Util3D.RenderStyle.Solid);
         }
 
         public void OnAttributeChanged(AttributeEventArgs e)
