@@ -262,7 +262,7 @@ namespace SceneEditor
 				// placed at the screen centre but is not rotated or scaled with it.
 				centreMat = Matrix4F.Multiply( new Matrix4F( centre ), centreMat );
 				centreMat.Normalize( centreMat );
-				Matrix4F translate = new Matrix4F( centreMat.GetTranslation() );
+				Matrix4F translate = new Matrix4F( centreMat.Translation );
 				Tao.OpenGl.Gl.glMultMatrixf( translate.M );
 				DrawTargetRadius();
 				Tao.OpenGl.Gl.glPopMatrix();

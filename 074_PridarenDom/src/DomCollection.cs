@@ -95,15 +95,20 @@ namespace Pridaren.Dom
             get { return m_repository; }
         }
 
-        /// <summary>Gets the loaded schema of the root element's namespace, or null</summary>
+        /// <summary>Gets the schema the collection is written with: the one set, else the loaded schema of the root element's namespace, or null</summary>
         public DomSchema Schema
         {
+            set { m_schema = value; }
             get
             {
+                if (m_schema != null)
+                    return m_schema;
                 string ns = m_root.MetaElement != null ? m_root.MetaElement.QualifiedName.Namespace : m_root.Type.Name.Namespace;
                 return DomSchemaRegistry.GetSchema(ns);
             }
         }
+
+        private DomSchema m_schema;
 
         /// <summary>Gets or sets the namer that keeps ids unique as objects are added (it is given the objects already there); may be null</summary>
         public DomNamer Namer

@@ -35,9 +35,11 @@ namespace Pridaren.Dom
                 if (loaded.SourceUri == uri.AbsoluteUri)
                     return loaded;
             }
+            // read with the file's URI as base, so an xs:import's schemaLocation is found beside it
             using (Stream stream = (Stream)resolver.GetEntity(uri, null, typeof(Stream)))
+            using (XmlReader reader = XmlReader.Create(stream, new XmlReaderSettings { XmlResolver = resolver }, uri.AbsoluteUri))
             {
-                schema = XmlSchema.Read(stream, null);
+                schema = XmlSchema.Read(reader, null);
             }
             schema.SourceUri = uri.AbsoluteUri;
             lock (s_lock)

@@ -26,6 +26,9 @@ namespace Pridaren.Dom.Rendering
         void PushMatrix(Matrix4F matrix, bool multiply);
         void PopMatrix();
 
+        /// <summary>Gets a matrix of the stack by depth: 0 is TopMatrix, 1 the one below it, ...</summary>
+        Matrix4F GetMatrixAt(int index);
+
         /// <summary>Traverses the subgraph at node under the given parent transform, queueing into traverseList.</summary>
         void TraverseSubGraph(Camera camera, ICollection<TraverseNode> traverseList, SceneNode node, Matrix4F parentTransform);
 

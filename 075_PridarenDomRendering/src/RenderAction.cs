@@ -22,6 +22,8 @@ namespace Pridaren.Dom.Rendering
 
         public IRenderObject RenderObject { get; protected set; }
         public Matrix4F TopMatrix { get { return m_matrices.Peek(); } }
+
+        public Matrix4F GetMatrixAt(int index) { return System.Linq.Enumerable.ElementAt(m_matrices, index); }
         public RenderState RenderState { get; protected set; }
         public TraverseState TraverseState { get { return TraverseState.Continue; } }
         public RenderStateGuardian RenderStateGuardian { get { return m_guardian; } }

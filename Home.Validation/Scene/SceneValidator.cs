@@ -44,7 +44,9 @@ namespace Home.Validation.Scene
             if (!components.Contains(ComponentKey.Scene))
                 return result;
 
-            DomCollection collection = new DomRepository().ReadCollection(new Uri(Path.GetFullPath(inputPath)));
+            DomRepository repository = new DomRepository();
+            DomCollection collection = repository.ReadCollection(new Uri(Path.GetFullPath(inputPath)));
+            repository.Add(collection);
             SceneChecks.SceneValidator checks = new SceneChecks.SceneValidator(collection, new SceneChecks.SceneValidatorOptions());
             foreach (SceneChecks.ValidationResult check in checks.Validate().Results)
             {

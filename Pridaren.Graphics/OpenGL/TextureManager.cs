@@ -18,6 +18,9 @@ namespace Pridaren.Graphics.OpenGL
     /// </summary>
     public class TextureManager
     {
+        /// <summary>Gets the texture manager shared by renderers that have no render context's own</summary>
+        public static TextureManager Instance { get; } = new TextureManager();
+
         public ImageLoaderRegistry ImageLoaderRegistry { get { return m_registry; } }
 
         public int GetTextureName(string path)

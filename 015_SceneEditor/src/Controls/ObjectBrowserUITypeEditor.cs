@@ -6,6 +6,7 @@ using System.Windows.Forms.Design;
 using Pridaren.Dom.Editors.Internal;
 using Sce.Atf;
 using Home.Object;
+using Home.Object.Search;
 
 
 namespace SceneEditor.Controls

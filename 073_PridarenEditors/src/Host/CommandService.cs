@@ -90,6 +90,30 @@ namespace Pridaren.Editors.Host
             }
         }
 
+        public void UnregisterCommand(object commandTag, ICommandClient client)
+        {
+            Registration info;
+            if (!m_commands.TryGetValue(commandTag, out info))
+                return;
+            info.Clients.Remove(client);
+            if (info.Clients.Count > 0)
+                return;
+            m_commands.Remove(commandTag);
+            RemoveItems(m_menuStrip.Items, info);
+            RemoveItems(m_toolStrip.Items, info);
+        }
+
+        private static void RemoveItems(ToolStripItemCollection items, Registration info)
+        {
+            for (int i = items.Count - 1; i >= 0; i--)
+            {
+                if (items[i].Tag == info)
+                    items.RemoveAt(i);
+                else if (items[i] is ToolStripDropDownItem)
+                    RemoveItems(((ToolStripDropDownItem)items[i]).DropDownItems, info);
+            }
+        }
+
         public void RunContextMenu(IEnumerable<object> commandTags, Point screenPoint)
         {
             var menu = new ContextMenuStrip();

@@ -26,6 +26,9 @@ namespace Pridaren.Editors.Services
         /// Shows a context menu of the given registered commands at a screen point; null tags and
         /// CommandContext.PopupControlTags.PopupSeparator make separators.
         /// </summary>
+        /// <summary>Withdraws the client from the command; the command and its menu and toolbar items go with its last client</summary>
+        void UnregisterCommand(object commandTag, ICommandClient client);
+
         void RunContextMenu(IEnumerable<object> commandTags, Point screenPoint);
 
         /// <summary>The client asked first for commands that several clients registered.</summary>
