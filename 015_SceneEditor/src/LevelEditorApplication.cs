@@ -262,6 +262,8 @@ namespace SceneEditor
             plugins.Add(new EditorShell.EditorShell());
 
             plugins.Add(new SceneConfigEditor("scene"));
+            // Lets scripts (016's API) register menu commands.
+            plugins.Add(new ScriptCommandClient());
             plugins.Add(new LevelEditorPlugin());
             plugins.Add(new SceneEditor.Controls.ScenePalette());
 

@@ -93,7 +93,7 @@ namespace SceneEditor.Graphics
 		{
 			// The looked-up annotation is not used; the insert is still passed on to the base
 			// class.
-			DomAnnotation type = ((Pridaren.Dom.Internal.DomAnnotated)Type).FindAnnotation( "pridaren.dom.editors.display" );
+			System.Xml.XmlNode type = ((Pridaren.Dom.Internal.DomAnnotated)Type).FindAnnotation( "pridaren.dom.editors.display" );
 
 			base.OnChildInserted( e );
 		}
