@@ -103,10 +103,10 @@ namespace SceneEditor.Modes
         /// Records only top-level nodes; the old list is cleared first so each mode switch takes a
         /// fresh snapshot.
         /// </summary>
-        private void BuildExpandedNodesList(Pridaren.Controls.TreeControl tree)
+        private void BuildExpandedNodesList(Sce.Atf.Controls.TreeControl tree)
         {
             m_expandedNodes.Clear();
-            foreach (Pridaren.Controls.TreeControl.Node node in tree.Nodes)
+            foreach (Sce.Atf.Controls.TreeControl.Node node in tree.Root.Children)
             {
                 m_expandedNodes.Add(node.Expanded);
             }
@@ -116,10 +116,10 @@ namespace SceneEditor.Modes
         /// Nodes beyond the recorded count are left unchanged, so a tree that grew between snapshot
         /// and restore does not index past the end of the list.
         /// </summary>
-        private void ExpandNodes(Pridaren.Controls.TreeControl tree)
+        private void ExpandNodes(Sce.Atf.Controls.TreeControl tree)
         {
             int nodeID = 0;
-            foreach (Pridaren.Controls.TreeControl.Node node in tree.Nodes)
+            foreach (Sce.Atf.Controls.TreeControl.Node node in tree.Root.Children)
             {
                 if (nodeID >= m_expandedNodes.Count)
                 {
