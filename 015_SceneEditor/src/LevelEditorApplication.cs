@@ -17,8 +17,11 @@ using Pridaren.Editors.Host;
 using Pridaren.Games.Editors;
 using Pridaren.Games.Viewers;
 using Pridaren.Dom.Editors;
-using Pridaren.Dom.Presentation;
 using Pridaren.Utilities;
+using LayerLister = Pridaren.Games.Editors.LayerLister;
+using PrototypeLister = Pridaren.Games.Editors.PrototypeLister;
+using AssetDropConverter = Pridaren.Games.Editors.AssetDropConverter;
+using PrototypeDropConverter = Pridaren.Games.Editors.PrototypeDropConverter;
 
 namespace SceneEditor
 {
@@ -45,10 +48,9 @@ namespace SceneEditor
         private static SceneEditorSettingsPlugin m_settings;
 
         /// <summary>
-        /// starts the editor
+        /// starts the editor; Program.Main chooses the mode from the command line
         /// </summary>
-        [STAThread]
-        static void Main()
+        public static void Run(ApplicationMode mode, string path)
         {
             // The user's culture is kept in Config before the thread switches to the invariant
             // culture, so the original stays available.
@@ -90,6 +92,15 @@ namespace SceneEditor
 
             // Create the object manager
             InitObjects();
+
+            // A scene named on the command line opens once the host has started.
+            if (mode != ApplicationMode.NewScene)
+                m_plugins.GetPlugin<SceneFileCommands>().OpenDocument(Path.GetFullPath(path), "scene");
+            if (mode == ApplicationMode.Testing)
+            {
+                Finder.Close();
+                return;
+            }
      
             // Initialising is cleared just before the message loop, so events during startup can
             // be told apart.
@@ -251,6 +262,8 @@ namespace SceneEditor
             plugins.Add(new EditorShell.EditorShell());
 
             plugins.Add(new SceneConfigEditor("scene"));
+            // Lets scripts (016's API) register menu commands.
+            plugins.Add(new ScriptCommandClient());
             plugins.Add(new LevelEditorPlugin());
             plugins.Add(new SceneEditor.Controls.ScenePalette());
 

@@ -8,10 +8,8 @@ namespace SceneEditor
 	using Pridaren.Dom;
 	using Pridaren.Dom.Rendering;
 	using Pridaren.Dom.Internal;
-	using Pridaren.Games.Serializers;
 	using Pridaren.Games.Editors;
 	using Pridaren.Games.Viewers;
-	using Pridaren.Games.Characters;
 	using Pridaren.Graphics;
 	using Pridaren.Graphics.OpenGL;
 	using Pridaren.Dom.Editors;
@@ -65,7 +63,7 @@ namespace SceneEditor
 			m_node = this.As<IRenderableNode>();
 			// Uniform scaling is turned off so the fixed footprint sizes stay true to the game
 			// dimensions.
-			m_node.TransformationType &= ~TransformationTypes.UniformScaling;
+			m_node.TransformationType &= ~TransformationTypes.UniformScale;
 
 			m_boundable = this.As<IGameObject>() as IBoundable;
 			// GameType is null when the type has no such annotation; Render then draws nothing and
@@ -128,7 +126,7 @@ namespace SceneEditor
 				// The solid pass drops textures, wireframe and back-face culling, and drops depth
 				// write unless this object's own state asks for it.
 				newState.RenderMode &= ~( RenderMode.Textures | RenderMode.Wireframe | RenderMode.BackFaceCulling );
-				if( ( ( int )this.RenderState.RenderMode & ( int )RenderMode.DepthWrite ) == 0 )
+				if( ( ( int )this.RenderState.RenderMode & unchecked( ( int )RenderMode.DepthWrite ) ) == 0 )
 					newState.RenderMode &= ~( RenderMode.DepthWrite );
 
 				// m_solidColor has alpha 0.5, so the solid footprint can show as translucent.

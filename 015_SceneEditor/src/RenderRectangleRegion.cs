@@ -10,10 +10,8 @@ namespace SceneEditor
 	using Pridaren.Dom;
 	using Pridaren.Dom.Rendering;
 	using Pridaren.Dom.Internal;
-	using Pridaren.Games.Serializers;
 	using Pridaren.Games.Editors;
 	using Pridaren.Games.Viewers;
-	using Pridaren.Games.Characters;
 	using Pridaren.Graphics;
 	using Pridaren.Graphics.OpenGL;
 	using Pridaren.Dom.Editors;
@@ -67,7 +65,7 @@ namespace SceneEditor
 			m_boundable = this.As<IGameObject>() as IBoundable;
 
 			m_node.TransformationType |= TransformationTypes.Rotation; 
-			m_node.TransformationType &= ~TransformationTypes.Scaling; 
+			m_node.TransformationType &= ~TransformationTypes.Scale; 
 			
 			// The annotation path is taken as relative to the application folder; the Uri round
 			// trip turns the combined path into a local file path.
@@ -103,7 +101,7 @@ namespace SceneEditor
 			{
 				RenderState newState = new RenderState( renderState );
 				newState.RenderMode &= ~( RenderMode.Textures | RenderMode.Wireframe | RenderMode.BackFaceCulling );
-				if( ( ( int )this.RenderState.RenderMode & ( int )RenderMode.DepthWrite ) == 0 )
+				if( ( ( int )this.RenderState.RenderMode & unchecked( ( int )RenderMode.DepthWrite ) ) == 0 )
 					newState.RenderMode &= ~( RenderMode.DepthWrite );
 
 				newState.SolidColor = m_solidColor;

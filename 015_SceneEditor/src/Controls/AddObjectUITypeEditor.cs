@@ -11,7 +11,8 @@ using Pridaren.Dom.Editors;
 using Pridaren.Dom.Editors.Internal;
 using Pridaren.Dom.Internal;
 
-using Home.Scene.Interfaces;
+using SceneInterfaces;
+using Sce.Atf;
 
 namespace SceneEditor.Controls
 {
@@ -82,7 +83,7 @@ namespace SceneEditor.Controls
             }
 
             // Create the child using the DataComplexType from the values in the combobox
-            DomObject dataChild = new DomObject(DomSchemaRegistry.GetComplexType(new XmlQualifiedName(m_dataDictionary[m_comboBox.SelectedItem.ToString()], "http://home.scedev.net/schema/sceneeditor/1_3_0")));
+            DomObject dataChild = new DomObject(DomSchemaRegistry.GetComplexType(new XmlQualifiedName(m_dataDictionary[m_comboBox.SelectedItem.ToString()], "http://home.soltaza.net/schema/sceneeditor/1_3_0")));
             dataChild.SetAttribute("name", m_descriptor.Name);
 
             // Initialise with defaults

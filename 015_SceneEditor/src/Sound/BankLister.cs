@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Drawing;
 using Pridaren.Collections;
@@ -13,9 +14,11 @@ using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using System.Windows.Forms;
 using SceneEditor.Elements;
-using Home.Scene.Interfaces;
+using SceneInterfaces;
 using SceneEditor.Sound;
-using Pridaren.Graphics.Common.Interfaces;
+using Pridaren.Games.Editors;
+using Sce.Atf.Controls;
+using IAssetFolder = Pridaren.Dom.Editors.IAssetFolder;
 
 namespace SceneEditor.Sound
 {

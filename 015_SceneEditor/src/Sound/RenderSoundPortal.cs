@@ -2,16 +2,14 @@ using System.Collections.Generic;
 using Pridaren.Dom.Rendering;
 using Pridaren.Dom;
 using Pridaren.Games.Viewers;
-using LevelEditorApplication;
-using Pridaren.Dom.Application;
+using SceneEditor;
 using Pridaren.Graphics;
 using Pridaren.Graphics.OpenGL;
 using Tao.OpenGl;
 using Pridaren.VectorMath;
 using Pridaren.Dom.Editors;
-using Home.Scene.ContentCreation;
-using Home.Scene.Interfaces;
-using Home.Object.Interfaces;
+using SceneInterfaces;
+using Pridaren.Games.Editors;
 
 
 namespace SceneEditor.Sound
@@ -28,7 +26,7 @@ namespace SceneEditor.Sound
         {
             IRenderableNode node = this.As<IRenderableNode>();
             // Pivot editing is added to the existing transform types, not replacing them.
-            node.TransformationType |= TransformationTypes.Pivot;
+            node.TransformationType |= TransformationTypes.RotatePivot | TransformationTypes.ScalePivot;
 
 			m_portal = o.CreateInterface<SoundPortal>();
 
@@ -102,7 +100,7 @@ namespace SceneEditor.Sound
                         Gl.glPushMatrix();
                         Gl.glMultMatrixf(matrix.M);
 			// Unit sphere with 10 slices and 10 stacks; its size comes from the node matrix.
-			Util3D.DrawSphere(1.0, 10, 10, Util3D.RenderStyle.WIRE);
+			Util3D.DrawSphere(1.0, 10, 10, Util3D.RenderStyle.Wireframe);
 
 			Gl.glPopMatrix();
 
@@ -113,13 +111,13 @@ namespace SceneEditor.Sound
 			// are skipped.
 			IList<DomObject> electedDomObjects = m_portal.InternalObject.GetChildren("zone");
 	
-			Home.Scene.Interfaces.GameObject portal = InternalObject.CreateInterface<Home.Scene.Interfaces.GameObject>();
+			SceneInterfaces.GameObject portal = InternalObject.CreateInterface<SceneInterfaces.GameObject>();
 			foreach (DomObject childDomObject in electedDomObjects)
 			{
 				IDomObjectReference obref = childDomObject.CreateInterface<IDomObjectReference>();
 				if (obref.InternalReference != null)
 				{
-					Home.Scene.Interfaces.GameObject zone = obref.InternalReference.CreateInterface<Home.Scene.Interfaces.GameObject>();
+					SceneInterfaces.GameObject zone = obref.InternalReference.CreateInterface<SceneInterfaces.GameObject>();
 					if (zone != null)
 					{
 			        	Gl.glPushMatrix();
