@@ -7,10 +7,8 @@ namespace SceneEditor
 	using Pridaren.Dom;
 	using Pridaren.Dom.Rendering;
 	using Pridaren.Dom.Internal;
-	using Pridaren.Games.Serializers;
 	using Pridaren.Games.Editors;
 	using Pridaren.Games.Viewers;
-	using Pridaren.Games.Characters;
 	using Pridaren.Graphics;
 	using Pridaren.Graphics.OpenGL;
 	using Pridaren.Dom.Editors;
@@ -41,7 +39,7 @@ namespace SceneEditor
 			// Allows rotation and removes scaling, so the marker keeps its 0.5 length. m_node is
 			// used before the null check on the return line.
 			m_node.TransformationType |= TransformationTypes.Rotation; 
-			m_node.TransformationType &= ~TransformationTypes.Scaling; 
+			m_node.TransformationType &= ~TransformationTypes.Scale; 
 
 			return ( m_node != null );
 		}

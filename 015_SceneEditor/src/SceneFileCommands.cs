@@ -10,8 +10,8 @@ using AssetPackager;
 using Home.Core;
 using Home.Core.FileUtils;
 using Home.Object;
-using Home.Scene.Interfaces;
-using Home.Scene.Updater;
+using SceneInterfaces;
+using SceneUpdaterLib;
 using Home.Plugin;
 using Home.Validation.Scene;
 using Pridaren.Dom;
@@ -93,7 +93,7 @@ namespace SceneEditor
 
             CommandService.RegisterCommand(Command.kExportScene,
                                StandardMenu.File,
-                               StandardCommandGroup.PlugIn1,
+                               StandardCommandGroup.PlugIn,
                                "Package Scene",
                                "Package the scene data into an archive.",
                                Keys.None,
@@ -103,7 +103,7 @@ namespace SceneEditor
 
             CommandService.RegisterCommand(Command.kExplore,
                                StandardMenu.File,
-                               StandardCommandGroup.PlugIn1,
+                               StandardCommandGroup.PlugIn,
                                "Explore...",
                                "Open the folder where the scene is located",
                                this);
@@ -609,7 +609,7 @@ namespace SceneEditor
                                     status = service.GetStatus(uri);
                                     // Only a file checked in unchanged is checked out; other
                                     // states are left as they are before overwriting.
-                                    if (status == SourceControlStatus.CheckedInUnchanged)
+                                    if (status == SourceControlStatus.CheckedIn)
                                     {
                                         service.CheckOut(uri);
                                     }
@@ -627,7 +627,9 @@ namespace SceneEditor
                             String tempFile = Path.GetTempFileName();
                             SceneUpdater updater = new SceneUpdater(versionException.DocumentPath, tempFile);
                             updater.Convert();
-                            File.Copy(tempFile, versionException.DocumentPath, true);
+                            // No step written leaves the temp file empty; the scene is then kept.
+                            if (new FileInfo(tempFile).Length > 0)
+                                File.Copy(tempFile, versionException.DocumentPath, true);
 
                             SceneConfigEditor cfgEditor = LevelEditorApplication.Plugins.GetPlugin<SceneConfigEditor>();
                             Uri newURI = new Uri(versionException.DocumentPath, UriKind.RelativeOrAbsolute);

@@ -17,6 +17,7 @@ namespace PridarenNdb.Tests
     public class NdbTests
     {
         private static string s_folder;
+        private static PluginDictionary s_plugins;
 
         [OneTimeSetUp]
         public void LoadPlugin()
@@ -24,11 +25,11 @@ namespace PridarenNdb.Tests
             s_folder = Path.Combine(Path.GetTempPath(), "PridarenNdbTests" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(s_folder);
             DomSchemaRegistry.SchemaResolver = new Pridaren.Utilities.FileStreamResolver(Path.Combine(TestContext.CurrentContext.TestDirectory, "schemas"));
-            var plugins = new PluginDictionary();
-            plugins.Add(new ThumbnailService());
-            plugins.Add(new ContentTypeService());
-            plugins.Add(new NdbPlugin());
-            Assert.IsEmpty(plugins.Start());
+            s_plugins = new PluginDictionary();
+            s_plugins.Add(new ThumbnailService());
+            s_plugins.Add(new ContentTypeService());
+            s_plugins.Add(new NdbPlugin());
+            Assert.IsEmpty(s_plugins.Start());
         }
 
         private static void Write(BinaryWriter w, string s)
@@ -112,6 +113,40 @@ namespace PridarenNdb.Tests
 
             // between the square's corner and the view's edge: inside nothing
             Assert.IsFalse(pick.Intersect(camera, 199, 5, scene, ref hit));
+        }
+
+        [Test]
+        public void TheBoxConstraintsSetTheRegionBoxThatARectanglePicksBy()
+        {
+            var repository = new DomRepository();
+            DomCollection collection = repository.ReadCollection(new Uri(WriteSquare()));
+            repository.Add(collection);
+            var scene = new Scene { ConstraintManager = repository.ConstraintManager };
+            new SceneGraphBuilder().Build(collection.RootDomObject, scene);
+            scene.ConstraintManager.Tick();
+
+            SceneDb db = collection.RootDomObject.CreateInterface<SceneDb>();
+            Assert.AreEqual(new Vec3F(1, 1, -10), db.Meshes[0].BoundingBox.Max);
+            Assert.AreEqual(new Vec3F(-1, -1, -10), db.BoundingBox.Min);
+            var camera = new Camera();
+            camera.Set(Vec3F.ZeroVector, new Vec3F(0, 0, -1), Vec3F.YAxis);
+            var pick = new PickAction(new RenderStateGuardian()) { ViewportWidth = 200, ViewportHeight = 200 };
+            Assert.IsTrue(pick.Intersect(camera, new System.Drawing.Rectangle(0, 0, 200, 200), scene));
+            Assert.IsInstanceOf<RegionRenderer>(pick.GetHits(true)[0].RenderObject);
+        }
+
+        [Test]
+        public void AnNdbAssetGetsAThumbnailOfItsRegions()
+        {
+            DomSchemaRegistry.Load("gap.xsd");
+            DomInterfaceRegistry.RegisterInterface<Pridaren.Games.Editors.Internal.Asset>();   // as GameEditor does
+            var asset = new DomObject(Pridaren.Games.Editors.Internal.Asset.Type).CreateInterface<Pridaren.Games.Editors.Internal.Asset>();
+            new DomRepository().Add(new DomCollection(new Uri(Path.Combine(s_folder, "assets.gap")), asset.InternalObject));
+            asset.SourceUri = new DomUri(new Uri(WriteSquare()).AbsoluteUri);
+
+            var image = (System.Drawing.Bitmap)s_plugins.GetPlugin<ThumbnailService>().ResolveThumbnail(asset);
+            Assert.AreNotEqual(0, image.GetPixel(48, 48).A);   // the square, centred in view
+            Assert.AreEqual(0, image.GetPixel(1, 1).A);
         }
 
         [Test]

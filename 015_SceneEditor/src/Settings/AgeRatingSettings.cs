@@ -2,7 +2,7 @@ using System;
 
 using Pridaren.Dom;
 using AgeRating;
-using Home.Scene.Interfaces;
+using SceneInterfaces;
 
 namespace SceneEditor.Settings
 {
@@ -12,33 +12,33 @@ namespace SceneEditor.Settings
     /// </summary>
     public class AgeRatingSettings : DomObjectInterface
     {
-        [DomComplexType("legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomComplexType("legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomComplexType Type;
 
         //age rating elements
         //age rating
-        [DomMetaAttribute("name", "legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("name", "legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute NameAttribute;
 
-        [DomMetaAttribute("country", "legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("country", "legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute CountryAttribute;
 
-        [DomMetaAttribute("rating_system", "legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("rating_system", "legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute RatingSystemAttribute;
 
-        [DomMetaAttribute("rating", "legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("rating", "legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute RatingAttribute;
 
-        [DomMetaAttribute("minimum_age", "legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("minimum_age", "legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute MinimumAgeAttribute;
 
-        [DomMetaAttribute("parental_control_level", "legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("parental_control_level", "legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute ParentalLevelAttribute;
 
-        [DomMetaAttribute("content_type", "legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("content_type", "legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute ContentTypeAttribute;
 
-        [DomMetaAttribute("additional_data", "legalSettingsType", "http://schemas.example/schema/sceneeditor/1_3_0")]
+        [DomMetaAttribute("additional_data", "legalSettingsType", "http://home.soltaza.net/schema/sceneeditor/1_3_0")]
         public static DomMetaAttribute AdditionalDataAttribute;
 
         public string Name
@@ -151,8 +151,8 @@ namespace SceneEditor.Settings
             Country = item.CountryCode;
             RatingSystem = item.RatingSystem;
             Rating = item.Rating;
-            ParentalControlLevel = item.ParentalControlLevel;
-            MinimumAge = item.MinimumAge;
+            ParentalControlLevel = item.ParentalControlLevel.GetValueOrDefault();
+            MinimumAge = item.MinimumAge.GetValueOrDefault();
 
             // Reset first so descriptors from an earlier value are not kept.
             ContentType = "";

@@ -1,67 +1,63 @@
 using System.Collections.Generic;
-using System.Windows.Forms;
 using Pridaren.Collections;
 using Pridaren.Editors.Services;
 
 namespace Pridaren.Dom.Editors
 {
     /// <summary>
-    /// The "Add" commands of the context menu: one per child element that the type of the last
-    /// selected DomObject declares; each adds a new child of that element to it.</summary>
+    /// The Add commands of an editor's context menu: one for each child element that the last
+    /// selected object's type allows (and has room for), adding a new constructed object of the
+    /// element's type as one undoable step</summary>
     public class StandardAddCommands : EditorCommandPlugin
     {
-        /// <summary>The tag of an "Add" command: the child element it adds</summary>
-        public class AddChildTag
-        {
-            public AddChildTag(DomMetaElement element) { Element = element; }
-            public readonly DomMetaElement Element;
-            public override bool Equals(object obj) { return obj is AddChildTag && ((AddChildTag)obj).Element == Element; }
-            public override int GetHashCode() { return Element.GetHashCode(); }
-            public override string ToString() { return Element.Name; }
-        }
-
         public override IEnumerable<object> GetPopupCommandTags(object target, object clicked)
         {
-            DomObject parent = SelectedObject();
+            var tags = new List<object>();
+            DomObject parent = GetParent(target as DomEditor);
             if (parent == null)
-                return EmptyCommandList;
-            List<object> tags = new List<object>();
+                return tags;
             foreach (DomMetaElement element in parent.Type.Children)
             {
-                AddChildTag tag = new AddChildTag(element);
+                if (element.Type.IsAbstract)
+                    continue;
+                // the tags are registered as they are first offered
                 if (m_registered.Add(element))
-                {
-                    CommandService.RegisterCommand(tag, StandardMenu.Edit, StandardCommandGroup.Edit, "Add/" + element.Name,
-                        "Add a " + element.Name, Keys.None, null, CommandVisibility.ContextMenu, this);
-                }
-                tags.Add(tag);
+                    CommandService.RegisterCommand(element, null, null, "Add " + element.Name, "Adds a new " + element.Name,
+                        System.Windows.Forms.Keys.None, null, CommandVisibility.ContextMenu, this);
+                tags.Add(element);
             }
             return tags;
         }
 
         protected override bool DoCommand(object commandTag, DomEditor editor, bool doing)
         {
-            AddChildTag tag = commandTag as AddChildTag;
-            DomObject parent = SelectedObject();
-            if (tag == null || parent == null || parent.Type.GetChild(tag.Element.Name) != tag.Element)
+            DomMetaElement element = commandTag as DomMetaElement;
+            DomObject parent = GetParent(editor);
+            if (element == null || parent == null || parent.Type.GetChild(element.Name) != element)
+                return false;
+            if (element.MaxOccurs > 0 && parent.GetChildren(element).Count >= element.MaxOccurs)
                 return false;
             if (doing)
-                parent.AddChild(tag.Element, parent.CreateChild(tag.Element));
+            {
+                DomObject child = new DomObject(element.Type);
+                child.Construct();
+                parent.AddChild(element, child);
+            }
             return true;
         }
 
         protected override string GetCommandName(object commandTag, DomEditor editor)
         {
-            return "Add " + commandTag;
+            DomMetaElement element = commandTag as DomMetaElement;
+            return element != null ? "Add " + element.Name : string.Empty;
         }
 
-        private DomObject SelectedObject()
+        private static DomObject GetParent(DomEditor editor)
         {
-            DomEditor editor = ActiveEditor;
-            if (editor == null || editor.Context == null || editor.Context.Selection.Count == 0)
+            if (editor == null || editor.Context == null)
                 return null;
-            Path<DomObject> path = editor.Context.Selection.LastSelected;
-            return path == null ? null : path.Last;
+            Path<DomObject> selected = editor.Context.Selection.LastSelected;
+            return selected != null ? selected.Last : null;
         }
 
         private readonly HashSet<DomMetaElement> m_registered = new HashSet<DomMetaElement>();

@@ -4,19 +4,23 @@ using System.Windows.Forms;
 namespace Pridaren.Dom.Editors
 {
     /// <summary>
-    /// Turns dropped DOM types (from a palette) into new DomObjects of those types</summary>
+    /// Turns types dragged from a DomPalette (an array of DomComplexType) into new Dom objects of
+    /// those types, constructed with their initial children and values</summary>
     public class TypeDropConverter : Pridaren.Editors.Plugins.PluginBase, IDropConverterPlugin
     {
         public ICollection<DomObject> Convert(IDataObject dataObject, DomEditor editor)
         {
             DomComplexType[] types = dataObject.GetData(typeof(DomComplexType[])) as DomComplexType[];
-            DomComplexType type = dataObject.GetData(typeof(DomComplexType)) as DomComplexType;
-            if (types == null && type == null)
+            if (types == null)
                 return null;
 
-            List<DomObject> list = new List<DomObject>();
-            foreach (DomComplexType t in types ?? new[] { type })
-                list.Add(new DomObject(t));
+            List<DomObject> list = new List<DomObject>(types.Length);
+            foreach (DomComplexType type in types)
+            {
+                DomObject domObject = new DomObject(type);
+                domObject.Construct();
+                list.Add(domObject);
+            }
             return list;
         }
     }

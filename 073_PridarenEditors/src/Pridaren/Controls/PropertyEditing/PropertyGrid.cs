@@ -228,7 +228,7 @@ namespace Pridaren.Controls.PropertyEditing
                 {
                     m_context.DoLogicalCommand(() => Inner.SetValue(component, value), DisplayName);
                 }
-                catch (Exception ex) when (PropertyUtils.OnPropertyError(this, ex))
+                catch (Exception e) when (PropertyUtils.OnPropertyError(this, e))
                 {
                 }
             }

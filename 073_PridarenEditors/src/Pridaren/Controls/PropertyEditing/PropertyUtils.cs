@@ -1,8 +1,33 @@
 using System;
+using System.ComponentModel;
+using System.Windows.Forms;
 
 namespace Pridaren.Controls.PropertyEditing
 {
-    /// <summary>The error of a property edit; setting Cancel drops it instead of passing it on.</summary>
+    /// <summary>A property editor that makes its own control for a property</summary>
+    public interface IPropertyEditor
+    {
+        /// <summary>Gets the control that edits the context's property</summary>
+        Control GetEditingControl(EditingControlContext context);
+    }
+
+    /// <summary>What an editing control edits: the property and its last selected owner</summary>
+    public class EditingControlContext
+    {
+        public EditingControlContext(object lastSelected, PropertyDescriptor descriptor)
+        {
+            LastSelected = lastSelected;
+            Descriptor = descriptor;
+        }
+
+        /// <summary>Gets the last selected owner of the property</summary>
+        public object LastSelected { get; private set; }
+
+        /// <summary>Gets the edited property</summary>
+        public PropertyDescriptor Descriptor { get; private set; }
+    }
+
+    /// <summary>A property value that could not be set; a handler sets Cancel once it has dealt with it</summary>
     public class PropertyErrorEventArgs : EventArgs
     {
         public PropertyErrorEventArgs(Exception exception)
@@ -15,23 +40,21 @@ namespace Pridaren.Controls.PropertyEditing
         public bool Cancel { get; set; }
     }
 
-    /// <summary>Property editing helpers shared by the editors.</summary>
+    /// <summary>Property editing helpers shared by the grids</summary>
     public static class PropertyUtils
     {
-        /// <summary>Raised when setting a property value in the property grid throws.</summary>
+        /// <summary>Raised when setting a value in a property grid throws</summary>
         public static event EventHandler<PropertyErrorEventArgs> PropertyError;
 
-        /// <summary>Raises PropertyError; true if a handler cancelled the error.</summary>
+        /// <summary>Raises PropertyError; true when a handler cancelled the error (it is then not thrown on)</summary>
         public static bool OnPropertyError(object sender, Exception exception)
         {
-            EventHandler<PropertyErrorEventArgs> handler = PropertyError;
+            var handler = PropertyError;
             if (handler == null)
-            {
                 return false;
-            }
-            PropertyErrorEventArgs e = new PropertyErrorEventArgs(exception);
-            handler(sender, e);
-            return e.Cancel;
+            var args = new PropertyErrorEventArgs(exception);
+            handler(sender, args);
+            return args.Cancel;
         }
     }
 }
