@@ -64,7 +64,6 @@ namespace SceneEditor
             DomInterfaceRegistry.RegisterInterface<RenderEmbeddedObject>(EmbeddedObject.Type);
             DomInterfaceRegistry.RegisterInterface<RenderRectangleRegion>(RectangleRegion.Type);
             DomInterfaceRegistry.RegisterInterface<RenderCircleRegion>(CircleRegion.Type);
-            DomInterfaceRegistry.RegisterInterface<RenderVideoScreen>(VideoScreen.Type);
             DomInterfaceRegistry.RegisterInterface<RenderParticleEffect>(ParticleEffect.Type);
             DomInterfaceRegistry.RegisterInterface<RenderActionTrigger>(ActionTrigger.Type);
             DomInterfaceRegistry.RegisterInterface<RenderAxes>(Seat.Type);

@@ -30,13 +30,33 @@ namespace Pridaren.Controls.PropertyEditing
 
         public PropertyGrid(PropertyGridMode mode)
         {
-            m_grid = new System.Windows.Forms.PropertyGrid();
+            m_grid = new PropertyGridView();
             m_grid.Dock = DockStyle.Fill;
             m_grid.ToolbarVisible = false;
             m_grid.HelpVisible = (mode & PropertyGridMode.DisplayDescriptions) != 0;
             m_grid.PropertySort = (mode & PropertyGridMode.PropertySorting) != 0 ? PropertySort.Alphabetical : PropertySort.CategorizedAlphabetical;
             m_grid.MouseUp += (s, e) => OnMouseUp(e);
             Controls.Add(m_grid);
+        }
+
+        /// <summary>Raised when something is dragged over the grid's rows (sender: the PropertyGridView)</summary>
+        public event DragEventHandler PropertyGridDragOver
+        {
+            add { m_grid.DragOver += value; }
+            remove { m_grid.DragOver -= value; }
+        }
+
+        /// <summary>Raised when something is dropped on the grid's rows (sender: the PropertyGridView)</summary>
+        public event DragEventHandler PropertyGridDragDrop
+        {
+            add { m_grid.DragDrop += value; }
+            remove { m_grid.DragDrop -= value; }
+        }
+
+        public override bool AllowDrop
+        {
+            get { return base.AllowDrop; }
+            set { base.AllowDrop = value; m_grid.AllowDrop = value; }
         }
 
         /// <summary>Gets or sets the grid's saved settings (its sort order)</summary>
@@ -197,7 +217,7 @@ namespace Pridaren.Controls.PropertyEditing
         }
 
         // a descriptor whose changes run as one step of the context
-        private class ContextPropertyDescriptor : PropertyDescriptor
+        internal class ContextPropertyDescriptor : PropertyDescriptor
         {
             public ContextPropertyDescriptor(PropertyEditingContext context, PropertyDescriptor inner)
                 : base(inner)
@@ -236,7 +256,7 @@ namespace Pridaren.Controls.PropertyEditing
             private readonly PropertyEditingContext m_context;
         }
 
-        private readonly System.Windows.Forms.PropertyGrid m_grid;
+        private readonly PropertyGridView m_grid;
         private PropertyEditingContext m_context;
     }
 }
