@@ -33,13 +33,15 @@ namespace Pridaren.Editors.Host
             m_settings[name] = properties;
         }
 
-        /// <summary>Sets every registered property that the file holds a value for, then raises Reloaded.</summary>
+        /// <summary>Sets every registered property that the file (if any) holds a value for, then raises Reloaded.</summary>
         public void Load()
         {
-            if (!File.Exists(m_path))
-                return;
+            // with no file yet (the first start) the defaults stand and Reloaded is raised all the same
             var document = new XmlDocument();
-            document.Load(m_path);
+            if (File.Exists(m_path))
+                document.Load(m_path);
+            else
+                document.AppendChild(document.CreateElement("Settings"));
             foreach (XmlElement group in document.DocumentElement.SelectNodes("Group"))
             {
                 PropertyDescriptorCollection properties;
