@@ -60,6 +60,15 @@ namespace SceneEditor
             return SceneDocument.CreateCollection(uri);
         }
 
+        /// <summary>
+        /// Scenes are read and written by the ScenePersister, whose links are relative to the
+        /// project root (the XmlResourceResolver's "resource_root").
+        /// </summary>
+        protected override void RegisterPersisters()
+        {
+            DomPersister.RegisterPersister(new ScenePersister(new XmlResourceResolver()));
+        }
+
         protected override DomDocument CreateDocument(DomCollection collection)
         {
             SceneDocument document = new SceneDocument(collection, this);

@@ -43,6 +43,8 @@ namespace Pridaren.Dom
                 value = PathUtil.GetCanonicalPath(value);
                 value = value.Replace('\\', '/');
                 s_resourceRoot = value;
+                // the resolver that makes and resolves the root-relative links reads the same root
+                XmlResourceResolver.ResourceRoot = value;
             }
         }
 

@@ -202,6 +202,8 @@ namespace Pridaren.Games.Editors
 		///		by GameEditor, as it also resets the design view text in that case.</summary>
 		public override string PathName
 		{
+			// a link below the resource root (the Uri that UpdateUri gives) is this system's full path
+			get { return XmlResourceResolver.ResolvePath(MasterCollection.Uri); }
 			set
 			{
 				// call base
