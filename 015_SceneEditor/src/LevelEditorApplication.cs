@@ -95,7 +95,7 @@ namespace SceneEditor
 
             // A scene named on the command line opens once the host has started.
             if (mode != ApplicationMode.NewScene)
-                m_plugins.GetPlugin<SceneFileCommands>().OpenDocument(Path.GetFullPath(path), "scene");
+                m_plugins.GetPlugin<SceneFileCommands>().OpenDocument(Path.GetFullPath(path), m_plugins.GetPlugin<SceneConfigEditor>().EditorInfo.FileType);
             if (mode == ApplicationMode.Testing)
             {
                 Finder.Close();

@@ -169,7 +169,13 @@ namespace Pridaren.Dom
             if (m_repository != null)
                 m_repository.OnCollectionReloading(e);
             UnresolveExternalReferences();
-            DomObject.For(m_root, delegate(DomObject domObject) { domObject.SetCollection(null); });
+            DomObject.For(m_root, delegate(DomObject domObject)
+            {
+                // the old tree's ids go too, or links by id (a game's "#Layers") find the old objects
+                if (m_namer != null)
+                    m_namer.Remove(domObject);
+                domObject.SetCollection(null);
+            });
             SetRoot(root);
             if (m_repository != null)
                 m_repository.OnCollectionReloaded(e);
