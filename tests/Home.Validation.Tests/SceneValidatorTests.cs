@@ -22,7 +22,8 @@ namespace Home.Tests.Validation
             m_folder = Path.Combine(Path.GetTempPath(), "SceneValidatorTests" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(m_folder);
             File.Copy(Path.Combine(root, "076_PridarenGames/schemas/gap.xsd"), Path.Combine(m_folder, "gap.xsd"));
-            File.Copy(Path.Combine(root, "015_SceneEditor/Schema/sceneeditor.xsd"), Path.Combine(m_folder, "sceneeditor.xsd"));
+            foreach (string name in new[] { "scene.xsd", "sceneeditor.xsd" })
+                File.Copy(Path.Combine(root, "015_SceneEditor/Schema", name), Path.Combine(m_folder, name));
             DomSchemaRegistry.SchemaResolver = new Pridaren.Utilities.FileStreamResolver(m_folder);
             DomSchemaRegistry.Load("sceneeditor.xsd");
             DomPersister.RegisterPersister(new DomXmlPersister("scene"));
