@@ -23,6 +23,7 @@ namespace Home.Tests.Validation
             Directory.CreateDirectory(m_folder);
             File.Copy(Path.Combine(root, "076_PridarenGames/schemas/gap.xsd"), Path.Combine(m_folder, "gap.xsd"));
             File.Copy(Path.Combine(root, "015_SceneEditor/Schema/sceneeditor.xsd"), Path.Combine(m_folder, "sceneeditor.xsd"));
+            File.Copy(Path.Combine(root, "015_SceneEditor/Schema/scene.xsd"), Path.Combine(m_folder, "scene.xsd"));
             DomSchemaRegistry.SchemaResolver = new Pridaren.Utilities.FileStreamResolver(m_folder);
             DomSchemaRegistry.Load("sceneeditor.xsd");
             DomPersister.RegisterPersister(new DomXmlPersister("scene"));

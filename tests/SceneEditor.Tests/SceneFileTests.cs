@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using NUnit.Framework;
+using Pridaren.Dom;
+using Pridaren.Dom.Editors;
+using Pridaren.Editors.Host;
+using Pridaren.Games.Editors;
+using SceneEditor;
+using SceneEditor.Graphics;
+
+namespace SceneEditor.Tests
+{
+    [TestFixture]
+    public class SceneFileTests
+    {
+        private static string s_project;
+        private static SceneConfigEditor s_editor;
+
+        [OneTimeSetUp]
+        public void StartEditor()
+        {
+            // a tools tree (ArtTools, config, Pipeline) with the project beside it, as the editor finds them
+            string top = Path.Combine(Path.GetTempPath(), "SceneEditorTests" + Guid.NewGuid().ToString("N"));
+            string tools = Path.Combine(top, "Tools");
+            s_project = Path.Combine(top, "Project");
+            foreach (string dir in new[] { "ArtTools", "config", "Pipeline" })
+                Directory.CreateDirectory(Path.Combine(tools, dir));
+            Directory.CreateDirectory(Path.Combine(s_project, "build/scenes"));
+            File.WriteAllText(Path.Combine(tools, "config/HomeToolsConfig.xml"),
+                "<HomeToolsConfig><Profile ProfileName=\"External\" /><ProjectRoots><Path>[HDKRoot]/../Project/</Path></ProjectRoots>" +
+                "<SourceControl>None</SourceControl><SceneVersion>1.3.0</SceneVersion></HomeToolsConfig>");
+            Home.Core.FileUtils.Primer.Initialise(tools);
+
+            // as LevelEditorApplication.Run: schemas, the resource root, the editor and its Dom classes
+            DomSchemaRegistry.SchemaResolver = new Pridaren.Utilities.FileStreamResolver(Path.Combine(TestContext.CurrentContext.TestDirectory, "Schema") + "/");
+            DomSchemaRegistry.Load("sceneeditor.xsd");
+            DomXmlPersister.ResourceRoot = Home.Core.PathUtils.Simplify(Home.Core.PathUtils.GetProjectRoot());
+            var host = new ApplicationHostService("SceneEditorTests");
+            s_editor = new SceneConfigEditor("scene");
+            host.Plugins.Add(new LevelEditorPlugin());
+            host.Plugins.Add(s_editor);
+            host.Start();
+        }
+
+        [Test]
+        public void SceneIsEditedSavedAndOpenedAgain()
+        {
+            string path = Path.Combine(s_project, "build/scenes/room.scene");
+            DomCollection collection = s_editor.CreateCollection(new Uri(path), true);
+            DomEditor.Repository.Add(collection);
+            var scene = (SceneDocument)s_editor.OpenDocument(collection, false);
+            IGameObjectFolder objects = scene.Game.GetFolder<IGameObjectFolder>();
+            var light = new DomObject(Pridaren.Games.Editors.Internal.GameObjectFolder.GameObjectElement, Light.Type);
+            light.SetAttribute(Light.ColourElement, "1 0.5 0");
+            scene.Recorder.DoLogicalCommand(() => objects.GameObjects.Add(light.CreateInterface<IGameObject>()), "Add light");
+            scene.Write();
+            s_editor.CloseDocument(scene);
+
+            // the scene is written with resource-root links and reads back through the editor
+            Assert.That(File.ReadAllText(path), Does.Contain("lightType").And.Contain("colour=\"1 0.5 0\""));
+            DomCollection reread = s_editor.CreateCollection(new Uri(path), false);
+            DomEditor.Repository.Add(reread);
+            var opened = (SceneDocument)s_editor.OpenDocument(reread, true);
+            DomObject read = opened.Game.GetFolder<IGameObjectFolder>().GameObjects[0].InternalObject;
+            Assert.AreEqual(Light.Type, read.Type);
+            Assert.AreEqual("1 0.5 0", read.GetAttribute(Light.ColourElement));
+            s_editor.CloseDocument(opened);
+        }
+    }
+}
