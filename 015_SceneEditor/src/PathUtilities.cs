@@ -51,7 +51,8 @@ namespace SceneEditor
         public static string GetActiveDocument(bool relativeToBuild)
         {
             Pridaren.Dom.Editors.IDomDocument doc = Pridaren.Dom.Editors.DomDocument.ActiveDocument;
-            string path = doc.MasterCollection.Uri.LocalPath;
+            // the full path (a resource_root link resolved under the project root)
+            string path = doc.PathName;
             path = path.ToLower();
 
             if (relativeToBuild == false)
