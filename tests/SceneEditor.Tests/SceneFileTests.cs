@@ -20,14 +20,15 @@ namespace SceneEditor.Tests
         public void StartEditor()
         {
             // a tools tree (ArtTools, config, Pipeline) with the project beside it, as the editor finds them
-            string top = Path.Combine(Path.GetTempPath(), "SceneEditorTests" + Guid.NewGuid().ToString("N"));
+            // lower case: the editor lower-cases scene paths (for case-blind disks)
+            string top = Path.Combine(Path.GetTempPath(), "sceneeditortests" + Guid.NewGuid().ToString("N"));
             string tools = Path.Combine(top, "Tools");
-            s_project = Path.Combine(top, "Project");
+            s_project = Path.Combine(top, "project");
             foreach (string dir in new[] { "ArtTools", "config", "Pipeline" })
                 Directory.CreateDirectory(Path.Combine(tools, dir));
             Directory.CreateDirectory(Path.Combine(s_project, "build/scenes"));
             File.WriteAllText(Path.Combine(tools, "config/HomeToolsConfig.xml"),
-                "<HomeToolsConfig><Profile ProfileName=\"External\" /><ProjectRoots><Path>[HDKRoot]/../Project/</Path></ProjectRoots>" +
+                "<HomeToolsConfig><Profile ProfileName=\"External\" /><ProjectRoots><Path>[HDKRoot]/../project/</Path></ProjectRoots>" +
                 "<SourceControl>None</SourceControl><SceneVersion>1.3.0</SceneVersion></HomeToolsConfig>");
             Home.Core.FileUtils.Primer.Initialise(tools);
 
@@ -64,6 +65,11 @@ namespace SceneEditor.Tests
             DomObject read = opened.Game.GetFolder<IGameObjectFolder>().GameObjects[0].InternalObject;
             Assert.AreEqual(Light.Type, read.Type);
             Assert.AreEqual("1 0.5 0", read.GetAttribute(Light.ColourElement));
+
+            // the scene's description (.sdc) and the build-relative name come from its full path
+            s_editor.Activate(new System.Windows.Forms.Control { Tag = opened });
+            Assert.AreEqual(path.ToLower(), PathUtilities.GetActiveDocument(false));
+            Assert.AreEqual("scenes/room.scene", PathUtilities.GetActiveDocument(true));
             s_editor.CloseDocument(opened);
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using SceneInterfaces;
+using GameObject = Pridaren.Games.Editors.Internal.GameObject;   // the game object type the game editor registers
 using Pridaren.Dom.Editors;
 using Pridaren.Dom;
 
