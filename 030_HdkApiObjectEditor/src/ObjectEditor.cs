@@ -5,6 +5,7 @@ using Home.ObjectEditor;
 using Home.ObjectEditor.Commands;
 using Home.Object;
 using Home.Scripting.Attributes;
+using Uuid = HdkApi.Data.Object.Uuid;
 
 namespace HdkApi.ObjectEditor
 {

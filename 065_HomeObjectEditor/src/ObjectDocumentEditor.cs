@@ -320,6 +320,25 @@ namespace Home.ObjectEditor
             }
 
         /// <summary>
+        /// The open objects: the current object, when one is open.
+        /// </summary>
+        public System.Collections.Generic.IEnumerable<IObjectDef> SelectedObjects
+            {
+            get { return m_currentObject != null ? new[] { m_currentObject } : new IObjectDef[0]; }
+            }
+
+        /// <summary>
+        /// Shows the open object selected in the browser, as a save does.
+        /// </summary>
+        public void BindOpenObjects()
+            {
+            if (m_currentObject == null)
+                return;
+            m_objectBrowser.RefreshSync();
+            m_objectBrowser.SelectedUuid = m_currentObject.Uuid;
+            }
+
+        /// <summary>
         /// Get the property grid.
         /// </summary>
         public ObjectPropertyGrid PropertyGrid

@@ -69,6 +69,7 @@ namespace Home.ObjectEditor
 
             ObjectDocumentEditor editor = new ObjectDocumentEditor();
             plugins.Add(editor);
+            plugins.Add(new Home.Editors.ScriptCommandClient());
 
             // bootstrap plugin manager
             IPluginManagerService pluginManager = plugins.GetPlugin<IPluginManagerService>();

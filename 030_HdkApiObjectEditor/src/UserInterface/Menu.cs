@@ -5,7 +5,7 @@ using Home.ObjectEditor;
 using Sce.Atf.Applications;
 using Pridaren.Editors.Services;
 using Pridaren.Editors.Plugins;
-using CommandService = Pridaren.Editors.Host.Internal.CommandService;
+using CommandService = Pridaren.Editors.Host.CommandService;
 
 using Home.Scripting.Attributes;
 

@@ -1,7 +1,7 @@
 using System.Windows.Forms;
 
 using Home.Editors;
-using Sce.Atf.Applications;
+using Pridaren.Editors.Services;
 using Home.Scripting.Attributes;
 
 namespace HdkApi.ObjectEditor.UserInterface

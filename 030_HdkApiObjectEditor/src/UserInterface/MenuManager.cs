@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using Home.Editors;
 using Home.ObjectEditor;
 using Sce.Atf;
-using Sce.Atf.Applications;
+using Pridaren.Editors.Services;
 using Pridaren.Editors.Plugins;
 using Home.Scripting.Attributes;
-using CommandService = Pridaren.Editors.Host.Internal.CommandService;
+using CommandService = Pridaren.Editors.Host.CommandService;
 
 namespace HdkApi.ObjectEditor.UserInterface
 {

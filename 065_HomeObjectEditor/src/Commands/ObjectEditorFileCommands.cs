@@ -15,8 +15,20 @@ using Home.ObjectDB;
 
 namespace Home.ObjectEditor.Commands
 {
-    class ObjectEditorFileCommands : Pridaren.Dom.Editors.StandardFileCommands
+    public class ObjectEditorFileCommands : Pridaren.Dom.Editors.StandardFileCommands
     {
+        /// <summary>
+        /// Raised for the scripts (030): Opening with the uuid about to open, the others with the
+        /// object definition as sender.
+        /// </summary>
+        public event EventHandler OnObjectOpening, OnObjectOpened, OnObjectSaving, OnObjectSaved, OnObjectPackaging, OnObjectPackaged;
+
+        private void Raise(EventHandler handler, object sender)
+        {
+            if (handler != null)
+                handler(sender, EventArgs.Empty);
+        }
+
         enum Command
         {
             kOpenObject,
@@ -264,6 +276,7 @@ namespace Home.ObjectEditor.Commands
         {
             // Opening needs the editor file; a missing file throws instead of creating an empty
             // collection.
+            Raise(OnObjectOpening, uuid);
             Uri u = new Uri(ObjectManager.Instance.CreateObjectUri(uuid), "editor.oxml");
 
             if(!File.Exists(u.LocalPath))
@@ -513,6 +526,7 @@ namespace Home.ObjectEditor.Commands
                         string resourceFolder = ObjectManager.ResourceRoot;
                         string schemaFolder = ObjectManager.SchemaFolder;
 
+                        Raise(OnObjectPackaging, ObjectEditorApplication.Editor.CurrentObject);
                         m_packager = new ObjectPackager(objectfile, resourceFolder, schemaFolder);
                 
                         m_packager.OnAssetFindProgress += new OnAssetFindProgressDelegate(FindAssetsProgress);
@@ -744,6 +758,7 @@ namespace Home.ObjectEditor.Commands
             m_packaging = false;
 
             ObjectEditorApplication.Editor.ObjectBrowser.EnableUpdates();
+            Raise(OnObjectPackaged, ObjectEditorApplication.Editor.CurrentObject);
 
         }
         
@@ -751,6 +766,7 @@ namespace Home.ObjectEditor.Commands
         protected override void OnDocumentLoaded(IDomDocument document)
         {
             base.OnDocumentLoaded(document);
+            Raise(OnObjectOpened, ObjectEditorApplication.Editor.CurrentObject);
         }
 
         public override bool Save(IDomDocument document)
@@ -765,6 +781,7 @@ namespace Home.ObjectEditor.Commands
             }
 
             IObjectDef obj=ObjectManager.Instance.GetObject(uuid);
+            Raise(OnObjectSaving, obj);
             // The object is written and the browser refreshed before the base save, so the browser
             // selection shows the saved object.
             obj.Write();
@@ -774,6 +791,8 @@ namespace Home.ObjectEditor.Commands
             ObjectEditorApplication.Editor.ObjectBrowser.SelectedUuid = obj.Uuid;
 
             bool bResult=base.Save(document);
+            if (bResult)
+                Raise(OnObjectSaved, obj);
 
             // Validation after a save runs only when the save succeeded and export has not turned
             // it off; the two false flags make this a lighter run than the one before packaging.

@@ -24,5 +24,8 @@ namespace Pridaren.Editors.Services
         public string Description { get; private set; }
         public Keys Shortcut { get; private set; }
         public CommandVisibility Visibility { get; private set; }
+
+        /// <summary>The command's menu item, null when it shows on no menu.</summary>
+        public ToolStripMenuItem MenuItem { get; set; }
     }
 }

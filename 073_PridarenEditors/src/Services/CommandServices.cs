@@ -14,7 +14,11 @@ namespace Pridaren.Editors.Services
             string menuText, string description, Keys shortcut, object image, CommandVisibility visibility, ICommandClient client)
         {
             service.RegisterCommand(commandTag, menuTag, groupTag, menuText, description, shortcut, image, visibility, client);
-            return new CommandInfo(commandTag, menuTag, groupTag, menuText, description, shortcut, visibility);
+            var host = service as Host.CommandService;
+            return new CommandInfo(commandTag, menuTag, groupTag, menuText, description, shortcut, visibility)
+            {
+                MenuItem = host != null ? host.GetMenuItem(commandTag) : null
+            };
         }
 
         public static MenuInfo RegisterMenu(ICommandService service, object menuTag, string menuText, string description)

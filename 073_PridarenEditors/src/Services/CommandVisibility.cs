@@ -15,5 +15,6 @@ namespace Pridaren.Editors.Services
         ToolbarAndMenu = Menu | Toolbar,
         Default = Menu | Toolbar,
         ApplicationMenu = Menu,
+        All = Menu | Toolbar | ContextMenu,
     }
 }
