@@ -101,6 +101,17 @@ namespace Pridaren.Graphics
                 right = Vec3F.Cross(m_lookAt, Math.Abs(m_lookAt.Y) < 0.9f ? Vec3F.YAxis : Vec3F.ZAxis);
             right.Normalize();
             m_up = Vec3F.Cross(right, m_lookAt);
+            if (CameraChanged != null)
+                CameraChanged(this, EventArgs.Empty);
+        }
+
+        /// <summary>Raised when Set moves the camera.</summary>
+        public event EventHandler CameraChanged;
+
+        /// <summary>Moves the eye to eye, still looking at the same point.</summary>
+        public void Set(Vec3F eye)
+        {
+            Set(eye, LookAtPoint, m_up);
         }
 
         public void Init(Camera other)

@@ -263,7 +263,7 @@ namespace SceneEditor
 
             plugins.Add(new SceneConfigEditor("scene"));
             // Lets scripts (016's API) register menu commands.
-            plugins.Add(new ScriptCommandClient());
+            plugins.Add(new Home.Editors.ScriptCommandClient());
             plugins.Add(new LevelEditorPlugin());
             plugins.Add(new SceneEditor.Controls.ScenePalette());
 

@@ -26,8 +26,19 @@ namespace SceneEditor
     /// Adds scene-specific commands (description, age ratings, packaging, explore) to the standard
     /// file commands, and runs validation after every load, save and export.
     /// </summary>
-    class SceneFileCommands : StandardFileCommands
+    public class SceneFileCommands : StandardFileCommands
     {
+        /// <summary>
+        /// Raised for the scripts (016) with the scene document as sender.
+        /// </summary>
+        public event EventHandler OnSceneOpened, OnSceneSaving, OnSceneSaved, OnScenePackaging, OnScenePackaged, OnSceneExporting, OnSceneExported;
+
+        private static void Raise(EventHandler handler, object sender)
+        {
+            if (handler != null)
+                handler(sender, EventArgs.Empty);
+        }
+
         #region Data
         /// <summary>
         /// Age rating data shared between edits; refilled from the scene each time the settings
@@ -382,6 +393,7 @@ namespace SceneEditor
                                 OutDevice.OutLine(MessageType.kInformation, string.Format("Archiving: See log file for details {0}", m_logfile));
 
 
+                                Raise(OnScenePackaging, DomDocument.ActiveDocument);
                                 m_packager = new ScenePackager(scene, PathUtilities.GetResourceRoot());
                                 m_packager.OnAssetFindProgress += AssetFindProgress;
                                 m_packager.OnAssetFindCompleted += AssetFindComplete;
@@ -579,6 +591,7 @@ namespace SceneEditor
             WriteMessage(msg);
 
             m_canExport = true;
+            Raise(OnScenePackaged, DomDocument.ActiveDocument);
         }
         #endregion
 
@@ -665,6 +678,7 @@ namespace SceneEditor
         protected override void OnDocumentLoaded(IDomDocument document)
         {
             base.OnDocumentLoaded(document);
+            Raise(OnSceneOpened, document);
 
             // don't run this on untitled file. all other files should have some form of path set.
             if (!IsUntitled(document))
@@ -678,9 +692,16 @@ namespace SceneEditor
                 SceneValidation.Run(m_pluginFramework, false, false);
             }
         }
+        protected override bool OnDocumentSaving(IDomDocument document)
+        {
+            Raise(OnSceneSaving, document);
+            return base.OnDocumentSaving(document);
+        }
+
         protected override bool OnDocumentSaved(IDomDocument document)
         {
             bool ret = base.OnDocumentSaved(document);
+            Raise(OnSceneSaved, document);
 
             // run the plugin validation and report any errors
             m_pluginFramework.InputPath = document.PathName;
@@ -695,6 +716,29 @@ namespace SceneEditor
         /// Returns false instead of throwing when saving fails; the exception is passed to
         /// OnSaveException.
         /// </summary>
+        /// <summary>
+        /// Writes the active scene (its .scene file) and, when asked, runs the export validation on
+        /// it; false when the save or the validation fails. showResults shows the results form.
+        /// </summary>
+        public bool ExportToScene(bool showResults, bool validate)
+        {
+            IDomDocument document = DomDocument.ActiveDocument;
+            if (document == null)
+                return false;
+            Raise(OnSceneExporting, document);
+            bool succeeded = SafeSave(document);
+            if (succeeded && validate)
+            {
+                m_pluginFramework.InputPath = document.PathName;
+                m_pluginFramework.LogFile = Path.Combine(Path.GetDirectoryName(document.PathName), "validations.xml");
+                m_pluginFramework.Configuration = m_onExportConfig;
+                succeeded = SceneValidation.Run(m_pluginFramework, showResults, showResults);
+            }
+            if (succeeded)
+                Raise(OnSceneExported, document);
+            return succeeded;
+        }
+
         public bool SafeSave(IDomDocument document)
         {
             bool saveSuccess = false;

@@ -8,7 +8,6 @@ using Pridaren.Dom.Editors;
 using SceneEditor;
 using Pridaren.Games.Editors;
 using Pridaren.Dom;
-using Pridaren.Dom.IO;
 using Pridaren.Games;
 
 using Home.Core;

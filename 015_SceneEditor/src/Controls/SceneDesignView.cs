@@ -22,6 +22,18 @@ namespace SceneEditor.Controls
     public class SceneDesignView : Pridaren.Games.Editors.DesignView
     {
         /// <summary>
+        /// Raised after the design view has followed a change of the selection (016's scripts).
+        /// </summary>
+        public event EventHandler ObjectSelectionChanged;
+
+        protected override void OnContextSelectionChanged()
+        {
+            base.OnContextSelectionChanged();
+            if (ObjectSelectionChanged != null)
+                ObjectSelectionChanged(this, EventArgs.Empty);
+        }
+
+        /// <summary>
         /// Initialises this control with the specified plugin dictionary.
         /// </summary>
         /// <param name="plugins">The dictionary containing references to all

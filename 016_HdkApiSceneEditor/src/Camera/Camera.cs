@@ -1,6 +1,6 @@
 using System;
 
-using Sce.Atf.VectorMath;
+using Pridaren.VectorMath;
 
 using Home.Scripting.Attributes;
 
@@ -20,7 +20,7 @@ namespace HdkApi.SceneEditor.Camera
     [HdkAccess(HdkAccessType.External)]
     public abstract class Camera
     {
-        internal Sce.Atf.Rendering.Camera m_camera;
+        internal Pridaren.Graphics.Camera m_camera;
         private Core.Maths.Vector3 m_cameraPos;
         private Core.Maths.Vector3 m_cameraLookAt;
 
@@ -28,7 +28,7 @@ namespace HdkApi.SceneEditor.Camera
         /// The subscription made here forwards every change of the editor camera to script handlers
         /// for as long as the wrapped camera raises events.
         /// </summary>
-        internal Camera(Sce.Atf.Rendering.Camera camera)
+        internal Camera(Pridaren.Graphics.Camera camera)
         {
             m_camera = camera;
             m_camera.CameraChanged += new EventHandler(InternalCameraChanged);
@@ -69,7 +69,7 @@ namespace HdkApi.SceneEditor.Camera
             {
                 // Only the eye point is passed here. How the look-at point and up axis follow is
                 // left to the ATF camera.
-                m_camera.Set(new Sce.Atf.VectorMath.Vec3F(value.X, value.Y, value.Z));
+                m_camera.Set(new Pridaren.VectorMath.Vec3F(value.X, value.Y, value.Z));
             }
         }
 

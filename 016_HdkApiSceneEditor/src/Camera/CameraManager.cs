@@ -1,4 +1,4 @@
-using Sce.Atf.Rendering.OpenGL;
+using Pridaren.Graphics.OpenGL;
 
 using Home.Editors;
 using Home.Scripting.Attributes;

@@ -19,7 +19,7 @@ namespace HdkApi.SceneEditor.Camera
         /// commands may be null when the ShowCommands plugin is absent. ZoomToSelection then does
         /// nothing.
         /// </summary>
-        internal SceneCamera(Sce.Atf.Rendering.Camera camera, ShowCommands commands)
+        internal SceneCamera(Pridaren.Graphics.Camera camera, ShowCommands commands)
             : base(camera)
         {
             m_showCommands = commands;

@@ -12,7 +12,7 @@ using Home.Editors;
 using Pridaren.Games.Editors;
 using Pridaren.Editors.Services;
 
-using CommandService = Pridaren.Editors.Host.Internal.CommandService;
+using CommandService = Pridaren.Editors.Host.CommandService;
 
 using LevelEditorApplication = SceneEditor.LevelEditorApplication;
 

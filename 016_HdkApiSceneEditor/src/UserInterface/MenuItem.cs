@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 
 using Sce.Atf;
-using Sce.Atf.Applications;
+using Pridaren.Editors.Services;
 
 using Home.Scripting.Attributes;
 using Home.Editors;

@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 
 using Sce.Atf;
-using Sce.Atf.Applications;
+using Pridaren.Editors.Services;
 
 using Home.Scripting.Attributes;
 using Home.Editors;
 
 using Pridaren.Games.Editors;
 
-using CommandService = Pridaren.Editors.Host.Internal.CommandService;
+using CommandService = Pridaren.Editors.Host.CommandService;
 
 using LevelEditorApplication = SceneEditor.LevelEditorApplication;
 
