@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Windows.Forms;
 using HdkApi.ObjectEditor;
 using HomeObjectEditor.Tests;
@@ -8,7 +7,7 @@ using Home.ObjectEditor;
 using Home.ObjectEditor.Commands;
 using NUnit.Framework;
 using Pridaren.Dom.Editors;
-using Sce.Atf.Applications;
+using TestHosts;
 
 namespace HdkApiObjectEditor.Tests
 {
@@ -16,17 +15,6 @@ namespace HdkApiObjectEditor.Tests
     [TestFixture, NonParallelizable]
     public class ScriptTests : EditorStart
     {
-        private class TestPythonService : BasicPythonService
-        {
-            public readonly StringBuilder Output = new StringBuilder();
-            public override void Print(string message) { Output.Append(message); }
-            public override void PrintError(string message) { Output.Append(message); }
-            public override void PrintMessage(string message) { Output.Append(message); }
-            public override void Clear() { }
-            public override void Focus() { }
-            public override void ProcessHelpCommand(string command) { }
-        }
-
         private const string Script = @"
 from HdkApi.ObjectEditor import ObjectEditor
 from HdkApi.ObjectEditor.UserInterface import MenuManager

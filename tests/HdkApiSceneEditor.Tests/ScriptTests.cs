@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Windows.Forms;
 using HdkApi.SceneEditor;
 using NUnit.Framework;
@@ -10,8 +9,9 @@ using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Editors.Host;
 using Pridaren.Games.Editors;
-using Sce.Atf.Applications;
+using TestHosts;
 using SceneEditor;
+using SceneEditor.Tests;
 
 namespace HdkApiSceneEditor.Tests
 {
@@ -19,17 +19,6 @@ namespace HdkApiSceneEditor.Tests
     [TestFixture, NonParallelizable]
     public class ScriptTests
     {
-        private class TestPythonService : BasicPythonService
-        {
-            public readonly StringBuilder Output = new StringBuilder();
-            public override void Print(string message) { Output.Append(message); }
-            public override void PrintError(string message) { Output.Append(message); }
-            public override void PrintMessage(string message) { Output.Append(message); }
-            public override void Clear() { }
-            public override void Focus() { }
-            public override void ProcessHelpCommand(string command) { }
-        }
-
         private const string Script = @"
 from HdkApi.SceneEditor import SceneEditor
 from HdkApi.SceneEditor.UserInterface import MenuManager
@@ -45,19 +34,7 @@ MenuManager.CreateMenu('Scripts').AddMenuItem(item)
         [Test]
         public void AScriptMenuItemReportsTheSavesItsEventSaw()
         {
-            // a tools tree with the project beside it, as SceneEditor.Tests starts the editor
-            string top = Path.Combine(Path.GetTempPath(), "hdkscenetests" + Guid.NewGuid().ToString("N"));
-            string tools = Path.Combine(top, "Tools"), project = Path.Combine(top, "project");
-            foreach (string dir in new[] { "ArtTools", "config", "Pipeline" })
-                Directory.CreateDirectory(Path.Combine(tools, dir));
-            Directory.CreateDirectory(Path.Combine(project, "build/scenes"));
-            File.WriteAllText(Path.Combine(tools, "config/HomeToolsConfig.xml"),
-                "<HomeToolsConfig><Profile ProfileName=\"External\" /><ProjectRoots><Path>[HDKRoot]/../project/</Path></ProjectRoots>" +
-                "<SourceControl>None</SourceControl><SceneVersion>1.3.0</SceneVersion></HomeToolsConfig>");
-            Home.Core.FileUtils.Primer.Initialise(tools);
-            DomSchemaRegistry.SchemaResolver = new Pridaren.Utilities.FileStreamResolver(Path.Combine(TestContext.CurrentContext.TestDirectory, "Schema") + "/");
-            DomSchemaRegistry.Load("sceneeditor.xsd");
-            DomXmlPersister.ResourceRoot = Home.Core.PathUtils.Simplify(Home.Core.PathUtils.GetProjectRoot());
+            string project = SceneProject.Make();
             var host = new ApplicationHostService("HdkApiSceneEditorTests");
             var editor = new SceneConfigEditor("scene");
             var fileCommands = new SceneFileCommands();

@@ -19,23 +19,7 @@ namespace SceneEditor.Tests
         [OneTimeSetUp]
         public void StartEditor()
         {
-            // a tools tree (ArtTools, config, Pipeline) with the project beside it, as the editor finds them
-            // lower case: the editor lower-cases scene paths (for case-blind disks)
-            string top = Path.Combine(Path.GetTempPath(), "sceneeditortests" + Guid.NewGuid().ToString("N"));
-            string tools = Path.Combine(top, "Tools");
-            s_project = Path.Combine(top, "project");
-            foreach (string dir in new[] { "ArtTools", "config", "Pipeline" })
-                Directory.CreateDirectory(Path.Combine(tools, dir));
-            Directory.CreateDirectory(Path.Combine(s_project, "build/scenes"));
-            File.WriteAllText(Path.Combine(tools, "config/HomeToolsConfig.xml"),
-                "<HomeToolsConfig><Profile ProfileName=\"External\" /><ProjectRoots><Path>[HDKRoot]/../project/</Path></ProjectRoots>" +
-                "<SourceControl>None</SourceControl><SceneVersion>1.3.0</SceneVersion></HomeToolsConfig>");
-            Home.Core.FileUtils.Primer.Initialise(tools);
-
-            // as LevelEditorApplication.Run: schemas, the resource root, the editor and its Dom classes
-            DomSchemaRegistry.SchemaResolver = new Pridaren.Utilities.FileStreamResolver(Path.Combine(TestContext.CurrentContext.TestDirectory, "Schema") + "/");
-            DomSchemaRegistry.Load("sceneeditor.xsd");
-            DomXmlPersister.ResourceRoot = Home.Core.PathUtils.Simplify(Home.Core.PathUtils.GetProjectRoot());
+            s_project = SceneProject.Make();
             var host = new ApplicationHostService("SceneEditorTests");
             s_editor = new SceneConfigEditor("scene");
             host.Plugins.Add(new LevelEditorPlugin());
