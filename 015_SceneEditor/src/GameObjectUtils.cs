@@ -1,5 +1,6 @@
 using Pridaren.VectorMath;
-using GameObject = SceneInterfaces.GameObject;
+using Pridaren.Dom;
+using Pridaren.Games.Viewers;
 
 namespace SceneEditor
 {
@@ -12,9 +13,9 @@ namespace SceneEditor
         /// Gives a new game object its transform children with the identity values: no
         /// translation or rotation and a unit scale.
         /// </summary>
-        public static void Inititialise(GameObject gameObject)
+        public static void Inititialise(IRenderableNode gameObject)
         {
-            gameObject.Construct();
+            gameObject.InternalObject.Construct();
             gameObject.Translation = new Vec3F(0, 0, 0);
             gameObject.Rotation = new Vec3F(0, 0, 0);
             gameObject.Scale = new Vec3F(1, 1, 1);

@@ -19,6 +19,7 @@ namespace SceneEditor
             base.Init(plugins);
 
             DomInterfaceRegistry.RegisterInterface<SceneAssetFolder>();
+            DomInterfaceRegistry.RegisterInterface<SceneInterfaces.Asset>();
             DomInterfaceRegistry.RegisterInterface<ScriptedAsset>();
             DomInterfaceRegistry.RegisterInterface<SceneSettings>();
             DomInterfaceRegistry.RegisterInterface<AgeRatingSettings>();

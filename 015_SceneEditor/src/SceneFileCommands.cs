@@ -19,6 +19,9 @@ using Pridaren.Dom.Editors;
 using Pridaren.Editors.Services;
 using Pridaren.Utilities;
 using SceneEditor.Settings;
+using Game = Pridaren.Games.Editors.Internal.Game;
+using GameObject = Pridaren.Games.Editors.Internal.GameObject;
+using GameObjectFolder = Pridaren.Games.Editors.Internal.GameObjectFolder;
 
 namespace SceneEditor
 {
