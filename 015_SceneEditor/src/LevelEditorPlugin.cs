@@ -20,6 +20,7 @@ namespace SceneEditor
 
             DomInterfaceRegistry.RegisterInterface<SceneAssetFolder>();
             DomInterfaceRegistry.RegisterInterface<SceneInterfaces.Asset>();
+            DomInterfaceRegistry.RegisterInterface<SceneInterfaces.ObjectRef>();
             DomInterfaceRegistry.RegisterInterface<ScriptedAsset>();
             DomInterfaceRegistry.RegisterInterface<SceneSettings>();
             DomInterfaceRegistry.RegisterInterface<AgeRatingSettings>();
