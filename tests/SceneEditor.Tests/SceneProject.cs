@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using NUnit.Framework;
 using Pridaren.Dom;
 
@@ -13,6 +15,9 @@ namespace SceneEditor.Tests
         /// </summary>
         public static string Make()
         {
+            // once a run: the tools config, tools root and resource root are read once and kept
+            if (s_project != null)
+                return s_project;
             // lower case: the editor lower-cases scene paths (for case-blind disks)
             string top = Path.Combine(Path.GetTempPath(), "sceneeditortests" + Guid.NewGuid().ToString("N"));
             string tools = Path.Combine(top, "Tools");
@@ -22,13 +27,31 @@ namespace SceneEditor.Tests
             Directory.CreateDirectory(Path.Combine(project, "build/scenes"));
             File.WriteAllText(Path.Combine(tools, "config/HomeToolsConfig.xml"),
                 "<HomeToolsConfig><Profile ProfileName=\"External\" /><ProjectRoots><Path>[HDKRoot]/../project/</Path></ProjectRoots>" +
-                "<SourceControl>None</SourceControl><SceneVersion>1.3.0</SceneVersion></HomeToolsConfig>");
+                "<SourceControl>None</SourceControl><SceneVersion>1.3.0</SceneVersion>" +
+                "<PackageOutputFolder>" + Path.Combine(top, "packages") + "</PackageOutputFolder></HomeToolsConfig>");
             Home.Core.FileUtils.Primer.Initialise(tools);
 
             DomSchemaRegistry.SchemaResolver = new Pridaren.Utilities.FileStreamResolver(Path.Combine(TestContext.CurrentContext.TestDirectory, "Schema") + "/");
             DomSchemaRegistry.Load("sceneeditor.xsd");
             DomXmlPersister.ResourceRoot = Home.Core.PathUtils.Simplify(Home.Core.PathUtils.GetProjectRoot());
-            return project;
+            return s_project = project;
+        }
+
+        private static string s_project;
+
+        /// <summary>Acts on the next dialog of type T that the editor shows, while its modal loop runs.</summary>
+        public static void WhenShown<T>(Action<T> act) where T : Form
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                    return;
+                timer.Stop();
+                act(form);
+            };
+            timer.Start();
         }
     }
 }
