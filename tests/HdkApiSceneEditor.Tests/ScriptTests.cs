@@ -34,27 +34,12 @@ MenuManager.CreateMenu('Scripts').AddMenuItem(item)
         [Test]
         public void AScriptMenuItemReportsTheSavesItsEventSaw()
         {
-            string project = SceneProject.Make();
-            var host = new ApplicationHostService("HdkApiSceneEditorTests");
-            var editor = new SceneConfigEditor("scene");
-            var fileCommands = new SceneFileCommands();
-            typeof(LevelEditorApplication).GetField("m_plugins", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, host.Plugins);
-            host.Plugins.Add(new LevelEditorPlugin());
-            host.Plugins.Add(editor);
-            host.Plugins.Add(fileCommands);
-            host.Plugins.Add(new Home.Editors.ScriptCommandClient());
-            host.Start();
+            // one editor for all the script tests: the script API binds to the editor's plug-ins once
+            ApplicationHostService host = ScriptEditor.Host;
+            var fileCommands = host.Plugins.GetPlugin<SceneFileCommands>();
+            TestPythonService python = ScriptEditor.Run(Script);
 
-            var python = new TestPythonService();
-            string script = Path.Combine(project, "ui_example.py");
-            File.WriteAllText(script, Script);
-            python.LoadAssembly(typeof(HdkApi.SceneEditor.SceneEditor).Assembly);
-            python.RunFile(script, false);
-
-            DomCollection collection = editor.CreateCollection(new Uri(Path.Combine(project, "build/scenes/room.scene")), true);
-            DomEditor.Repository.Add(collection);
-            var scene = (SceneDocument)editor.OpenDocument(collection, false);
-            editor.Activate(new Control { Tag = scene });
+            SceneDocument scene = ScriptEditor.OpenScene("room");
             scene.Dirty = true;
             Assert.IsTrue(fileCommands.Save(scene));
 
