@@ -99,8 +99,10 @@ namespace Pridaren.Graphics
             {
                 if (m_controls[i] == null)
                     continue;
-                m_controls[i].Visible = quarters[i].Width > 0 && quarters[i].Height > 0;
-                if (m_controls[i].Visible)
+                // a side is hidden by its split, not by a panel that has no size yet
+                bool shown = (i % 2 == 0 ? m_splitX > 0 : m_splitX < 1) && (i < 2 ? m_splitY > 0 : m_splitY < 1);
+                m_controls[i].Visible = shown;
+                if (shown && quarters[i].Width > 0 && quarters[i].Height > 0)
                     m_controls[i].Bounds = quarters[i];
             }
         }

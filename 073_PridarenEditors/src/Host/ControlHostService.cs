@@ -61,6 +61,8 @@ namespace Pridaren.Editors.Host
                 page.ImageIndex = area.ImageList.Images.Count - 1;
             }
             area.TabPages.Add(page);
+            // the tab follows the control's title (a document's path and dirty mark)
+            control.TextChanged += (s, e) => page.Text = string.IsNullOrEmpty(control.Text) ? control.Name : control.Text;
             m_clients[control] = client;
             m_pages[control] = page;
             if (client != null)

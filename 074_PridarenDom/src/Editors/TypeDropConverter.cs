@@ -19,6 +19,8 @@ namespace Pridaren.Dom.Editors
             {
                 DomObject domObject = new DomObject(type);
                 domObject.Construct();
+                // a new object is named from its type's description
+                Annotations.SetDefaultName(domObject);
                 list.Add(domObject);
             }
             return list;

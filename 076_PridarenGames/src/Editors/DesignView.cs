@@ -630,7 +630,7 @@ namespace Pridaren.Games.Editors
                         break;
 
                     case Command.SnapToGrid:
-                        state.Check = m_grid.Snap;
+                        state.Check = m_grid != null && m_grid.Snap;
                         break;
                     case Command.SnapToVertex:
                         state.Check = m_snapVertex;
@@ -639,7 +639,7 @@ namespace Pridaren.Games.Editors
                         state.Check = m_rotateOnSnap;
                         break;
                     case Command.DisplayGrid:
-                        state.Check = m_grid.Visibility;
+                        state.Check = m_grid != null && m_grid.Visibility;
                         break;
                     case Command.DisplayRenderStats:
                         state.Check = Util3D.RenderStats.Enabled;

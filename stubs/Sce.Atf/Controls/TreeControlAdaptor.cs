@@ -1,7 +1,8 @@
 // Stand-in for Sce.Atf.Controls.TreeControlAdaptor<T> of the Authoring Tools Framework (outside
 // code that no registry serves): fills a TreeControl from a tree adaptor (the framework's
 // ITreeAdaptor<T>), keeps it up to date from the adaptor's events and keeps the control's
-// selection and a Multiselection of paths the same. Children are made when a node is first expanded.
+// selection and a Multiselection of paths the same. Children are made when a node is first expanded;
+// dragging items starts the adaptor's DoDragDrop.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -19,6 +20,7 @@ namespace Sce.Atf.Controls
             m_treeControl = treeControl;
             m_treeControl.NodeExpanding += (s, e) => FillChildren(e.Node);
             m_treeControl.SelectionChanged += treeControl_SelectionChanged;
+            m_treeControl.ItemDrag += treeControl_ItemDrag;
         }
 
         public TreeControl TreeControl
@@ -305,6 +307,21 @@ namespace Sce.Atf.Controls
             {
                 m_syncing = false;
             }
+        }
+
+        // the adaptor starts the drag of the selected items, or of the dragged item when it isn't selected
+        private void treeControl_ItemDrag(object sender, System.Windows.Forms.ItemDragEventArgs e)
+        {
+            var dragged = ((System.Windows.Forms.TreeNode)e.Item).Tag as TreeControl.Node;
+            if (m_adaptor == null || dragged == null)
+                return;
+            var paths = new List<Path<T>>();
+            if (dragged.Selected)
+                foreach (TreeControl.Node node in m_treeControl.SelectedNodes)
+                    paths.Add(GetPath(node));
+            else
+                paths.Add(GetPath(dragged));
+            m_adaptor.DoDragDrop(paths, m_treeControl);
         }
 
         private void selection_SelectionChanged(object sender, EventArgs e)
