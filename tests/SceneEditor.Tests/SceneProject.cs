@@ -13,6 +13,9 @@ namespace SceneEditor.Tests
         /// </summary>
         public static string Make()
         {
+            // one project a test run: the tools tree and project root are set up once for the process
+            if (s_project != null)
+                return s_project;
             // lower case: the editor lower-cases scene paths (for case-blind disks)
             string top = Path.Combine(Path.GetTempPath(), "sceneeditortests" + Guid.NewGuid().ToString("N"));
             string tools = Path.Combine(top, "Tools");
@@ -28,7 +31,18 @@ namespace SceneEditor.Tests
             DomSchemaRegistry.SchemaResolver = new Pridaren.Utilities.FileStreamResolver(Path.Combine(TestContext.CurrentContext.TestDirectory, "Schema") + "/");
             DomSchemaRegistry.Load("sceneeditor.xsd");
             DomXmlPersister.ResourceRoot = Home.Core.PathUtils.Simplify(Home.Core.PathUtils.GetProjectRoot());
-            return project;
+            return s_project = project;
+        }
+
+        private static string s_project;
+
+        /// <summary>The plug-in of type T that an earlier fixture added to the editor's (process-wide) plug-ins, else a new one added.</summary>
+        public static T Plugin<T>(Pridaren.Editors.Plugins.PluginDictionary plugins, Func<T> create) where T : class, Pridaren.Editors.Plugins.IPlugin
+        {
+            T plugin = plugins.TryGetPlugin<T>();
+            if (plugin == null)
+                plugins.Add(plugin = create());
+            return plugin;
         }
     }
 }

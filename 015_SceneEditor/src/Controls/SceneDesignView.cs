@@ -12,6 +12,7 @@ using Pridaren.Games.Editors;
 using Pridaren.VectorMath;
 
 using SceneInterfaces;
+using GameObjectFolder = Pridaren.Games.Editors.Internal.GameObjectFolder;   // the folder type the game editor registers
 
 namespace SceneEditor.Controls
 {

@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using NUnit.Framework;
+using Pridaren.Dom;
+using Pridaren.Dom.Editors;
+using Pridaren.Dom.Rendering;
+using Pridaren.Editors.Host;
+using Pridaren.Editors.Services;
+using Pridaren.Games.Editors;
+using Pridaren.Games.Viewers;
+using SceneEditor.Controls;
+using SceneEditor.Graphics;
+using TreeNode = Sce.Atf.Controls.TreeControl.Node;
+
+// a namespace of its own: the fixture runs after SceneFileTests, whose plug-ins it shares (the plug-ins are process-wide)
+namespace SceneEditor.Tests.Views
+{
+    /// <summary>The design view, the listers, the palette and the Mode menu of the scene editor, in its window.</summary>
+    [TestFixture, NonParallelizable]
+    public class DesignViewTests
+    {
+        private string m_project;
+        private ApplicationHostService m_host;
+        private SceneConfigEditor m_editor;
+        private SceneDesignView m_view;
+        private ScenePalette m_palette;
+
+        [OneTimeSetUp]
+        public void StartEditor()
+        {
+            m_project = SceneProject.Make();
+            // the host that an earlier fixture made, else a new one (its services are the ones the plug-ins find)
+            m_host = Pridaren.Collections.Singleton<Pridaren.Editors.Plugins.PluginDictionary>.Instance.TryGetPlugin<ApplicationHostService>()
+                ?? new ApplicationHostService("DesignViewTests");
+            typeof(LevelEditorApplication).GetField("m_plugins", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, m_host.Plugins);
+            m_editor = SceneProject.Plugin(m_host.Plugins, () => new SceneConfigEditor("scene"));
+            SceneProject.Plugin(m_host.Plugins, () => new LevelEditorPlugin());
+            SceneProject.Plugin(m_host.Plugins, () => new EditorShell.EditorShell());
+            foreach (var plugin in new Pridaren.Editors.Plugins.IPlugin[] { new RenderContextService(), new PickModeService(),
+                new ShowCommands(), new SceneLister(), m_palette = new ScenePalette(), new TypeDropConverter(), m_view = new SceneDesignView() })
+                m_host.Plugins.Add(plugin);
+            // the Mode menu (an internal plug-in, as the program adds it)
+            m_host.Plugins.Add((Pridaren.Editors.Plugins.IPlugin)Activator.CreateInstance(
+                typeof(LevelEditorApplication).Assembly.GetType("SceneEditor.Modes.SceneEditorModePlugin"), true));
+            m_host.Start();
+            m_host.MainForm.Show();
+            m_host.MainForm.Activate();
+        }
+
+        [OneTimeTearDown]
+        public void StopEditor()
+        {
+            m_host.MainForm.Hide();
+        }
+
+        /// <summary>Opens a new scene and shows the design view's tab, as a click on it does.</summary>
+        private SceneDocument Open(string name)
+        {
+            DomCollection collection = m_editor.CreateCollection(new Uri(Path.Combine(m_project, "build/scenes/" + name)), true);
+            DomEditor.Repository.Add(collection);
+            var scene = (SceneDocument)m_editor.OpenDocument(collection, false);
+            m_host.Plugins.GetPlugin<IControlHostService>().Show(m_view.ActiveControl);
+            Application.DoEvents();
+            // under Xvfb the form is never the active window, so focus alone raises no Enter; a click selects the control
+            m_view.ActiveControl.Select();
+            return scene;
+        }
+
+        private static DomObject Add(SceneDocument scene, DomComplexType type)
+        {
+            IGameObjectFolder objects = scene.Game.GetFolder<IGameObjectFolder>();
+            var added = new DomObject(Pridaren.Games.Editors.Internal.GameObjectFolder.GameObjectElement, type);
+            added.Construct();
+            scene.Recorder.DoLogicalCommand(() => objects.GameObjects.Add(added.CreateInterface<IGameObject>()), "Add");
+            return added;
+        }
+
+        private ToolStripMenuItem MenuItem(string menu, string item)
+        {
+            var top = m_host.MainForm.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(m => m.Text.Replace("&", "") == menu);
+            top.ShowDropDown();
+            top.HideDropDown();
+            return top.DropDownItems.OfType<ToolStripMenuItem>().Single(m => m.Text == item);
+        }
+
+        private static void Drag(DesignControl control, string handler, IDataObject data, Point point)
+        {
+            Point screen = control.PointToScreen(point);
+            var e = new DragEventArgs(data, 1, screen.X, screen.Y, DragDropEffects.All, DragDropEffects.None);
+            typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
+        }
+
+        [Test]
+        public void TheDesignViewShowsTheSceneAndTakesTheViewCommands()
+        {
+            SceneDocument scene = Open("design.scene");
+            DomObject region = Add(scene, CircleRegion.Type);
+            scene.Selection.Set(new Pridaren.Collections.Path<DomObject>(region.GetPath()));
+
+            DesignControl control = m_view.ActiveControl;
+            Assert.IsTrue(control.Visible);
+            Assert.AreEqual(scene.PathName, control.Parent.Text);
+            Assert.AreSame(m_view, CommandContext.ActiveContext);
+            Assert.IsTrue(MenuItem("View", "Fit in Active View").Enabled);
+            m_editor.CloseDocument(scene);
+        }
+
+        [Test]
+        public void APaletteTypeDraggedIntoTheDesignViewFollowsTheMouseAndIsSaved()
+        {
+            SceneDocument scene = Open("drop.scene");
+            DesignControl control = m_view.ActiveControl;
+            var data = new DataObject(new[] { CircleRegion.Type });
+            Drag(control, "OnDragEnter", data, new Point(10, 10));
+            Drag(control, "OnDragOver", data, new Point(control.Width / 4, control.Height / 2));
+            IRenderableNode ghost = scene.Game.GetFolder<IGameObjectFolder>().GameObjects.Single().As<IRenderableNode>();
+            Pridaren.VectorMath.Vec3F first = ghost.Translation;
+            Drag(control, "OnDragOver", data, new Point(control.Width * 3 / 4, control.Height / 2));
+            Pridaren.VectorMath.Vec3F moved = ghost.Translation;
+            Drag(control, "OnDragDrop", data, new Point(control.Width * 3 / 4, control.Height / 2));
+
+            Assert.AreNotEqual(first, moved);
+            IGameObject dropped = scene.Game.GetFolder<IGameObjectFolder>().GameObjects.Single();
+            Assert.AreEqual("Circle Region", dropped.InternalObject.GetAttribute("name"));
+            Assert.AreEqual(moved, dropped.As<IRenderableNode>().Translation);
+            Assert.AreSame(dropped.InternalObject, scene.Selection.LastSelected.Last);
+            scene.Write();
+            string translate = string.Join(" ", new[] { moved.X, moved.Y, moved.Z }.Select(f => f.ToString("R", System.Globalization.CultureInfo.InvariantCulture)));
+            Assert.That(File.ReadAllText(scene.PathName), Does.Contain("circleRegionType").And.Contain(translate));
+            m_editor.CloseDocument(scene);
+        }
+
+        [Test]
+        public void TheProjectTreeAndThePaletteShowTheirItemsNames()
+        {
+            SceneDocument scene = Open("tree.scene");
+            TreeNode root = m_host.Plugins.GetPlugin<SceneLister>().TreeControl.Root;
+            Assert.AreEqual("Game", root.Label);
+            Assert.That(root.Children.Select(n => n.Label), Has.Member("Game Objects").And.Member("Layers"));
+            Assert.That(m_palette.TreeControl.Root.Children.Select(n => n.Label), Has.Member("Objects").And.Member("Sound"));
+            m_editor.CloseDocument(scene);
+        }
+
+        [Test]
+        public void TheGridCommandsAreUncheckedWithNoScene()
+        {
+            Type command = typeof(DesignView).GetNestedType("Command", BindingFlags.NonPublic);
+            var view = new SceneDesignView();
+            foreach (string tag in new[] { "SnapToGrid", "DisplayGrid" })
+            {
+                var state = new CommandState(tag, true);
+                view.UpdateCommand(Enum.Parse(command, tag), state);
+                Assert.IsFalse(state.Check);
+            }
+        }
+
+        [Test]
+        public void ASavedSceneStaysCleanWhileTheViewKeepsItsBoundsUpToDate()
+        {
+            SceneDocument scene = Open("clean.scene");
+            Assert.IsFalse(scene.Dirty);
+            Add(scene, Light.Type);
+            Assert.IsTrue(scene.Dirty);
+            scene.Write();
+            DomEditor.Repository.ConstraintManager.Tick();
+            m_view.ActiveControl.Refresh();
+            Assert.IsFalse(scene.Dirty);
+            m_editor.CloseDocument(scene);
+        }
+
+        [Test]
+        public void TheModeMenuLimitsThePaletteToSoundsInAudioMode()
+        {
+            SceneDocument scene = Open("mode.scene");
+            Func<IEnumerable<string>> categories = () => m_palette.TreeControl.Root.Children.Select(n => n.Label).ToList();
+            MenuItem("Mode", "Audio Mode").PerformClick();
+            Assert.That(categories(), Is.EqualTo(new[] { "Sound" }));
+            Assert.IsTrue(MenuItem("Mode", "Audio Mode").Checked);
+            MenuItem("Mode", "Design Mode").PerformClick();
+            Assert.That(categories(), Has.Member("Games").And.Member("Objects").And.Member("Sound"));
+            m_editor.CloseDocument(scene);
+        }
+    }
+}
