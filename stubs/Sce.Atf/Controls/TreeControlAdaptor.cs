@@ -83,14 +83,16 @@ namespace Sce.Atf.Controls
             foreach (TreeControl.Node node in FindNodes(item))
             {
                 UpdateInfo(node);
-                if (node.Children.Count > 0 || node.TreeNode.Nodes.Count > 0)
+                // a node that was a leaf may have children now
+                bool expanded = node.Expanded;
+                node.Children.Clear();
+                m_filled.Remove(node);
+                AddPlaceholder(node);
+                // an expanded node raises no expanding event, so its children are made here
+                if (expanded)
                 {
-                    bool expanded = node.Expanded;
-                    node.Children.Clear();
-                    m_filled.Remove(node);
-                    AddPlaceholder(node);
-                    if (expanded)
-                        node.Expanded = true;
+                    FillChildren(node);
+                    node.Expanded = true;
                 }
             }
         }
