@@ -76,6 +76,7 @@ namespace SceneEditor.Tests.Views
             IGameObjectFolder objects = scene.Game.GetFolder<IGameObjectFolder>();
             var added = new DomObject(Pridaren.Games.Editors.Internal.GameObjectFolder.GameObjectElement, type);
             added.Construct();
+            Annotations.SetDefaultName(added);
             scene.Recorder.DoLogicalCommand(() => objects.GameObjects.Add(added.CreateInterface<IGameObject>()), "Add");
             return added;
         }
@@ -141,7 +142,14 @@ namespace SceneEditor.Tests.Views
             SceneDocument scene = Open("tree.scene");
             TreeNode root = m_host.Plugins.GetPlugin<SceneLister>().TreeControl.Root;
             Assert.AreEqual("Game", root.Label);
-            Assert.That(root.Children.Select(n => n.Label), Has.Member("Game Objects").And.Member("Layers"));
+            Assert.That(root.Children.Select(n => n.Label), Is.EquivalentTo(new[] { "Assets", "Game Objects", "Layers", "Prefabs", "Prototypes" }));
+            // an object added to the (empty) folder shows under it once the lister's update timer has run
+            Add(scene, CircleRegion.Type);
+            for (DateTime end = DateTime.Now.AddSeconds(1); DateTime.Now < end; )
+                Application.DoEvents();
+            TreeNode objects = root.Children.Single(n => n.Label == "Game Objects");
+            objects.Expanded = true;
+            Assert.That(objects.Children.Select(n => n.Label), Is.EqualTo(new[] { "Circle Region" }));
             Assert.That(m_palette.TreeControl.Root.Children.Select(n => n.Label), Has.Member("Objects").And.Member("Sound"));
             m_editor.CloseDocument(scene);
         }
