@@ -105,7 +105,7 @@ namespace SceneEditor.Tests.Views
 
             DesignControl control = m_view.ActiveControl;
             Assert.IsTrue(control.Visible);
-            Assert.AreEqual(scene.PathName, control.Parent.Text);
+            Assert.AreEqual(scene.PathName + "*", control.Parent.Text);
             Assert.AreSame(m_view, CommandContext.ActiveContext);
             Assert.IsTrue(MenuItem("View", "Fit in Active View").Enabled);
             m_editor.CloseDocument(scene);
@@ -174,10 +174,12 @@ namespace SceneEditor.Tests.Views
             Assert.IsFalse(scene.Dirty);
             Add(scene, Light.Type);
             Assert.IsTrue(scene.Dirty);
+            Assert.AreEqual(scene.PathName + "*", m_view.ActiveControl.Parent.Text);
             scene.Write();
             DomEditor.Repository.ConstraintManager.Tick();
             m_view.ActiveControl.Refresh();
             Assert.IsFalse(scene.Dirty);
+            Assert.AreEqual(scene.PathName, m_view.ActiveControl.Parent.Text);
             m_editor.CloseDocument(scene);
         }
 

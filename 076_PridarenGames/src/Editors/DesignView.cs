@@ -813,6 +813,7 @@ namespace Pridaren.Games.Editors
             m_gameDocument.Recorder.CommandQueue.CommandDone -= UpdateScene;
             m_gameDocument.Recorder.CommandQueue.CommandUndone -= UpdateScene;
             m_gameDocument.Recorder.CommandCancelled -= UpdateScene;
+            m_gameDocument.DirtyChanged -= gameDocument_PathNameChanged;
 
             m_gameDocument = null;
             m_selection = null;
@@ -842,6 +843,7 @@ namespace Pridaren.Games.Editors
         protected override void Bind()
         {
             m_gameDocument = this.Context as IGameDocument;
+            m_gameDocument.DirtyChanged += gameDocument_PathNameChanged;
 
             m_scene.ConstraintManager = Repository.ConstraintManager;
             m_scene.ConstraintManager.Clear();
