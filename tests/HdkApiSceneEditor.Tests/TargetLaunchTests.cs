@@ -18,7 +18,7 @@ namespace HdkApiSceneEditor.Tests
         [Test]
         public void LaunchHomeStartsTheRunToolWithTheScene()
         {
-            ScriptEditor.OpenScene("launched");
+            ScriptEditor.OpenScene("launched").Dirty = true;   // a new scene: Launch saves it first
             string sn = Path.Combine(ScriptEditor.Project, "../sn");
             Directory.CreateDirectory(Path.Combine(sn, "bin"));
             File.Copy(Path.Combine(TestContext.CurrentContext.TestDirectory, "ps3run.exe"), Path.Combine(sn, "bin/ps3run.exe"));

@@ -53,5 +53,14 @@ namespace SceneEditor.Tests
             };
             timer.Start();
         }
+
+        /// <summary>The plug-in of type T that an earlier fixture added to the editor's (process-wide) plug-ins, else a new one added.</summary>
+        public static T Plugin<T>(Pridaren.Editors.Plugins.PluginDictionary plugins, Func<T> create) where T : class, Pridaren.Editors.Plugins.IPlugin
+        {
+            T plugin = plugins.TryGetPlugin<T>();
+            if (plugin == null)
+                plugins.Add(plugin = create());
+            return plugin;
+        }
     }
 }

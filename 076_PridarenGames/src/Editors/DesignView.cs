@@ -630,7 +630,7 @@ namespace Pridaren.Games.Editors
                         break;
 
                     case Command.SnapToGrid:
-                        state.Check = m_grid.Snap;
+                        state.Check = m_grid != null && m_grid.Snap;
                         break;
                     case Command.SnapToVertex:
                         state.Check = m_snapVertex;
@@ -639,7 +639,7 @@ namespace Pridaren.Games.Editors
                         state.Check = m_rotateOnSnap;
                         break;
                     case Command.DisplayGrid:
-                        state.Check = m_grid.Visibility;
+                        state.Check = m_grid != null && m_grid.Visibility;
                         break;
                     case Command.DisplayRenderStats:
                         state.Check = Util3D.RenderStats.Enabled;
@@ -813,6 +813,7 @@ namespace Pridaren.Games.Editors
             m_gameDocument.Recorder.CommandQueue.CommandDone -= UpdateScene;
             m_gameDocument.Recorder.CommandQueue.CommandUndone -= UpdateScene;
             m_gameDocument.Recorder.CommandCancelled -= UpdateScene;
+            m_gameDocument.DirtyChanged -= gameDocument_PathNameChanged;
 
             m_gameDocument = null;
             m_selection = null;
@@ -842,6 +843,7 @@ namespace Pridaren.Games.Editors
         protected override void Bind()
         {
             m_gameDocument = this.Context as IGameDocument;
+            m_gameDocument.DirtyChanged += gameDocument_PathNameChanged;
 
             m_scene.ConstraintManager = Repository.ConstraintManager;
             m_scene.ConstraintManager.Clear();
