@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
@@ -44,7 +45,7 @@ namespace Pridaren.Editors.Host
         public void RegisterControl(Control control, StandardControlGroup group, object image, IControlHostClient client)
         {
             TabControl area = GetArea(group);
-            var page = new TabPage(string.IsNullOrEmpty(control.Text) ? control.Name : control.Text);
+            var page = new TabPage(TitleOf(control));
             control.Dock = DockStyle.Fill;
             page.Controls.Add(control);
             Image picture = image as Image;
@@ -62,7 +63,7 @@ namespace Pridaren.Editors.Host
             }
             area.TabPages.Add(page);
             // the tab follows the control's title (a document's path and dirty mark)
-            control.TextChanged += (s, e) => page.Text = string.IsNullOrEmpty(control.Text) ? control.Name : control.Text;
+            control.TextChanged += control_TextChanged;
             m_clients[control] = client;
             m_pages[control] = page;
             if (client != null)
@@ -79,6 +80,7 @@ namespace Pridaren.Editors.Host
             TabPage page;
             m_pages.TryGetValue(control, out page);
             m_pages.Remove(control);
+            control.TextChanged -= control_TextChanged;
             m_clients.Remove(control);
             if (page == null)
                 return;
@@ -87,6 +89,18 @@ namespace Pridaren.Editors.Host
             area.TabPages.Remove(page);
             page.Dispose();
             ShowArea(area);
+        }
+
+        private static string TitleOf(Control control)
+        {
+            return string.IsNullOrEmpty(control.Text) ? control.Name : control.Text;
+        }
+
+        private void control_TextChanged(object sender, EventArgs e)
+        {
+            TabPage page;
+            if (m_pages.TryGetValue((Control)sender, out page))
+                page.Text = TitleOf((Control)sender);
         }
 
         public void Show(Control control)
