@@ -234,8 +234,7 @@ namespace Home.Video
 
                             if (unit == "gb")
                             {
-                                // gb and mb are scaled to megabits (×8000 and ×8). kb and b are
-                                // multiplied by zero, so small files yield 0.00 Mbps.
+                                // Every unit is scaled to megabits (gb ×8000, mb ×8, kb ×0.008, b ×0.000008).
                                 fileSize *= 8000;
                             }
                             else if (unit == "mb")
@@ -244,11 +243,11 @@ namespace Home.Video
                             }
                             else if (unit == "kb")
                             {
-                                fileSize *= 0;
+                                fileSize *= 0.008m;
                             }
                             else if (unit == "b")
                             {
-                                fileSize *= 0;
+                                fileSize *= 0.000008m;
                             }
 
                             // Reads an optional h: and m: before the seconds. Example: "0:01:30"

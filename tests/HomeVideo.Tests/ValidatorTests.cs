@@ -20,5 +20,19 @@ namespace HomeVideo.Tests
             Assert.AreEqual(new[] { "The video must be no larger than 1280x720" }, video.GetProperty("Image Size").Errors);
             Assert.AreEqual("0.00 Mbps", video.GetProperty("Bit Rate").Value);
         }
+
+        [Test]
+        public void GivesTheBitRateOfAClipSizedInKilobytes()
+        {
+            Assert.IsTrue(Validator.Instance.Init());
+            // clip.mp4 padded with zeros to 1500 kB: 12 megabits over its 90 s.
+            byte[] data = new byte[1500000];
+            File.ReadAllBytes(Path.Combine(TestContext.CurrentContext.TestDirectory, "clip.mp4")).CopyTo(data, 0);
+            string clip = Path.Combine(TestContext.CurrentContext.WorkDirectory, "clip1500kB.mp4");
+            File.WriteAllBytes(clip, data);
+
+            Assert.AreEqual("", Validator.Instance.AnalyseFile(clip));
+            Assert.AreEqual("0.13 Mbps", Validator.Instance.CurrentVideo.GetProperty("Bit Rate").Value);
+        }
     }
 }
