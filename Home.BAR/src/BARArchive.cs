@@ -107,10 +107,20 @@ namespace Home.BAR
 				OnComplete(this, new BAREventArgs(FileName));
 		}
 
-		/// <summary>Load on a worker thread; the events arrive on that thread.</summary>
+		/// <summary>Load on a worker thread; the events arrive on that thread. A failed load ends
+		/// with one OnLoadProgress carrying the error's message.</summary>
 		public void LoadAsync()
 		{
-			var thread = new Thread(Load);
+			var thread = new Thread(() =>
+			{
+				try { Load(); }
+				catch (Exception e)
+				{
+					var OnProgress = OnLoadProgress;
+					if (OnProgress != null)
+						OnProgress(this, new BARLoadProgressEventArgs(FileName, e.Message));
+				}
+			});
 			thread.IsBackground = true;
 			thread.Start();
 		}

@@ -47,5 +47,31 @@ namespace BarTool.Tests
 				Directory.Delete(dir, true);
 			}
 		}
+
+		[Test]
+		public void OpeningAFileThatIsNotABarShowsWhyInTheStatusText()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "bartool-" + Guid.NewGuid().ToString("N") + ".bar");
+			File.WriteAllText(file, "not an archive");
+			try
+			{
+				using (var form = new MainForm())
+				{
+					form.Show();
+					typeof(MainForm).GetMethod("LoadBar", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { file });
+					var status = (ToolStripItem)typeof(MainForm).GetField("toolStripStatusMsg", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+					var watch = Stopwatch.StartNew();
+					while (status.Text == "Ready" && watch.ElapsedMilliseconds < 10000)
+						Application.DoEvents();
+
+					Assert.AreEqual(file + " is not a BAR archive", status.Text);
+					form.Hide();
+				}
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
 	}
 }
