@@ -102,15 +102,10 @@ namespace MdlViewer
                 m_browserForm.ClearContent();
 
             m_modelData = ModelData.Load(filename);
-            if (m_modelData == null)
-            {
-                Log("error: unable to load model " + filename + "\n");
-                return;
-            }
-
             Settings.m_curPathname = filename;
-            Settings.m_modelData = m_modelData;
+            Settings.m_modelData = m_modelData;   // none: the view shows nothing and zeroes the counts
             glView.RefreshContent();
+            m_sceneInfo.dataSize = (int)Settings.fileSize;
             m_sceneInfo.numMeshes = Settings.numMeshes;
             m_sceneInfo.numMaterials = Settings.numMaterials;
             m_sceneInfo.numTriangles = Settings.numTriangles;
@@ -118,7 +113,7 @@ namespace MdlViewer
             if (m_browserForm != null)
                 m_browserForm.RefreshContent();
             m_sceneGrid.Refresh();
-            Log("loaded " + filename + "\n");
+            Log((m_modelData == null ? "error: unable to load model " : "loaded ") + filename + "\n");
         }
 
         public void LoadSkeleton(string filename)

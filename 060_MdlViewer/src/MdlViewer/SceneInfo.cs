@@ -12,8 +12,7 @@ namespace MdlViewer
 	public class SceneInfo
 	{
 		/// <summary>
-		/// Refilled by GLView.RefreshContent on every load; left at zero there, so DataSize always
-		/// reads 0.
+		/// Refilled on every load from the file size and counts the view leaves in Settings.
 		/// </summary>
 		public int dataSize;
 		public int numTriangles;
