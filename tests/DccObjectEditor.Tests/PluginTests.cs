@@ -52,5 +52,19 @@ namespace Home.Tests.DccPlugin
             Assert.That(m_manager.BindingSource[0], Has.Property("ExtraInfoType").EqualTo(ExtraInfoType.Problem));
             Assert.That(m_manager.BindingSource[1], Has.Property("ExtraInfoType").EqualTo(ExtraInfoType.None));
         }
+
+        [Test]
+        public void NewClothingTakesTheScenesMaterials()
+        {
+            ms_host.Answer = (func, args) => func != "HIPC_GetMaterials" ? null :
+                "<Materials><Material><ShadingGroup>shirtSG</ShadingGroup><Type>cloth</Type><TextureMap><Name>diffuse</Name><File>art/chair/shirt.dds</File></TextureMap></Material></Materials>";
+            Uuid created = Home.Dcc.Object.Handlers.HandlerFactory.GetHandlerFromObjectType(ObjectType.Clothing).Create(null, m_scene);
+            ms_host.Answer = (func, args) => null;
+
+            IObjectDef clothing = ObjectManager.Instance.GetObject(created);
+            ObjectBag model = (ObjectBag)((ObjectList)clothing.GetComponent("clothing").GetData("models"))[0];
+            Assert.That(((ObjectBag)((ObjectList)model["materials"])[0])["shadingGroup"], Is.EqualTo("shirtSG"));
+            Assert.That(SafeObjectAccess.SafeGetResourceFile(clothing, "chair.shirtSG.diffuse", null), Is.EqualTo("art/chair/shirt.dds"));
+        }
     }
 }

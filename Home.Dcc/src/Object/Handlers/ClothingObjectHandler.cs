@@ -27,11 +27,11 @@ namespace Home.Dcc.Object.Handlers
             SafeObjectAccess.ForceGetComponent(objectDef, "clothing").SetValue("type", componentId);
         }
 
-        /// <summary>Replaces the first model's materials and their texture resources by the scene's.</summary>
+        /// <summary>Replaces the first model's materials (a new object gets its first model) and their texture resources by the scene's.</summary>
         public void SetObjectMaterials(IObjectDef objectDef, SceneInfo sceneInfo)
         {
             ObjectList models = SafeObjectAccess.ForceGetComponent(objectDef, "clothing").GetData("models") as ObjectList;
-            ObjectBag model = (models == null || models.Count == 0) ? null : models[0] as ObjectBag;
+            ObjectBag model = (models == null) ? null : (models.Count == 0) ? objectDef.AddObjectBag("model", models) : models[0] as ObjectBag;
             ObjectList materials = (model == null) ? null : model["materials"] as ObjectList;
             string xml = global::DccComms.DccComms.Get(sceneInfo.DccId).Call("HIPC_GetMaterials", sceneInfo.SceneFile) as string;
             if (materials == null || string.IsNullOrEmpty(xml))
