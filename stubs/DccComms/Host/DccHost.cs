@@ -1,9 +1,9 @@
 // Plain stand-in for the modelling program (the DCC) that the tools talk to through DccComms:
 // it publishes itself under an id, answers the calls the tools make from its own small scene
-// (a joint hierarchy given on the command line), records every call, and can start a tool as a
-// child process (-run) or open a tool's form inside itself (-show), as the DCC does.
+// (a joint hierarchy and the materials' xml given on the command line), records every call, and
+// can start a tool as a child process (-run) or open a tool's form inside itself (-show), as the DCC does.
 //
-//   DccHost -id=<id> [-log=<file>] [-joints=root,root/spine,root/spine/arm]
+//   DccHost -id=<id> [-log=<file>] [-joints=root,root/spine,root/spine/arm] [-materials=<xml file>]
 //           [-show=<assembly>;<form type>;<arg>;...] [-run <program> <args>...]
 using System;
 using System.Collections.Generic;
@@ -20,11 +20,13 @@ namespace DccHost
     {
         private readonly string _log;
         private readonly List<string> _joints;
+        private readonly string _materials;
 
-        public Host(string log, IEnumerable<string> joints)
+        public Host(string log, IEnumerable<string> joints, string materials)
         {
             _log = log;
             _joints = joints.ToList();
+            _materials = materials;
         }
 
         public object Call(string func, object[] args)
@@ -38,6 +40,7 @@ namespace DccHost
                 case "HIPC_GetObjectFullPath":
                     string path = _joints.FirstOrDefault(j => j.Split('/').Last() == (string)args[0]);
                     return path == null ? "" : "|" + path.Replace('/', '|');
+                case "HIPC_GetMaterials": return _materials;
                 default: return null;
             }
         }
@@ -62,7 +65,7 @@ namespace DccHost
         [STAThread]
         public static int Main(string[] args)
         {
-            string id = "HomeIpc", log = null, show = null;
+            string id = "HomeIpc", log = null, show = null, materials = null;
             string[] joints = new string[0];
             int i = 0;
             for (; i < args.Length && args[i] != "-run"; i++)
@@ -72,8 +75,9 @@ namespace DccHost
                 else if (a.StartsWith("-log=")) log = a.Substring(5);
                 else if (a.StartsWith("-joints=")) joints = a.Substring(8).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 else if (a.StartsWith("-show=")) show = a.Substring(6);
+                else if (a.StartsWith("-materials=")) materials = File.ReadAllText(a.Substring(11));
             }
-            DccCommsServer server = DccCommsServer.Publish(id, new Host(log, joints));
+            DccCommsServer server = DccCommsServer.Publish(id, new Host(log, joints, materials));
             Console.WriteLine("DccHost listening as " + id);
             int exitCode = 0;
             if (i < args.Length - 1)
