@@ -14,7 +14,7 @@ namespace ConvertLightmaps
     /// The lightmap a task converts: the "unique" RGB map, the occlusion map or one of the three
     /// radiosity normal maps.
     /// </summary>
-    enum LightmapType
+    public enum LightmapType
     {
         Regular,
         LOM,
@@ -26,7 +26,7 @@ namespace ConvertLightmaps
     /// <summary>
     /// One lightmap of one mesh to convert.
     /// </summary>
-    class ConvertMeshTask
+    public class ConvertMeshTask
     {
         public ConvertMeshTask(LightmapType type, string meshName)
         {

@@ -5,7 +5,7 @@ namespace ConvertLightmaps
     /// <summary>
     /// Reads a lightmapper response file into the list of mesh conversions it asks for.
     /// </summary>
-    interface IReponseFileParser
+    public interface IReponseFileParser
     {
         List<ConvertMeshTask> GetTasks(string responseFile);
     }

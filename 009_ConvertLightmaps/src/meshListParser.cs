@@ -13,7 +13,7 @@ namespace ConvertLightmaps
     // It must look for this file, load it up and pass the contents to the
     // appropriate conversion classes
     //
-    class MeshListParser : IReponseFileParser
+    public class MeshListParser : IReponseFileParser
     {
         //
         // Because of the way we iterate over each mesh to do :

@@ -11,7 +11,7 @@ using System.Runtime.Remoting;
     /// Exposes the native host to remote callers through IDccComms; both methods forward the
     /// function name and arguments unchanged.
     /// </summary>
-    internal class MaxDccComms : IDccComms
+    public class MaxDccComms : IDccComms
     {
         /// <summary>
         /// Blocks until the host finishes and hands back its result as is.

@@ -4,7 +4,7 @@ using DccComms;
 using Microsoft.VisualC;
 using System.Runtime.InteropServices;
 
-class MayaDccComms : MarshalByRefObject, IDccComms
+public class MayaDccComms : MarshalByRefObject, IDccComms
 {
 	public object Call(string _func, object[] _args)
 	{
