@@ -11,6 +11,7 @@ using Aga.Controls.Tree;
 using Home.BAR;
 using Home.Object;
 using Home.Project;
+using HomeProjectViewExample;
 using ICSharpCode.SharpZipLib.Zip;
 using NUnit.Framework;
 

@@ -10,7 +10,7 @@ using Home.Object.Controls.Browser;
 using Home.Project;
 using Home.Project.View;
 
-namespace Home.Tests
+namespace HomeProjectViewExample
 {
     using Project = Home.Project.Project;
 
