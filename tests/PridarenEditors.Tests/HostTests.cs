@@ -22,7 +22,7 @@ namespace PridarenEditors.Tests
                 CommandService.RegisterCommand(StandardCommand.EditUndo, CommandVisibility.Menu, this);
                 CommandService.RegisterCommand("grid", StandardMenu.View, null, "Show/Grid", "Grid",
                     Keys.None, null, CommandVisibility.ToolbarAndMenu, this);
-                plugins.GetPlugin<IControlHostService>().RegisterControl(new TextBox { Text = "Notes" }, StandardControlGroup.Left, null);
+                plugins.GetPlugin<IControlHostService>().RegisterControl(new TextBox { Name = "Notes", Text = "typed lines" }, StandardControlGroup.Left, null);
                 return true;
             }
 

@@ -93,7 +93,8 @@ namespace Pridaren.Editors.Host
 
         private static string TitleOf(Control control)
         {
-            return string.IsNullOrEmpty(control.Text) ? control.Name : control.Text;
+            // a text box's Text is its contents: it keeps its name as its title
+            return string.IsNullOrEmpty(control.Text) || control is TextBoxBase ? control.Name : control.Text;
         }
 
         private void control_TextChanged(object sender, EventArgs e)
