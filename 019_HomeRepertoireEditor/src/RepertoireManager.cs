@@ -716,8 +716,8 @@ namespace Home.RepertoireEditor
         {
             string simplePath = PathUtils.Simplify(path);
 
-            // Resolve path separator issues
-            if (simplePath.StartsWith(@"\") || (simplePath.StartsWith(@"/")))
+            // Resolve path separator issues (Windows only: on Linux a leading '/' is the root)
+            if (Path.DirectorySeparatorChar == '\\' && (simplePath.StartsWith(@"\") || (simplePath.StartsWith(@"/"))))
             {
                 simplePath = simplePath.Substring(1);
             }

@@ -18,6 +18,7 @@ namespace Home.Tests.RepertoireEditor
 			{
 				string file = Path.Combine(ObjectManager.BuildFolder, "anims", "dancer.rep.xml");
 				Directory.CreateDirectory(Path.GetDirectoryName(file));
+				Assert.IsTrue(RepertoireManager.Instance.IsValidResourcePath(file));
 				Assert.IsTrue(RepertoireManager.Instance.AddRepertoire("dancer", file, RepertoireResource.RigType.Female, "Dancer", false));
 				RepertoireResource rep = RepertoireManager.Instance.Repertoires[0];
 				Behaviour dance = rep.AddNewBehaviour();
