@@ -88,9 +88,9 @@ namespace Home.Editors.RepertoireEditor.Runtime
 
 				if(!File.Exists(configPath))
 				{
-					// CodeBase is a file URI, so it goes through Uri to get a local path before
-					// combining.
-					string assemblyPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+					// CodeBase is a file URI, so it goes through Uri to get a local path before its
+					// folder is taken (the folder of "file:///x/y.dll" is "file:/x", no URI on Linux).
+					string assemblyPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
 					Uri uri2 = new Uri(assemblyPath);
 					string assemblyFilePath = uri2.LocalPath;
 
