@@ -170,6 +170,12 @@ namespace Home.ObjectEditor
                     {
                     m_controlService.RegisterControl(
                         status.Control, status.Group, status.ControlHostClient);
+                    // undoes the Hide below and brings the control's tab to the front (without
+                    // taking the focus, as m_controlService.Show would)
+                    status.Control.Show();
+                    TabPage page = status.Control.Parent as TabPage;
+                    if (page != null)
+                        ((TabControl)page.Parent).SelectedTab = page;
                     status.Hidden = false;
                     }
                 else if (!on && !status.Hidden)

@@ -406,7 +406,6 @@ namespace Home.ObjectEditor
 				{
 					ObjectEditorControlHost.GetControl<ResourceOverrideControl>().Resource = resource as ObjectLocalResource;
 					ObjectEditorControlHost.ShowControl<ResourceOverrideControl>();
-					ObjectEditorControlHost.HideControl<PropertyContainer>();
 				}
 				else
 				{

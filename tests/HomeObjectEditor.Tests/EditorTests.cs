@@ -76,6 +76,11 @@ namespace HomeObjectEditor.Tests
                 DeleteResourceOverride delete = new DeleteResourceOverride(model, german, false);
                 delete.Do();
                 delete.Undo();
+                delete.Do();
+                delete.Undo();
+                // the override list comes back in front, its rows shown, beside the properties
+                Assert.IsTrue(ObjectEditorControlHost.GetControl<ResourceOverrideControl>().Visible);
+                Assert.IsTrue(ObjectEditorControlHost.GetControl<PropertyContainer>().Visible);
                 o.Write();
                 return File.ReadAllText(o.ResourceFileUri.LocalPath);
             });

@@ -44,12 +44,11 @@ namespace Home.ObjectEditor.Commands
 					m_success = m_selectedResource.HasOverrides;
 				}
 
-				// Shows the override panel in place of the property container.
+				// Shows the override panel; the property container stays beside it.
 				if ( m_success )
 				{
 					ObjectEditorControlHost.GetControl<ResourceOverrideControl>().Resource = m_selectedResource as ObjectLocalResource;
 					ObjectEditorControlHost.ShowControl<ResourceOverrideControl>();
-					ObjectEditorControlHost.HideControl<PropertyContainer>();
 				}
 			}
 		}

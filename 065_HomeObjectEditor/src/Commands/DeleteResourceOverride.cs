@@ -59,7 +59,6 @@ namespace Home.ObjectEditor.Commands
 			{
 				ObjectEditorControlHost.GetControl<ResourceOverrideControl>().Resource = m_selectedResource;
 				ObjectEditorControlHost.ShowControl<ResourceOverrideControl>();
-				ObjectEditorControlHost.HideControl<PropertyContainer>();
 			}
 			m_success = false;
 		}

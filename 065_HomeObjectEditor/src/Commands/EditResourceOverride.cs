@@ -66,7 +66,6 @@ namespace Home.ObjectEditor.Commands
                 {
                     ObjectEditorControlHost.GetControl<ResourceOverrideControl>().Resource = m_selectedResource as ObjectLocalResource;
                     ObjectEditorControlHost.ShowControl<ResourceOverrideControl>();
-                    ObjectEditorControlHost.HideControl<PropertyContainer>();
                 }
             }
         }
@@ -89,7 +88,6 @@ namespace Home.ObjectEditor.Commands
                 m_redoing = true;
                 ObjectEditorControlHost.GetControl<ResourceOverrideControl>().Resource = m_selectedResource as ObjectLocalResource;
                 ObjectEditorControlHost.ShowControl<ResourceOverrideControl>();
-                ObjectEditorControlHost.HideControl<PropertyContainer>();
             }
             // Cleared even when nothing was restored, so Success reads false until Do succeeds
             // again.
