@@ -137,6 +137,30 @@ namespace SceneEditor.Tests.Views
         }
 
         [Test]
+        public void AnAssetReadForTheViewShowsItsNameWhileLoadingAndNoProgressOnceIdle()
+        {
+            // a file of over 3000 bytes, read and added as the renderers do with an object's model
+            string source = Path.Combine(m_project, "build/sounds/sound.scene");
+            Directory.CreateDirectory(Path.GetDirectoryName(source));
+            File.WriteAllText(source, "<gap:game xmlns:gap='gap' name='" + new string('s', 3000) + "'/>");
+            SceneDocument scene = Open("load.scene");
+            ToolStripItemCollection status = m_host.MainForm.Controls.OfType<StatusStrip>().Single().Items;
+            DomEditor.Repository.Add(DomEditor.Repository.ReadCollection(new Uri(source)));
+            Assert.AreEqual("Loading asset sound... ", status[0].Text);
+            Assert.IsTrue(status[0].Available);
+
+            // the window's message loop goes idle once (a dialog's)
+            var idle = new Form();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => idle.Close();
+            timer.Start();
+            idle.ShowDialog();
+            timer.Dispose();
+            Assert.That(status.Cast<ToolStripItem>().Where(i => i.Available), Is.Empty);
+            m_editor.CloseDocument(scene);
+        }
+
+        [Test]
         public void TheProjectTreeAndThePaletteShowTheirItemsNames()
         {
             SceneDocument scene = Open("tree.scene");

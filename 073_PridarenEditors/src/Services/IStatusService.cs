@@ -11,6 +11,9 @@ namespace Pridaren.Editors.Services
         /// <summary>Shows the message with a progress bar counting to total, and a Cancel button when canCancel.</summary>
         void BeginProgress(string message, long total, bool canCancel);
 
+        /// <summary>Hides the progress shown, with its message and Cancel button.</summary>
+        void EndProgress();
+
         /// <summary>Raised when the user cancels the progress shown.</summary>
         event EventHandler ProgressCancelled;
     }

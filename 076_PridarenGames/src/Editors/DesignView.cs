@@ -1187,8 +1187,11 @@ namespace Pridaren.Games.Editors
                     if (fileSize > 0)
                     {
                         m_cancelLoad = false;
-                        m_statusService.BeginProgress(Localization.LoadingAsset
-                            + Path.GetFileNameWithoutExtension(filePath), fileSize, true);
+                        m_statusService.BeginProgress(string.Format(Localization.LoadingAsset,
+                            Path.GetFileNameWithoutExtension(filePath)), fileSize, true);
+                        // The asset is read and drawn on this thread: its progress ends once the
+                        // window is idle again.
+                        Application.Idle += EndLoadProgress;
                     }
                 }
             }
@@ -1197,6 +1200,12 @@ namespace Pridaren.Games.Editors
         void m_statusService_ProgressCancelled(object sender, EventArgs e)
         {
             m_cancelLoad = true;
+        }
+
+        void EndLoadProgress(object sender, EventArgs e)
+        {
+            Application.Idle -= EndLoadProgress;
+            m_statusService.EndProgress();
         }
 
         protected override void OnChildRemoved(object sender, ChildEventArgs e)

@@ -45,9 +45,14 @@ namespace Pridaren.Editors.Host.Internal
             m_cancel.Visible = canCancel;
         }
 
-        private void cancel_Click(object sender, EventArgs e)
+        public void EndProgress()
         {
             m_message.Visible = m_progress.Visible = m_cancel.Visible = false;
+        }
+
+        private void cancel_Click(object sender, EventArgs e)
+        {
+            EndProgress();
             var handler = ProgressCancelled;
             if (handler != null)
                 handler(this, EventArgs.Empty);
