@@ -98,7 +98,9 @@ namespace Home.ObjectEditor
 
         public object GetPropertyOwner(PropertyDescriptor pd)
         {
-            return m_dictionary;
+            // The adapter itself (its descriptors ignore the owner): Mono's grid puts the owner in place of the
+            // adapter among the objects it shows, and its Refresh would then list the dictionary's own members
+            return this;
         }
 
         #endregion ICustomTypeDescriptor Members

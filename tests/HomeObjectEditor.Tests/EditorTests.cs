@@ -24,15 +24,22 @@ namespace HomeObjectEditor.Tests
         [Test]
         public void SaveWritesTheObjectAndItsValidationLog()
         {
+            string[] rows = null;
             string objectFile = OnUi(() =>
             {
                 ObjectDocumentEditor editor = ObjectEditorApplication.Editor;
                 editor.PropertyGrid.SelectItem(editor.CurrentObject.GetComponent("header"));
                 new EditProperty(editor.CurrentObject.GetComponent("header"), "author", "", "Ann").Do();
                 editor.Plugins.GetPlugin<ObjectEditorFileCommands>().Save(DomDocument.ActiveDocument);
+                // the grid still shows the header's fields
+                System.Windows.Forms.GridItem root = editor.PropertyGrid.SelectedGridItem;
+                while (root.Parent != null)
+                    root = root.Parent;
+                rows = root.GridItems.Cast<System.Windows.Forms.GridItem>().SelectMany(c => c.GridItems.Cast<System.Windows.Forms.GridItem>()).Select(i => i.Label).ToArray();
                 return editor.CurrentObject.ObjectFileUri.LocalPath;
             });
             StringAssert.Contains(">Ann<", File.ReadAllText(objectFile));
+            Assert.That(rows, Has.Member("author").And.No.Member("Comparer"));
             Assert.IsTrue(File.Exists(Path.Combine(Path.GetDirectoryName(objectFile), ObjectManager.ValidationsFilename)));
         }
 

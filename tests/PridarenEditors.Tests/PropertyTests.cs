@@ -64,6 +64,45 @@ namespace PridarenEditors.Tests
             Assert.AreEqual(3f, light.Intensity);
         }
 
+        public class Lamp : Light
+        {
+            public string Colour { get; set; }
+        }
+
+        // edits a lamp's intensity only
+        private class IntensityContext : PropertyEditingContext
+        {
+            public IntensityContext(object lamp) : base(new[] { lamp }) { }
+
+            public override System.ComponentModel.PropertyDescriptorCollection GetProperties()
+            {
+                return new System.ComponentModel.PropertyDescriptorCollection(new[] { System.ComponentModel.TypeDescriptor.GetProperties(typeof(Lamp))["Intensity"] });
+            }
+        }
+
+        [Test]
+        public void AGridKeepsShowingTheContextsPropertiesAfterAnEdit()
+        {
+            var lamp = new Lamp();
+            var grid = new Pridaren.Controls.PropertyEditing.PropertyGrid();
+            var form = new System.Windows.Forms.Form();
+            form.Controls.Add(grid);
+            form.Show();
+            grid.Bind(new IntensityContext(lamp));
+            var view = (System.Windows.Forms.PropertyGrid)grid.Controls[0];
+            System.Windows.Forms.GridItem row = view.SelectedGridItem;
+            row.PropertyDescriptor.SetValue(lamp, 4f);
+            grid.RefreshProperties();
+
+            System.Windows.Forms.GridItem root = view.SelectedGridItem;
+            while (root.Parent != null)
+                root = root.Parent;
+            Assert.AreEqual(4f, lamp.Intensity);
+            Assert.AreEqual(new[] { "Intensity" }, System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<System.Windows.Forms.GridItem>(root.GridItems[0].GridItems), i => i.Label));
+            Assert.AreEqual("Intensity", view.SelectedGridItem.Label);
+            form.Dispose();
+        }
+
         [Test]
         public void TypeEditorServiceFindsEditorsByTypeName()
         {

@@ -158,7 +158,11 @@ namespace Pridaren.Controls.PropertyEditing
         /// <summary>Shows the current values again</summary>
         public void RefreshProperties()
         {
-            m_grid.Refresh();
+            // Mono's grid puts each item's owner (GetPropertyOwner) in place of the item among the objects it
+            // shows, and its Refresh shows those objects' own members: the items are bound anew instead
+            PropertyDescriptor selected = SelectedPropertyDescriptor;
+            Bind(m_context);
+            SelectedPropertyDescriptor = selected;
         }
 
         private bool CanReset(PropertyDescriptor descriptor)
