@@ -1,4 +1,7 @@
+using System.ComponentModel;
 using System.Drawing.Design;
+using System.Linq;
+using System.Windows.Forms;
 using NUnit.Framework;
 using Pridaren.Collections;
 using Pridaren.Editors.Commands;
@@ -74,9 +77,9 @@ namespace PridarenEditors.Tests
         {
             public IntensityContext(object lamp) : base(new[] { lamp }) { }
 
-            public override System.ComponentModel.PropertyDescriptorCollection GetProperties()
+            public override PropertyDescriptorCollection GetProperties()
             {
-                return new System.ComponentModel.PropertyDescriptorCollection(new[] { System.ComponentModel.TypeDescriptor.GetProperties(typeof(Lamp))["Intensity"] });
+                return new PropertyDescriptorCollection(new[] { TypeDescriptor.GetProperties(typeof(Lamp))["Intensity"] });
             }
         }
 
@@ -85,20 +88,20 @@ namespace PridarenEditors.Tests
         {
             var lamp = new Lamp();
             var grid = new Pridaren.Controls.PropertyEditing.PropertyGrid();
-            var form = new System.Windows.Forms.Form();
+            var form = new Form();
             form.Controls.Add(grid);
             form.Show();
             grid.Bind(new IntensityContext(lamp));
-            var view = (System.Windows.Forms.PropertyGrid)grid.Controls[0];
-            System.Windows.Forms.GridItem row = view.SelectedGridItem;
-            row.PropertyDescriptor.SetValue(lamp, 4f);
+            var view = (PropertyGrid)grid.Controls[0];
+            // an edit through the grid's row, then the refresh that the editors do after each command
+            view.SelectedGridItem.PropertyDescriptor.SetValue(lamp, 4f);
             grid.RefreshProperties();
 
-            System.Windows.Forms.GridItem root = view.SelectedGridItem;
+            GridItem root = view.SelectedGridItem;
             while (root.Parent != null)
                 root = root.Parent;
             Assert.AreEqual(4f, lamp.Intensity);
-            Assert.AreEqual(new[] { "Intensity" }, System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<System.Windows.Forms.GridItem>(root.GridItems[0].GridItems), i => i.Label));
+            Assert.AreEqual(new[] { "Intensity" }, root.GridItems[0].GridItems.Cast<GridItem>().Select(i => i.Label));
             Assert.AreEqual("Intensity", view.SelectedGridItem.Label);
             form.Dispose();
         }
