@@ -1,4 +1,7 @@
+using System.ComponentModel;
 using System.Drawing.Design;
+using System.Linq;
+using System.Windows.Forms;
 using NUnit.Framework;
 using Pridaren.Collections;
 using Pridaren.Editors.Commands;
@@ -62,6 +65,45 @@ namespace PridarenEditors.Tests
             recorder.CommandQueue.Redo();
             Assert.AreEqual("bulb", model[0][0].Value);
             Assert.AreEqual(3f, light.Intensity);
+        }
+
+        public class Lamp : Light
+        {
+            public string Colour { get; set; }
+        }
+
+        // edits a lamp's intensity only
+        private class IntensityContext : PropertyEditingContext
+        {
+            public IntensityContext(object lamp) : base(new[] { lamp }) { }
+
+            public override PropertyDescriptorCollection GetProperties()
+            {
+                return new PropertyDescriptorCollection(new[] { TypeDescriptor.GetProperties(typeof(Lamp))["Intensity"] });
+            }
+        }
+
+        [Test]
+        public void AGridKeepsShowingTheContextsPropertiesAfterAnEdit()
+        {
+            var lamp = new Lamp();
+            var grid = new Pridaren.Controls.PropertyEditing.PropertyGrid();
+            var form = new Form();
+            form.Controls.Add(grid);
+            form.Show();
+            grid.Bind(new IntensityContext(lamp));
+            var view = (PropertyGrid)grid.Controls[0];
+            // an edit through the grid's row, then the refresh that the editors do after each command
+            view.SelectedGridItem.PropertyDescriptor.SetValue(lamp, 4f);
+            grid.RefreshProperties();
+
+            GridItem root = view.SelectedGridItem;
+            while (root.Parent != null)
+                root = root.Parent;
+            Assert.AreEqual(4f, lamp.Intensity);
+            Assert.AreEqual(new[] { "Intensity" }, root.GridItems[0].GridItems.Cast<GridItem>().Select(i => i.Label));
+            Assert.AreEqual("Intensity", view.SelectedGridItem.Label);
+            form.Dispose();
         }
 
         [Test]
