@@ -264,6 +264,8 @@ namespace SceneEditor
             plugins.Add(new SceneConfigEditor("scene"));
             // Lets scripts (016's API) register menu commands.
             plugins.Add(new Home.Editors.ScriptCommandClient());
+            // Runs scripts with 016's API: the script command line under the Output window.
+            plugins.Add(new Home.Editors.EditorPythonService("HdkApiSceneEditor"));
             plugins.Add(new LevelEditorPlugin());
             plugins.Add(new SceneEditor.Controls.ScenePalette());
 

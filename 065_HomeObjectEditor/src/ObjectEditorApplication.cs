@@ -70,6 +70,7 @@ namespace Home.ObjectEditor
             ObjectDocumentEditor editor = new ObjectDocumentEditor();
             plugins.Add(editor);
             plugins.Add(new Home.Editors.ScriptCommandClient());
+            plugins.Add(new Home.Editors.EditorPythonService("HdkApiObjectEditor"));
 
             // bootstrap plugin manager
             IPluginManagerService pluginManager = plugins.GetPlugin<IPluginManagerService>();

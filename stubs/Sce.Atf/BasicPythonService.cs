@@ -25,7 +25,34 @@ namespace Sce.Atf.Applications
             m_stream = new PrintStream(text => Print(text));
             m_engine.Runtime.IO.SetOutput(m_stream, Encoding.UTF8);
             m_engine.Runtime.IO.SetErrorOutput(new PrintStream(text => PrintError(text)), Encoding.UTF8);
+            m_engine.Execute(Utf8Codec, m_engine.CreateScope());
         }
+
+        /// <summary>
+        /// The package ships no standard library, whose encodings module finds the codecs of text
+        /// files: this registers UTF-8 so that open('x.py').read() reads a script.
+        /// </summary>
+        private const string Utf8Codec = @"
+import _codecs
+class Utf8Decoder(object):
+    def __init__(self, errors='strict'): self.errors, self.pending = errors, b''
+    def decode(self, data, final=False):
+        text, used = _codecs.utf_8_decode(self.pending + data, self.errors, final)
+        self.pending = (self.pending + data)[used:]
+        return text
+    def reset(self): self.pending = b''
+    def getstate(self): return (self.pending, 0)
+    def setstate(self, state): self.pending = state[0]
+class Utf8Encoder(object):
+    def __init__(self, errors='strict'): self.errors = errors
+    def encode(self, text, final=False): return _codecs.utf_8_encode(text, self.errors)[0]
+    def reset(self): pass
+class Utf8(tuple):
+    name = 'utf-8'
+    incrementaldecoder, incrementalencoder = Utf8Decoder, Utf8Encoder
+    def __new__(cls): return tuple.__new__(cls, (_codecs.utf_8_encode, _codecs.utf_8_decode, None, None))
+_codecs.register(lambda name: Utf8() if name.replace('-', '_').lower() in ('utf_8', 'utf8') else None)
+";
 
         public abstract void Print(string message);
         public abstract void PrintError(string message);
@@ -82,7 +109,7 @@ namespace Sce.Atf.Applications
         }
 
         /// <summary>
-        /// Errors in the script are printed, not thrown.
+        /// Errors in the script are printed, not thrown, each ending its line.
         /// </summary>
         private void Run(ScriptSource source, ScriptScope scope)
         {
@@ -92,7 +119,7 @@ namespace Sce.Atf.Applications
             }
             catch (Exception ex)
             {
-                PrintError(m_engine.GetService<ExceptionOperations>().FormatException(ex));
+                PrintError(m_engine.GetService<ExceptionOperations>().FormatException(ex) + Environment.NewLine);
             }
         }
 
