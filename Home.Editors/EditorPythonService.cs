@@ -33,7 +33,13 @@ namespace Home.Editors
             string folder = Path.GetDirectoryName(typeof(EditorPythonService).Assembly.Location);
             foreach (string name in new[] { "HdkApi.Core", "HdkApi.Data", m_apiAssembly })
             {
-                Assembly assembly = Assembly.LoadFrom(Path.Combine(folder, name + ".dll"));
+                string file = Path.Combine(folder, name + ".dll");
+                if (!File.Exists(file))
+                {
+                    m_output.Out(MessageType.Error, file + " was not built: scripts cannot use it" + Environment.NewLine);
+                    continue;
+                }
+                Assembly assembly = Assembly.LoadFrom(file);
                 LoadAssembly(assembly);
                 List<Type> types = assembly.GetTypes().Where(IsPublic).ToList();
                 foreach (Type type in types)

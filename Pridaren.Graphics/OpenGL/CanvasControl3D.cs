@@ -17,6 +17,8 @@ namespace Pridaren.Graphics.OpenGL
         public CanvasControl3D()
         {
             m_camera.Aspect = 1;
+            // a camera moved from outside (a script) is drawn too
+            m_camera.CameraChanged += (s, e) => Invalidate();
         }
 
         /// <summary>The bindings that all 3D views share.</summary>

@@ -12,7 +12,7 @@ using Pridaren.Collections;
 using Pridaren.Games.Editors;
 using Pridaren.Games.Viewers;
 using Pridaren.VectorMath;
-using TestHosts;
+using Home.Editors;
 using SceneEditor;
 using SceneEditor.Controls;
 using SceneEditor.Graphics;
@@ -42,16 +42,20 @@ namespace HdkApiSceneEditor.Tests
             }
         }
 
-        /// <summary>Runs a script in the editor and returns what it printed.</summary>
-        public static TestPythonService Run(string script)
+        /// <summary>Runs a script file through the editor's Python service, as its script command line does, with the Output window cleared.</summary>
+        public static void Run(string script)
         {
-            var python = new TestPythonService();
             string file = Path.Combine(Project, Guid.NewGuid().ToString("N") + ".py");
             File.WriteAllText(file, script);
-            python.LoadAssembly(typeof(HdkApi.SceneEditor.SceneEditor).Assembly);
-            python.LoadAssembly(typeof(HdkApi.Core.Maths.Vector3).Assembly);
-            python.RunFile(file, false);
-            return python;
+            var python = Host.Plugins.GetPlugin<EditorPythonService>();
+            python.Clear();
+            python.ProcessCommand("exec(open(r'" + file + "').read())");
+        }
+
+        /// <summary>The text of the editor's Output window.</summary>
+        public static string Output
+        {
+            get { return Host.MainForm.Controls.Find("Output", true).Single().Text; }
         }
 
         /// <summary>A new scene under the project's build folder with a light at (x, 0, 0), open and active.</summary>
@@ -94,7 +98,7 @@ namespace HdkApiSceneEditor.Tests
             SceneDocument scene = ScriptEditor.OpenScene("camera", 10);
             var view = ScriptEditor.Host.Plugins.GetPlugin<SceneDesignView>();
             view.Activate(view.ActiveControl);
-            TestPythonService python = ScriptEditor.Run(@"
+            ScriptEditor.Run(@"
 from HdkApi.SceneEditor.Camera import CameraManager
 from HdkApi.Core.Maths import Vector3
 camera = CameraManager.SceneCamera
@@ -102,27 +106,27 @@ camera.Position = Vector3(0, 5, 40)
 camera.LookAt = Vector3(0, 5, 0)
 print('%g %g' % (camera.Position.Z, camera.LookAt.Y))
 ");
-            Assert.AreEqual("40 5", python.Output.ToString().Trim());
+            Assert.AreEqual("40 5", ScriptEditor.Output.Trim());
             SelectTheLight(scene);
-            python = ScriptEditor.Run(@"
+            ScriptEditor.Run(@"
 from HdkApi.SceneEditor.Camera import CameraManager
 CameraManager.SceneCamera.ZoomToSelection()
 print('%g' % CameraManager.SceneCamera.LookAt.X)
 ");
-            Assert.AreEqual("10", python.Output.ToString().Trim());
+            Assert.AreEqual("10", ScriptEditor.Output.Trim());
         }
 
         [Test]
         public void AScriptHearsTheSelectionChange()
         {
             SceneDocument scene = ScriptEditor.OpenScene("selection");
-            TestPythonService python = ScriptEditor.Run(@"
+            ScriptEditor.Run(@"
 from HdkApi.SceneEditor.Selection import SelectionManager
 def changed(sender, e): print('selection changed')
 SelectionManager.SelectionChanged += changed
 ");
             SelectTheLight(scene);
-            StringAssert.Contains("selection changed", python.Output.ToString());
+            StringAssert.Contains("selection changed", ScriptEditor.Output);
         }
 
         [Test]
@@ -130,13 +134,13 @@ SelectionManager.SelectionChanged += changed
         {
             SceneDocument scene = ScriptEditor.OpenScene("exported");
             scene.Dirty = true;
-            TestPythonService python = ScriptEditor.Run(@"
+            ScriptEditor.Run(@"
 from HdkApi.SceneEditor import SceneEditor
 SceneEditor.OnExporting += lambda scene: print('exporting ' + scene.Path)
 SceneEditor.OnExported += lambda scene: print('exported')
 print(SceneEditor.Export(True))
 ");
-            Assert.That(python.Output.ToString(), Does.Contain("exporting").And.Contain("exported.scene").And.Contain("exported\nTrue"));
+            Assert.That(ScriptEditor.Output, Does.Contain("exporting").And.Contain("exported.scene").And.Contain("exported\nTrue"));
             Assert.IsTrue(File.Exists(Path.Combine(ScriptEditor.Project, "build/scenes/exported.scene")));
         }
 
@@ -146,19 +150,19 @@ print(SceneEditor.Export(True))
             SceneDocument scene = ScriptEditor.OpenScene("packaged");
             scene.Dirty = true;
             Assert.IsTrue(ScriptEditor.Host.Plugins.GetPlugin<SceneFileCommands>().Save(scene));
-            TestPythonService python = ScriptEditor.Run(@"
+            ScriptEditor.Run(@"
 from HdkApi.SceneEditor import SceneEditor
-SceneEditor.OnPackaging += lambda scene: print('packaging')
-SceneEditor.OnPackaged += lambda scene: print('packaged ' + scene.Path)
+SceneEditor.OnPackaging += lambda scene: print('heard packaging')
+SceneEditor.OnPackaged += lambda scene: print('heard packaged ' + scene.Path)
 ");
             ScriptEditor.Host.MainForm.MainMenuStrip.Items.OfType<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>())
                 .Single(i => i.Text == "Package Scene").PerformClick();
-            for (int i = 0; i < 100 && !python.Output.ToString().Contains("packaged"); i++)
+            for (int i = 0; i < 100 && !ScriptEditor.Output.Contains("heard packaged"); i++)
             {
                 Application.DoEvents();
                 Thread.Sleep(100);
             }
-            Assert.That(python.Output.ToString(), Does.StartWith("packaging").And.Contain("packaged").And.Contain("packaged.scene"));
+            Assert.That(ScriptEditor.Output, Does.Match(@"heard packaging\n[\s\S]*heard packaged \S*packaged\.scene"));   // the editor writes its own lines between
         }
     }
 }

@@ -9,7 +9,6 @@ using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Editors.Host;
 using Pridaren.Games.Editors;
-using TestHosts;
 using SceneEditor;
 using SceneEditor.Tests;
 
@@ -37,15 +36,16 @@ MenuManager.CreateMenu('Scripts').AddMenuItem(item)
             // one editor for all the script tests: the script API binds to the editor's plug-ins once
             ApplicationHostService host = ScriptEditor.Host;
             var fileCommands = host.Plugins.GetPlugin<SceneFileCommands>();
-            TestPythonService python = ScriptEditor.Run(Script);
+            ScriptEditor.Run(Script);
 
             SceneDocument scene = ScriptEditor.OpenScene("room");
             scene.Dirty = true;
             Assert.IsTrue(fileCommands.Save(scene));
 
             ToolStripMenuItem menu = host.MainForm.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(m => m.Text == "Scripts");
+            host.Plugins.GetPlugin<Home.Editors.EditorPythonService>().Clear();   // the save's validation writes there too
             menu.DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "Count saves").PerformClick();
-            Assert.AreEqual("saves: 1", python.Output.ToString().Trim());
+            Assert.AreEqual("saves: 1", ScriptEditor.Output.Trim());
         }
     }
 }
