@@ -20,6 +20,8 @@ namespace SceneEditor
 
             DomInterfaceRegistry.RegisterInterface<SceneAssetFolder>();
             DomInterfaceRegistry.RegisterInterface<SceneInterfaces.Asset>();
+            // the game's asset folder as the Assets tab, the asset commands and the bank lister read it (Pridaren.Dom.Editors.IAssetFolder)
+            DomInterfaceRegistry.RegisterInterface<SceneInterfaces.AssetFolder>();
             DomInterfaceRegistry.RegisterInterface<SceneInterfaces.ObjectRef>();
             DomInterfaceRegistry.RegisterInterface<ScriptedAsset>();
             DomInterfaceRegistry.RegisterInterface<SceneSettings>();

@@ -45,7 +45,7 @@ namespace SceneEditor
         
         
         /// <summary>
-        /// Only the add-asset command on an AssetLister is handled here; everything else goes to the base
+        /// Only the add-asset command on a lister of the scene is handled here; everything else goes to the base
         /// class.
         /// </summary>
         protected override bool DoCommand(object commandTag, DomEditor editor, bool doing)
@@ -56,7 +56,8 @@ namespace SceneEditor
 
                 if (command == AssetCommands.Command.AddAsset)
                 {
-                    AssetLister assetLister = editor as AssetLister;
+                    // any lister of the scene: the Assets tab, or the Project tree on its asset folder
+                    DomEditor assetLister = editor;
                     if (assetLister != null)
                     {
                         // When doing is false this is the enable check: the command is available
@@ -74,7 +75,7 @@ namespace SceneEditor
             return base.DoCommand(commandTag, editor, doing);
         }
 
-        private IAssetFolder GetTargetAssetFolder(AssetLister assetLister)
+        private IAssetFolder GetTargetAssetFolder(DomEditor assetLister)
         {
             DomEditorContext context = assetLister.Context;
             // The last element of the last selected path decides the target; if it cannot give an
@@ -99,7 +100,7 @@ namespace SceneEditor
         /// The folder is looked up again after the dialog closes, so it follows the selection at
         /// that moment.
         /// </summary>
-        private void AddAsset(AssetLister assetLister)
+        private void AddAsset(DomEditor assetLister)
         {
             String uri = null;
             DialogResult res = m_fileDialogService.OpenFileName(ref uri, null);

@@ -42,11 +42,13 @@ namespace SceneEditor.Tests.Views
             SceneProject.Plugin(m_host.Plugins, () => new LevelEditorPlugin());
             SceneProject.Plugin(m_host.Plugins, () => new EditorShell.EditorShell());
             foreach (var plugin in new Pridaren.Editors.Plugins.IPlugin[] { new RenderContextService(), new PickModeService(),
-                new ShowCommands(), new SceneLister(), m_palette = new ScenePalette(), new TypeDropConverter(), m_view = new SceneDesignView() })
+                new ShowCommands(), new SceneLister(), m_palette = new ScenePalette(), new TypeDropConverter(), m_view = new SceneDesignView(),
+                new AssetLister(), new SceneEditor.Sound.BankLister(), new ContentTypeService() })
                 m_host.Plugins.Add(plugin);
             // the Mode menu (an internal plug-in, as the program adds it)
             m_host.Plugins.Add((Pridaren.Editors.Plugins.IPlugin)Activator.CreateInstance(
                 typeof(LevelEditorApplication).Assembly.GetType("SceneEditor.Modes.SceneEditorModePlugin"), true));
+            m_host.Plugins.Add((Pridaren.Editors.Plugins.IPlugin)Activator.CreateInstance(typeof(LevelEditorApplication).Assembly.GetType("SceneEditor.SceneAssetCommands"), true));
             m_host.Start();
             m_host.MainForm.Show();
             m_host.MainForm.Activate();
@@ -152,6 +154,49 @@ namespace SceneEditor.Tests.Views
             Assert.That(objects.Children.Select(n => n.Label), Is.EqualTo(new[] { "Circle Region" }));
             Assert.That(m_palette.TreeControl.Root.Children.Select(n => n.Label), Has.Member("Objects").And.Member("Sound"));
             m_editor.CloseDocument(scene);
+        }
+
+        /// <summary>The open dialog, answered with the file the user would pick.</summary>
+        private class ChosenFile : IFileDialogService
+        {
+            public string File;
+            public string InitialDirectory { get; set; }
+            public DialogResult OpenFileName(ref string fileName, string filter) { fileName = File; return DialogResult.OK; }
+            public DialogResult OpenFileNames(ref string[] fileNames, string filter) { throw new NotSupportedException(); }
+            public DialogResult SaveFileName(ref string fileName, string filter) { throw new NotSupportedException(); }
+            public DialogResult ConfirmFileClose(string message) { throw new NotSupportedException(); }
+        }
+
+        [Test]
+        public void AnAssetAddedInTheProjectTreeAsksForItsFileShowsInTheAssetsTabSavesAndUndoes()
+        {
+            // as the editor's start makes it (a scene's assets take their resource type from it)
+            if (Home.Object.ObjectManager.Instance == null)
+                Home.Object.ObjectManager.Create(Path.Combine(m_project, "build/objects"), m_project, Path.Combine(TestContext.CurrentContext.TestDirectory, "schema"), false);
+            SceneDocument scene = Open("assets.scene");
+            var folder = scene.Game.GetFolder<Pridaren.Dom.Editors.IAssetFolder>();
+            scene.Selection.Set(new Pridaren.Collections.Path<DomObject>(folder.InternalObject.GetPath()));
+            SceneLister lister = m_host.Plugins.GetPlugin<SceneLister>();
+            lister.Activate(lister.TreeControl);
+            // the Project tree's menu on the asset folder: the asset commands' Add, no bare "Add asset"
+            var menu = m_host.Plugins.GetPlugins<ICommandPlugin>().SelectMany(p => p.GetPopupCommandTags(lister, null).Select(t => Tuple.Create(p, t))).ToList();
+            Assert.IsFalse(menu.Any(c => c.Item2 is DomMetaElement && ((DomMetaElement)c.Item2).Name == "asset"));
+            var add = menu.Single(c => c.Item2.ToString() == "AddAsset");
+            var client = (ICommandClient)add.Item1;
+            string file = Path.Combine(m_project, "build/sounds/rain.mp3");
+            add.Item1.GetType().GetField("m_fileDialogService", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(add.Item1, new ChosenFile { File = file });
+            Assert.IsTrue(client.CanDoCommand(add.Item2));
+            client.DoCommand(add.Item2);
+
+            var tree = (Sce.Atf.Controls.TreeControl)typeof(AssetLister).GetField("m_treeControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_host.Plugins.GetPlugin<AssetLister>());
+            Assert.That(tree.Root.Children.Select(n => n.Label), Is.EqualTo(new[] { "rain" }));
+            scene.CommandQueue.Undo();
+            Assert.IsEmpty(folder.Assets);
+            scene.CommandQueue.Redo();
+            scene.Write();
+            Assert.That(File.ReadAllText(scene.PathName), Does.Contain("name=\"rain\" source=\"file://resource_root//build/sounds/rain.mp3\""));
+            m_editor.CloseDocument(scene);
+            m_view.Activate(m_view.ActiveControl);
         }
 
         [Test]

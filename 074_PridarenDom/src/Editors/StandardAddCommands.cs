@@ -18,7 +18,8 @@ namespace Pridaren.Dom.Editors
                 return tags;
             foreach (DomMetaElement element in parent.Type.Children)
             {
-                if (element.Type.IsAbstract)
+                // assets come from the asset commands, which ask for their file
+                if (element.Type.IsAbstract || new DomObject(element.Type).CanCreateInterface<IAsset>())
                     continue;
                 // the tags are registered as they are first offered
                 if (m_registered.Add(element))
