@@ -62,11 +62,13 @@ namespace SceneEditor
 
         /// <summary>
         /// Scenes are read and written by the ScenePersister, whose links are relative to the
-        /// project root (the XmlResourceResolver's "resource_root").
+        /// project root (the XmlResourceResolver's "resource_root"); the models they link by the
+        /// MdlXmlPersister.
         /// </summary>
         protected override void RegisterPersisters()
         {
             DomPersister.RegisterPersister(new ScenePersister(new XmlResourceResolver()));
+            DomPersister.RegisterPersister(new MdlXmlPersister());
         }
 
         protected override DomDocument CreateDocument(DomCollection collection)

@@ -5,7 +5,7 @@ namespace Pridaren.Velvabex
 {
     /// <summary>
     /// The velvabex plug-in (Pridaren.Velvabex.pll, loaded from the scene editor's plug-in folder):
-    /// gives the velvabex schema's types their interfaces. The schema is loaded by the host
+    /// gives the velvabex schema's types their interfaces (a mesh draws its triangles). The schema is loaded by the host
     /// beforehand; Init fails while none is.</summary>
     public class VelvabexPlugin : PluginBase
     {
@@ -20,10 +20,12 @@ namespace Pridaren.Velvabex
                 Node.InitMetadata(schema);
                 Instance.InitMetadata(schema);
                 LodGroup.InitMetadata(schema);
+                Mesh.InitMetadata(schema);
                 DomInterfaceRegistry.RegisterInterface<World>(World.Type);
                 DomInterfaceRegistry.RegisterInterface<Node>(Node.Type);
                 DomInterfaceRegistry.RegisterInterface<Instance>(Instance.Type);
                 DomInterfaceRegistry.RegisterInterface<LodGroup>(LodGroup.Type);
+                DomInterfaceRegistry.RegisterInterface<Mesh>(Mesh.Type);
                 found = true;
             }
             return found && base.Init(plugins);

@@ -57,7 +57,10 @@ namespace Pridaren.Dom.Rendering
             return node;
         }
 
-        /// <summary>Builds the subgraph of the object and its children under parent; returns the object's node.</summary>
+        /// <summary>
+        /// Builds the subgraph of the object and its children under parent; returns the object's
+        /// node (the subgraph's root has a node of its own, render objects or not: the callers keep
+        /// it, e.g. a model shared by the objects that show it).</summary>
         public SceneNode Build(DomObject domObject, SceneNode parent)
         {
             bool cancel = false;
@@ -69,9 +72,24 @@ namespace Pridaren.Dom.Rendering
             if (cancel)
                 return null;
             SceneNode node = BuildNode(domObject, parent);
+            if (node == parent)
+            {
+                node = new SceneNode(domObject);
+                if (parent != null)
+                    parent.Children.Add(node);
+            }
             foreach (DomObject child in domObject.Children)
-                Build(child, node, ref cancel);
+                BuildSubgraph(child, node, ref cancel);
             return node;
+        }
+
+        private void BuildSubgraph(DomObject domObject, SceneNode parent, ref bool cancel)
+        {
+            if (cancel)
+                return;
+            SceneNode node = BuildNode(domObject, parent);
+            foreach (DomObject child in domObject.Children)
+                BuildSubgraph(child, node, ref cancel);
         }
 
         /// <summary>Orders render objects so that each comes after the types it depends on.</summary>

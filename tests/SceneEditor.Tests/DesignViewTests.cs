@@ -49,6 +49,9 @@ namespace SceneEditor.Tests.Views
             m_host.Plugins.Add((Pridaren.Editors.Plugins.IPlugin)Activator.CreateInstance(
                 typeof(LevelEditorApplication).Assembly.GetType("SceneEditor.Modes.SceneEditorModePlugin"), true));
             m_host.Plugins.Add((Pridaren.Editors.Plugins.IPlugin)Activator.CreateInstance(typeof(LevelEditorApplication).Assembly.GetType("SceneEditor.SceneAssetCommands"), true));
+            // the velvabex schema and plug-in, as the editor's start loads them
+            MdlXmlPersister.Namespace = DomSchemaRegistry.Load("velvabex.xsd").TargetNamespace;
+            SceneProject.Plugin(m_host.Plugins, () => new Pridaren.Velvabex.VelvabexPlugin());
             m_host.Start();
             m_host.MainForm.Show();
             m_host.MainForm.Activate();
@@ -153,6 +156,33 @@ namespace SceneEditor.Tests.Views
             objects.Expanded = true;
             Assert.That(objects.Children.Select(n => n.Label), Is.EqualTo(new[] { "Circle Region" }));
             Assert.That(m_palette.TreeControl.Root.Children.Select(n => n.Label), Has.Member("Objects").And.Member("Sound"));
+            m_editor.CloseDocument(scene);
+        }
+
+        [Test]
+        public void AVelvabexModelThatAPlacedObjectsAssetNamesIsDrawnInTheDesignView()
+        {
+            Directory.CreateDirectory(Path.Combine(m_project, "build/models"));
+            File.WriteAllText(Path.Combine(m_project, "build/models/box.mdl"), "<velvabex xmlns='" + MdlXmlPersister.Namespace + "'><scene name='box'>" +
+                "<mesh name='cube'><vertices>0 0 0 1 0 0 1 2 0</vertices><triangles>0 1 2</triangles></mesh></scene></velvabex>");
+            string path = Path.Combine(m_project, "build/scenes/model.scene");
+            File.WriteAllText(path, "<gap:game xmlns='http://home.soltaza.net/schema/sceneeditor/1_3_0' xmlns:gap='gap' " +
+                "xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' name='Game'><gap:gameObjectFolder name='Game Objects'>" +
+                "<gap:gameObject xsi:type='gap:locatorType' name='box'><gap:asset ref='#model'/></gap:gameObject></gap:gameObjectFolder>" +
+                "<gap:assetFolder name='Assets'><gap:asset xsi:type='gap:scriptedAssetType' name='model' source='file://resource_root//build/models/box.mdl'/>" +
+                "</gap:assetFolder><gap:grid/><gap:toc><gap:entry name='gameObjectFolder' location='#Game Objects'/><gap:entry name='assetFolder' location='#Assets'/></gap:toc></gap:game>");
+            DomCollection collection = m_editor.CreateCollection(new Uri(path), false);
+            var scene = (SceneDocument)m_editor.OpenDocument(collection, true);
+
+            DomObject locator = scene.Game.GetFolder<IGameObjectFolder>().GameObjects.Single().InternalObject;
+            Func<SceneNode, IEnumerable<SceneNode>> all = null;
+            all = n => new[] { n }.Concat(n.Children.SelectMany(all));
+            Pridaren.Velvabex.Mesh mesh = all(m_view.FindNode(locator)).SelectMany(n => n.RenderObjects).OfType<Pridaren.Velvabex.Mesh>().Single();
+            Assert.AreEqual(new Pridaren.VectorMath.Vec3F(1, 2, 0), mesh.BoundingBox.Max);
+            // the object is bounded by its model (else the view culls it): its asset reference is drawn as part of it
+            // (the game editor reads that from the schema for the palette's types, if the palette came before it)
+            Pridaren.Games.Editors.Internal.GameObject.PopulateRenderableAssetInfo(locator.Type);
+            Assert.AreEqual(mesh.BoundingBox.Max, locator.CreateInterface<IBoundable>().CalculateBoundingBox().Max);
             m_editor.CloseDocument(scene);
         }
 

@@ -5,7 +5,7 @@ namespace Pridaren.Dom.Editors
     /// <summary>
     /// Base of the Dom object interfaces that refer to another object: the reference is held in
     /// the first URI attribute of the object's type, and its target must have the interface T</summary>
-    public class DomObjectReference<T> : DomObjectInterface, IDomObjectReference<T> where T : class
+    public class DomObjectReference<T> : DomObjectInterface, IDomObjectReference<T>, IHierarchical where T : class
     {
         /// <summary>Gets or sets the Dom object referred to (the resolved URI attribute)</summary>
         public DomObject InternalReference
@@ -35,11 +35,12 @@ namespace Pridaren.Dom.Editors
             return domObject != null && domObject.CanCreateInterface<T>();
         }
 
-        /// <summary>Shows the target's children, so references can be browsed like their targets</summary>
+        /// <summary>Shows the target's (logical) children, so references can be browsed like their targets and
+        /// bounded by them (a locator's asset reference by the asset's model)</summary>
         public override IEnumerable<DomObject> GetChildren()
         {
             DomObject target = InternalReference;
-            return target != null ? target.Children : new DomObject[0];
+            return target != null ? DomLogicalHierarchy.GetChildren(target) : new DomObject[0];
         }
 
         protected override bool CanAttach(DomObject domObject)

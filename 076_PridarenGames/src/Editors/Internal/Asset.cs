@@ -12,7 +12,7 @@ namespace Pridaren.Games.Editors.Internal
     /// Asset entry that names its source file through a DomUri; the source control operations all
     /// act on the file path resolved from that uri.
     /// </summary>
-    public class Asset : DomObjectInterface, IAsset, Pridaren.Games.Editors.IAsset, ISourceControlled
+    public class Asset : DomObjectInterface, IAsset, Pridaren.Games.Editors.IAsset, ISourceControlled, IHierarchical
     {
         /// <summary>
         /// the meta complex type object that defines the given DOM type

@@ -236,10 +236,11 @@ namespace Pridaren.Games.Editors.Internal
             }
         }
 
-        /// <summary>A referenced object is rendered under this one when this one's type could hold it as a child.</summary>
+        /// <summary>A referenced object is rendered under this one when this one's type could hold it as a child
+        /// (or holds it already: a locator's one asset reference fills its slot).</summary>
         public bool IsRenderableChild(DomObject child)
         {
-            return InternalObject.CanParent(child);
+            return child.Parent == InternalObject || InternalObject.CanParent(child);
         }
 
         IList<IConstraint> IGameObject.Constraints
