@@ -25,14 +25,13 @@ namespace SceneEditor
         {
             if (path.EndsWith(".velvabex", StringComparison.InvariantCultureIgnoreCase))
             {
-                string lower = PathUtils.SimplifyPath(path).ToLower();
+                // the same length as the path (a simplified "file://" URI is shorter), so the index below fits it
+                string lower = path.Replace('\\', '/').ToLower();
                 StringBuilder builder = new StringBuilder();
                 builder.Append(Path.ChangeExtension(path, ".mdl"));
                 string intermediate = "/intermediate/";
                 string build = "/build/";
-                // Index comes from the simplified lower-case path but is applied to the original
-                // path, so both must keep the same length up to that folder; the path must contain
-                // "/intermediate/" or IndexOf returns -1 and Remove throws.
+                // The path must contain "/intermediate/" or IndexOf returns -1 and Remove throws.
                 int index = lower.IndexOf(intermediate);
                 builder.Remove(index, intermediate.Length);
                 builder.Insert(index, build);

@@ -42,7 +42,9 @@ namespace Pridaren.Dom
 
                 value = PathUtil.GetCanonicalPath(value);
                 value = value.Replace('\\', '/');
-                s_resourceRoot = value;
+                // with its last '/', as the token "resource_root/" stands for it: a link reads back as the
+                // XmlResourceResolver's "file://resource_root/<path>"
+                s_resourceRoot = value.TrimEnd('/') + "/";
                 // the resolver that makes and resolves the root-relative links reads the same root
                 XmlResourceResolver.ResourceRoot = value;
             }

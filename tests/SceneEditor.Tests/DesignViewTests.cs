@@ -224,7 +224,7 @@ namespace SceneEditor.Tests.Views
             Assert.IsEmpty(folder.Assets);
             scene.CommandQueue.Redo();
             scene.Write();
-            Assert.That(File.ReadAllText(scene.PathName), Does.Contain("name=\"rain\" source=\"file://resource_root//build/sounds/rain.mp3\""));
+            Assert.That(File.ReadAllText(scene.PathName), Does.Contain("name=\"rain\" source=\"file://resource_root/build/sounds/rain.mp3\""));
             m_editor.CloseDocument(scene);
             m_view.Activate(m_view.ActiveControl);
         }
