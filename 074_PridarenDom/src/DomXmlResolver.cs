@@ -55,6 +55,9 @@ namespace Pridaren.Dom
                     {
                         collection = repository[resolvedUri];
                     }
+                    // a file under the resource root is in the repository under its resource-root link (GameEditor renames it once added)
+                    if (collection == null && XmlResourceResolver.ResourceRoot != null && System.IO.Path.GetFullPath(path).StartsWith(XmlResourceResolver.ResourceRoot, StringComparison.OrdinalIgnoreCase))
+                        collection = repository[XmlResourceResolver.MakeUriFromPath(path).InternalUri];
 
                     if (collection == null && resolvedUri != null)
                     {

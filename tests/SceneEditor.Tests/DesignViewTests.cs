@@ -194,6 +194,7 @@ namespace SceneEditor.Tests.Views
                 "xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' name='Game'><gap:gameObjectFolder name='Game Objects'>" +
                 "<gap:gameObject xsi:type='gap:locatorType' name='box'><gap:asset ref='#model'/></gap:gameObject></gap:gameObjectFolder>" +
                 "<gap:assetFolder name='Assets'><gap:asset xsi:type='gap:scriptedAssetType' name='model' source='file://resource_root//build/models/box.mdl'/>" +
+                "<gap:asset xsi:type='gap:scriptedAssetType' name='again' source='file://resource_root//build/models/box.mdl'/>" + // two assets of one model open
                 "</gap:assetFolder><gap:grid/><gap:toc><gap:entry name='gameObjectFolder' location='#Game Objects'/><gap:entry name='assetFolder' location='#Assets'/></gap:toc></gap:game>");
             DomCollection collection = m_editor.CreateCollection(new Uri(path), false);
             var scene = (SceneDocument)m_editor.OpenDocument(collection, true);
@@ -227,7 +228,12 @@ namespace SceneEditor.Tests.Views
             // as the editor's start makes it (a scene's assets take their resource type from it)
             if (Home.Object.ObjectManager.Instance == null)
                 Home.Object.ObjectManager.Create(Path.Combine(m_project, "build/objects"), m_project, Path.Combine(TestContext.CurrentContext.TestDirectory, "schema"), false);
-            SceneDocument scene = Open("assets.scene");
+            // opened as File > Open does (read after the Assets tab was bound to it)
+            string path = Path.Combine(m_project, "build/scenes/assets.scene");
+            File.WriteAllText(path, "<gap:game xmlns='http://home.soltaza.net/schema/sceneeditor/1_3_0' xmlns:gap='gap' name='Game'>" +
+                "<gap:gameObjectFolder name='Game Objects'/><gap:assetFolder name='Assets'/><gap:grid/><gap:toc><gap:entry name='gameObjectFolder' location='#Game Objects'/>" +
+                "<gap:entry name='assetFolder' location='#Assets'/></gap:toc></gap:game>");
+            var scene = (SceneDocument)m_editor.OpenDocument(m_editor.CreateCollection(new Uri(path), false), true);
             var folder = scene.Game.GetFolder<Pridaren.Dom.Editors.IAssetFolder>();
             scene.Selection.Set(new Pridaren.Collections.Path<DomObject>(folder.InternalObject.GetPath()));
             SceneLister lister = m_host.Plugins.GetPlugin<SceneLister>();

@@ -85,6 +85,16 @@ namespace Pridaren.Dom.Editors
         protected override void OnChildInserted(object sender, ChildEventArgs e) { m_treeAdaptor.OnChildInserted(sender, e); }
         protected override void OnChildRemoved(object sender, ChildEventArgs e) { m_treeAdaptor.OnChildRemoved(sender, e); }
 
+        protected override void OnCollectionReloaded(object sender, CollectionEventArgs e)
+        {
+            // the document was read again (as on opening it): the bound folder is the old tree's
+            if (m_assetFolder != null && m_assetFolder.InternalObject.Collection == null)
+            {
+                Unbind();
+                Bind();
+            }
+        }
+
         /// <summary>
         /// Unloads the documents of the assets under the folder that nothing outside the folder
         /// refers to any more (in a collection still in the repository).</summary>
