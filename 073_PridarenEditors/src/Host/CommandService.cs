@@ -69,7 +69,9 @@ namespace Pridaren.Editors.Host
                 for (int i = 0; i < path.Length - 1; i++)
                     parent = GetSubmenu(parent, groupTag, path[i], parent == menu);
                 var item = new ToolStripMenuItem(path[path.Length - 1], picture) { Tag = info, ToolTipText = description };
-                if (shortcut != Keys.None && ToolStripManager.IsValidShortcut(shortcut))
+                // Shift with a letter or digit is no shortcut (as .NET's IsValidShortcut says; Mono's takes it, and text boxes then lose those capitals)
+                Keys key = shortcut & Keys.KeyCode;
+                if (shortcut != Keys.None && ToolStripManager.IsValidShortcut(shortcut) && !((shortcut & Keys.Modifiers) == Keys.Shift && key >= Keys.D0 && key <= Keys.Z))
                     item.ShortcutKeys = shortcut;
                 item.Click += (s, e) => DoCommand(info);
                 if (parent == menu)
