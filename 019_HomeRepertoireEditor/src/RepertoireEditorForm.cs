@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows.Forms;
 using Home.Anim.Emotes;
 using Home.Anim.Repertoire;
+using Home.Core;
 using Home.Object;
 using Home.Plugin;
 using Action = Home.Anim.Repertoire.Action;
@@ -11,14 +12,16 @@ namespace Home.RepertoireEditor
 {
     /// <summary>
     /// Main window: the object's repertoires and emote data as a tree on the left, the control for
-    /// the selected item on the right. Reads the object's repertoire resources when an object is
-    /// selected and writes them, their files and the object back on Save.
+    /// the selected item on the right, the object's animation resources below the tree. Reads the
+    /// object's repertoire resources when an object is selected and writes them, their files and
+    /// the object back on Save.
     /// </summary>
     public class RepertoireEditorForm : Form
     {
         private IObjectDef m_object;
         private TreeView m_tree = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
         private Panel m_panel = new Panel { Dock = DockStyle.Fill };
+        private ListView m_resourceList = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, HideSelection = false, MultiSelect = false };
 
         public RepertoireEditorForm() : this(null)
         {
@@ -37,10 +40,16 @@ namespace Home.RepertoireEditor
             EmoteManager.Instance.HDKBuildDir = ObjectManager.BuildFolder;
 
             SplitContainer split = new SplitContainer { Dock = DockStyle.Fill };
-            split.Panel1.Controls.Add(m_tree);
+            SplitContainer left = new SplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal };
+            left.Panel1.Controls.Add(m_tree);
+            left.Panel2.Controls.Add(m_resourceList);
+            m_resourceList.Columns.Add("Animation resource", 130);
+            m_resourceList.Columns.Add("File", 160);
+            split.Panel1.Controls.Add(left);
             split.Panel2.Controls.Add(m_panel);
             Controls.Add(split);
             split.SplitterDistance = 300;
+            left.SplitterDistance = 440;
 
             MenuStrip menu = new MenuStrip();
             ToolStripMenuItem file = new ToolStripMenuItem("&File");
@@ -57,14 +66,27 @@ namespace Home.RepertoireEditor
             rep.DropDownItems.Add("Add &Action", null, (s, e) => AddItem(r => r.AddNewAction()));
             rep.DropDownItems.Add("Add &State", null, (s, e) => AddState());
             rep.DropDownItems.Add("Add &Transition", null, (s, e) => AddItem(r => { Transition t = new Transition(); r.AddTransition(t); return t; }));
+            ToolStripMenuItem res = new ToolStripMenuItem("Re&sources");
+            res.DropDownItems.Add("&Add Animation Resource...", null, (s, e) => AddResource());
+            res.DropDownItems.Add("&Remove Animation Resource", null, (s, e) => RemoveResource());
             ToolStripMenuItem emotes = new ToolStripMenuItem("&Emotes");
             emotes.DropDownItems.Add("&New Emote Data...", null, (s, e) => AddEmoteData(false));
             emotes.DropDownItems.Add("&Load Emote Data...", null, (s, e) => AddEmoteData(true));
-            menu.Items.AddRange(new ToolStripItem[] { file, rep, emotes });
+            menu.Items.AddRange(new ToolStripItem[] { file, rep, res, emotes });
             MainMenuStrip = menu;
             Controls.Add(menu);
 
             m_tree.AfterSelect += (s, e) => ShowControl(e.Node);
+            m_resourceList.SelectedIndexChanged += (s, e) =>
+            {
+                if (m_resourceList.SelectedItems.Count == 1)
+                {
+                    m_panel.Controls.Clear();
+                    m_panel.Controls.Add(new ResourceControl(m_resourceList.SelectedItems[0]) { Dock = DockStyle.Fill });
+                }
+            };
+            // the control sets a new file on its item's Tag; the File column shows it once the control is left
+            m_panel.ControlRemoved += (s, e) => { foreach (ListViewItem item in m_resourceList.Items) item.SubItems[1].Text = (string)item.Tag; };
             if (objectDef != null)
                 SelectObject(objectDef);
         }
@@ -78,6 +100,43 @@ namespace Home.RepertoireEditor
             Text = "Repertoire Editor - " + RepertoireManager.Instance.ObjectName;
             ShowMessages(result, false);
             RefreshTree();
+            m_resourceList.Items.Clear();
+            foreach (string name in RepertoireManager.Instance.GetResourceList())
+                ListResource(name);
+        }
+
+        private void ListResource(string name)
+        {
+            string file = RepertoireManager.Instance.GetResourceFile(name);
+            m_resourceList.Items.Add(new ListViewItem(new[] { name, file }) { Tag = file });
+        }
+
+        /// <summary>
+        /// Adds an animation resource for an .ani file under the build folder, under the name the
+        /// manager gives it (renamed in its control).
+        /// </summary>
+        private void AddResource()
+        {
+            OpenFileDialog dlg = new OpenFileDialog { Filter = "Animation Files (*.ani)|*.ani", InitialDirectory = RepertoireManager.Instance.HDKBuildDir };
+            if (dlg.ShowDialog(this) == DialogResult.OK)
+                AddResource(dlg.FileName);
+        }
+
+        private void AddResource(string file)
+        {
+            if (RepertoireManager.Instance.IsValidResourcePath(file))
+                ListResource(RepertoireManager.Instance.AddNewResource(PathUtils.GetRelativeDifference(RepertoireManager.Instance.HDKBuildDir, file)));
+            else
+                MessageBox.Show("The resource file must be located under the Build folder.");
+        }
+
+        private void RemoveResource()
+        {
+            if (m_resourceList.SelectedItems.Count != 1)
+                return;
+            RepertoireManager.Instance.RemoveResource(m_resourceList.SelectedItems[0].Text);
+            m_resourceList.SelectedItems[0].Remove();
+            m_panel.Controls.Clear();
         }
 
         private void OpenObject()

@@ -1,4 +1,7 @@
+using System.ComponentModel;
 using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
 using Home.Anim.Repertoire;
 using Home.Object;
 using Home.Plugin;
@@ -35,6 +38,40 @@ namespace Home.Tests.RepertoireEditor
 			Assert.AreEqual("dancer", back.Name);
 			Assert.AreEqual(RepertoireResource.RigType.Female, back.TargetRig);
 			Assert.AreEqual("dance", back.GetBehaviours()[0].Name);
+		}
+
+		[Test]
+		public void AnimationResourceIsAddedRenamedAndRemovedInTheWindow()
+		{
+			IObjectDef created = ObjectManager.Instance.CreateObject();
+			string ani = Path.Combine(ObjectManager.BuildFolder, "anims", "walk.ani");
+			Directory.CreateDirectory(Path.GetDirectoryName(ani));
+			File.WriteAllText(ani, "");
+			using (RepertoireEditorForm form = new RepertoireEditorForm(created))
+			{
+				form.Show();
+				const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+				typeof(RepertoireEditorForm).GetMethod("AddResource", flags, null, new[] { typeof(string) }, null).Invoke(form, new object[] { ani });
+				ListView list = (ListView)typeof(RepertoireEditorForm).GetField("m_resourceList", flags).GetValue(form);
+				Assert.AreEqual("newResource", list.Items[0].Text);
+
+				// renamed in the control the selected resource shows, as a user leaves its name box
+				list.Items[0].Selected = true;
+				TextBox name = (TextBox)form.Controls.Find("NameTextBox", true)[0];
+				name.Text = "walk";
+				typeof(Control).GetMethod("OnValidating", flags).Invoke(name, new object[] { new CancelEventArgs() });
+				Assert.AreEqual("walk", list.Items[0].Text);
+				RepertoireManager.Instance.WriteObjectRepertoires();
+				created.Write();
+				ObjectManager.Instance.ClearCache();
+				Assert.AreEqual("anims/walk.ani", ((ObjectLocalResource)ObjectManager.Instance.GetObject(created.Uuid).GetResource("walk")).File);
+
+				typeof(RepertoireEditorForm).GetMethod("RemoveResource", flags).Invoke(form, null);
+				RepertoireManager.Instance.WriteObjectRepertoires();
+				created.Write();
+			}
+			ObjectManager.Instance.ClearCache();
+			Assert.IsNull(ObjectManager.Instance.GetObject(created.Uuid).GetResource("walk"));
 		}
 	}
 }
