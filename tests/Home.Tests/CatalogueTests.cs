@@ -25,6 +25,31 @@ namespace Home.Tests
         }
 
         [Test]
+        public void EntitlementIdGoesToTheOdcNotTheCatalogueEntry()
+        {
+            IObjectDef bench = ObjectTests.CreateNamed("stool_name", "Stool");
+            bench.Metadata.SetData("entitlement_id", "E1", "territory", "SCEE");
+            bench.Write();
+
+            string folder = Path.Combine(ObjectsFolder.Objects, bench.Uuid.ToString());
+            Assert.That(File.ReadAllText(Path.Combine(folder, "metadata.xml")), Does.Contain("entitlement_id"));
+            Assert.That(File.ReadAllText(Path.Combine(folder, "object.odc")), Does.Contain("E1"));
+            Assert.That(File.ReadAllText(Path.Combine(folder, "catalogueentry.xml")), Does.Not.Contain("entitlement_id"));
+        }
+
+        [Test]
+        public void EmptyCategoryIsLeftOutOfTheCatalogueEntry()
+        {
+            IObjectDef table = ObjectTests.CreateNamed("table_name", "Table");
+            table.AddComponent(table.CreateComponent("furniture"));
+            table.Write();
+
+            string folder = Path.Combine(ObjectsFolder.Objects, table.Uuid.ToString());
+            Assert.That(File.ReadAllText(Path.Combine(folder, "metadata.xml")), Does.Contain("type=\"category\""));
+            Assert.That(File.ReadAllText(Path.Combine(folder, "catalogueentry.xml")), Does.Not.Contain("category"));
+        }
+
+        [Test]
         public void LuaCatalogueNamesEachObjectOnce()
         {
             IObjectDef first = ObjectTests.CreateNamed("rug_name", "Rug");

@@ -1,7 +1,11 @@
 using System;
+using System.ComponentModel;
+using System.Drawing.Design;
 using System.IO;
 using System.Threading;
 using System.Linq;
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
 using Home.Object;
 using Home.ObjectEditor;
 using Home.ObjectEditor.Commands;
@@ -41,6 +45,66 @@ namespace HomeObjectEditor.Tests
             StringAssert.Contains(">Ann<", File.ReadAllText(objectFile));
             Assert.That(rows, Has.Member("author").And.No.Member("Comparer"));
             Assert.IsTrue(File.Exists(Path.Combine(Path.GetDirectoryName(objectFile), ObjectManager.ValidationsFilename)));
+        }
+
+        [Test]
+        public void HeaderNameIsChosenFromTheLocalisedItems()
+        {
+            CollectionAssert.AreEqual(new[] { "", "chair_name" }, OnUi(() => Choices(Shown("header"), "name")));
+        }
+
+        [Test]
+        public void FurnitureModelIsChosenFromTheResources()
+        {
+            CollectionAssert.AreEqual(new[] { "", "chair.mdl" }, OnUi(() => Choices(Shown("furniture"), "model")));
+        }
+
+        [Test]
+        public void MapFormatIsChosenFromItsValues()
+        {
+            string[] choices = OnUi(() =>
+            {
+                IObjectDef shirt = ObjectManager.Instance.CreateObject();
+                shirt.AddComponent(shirt.CreateComponent("clothing"));
+                ObjectBag model = shirt.AddObjectBag("model", (ObjectList)shirt.GetComponent("clothing").GetData("models"));
+                ObjectBag material = shirt.AddObjectBag("material", (ObjectList)model["materials"]);
+                ObjectBag map = shirt.AddObjectBag("map", (ObjectList)material["maps"]);
+                ObjectEditorApplication.Editor.PropertyGrid.SelectItem(map);
+                return Choices(ObjectEditorApplication.Editor.PropertyGrid.SelectedObject, "format");
+            });
+            CollectionAssert.AreEqual(new[] { "generated", "resource" }, choices);
+        }
+
+        [Test]
+        public void FurnitureApplianceHasItsCategory()
+        {
+            Assert.AreEqual("Furniture Specific", OnUi(() => ((ICustomTypeDescriptor)Shown("furniture")).GetProperties()["appliance"].Category));
+        }
+
+        /// <summary>What the grid shows for a component of the open object, once selected in it.</summary>
+        private static object Shown(string component)
+        {
+            ObjectDocumentEditor editor = ObjectEditorApplication.Editor;
+            editor.PropertyGrid.SelectItem(editor.CurrentObject.GetComponent(component));
+            return editor.PropertyGrid.SelectedObject;
+        }
+
+        /// <summary>The names that the property's drop-down editor offers.</summary>
+        private static string[] Choices(object shown, string property)
+        {
+            PropertyDescriptor descriptor = ((ICustomTypeDescriptor)shown).GetProperties()[property];
+            DropDownService service = new DropDownService();
+            ((UITypeEditor)descriptor.GetEditor(typeof(UITypeEditor))).EditValue(null, service, descriptor.GetValue(shown));
+            return service.Names;
+        }
+
+        private class DropDownService : IWindowsFormsEditorService, IServiceProvider
+        {
+            public string[] Names;
+            public object GetService(Type type) { return type == typeof(IWindowsFormsEditorService) ? this : null; }
+            public void DropDownControl(Control control) { Names = ((ListBox)control).Items.Cast<string>().ToArray(); }
+            public void CloseDropDown() { }
+            public DialogResult ShowDialog(Form dialog) { return DialogResult.Cancel; }
         }
 
         [Test]
