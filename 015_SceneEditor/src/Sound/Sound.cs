@@ -695,8 +695,8 @@ namespace SceneEditor.Sound
         public Box GetBoundingBox()
         {
             // The bounding box will not include the angle as it grows. 
-            // Only calculated for when pointing down.
-            Box boundingBox = new Box(new Vec3F(-m_baseRadius, -m_baseRadius, 0), new Vec3F(m_baseRadius, m_baseRadius, -m_length));
+            // Only calculated for when pointing down (z from -length up to 0, as drawn).
+            Box boundingBox = new Box(new Vec3F(-m_baseRadius, -m_baseRadius, -m_length), new Vec3F(m_baseRadius, m_baseRadius, 0));
             return boundingBox;
         }
     }
