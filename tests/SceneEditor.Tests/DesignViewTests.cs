@@ -289,6 +289,76 @@ namespace SceneEditor.Tests.Views
         }
 
         [Test]
+        public void EachHubGameDrawsTheFootprintItsTypeNames()
+        {
+            SceneDocument scene = Open("games.scene");
+            var games = new[] { Tuple.Create(BowlingGame.Type, "Bowling"), Tuple.Create(PoolGame.Type, "Pool"), Tuple.Create(ChessGame.Type, "Chess"), Tuple.Create(DraughtsGame.Type, "Draughts") };
+            foreach (var game in games)
+            {
+                DomObject placed = Add(scene, game.Item1);
+                Assert.AreEqual(game.Item2, m_view.FindNode(placed).RenderObjects.OfType<RenderHubGame>().First().GameType);
+                if (game.Item2 == "Bowling")
+                    Assert.AreEqual(18.288f, placed.CreateInterface<IBoundable>().CalculateBoundingBox().Max.Z, 1e-3f, "the lane");
+            }
+            m_editor.CloseDocument(scene);
+        }
+
+        [Test]
+        public void EachShapedPointSoundsEmitterIsSizedByTheAttributesItsTypeNames()
+        {
+            SceneDocument scene = Open("sounds.scene");
+            var sounds = new[] { Tuple.Create(SceneEditor.Sound.SpherePointSound.Type, "radius", new Pridaren.VectorMath.Vec3F(2, 2, 2)),
+                Tuple.Create(SceneEditor.Sound.CubePointSound.Type, "extent_x", new Pridaren.VectorMath.Vec3F(1, 0.5f, 0.5f)),
+                Tuple.Create(SceneEditor.Sound.ConePointSound.Type, "length", new Pridaren.VectorMath.Vec3F(2, 2, 0)) };
+            foreach (var sound in sounds)
+            {
+                DomObject emitter = Add(scene, sound.Item1).GetChild("emitter");
+                scene.Recorder.DoLogicalCommand(() => emitter.SetAttribute(sound.Item2, 2f), "Size");
+                Assert.AreEqual(sound.Item3, emitter.CreateInterface<IBoundable>().CalculateBoundingBox().Max, sound.Item1.Name.Name);
+            }
+            m_editor.CloseDocument(scene);
+        }
+
+        [Test]
+        public void ASoundDroppedFromTheSoundSourcesOnTheSoundRowSetsItAndIsSaved()
+        {
+            string sounds = Path.Combine(m_project, "build/sounds");
+            Directory.CreateDirectory(sounds);
+            File.WriteAllText(Path.Combine(sounds, "drop.bank"), "<bank><sounds><sound><name>rain</name></sound></sounds></bank>");
+            string path = Path.Combine(m_project, "build/scenes/sounddrop.scene");
+            File.WriteAllText(path, "<gap:game xmlns='http://home.soltaza.net/schema/sceneeditor/1_3_0' xmlns:gap='gap' " +
+                "xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' name='Game'><gap:gameObjectFolder name='Game Objects'>" +
+                "<gap:gameObject xsi:type='pointSoundType' name='tap'/></gap:gameObjectFolder><gap:assetFolder name='Assets'>" +
+                "<gap:asset xsi:type='gap:scriptedAssetType' name='drop' source='file://resource_root//build/sounds/drop.bnk'/></gap:assetFolder><gap:grid/>" +
+                "<gap:toc><gap:entry name='gameObjectFolder' location='#Game Objects'/><gap:entry name='assetFolder' location='#Assets'/></gap:toc></gap:game>");
+            var scene = (SceneDocument)m_editor.OpenDocument(m_editor.CreateCollection(new Uri(path), false), true);
+            DomObject tap = scene.Game.GetFolder<IGameObjectFolder>().GameObjects.Single().InternalObject;
+            scene.Selection.Set(new Pridaren.Collections.Path<DomObject>(tap.GetPath()));
+            var grid = m_host.Plugins.GetPlugin<DomPropertyEditor>().PropertyGrid;
+            m_host.Plugins.GetPlugin<IControlHostService>().Show(grid);
+            Application.DoEvents();
+            var rows = grid.Controls.OfType<Pridaren.Controls.PropertyEditing.PropertyGridView>().Single();
+
+            // the sound as the Sound Sources tab drags it, dropped on the row that shows "Sound"
+            var banks = (SceneEditor.Sound.BankTreeAdaptor)typeof(SceneEditor.Sound.BankLister).GetField("m_treeAdaptor", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(m_host.Plugins.GetPlugin<SceneEditor.Sound.BankLister>());
+            var rain = new Pridaren.Collections.Path<System.Windows.Forms.TreeNode>(new[] { banks.GetBank("drop"), banks.GetBank("drop").Nodes[0] });
+            Point row = Enumerable.Range(0, rows.Height).Select(y => new Point(rows.Width / 2, y)).First(p => rows.GetDescriptorAt(p)?.Name == "Sound");
+            var data = new DataObject(rain);
+            Point screen = rows.PointToScreen(row);
+            var over = new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.All, DragDropEffects.None);
+            typeof(Control).GetMethod("OnDragOver", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(rows, new object[] { over });
+            typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(rows, new object[] { new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.All, DragDropEffects.None) });
+
+            Assert.AreEqual(DragDropEffects.All, over.Effect);
+            Assert.AreEqual("rain", tap.GetAttribute("sound"));
+            Assert.AreEqual("ScreamBank", tap.GetAttribute("sound_type"));
+            scene.Write();
+            m_editor.CloseDocument(scene);
+            Assert.That(File.ReadAllText(path), Does.Contain("sound=\"rain\" sound_type=\"ScreamBank\""));
+        }
+
+        [Test]
         public void TheModeMenuLimitsThePaletteToSoundsInAudioMode()
         {
             SceneDocument scene = Open("mode.scene");
