@@ -69,6 +69,26 @@ namespace PridarenEditors.Tests
             host.MainForm.Hide();
         }
 
+        [Test]
+        public void ADragHeldOverATabBringsItsPageToTheFront()
+        {
+            var form = new Form();
+            var host = new ControlHostService(form);
+            var sources = new Panel { Name = "Sound Sources" };
+            var properties = new Panel { Name = "Properties" };
+            host.RegisterControl(sources, StandardControlGroup.Left1, null);
+            host.RegisterControl(properties, StandardControlGroup.Left, null);
+            form.Show();
+            var area = (TabControl)sources.Parent.Parent;
+            System.Drawing.Rectangle tab = area.GetTabRect(1);
+            System.Drawing.Point over = area.PointToScreen(new System.Drawing.Point(tab.X + tab.Width / 2, tab.Y + tab.Height / 2));
+            typeof(Control).GetMethod("OnDragOver", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(area, new object[] { new DragEventArgs(new DataObject("rain"), 1, over.X, over.Y, DragDropEffects.All, DragDropEffects.None) });
+
+            Assert.AreSame(properties.Parent, area.SelectedTab);
+            form.Close();
+        }
+
         private static string FindTab(Control parent, string text)
         {
             foreach (Control control in parent.Controls)

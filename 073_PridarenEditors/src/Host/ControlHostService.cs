@@ -140,6 +140,16 @@ namespace Pridaren.Editors.Host
                 area.Width = 240;
             else if (dock != DockStyle.Fill)
                 area.Height = 160;
+            // A drag held over a tab brings its page to the front, so a drag can go from one tab's control to another's
+            // (the palette into the design view, a sound onto the property grid).
+            area.AllowDrop = true;
+            area.DragOver += (s, e) =>
+            {
+                Point point = area.PointToClient(new Point(e.X, e.Y));
+                for (int i = 0; i < area.TabCount; i++)
+                    if (area.GetTabRect(i).Contains(point) && area.SelectedIndex != i)
+                        area.SelectedIndex = i;
+            };
             // A control added later docks further out, so the splitter goes in before its area.
             if (withSplitter)
             {
