@@ -5,7 +5,7 @@ namespace Pridaren.Graphics
     /// <summary>
     /// How a render object is drawn: flags that combine (Solid | Textured | Lit ...) and that the
     /// render gatherer sorts objects by. Several names stand for one flag (Solid, Smooth, Fill,
-    /// Shaded; Lit, EnableLighting; CullBackFace, BackFaceCull, BackFaceCulling; ...). The low
+    /// Shaded, Face; Wireframe, Edge; Lit, EnableLighting; CullBackFace, BackFaceCull, BackFaceCulling; ...). The low
     /// flags fit the numbers the files use: 98 (wireframe highlight in its colour, over the
     /// depth buffer), 272 (translucent solid colour), 290 (translucent coloured wireframe).
     /// </summary>
@@ -38,8 +38,8 @@ namespace Pridaren.Graphics
         ShowSelected = 1L << 14,
         ShowManipulators = 1L << 15,
         ShowAnnotations = 1L << 16,
-        Edge = 1L << 17,
-        Face = 1L << 18,
+        Edge = Wireframe,
+        Face = Solid,
         Vertex = 1L << 19,
         VertexColor = 1L << 20,
         WireframeOnShaded = 1L << 21,

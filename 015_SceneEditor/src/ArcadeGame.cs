@@ -48,7 +48,7 @@ namespace SceneEditor
 				InternalObject.SetAttributeIfDefault(MinPlayers, 1);
 				InternalObject.SetAttributeIfDefault(MaxPlayers, 1);
 				InternalObject.SetAttributeIfDefault(NumPlayerSlots, 1);
-				GameObject screenInterface = screen.CreateInterface<GameObject>();
+				Pridaren.Games.Viewers.IRenderableNode screenInterface = screen.CreateInterface<Pridaren.Games.Viewers.IRenderableNode>();
 				// Default screen placement, rotation and scale relative to the machine.
 				screenInterface.Translation = new Vec3F(0.0f, 1.5f, 0.392f);
 				screenInterface.Rotation = new Vec3F(-1.439f, 0.0f, 0.005f);

@@ -131,7 +131,8 @@ namespace SceneEditor
 
         public static string ConvertToWindowsPath(String path)
         {
-            return path.Replace("/", "\\");
+            // the platform's separator: on Linux '\' separates nothing, and a path holding one makes no file URI
+            return path.Replace("/", "\\").Replace('\\', System.IO.Path.DirectorySeparatorChar);
         }
     }
 }

@@ -98,6 +98,24 @@ namespace PridarenGames.Tests
         }
 
         [Test]
+        public void AConstraintReadWithItsInputAndOutputMovesTheOutputAlongTheLinear()
+        {
+            string path = Path.Combine(s_folder, "rider.gap");
+            File.WriteAllText(path, "<gap:game xmlns:gap='gap' xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' name='Game'><gap:gameObjectFolder name='Game Objects'>" +
+                "<gap:gameObject xsi:type='gap:polyLineType' name='line'><gap:point><gap:position>0 0 0</gap:position></gap:point><gap:point><gap:position>4 0 0</gap:position></gap:point></gap:gameObject>" +
+                "<gap:gameObject name='rider'><gap:translate>0 0 0</gap:translate><gap:constraints xsi:type='gap:constrainToLinearType' param='0.5'>" +
+                "<gap:input ref='#line'/><gap:output ref='#rider'/></gap:constraints></gap:gameObject></gap:gameObjectFolder>" +
+                "<gap:toc><gap:entry name='gameObjectFolder' location='#Game Objects'/></gap:toc></gap:game>");
+            var document = (GameDocument)s_editor.OpenDocument(s_editor.CreateCollection(new Uri(path), false), true);
+            IGameObject rider = document.Game.GetFolder<IGameObjectFolder>().GameObjects[1];
+
+            // bound as the design view builds the object's node, then ticked as the view's scene is
+            new Pridaren.Dom.Rendering.SceneGraphBuilder().Build(rider.InternalObject, null);
+            DomEditor.Repository.ConstraintManager.Tick();
+            Assert.AreEqual(new Vec3F(2, 0, 0), rider.As<IRenderableNode>().Translation);
+        }
+
+        [Test]
         public void GridSnapsToItsSubdivisionsInItsPlane()
         {
             Grid grid = (Grid)NewDocument("snap.gap").Game.GridObject;

@@ -141,6 +141,94 @@ namespace SceneEditor.Tests.Views
             m_editor.CloseDocument(scene);
         }
 
+        /// <summary>Draws the view as its paint does, raising what a renderer throws (Mono's paint would show a red cross).</summary>
+        private static void Paint(Control control)
+        {
+            using (System.Drawing.Graphics graphics = control.CreateGraphics())
+                typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { new PaintEventArgs(graphics, control.ClientRectangle) });
+        }
+
+        [Test]
+        public void EveryPaletteItemIsDroppedIntoTheDesignViewSelectedMovedSavedAndOpenedAgain()
+        {
+            SceneDocument scene = Open("palette.scene");
+            DesignControl control = m_view.ActiveControl;
+            var types = new List<DomComplexType>();
+            foreach (TreeNode category in m_palette.TreeControl.Root.Children)
+            {
+                category.Expanded = true;
+                types.AddRange(category.Children.Select(n => (DomComplexType)n.Tag));
+            }
+            Assert.That(types.Select(t => t.Name.Name), Has.Member("arcadeGameType").And.Member("videoScreenType").And.Member("soundZone2Type").And.Member("soundPortalType"));
+            foreach (DomComplexType type in types)
+            {
+                var data = new DataObject(new[] { type });
+                Drag(control, "OnDragEnter", data, new Point(10, 10));
+                Drag(control, "OnDragOver", data, new Point(control.Width / 4, control.Height / 2));
+                IRenderableNode ghost = scene.Game.GetFolder<IGameObjectFolder>().GameObjects.Last().As<IRenderableNode>();
+                Pridaren.VectorMath.Vec3F first = ghost.Translation;
+                Drag(control, "OnDragOver", data, new Point(control.Width * 3 / 4, control.Height / 2));
+                Drag(control, "OnDragDrop", data, new Point(control.Width * 3 / 4, control.Height / 2));
+                DomObject dropped = scene.Selection.LastSelected.Last;
+                Assert.AreEqual(type, dropped.Type);
+                Assert.AreNotEqual(first, dropped.CreateInterface<IRenderableNode>().Translation, type.Name.Name);
+                Paint(control);
+            }
+            // Audio Mode draws the sound objects (a portal's zones, a zone's subzones)
+            MenuItem("Mode", "Audio Mode").PerformClick();
+            Paint(m_view.ActiveControl);
+            MenuItem("Mode", "Design Mode").PerformClick();
+            scene.Write();
+            m_editor.CloseDocument(scene);
+
+            var opened = (SceneDocument)m_editor.OpenDocument(m_editor.CreateCollection(new Uri(scene.PathName), false), true);
+            Assert.That(opened.Game.GetFolder<IGameObjectFolder>().GameObjects.Select(o => o.InternalObject.Type), Is.EqualTo(types));
+            m_editor.CloseDocument(opened);
+        }
+
+        /// <summary>Adds a child of the element to the object, as the Project tree's menu item "Add (element)" does.</summary>
+        private void AddInProjectTree(SceneDocument scene, DomObject parent, string element)
+        {
+            scene.Selection.Set(new Pridaren.Collections.Path<DomObject>(parent.GetPath()));
+            SceneLister lister = m_host.Plugins.GetPlugin<SceneLister>();
+            lister.Activate(lister.TreeControl);
+            var add = m_host.Plugins.GetPlugins<ICommandPlugin>().SelectMany(p => p.GetPopupCommandTags(lister, null).Select(t => Tuple.Create(p, t)))
+                .Single(c => c.Item2 is DomMetaElement && ((DomMetaElement)c.Item2).Name == element);
+            ((ICommandClient)add.Item1).DoCommand(add.Item2);
+        }
+
+        [Test]
+        public void SpeechesAddedToAnNpcAreNumberedFromZeroAndSaved()
+        {
+            SceneDocument scene = Open("npc.scene");
+            DomObject npc = Add(scene, Npc.Type);
+            AddInProjectTree(scene, npc, "speech");
+            AddInProjectTree(scene, npc, "speech");
+            Assert.That(npc.GetChildren(Npc.DialogueElement).Select(s => s.GetAttribute("index")), Is.EqualTo(new[] { 0, 1 }));
+            scene.Write();
+            m_editor.CloseDocument(scene);
+
+            var opened = (SceneDocument)m_editor.OpenDocument(m_editor.CreateCollection(new Uri(scene.PathName), false), true);
+            DomObject read = opened.Game.GetFolder<IGameObjectFolder>().GameObjects.Single().InternalObject;
+            Assert.That(read.GetChildren(Npc.DialogueElement).Select(s => s.GetAttribute("index")), Is.EqualTo(new[] { 0, 1 }));
+            m_editor.CloseDocument(opened);
+        }
+
+        [Test]
+        public void ACamerasPathAddedInTheProjectTreeIsAPolylineFromItsOrigin()
+        {
+            SceneDocument scene = Open("camera.scene");
+            DomObject camera = Add(scene, HomeCamera.Type);
+            AddInProjectTree(scene, camera, "path");
+            DomObject path = camera.GetChild(HomeCamera.PathElement);
+            Assert.AreEqual(2, path.GetChildren("point").Count);
+            // the path's first point stays at the camera
+            DomObject origin = path.GetChildren("point")[0].GetChild("position");
+            origin.Value = new float[] { 1, 2, 3 };
+            Assert.AreEqual(new float[] { 0, 0, 0 }, origin.Value);
+            m_editor.CloseDocument(scene);
+        }
+
         [Test]
         public void AnAssetReadForTheViewShowsItsNameWhileLoadingAndNoProgressOnceIdle()
         {

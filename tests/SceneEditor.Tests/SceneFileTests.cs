@@ -36,7 +36,7 @@ namespace SceneEditor.Tests
             var scene = (SceneDocument)s_editor.OpenDocument(collection, false);
             IGameObjectFolder objects = scene.Game.GetFolder<IGameObjectFolder>();
             var light = new DomObject(Pridaren.Games.Editors.Internal.GameObjectFolder.GameObjectElement, Light.Type);
-            light.SetAttribute(Light.ColourElement, "1 0.5 0");
+            light.SetAttribute(Light.ColourElement, new float[] { 1, 0.5f, 0 });
             scene.Recorder.DoLogicalCommand(() => objects.GameObjects.Add(light.CreateInterface<IGameObject>()), "Add light");
             scene.Write();
             s_editor.CloseDocument(scene);
@@ -48,7 +48,7 @@ namespace SceneEditor.Tests
             var opened = (SceneDocument)s_editor.OpenDocument(reread, true);
             DomObject read = opened.Game.GetFolder<IGameObjectFolder>().GameObjects[0].InternalObject;
             Assert.AreEqual(Light.Type, read.Type);
-            Assert.AreEqual("1 0.5 0", read.GetAttribute(Light.ColourElement));
+            Assert.AreEqual(new float[] { 1, 0.5f, 0 }, read.GetAttribute(Light.ColourElement));
 
             // the scene's description (.sdc) and the build-relative name come from its full path
             s_editor.Activate(new System.Windows.Forms.Control { Tag = opened });

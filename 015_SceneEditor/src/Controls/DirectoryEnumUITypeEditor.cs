@@ -41,9 +41,9 @@ namespace SceneEditor.Controls
                 for (int i = 0; i < directories.Length; ++i)
 				{
                     // Forward slashes are normalised first so the split keeps the last segment.
-                    // For example, "C:\build/levels/hub" becomes "hub".
+                    // For example, "C:\build/levels/hub" becomes "hub" (on Windows and Mono alike).
                     string path = directories[i].Replace("/", "\\");
-				    string[] pathParts = path.Split(Path.DirectorySeparatorChar);
+				    string[] pathParts = path.Split('\\');
 					directoryNames[i] = pathParts[pathParts.Length - 1];
 				}
 

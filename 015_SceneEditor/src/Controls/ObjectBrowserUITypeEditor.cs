@@ -20,6 +20,12 @@ namespace SceneEditor.Controls
         private Uuid m_uuid;
         private IWindowsFormsEditorService m_editorService;
 
+        // The browser drops down under the row (EditValue shows it through DropDownControl)
+        public override UITypeEditorEditStyle GetEditStyle(System.ComponentModel.ITypeDescriptorContext context)
+        {
+            return UITypeEditorEditStyle.DropDown;
+        }
+
         // Method to edit the value
         public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, IServiceProvider provider, object value)
         {

@@ -111,13 +111,13 @@ namespace SceneEditor.Sound
 			// are skipped.
 			IList<DomObject> electedDomObjects = m_portal.InternalObject.GetChildren("zone");
 	
-			SceneInterfaces.GameObject portal = InternalObject.CreateInterface<SceneInterfaces.GameObject>();
+			IRenderableNode portal = InternalObject.CreateInterface<IRenderableNode>();
 			foreach (DomObject childDomObject in electedDomObjects)
 			{
 				IDomObjectReference obref = childDomObject.CreateInterface<IDomObjectReference>();
 				if (obref.InternalReference != null)
 				{
-					SceneInterfaces.GameObject zone = obref.InternalReference.CreateInterface<SceneInterfaces.GameObject>();
+					IRenderableNode zone = obref.InternalReference.CreateInterface<IRenderableNode>();
 					if (zone != null)
 					{
 			        	Gl.glPushMatrix();

@@ -513,7 +513,7 @@ namespace SceneEditor.Sound
             {
                 defaultEmitter.SetAttributeIfDefault(defaultEmitter.Type.GetAttribute("name"), "Emitter");
 
-                SceneInterfaces.GameObject render = this.InternalObject.CreateInterface<SceneInterfaces.GameObject>();
+                Pridaren.Games.Viewers.IRenderableNode render = this.InternalObject.CreateInterface<Pridaren.Games.Viewers.IRenderableNode>();
                 // The object is turned -90° about X; the cylinder shape is drawn along z, so this
                 // stands the emitter upright.
                 render.Rotation = new Vec3F(-(float)Math.PI/2.0f, 0, 0);

@@ -2,7 +2,7 @@ using System;
 using SceneEditor;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
-using SceneInterfaces;
+using Pridaren.Games.Editors.Internal;
 
 namespace SceneEditor.Sound
 {
