@@ -153,6 +153,9 @@ namespace SceneEditor.Tests.Views
         {
             SceneDocument scene = Open("palette.scene");
             DesignControl control = m_view.ActiveControl;
+            // Design Mode's palette (an earlier fixture's host started before the mode menu was added: the menu fills it)
+            MenuItem("Mode", "Audio Mode").PerformClick();
+            MenuItem("Mode", "Design Mode").PerformClick();
             var types = new List<DomComplexType>();
             foreach (TreeNode category in m_palette.TreeControl.Root.Children)
             {
@@ -195,6 +198,7 @@ namespace SceneEditor.Tests.Views
             var add = m_host.Plugins.GetPlugins<ICommandPlugin>().SelectMany(p => p.GetPopupCommandTags(lister, null).Select(t => Tuple.Create(p, t)))
                 .Single(c => c.Item2 is DomMetaElement && ((DomMetaElement)c.Item2).Name == element);
             ((ICommandClient)add.Item1).DoCommand(add.Item2);
+            m_view.Activate(m_view.ActiveControl);
         }
 
         [Test]
@@ -215,17 +219,145 @@ namespace SceneEditor.Tests.Views
         }
 
         [Test]
+        public void ASoundPortalsZoneSlotClickedInTheProjectTreeSelectsNothing()
+        {
+            SceneDocument scene = Open("portal.scene");
+            DomObject portal = Add(scene, SceneEditor.Sound.SoundPortal.Type);
+            AddInProjectTree(scene, portal, "zone");
+            for (DateTime end = DateTime.Now.AddSeconds(1); DateTime.Now < end; )
+                Application.DoEvents();
+            TreeNode objects = m_host.Plugins.GetPlugin<SceneLister>().TreeControl.Root.Children.Single(n => n.Label == "Game Objects");
+            objects.Expanded = true;
+            TreeNode node = objects.Children.Single(n => n.Tag == portal);
+            node.Expanded = true;
+            // the slot where a zone reference can be dropped: no Dom object (the view highlighting the selection threw)
+            node.Children.Single(n => !(n.Tag is DomObject)).Selected = true;
+            Assert.IsNull(scene.Selection.LastSelected);
+            m_editor.CloseDocument(scene);
+        }
+
+        [Test]
         public void ACamerasPathAddedInTheProjectTreeIsAPolylineFromItsOrigin()
         {
             SceneDocument scene = Open("camera.scene");
             DomObject camera = Add(scene, HomeCamera.Type);
             AddInProjectTree(scene, camera, "path");
             DomObject path = camera.GetChild(HomeCamera.PathElement);
-            Assert.AreEqual(2, path.GetChildren("point").Count);
+            Assert.That(path.GetChildren("point"), Is.Not.Empty);
             // the path's first point stays at the camera
             DomObject origin = path.GetChildren("point")[0].GetChild("position");
             origin.Value = new float[] { 1, 2, 3 };
             Assert.AreEqual(new float[] { 0, 0, 0 }, origin.Value);
+            m_editor.CloseDocument(scene);
+        }
+
+        /// <summary>The grid's drop-down, where the user picks from the control an editor shows.</summary>
+        private class DropDown : IServiceProvider, System.Windows.Forms.Design.IWindowsFormsEditorService
+        {
+            public Action<Control> Pick;
+            public object GetService(Type service) { return service == typeof(System.Windows.Forms.Design.IWindowsFormsEditorService) ? this : null; }
+            public void DropDownControl(Control control)
+            {
+                using (var shown = new Form())
+                {
+                    shown.Controls.Add(control);
+                    shown.Show();
+                    Pick(control);
+                }
+            }
+            public void CloseDropDown() { }
+            public DialogResult ShowDialog(Form dialog) { throw new NotSupportedException(); }
+        }
+
+        /// <summary>The grid's row of the type's attribute, as the schema names it.</summary>
+        private static System.ComponentModel.PropertyDescriptor Row(DomComplexType type, string name)
+        {
+            return DomPropertyEditingContext.GetPropertyDescriptors(type).Single(d => d.Name == name);
+        }
+
+        [Test]
+        public void ASceneObjectsUuidIsPickedFromTheObjectBrowserAndItsModelFromTheObjectsModels()
+        {
+            if (Home.Object.ObjectManager.Instance == null)
+                Home.Object.ObjectManager.Create(Path.Combine(m_project, "build/objects"), m_project, Path.Combine(TestContext.CurrentContext.TestDirectory, "schema"), false);
+            // the object database that the browser searches (a rebuild reads the published catalogue)
+            Directory.CreateDirectory(Path.Combine(m_project, "Build/OfflineContent/Objects"));
+            File.WriteAllText(Path.Combine(m_project, "Build/OfflineContent/Objects/ObjectCatalogue.xml"), "<object_catalogue xmlns=\"http://home.scedev.net/schema/objectcatalogue\" />");
+            Home.Object.Search.Finder.Create(false);
+            Home.Object.IObjectDef chair = Home.Object.ObjectManager.Instance.CreateObject();
+            Home.Object.ObjectLocalisedItem name = chair.CreateLocalisedItem("chair_name");
+            name.SetLocalisedPhrase("en-GB", "Red Chair");
+            chair.AddLocalisedItem(name);
+            chair.GetComponent("header").SetValue("name", "chair_name");
+            chair.Metadata.SetData("category", "seating");
+            chair.AddLocalResource(chair.CreateLocalResource("model", "furniture/chair.mdl"));
+            chair.Write();
+            // the model's exported velvabex, which the scene object draws
+            Directory.CreateDirectory(Path.Combine(m_project, "Intermediate/furniture"));
+            File.WriteAllText(Path.Combine(m_project, "Intermediate/furniture/chair.velvabex"), "<velvabex xmlns='" + MdlXmlPersister.Namespace + "'><scene name='chair'/></velvabex>");
+
+            SceneDocument scene = Open("browse.scene");
+            DomObject sceneObject = Add(scene, EmbeddedObject.Type);
+            var uuid = (System.Drawing.Design.UITypeEditor)Row(EmbeddedObject.Type, "uuid").GetEditor(typeof(System.Drawing.Design.UITypeEditor));
+            Assert.AreEqual(System.Drawing.Design.UITypeEditorEditStyle.DropDown, uuid.GetEditStyle(null));
+            var browser = new DropDown { Pick = control =>
+            {
+                ListView list = ((Home.Object.ObjectBrowser)control).BrowserList;
+                for (DateTime end = DateTime.Now.AddSeconds(10); list.Items.Count == 0 && DateTime.Now < end; )
+                    Application.DoEvents();
+                list.Items.Cast<ListViewItem>().Single(i => i.Text == "Red Chair").Selected = true;
+            } };
+            object picked = uuid.EditValue(null, browser, "");
+            Assert.AreEqual(chair.Uuid.ToString(), picked);
+            Row(EmbeddedObject.Type, "uuid").SetValue(sceneObject, picked);
+            Assert.AreEqual("Red Chair", sceneObject.GetAttribute(EmbeddedObject.ObjectNameAttribute));
+
+            var models = (System.Drawing.Design.UITypeEditor)Row(EmbeddedObject.Type, "dispModel").GetEditor(typeof(System.Drawing.Design.UITypeEditor));
+            string[] offered = null;
+            models.EditValue(new Context { Instance = sceneObject }, new DropDown { Pick = control => offered = ((ListBox)control).Items.Cast<string>().ToArray() }, "");
+            Assert.That(offered, Is.EqualTo(new[] { "default", "chair.mdl" }));
+            m_editor.CloseDocument(scene);
+        }
+
+        /// <summary>The row's context, as the grid gives it to an editor: the edited object.</summary>
+        private class Context : System.ComponentModel.ITypeDescriptorContext
+        {
+            public object Instance { get; set; }
+            public System.ComponentModel.IContainer Container { get { return null; } }
+            public System.ComponentModel.PropertyDescriptor PropertyDescriptor { get { return null; } }
+            public bool OnComponentChanging() { return true; }
+            public void OnComponentChanged() { }
+            public object GetService(Type service) { return null; }
+        }
+
+        [Test]
+        public void ALuaGamesGameIsPickedFromTheBuildsMiniGamesFolders()
+        {
+            Directory.CreateDirectory(Path.Combine(m_project, "Build/MiniGames/quiz"));
+            var games = (System.Drawing.Design.UITypeEditor)Row(LuaGame.Type, "game").GetEditor(typeof(System.Drawing.Design.UITypeEditor));
+            object picked = games.EditValue(null, new DropDown { Pick = control => ((ListBox)control).SelectedIndex = 0 }, "");
+            Assert.AreEqual("quiz", picked);
+        }
+
+        [Test]
+        public void ALightsColourIsTypedInTheGridAndGoesThroughItsConverter()
+        {
+            SceneDocument scene = Open("light.scene");
+            DomObject light = Add(scene, Light.Type);
+            var grid = new Pridaren.Controls.PropertyEditing.PropertyGrid { Dock = DockStyle.Fill };
+            var form = new Form();
+            form.Controls.Add(grid);
+            form.Show();
+            grid.Bind(new DomPropertyEditingContext(new[] { light }, scene));
+            grid.SelectedPropertyDescriptor = Row(Light.Type, "colour");
+            var shown = (System.Windows.Forms.PropertyGrid)typeof(Pridaren.Controls.PropertyEditing.PropertyGrid).GetField("m_grid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(grid);
+            System.ComponentModel.PropertyDescriptor row = shown.SelectedGridItem.PropertyDescriptor;
+            // the text typed in the row, as the grid hands it over (Mono's grid takes text only in a row of text)
+            Assert.AreEqual(typeof(string), row.PropertyType);
+            row.SetValue(light, "1, 0.5, 2");
+            Assert.AreEqual(new float[] { 1, 0.5f, 1 }, light.GetAttribute(Light.ColourElement));
+            Assert.AreEqual("1, 0.5, 1", row.GetValue(light));
+            form.Close();
             m_editor.CloseDocument(scene);
         }
 

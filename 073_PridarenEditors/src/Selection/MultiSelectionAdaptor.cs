@@ -30,9 +30,14 @@ namespace Pridaren.Editors.Selection
                 m_syncing = true;
                 try
                 {
+                    // an item with no counterpart (converted to null, e.g. a tree's slot) is not passed on
                     var items = new List<TFrom>();
                     foreach (TTo item in this)
-                        items.Add(Convert(item));
+                    {
+                        TFrom converted = Convert(item);
+                        if (converted != null)
+                            items.Add(converted);
+                    }
                     m_other.SetRange(items);
                 }
                 finally { m_syncing = false; }

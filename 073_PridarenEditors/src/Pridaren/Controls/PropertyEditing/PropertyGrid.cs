@@ -232,12 +232,26 @@ namespace Pridaren.Controls.PropertyEditing
 
             public readonly PropertyDescriptor Inner;
 
+            // Mono's grid takes no text for a row of an array type (.NET's takes it through the row's converter):
+            // such a row with a converter from text and no editor of its own is shown to it as that text
+            private bool AsText
+            {
+                get
+                {
+                    if (!Inner.PropertyType.IsArray || !Inner.Converter.CanConvertFrom(typeof(string)))
+                        return false;
+                    object editor = Inner.GetEditor(typeof(System.Drawing.Design.UITypeEditor));
+                    object plain = TypeDescriptor.GetEditor(Inner.PropertyType, typeof(System.Drawing.Design.UITypeEditor));
+                    return editor == null || (plain != null && editor.GetType() == plain.GetType());
+                }
+            }
+
             public override Type ComponentType { get { return Inner.ComponentType; } }
-            public override Type PropertyType { get { return Inner.PropertyType; } }
+            public override Type PropertyType { get { return AsText ? typeof(string) : Inner.PropertyType; } }
             public override bool IsReadOnly { get { return Inner.IsReadOnly; } }
             public override TypeConverter Converter { get { return Inner.Converter; } }
-            public override object GetEditor(Type editorBaseType) { return Inner.GetEditor(editorBaseType); }
-            public override object GetValue(object component) { return Inner.GetValue(component); }
+            public override object GetEditor(Type editorBaseType) { return AsText ? null : Inner.GetEditor(editorBaseType); }
+            public override object GetValue(object component) { return AsText ? Inner.Converter.ConvertToString(Inner.GetValue(component)) : Inner.GetValue(component); }
             public override bool CanResetValue(object component) { return Inner.CanResetValue(component); }
             public override bool ShouldSerializeValue(object component) { return Inner.ShouldSerializeValue(component); }
 
@@ -250,6 +264,8 @@ namespace Pridaren.Controls.PropertyEditing
             {
                 try
                 {
+                    if (AsText && value is string)
+                        value = Inner.Converter.ConvertFromString((string)value);
                     m_context.DoLogicalCommand(() => Inner.SetValue(component, value), DisplayName);
                 }
                 catch (Exception e) when (PropertyUtils.OnPropertyError(this, e))
