@@ -529,7 +529,8 @@ namespace SceneEditor.Tests.Views
             SceneDocument scene = Open("sounds.scene");
             var sounds = new[] { Tuple.Create(SceneEditor.Sound.SpherePointSound.Type, "radius", new Pridaren.VectorMath.Vec3F(2, 2, 2)),
                 Tuple.Create(SceneEditor.Sound.CubePointSound.Type, "extent_x", new Pridaren.VectorMath.Vec3F(1, 0.5f, 0.5f)),
-                Tuple.Create(SceneEditor.Sound.ConePointSound.Type, "length", new Pridaren.VectorMath.Vec3F(2, 2, 0)) };
+                Tuple.Create(SceneEditor.Sound.ConePointSound.Type, "length", new Pridaren.VectorMath.Vec3F(2, 2, 0)),
+                Tuple.Create(SceneEditor.Sound.CylinderPointSound.Type, "height", new Pridaren.VectorMath.Vec3F(1, 1, 2)) };
             foreach (var sound in sounds)
             {
                 DomObject emitter = Add(scene, sound.Item1).GetChild("emitter");
