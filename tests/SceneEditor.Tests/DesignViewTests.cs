@@ -374,13 +374,12 @@ namespace SceneEditor.Tests.Views
             Assert.AreEqual("Loading asset sound... ", status[0].Text);
             Assert.IsTrue(status[0].Available);
 
-            // the window's message loop goes idle once (a dialog's)
+            // the window's message loop goes idle once (a dialog's, closed by its first idle: after the view's, hooked first)
             var idle = new Form();
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => idle.Close();
-            timer.Start();
+            EventHandler close = (s, e) => idle.Close();
+            Application.Idle += close;
             idle.ShowDialog();
-            timer.Dispose();
+            Application.Idle -= close;
             Assert.That(status.Cast<ToolStripItem>().Where(i => i.Available), Is.Empty);
             m_editor.CloseDocument(scene);
         }
