@@ -228,22 +228,22 @@ namespace Pridaren.Controls.PropertyEditing
             {
                 m_context = context;
                 Inner = inner;
+                AsText = ShownAsText(inner);
             }
 
             public readonly PropertyDescriptor Inner;
 
             // Mono's grid takes no text for a row of an array type (.NET's takes it through the row's converter):
             // such a row with a converter from text and no editor of its own is shown to it as that text
-            private bool AsText
+            private readonly bool AsText;
+
+            private static bool ShownAsText(PropertyDescriptor inner)
             {
-                get
-                {
-                    if (!Inner.PropertyType.IsArray || !Inner.Converter.CanConvertFrom(typeof(string)))
-                        return false;
-                    object editor = Inner.GetEditor(typeof(System.Drawing.Design.UITypeEditor));
-                    object plain = TypeDescriptor.GetEditor(Inner.PropertyType, typeof(System.Drawing.Design.UITypeEditor));
-                    return editor == null || (plain != null && editor.GetType() == plain.GetType());
-                }
+                if (!inner.PropertyType.IsArray || !inner.Converter.CanConvertFrom(typeof(string)))
+                    return false;
+                object editor = inner.GetEditor(typeof(System.Drawing.Design.UITypeEditor));
+                object plain = TypeDescriptor.GetEditor(inner.PropertyType, typeof(System.Drawing.Design.UITypeEditor));
+                return editor == null || (plain != null && editor.GetType() == plain.GetType());
             }
 
             public override Type ComponentType { get { return Inner.ComponentType; } }
