@@ -76,6 +76,22 @@ namespace HomeObjectEditor.Tests
         }
 
         [Test]
+        public void AddListItemNamesTheSelectedListsItem()
+        {
+            string[] texts = OnUi(() =>
+            {
+                IObjectDef shirt = ObjectManager.Instance.CreateObject();
+                shirt.AddComponent(shirt.CreateComponent("clothing"));
+                ObjectEditorApplication.Editor.PropertyGrid.SelectItem((ObjectList)shirt.GetComponent("clothing").GetData("models"));
+                ToolStripMenuItem menu = ObjectEditorApplication.Host.MainForm.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(m => m.Text.Replace("&", "") == "Object");
+                menu.ShowDropDown();
+                menu.HideDropDown();
+                return menu.DropDownItems.OfType<ToolStripMenuItem>().Select(m => m.Text).ToArray();
+            });
+            Assert.That(texts, Has.Member("Add model"));
+        }
+
+        [Test]
         public void FurnitureApplianceHasItsCategory()
         {
             Assert.AreEqual("Furniture Specific", OnUi(() => ((ICustomTypeDescriptor)Shown("furniture")).GetProperties()["appliance"].Category));
