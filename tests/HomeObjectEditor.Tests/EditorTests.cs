@@ -123,6 +123,45 @@ namespace HomeObjectEditor.Tests
         }
 
         [Test]
+        public void AGameSpawnerIsAddedWithoutTheOtherKindsMemberAndStaysSoOnceReopened()
+        {
+            foreach (bool arcade in new[] { true, false })
+            {
+                string members = OnUi(() =>
+                {
+                    IObjectDef o = ObjectManager.Instance.CreateObject();
+                    // answers Add Component with the game spawner, then the arcade-or-mini-game question
+                    var answer = new System.Windows.Forms.Timer { Interval = 100 };
+                    answer.Tick += (s, e) =>
+                    {
+                        foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToArray())
+                        {
+                            if (form is AddComponentForm)
+                            {
+                                ListBox list = (ListBox)form.Controls.Find("AddComponentListBox", true)[0];
+                                list.SelectedItem = list.Items.Cast<ComponentDefinition>().Single(d => d.Component == "game_spawner");
+                                ((Button)form.Controls.Find("AddButton", true)[0]).PerformClick();
+                            }
+                            else if (form is AddComponentOptionsForm)
+                            {
+                                ((RadioButton)form.Controls.Find(arcade ? "radioButtonArcade" : "radioButtonMini", true)[0]).Checked = true;
+                                ((Button)form.Controls.Find("buttonOK", true)[0]).PerformClick();
+                            }
+                        }
+                    };
+                    answer.Start();
+                    new AddComponent(o).Do();
+                    answer.Stop();
+                    o.Write();
+                    ObjectManager.Instance.ClearCache(o.Uuid);
+                    ObjectComponent spawner = ObjectManager.Instance.GetObject(o.Uuid).GetComponent("game_spawner");
+                    return string.Join(" ", spawner.GetData().Keys.OrderBy(k => k)) + ": " + spawner.GetData("game_type");
+                });
+                Assert.AreEqual(arcade ? "arcade game_type: arcade" : "game_type mini_game: mini_game", members);
+            }
+        }
+
+        [Test]
         public void PastingALocalisedItemRenamesTheCopy()
         {
             string[] references = OnUi(() =>
