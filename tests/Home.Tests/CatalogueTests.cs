@@ -11,7 +11,7 @@ namespace Home.Tests
         public void WrittenObjectHasItsCatalogueEntry()
         {
             IObjectDef bench = ObjectTests.CreateNamed("bench_name", "Bench");
-            bench.Metadata.SetData("category", "seating");
+            bench.Metadata.SetData("furniture", "seating");
             bench.Write();
 
             var catalogue = new XmlDocument();
@@ -20,7 +20,7 @@ namespace Home.Tests
             ns.AddNamespace("c", "http://home.scedev.net/schema/objectcatalogue");
             XmlNode entry = catalogue.SelectSingleNode("/c:object_catalogue/c:object[@uuid='" + bench.Uuid + "']", ns);
             Assert.That(entry, Is.Not.Null);
-            Assert.That(entry.SelectSingleNode("c:category", ns).InnerText, Is.EqualTo("seating"));
+            Assert.That(entry.SelectSingleNode("c:furniture", ns).InnerText, Is.EqualTo("seating"));
             Assert.That(File.Exists(Path.Combine(ObjectsFolder.Objects, bench.Uuid.ToString(), "catalogueentry.xml")));
         }
 
@@ -38,15 +38,15 @@ namespace Home.Tests
         }
 
         [Test]
-        public void EmptyCategoryIsLeftOutOfTheCatalogueEntry()
+        public void EmptyFurnitureCategoryIsLeftOutOfTheCatalogueEntry()
         {
             IObjectDef table = ObjectTests.CreateNamed("table_name", "Table");
             table.AddComponent(table.CreateComponent("furniture"));
             table.Write();
 
             string folder = Path.Combine(ObjectsFolder.Objects, table.Uuid.ToString());
-            Assert.That(File.ReadAllText(Path.Combine(folder, "metadata.xml")), Does.Contain("type=\"category\""));
-            Assert.That(File.ReadAllText(Path.Combine(folder, "catalogueentry.xml")), Does.Not.Contain("category"));
+            Assert.That(File.ReadAllText(Path.Combine(folder, "metadata.xml")), Does.Contain("type=\"furniture\"").And.Not.Contain("type=\"category\""));
+            Assert.That(File.ReadAllText(Path.Combine(folder, "catalogueentry.xml")), Does.Not.Contain("furniture"));
         }
 
         [Test]

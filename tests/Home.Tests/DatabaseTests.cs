@@ -22,7 +22,7 @@ namespace Home.Tests
             IObjectDef chair = ObjectTests.CreateNamed("chair_name", "Chair");
             chair.GetComponent("header").SetValue("author", "Bea");
             chair.AddLocalResource(chair.CreateLocalResource("model", "furniture/chair.mdl"));
-            chair.Metadata.SetData("category", "seating");
+            chair.Metadata.SetData("furniture", "seating");
             chair.Write();
 
             HomeObjectDB db = HomeObjectDBManager.Instance.ActiveDatabase;
@@ -32,7 +32,7 @@ namespace Home.Tests
             Assert.That(db.GetObjectHeaderByUuid(chair.Uuid).Author, Is.EqualTo("Bea"));
             Assert.That(Uids(db.FindObjectsByResourcePath("chair.mdl", HomeDBSearchOptions.LikeMatch)), Does.Contain(uid));
             Assert.That(Uids(db.FindObjectsByResourcePath("chair.mdl", HomeDBSearchOptions.ExactMatch)), Does.Not.Contain(uid));
-            Assert.That(Uids(db.FindObjectsByCategory("category")), Does.Contain(uid));
+            Assert.That(Uids(db.FindObjectsByCategory("furniture")), Does.Contain(uid));
             Assert.That(db.FindOdcsByName("Chair", HomeDBSearchOptions.LikeMatch).Select(o => o.UID), Does.Contain(uid));
         }
 

@@ -81,6 +81,30 @@ namespace HomeObjectEditor.Tests
             Assert.AreEqual("Furniture Specific", OnUi(() => ((ICustomTypeDescriptor)Shown("furniture")).GetProperties()["appliance"].Category));
         }
 
+        [Test]
+        public void FurnitureCategoryIsTheMetadataItemThatTheDccFacadeEdits()
+        {
+            // the DCC object editor's furniture facade reads its category and appliance lists here
+            File.Copy(Path.Combine(TestContext.CurrentContext.TestDirectory, "../../../../../050_HomeDccObjectIds/config/HomeIds.xml"), Path.Combine(m_tools, "config/HomeIds.xml"), true);
+            Directory.CreateDirectory(Path.Combine(m_tools, "Config"));
+            File.WriteAllText(Path.Combine(m_tools, "Config/Localisation.xml"), "<Localisation />");
+            string[] seen = OnUi(() =>
+            {
+                ObjectDocumentEditor editor = ObjectEditorApplication.Editor;
+                IObjectDef chair = editor.CurrentObject;
+                var facade = new Home.Object.Controls.Facade.FurnitureFacade();
+                ((Home.Object.Controls.IObjectFacade)facade).Attach(chair.Uuid, new Home.Dcc.Object.SceneInfo(Path.Combine(m_project, "art/chair/chair.max"), "HomeIpc"));
+                facade.Category = "Seating";
+                editor.PropertyGrid.SelectItem(chair.Metadata);
+                object shown = editor.PropertyGrid.SelectedObject;
+                PropertyDescriptorCollection rows = ((ICustomTypeDescriptor)shown).GetProperties();
+                string before = rows.Count + " " + rows[0].Name + " = " + rows[0].GetValue(shown);
+                new EditProperty(chair.Metadata, rows[0].Name, "Seating", "Tables").Do();
+                return new[] { before, facade.Category };
+            });
+            CollectionAssert.AreEqual(new[] { "1 furniture = Seating", "Tables" }, seen);
+        }
+
         /// <summary>What the grid shows for a component of the open object, once selected in it.</summary>
         private static object Shown(string component)
         {

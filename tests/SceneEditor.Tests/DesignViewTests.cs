@@ -289,7 +289,7 @@ namespace SceneEditor.Tests.Views
             name.SetLocalisedPhrase("en-GB", "Red Chair");
             chair.AddLocalisedItem(name);
             chair.GetComponent("header").SetValue("name", "chair_name");
-            chair.Metadata.SetData("category", "seating");
+            chair.Metadata.SetData("furniture", "seating");
             chair.AddLocalResource(chair.CreateLocalResource("model", "furniture/chair.mdl"));
             chair.Write();
             // the model's exported velvabex, which the scene object draws
