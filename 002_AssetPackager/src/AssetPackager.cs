@@ -118,9 +118,16 @@ namespace AssetPackager
 		private void OnFindAssetsComplete(IAsyncResult ar)
 		{
 			FindAssetsAsyncDelegate theDelegate = (FindAssetsAsyncDelegate)ar.AsyncState;
-			// EndInvoke rethrows any exception thrown by FindAssets, and then the completion
-			// events below are never posted.
-			theDelegate.EndInvoke(ar);
+			// EndInvoke rethrows any exception thrown by FindAssets; it is reported as a progress
+			// message and the completion events below are still posted.
+			try
+			{
+				theDelegate.EndInvoke(ar);
+			}
+			catch (Exception e)
+			{
+				OnFindAssetsProgress("Error: " + e.Message);
+			}
 
 			// PostOperationCompleted marshals onto the synchronization context captured when the
 			// operation was created. After it, the operation accepts no more posts, so the fields
@@ -153,7 +160,14 @@ namespace AssetPackager
 		private void OnArchiveComplete(IAsyncResult ar)
 		{
 			WriteArchiveAsyncDelegate theDelegate = (WriteArchiveAsyncDelegate)ar.AsyncState;
-			theDelegate.EndInvoke(ar);
+			try
+			{
+				theDelegate.EndInvoke(ar);
+			}
+			catch (Exception e)
+			{
+				OnArchiveWriteProgress("Error: " + e.Message);
+			}
 
 			m_AsyncOpWorkWrite.PostOperationCompleted(FireArchiveWriteComplete, null);
 			m_AsyncOpProgressWrite.PostOperationCompleted(FireArchiveWriteProgress, string.Empty);
