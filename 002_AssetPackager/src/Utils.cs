@@ -37,9 +37,9 @@ namespace AssetPackager
                 }
                 else
                 {
-                    // Lowercased, and the build-to-intermediate swap matches only forward slashes.
+                    // Lowercased, and the build-to-intermediate swap matches either slash separator.
                     sourcePath = Path.ChangeExtension(srcAsset.Path, ".velvabex").ToLower();
-                    sourcePath = sourcePath.Replace(@"/build/", @"/intermediate/");
+                    sourcePath = sourcePath.Replace(@"/build/", @"/intermediate/").Replace(@"\build\", @"\intermediate\");
                 }
             }
             return sourcePath;
@@ -51,7 +51,7 @@ namespace AssetPackager
             if (Path.GetExtension(srcAsset.Path) == ".hkx")
             {
                 sourcePath = Path.ChangeExtension(srcAsset.Path, ".hkx.xml").ToLower();
-                sourcePath = sourcePath.Replace(@"/build/", @"/intermediate/");
+                sourcePath = sourcePath.Replace(@"/build/", @"/intermediate/").Replace(@"\build\", @"\intermediate\");
             }
             return sourcePath;
         }
