@@ -89,9 +89,10 @@ namespace Banks
                 // The buffer holds two sibling parts with no single root, so the reader is set to
                 // Fragment conformance.
                 ReadBankXml(reader, executingVersion);
-                // FinishRead is not called here, unlike ReadXml, so grains of copied sounds do not
-                // get that post-parse step.
+                // FinishRead runs after the sounds are read, as in ReadXml, so grains of copied
+                // sounds get that post-parse step.
                 ReadSoundsXml(reader, executingVersion);
+                FinishRead();
             }
         }
 
