@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.IO;
+using System.Globalization;
 using System.Xml;
 using Pridaren.Utilities;
 
@@ -141,9 +142,9 @@ namespace Banks
             }
             writer.WriteElementString("ducker", ducker.ToString());
             writer.WriteElementString("trigger-group", triggerGroup.ToString());
-            writer.WriteElementString("attack-time", this.AttackTime.ToString());
-            writer.WriteElementString("release-time", this.ReleaseTime.ToString());
-            writer.WriteElementString("level", this.Level.ToString());
+            writer.WriteElementString("attack-time", this.AttackTime.ToString(CultureInfo.InvariantCulture));
+            writer.WriteElementString("release-time", this.ReleaseTime.ToString(CultureInfo.InvariantCulture));
+            writer.WriteElementString("level", this.Level.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("target-groups", targetGroups.ToString());
         }
         protected override void ReadXmlSub(XmlReader reader, Version fileVersion, IList<Waveform> waveforms, IList<StreamRef> streams)
@@ -152,10 +153,19 @@ namespace Banks
             // export unchanged.
             m_ducker = Int32.Parse(XmlUtil.ReadElement(reader, "ducker"));
             m_triggerGroup = Int32.Parse(XmlUtil.ReadElement(reader, "trigger-group"));
-            m_attackTime = Single.Parse(XmlUtil.ReadElement(reader, "attack-time"));
-            m_releaseTime = Single.Parse(XmlUtil.ReadElement(reader, "release-time"));
-            m_level = Single.Parse(XmlUtil.ReadElement(reader, "level"));
+            m_attackTime = ParseFloat(XmlUtil.ReadElement(reader, "attack-time"));
+            m_releaseTime = ParseFloat(XmlUtil.ReadElement(reader, "release-time"));
+            m_level = ParseFloat(XmlUtil.ReadElement(reader, "level"));
             m_targetGroups = UInt32.Parse(XmlUtil.ReadElement(reader, "target-groups"));
+        }
+        private static float ParseFloat(string text)
+        {
+            float result;
+            if (Single.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out result))
+            {
+                return result;
+            }
+            return Single.Parse(text);
         }
     }
 }
