@@ -489,7 +489,7 @@ namespace Banks {
                     // is written in the volume slot as its enum value, and the stored volume is
                     // ignored.
                     if( mode == 0 )
-                        set.mtv.SetVolume( i, (sbyte)GetVolume( i ) );
+                        set.mtv.SetVolume( i, (sbyte)MathUtil.Clamp( GetVolume( i ), 0, 127 ) );
                     else
                         set.mtv.SetVolume( i, (sbyte)mode );
                 }
