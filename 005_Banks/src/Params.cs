@@ -423,7 +423,8 @@ namespace Banks
                 writer.WriteElementString("source-frames", m_src.Frames.ToString());
 
            
-            writer.WriteElementString("dest-codec", m_codec.ToString());
+            if (fileVersion >= new Version("1.1"))
+                writer.WriteElementString("dest-codec", m_codec.ToString());
             if (fileVersion >= new Version("1.3") && fileVersion < new Version("1.7"))
             {
                 writer.WriteElementString("dest-size-vag", GetSize(Codec.CompressedVAG).ToString());
