@@ -9,6 +9,7 @@ using static Banks.Runtime;
 using System.ComponentModel;
 using SoundFiles;
 using System.Runtime.InteropServices;
+using System.Globalization;
 
 namespace Banks
 {
@@ -448,9 +449,9 @@ namespace Banks
                 str = "";
                 foreach (float delta in m_deltas)
                 {
-                    // The "G" format uses the current culture, and Single.Parse on read uses it
-                    // too, so both sides must run under compatible culture settings.
-                    str += delta.ToString("G");
+                    // The "G" format uses the invariant culture, and the read tries it first, so the
+                    // file reads the same under any culture settings.
+                    str += delta.ToString("G", CultureInfo.InvariantCulture);
                     str += " ";
                 }
                 writer.WriteElementString("deltas", str);
@@ -493,7 +494,9 @@ namespace Banks
                 parsed = deltasStr.Split(' ');
                 for (int i = 0; i < m_deltas.Length; i++)
                 {
-                    m_deltas[i] = Single.Parse(parsed[i]);
+                    // Files written before under a comma culture still read under that culture.
+                    if (!Single.TryParse(parsed[i], NumberStyles.Float, CultureInfo.InvariantCulture, out m_deltas[i]))
+                        m_deltas[i] = Single.Parse(parsed[i]);
                 }
 
                 var activeStr = XmlUtil.ReadElement(reader, "active");
