@@ -57,9 +57,11 @@ namespace Banks {
 		/// <param name="name">Name of element to read to</param>
 		public static void ReadEndElement(XmlReader rdr, string name) {
 			// Reads forward until the closing tag of the given name. If that closing tag never
-			// comes, Read stops advancing at the end of the stream and this loop never exits.
+			// comes, Read stops advancing at the end of the stream and an exception is thrown.
 			while (rdr.NodeType != XmlNodeType.EndElement || rdr.Name != name) {
-				rdr.Read();
+				if (!rdr.Read()) {
+					throw new ApplicationException("element not found");
+				}
 			}
 			rdr.ReadEndElement();
 		}
