@@ -287,12 +287,16 @@ namespace BarTool
 
 		private void LoadMap(string mapFile)
 		{
+			if (m_TheBAR == null)
+				return;
 			m_TheBAR.LoadMap(mapFile);
 			RefreshFileView();
 		}
 		
 		private void AddDirectoryToBAR(string dirPath, bool AddSubDirectories)
 		{
+			if (m_TheBAR == null)
+				return;
 			DirectoryInfo di = new DirectoryInfo(dirPath);
 			foreach(FileInfo fi in di.GetFiles())
 			{
@@ -736,6 +740,8 @@ namespace BarTool
 
 		private void chooseToolStripMenuItem_Click(object sender, EventArgs e)
 		{
+			if (listViewFiles.SelectedItems.Count == 0)
+				return;
 			// Only the first selected entry is opened.
 			HashedFileName fname = (HashedFileName)int.Parse(listViewFiles.SelectedItems[0].Text, System.Globalization.NumberStyles.HexNumber);
 			string tempFileName = ExtractToTempFile(fname);
@@ -744,6 +750,8 @@ namespace BarTool
 
 		private void withDefaultToolStripMenuItem_Click(object sender, EventArgs e)
 		{
+			if (listViewFiles.SelectedItems.Count == 0)
+				return;
 			HashedFileName fname = (HashedFileName)int.Parse(listViewFiles.SelectedItems[0].Text, System.Globalization.NumberStyles.HexNumber);
             byte[] fileData = m_TheBAR.GetFileData(fname);
 			string tempFileName = ExtractToTempFile(fname);
@@ -757,6 +765,8 @@ namespace BarTool
 
 		private void withInternalViewerToolStripMenuItem_Click(object sender, EventArgs e)
 		{
+			if (listViewFiles.SelectedItems.Count == 0)
+				return;
 			HashedFileName fname = (HashedFileName)int.Parse(listViewFiles.SelectedItems[0].Text, System.Globalization.NumberStyles.HexNumber);
             byte[] fileData = m_TheBAR.GetFileData(fname);
 			var viewFile = new ViewFileContents();
