@@ -108,7 +108,7 @@ namespace CharacterComponent
             get
             {
                 XmlNode pathNode = componentNode.SelectSingleNode("@path");
-                if (pathNode != null)
+                if (pathNode != null && !String.IsNullOrEmpty(pathNode.Value))
                     return BuildPath.NormalizePath(pathNode.Value);
                 else
                     return "";
