@@ -40,7 +40,7 @@ namespace convert_tex
             {
                 if (!IsFileMapped(file))
                 {
-                    p4.run("add " + file.FullName);
+                    p4.run("add \"" + file.FullName + "\"");
                 }
             }
 
@@ -51,7 +51,7 @@ namespace convert_tex
         {
             // The scene is checked out before Maya starts, so the conversion script can save over
             // it.
-            p4.run("edit " + filename);
+            p4.run("edit \"" + filename + "\"");
            
             ProcessStartInfo psi = new ProcessStartInfo();
             psi.FileName = "mayabatch.exe";
@@ -103,7 +103,7 @@ namespace convert_tex
 
         private static bool IsFileInUse(FileInfo file)
         {
-            String[] result = (String[])p4.run("fstat " + file.FullName);
+            String[] result = (String[])p4.run("fstat \"" + file.FullName + "\"");
             foreach (String line in result)
             {
                 // An "action" line from fstat means the file is already opened, so it is skipped
@@ -117,7 +117,7 @@ namespace convert_tex
 
         private static bool IsFileMapped(FileInfo file)
         {
-            string[] result = (string[])p4.run("fstat " + file.FullName);
+            string[] result = (string[])p4.run("fstat \"" + file.FullName + "\"");
             foreach (string line in result)
             {
                 if (line.StartsWith("isMapped"))
