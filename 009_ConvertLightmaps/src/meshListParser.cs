@@ -44,7 +44,7 @@ namespace ConvertLightmaps
             }
 
             // The reader's using block disposes this stream too, closing the file.
-            FileStream rawStream = new FileStream(responseFile, FileMode.Open);
+            FileStream rawStream = new FileStream(responseFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             using (var csv = new StreamReader(rawStream))
             {
                 while (!csv.EndOfStream)
