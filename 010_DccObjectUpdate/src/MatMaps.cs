@@ -156,6 +156,8 @@ namespace DccObjectUpdate
             foreach (SceneInfo objInfo in objectInfos)
             {
                 Material mat = _objectMaterialId.GetMaterial(objInfo);
+                if (mat == null)
+                    continue;
                 float mapMatchRatio = Criteria_GetMapMatchRatio(dccMaterial, mat);
 
                 if (mapMatchRatio > bestMapMatchRatio)
