@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Home.Object;
 
 namespace DccObjectUpdate
@@ -17,14 +18,14 @@ namespace DccObjectUpdate
 
                 foreach (string seat in sceneInfo.Seats)
                 {
-                    // Each seat is "x y z heading", separated by single spaces; float.Parse uses
-                    // the current culture, so a comma-decimal locale will fail to parse "1.5".
+                    // Each seat is "x y z heading", separated by single spaces; values are parsed
+                    // with the invariant culture so dot decimals work under any locale.
                     string[] seatParts = seat.Split(" ".ToCharArray());
 
-                    float x = float.Parse(seatParts[0]);
-                    float y = float.Parse(seatParts[1]);
-                    float z = float.Parse(seatParts[2]);
-                    float heading = float.Parse(seatParts[3]);
+                    float x = float.Parse(seatParts[0], CultureInfo.InvariantCulture);
+                    float y = float.Parse(seatParts[1], CultureInfo.InvariantCulture);
+                    float z = float.Parse(seatParts[2], CultureInfo.InvariantCulture);
+                    float heading = float.Parse(seatParts[3], CultureInfo.InvariantCulture);
 
                     ObjectBag seatBag = (ObjectBag)objDef.CreateListItem(seatsList);
 
