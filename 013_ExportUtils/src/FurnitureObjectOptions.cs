@@ -6,6 +6,7 @@ using GUILibDotNet;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Xml;
+using System.Globalization;
 
 namespace ExportUtils
 {
@@ -82,12 +83,12 @@ namespace ExportUtils
             foreach (XmlElement xmlSeat in seats)
             {
                 // Each seat holds four numbers split on single spaces: x y z rotation. Fewer
-                // tokens or double spaces throw. float.Parse follows the current culture.
+                // tokens or double spaces throw. float.Parse uses the invariant culture.
                 string[] tokens = xmlSeat.InnerText.Split(new char[] {' ' });
-                float x = float.Parse(tokens[0]);
-                float y = float.Parse(tokens[1]);
-                float z = float.Parse(tokens[2]);
-                float rotation = float.Parse(tokens[3]);
+                float x = float.Parse(tokens[0], CultureInfo.InvariantCulture);
+                float y = float.Parse(tokens[1], CultureInfo.InvariantCulture);
+                float z = float.Parse(tokens[2], CultureInfo.InvariantCulture);
+                float rotation = float.Parse(tokens[3], CultureInfo.InvariantCulture);
                 
                 ObjectBag seat = (ObjectBag)objectDef.CreateListItem(seatsList);
                 seat["position"] = new float[]{x, y, z};
