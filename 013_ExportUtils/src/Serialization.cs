@@ -43,6 +43,8 @@ namespace ExportUtils
         public static void WriteObjectToFile(string filename, T _obj)
         {
             string xmlString = Serialization<T>.ObjToString(_obj);
+            if (xmlString.Length == 0)
+                throw new InvalidOperationException("Object could not be serialized; file left unchanged.");
             StreamWriter writer;
             try
             {
