@@ -35,8 +35,8 @@ namespace ExtractSceneExtras
             filename    = filename.Trim();
             output      = output.Trim();
 
-            Uri velvabexUri = new Uri(filename);
-            Uri outputUri = new Uri(output);
+            Uri velvabexUri = new Uri(System.IO.Path.GetFullPath(filename));
+            Uri outputUri = new Uri(System.IO.Path.GetFullPath(output));
 
             // Also upgrades an older scene file in place before anything is merged.
             if (!CheckVersions(filename, output))
@@ -223,16 +223,22 @@ namespace ExtractSceneExtras
 
                 try
                 {
-                    mergeResultWriter = new XmlTextWriter(output, System.Text.Encoding.UTF8);
-                    mergeResultWriter.Formatting = System.Xml.Formatting.Indented;
-
                     XmlDocument msDoc = new XmlDocument();
                     // Rewinds the stream so the buffered merge result is read from the start.
                     ms.Position = 0;
 
                     msDoc.Load(ms);
-                    msDoc.WriteTo(mergeResultWriter);
-                    mergeResultWriter.Close();
+
+                    mergeResultWriter = new XmlTextWriter(output, System.Text.Encoding.UTF8);
+                    mergeResultWriter.Formatting = System.Xml.Formatting.Indented;
+                    try
+                    {
+                        msDoc.WriteTo(mergeResultWriter);
+                    }
+                    finally
+                    {
+                        mergeResultWriter.Close();
+                    }
                     
                 }
                 catch (System.UnauthorizedAccessException)
