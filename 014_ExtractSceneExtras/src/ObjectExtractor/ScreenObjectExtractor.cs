@@ -118,8 +118,8 @@ namespace ExtractSceneExtras.ObjectExtractor
             }
             else if (type == "TRIANGLES")
             {
-                // Two triangles use 6 index groups over 8 UV pairs (16 floats).
-                if (map.Length != (2 * 8) || indices.Length / stride != 6)
+                // Two triangles use 6 index groups over 4 shared UV pairs (8 floats).
+                if (map.Length != (2 * 4) || indices.Length / stride != 6)
                 {
                     throw new System.SystemException("Screen: map1 has incorrect size - expecting 4 coords. Make sure screen texture is only applied to a plane.");
                 }
@@ -176,8 +176,8 @@ namespace ExtractSceneExtras.ObjectExtractor
                 int outIndex = indices[srcIndex - 2];
 
 
-                // Marked in both lists means bottom left; only mins means bottom right, only max
-                // means top right, neither means top left.
+                // Marked in both lists means bottom left; only mins means top left, only max
+                // means bottom right, neither means top right.
                 if (coll.Contains(inIndex))
                 {
                     if (coll2.Contains(inIndex))
@@ -185,16 +185,16 @@ namespace ExtractSceneExtras.ObjectExtractor
                         // Bottom Left
                         returnIndices[0] = outIndex;
                     }
-                    // Bottom Right
-                    else returnIndices[2] = outIndex;
+                    // Top Left
+                    else returnIndices[3] = outIndex;
                 }
                 else if (coll2.Contains(inIndex))
                 {
-                    // Top Right
-                    returnIndices[1] = outIndex;
+                    // Bottom Right
+                    returnIndices[2] = outIndex;
                 }
-                // Top Left
-                else returnIndices[3] = outIndex;
+                // Top Right
+                else returnIndices[1] = outIndex;
             }
 
 
