@@ -21,16 +21,18 @@ namespace SceneEditor
         framework.Arguments.Register(0, "CallingExecutable", "CallingExecutable");
         Option testingOption = new Option("t", "testing", true);
         framework.Options.Register(testingOption);
+        bool testingRun = false;
         try {
           framework.Run(commandLineArguments);
           if (testingOption.HasValue) {
             //Instead of showing application user interface, only load scene in testing mode
+            testingRun = true;
             LevelEditorApplication.Run(ApplicationMode.Testing, testingOption.Value);
             // Return so the normal editor never starts in testing mode.
             return;
           }
         }
-        catch {
+        catch when (!testingRun) {
           // Continue with normal application start
         }
 
