@@ -74,6 +74,11 @@ namespace SceneEditor
                 {
                     // GetType returns null for anything other than "VideoScreen".
                     DomComplexType ctype = GetType(type);
+                    if (ctype == null)
+                    {
+                        MessageBox.Show("Cannot import " + name + ": unknown type " + type + ".");
+                        return;
+                    }
                     DomObject newObject = new DomObject(ctype);
 
                     var pluginInterfaces = DomInterfaceRegistry.CreateInterfaces<IConstructible>(newObject);
