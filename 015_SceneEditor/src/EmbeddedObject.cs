@@ -48,7 +48,7 @@ namespace SceneEditor
 				if (dispModel != "default" && m_objDef != null)
 				{
 					ObjectResource rsrc = m_objDef.GetResource(dispModel);
-					m_velvabexFile = GetVelvabexFromResource(rsrc);
+					m_velvabexFile = GetVelvabexFromResource(rsrc) ?? GetDefaultProxyPath();
 				}
 			}
 		}
@@ -147,7 +147,7 @@ namespace SceneEditor
 				else
 				{
 					ObjectResource rsrc = m_objDef.GetResource(e.NewValue.ToString());
-					m_velvabexFile = GetVelvabexFromResource(rsrc);
+					m_velvabexFile = GetVelvabexFromResource(rsrc) ?? GetDefaultProxyPath();
 				}
 				// The render interface gets the new path so it can drop the old geometry and load
 				// the new one.
