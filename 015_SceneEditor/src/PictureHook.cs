@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Pridaren.Dom;
 using Pridaren.Dom.Rendering;
 using Pridaren.Dom.Editors;
@@ -28,17 +29,21 @@ namespace SceneEditor
 		protected override void OnAfterAttach()
 		{
 			// create the camera child
+			bool cameraExisted = InternalObject.GetChildren( CameraElement ).Any();
 			DomObject camera = InternalObject.GetOrCreateChild( CameraElement );
 			// Only a default name is set, so a name the user chose is kept on reload.
 			camera.SetAttributeIfDefault( camera.Type.GetAttribute( "name" ), "Camera" );
 
 			// set default location for the camera
 			IRenderableNode renderCameraNode = camera.CreateInterface<IRenderableNode>();
-			// Translation and rotation are assigned on every attach, so a camera moved earlier is
-			// put back at this preset.
-			renderCameraNode.Translation = new Vec3F( 4.0f, 0.0f, 2.5f );
-			// 1.047 radians is about 60 degrees.
-			renderCameraNode.Rotation = new Vec3F( 0.0f, 1.047f, 0.0f ); // 60deg on y
+			// Translation and rotation are assigned only when the camera is newly created, so a
+			// camera moved earlier keeps its placement.
+			if ( !cameraExisted )
+			{
+				renderCameraNode.Translation = new Vec3F( 4.0f, 0.0f, 2.5f );
+				// 1.047 radians is about 60 degrees.
+				renderCameraNode.Rotation = new Vec3F( 0.0f, 1.047f, 0.0f ); // 60deg on y
+			}
 		}
 
 		/// <summary>
