@@ -89,6 +89,11 @@ namespace Pridaren.Games.Editors.DisplayProxies
                     geometryNode = builder.Build(collection.RootDomObject, node);
                 }
 
+                if (geometryNode == null)
+                {
+                    return false;
+                }
+
                 // Save it to the dictionary.
                 m_proxyGeometries[m_uri] = geometryNode;
             }
@@ -120,7 +125,10 @@ namespace Pridaren.Games.Editors.DisplayProxies
             // The result is the union of every IBoundable box found. With none, it is a default
             // Box.
             List<IBoundable> boundables = new List<IBoundable>();
-            FindBoundables(m_proxyRootObject, boundables);
+            if (m_proxyRootObject != null)
+            {
+                FindBoundables(m_proxyRootObject, boundables);
+            }
 
             Box result = new Box();
             foreach (IBoundable boundable in boundables)
