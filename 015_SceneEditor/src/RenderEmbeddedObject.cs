@@ -208,7 +208,10 @@ namespace SceneEditor
 			}
 			set
 			{
-				m_node.IsVisibile = value;
+				if (m_node != null)
+				{
+					m_node.IsVisibile = value;
+				}
 			}
 		}
 	}
