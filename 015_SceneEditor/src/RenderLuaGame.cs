@@ -157,10 +157,10 @@ namespace SceneEditor
 				}
 
 				// remove the curent geometry
-				SceneNode node;
+				SceneNode node = null;
 				// The geometry is only detached from this parent; it stays in the cache for other
 				// games.
-				m_proxyGeometries.TryGetValue( m_uri, out node );
+				if ( m_uri != null ) m_proxyGeometries.TryGetValue( m_uri, out node );
 
 				if ( node != null )
 				{
@@ -274,7 +274,7 @@ namespace SceneEditor
 			}
 			set
 			{
-				m_node.IsVisibile = value;
+				if ( m_node != null ) m_node.IsVisibile = value;
 			}
 		}
 
