@@ -64,6 +64,11 @@ namespace SceneEditor
 			m_node = this.As<IRenderableNode>();
 			m_boundable = this.As<IGameObject>() as IBoundable;
 
+			if( m_node == null )
+			{
+				return false;
+			}
+
 			m_node.TransformationType |= TransformationTypes.Rotation; 
 			m_node.TransformationType &= ~TransformationTypes.Scale; 
 			
