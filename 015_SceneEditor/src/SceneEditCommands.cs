@@ -43,11 +43,12 @@ namespace SceneEditor
             IList<DomObject> contexts = DomObject.GetRootDomObjects( editor.LogicalSelection );
             foreach ( DomObject context in contexts )
             {
-                // The first selected object whose parent exposes IProtectedChildren decides the
-                // result. If there is none, deletion is allowed.
+                // Any selected object whose parent exposes IProtectedChildren and refuses its
+                // deletion decides the result. If there is none, deletion is allowed.
                 if ( context.Parent != null && context.Parent.CanCreateInterface<IProtectedChildren>() )
                 {
-                    return context.Parent.CreateInterface<IProtectedChildren>().CanDeleteChild( context );
+                    if ( !context.Parent.CreateInterface<IProtectedChildren>().CanDeleteChild( context ) )
+                        return false;
                 }
             }
             return true;
