@@ -54,7 +54,7 @@ namespace SceneEditor
                     DialogResult result = DialogResult.OK;
                     // Only the first plugin's result decides whether the form is shown and what is
                     // returned; the form is shown only when it has errors or fatals.
-                    if (m_lastResults.Results[0].Errors.Count > 0 || m_lastResults.Results[0].Fatals.Count > 0)
+                    if (m_lastResults.Results.Count > 0 && (m_lastResults.Results[0].Errors.Count > 0 || m_lastResults.Results[0].Fatals.Count > 0))
                     {
                         if (m_lastFramework.EnableLogging)
                         {
@@ -77,7 +77,7 @@ namespace SceneEditor
                 }
                 else
                 {
-                    if (m_lastResults.Results[0].Errors.Count > 0 || m_lastResults.Results[0].Fatals.Count > 0)
+                    if (m_lastResults.Results.Count > 0 && (m_lastResults.Results[0].Errors.Count > 0 || m_lastResults.Results[0].Fatals.Count > 0))
                     {
                         return false;
                     }
