@@ -178,9 +178,9 @@ namespace SceneEditor.Settings
             item.MinimumAge = MinimumAge;
 
             // Clear first so the item's list is replaced rather than appended to. An empty
-            // ContentType splits into one empty string, so the list then holds a single "" entry.
+            // ContentType leaves the list empty.
             item.ContentDescriptors.Clear();
-            string[] descriptors = ContentType.Split(',');
+            string[] descriptors = ContentType == "" ? new string[0] : ContentType.Split(',');
             foreach (string descriptor in descriptors)
             {
                 item.ContentDescriptors.Add(descriptor);
