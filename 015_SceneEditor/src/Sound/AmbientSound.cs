@@ -23,8 +23,8 @@ namespace SceneEditor.Sound
             if (e.MetaAttribute.Name == "ambient_sound")
             {
                 BankLister bankLister = LevelEditorApplication.Plugins.GetPlugin<BankLister>();
-                // ToString throws if the new value is null.
-                string soundType = bankLister.GetRootType(e.NewValue.ToString());
+                // A cleared sound has no root type.
+                string soundType = e.NewValue != null ? bankLister.GetRootType(e.NewValue.ToString()) : null;
                 InternalObject.SetAttribute("sound_type", soundType);
             }
             base.OnAttributeChanged(e);
