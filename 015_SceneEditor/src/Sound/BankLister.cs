@@ -84,10 +84,10 @@ namespace SceneEditor.Sound
             m_treeControl.ImageList.Images.Add("mp3", SceneEditor.Properties.Resources.mp3);
             m_treeControl.ImageList.Images.Add("shoutcast", SceneEditor.Properties.Resources.shoutcast);
 
+            m_treeAdaptor = new BankTreeAdaptor();
             m_treeControlAdaptor = new TreeControlAdaptor<TreeNode>(m_treeControl);
             m_treeControlAdaptor.Bind(m_treeAdaptor, m_selection);
             // Bind() binds this adaptor to the document and then to the tree control.
-            m_treeAdaptor = new BankTreeAdaptor();
 
             RegisterCommands(plugins);
 
