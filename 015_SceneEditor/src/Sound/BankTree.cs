@@ -77,9 +77,9 @@ namespace SceneEditor.Sound
 				}
 
 
-				// This index is the number of category nodes under Root, not the bank's position
-				// inside the "ScreamBank" node. Listeners receive that count.
-				int index2 = m_root.GetNodeCount(false);
+				// This index is the bank's position inside the "ScreamBank" node. Listeners receive
+				// that position.
+				int index2 = m_root.Nodes[rootName].GetNodeCount(false);
 				m_root.Nodes[rootName].Nodes.Add(node);
 				if (ItemInserted != null)
 					ItemInserted(this, new ItemInsertedEventArgs<TreeNode>(index2, node));
