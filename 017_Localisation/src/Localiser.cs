@@ -61,19 +61,16 @@ namespace Localisation
 		{
 			List<KeyValuePair<string, string>> mappings;
 			List<string> canonicalStrings;
-			List<string> translatedStrings;
 
 			mappings = new List<KeyValuePair<string, string>>();
 
 			canonicalStrings = GetStrings(toolName, pageName, false);
-			translatedStrings = GetStrings(toolName, pageName, true);
 
 			for (int n = 0; n < canonicalStrings.Count; n++)
 			{
-				// Assumes both queries return the same number of nodes in the same document order.
-				// A Phrase with no Translation text shifts later pairs or throws when the
-				// translated list is shorter.
-				mappings.Add(new KeyValuePair<string,string>(canonicalStrings[n], translatedStrings[n]));
+				// Each translation is looked up by its semantic name, so a Phrase with no
+				// Translation text gets the not-translated marker and later pairs stay aligned.
+				mappings.Add(new KeyValuePair<string,string>(canonicalStrings[n], GetString(toolName, pageName, canonicalStrings[n])));
 			}
 
 			return mappings;
