@@ -75,7 +75,10 @@ namespace Home.RepertoireEditor
 
             EaseInOut eio = Tag as EaseInOut;
             if (eio.Duration == null)
+            {
+                durationTextBox.Text = "";
                 return;
+            }
 
             foreach (string d in eio.Duration.Values)
             {
@@ -93,6 +96,8 @@ namespace Home.RepertoireEditor
         {
             if ((Tag as EaseInOut).Duration == null)
             {
+                if (durationTextBox.Text.Length == 0)
+                    return;
                 (Tag as EaseInOut).Duration = new Duration();
             }
 
