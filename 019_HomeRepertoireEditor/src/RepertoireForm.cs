@@ -284,9 +284,9 @@ namespace Home.RepertoireEditor
             // all good
             m_repertoireName  = RepertoireNameTextBox.Text;
             m_repertoireFile  = RepertoireFileTextBox.Text;
-            // DropDownList style and the initial selection mean SelectedItem is one of the
-            // EnumItem entries.
-            m_targetRig       = (TargetRigComboBox.SelectedItem as EnumItem<RepertoireResource.RigType>).EnumValue;
+            // DropDownList style means SelectedItem is one of the EnumItem entries or null. It is
+            // null when the current rig is not offered under this profile, and the rig is then kept.
+            m_targetRig       = TargetRigComboBox.SelectedItem != null ? (TargetRigComboBox.SelectedItem as EnumItem<RepertoireResource.RigType>).EnumValue : m_targetRig;
             m_repertoireLabel = RepertoireLabelTextBox.Text;
 
             DialogResult = DialogResult.OK;
