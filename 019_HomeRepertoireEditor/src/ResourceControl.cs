@@ -116,7 +116,7 @@ namespace Home.RepertoireEditor
                         // The path is stored relative to the build folder, which matches the form
                         // SelectObject uses.
                         FileTextBox.Text = PathUtils.GetRelativeDifference(RepertoireManager.Instance.HDKBuildDir, openFileDialog.FileName);
-                        RepertoireManager.Instance.SetResourceFile(NameTextBox.Text, FileTextBox.Text);
+                        RepertoireManager.Instance.SetResourceFile(m_resource.Text, FileTextBox.Text);
                         m_resource.Tag = FileTextBox.Text; // Propagate change to ListView item
                     }
                     else
