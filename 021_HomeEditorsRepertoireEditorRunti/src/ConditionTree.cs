@@ -130,11 +130,11 @@ namespace Home.Editors.RepertoireEditor.Runtime
                 ConditionNode condition = node as ConditionNode;
                 // The link of the parent operator is written on the Condition value itself, so
                 // exporting changes the tree's conditions.
-                if( condition.Parent is OperatorNode && siblingIndex > 0 )
+                if( condition.Parent is OperatorNode )
                 {
                     OperatorNode parentOperator = condition.Parent as OperatorNode;
                     bool isAndLink = ( parentOperator.Type == OperatorNode.Operator.And );
-                    condition.Value.Link = isAndLink;
+                    condition.Value.Link = isAndLink || siblingIndex == 0;
                 }
                 condition.Value.Export( document, parent );
             }
@@ -319,7 +319,10 @@ namespace Home.Editors.RepertoireEditor.Runtime
                 {
                     link = PeekIsLink(node);
                     OperatorNode parentNode = PickOperatorNode(link);
-                    parentNode.AddChild(rootNode);
+                    if (rootNode is ConditionNode || rootNode.Children.Count > 0)
+                    {
+                        parentNode.AddChild(rootNode);
+                    }
                     rootNode = parentNode;
 
                     XmlNode groupElement = XmlHelper.GetChildNode(node, "conditions");
