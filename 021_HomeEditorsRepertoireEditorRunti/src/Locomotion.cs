@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using Home.Editors.RepertoireEditor.Runtime.Helpers;
 
@@ -48,12 +49,12 @@ namespace Home.Editors.RepertoireEditor.Runtime
 			// A negative threshold counts as unset and is not written, so it reads back as -1.
 			if ( m_threshold >= 0.0f )
 			{
-				// ToString and float.Parse use the current culture, so files written under one
-				// decimal separator may not parse under another.
-				XmlHelper.WriteChildElementInnerText( document, locomotionNode, "threshold", m_threshold.ToString() );
+				// ToString and float.Parse use the invariant culture, so files read back the same
+				// under any decimal separator.
+				XmlHelper.WriteChildElementInnerText( document, locomotionNode, "threshold", m_threshold.ToString( CultureInfo.InvariantCulture ) );
 			}
 
-			XmlHelper.WriteChildElementInnerText( document, locomotionNode, "speed", m_speed.ToString() );
+			XmlHelper.WriteChildElementInnerText( document, locomotionNode, "speed", m_speed.ToString( CultureInfo.InvariantCulture ) );
 			XmlNode resourceNode = XmlHelper.WriteChildElementInnerText( document, locomotionNode, "resource", m_resource );
 			if ( m_blendTreeResource )
 			{
@@ -67,13 +68,16 @@ namespace Home.Editors.RepertoireEditor.Runtime
 			XmlNode thresholdNode = XmlHelper.GetChildNode( node, "threshold" );
 			if ( thresholdNode != null )
 			{
-				loco.Threshold = float.Parse( thresholdNode.InnerText );
+				loco.Threshold = float.Parse( thresholdNode.InnerText, CultureInfo.InvariantCulture );
 			}
 
-			// Missing speed reads as 0 and missing resource as empty; the blend_tree attribute is
-			// never read back, so IsBlendTreeResource is false after import.
-			loco.Speed = float.Parse( XmlHelper.ReadChildElementInnerText( "speed", node, "0" ) );
+			// Missing speed reads as 0 and missing resource as empty; a missing blend_tree attribute
+			// leaves IsBlendTreeResource false after import.
+			loco.Speed = float.Parse( XmlHelper.ReadChildElementInnerText( "speed", node, "0" ), CultureInfo.InvariantCulture );
 			loco.Resource = XmlHelper.ReadChildElementInnerText( "resource", node, string.Empty );
+			XmlNode resourceNode = XmlHelper.GetChildNode( node, "resource" );
+			XmlAttribute blendTreeAttribute = ( resourceNode != null && resourceNode.Attributes != null ) ? resourceNode.Attributes["blend_tree"] : null;
+			loco.IsBlendTreeResource = blendTreeAttribute != null && blendTreeAttribute.Value == "true";
 
 			return loco;
 		}
