@@ -176,9 +176,11 @@ namespace Home.Editors.RepertoireEditor.Runtime
 			{
 				XmlReaderSettings settings = new XmlReaderSettings();
 				settings.IgnoreComments = true;
-				// The reader is never disposed, so the file handle stays open until finalization.
-				XmlReader reader = XmlReader.Create( filepath, settings );
-				doc.Load( reader );
+				// The reader is disposed once loading ends, so the file handle is released.
+				using ( XmlReader reader = XmlReader.Create( filepath, settings ) )
+				{
+					doc.Load( reader );
+				}
 			}
 			catch
 			{
