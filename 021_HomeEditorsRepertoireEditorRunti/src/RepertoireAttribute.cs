@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using Home.Editors.RepertoireEditor.Runtime.Helpers;
 
@@ -73,7 +74,7 @@ namespace Home.Editors.RepertoireEditor.Runtime
             XmlHelper.WriteChildElementInnerText( document, valueNode, "name", m_name );
 
             // Throws when no value has been set.
-            string stringValue = m_value.ToString();
+            string stringValue = m_value is IFormattable ? ( (IFormattable)m_value ).ToString( null, CultureInfo.InvariantCulture ) : m_value.ToString();
 
             // A string value equal to the name is left out, matching Import, which uses the name
             // as the value when there is no value element.
@@ -120,9 +121,9 @@ namespace Home.Editors.RepertoireEditor.Runtime
                     }
                 }
 
-                // Convert.ChangeType uses the current culture, so text such as "1.5" for a number
-                // depends on the machine locale; text that does not parse throws.
-                value = Convert.ChangeType( valueString, type );
+                // Convert.ChangeType uses the invariant culture, so text such as "1.5" for a number
+                // reads the same on every machine; text that does not parse throws.
+                value = Convert.ChangeType( valueString, type, CultureInfo.InvariantCulture );
 
                 newRepertoireAttribute.Value = value;
 
