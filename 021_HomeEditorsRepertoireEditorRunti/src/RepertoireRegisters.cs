@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using System.Globalization;
 
 namespace Home.Editors.RepertoireEditor.Runtime
 {
@@ -211,7 +212,7 @@ namespace Home.Editors.RepertoireEditor.Runtime
 			if(obj is RepertoireValue)
 			{
 				RepertoireValue value = obj as RepertoireValue;
-				return m_type.Equals(value.GetType());
+				return m_type != null && m_type.Equals(value.GetType());
 			}
 
 			return false;
@@ -321,14 +322,14 @@ namespace Home.Editors.RepertoireEditor.Runtime
 							float minValue = 0;
 							// Limits are always stored as boxed floats; a malformed number becomes
 							// 0.
-							float.TryParse(minAttribute.Value, out minValue);
+							float.TryParse(minAttribute.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out minValue);
 							min = minValue;
 						}
 
 						if(maxAttribute != null)
 						{
 							float maxValue = 0;
-							float.TryParse(maxAttribute.Value, out maxValue);
+							float.TryParse(maxAttribute.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out maxValue);
 							max = maxValue;
 						}
 
