@@ -655,6 +655,7 @@ namespace Home.Core.Tasks
 		/// </summary>
 		internal void TaskSuccedded(Task t)
 		{
+			bool pushed = false;
 			lock (ms_pendingLock)
 			{
 				// A task that does not support undo stays in the pending set here, so it must be
@@ -666,9 +667,13 @@ namespace Home.Core.Tasks
 						m_undoStack.Push(new HistoryItem(t, m_pendingTasks[t]));
 						// remove from tasks in progress
 						m_pendingTasks.Remove(t);
-						EnableUndoInvokers();
+						pushed = true;
 					}
 				}
+			}
+			if (pushed)
+			{
+				EnableUndoInvokers();
 			}
 		}
 
@@ -813,12 +818,14 @@ namespace Home.Core.Tasks
 					EnableRedoInvokers();
 				}
 			}
+			bool hasUndo;
 			lock (ms_undoLock)
 			{
-				if (m_undoStack.Count > 0)
-				{
-					EnableUndoInvokers();
-				}
+				hasUndo = m_undoStack.Count > 0;
+			}
+			if (hasUndo)
+			{
+				EnableUndoInvokers();
 			}
 		}
 
