@@ -318,6 +318,7 @@ namespace Home.Anim.Repertoire
 						}
 						else {
 							result2.Error("no target value present");
+							condition.TargetValues.Add("");
 						}
 					}
 					break;
