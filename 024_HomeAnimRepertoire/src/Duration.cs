@@ -53,7 +53,13 @@ namespace Home.Anim.Repertoire
 				duration.Values = new List<String>();
 				// A plain duration is read from the first child node's text; an empty element has
 				// no child.
-				duration.Values.Add(durationNode.FirstChild.Value);
+				if(durationNode.FirstChild != null) {
+					duration.Values.Add(durationNode.FirstChild.Value);
+				}
+				else {
+					result2.Error("No value is specified");
+					duration.Values.Add("");
+				}
 			}
 
 			PrefixMessages(result2, "Duration");
