@@ -407,7 +407,7 @@ namespace HomeTable
                 {
                     Row.m_bVisible = true;
                 }
-                if (Row.m_bVisible) m_lvTable.Items.Add(Row.m_lviRow);
+                if (Row.m_bVisible && Row.m_lviRow != null) m_lvTable.Items.Add(Row.m_lviRow);
             }
         }
 
