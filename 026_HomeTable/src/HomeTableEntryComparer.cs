@@ -49,8 +49,10 @@ namespace HomeTable
             else if (cellDataType == typeof(int))
             {
                 // Values are compared numerically, so "3" sorts before "10", unlike text. Equal
-                // values give -1, never 0.
-                iResult = Convert.ToDouble(strX) > Convert.ToDouble(strY) ? 1 : -1;
+                // values give 0; empty or non-numeric cells sort before numbers.
+                double dX = IsDecimal(strX) ? Convert.ToDouble(strX) : double.MinValue;
+                double dY = IsDecimal(strY) ? Convert.ToDouble(strY) : double.MinValue;
+                iResult = dX.CompareTo(dY);
             }
             else
             {
