@@ -358,7 +358,8 @@ namespace Home.Validation.Zip
                             {
                                 sdcFilename = Path.GetFileName(Path.ChangeExtension(sceneFile, ".sdc"));
                             }
-                            File.Copy(buildFile,Path.Combine(dir,sdcFilename),true);                            
+                            if (Path.Combine(dir,sdcFilename) != buildFile)
+                                File.Copy(buildFile,Path.Combine(dir,sdcFilename),true);                            
                         }
 
                         // Replace Thumbnail root element in generated sdc file with BUILD_ROOT
@@ -377,6 +378,8 @@ namespace Home.Validation.Zip
                         string dstObjectPath =  "";
                         string objectId = "";
                         GetObjectPathAndCopyOdc(buildDir, odcFile, out dstObjectPath, out objectId);
+                        if (string.IsNullOrEmpty(dstObjectPath))
+                            throw new Exception("No object folder for the uuid in " + Path.GetFileName(odcFile));
                                                                         
                         // create the object folder off the Zip Root because the Zip is taken off the ObjectManager.ZipRoot
                         string dir = Path.GetDirectoryName(odcFile);
