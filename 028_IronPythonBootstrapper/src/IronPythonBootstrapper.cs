@@ -210,11 +210,11 @@ namespace IronPythonBootstrapper
                 // REPL loop
                 while ( true )
                 {
-                    // The loop ends only on the exact input "exit"; the process returns 0
-                    // afterwards in either mode.
+                    // The loop ends on the exact input "exit" or at end of input; the process
+                    // returns 0 afterwards in either mode.
                     Console.Write( s_consoleStartLine );
                     string input = Console.ReadLine();
-                    if ( input == "exit" )
+                    if ( input == null || input == "exit" )
                         break;
 
                     s_pythonService.ProcessCommand(input);
