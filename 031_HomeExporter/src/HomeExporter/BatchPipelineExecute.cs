@@ -157,6 +157,8 @@ namespace HomeExporter
                 // we want to catch any cancel request so we can tell the tasks to terminate
                 if (ExecuteTask(currTask, ref cancel))
                     return true;
+                if (cancel)
+                    return false;
             }
 
             return false;
