@@ -60,11 +60,21 @@ namespace HomeExporter
             /// </summary>
             public override void OnBatchProgress(int index, int count)
             {
+                if (m_form.InvokeRequired)
+                {
+                    m_form.BeginInvoke(new MethodInvoker(delegate { OnBatchProgress(index, count); }));
+                    return;
+                }
                 m_form.m_batch.Maximum = count;
                 m_form.m_batch.Value = index;
             }
             public override void OnPipelineProgress(int index, int count)
             {
+                if (m_form.InvokeRequired)
+                {
+                    m_form.BeginInvoke(new MethodInvoker(delegate { OnPipelineProgress(index, count); }));
+                    return;
+                }
                 m_form.m_progressBar.Maximum = count;
                 m_form.m_progressBar.Value = index;
             }
