@@ -49,6 +49,11 @@ namespace Logger
         /// <seealso cref="PipelineLib.PipelineLogEntry"/>
         public void AddLogEntry(String log, EntryType type)
         {
+            if (this.InvokeRequired)
+            {
+                this.BeginInvoke(new AddLogEntryDelegate(AddLogEntry), new object[] { log, type });
+                return;
+            }
             // If no task is open, an "Export" node is created, so Nodes is never empty when the
             // last node is read below.
             if (m_task == null)
@@ -69,6 +74,8 @@ namespace Logger
 				SelectedNode = child;
             }
         }
+
+        private delegate void AddLogEntryDelegate(String log, EntryType type);
 
         private delegate void StartTaskDelegate(string taskName);
 
