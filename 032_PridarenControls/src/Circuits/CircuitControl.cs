@@ -481,9 +481,9 @@ namespace Pridaren.Controls.Circuits
                     }
                 }
             }
-            // Passes only the masked key code, so base handling sees the key without its
-            // modifiers.
-            return base.ProcessDialogKey(keyData);
+            // Passes the key code together with its modifiers, so base handling sees the
+            // original key.
+            return base.ProcessDialogKey(keyData | modifierKeys);
         }
 
         /// <summary>
@@ -1278,8 +1278,9 @@ namespace Pridaren.Controls.Circuits
         }
 
         /// <summary>
-        /// Pan is reset before framing, so FrameSelection starts from a known origin. One child
-        /// control is created for each element that provides one. They are created with empty
+        /// Pan is reset before framing, so FrameSelection starts from a known origin. Controls of
+        /// the previous load are removed, then one child control is created for each element that
+        /// provides one. They are created with empty
         /// bounds, and ShowElementControls then sizes them.
         /// </summary>
         private void Reload()
@@ -1290,6 +1291,11 @@ namespace Pridaren.Controls.Circuits
             EndInput();
 
             Pan = new Point(0, 0);
+
+            // remove controls from the previous load
+            foreach (Control oldControl in m_elementControls.Values)
+                Controls.Remove(oldControl);
+            m_elementControls.Clear();
 
             // add control for each element
             Control control;
@@ -1302,8 +1308,6 @@ namespace Pridaren.Controls.Circuits
                     control.Dock = DockStyle.None;
                     control.Enabled = m_elementControlsEnabled;
                     Controls.Add(control);
-                    // Dictionary.Add throws if an element already has a control, for example if
-                    // Reload runs again without the old entries being removed first.
                     m_elementControls.Add(element, control);
                 }
             }
