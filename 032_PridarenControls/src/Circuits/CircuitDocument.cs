@@ -105,10 +105,10 @@ namespace Pridaren.Controls.Circuits
                             IElement element = domObject.CreateInterface<IElement>();
                             if (element != null)
                             {
-                                // The wire's attributes already hold the new value, so this test
-                                // looks at the current output element; an old endpoint that
-                                // matched neither end falls to Inputs.
-                                if (wire.OutputElement == element)
+                                // The wire's attributes already hold the new value, so the old
+                                // element is an output end only if it holds the wire in Outputs
+                                // and is no longer the current output element.
+                                if (wire.OutputElement != element && element.Outputs.Contains(wire))
                                 {
                                     element.Outputs.Remove(wire);
                                 }
@@ -318,9 +318,16 @@ namespace Pridaren.Controls.Circuits
             connectedWires.AddRange(element.Outputs);
             foreach (IWire wire in connectedWires)
             {
-                // Always removes from the top-level circuit, even when the element sits in a
-                // sub-circuit.
+                // Removes from whichever circuit holds the wire, top-level or sub-circuit.
                 m_circuit.Wires.Remove(wire);
+                IHierarchicalCircuit hierarchy = MasterCollection.RootDomObject.CreateInterface<IHierarchicalCircuit>();
+                if (hierarchy != null)
+                {
+                    foreach (ISubCircuit subCircuit in hierarchy.SubCircuits)
+                    {
+                        subCircuit.Wires.Remove(wire);
+                    }
+                }
             }
 
             // Null lists mark the element as detached; RemoveWire checks for this when later wire
