@@ -193,9 +193,9 @@ namespace Pridaren.Controls.Circuits
         {
             using (Graphics graphics = CreateGraphics())
             {
-                // Only the scroll position is undone here; the zoom and m_offset used in OnPaint
-                // are not inverted, so the pick point is in unzoomed control coordinates.
-                System.Drawing.Drawing2D.Matrix m = GdiUtil.GetTransform(AutoScrollPosition, 1);
+                // The zoom and m_offset used in OnPaint are inverted here, so the pick point is in
+                // circuit coordinates.
+                System.Drawing.Drawing2D.Matrix m = GdiUtil.GetTransform(m_offset, m_style.CompositeHoverZoom);
                 p = GdiUtil.InverseTransform(m, p);
                 m_style.Pick(m_circuit.Elements, p,
                     out m_pickedElement,
