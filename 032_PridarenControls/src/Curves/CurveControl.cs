@@ -104,12 +104,17 @@ namespace Pridaren.Controls.Curves
 
                 _curves = value;
 
-                // The drop-down is shown only for two or more curves. With one curve it stays
-                // hidden and keeps any previous data source.
+                // The drop-down is shown only for two or more curves. With fewer it is
+                // hidden and its data source is cleared.
                 if (_curves.Count > 1)
                 {
                     m_curvesCmbo.DataSource = _curves;
                     m_curvesCmbo.Visible = true;
+                }
+                else
+                {
+                    m_curvesCmbo.DataSource = null;
+                    m_curvesCmbo.Visible = false;
                 }
 
                 if (_curves.Count > 0)
@@ -251,15 +256,14 @@ namespace Pridaren.Controls.Curves
             m_xLabel.Location = new Point(m_panelSize, 1);
             m_coordLabel.Location = new Point(rect.Right - m_coordLabel.Width - m_panelSize, 1);
 
-            if (m_bkgBrush != null) m_bkgBrush.Dispose();
-
             Color start = Color.FromArgb(255, 255, 225);
             Color end = Color.FromArgb(230, 230, 100);
             // A zero-sized area would make the gradient brush throw. In that case the old brush
-            // has been disposed and not replaced, so painting must not happen before the next
-            // non-empty resize.
+            // is kept until the next non-empty resize.
             if (rect.Width == 0 || rect.Height == 0)
                 return;
+
+            if (m_bkgBrush != null) m_bkgBrush.Dispose();
             m_bkgBrush = new LinearGradientBrush(rect, start, end, LinearGradientMode.Vertical);
         }
 
