@@ -49,6 +49,7 @@ namespace Pridaren.Controls.Statecharts
                 // Setting the document to null here also removes the handlers from the old
                 // document, before the control is disposed.
                 StatechartDocument = null;
+                m_selection.Changed -= selection_SelectionChanged;
                 m_renderer.Changed -= renderer_Changed;
                 EndHover();
                 m_hoverTimer.Dispose();
@@ -834,9 +835,9 @@ namespace Pridaren.Controls.Statecharts
         private void statechart_ObjectInserted(object sender, ItemInsertedEventArgs<IStatechartObject> e)
         {
             EndHover();
-            // This assignment replaces m_needsLayout rather than adding to it. Inserting a
-            // transition clears a pending layout request.
-            m_needsLayout = e.Item is IStateBase || e.Item is IStatechart;
+            // This assignment adds to m_needsLayout rather than replacing it. Inserting a
+            // transition keeps a pending layout request.
+            m_needsLayout |= e.Item is IStateBase || e.Item is IStatechart;
             Invalidate();
         }
 
@@ -1052,15 +1053,19 @@ namespace Pridaren.Controls.Statecharts
             IStatechart dropStatechart = m_statechartDocument.Root;
             if (dropState != null)
             {
-                dropStatechart = m_renderer.PickStatechart(dropState, dropPoint);
-                // A state that has no statechart at the drop point gets a new one, but it is
-                // attached only if that state is composite.
+                dropStatechart = m_renderer.PickStatechart(dropState, GdiUtil.InverseTransform(Transform, dropPoint));
+                // A composite state that has no statechart at the drop point gets a new one.
+                // Any other state passes the drop to the statechart that holds it.
                 if (dropStatechart == null)
                 {
-                    dropStatechart = m_statechartDocument.Root.CreateStatechart();
                     IState composite = dropState as IState;
                     if (composite != null)
+                    {
+                        dropStatechart = m_statechartDocument.Root.CreateStatechart();
                         composite.Statecharts.Add(dropStatechart);
+                    }
+                    else
+                        dropStatechart = dropState.Parent;
                 }
             }
 
