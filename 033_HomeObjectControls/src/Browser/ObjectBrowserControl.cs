@@ -118,6 +118,16 @@ namespace Home.Object.Controls.Browser
                 m_watch.Stop();
                 TimeSpan ts = m_watch.Elapsed;
 
+                if ( args.Error != null )
+                {
+                    SearchController.SearchButton.Enabled = true;
+                    SearchController.ShowAllButton.Enabled = true;
+
+                    SearchController.SearchingAnimation.Visible = false;
+                    SearchController.SearchButton.Text = "Search";
+                    return;
+                }
+
                 m_objectViewData = (args.Result as List<ObjectInfo>);
                 ObjectBrowserPane.ObjectViewList = m_objectViewData;
                 // Seconds are rounded to the nearest whole number, halves to even: 1.6 s shows as
