@@ -95,6 +95,13 @@ namespace Home.Object.Controls.Facade
 
             g.DrawString( text, font, textBrush, new PointF( 35, 63 ), sf );
 
+            sf.Dispose();
+            textBrush.Dispose();
+            font.Dispose();
+            g.Dispose();
+            chip.Dispose();
+            thumb.Dispose();
+
             return composite;
         }
     }
