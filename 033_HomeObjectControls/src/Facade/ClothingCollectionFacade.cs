@@ -562,8 +562,10 @@ namespace Home.Object.Controls.Facade
                 // Views must exist before validation runs, because RefreshValidationMessages only
                 // updates views already in the container.
                 AddMissingViews();
+                RefreshSelectableItemGroupNames();
                 RefreshValidationMessages();
                 UpdateClothingMenu();
+                UpdateUiForClothingMenu();
 
                 if (ClothingItemAdded != null)
                 {
