@@ -334,7 +334,7 @@ namespace Home.Object.Controls.Facade
             if (GetClothingItemObject() == null)
                 return;
 
-            String objectFile = ObjectManager.Instance.GetObject(GetClothingItemObject().Uuid).Uri.AbsolutePath;
+            String objectFile = ObjectManager.Instance.GetObject(GetClothingItemObject().Uuid).Uri.LocalPath;
             // Turns the URI path into a Windows path and strips quotes, so it stays one quoted
             // argument for explorer.exe.
             Process.Start("explorer.exe", "\"" + objectFile.Replace(@"/", @"\").Replace("\"", "") + "\"");
