@@ -231,6 +231,12 @@ namespace Home.Object.Controls.Facade
             // Pre-validation checks.
             if( activeCollisionCheckBox.Checked == false )
             {
+                if( sceneInfo == null )
+                {
+                    activeCollisionCheckBox.Enabled = false;
+                    return;
+                }
+
                 // When no safe volume is set yet, the box is enabled only if the built active.hkx
                 // exists under the project's Build folder.
                 string collisionFilename = sceneInfo.GetRelativeFilename( "active.hkx" );
