@@ -127,7 +127,10 @@ namespace Home.Object.Controls.Facade
 		internal void Initialise()
 		{
 			// Property names are given as strings and must match the properties above. Adding a
-			// second Text binding to the same box throws, so this must run only once per control.
+			// second Text binding to the same box throws, so existing bindings are cleared first.
+			versionTextBox.DataBindings.Clear();
+			authorTextBox.DataBindings.Clear();
+			companyTextBox.DataBindings.Clear();
 			versionTextBox.DataBindings.Add(new Binding("Text",
 				this, "HeaderVersion"));
 			authorTextBox.DataBindings.Add(new Binding("Text",
