@@ -60,13 +60,15 @@ namespace Home.Object.Controls.Facade
         }
 
         /// <summary>
-        /// Reports whether s holds a character that is invalid in a file name. '/' is taken out of
-        /// that set, so a path written with forward slashes still passes.
+        /// Reports whether s holds a character that is invalid in a file name. '/', '\' and ':' are
+        /// taken out of that set, so a path with either separator or a drive letter still passes.
         /// </summary>
         private bool StringHasInvalidFileNameChars(string s)
         {
             List<char> invalidChars = new List<char>(Path.GetInvalidFileNameChars());
             invalidChars.Remove('/');   // this should be ok since on Windows, it's illegal to create files with "/" in the name
+            invalidChars.Remove('\\');
+            invalidChars.Remove(':');
             int index = s.IndexOfAny(invalidChars.ToArray());
             return (index != -1);
         }
