@@ -160,7 +160,7 @@ namespace Home.Object.Controls.Facade
 
                 foreach (MapView mapView in variationStructure.GetMapViews())
                 {
-                    mapView.TexturePathComboBox.DataSource = listOfValues;
+                    mapView.TexturePathComboBox.DataSource = new List<String>(listOfValues);
                     // The designer sets Simple. DropDown lets the list open while still taking
                     // typed text.
                     mapView.TexturePathComboBox.DropDownStyle = ComboBoxStyle.DropDown;
