@@ -13,6 +13,20 @@ namespace Home.Object.Controls.Facade
         public SummaryFacade()
         {
             InitializeComponent();
+            this.Disposed += new EventHandler(SummaryFacade_Disposed);
+        }
+
+        private void SummaryFacade_Disposed(object sender, EventArgs e)
+        {
+            if (objectDef == null)
+                return;
+
+            objectDef.GetComponent("header").Changed -= new ObjectComponent.ComponentChangedHandler(SummaryFacade_Changed);
+
+            foreach (OdcData data in objectDef.Odc.OdcData)
+            {
+                data.SmallImageChanged -= new OdcData.SmallImageChangedHandler(odcData_SmallImageChanged);
+            }
         }
 
         #region IObjectFacade Members
@@ -54,7 +68,14 @@ namespace Home.Object.Controls.Facade
 
         void SummaryFacade_Changed(object sender, ComponentEventArgs e)
         {
-            RefreshName();
+            try
+            {
+                RefreshName();
+            }
+            catch (Exception)
+            {
+                label1.Text = "No name found";
+            }
         }
         #endregion
 
