@@ -42,12 +42,14 @@ namespace Home.Object.Controls.Facade
         {
             // Kept when the path is null, missing or unreadable, since any exception is swallowed.
             Bitmap origImage = Resources.thumb_not_found;
+            Bitmap loadedImage = null;
 
             try
             {
                 string imgPath = GetSmallThumbnailPath(objectDef, "en-GB");
 
-                origImage = new Bitmap(imgPath);
+                loadedImage = new Bitmap(imgPath);
+                origImage = loadedImage;
             }
             catch (Exception) { }
 
@@ -57,6 +59,11 @@ namespace Home.Object.Controls.Facade
             Graphics g = Graphics.FromImage(resizedImage);
 
             g.DrawImage(origImage, 0, 0, width, height);
+
+            if (loadedImage != null)
+            {
+                loadedImage.Dispose();
+            }
 
             return resizedImage;
         }
