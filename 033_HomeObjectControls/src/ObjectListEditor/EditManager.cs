@@ -240,6 +240,7 @@ namespace Home.Object.Controls.ObjectListEditor
 
             if (SearchStarted != null) SearchStarted(this);
 
+            ObjectManager.ObjectService.OnSearchComplete -= ObjectService_OnSearchComplete;
             ObjectManager.ObjectService.OnSearchComplete += ObjectService_OnSearchComplete;
 
             ObjectManager.ObjectService.PerformSearch(_currentSearchInfo.FilterString);
