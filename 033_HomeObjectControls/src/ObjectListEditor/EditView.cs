@@ -478,7 +478,7 @@ namespace Home.Object.Controls.ObjectListEditor
                 return ;
             }
             
-            string path = ObjectManager.Instance.GetObject(m_uuid).Uri.AbsolutePath;
+            string path = System.Uri.UnescapeDataString(ObjectManager.Instance.GetObject(m_uuid).Uri.AbsolutePath);
             
             // The URI path uses forward slashes, which are swapped for backslashes before the path
             // goes to explorer.exe.
