@@ -180,6 +180,8 @@ namespace Home.Object.Controls.ObjectListEditor
             IObjectDef object_def = ObjectManager.Instance.CreateObject();
 
             _exportManager.SetExportType(object_def.Uuid, EditType.New);
+
+            RefreshToolStripButtons();
         }
 
         /// <summary>
