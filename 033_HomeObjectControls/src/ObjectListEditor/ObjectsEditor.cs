@@ -86,7 +86,11 @@ namespace Home.Object.Controls.ObjectListEditor
         /// </summary>
         private void Populate(List<Uuid> uuids)
         {
+            Control[] oldViews = new Control[editContainer.Controls.Count];
+            editContainer.Controls.CopyTo(oldViews, 0);
             editContainer.Controls.Clear();
+            foreach (Control oldView in oldViews)
+                oldView.Dispose();
 
             foreach (Uuid uuid in uuids)
                 AppendObject(uuid);
