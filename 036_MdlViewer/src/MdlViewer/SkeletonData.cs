@@ -337,6 +337,11 @@ namespace MdlViewer
                 }
             }
 
+            if (largest == smallest)
+            {
+                largest = (smallest + 1) % 3;
+            }
+
             // The indices sum to 0+1+2 = 3. Example: smallest 2 and largest 0 gives middle 1.
             middle = 3 - smallest - largest;
 
