@@ -93,7 +93,11 @@ namespace MdlViewer
             ErrorCode error = GL.GetError ();
             if (error != ErrorCode.NoError)
             {
-                return 1;
+                if (name != 0)
+                {
+                    GL.DeleteTextures (1, new uint[] { name });
+                }
+                return 0;
             }
 
             // Sampling parameters are set only for 2D textures. Other targets, and name 0, are
