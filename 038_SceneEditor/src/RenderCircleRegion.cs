@@ -28,8 +28,9 @@ namespace SceneEditor
             
             m_node = As<IRenderableNode>();
             m_boundable = As<IGameObject>() as IBoundable;
-            // m_node is used before the null check below, so a node without IRenderableNode fails
-            // here rather than returning false.
+            // A node without IRenderableNode cannot be attached.
+            if (m_node == null)
+                return false;
             m_node.TransformationType |= TransformationTypes.Scale;
             m_node.TransformationType &= ~TransformationTypes.RotatePivotTranslation;
 
