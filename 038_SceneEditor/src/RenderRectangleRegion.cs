@@ -35,8 +35,11 @@ namespace SceneEditor
 
             // Scale is enabled so the unit quad takes its size from the node transform; rotate
             // pivot translation is turned off.
-            m_node.TransformationType |= TransformationTypes.Scale;
-            m_node.TransformationType &= ~TransformationTypes.RotatePivotTranslation;
+            if (m_node != null)
+            {
+                m_node.TransformationType |= TransformationTypes.Scale;
+                m_node.TransformationType &= ~TransformationTypes.RotatePivotTranslation;
+            }
 
             // The texture path comes from the type's annotation and is resolved against the native
             // bin folder; the Uri round trip yields a local file path.
@@ -48,8 +51,8 @@ namespace SceneEditor
                 SetTexture(textureUri.LocalPath);
             }
 
-            // The transform flags above are set before this check, so m_node is dereferenced even
-            // when the method returns false.
+            // The transform flags above are set only when m_node exists; this check refuses the
+            // attach when either interface is missing.
             return m_region != null && m_node != null;
         }
 
