@@ -258,9 +258,12 @@ namespace Pridaren.Pipelines.MemoryImage
                 result.AppendLine(EmitForwardDeclarations(memoryImageType));
             }
 
-            foreach (MemoryImageType memoryImageType in memoryImageTypes)
+            // Structs are written with each parent ahead of the types that derive from it.
+            List<MemoryImageType> typeList = new List<MemoryImageType>(memoryImageTypes);
+            List<MemoryImageType> emittedTypes = new List<MemoryImageType>();
+            foreach (MemoryImageType memoryImageType in typeList)
             {
-                result.AppendLine(EmitType(memoryImageType, typeSet));
+                EmitTypeAfterParent(memoryImageType, typeList, emittedTypes, typeSet, result);
             }
 
             result.Append(EmitCloseNamespaces(cppNamespaces));
@@ -268,6 +271,26 @@ namespace Pridaren.Pipelines.MemoryImage
             result.Append(EmitCloseInternalHeaderGuard());
 
             return result.ToString();
+        }
+
+        private static void EmitTypeAfterParent(MemoryImageType memoryImageType, List<MemoryImageType> typeList, List<MemoryImageType> emittedTypes, MemoryImageTypeSet typeSet, StringBuilder result)
+        {
+            if (emittedTypes.Contains(memoryImageType))
+            {
+                return;
+            }
+            emittedTypes.Add(memoryImageType);
+            if (memoryImageType.ParentType.Length > 0)
+            {
+                foreach (MemoryImageType candidate in typeList)
+                {
+                    if (memoryImageType.ParentType.Equals(candidate.Name))
+                    {
+                        EmitTypeAfterParent(candidate, typeList, emittedTypes, typeSet, result);
+                    }
+                }
+            }
+            result.AppendLine(EmitType(memoryImageType, typeSet));
         }
 
         /// <summary>
