@@ -15,6 +15,7 @@ namespace Pridaren.Pipelines.MemoryImage
                 case "Int32[]":
                     return MemoryImageFieldType.Int;
                 case "Boolean":
+                case "Boolean[]":
                     return MemoryImageFieldType.Bool;
                 case "Single":
                 case "Single[]":
