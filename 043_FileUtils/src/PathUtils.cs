@@ -154,7 +154,10 @@ namespace Home.Core
                 result = result + toTerms[j] + "/";
             }
 
-            // Leading and trailing slashes follow the original "to" argument, not the "from" one.
+            // Trailing slashes follow the original "to" argument, not the "from" one. A leading
+            // slash too, unless "from" has one as well: then the result is relative to it.
+            if (from.StartsWith("\\") || from.StartsWith("/"))
+                to = to.TrimStart("\\/".ToCharArray());
             return result = Slashyfy(result, to);
         }
 
@@ -236,10 +239,9 @@ namespace Home.Core
 
         static public string GetFilenameNoExt(string path)
         {
-            // The extension comes from the whole path, so a dot only in a folder name can cut the
-            // wrong number of characters.
+            // The extension comes from the file name only, so a dot in a folder name is ignored.
             string filenamePart = GetFilenamePart(path);
-            string ext = GetExtension(path);
+            string ext = GetExtension(filenamePart);
             string result = filenamePart;
 
             // There IS an extension
