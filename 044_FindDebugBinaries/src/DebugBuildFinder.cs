@@ -136,14 +136,16 @@ namespace FindDebugBinaries
             try
             {
 
-                StreamReader reader = new StreamReader(fileName);
-                // \w+ is greedy but backtracks, so "msvcp100d.dll" still matches with \d+ taking
-                // "100".
-                Regex regularExpression = new Regex("msvc\\w+\\d+d\\.dll", RegexOptions.IgnoreCase | RegexOptions.Compiled);
-                String fileContents = reader.ReadToEnd();
-                // == speedier than .Match, since we don't need to return match results
-                if (regularExpression.IsMatch(fileContents))
-                    result = true;
+                using (StreamReader reader = new StreamReader(fileName))
+                {
+                    // \w+ is greedy but backtracks, so "msvcp100d.dll" still matches with \d+ taking
+                    // "100".
+                    Regex regularExpression = new Regex("msvc\\w+\\d+d\\.dll", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+                    String fileContents = reader.ReadToEnd();
+                    // == speedier than .Match, since we don't need to return match results
+                    if (regularExpression.IsMatch(fileContents))
+                        result = true;
+                }
             }
             catch (Exception ex)
             {
