@@ -21,7 +21,7 @@ namespace FindDebugBinaries
             {
                 return;
             }
-            Excel.ApplicationClass excelApp = new Excel.ApplicationClass();
+            Excel.ApplicationClass excelApp = m_excelApp;
             excelApp.Visible = false;
             GenerateReport();
         }
