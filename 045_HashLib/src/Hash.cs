@@ -45,16 +45,22 @@ namespace Home.Core.Hash
                 newAttr = attr & ~FileAttributes.ReadOnly;
                 File.SetAttributes(fullName, newAttr);
             }
-            // Open stream from selected file
-            using (FileStream inStream = new FileStream(fullName, FileMode.Open))
+            try
             {
-                ComputeHash(inStream);
-                inStream.Close();
+                // Open stream from selected file
+                using (FileStream inStream = new FileStream(fullName, FileMode.Open, FileAccess.Read))
+                {
+                    ComputeHash(inStream);
+                    inStream.Close();
+                }
             }
-            if (!bRW)
+            finally
             {
-                // Restores the original attribute set only after the stream has been disposed.
-                File.SetAttributes(fullName, attr);
+                if (!bRW)
+                {
+                    // Restores the original attribute set only after the stream has been disposed.
+                    File.SetAttributes(fullName, attr);
+                }
             }
         }
 
@@ -197,9 +203,12 @@ namespace Home.Core.Hash
         static public Hash Parse(string s)
         {
             Hash  hash = new Hash(); 
-            // Stores the UTF-8 bytes of the text itself, not a digest. The checksum reads bytes 0
-            // to 15, so text that encodes to fewer than 16 bytes throws.
-            hash.m_bytes = Encoding.UTF8.GetBytes(s);
+            // Decodes the two hex halves written by ToString back into the digest bytes. A 32-digit
+            // string splits into sixteen and sixteen; a shorter one (a half printed with fewer
+            // digits) is split in the middle, which is a guess.
+            int loDigits = s.Length - Math.Min(16, s.Length / 2);
+            hash.m_bytes = BitConverter.GetBytes(Convert.ToUInt64(s.Substring(0, loDigits), 16))
+                .Concat(BitConverter.GetBytes(Convert.ToUInt64(s.Substring(loDigits), 16))).ToArray();
             hash.Calculate32BitChecksum();
             return hash;
         }
