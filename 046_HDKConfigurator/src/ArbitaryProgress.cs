@@ -33,13 +33,18 @@ namespace HDKConfigurator
 			{
 				if( _progBar.Value < _progBar.Maximum )
 				{
-					// PerformStep is marshalled to the UI thread through Invoke, but the reset
-					// below writes Value from this worker thread directly.
+					// PerformStep is marshalled to the UI thread through Invoke, as is the reset
+					// below.
 					_progBar.Invoke( _stepDel );
 				}
 				else
-					_progBar.Value = _progBar.Minimum;
+					_progBar.Invoke( new Step( ResetToMinimum ) );
 			}
+		}
+
+		private void ResetToMinimum()
+		{
+			_progBar.Value = _progBar.Minimum;
 		}
 
 		public void Start()
