@@ -116,7 +116,9 @@ namespace Home.Object
 		}
 
 		public ObjectBrowser(ComboBox filterBox)
+			: this(new List<SearchFilter>())
 		{
+			m_filterComboBox = filterBox;
 			InitialiseFilterComboBox();
 		}
 
@@ -187,7 +189,7 @@ namespace Home.Object
 						// filter
 						m_finder.SearchFilters.Add(FilterComboBox.SelectedItem as SearchFilter);
 					}
-					else if (FilterComboBox.Text != "None")
+					else if (FilterComboBox.Text != ApplicationLocalisation.Instance.GetPhrase("None"))
 					{
 						// only apply a name filter if "None" hasn't been specified in the combo box
 						m_finder.SearchFilters.Add(new NameFilter(FilterComboBox.Text));
@@ -214,6 +216,8 @@ namespace Home.Object
 				// update the list filter, refresh the list view, and tell the object manager to update
 				m_logger.Debug("ObjEd: Refresh ObjectBrowser");
 
+				// Clear the filters
+				m_finder.SearchFilters.Clear();
 				// Now the Finder is responsible for filter the objects in the ObjectManager,
 				// rather than the other way round, so therefore we need to reapply the
 				// filter set here each time or we won't get any results back!
@@ -227,7 +231,7 @@ namespace Home.Object
 						// filter
 						m_finder.SearchFilters.Add(FilterComboBox.SelectedItem as SearchFilter);
 					}
-					else if (FilterComboBox.Text != "None")
+					else if (FilterComboBox.Text != ApplicationLocalisation.Instance.GetPhrase("None"))
 					{
 						// only apply a name filter if "None" hasn't been specified in the combo box
 						m_finder.SearchFilters.Add(new NameFilter(FilterComboBox.Text));
