@@ -61,6 +61,7 @@ namespace Home.Object.Search
         /// Starts true so the first DbCacheObjectInfos call always queries the database.
         /// </summary>
         private bool m_infoListDirty = true;
+        private readonly object m_cacheLock = new object();     // Serialises the search workers
 
         // Private events
         private static HomeObjectDBManager.UpdateCompleteDelegate ms_updateCompleteDelegate = null;
@@ -311,6 +312,7 @@ namespace Home.Object.Search
                 {
                     m_infoList.Clear();
                 }
+                m_infoListDirty = true;
             }
 
             del.BeginInvoke( asyncOp, null, null );
@@ -328,7 +330,17 @@ namespace Home.Object.Search
             try
             {
                 // Cache the object info
-                DbCacheObjectInfos( asyncOp );
+                lock( m_cacheLock )
+                {
+                    if( !IsTaskCancelled( asyncOp.UserSuppliedState ) )
+                    {
+                        DbCacheObjectInfos( asyncOp );
+                    }
+                    if( IsTaskCancelled( asyncOp.UserSuppliedState ) )
+                    {
+                        m_infoListDirty = true;
+                    }
+                }
             }
             catch( Exception ex )
             {
@@ -351,7 +363,10 @@ namespace Home.Object.Search
                 System.Threading.Thread.Sleep( 500 );
                 count++;
             }
-            DbCacheObjectInfos( null );
+            lock( m_cacheLock )
+            {
+                DbCacheObjectInfos( null );
+            }
         }
 
         /// <summary>
