@@ -1738,8 +1738,8 @@ namespace Home.ObjectDB
         }
 
         /// <summary>
-        /// Scans resources that have link rows and deletes the Resource rows the HAVING clause
-        /// selects. The whole scan runs in one transaction.
+        /// Finds resources that have no link rows and deletes those Resource rows. The whole scan
+        /// runs in one transaction.
         /// </summary>
         internal void DeleteStaleResourceRecords()
         {
@@ -1750,8 +1750,8 @@ namespace Home.ObjectDB
                 SQLiteTransaction trans = conn.BeginTransaction();
                 try
                 {
-                    string query = "SELECT DISTINCT Resource.ID FROM Resource INNER JOIN Resource_2_Object ON " +
-                        "Resource_2_Object.ResourceID = Resource.ID GROUP BY Resource.ID HAVING (Resource.ID <> Resource_2_Object.ResourceID)";
+                    string query = "SELECT DISTINCT Resource.ID FROM Resource LEFT JOIN Resource_2_Object ON " +
+                        "Resource_2_Object.ResourceID = Resource.ID WHERE Resource_2_Object.ResourceID IS NULL";
                     
                     SQLiteCommand cmd = new SQLiteCommand(conn);
                     cmd.CommandText = query;
@@ -1762,8 +1762,10 @@ namespace Home.ObjectDB
                         {
                             foreach (DbDataRecord record in reader)
                             {
-                                cmd.CommandText = string.Format("DELETE FROM Resource WHERE ID = {0}", (int)record["ID"]);
-                                cmd.ExecuteNonQuery();
+                                SQLiteCommand deleteCmd = new SQLiteCommand(conn);
+                                deleteCmd.CommandText = string.Format("DELETE FROM Resource WHERE ID = {0}", (int)record["ID"]);
+                                deleteCmd.ExecuteNonQuery();
+                                deleteCmd.Dispose();
                             }
                         }
                     }
@@ -1797,7 +1799,7 @@ namespace Home.ObjectDB
         }
 
         /// <summary>
-        /// Does the same for metadata, deleting the Metadata rows the HAVING clause selects, inside
+        /// Does the same for metadata, deleting the Metadata rows that have no link rows, inside
         /// one transaction.
         /// </summary>
         internal void DeleteStaleMetadataRecords()
@@ -1809,8 +1811,8 @@ namespace Home.ObjectDB
                 SQLiteTransaction trans = conn.BeginTransaction();
                 try
                 {
-                    string query = "SELECT DISTINCT Metadata.ID FROM Metadata INNER JOIN Metadata_2_Object ON " +
-                        "Metadata_2_Object.MetadataID = Metadata.ID GROUP BY Metadata.ID HAVING (Metadata.ID <> Metadata_2_Object.MetadataID)";
+                    string query = "SELECT DISTINCT Metadata.ID FROM Metadata LEFT JOIN Metadata_2_Object ON " +
+                        "Metadata_2_Object.MetadataID = Metadata.ID WHERE Metadata_2_Object.MetadataID IS NULL";
 
                     SQLiteCommand cmd = new SQLiteCommand(conn);
                     cmd.CommandText = query;
@@ -1821,8 +1823,10 @@ namespace Home.ObjectDB
                         {
                             foreach (DbDataRecord record in reader)
                             {
-                                cmd.CommandText = string.Format("DELETE FROM Metadata WHERE ID = {0}", (int)record["ID"]);
-                                cmd.ExecuteNonQuery();
+                                SQLiteCommand deleteCmd = new SQLiteCommand(conn);
+                                deleteCmd.CommandText = string.Format("DELETE FROM Metadata WHERE ID = {0}", (int)record["ID"]);
+                                deleteCmd.ExecuteNonQuery();
+                                deleteCmd.Dispose();
                             }
                         }
                     }
@@ -2187,11 +2191,14 @@ namespace Home.ObjectDB
                 SQLiteCommand deleteCmd = new SQLiteCommand(conn);    
                 foreach (HomeObjectResource resource in resources)
                 {
-                    // The delete is keyed on ResourceID alone, so it removes that resource's link
-                    // rows for every object, not only for the object being processed.
+                    // The delete is keyed on ObjectID and ResourceID, so it removes only the link
+                    // rows of the object being processed.
                     if (!resourceIDs.Contains(resource.ID))
                     {
-                        deleteCmd.CommandText = string.Format("DELETE FROM Resource_2_Object WHERE ResourceID = '{0}'", resource.ID);                        
+                        deleteCmd.CommandText = "DELETE FROM Resource_2_Object WHERE ObjectID = ? AND ResourceID = ?";
+                        deleteCmd.Parameters.Clear();
+                        deleteCmd.Parameters.AddWithValue(null, objectID);
+                        deleteCmd.Parameters.AddWithValue(null, resource.ID);
                         deleteCmd.ExecuteNonQuery();
                     }
                 }
@@ -2315,11 +2322,14 @@ namespace Home.ObjectDB
                 SQLiteCommand deleteCmd = new SQLiteCommand(conn);
                 foreach(HomeMetadata meta in metadata)
                 {
-                    // The delete is keyed on MetadataID alone, so it removes that metadata item's
-                    // link rows for every object that shares it.
+                    // The delete is keyed on ObjectID and MetadataID, so it removes only the link
+                    // rows of the object being processed.
                     if(!metadataIDs.Contains(meta.ID))
                     {
-                        deleteCmd.CommandText = string.Format("DELETE FROM Metadata_2_Object WHERE MetadataID = '{0}'", meta.ID);
+                        deleteCmd.CommandText = "DELETE FROM Metadata_2_Object WHERE ObjectID = ? AND MetadataID = ?";
+                        deleteCmd.Parameters.Clear();
+                        deleteCmd.Parameters.AddWithValue(null, objectID);
+                        deleteCmd.Parameters.AddWithValue(null, meta.ID);
                         deleteCmd.ExecuteNonQuery();
                     }
                 }
@@ -2509,9 +2519,16 @@ namespace Home.ObjectDB
         void DBRebuildComplete(IAsyncResult ar)
         {
             MethodInvokeDelegate caller = (MethodInvokeDelegate)ar.AsyncState;
-            // EndInvoke rethrows any exception Rebuild let escape. In that case the completion
-            // event below is never posted.
-            caller.EndInvoke(ar);
+            // EndInvoke rethrows any exception Rebuild let escape. It is logged and the completion
+            // event below is still posted.
+            try
+            {
+                caller.EndInvoke(ar);
+            }
+            catch (Exception ex)
+            {
+                HomeObjectDBManager.Instance.LogMessage("Error rebuilding database: {0}", ex.Message);
+            }
             SendOrPostCallback callback = delegate(object state)
             {
                 if (OnDBRebuildComplete != null)
@@ -2540,10 +2557,10 @@ namespace Home.ObjectDB
             int id = (int)record["ID"];
             string uid = record["UID"].ToString();
             string name = record["Name"].ToString();
-            // InInventory is read from the record, but the catalogue flag is always passed as 0,
-            // whatever InCatalogue holds.
+            // InInventory and InCatalogue are both read from the record.
             int inInventory = (int)record["InInventory"];
-            return new HomeObject(id, uid, name, inInventory, 0);
+            int inCatalogue = (int)record["InCatalogue"];
+            return new HomeObject(id, uid, name, inInventory, inCatalogue);
         }
 
         HomeOdcData CreateOdcFromRecord(DbDataRecord record)
