@@ -28,13 +28,34 @@ namespace Home.Project
 		}
 
 		/// <summary>
-		/// Part of ISerializable. Nothing fancy required here, we just use the base's constructor.
+		/// Part of ISerializable. The base's constructor restores the tree state; our own fields
+		/// are read back here.
 		/// </summary>
 		/// <param name="info"></param>
 		/// <param name="ctx"></param>
 		protected Node(SerializationInfo info, StreamingContext ctx)
 			: base(info, ctx)
-		{}
+		{
+			foreach (SerializationEntry entry in info)
+			{
+				switch (entry.Name)
+				{
+					case "Node.Src": m_src = (string)entry.Value; break;
+					case "Node.Uuid": m_uuid = (string)entry.Value; break;
+					case "Node.IsDirty": m_isDirty = (bool)entry.Value; break;
+					case "Node.HasError": m_hasErrors = (bool)entry.Value; break;
+				}
+			}
+		}
+
+		protected override void Serialize(SerializationInfo si, StreamingContext context)
+		{
+			base.Serialize(si, context);
+			si.AddValue("Node.Src", m_src);
+			si.AddValue("Node.Uuid", m_uuid);
+			si.AddValue("Node.IsDirty", m_isDirty);
+			si.AddValue("Node.HasError", m_hasErrors);
+		}
 
         public override object Clone()
         {
