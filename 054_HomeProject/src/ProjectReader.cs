@@ -72,11 +72,9 @@ namespace Home.Project
 
 		private Node ReadHdkProjXml(Project prj, Node parentNode, string fileName)
 		{
-			// The count is reset on every file read, so ErrorCount reflects only the last file
-			// read.
-			m_errorCount = 0;
+			// The count is reset once per project in Read, so ErrorCount covers every file read.
 			int groupCount = 0;
-			using (FileStream fs = new FileStream(fileName, FileMode.Open))
+			using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
 			{
 				XmlTextReader textReader = new XmlTextReader(fs);
 				// With no resolver, external DTDs and entities are not fetched while reading.
@@ -139,8 +137,8 @@ namespace Home.Project
 
 							if (!isEmptyElement)
 							{
-								// A file with children becomes the parent, but no end tag for
-								// "file" steps back out of it.
+								// A file with children becomes the parent until its end tag
+								// steps back out of it.
 								parentNode = fileNode;
 							}
 						}
@@ -246,6 +244,11 @@ namespace Home.Project
 							parentNode = parentNode.Parent as Node;
 						}
 
+						if (reader.Name == "file" || reader.Name == "scene")
+						{
+							parentNode = parentNode.Parent as Node;
+						}
+
 						if (reader.Name == "resources")
 						{
 							parentNode = parentNode.Parent as Node;
@@ -273,6 +276,7 @@ namespace Home.Project
 		/// <returns></returns>
 		public virtual Project Read(string projectPath)
 		{
+			m_errorCount = 0;
 			Project prj = new Project();
 			prj.Location = projectPath;
 			ReadHdkProj(prj, projectPath);
