@@ -768,7 +768,8 @@ namespace Home.Project.View
             ProcessStartInfo psi = new ProcessStartInfo();
 
             psi.FileName = kSceneEditorExe;
-            psi.Arguments = path;
+            // A path with spaces is quoted so it stays one argument.
+            psi.Arguments = path.Contains(" ") ? "\"" + path + "\"" : path;
             m_process.Start(psi);
         }
 
@@ -1432,7 +1433,7 @@ namespace Home.Project.View
 
                     if (areSame == false)
                     {
-                        m_hasDifferences.Add(nameNoPath, diskFileInfo);
+                        m_hasDifferences[nameNoPath] = diskFileInfo;
                     }
                 }
             }
@@ -1658,6 +1659,9 @@ namespace Home.Project.View
             string toAbsolutePath = Project.ToAbsolutePath(m_project, node.Src);
 
             if (!m_file.Exists(toAbsolutePath))
+                return true;
+
+            if (objDef == null)
                 return true;
 
             bool updated = Home.Object.Templates.TemplateManager.UpdateObjectFromTemplate(objDef);
