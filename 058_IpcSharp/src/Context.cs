@@ -26,6 +26,7 @@ namespace IpcSharp
 			m_bStopListener = false;
 			m_bListen = true;
 			m_tDataListener = new Thread(new ThreadStart(Listen));
+			m_tDataListener.IsBackground = true;
 			m_tDataListener.Start();			
 		}
 
