@@ -168,6 +168,11 @@ namespace IpcSharp
 		protected virtual void Dispose(bool bDisposing)
 		{
 			// After this IsOpen is false, so later reads, writes and polls return false or null.
+			if(m_pMappedData != IntPtr.Zero)
+			{
+				UnmapViewOfFile(m_pMappedData);
+				m_pMappedData = IntPtr.Zero;
+			}
 			if(IsOpen)
 			{
 				CloseHandle(m_hFileMap);
