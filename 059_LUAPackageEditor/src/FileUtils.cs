@@ -44,9 +44,16 @@ namespace LUAPackageEditor
 			}
 			else
 			{
-				// Assumes a rooted path starts with rootPath. For example, root "C:\\pkg" and
+				// A rooted path under rootPath is made relative to it; any other rooted path is
+				// returned whole. For example, root "C:\\pkg" and
 				// "C:\\pkg\\run.lua" give "run.lua". With an empty root, only the leading
 				// backslashes are trimmed.
+				if ( !filePath.StartsWith( rootPath, StringComparison.OrdinalIgnoreCase ) )
+					return filePath;
+				if ( rootPath.Length > 0 && filePath.Length > rootPath.Length
+					&& rootPath[rootPath.Length - 1] != '\\' && rootPath[rootPath.Length - 1] != '/'
+					&& filePath[rootPath.Length] != '\\' && filePath[rootPath.Length] != '/' )
+					return filePath;
 				string tempPath = filePath.Substring( rootPath.Length );
 				return tempPath.TrimStart('\\');
 			}
