@@ -160,12 +160,12 @@ namespace LUAPackageEditor
 		}
 
 		/// <summary>
-		/// m_PackageRoot is never set in this class, so rooted paths come back nearly whole, with
-		/// only the leading backslashes trimmed.
+		/// Uses the static FileUtils.PackageRoot, as the header does, since m_PackageRoot is never
+		/// set in this class.
 		/// </summary>
 		public string AbsoluteToRelative( string FilePath )
 		{
-			return GetRelativePath( m_PackageRoot, FilePath ).Replace("/","\\");
+			return FileUtils.AbsoluteToRelative( FilePath ).Replace("/","\\");
 		}
 
 		public void Save( string fileName )
