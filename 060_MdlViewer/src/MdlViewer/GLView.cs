@@ -29,6 +29,13 @@ namespace MdlViewer
 
 		public GLView()
 		{
+		}
+
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			base.OnHandleCreated(e);
+			MakeCurrent();
+
 			// Setup default state rendering
 			GL.EnableClientState(EnableCap.VertexArray);
 			GL.EnableClientState(EnableCap.NormalArray);
