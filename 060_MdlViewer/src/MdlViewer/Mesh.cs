@@ -217,7 +217,7 @@ namespace MdlViewer
                 else if (element.vertexStreams[i].nameHash == 1477772628)
                 {
                     normalStream = i;
-                    normalOffset = (int)element.vertexStreams[i].size;
+                    normalOffset = (element.numVertices > 0) ? element.vertexStreams[i].data.Length / (int)element.numVertices : (int)element.vertexStreams[i].size;
                 }
                 // UV stream
                 else if (element.vertexStreams[i].nameHash == 2375254843)
