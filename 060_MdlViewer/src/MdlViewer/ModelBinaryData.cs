@@ -213,7 +213,7 @@ namespace MdlViewer
 							float z = (packed >> 22);
 							vertexStreamData.data[dataIndex++] = x / 1023.0f;
 							vertexStreamData.data[dataIndex++] = y / 1023.0f;
-							vertexStreamData.data[dataIndex++] = z / 1023.0f;
+							vertexStreamData.data[dataIndex++] = z / 511.0f;
 							break;
 						case ModelData.StreamTypes.kUnsignedByte:
 							vertexStreamData.data[dataIndex++] = reader.ReadUChar();
