@@ -20,7 +20,8 @@ namespace MdlViewer
 			if (data[0] != 'H' || data[1] != 'E' || data[2] != 'M' || data[3] != 0)
 				return null;
 
-			string modelBaseName = filename.Substring(19, filename.IndexOf('.') - 19);
+			string modelFileName = System.IO.Path.GetFileName(filename);
+			string modelBaseName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(filename), modelFileName.IndexOf('.') >= 0 ? modelFileName.Substring(0, modelFileName.IndexOf('.')) : modelFileName);
 
 			ModelData mdlData = new ModelData();
 
