@@ -251,7 +251,7 @@ namespace MdlViewer
                     else if (reader.Name == "sourceBlendFunc") { material.sourceBlendFunc = ushort.Parse(reader.Value); }
                     else if (reader.Name == "destBlendFunc") { material.destBlendFunc = ushort.Parse(reader.Value); }
                     else if (reader.Name == "alphaTestFunc") { material.alphaTestFunc = uint.Parse(reader.Value); }
-                    else if (reader.Name == "alphaTestRef") { material.alphaTestRef = float.Parse(reader.Value); }
+                    else if (reader.Name == "alphaTestRef") { material.alphaTestRef = float.Parse(reader.Value, System.Globalization.CultureInfo.InvariantCulture); }
                 }
             }
 
@@ -316,9 +316,9 @@ namespace MdlViewer
                     if (reader.Name == "filename") { texture.filename = reader.Value; }
                     else if (reader.Name == "wrapBits") { texture.wrapBits = uint.Parse(reader.Value); }
                     else if (reader.Name == "borderColour") { texture.borderColour = ParseHash(reader.Value); }
-                    else if (reader.Name == "lodMin") { texture.lodMin = float.Parse(reader.Value); }
-                    else if (reader.Name == "lodMax") { texture.lodMax = float.Parse(reader.Value); }
-                    else if (reader.Name == "lodBias") { texture.lodBias = float.Parse(reader.Value); }
+                    else if (reader.Name == "lodMin") { texture.lodMin = float.Parse(reader.Value, System.Globalization.CultureInfo.InvariantCulture); }
+                    else if (reader.Name == "lodMax") { texture.lodMax = float.Parse(reader.Value, System.Globalization.CultureInfo.InvariantCulture); }
+                    else if (reader.Name == "lodBias") { texture.lodBias = float.Parse(reader.Value, System.Globalization.CultureInfo.InvariantCulture); }
                 }
             }
         }
