@@ -245,7 +245,7 @@ namespace MdlViewer
                 {
                     s = i;
                 }
-                else if (unscaledvectors[i].Length > unscaledvectors[l].Length)
+                else if (unscaledvectors[i].Length >= unscaledvectors[l].Length)
                 {
                     l = i;
                 }
