@@ -415,6 +415,11 @@ namespace ModelComponentEditor
         
         private void deleteButton_Click(object sender, EventArgs e)
         {
+            if (this.SelectedComponentControl == null)
+            {
+                return;
+            }
+            
             this.changeMade = true;
             
             this.SelectedComponentControl.Component.Delete();
