@@ -37,6 +37,13 @@ namespace ModifyXml
                 catch (Exception)
                 {
                     Console.WriteLine("Can't perform XPath: " + xpath + " on " + node.ToString());
+                    return;
+                }
+
+                if (node == null)
+                {
+                    Console.WriteLine("No node matches XPath: " + xpath);
+                    return;
                 }
             }
 
