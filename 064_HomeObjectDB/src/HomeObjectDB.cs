@@ -1190,7 +1190,13 @@ namespace Home.ObjectDB
             
             //Create List of Definitions
             List<IObjectDef> objList = new List<IObjectDef>();
-            // If GetObject returns null, the null entry is passed on to the insert helpers.
+            // If GetObject returns null, the transaction is rolled back and nothing is inserted.
+            if (objDef == null)
+            {
+                transaction.Rollback();
+                connection.Close();
+                return;
+            }
             objList.Add(objDef);
 
             //Now Insert new records
@@ -1642,15 +1648,16 @@ namespace Home.ObjectDB
                 //Find all existing that correspond to this object id
                 List<HomeObjectResource> currRecordsForObjectId = FindResourcesForObject(objID);
 
-                // Deletes links by ResourceID alone, with no ObjectID condition.
+                // Deletes only this object's links, by ObjectID and ResourceID.
                 SQLiteCommand deleteCommand = new SQLiteCommand(conn);
+                deleteCommand.Parameters.AddWithValue("@objectID", objID);
 
                 foreach (HomeObjectResource resource in currRecordsForObjectId)
                 {
                     //If resource is no longer in list since last import then delete record from ref table
                     if(resourceIDList.Contains(resource.ID) == false)
                     {
-                        deleteCommand.CommandText = string.Format("DELETE FROM Resource_2_Object WHERE ResourceID = '{0}'", resource.ID);
+                        deleteCommand.CommandText = string.Format("DELETE FROM Resource_2_Object WHERE ObjectID = @objectID AND ResourceID = '{0}'", resource.ID);
                         deleteCommand.ExecuteNonQuery();
                     }
                 }
@@ -1773,13 +1780,14 @@ namespace Home.ObjectDB
                 List<HomeMetadata> currRecordsForObjectId = FindMetadataForObject(objID);
 
                 SQLiteCommand deleteCommand = new SQLiteCommand(conn);
+                deleteCommand.Parameters.AddWithValue("@objectID", objID);
 
                 foreach (HomeMetadata metadata in currRecordsForObjectId)
                 {
                     //If metadata is no longer in list since last import then delete record from ref table
                     if(metaIDList.Contains(metadata.ID) == false)
                     {
-                        deleteCommand.CommandText = string.Format("DELETE FROM Metadata_2_Object WHERE MetadataID = '{0}'", metadata.ID);
+                        deleteCommand.CommandText = string.Format("DELETE FROM Metadata_2_Object WHERE ObjectID = @objectID AND MetadataID = '{0}'", metadata.ID);
                         deleteCommand.ExecuteNonQuery();
                     }
                 }
@@ -1960,7 +1968,7 @@ namespace Home.ObjectDB
 
         /// <summary>
         /// EndInvoke rethrows any exception thrown by Rebuild on the callback thread. In that case
-        /// the completion event is never posted.
+        /// the exception is caught and the completion event is posted with a failure message.
         /// </summary>
         private void DBRebuildComplete(IAsyncResult ar)
         {
@@ -1968,14 +1976,22 @@ namespace Home.ObjectDB
             MethodInvokeDelegate dlgt = (MethodInvokeDelegate)ar.AsyncState;
 
             //End the call
-            dlgt.EndInvoke(ar);
+            string completeMsg = "DB Rebuild Complete";
+            try
+            {
+                dlgt.EndInvoke(ar);
+            }
+            catch (Exception err)
+            {
+                completeMsg = "DB Rebuild Failed: " + err.Message;
+            }
 
             //Lack of eloquence in this block is extreme shame ->
             SendOrPostCallback sendCallback = ((state) =>
             {
                 if (OnDBRebuildComplete != null)
                 {
-                    this.OnDBRebuildComplete(this, new HomeObjectDBRebuildEventArgs("DB Rebuild Complete"));
+                    this.OnDBRebuildComplete(this, new HomeObjectDBRebuildEventArgs(completeMsg));
                 }
             });
 
@@ -1998,12 +2014,12 @@ namespace Home.ObjectDB
 
 
         /// <summary>
-        /// The catalogue argument is always 0 here, whatever InCatalogue holds in the row.
+        /// The catalogue argument is taken from the row's InCatalogue column.
         /// </summary>
         private HomeObject CreateObjectFromRecord(DbDataRecord record)
         {
             //UID, Name, Lang
-            HomeObject obj = new HomeObject((int)record["ID"], (string)record["UID"], (string)record["Name"], (int)record["InInventory"],0);
+            HomeObject obj = new HomeObject((int)record["ID"], (string)record["UID"], (string)record["Name"], (int)record["InInventory"], (int)record["InCatalogue"]);
             
             return obj;
         }
