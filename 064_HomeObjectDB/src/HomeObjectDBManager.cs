@@ -263,6 +263,11 @@ namespace Home.ObjectDB
         /// </summary>
         public void Close()
         {
+            foreach (FileSystemWatcher watch in m_WatchList)
+            {
+                watch.EnableRaisingEvents = false;
+                watch.Dispose();
+            }
             if (m_UpdateThread != null)
             {
                 System.Threading.ThreadState state = m_UpdateThread.ThreadState;
@@ -591,8 +596,15 @@ namespace Home.ObjectDB
                                 LogMessage("\tDeleting stale records");
                                 // Stale records are cleared after every batch, even when all its
                                 // jobs failed.
-                                ActiveDatabase.DeleteStaleMetadataRecords();
-                                ActiveDatabase.DeleteStaleResourceRecords();
+                                try
+                                {
+                                    ActiveDatabase.DeleteStaleMetadataRecords();
+                                    ActiveDatabase.DeleteStaleResourceRecords();
+                                }
+                                catch (SQLiteException e)
+                                {
+                                    LogMessage("\tError deleting stale records - {0}", e.Message);
+                                }
                                 // Listeners receive only the jobs that completed; requeued jobs
                                 // are reported when they succeed later.
                                 TriggerJobsComplete(completedJobs);
@@ -688,10 +700,13 @@ namespace Home.ObjectDB
             // Each line starts with the local time, followed by the formatted message.
             string msg = string.Format("{0}: ", DateTime.Now);
             msg += string.Format(format, arg);
-            m_Logger.WriteLine(msg);
-            // Flushes after every line, so the log stays current if the process stops without
-            // Close.
-            m_Logger.Flush();
+            lock (m_Logger)
+            {
+                m_Logger.WriteLine(msg);
+                // Flushes after every line, so the log stays current if the process stops without
+                // Close.
+                m_Logger.Flush();
+            }
         }
     }
 }
