@@ -7,13 +7,14 @@ using Pridaren.Dom;
 namespace Home.ObjectEditor.Commands
 {
     /// <summary>
-    /// The first Do asks which components to add. A redo re-adds the stored component without
+    /// The first Do asks which components to add. A redo re-adds the stored components without
     /// showing the dialog.
     /// </summary>
     class AddComponent : ObjectEditorCommand
     {
         private IObjectDef m_currentObject;
         private ObjectComponent m_newComponent;
+        private List<ObjectComponent> m_addedComponents = new List<ObjectComponent>();
 
         public AddComponent( IObjectDef currentObject) : base(ApplicationLocalisation.Instance.GetPhrase("AddComponent"))
         {
@@ -35,6 +36,7 @@ namespace Home.ObjectEditor.Commands
                         foreach (string name in form.Selection)
                         {
                             m_newComponent = m_currentObject.CreateComponent(name);
+                            m_addedComponents.Add(m_newComponent);
                             // A game spawner needs an extra arcade-or-mini-game choice before it
                             // is added.
                             if (name == "game_spawner")
@@ -80,9 +82,12 @@ namespace Home.ObjectEditor.Commands
                 }
                 else
                 {
-                    // Redo path: puts back the same component instance, keeping any edits made to
-                    // it.
-                    m_currentObject.AddExistingComponent(m_newComponent);
+                    // Redo path: puts back the same component instances, keeping any edits made to
+                    // them.
+                    foreach (ObjectComponent component in m_addedComponents)
+                    {
+                        m_currentObject.AddExistingComponent(component);
+                    }
                     ObjectEditorApplication.Editor.Refresh();
                     m_success = true;
                 }
@@ -93,12 +98,15 @@ namespace Home.ObjectEditor.Commands
         {
             if (m_newComponent != null)
             {
-                m_currentObject.RemoveComponent(m_newComponent);
-                // Clears the grid if it still shows the removed component, so it never edits a
-                // detached one.
-                if (ObjectEditorApplication.Editor.SelectedComponent == m_newComponent)
+                foreach (ObjectComponent component in m_addedComponents)
                 {
-                    ObjectEditorApplication.Editor.PropertyGrid.ClearSelection();
+                    m_currentObject.RemoveComponent(component);
+                    // Clears the grid if it still shows the removed component, so it never edits a
+                    // detached one.
+                    if (ObjectEditorApplication.Editor.SelectedComponent == component)
+                    {
+                        ObjectEditorApplication.Editor.PropertyGrid.ClearSelection();
+                    }
                 }
                 ObjectEditorApplication.Editor.Refresh();
             }
