@@ -245,7 +245,6 @@ namespace Home.ObjectEditor.Commands
                         {
                             objEditor.CopiedGridItem = item;
                             objEditor.CopiedObject = null;
-                            string str = (string)item.Value;
                         }
                     }
                     else
