@@ -70,7 +70,7 @@ namespace Home.ObjectEditor
 
         public EventDescriptorCollection GetEvents()
         {
-            return TypeDescriptor.GetEvents(this);
+            return TypeDescriptor.GetEvents(this, true);
         }
 
         /// <summary>
