@@ -293,7 +293,7 @@ namespace Home.ObjectEditor
                     // Close the current object before loading the new one
                     ObjectEditorFileCommands fileCommands = Plugins.GetPlugin<ObjectEditorFileCommands>();
                     // The active document is taken to be the one holding m_currentObject.
-                    // m_currentObject is nulled only after Close returns, so OnDocumentClosed
+                    // m_currentObject stays set while Close runs, so OnDocumentClosed
                     // still sees it.
                     fileCommands.Close(DomDocument.ActiveDocument);
                     m_currentObject = null;
@@ -611,6 +611,7 @@ namespace Home.ObjectEditor
                 {
                 // CurrentObject still refers to the closing object here.
                 ObjectManager.Instance.ClearCache(CurrentObject.Uuid);
+                m_currentObject = null;
                 }
 
             // Show the overview
