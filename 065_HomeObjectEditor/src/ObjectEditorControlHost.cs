@@ -58,7 +58,7 @@ namespace Home.ObjectEditor
         /// </summary>
         public static Control ActiveControl
             {
-            get { return m_controlClient.LastActiveControl; }
+            get { return m_controlClient.ActiveControl; }
             }
 
         /// <summary>
