@@ -39,7 +39,7 @@ namespace Home.ObjectEditor
                 DialogResult dialogResult = DialogResult.OK;
                 // Only the first result decides whether the form appears. Warnings and messages
                 // alone never show it, and then the result is true.
-                if (results.Results[0].Errors.Count > 0 || results.Results[0].Fatals.Count > 0)
+                if (results.Results.Count > 0 && (results.Results[0].Errors.Count > 0 || results.Results[0].Fatals.Count > 0))
                 {
                     if (framework.EnableLogging) m_validationResultsForm.BindData(results, framework.LogFile);
                     else m_validationResultsForm.BindData(results);
@@ -51,7 +51,7 @@ namespace Home.ObjectEditor
             }
             else
             {
-                if (results.Results[0].Errors.Count > 0 || results.Results[0].Fatals.Count > 0) return false;
+                if (results.Results.Count > 0 && (results.Results[0].Errors.Count > 0 || results.Results[0].Fatals.Count > 0)) return false;
                 return true;
             }
         }
