@@ -104,9 +104,9 @@ namespace Shared
 
         void PropertyUtils_PropertyError(object sender, PropertyErrorEventArgs e)
         {
-            // This assumes the error always wraps an inner exception. Its message is shown because
+            // The inner exception is preferred when present. Its message is shown because
             // the outer exception is typically just the reflection wrapper.
-            MessageBox.Show(e.Exception.InnerException.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            MessageBox.Show((e.Exception.InnerException ?? e.Exception).Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             e.Cancel = true;
         }
     }
