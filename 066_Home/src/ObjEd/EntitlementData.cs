@@ -56,9 +56,9 @@ namespace Home.Object
         }
 
         /// <summary>
-        /// Built fresh on every get, so adding to the returned list does not change EntitlementIds.
-        /// Ids with a null or empty Value are dropped from the XML, and on load the setter replaces
-        /// the whole list.
+        /// When every id has a value the live EntitlementIds list is returned, so items added to it
+        /// (as on load) are kept; otherwise a filtered copy is built.
+        /// Ids with a null or empty Value are dropped from the XML.
         /// </summary>
         [XmlElement("entitlement_id")]
         public List<TerritoryId> NonEmptyEntitlementIds
@@ -74,7 +74,7 @@ namespace Home.Object
                     }
                 }
 
-                return list; 
+                return list.Count == this.EntitlementIds.Count ? this.EntitlementIds : list; 
             }
             set { m_entitlementIds = value; }
         }
@@ -104,7 +104,7 @@ namespace Home.Object
                     }
                 }
 
-                return list; 
+                return list.Count == this.CategoryIds.Count ? this.CategoryIds : list; 
             }
             set { m_categoryIds = value; }
         }
