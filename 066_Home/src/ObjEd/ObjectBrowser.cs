@@ -110,8 +110,9 @@ namespace Home.Object
         /// Constructor
         /// </summary>
         /// <param name="filterBox">The combobox to use for the filter.</param>
-        public ObjectBrowser(ComboBox filterBox)
+        public ObjectBrowser(ComboBox filterBox) : this(new List<SearchFilter>())
         {
+            m_filterComboBox = filterBox;
             this.InitialiseFilterComboBox();
         }
 
@@ -200,7 +201,7 @@ namespace Home.Object
                 Trace.WriteLine("ObjEd: Refresh ObjectBrowser");
 
                 // Make sure to setup the full list of filters not just the custom filters
-                m_finder.SearchFilters.AddRange(m_searchFilters);
+                AddMissingBaseFilters();
 
                 // Mark as dirty and start a search
                 m_finder.SetDirty();
@@ -226,7 +227,7 @@ namespace Home.Object
                 Trace.WriteLine("ObjEd: RefreshSync ObjectBrowser");
 
                 // Make sure to setup the full list of filters not just the custom filters
-                m_finder.SearchFilters.AddRange(m_searchFilters);
+                AddMissingBaseFilters();
 
                 // Mark as dirty and start a search
                 m_finder.SetDirty();
@@ -235,6 +236,20 @@ namespace Home.Object
                 m_finder.FindObjectInfos();
 
                 OnFindObjectsComplete(null);
+            }
+        }
+
+        /// <summary>
+        /// Adds each base filter that the finder does not already hold.
+        /// </summary>
+        private void AddMissingBaseFilters()
+        {
+            foreach (SearchFilter filter in m_searchFilters)
+            {
+                if (!m_finder.SearchFilters.Contains(filter))
+                {
+                    m_finder.SearchFilters.Add(filter);
+                }
             }
         }
 
