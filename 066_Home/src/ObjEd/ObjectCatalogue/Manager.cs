@@ -165,6 +165,12 @@ namespace Home.Object.ObjectCatalogue
             Uuid uuid = o.Uuid;
             ObjectMetadata metadata = o.Metadata;
 
+            if ( metadata == null )
+            {
+                Console.Write( String.Format( "No metadata for object: {0}\n", uuid.ToString() ) );
+                return;
+            }
+
             // Each object gets its own catalogue file in its own folder, written whole rather than
             // merged.
             Uri uri = new Uri( ObjectManager.Instance.CreateObjectUri( uuid ), ms_kCatalogueEntryFilename );
