@@ -821,8 +821,9 @@ namespace Home.Object
 			{
 				foreach (DomObject l in p.GetChildren("LANG"))
 				{
-					// Any LANG value equal to the reference matches, not only the REF entry.
-					if (l.Value.ToString() == item.Reference)
+					// Only the REF entry's value is matched against the reference.
+					if ((l.GetAttribute("ID").ToString() == "REF") &&
+					    (l.Value.ToString() == item.Reference))
 					{
 						// Remove the phrase
 						m_localisationCollection.RootDomObject.RemoveChild(p);
@@ -1426,6 +1427,7 @@ namespace Home.Object
 			else
 			{
 				children[e.Index].Value = e.Value;
+				m_objectFileDirty = true;
 			}
 		}
 
