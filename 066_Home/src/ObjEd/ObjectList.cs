@@ -163,7 +163,7 @@ namespace Home.Object
 
         /// <summary>
         /// The event carries the item's own name and an index of -1 if it was absent; an item that
-        /// is not an INamedChild throws.
+        /// is not an INamedChild carries the list's item name, as Clear does.
         /// </summary>
         public bool Remove(object item)
         {
@@ -171,7 +171,7 @@ namespace Home.Object
             bool o = m_list.Remove(item);
             INamedChild child = item as INamedChild;
 
-            OnRemoved(child.Name, i, item);
+            OnRemoved(child != null ? child.Name : m_childName, i, item);
             return o;
         }
 
