@@ -103,13 +103,12 @@ namespace Home.Object
         /// <param name="newReference">The new reference string.</param>
         public void SetReference(string oldReference, string newReference)
         {
-            // A blank or whitespace-only reference is refused: the call repeats with the old
-            // reference, so the event still fires but the stored value becomes the old one. Throws
+            // A blank or whitespace-only reference is refused: the old reference is used in its
+            // place, so the event still fires but the stored value becomes the old one. Throws
             // if newReference is null.
             if (newReference.Trim() == "")
             {
-                SetReference(oldReference, oldReference);
-                return;
+                newReference = oldReference;
             }
 
             // The event is raised before the store, so a handler that reads Reference still sees
