@@ -549,8 +549,8 @@ namespace Home.Object
             // Splits on spaces and drops empty parts, so "a  b" gives two values; throws if no
             // value has been set.
             get { return m_value.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries); }
-            // The setter appends the array's type name after a space, not its elements.
-            set { m_value += " " + value; }
+            // The setter appends the array's elements after a space, joined by spaces.
+            set { m_value += " " + String.Join(" ", value); }
         }
 
         public override string ToString()
@@ -605,9 +605,14 @@ namespace Home.Object
         public override String[] Values
         {
             get { return m_attributedValues[AttributeValue].Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries); }
-            // The setter appends the array's type name to the stored string, and throws if no
-            // value is stored yet.
-            set { m_attributedValues[AttributeValue] += " " + value; }
+            // The setter appends the array's elements, joined by spaces, to the stored string,
+            // starting from an empty one if no value is stored yet.
+            set
+            {
+                string current;
+                m_attributedValues.TryGetValue(AttributeValue, out current);
+                m_attributedValues[AttributeValue] = current + " " + String.Join(" ", value);
+            }
         }
     }
 }
