@@ -422,7 +422,7 @@ namespace Home.Object
         {
             ObjectComponent header = o.GetComponent("header");
             string nameKey = header.GetData("name").ToString();
-            string descriptionKey = header.GetData("description").ToString();
+            string descriptionKey = header.GetData("description") != null ? header.GetData("description").ToString() : null;
             string companyKey = "";
 
             if (header.GetData("company") != null)
@@ -431,7 +431,7 @@ namespace Home.Object
             }
 
             ObjectLocalisedItem name = o.GetLocalisedItem(nameKey);
-            ObjectLocalisedItem description = o.GetLocalisedItem(descriptionKey);
+            ObjectLocalisedItem description = descriptionKey != null ? o.GetLocalisedItem(descriptionKey) : null;
 
             // Blank phrases are skipped, so an earlier value stays in place rather than being
             // cleared.
@@ -537,10 +537,15 @@ namespace Home.Object
         [XmlElement("data")]
         public List<ComponentData> NonEmptyComponentData
         {
-            // Groups with no non-empty element are left out of the XML; this returns a new list,
-            // so adding to it changes nothing.
+            // Groups with no non-empty element are left out of the XML; while no group is held
+            // this returns the held list itself, so reading fills it, otherwise a new list.
             get
             {
+                if (m_componentData.Count == 0)
+                {
+                    return m_componentData;
+                }
+
                 List<ComponentData> componentData = new List<ComponentData>();
 
                 foreach (ComponentData component in m_componentData)
