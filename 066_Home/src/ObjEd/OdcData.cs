@@ -322,9 +322,13 @@ namespace Home.Object
         [XmlElement("element")]
         public List<ComponentDataElement> NonEmptyElements
         {
-            get { return RemoveEmptyElements(m_dataElements); }
+            get
+            {
+                List<ComponentDataElement> stripped = RemoveEmptyElements(m_dataElements);
+                return stripped.Count == m_dataElements.Count ? m_dataElements : stripped;
+            }
             // XmlSerializer fills elements through this property when reading; the getter returns
-            // a new filtered list, so adding to it is lost.
+            // the stored list when no element is empty, so those additions are kept.
             set { m_dataElements = value; }
         }
 
