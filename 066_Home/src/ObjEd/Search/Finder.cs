@@ -199,6 +199,7 @@ namespace Home.Object.Search
 				lock (((ICollection)m_infoList).SyncRoot)
 				{
 					m_infoList.Clear();
+					m_infoListDirty = true;
 				}
 			}
 
