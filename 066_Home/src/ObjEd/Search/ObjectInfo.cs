@@ -31,7 +31,7 @@ namespace Home.Object.Search
             if (odcd != null && odcd.SmallImage != null)
             {
                 String path = ThumbnailResults.RemoveBuildRootMarker(odcd.SmallImage, ObjectManager.BuildFolder);
-                m_thumbnail = Image.FromFile(path);
+                m_thumbnail = File.Exists(path) ? Image.FromFile(path) : Properties.Resources.thumb_not_found;
             }
             else
             {
