@@ -386,7 +386,14 @@ namespace Home.Object
 			Image newImage = null;
 			if (File.Exists(textBox.Text))
 			{
-				newImage = System.Drawing.Image.FromFile(textBox.Text);
+				try
+				{
+					newImage = System.Drawing.Image.FromFile(textBox.Text);
+				}
+				catch (OutOfMemoryException)
+				{
+					newImage = null;
+				}
 			}
 			// Dispatch is by the designer control Name. Renaming a text box without updating these
 			// strings makes every edit of it throw.
@@ -492,7 +499,16 @@ namespace Home.Object
 		private bool ValidateImage(string path, TextBox box, out string msg)
 		{
 			// The file is loaded only to read its pixel dimensions.
-			Image image = Image.FromFile(path);
+			Image image;
+			try
+			{
+				image = Image.FromFile(path);
+			}
+			catch (OutOfMemoryException)
+			{
+				msg = "Not a valid image file";
+				return false;
+			}
 			Size correctSize = new Size(0, 0);
 			// A box name not listed here leaves the expected size at 0 x 0, so any real image
 			// fails.
