@@ -467,8 +467,8 @@ namespace Home.ObjectDB
                                 int processCount = Math.Min(m_UpdateQueue.Count, 5);
 
                                 List<DBUpdateJobItem> jobList = new List<DBUpdateJobItem>();
-                                // processCount drops only on success; a failed job goes back on
-                                // the queue and is dequeued again in the same pass.
+                                // processCount drops for every job tried; a failed job goes back
+                                // on the queue for a later pass.
                                 while (processCount > 0)
                                 {
                                     LogMessage("\tProcessing job");
@@ -517,9 +517,9 @@ namespace Home.ObjectDB
 
                                         }
 
+                                        processCount--;
                                         if (ok == true)
                                         {
-                                            processCount--;
                                             jobList.Add(jobItem);
                                         }
                                         
@@ -636,9 +636,12 @@ namespace Home.ObjectDB
         {
             string line = string.Format("{0}: ", DateTime.Now);
             line += string.Format(format, arg);
-            m_Logger.WriteLine(line);
-            // sort of hack to make sure it gets written so we can tail it !
-            m_Logger.Flush();
+            lock (m_Logger)
+            {
+                m_Logger.WriteLine(line);
+                // sort of hack to make sure it gets written so we can tail it !
+                m_Logger.Flush();
+            }
         }
         
 #endregion
