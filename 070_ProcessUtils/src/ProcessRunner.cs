@@ -36,6 +36,7 @@ namespace ProcessUtils
     	private Thread m_RunProcessThread;
     	private Thread m_ReadStdOutThread;
     	private Thread m_ReadStdErrThread;
+    	private volatile Exception m_RunException;
 
     	private event ProcessOutputMessageDelegate m_OnStandardErrMsgReceived;
     	public event ProcessOutputMessageDelegate OnStandardErrMsgReceived
@@ -81,6 +82,10 @@ namespace ProcessUtils
             // Run blocks until RunProcess returns, so ExitCode is read only after WaitForExit has
             // completed.
             m_RunProcessThread.Join();
+            m_ReadStdOutThread.Join();
+            m_ReadStdErrThread.Join();
+            if (m_RunException != null)
+                throw new InvalidOperationException("The process could not be run.", m_RunException);
                         
             return m_TheProcess.ExitCode;
 
@@ -95,9 +100,16 @@ namespace ProcessUtils
                 Console.WriteLine("Process started");
                 m_TheProcess.WaitForExit();
             }
-            catch 
+            catch (Exception ex)
             {
-                m_TheProcess.Kill();
+                m_RunException = ex;
+                try
+                {
+                    m_TheProcess.Kill();
+                }
+                catch
+                {
+                }
             }
         }
 
@@ -120,6 +132,10 @@ namespace ProcessUtils
                 }
                 catch
                 {
+                    // The streams throw until the process has started; a failed start ends the
+                    // reader.
+                    if (m_RunException != null)
+                        break;
                 }
 
             }
@@ -140,6 +156,10 @@ namespace ProcessUtils
                 }
                 catch
                 {
+                    // The streams throw until the process has started; a failed start ends the
+                    // reader.
+                    if (m_RunException != null)
+                        break;
                 }
 
             }
