@@ -85,6 +85,7 @@ namespace ReleaseNoteGen
             settings.OmitXmlDeclaration = true;
             XmlWriter w = XmlWriter.Create(st,settings);
             serializer.Serialize(w, this);
+            w.Close();
                 
             return st.ToString();
         }
