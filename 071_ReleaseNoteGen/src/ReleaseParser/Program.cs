@@ -154,15 +154,18 @@ namespace ReleaseParser
         private static void WriteReleaseNotes(string releaseNotesFilename, List<ReleaseNote> releaseNotes)
         {
             XmlSerializer serialize = new XmlSerializer(typeof(List<ReleaseNote>));
-            // The old file is removed first because OpenWrite does not truncate, and a shorter
-            // document would leave stale bytes at the end.
+            // The document is written to a temporary file first, and the old file is replaced
+            // only once the whole document has been written.
+            string tempFilename = releaseNotesFilename + ".tmp";
+            using (FileStream writer = File.Create(tempFilename))
+            {
+                serialize.Serialize(writer,releaseNotes);
+            }
             if (File.Exists(releaseNotesFilename))
             {
                 File.Delete(releaseNotesFilename);
             }
-            FileStream writer = File.OpenWrite(releaseNotesFilename);
-            serialize.Serialize(writer,releaseNotes);
-            writer.Close();
+            File.Move(tempFilename, releaseNotesFilename);
         }
 
         private static List<ReleaseNote> OpenReleaseNotes(string releaseNotesFilename)
