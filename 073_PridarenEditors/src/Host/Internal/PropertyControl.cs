@@ -562,7 +562,7 @@ namespace Pridaren.Editors.Host.Internal
                         foreach (object valueItem in this.m_values)
                         {
                             listBox.Items.Add(valueItem);
-                            if (value.Equals(valueItem))
+                            if (object.Equals(value, valueItem))
                             {
                                 listBox.SelectedItem = valueItem;
                             }
