@@ -449,6 +449,7 @@ namespace Pridaren.Editors.Host.Internal {
 
                     if (paths != null) {
                         m_adaptor.DoDragDrop(paths, this);
+                        m_dragging = false;
                     }
                 }
             }
