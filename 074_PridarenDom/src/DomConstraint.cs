@@ -71,7 +71,9 @@ namespace Pridaren.Dom
         /// <param name="domObject">Changed object</param>
         public void InvalidateObject(DomObject domObject)
         {
-            ConstraintManager.InvalidateObject(domObject);
+            DomConstraintManager manager = ConstraintManager;
+            if (manager != null)
+                manager.InvalidateObject(domObject);
         }
         #endregion public methods
 
