@@ -374,6 +374,7 @@ namespace Pridaren.Dom
 
             // Nulled so that any later call that walks these lists fails instead of working on a
             // constraint that is no longer in the graph.
+            m_evaluateNextTick.Remove(constraint);
             constraint.m_children = null;
             constraint.m_parents = null;
         }
@@ -496,8 +497,9 @@ namespace Pridaren.Dom
             if (constraint.m_needsUpdate)
             {
                 // Parents run first, which can go up through many levels of recursion. The dirty
-                // flag is cleared only after Tick, so a cycle through dirty nodes recurses without
-                // end.
+                // flag is cleared before the parents are visited, so a cycle through dirty nodes
+                // ends, and again after Tick, so the parents' writes do not make it run again.
+                constraint.m_needsUpdate = false;
                 foreach (var parent in constraint.m_parents)
                 {
                     Evaluate(parent, time);
