@@ -30,9 +30,9 @@ namespace Pridaren.Dom
                 // fraction, so a maximum of 10.5 gives 9 even though 10 is below it.
                 if (v >= m_maximum)
                 {
-                    // The subtraction is done as an int, so value ends up as a boxed int, not a
-                    // byte; a maximum of 0 gives -1. The same holds for sbyte, ushort and short.
-                    value = (byte)m_maximum - 1;
+                    // The subtraction is done as an int and cast back, so value stays a byte; a
+                    // maximum of 0 wraps around. The same holds for sbyte, ushort and short.
+                    value = (byte)((byte)m_maximum - 1);
                 }
             }
             else if (value is sbyte)
@@ -40,7 +40,7 @@ namespace Pridaren.Dom
                 sbyte v = (sbyte)value;
                 if (v >= m_maximum)
                 {
-                    value = (sbyte)m_maximum - 1;
+                    value = (sbyte)((sbyte)m_maximum - 1);
                 }
             }
             else if (value is ushort)
@@ -48,7 +48,7 @@ namespace Pridaren.Dom
                 ushort v = (ushort)value;
                 if (v >= m_maximum)
                 {
-                    value = (ushort)m_maximum - 1;
+                    value = (ushort)((ushort)m_maximum - 1);
                 }
             }
             else if (value is short)
@@ -56,7 +56,7 @@ namespace Pridaren.Dom
                 short v = (short)value;
                 if (v >= m_maximum)
                 {
-                    value = (short)m_maximum - 1;
+                    value = (short)((short)m_maximum - 1);
                 }
             }
             else if (value is uint)
