@@ -520,7 +520,7 @@ namespace Pridaren.Dom
             }
 
             // if old value = new value then no need to continue
-            if (oldValue.Equals(value))
+            if (object.Equals(oldValue, value))
             {
                 return;
             }
@@ -1134,7 +1134,7 @@ namespace Pridaren.Dom
                     DomUri uri = (DomUri)value;
                     // A relative, unresolved DomUri is resolved on the original so that MapClone
                     // can read the target. An absolute one is left unresolved.
-                    if (!uri.Resolved && !uri.InternalUri.IsAbsoluteUri)
+                    if (uri != null && !uri.Resolved && !uri.InternalUri.IsAbsoluteUri)
                     {
                         // fails silently; means broken xml xmlSchema or references.
                         uri.Resolve();
@@ -1178,6 +1178,10 @@ namespace Pridaren.Dom
                 if (attr.Type.Type == typeof(DomUri))
                 {
                     DomUri uri = (DomUri)clone.GetAttribute(attr);
+                    if (uri == null)
+                    {
+                        continue;
+                    }
                     // This reads the DomUri copied onto the clone in pass one, whose
                     // ResolvedObject still points into the original tree.
                     DomObject referenced = uri.ResolvedObject;
@@ -1632,7 +1636,7 @@ namespace Pridaren.Dom
                     {
                         // The child-list object is moved as is. The children keep their old meta
                         // element instances.
-                        newData[newElement.Index] = m_data[oldElement.Index];
+                        newData[newType.FirstChildIndex + newElement.Index] = m_data[Type.FirstChildIndex + oldElement.Index];
                         break;
                     }
                 }
