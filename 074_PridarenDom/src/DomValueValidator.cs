@@ -29,9 +29,9 @@ namespace Pridaren.Dom
         {
             object validValue = MakeValid(value);
             // Uses the object Equals method, so boxed values compare by value; for example a boxed
-            // 5 equals another boxed 5, but an int 5 does not equal a long 5. A null value throws
-            // here instead of being treated as invalid.
-            if (!validValue.Equals(value))
+            // 5 equals another boxed 5, but an int 5 does not equal a long 5. A null value is
+            // valid only when MakeValid also returns null.
+            if (!object.Equals(validValue, value))
             {
                 string validatorName = GetType().Name;
                 throw new InvalidOperationException("Value not valid in: " + validatorName);
