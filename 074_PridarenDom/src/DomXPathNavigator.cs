@@ -306,6 +306,7 @@ namespace Pridaren.Dom
                 case State.Text:
                 case State.Namespace:
                     m_state = State.Element;
+                    m_index = 0;
                     // Leaving an attribute, text or namespace node always returns to the owning
                     // element.
                     return true;
@@ -340,6 +341,8 @@ namespace Pridaren.Dom
         /// <returns>True if the XPathNavigator is successfully moved to the next sibling node; otherwise, false if there are no more siblings or if the XPathNavigator is positioned on an attribute node</returns>
         public override bool MoveToNext()
         {
+            if (m_state == State.Attribute)
+                return false;
             DomObject parent = m_domObject.Parent;
             if (parent != null)
             {
@@ -368,6 +371,8 @@ namespace Pridaren.Dom
         /// <returns>True if the XPathNavigator is successfully moved to the previous sibling node; otherwise, false if there is no previous sibling node or if the XPathNavigator is positioned on an attribute node</returns>
         public override bool MoveToPrevious()
         {
+            if (m_state == State.Attribute)
+                return false;
             DomObject parent = m_domObject.Parent;
             if (parent != null)
             {
