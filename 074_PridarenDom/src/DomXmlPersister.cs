@@ -192,7 +192,11 @@ namespace Pridaren.Dom
                         {
                             // Unknown child elements are skipped whole so their subtree is not
                             // read as children of this element.
-                            reader.Skip();
+                            if (!reader.IsEmptyElement)
+                            {
+                                int depth = reader.Depth;
+                                while (reader.Read() && !(reader.NodeType == XmlNodeType.EndElement && reader.Depth == depth)) { }
+                            }
                         }
                     }
                     else if (reader.NodeType == XmlNodeType.Text)
@@ -329,6 +333,7 @@ namespace Pridaren.Dom
             {
                 int count = m_inlinePrefixes.Count;
                 prefix = "_p" + count;
+                m_inlinePrefixes.Add(ns, prefix);
             }
             return prefix;
         }
