@@ -29,9 +29,11 @@ namespace Pridaren.Dom.Editors
                 string name = InternalObject.Type.FindAnnotation("pridaren.dom.editors", "name");
                 if (name != null)
                 {
-                    // The name annotation names an attribute; a null attribute value throws
-                    // NullReferenceException here.
-                    info.Label = InternalObject.GetAttribute(name).ToString();
+                    // The name annotation names an attribute; a null attribute value leaves
+                    // the label empty.
+                    object value = InternalObject.GetAttribute(name);
+                    if (value != null)
+                        info.Label = value.ToString();
                 }
             }
 
