@@ -139,7 +139,14 @@ namespace Pridaren.Dom.Editors
                     // document is skipped.
                     if (domDocument != null && domDocument.Dirty)
                     {
-                        domDocument.Write();
+                        try
+                        {
+                            domDocument.Write();
+                        }
+                        catch (Exception ex)
+                        {
+                            Pridaren.Utilities.OutDevice.OutLine(Pridaren.Utilities.MessageType.Warning, String.Format("Failed to write document: {0}", ex.ToString()));
+                        }
                     }
                 }
                 s_currentlyBackingUp = false;
@@ -222,9 +229,9 @@ namespace Pridaren.Dom.Editors
             FileInfo[] candidateFiles = directoryInfo.GetFiles(fileRootName + "*" + extension);
             // Month 1-12, day 0-31, year 20xx, hour 0-23, then minutes, seconds and AM/PM, each
             // separated by underscores as Backup builds them.
-            String regexFileFormat = fileRootName +
+            String regexFileFormat = Regex.Escape(fileRootName) +
                                      "_(([0]?[1-9]|1[0-2])_([0-2]?[0-9]|3[0-1])_20\\d{2})_((([0-1]?\\d)|(2[0-3]))_[0-5]\\d)(_[0-5]\\d)_(AM|am|PM|pm)" +
-                                     extension;
+                                     Regex.Escape(extension);
 
             // find all the files that match our backup filename style
             List<FileInfo> recentFiles = new List<FileInfo>();
@@ -239,7 +246,7 @@ namespace Pridaren.Dom.Editors
             }
 
             // determine the number of copies of the document we can add
-            int limit = recentFiles.Count - MaximumCopies + 1;
+            int limit = Math.Min(recentFiles.Count - MaximumCopies + 1, recentFiles.Count);
 
             // remove old copies
             if (limit > 0)
