@@ -275,10 +275,9 @@ namespace Pridaren.Dom.Editors
 
         protected virtual void UpdateUri()
         {
-            // Compares local paths, so only a real path change replaces the URI, here built as
-            // absolute.
-            if (MasterCollection.Uri.LocalPath != PathName)
-                MasterCollection.Uri = new Uri(PathName);
+            // Only a relative URI is replaced, rebuilt here as absolute from its full path.
+            if (!MasterCollection.Uri.IsAbsoluteUri)
+                MasterCollection.Uri = new Uri(System.IO.Path.GetFullPath(MasterCollection.Uri.OriginalString));
         }
 
         private DomDocumentEditor m_editor;
