@@ -98,11 +98,28 @@ namespace Pridaren.Dom.Editors
             get { return m_selectionKeys; }
             set 
             {
-                // force a rebind to insure that the correct selection keys are being managed
-                Rebind();
                 // The keys are copied into a read-only list, so later changes to the caller's list
                 // do not affect this editor. A null value throws from the List constructor.
-                m_selectionKeys = new ReadOnlyCollection<object>(new List<object>(value));
+                ReadOnlyCollection<object> keys = new ReadOnlyCollection<object>(new List<object>(value));
+                if (m_context != null)
+                {
+                    foreach (Multiselection<Path<DomObject>> selection in GetSelections())
+                    {
+                        selection.Changing -= context_SelectionChanging;
+                        selection.Changed -= context_SelectionChanged;
+                    }
+                }
+                m_selectionKeys = keys;
+                if (m_context != null)
+                {
+                    foreach (Multiselection<Path<DomObject>> selection in GetSelections())
+                    {
+                        selection.Changing += context_SelectionChanging;
+                        selection.Changed += context_SelectionChanged;
+                    }
+                }
+                // force a rebind to insure that the correct selection keys are being managed
+                Rebind();
             }
         }
 
