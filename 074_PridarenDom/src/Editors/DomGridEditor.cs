@@ -237,6 +237,9 @@ namespace Pridaren.Dom.Editors
         
         private void propertyGrid_MouseUp(object sender, MouseEventArgs e)
         {
+            if (e.Button != MouseButtons.Right)
+                return;
+
             // The mouse position is relative to the grid. It is converted to screen coordinates
             // for the context menu.
             Point pt = m_gridControl.PointToScreen(new Point(e.X, e.Y));
