@@ -107,7 +107,8 @@ namespace Pridaren.Dom.Editors
             // Detaching the selection first stops the grid from pushing its selection into the old
             // context while it is rebound to nothing.
             m_selectionAdaptor.Other = null;
-            Bind(null, GridControlMode.FixedList);
+            if (Context != null)
+                m_gridControl.Bind(null, m_selectionAdaptor, GridControlMode.FixedList);
         }
 
         /// <summary>
