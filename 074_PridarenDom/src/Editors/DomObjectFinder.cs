@@ -655,6 +655,7 @@ namespace Pridaren.Dom.Editors
                 // are sized for the widest style used in the row.
                 Graphics nodeGraphics = Graphics.FromHwnd(Owner.Handle);
                 textLength = nodeGraphics.MeasureString(node.Label, m_boldFont);
+                nodeGraphics.Dispose();
 
                 Rectangle textRect = new Rectangle(x, y, (int)textLength.Width, (int)textLength.Height);
                 Brush fontBrush = SystemBrushes.WindowText;
@@ -709,9 +710,9 @@ namespace Pridaren.Dom.Editors
                         g.DrawString(propertyDescriptor.Name, m_boldFont, colorBrush, columnX, columnY);
 
                         columnX += m_finder.ColummWidth[index + 1] + m_finder.ColumnPadding;
-                        // The value text uses the same ToString call as the matching and measuring
+                        // The value text uses the same string conversion as the matching and measuring
                         // code, so the drawn text agrees with the measured width.
-                        g.DrawString(propertyDescriptor.GetValue(domObject).ToString(), m_valueFont, colorBrush, columnX, columnY);
+                        g.DrawString(Convert.ToString(propertyDescriptor.GetValue(domObject)), m_valueFont, colorBrush, columnX, columnY);
 
                         index += 2;
                     }
@@ -1201,7 +1202,7 @@ namespace Pridaren.Dom.Editors
                             m_columnWidth[index] = extent.Width;
                         }
 
-                        extent = g.MeasureString(propertyDescriptor.GetValue(domObject).ToString(), m_treeControl.Font);
+                        extent = g.MeasureString(Convert.ToString(propertyDescriptor.GetValue(domObject)), m_treeControl.Font);
                         if(extent.Width>m_columnWidth[index+1])
                         {
                             m_columnWidth[index+1] = extent.Width;
@@ -1504,7 +1505,7 @@ namespace Pridaren.Dom.Editors
                         matchedProperties.Add(propertyDescriptor);
                         result = true;
                     }
-                    else if (m_searchContext.SearchValue && propertyDescriptor.GetValue(domObject).ToString().IndexOf(pattern, StringComparison.InvariantCultureIgnoreCase) != -1)
+                    else if (m_searchContext.SearchValue && Convert.ToString(propertyDescriptor.GetValue(domObject)).IndexOf(pattern, StringComparison.InvariantCultureIgnoreCase) != -1)
                     {
                         matchedProperties.Add(propertyDescriptor);
                         result = true;
