@@ -488,6 +488,9 @@ namespace Pridaren.Dom.Editors
         /// <param name="e">MouseEventArgs object containing the event data</param>
         void propertyGrid_MouseUp(object sender, MouseEventArgs e)
         {
+            if (e.Button != MouseButtons.Right)
+                return;
+
             // The click point is converted to screen coordinates, because that is the point passed
             // to RunContextMenu.
             Point point = new Point(e.X, e.Y);
