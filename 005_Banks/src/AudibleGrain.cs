@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Xml;
+using System.Globalization;
 using Pridaren.Utilities;
 
 namespace Banks
@@ -386,7 +387,7 @@ namespace Banks
 			if (fileVersion >= new Version(1, 2))
 			{
 				writer.WriteElementString("distortion", Distortion.ToString());
-				writer.WriteElementString("distortion-drive", DistortionDrive.ToString());
+				writer.WriteElementString("distortion-drive", DistortionDrive.ToString(CultureInfo.InvariantCulture));
 				// Older formats still expect this element, so the fixed 1.0 is written for them.
 				if (fileVersion < new Version(1, 15))	// Dropped because it didn't allow gains > 0 dB
 				{
@@ -412,11 +413,11 @@ namespace Banks
 		{
 			writer.WriteStartElement("filter");
 			writer.WriteElementString("type", filter.Type.ToString());
-			writer.WriteElementString("cutoff", filter.Cutoff.ToString());
-			writer.WriteElementString("resonance", filter.Resonance.ToString());
-			writer.WriteElementString("bandwidth", filter.Bandwidth.ToString());
-			writer.WriteElementString("slope", filter.Slope.ToString());
-			writer.WriteElementString("gain", filter.Gain.ToString());
+			writer.WriteElementString("cutoff", filter.Cutoff.ToString(CultureInfo.InvariantCulture));
+			writer.WriteElementString("resonance", filter.Resonance.ToString(CultureInfo.InvariantCulture));
+			writer.WriteElementString("bandwidth", filter.Bandwidth.ToString(CultureInfo.InvariantCulture));
+			writer.WriteElementString("slope", filter.Slope.ToString(CultureInfo.InvariantCulture));
+			writer.WriteElementString("gain", filter.Gain.ToString(CultureInfo.InvariantCulture));
 			writer.WriteFullEndElement();
 		}
 
@@ -436,7 +437,7 @@ namespace Banks
 			if (fileVersion >= new Version(1, 2))
 			{
 				m_distortion = Boolean.Parse(XmlUtil.ReadElement(reader, "distortion"));
-				m_distortionDrive = Single.Parse(XmlUtil.ReadElement(reader, "distortion-drive"));
+				m_distortionDrive = XmlUtil.ParseFloat(XmlUtil.ReadElement(reader, "distortion-drive"));
 				if (fileVersion < new Version(1, 15))	// Dropped because it didn't allow gains > 0 dB
 				{
 					// Read and discarded so the reader stays aligned for the filters.
@@ -462,11 +463,11 @@ namespace Banks
 			IirFilter filter = new IirFilter();
 			XmlUtil.ReadStartElement(reader, "filter");
 			filter.Type = (IirFilterType)Enum.Parse(typeof(IirFilterType), XmlUtil.ReadElement(reader, "type"));
-			filter.Cutoff = Single.Parse(XmlUtil.ReadElement(reader, "cutoff"));
-			filter.Resonance = Single.Parse(XmlUtil.ReadElement(reader, "resonance"));
-			filter.Bandwidth = Single.Parse(XmlUtil.ReadElement(reader, "bandwidth"));
-			filter.Slope = Single.Parse(XmlUtil.ReadElement(reader, "slope"));
-			filter.Gain = Single.Parse(XmlUtil.ReadElement(reader, "gain"));
+			filter.Cutoff = XmlUtil.ParseFloat(XmlUtil.ReadElement(reader, "cutoff"));
+			filter.Resonance = XmlUtil.ParseFloat(XmlUtil.ReadElement(reader, "resonance"));
+			filter.Bandwidth = XmlUtil.ParseFloat(XmlUtil.ReadElement(reader, "bandwidth"));
+			filter.Slope = XmlUtil.ParseFloat(XmlUtil.ReadElement(reader, "slope"));
+			filter.Gain = XmlUtil.ParseFloat(XmlUtil.ReadElement(reader, "gain"));
 			XmlUtil.ReadEndElement(reader, "filter");
 			return filter;
 		}

@@ -153,19 +153,10 @@ namespace Banks
             // export unchanged.
             m_ducker = Int32.Parse(XmlUtil.ReadElement(reader, "ducker"));
             m_triggerGroup = Int32.Parse(XmlUtil.ReadElement(reader, "trigger-group"));
-            m_attackTime = ParseFloat(XmlUtil.ReadElement(reader, "attack-time"));
-            m_releaseTime = ParseFloat(XmlUtil.ReadElement(reader, "release-time"));
-            m_level = ParseFloat(XmlUtil.ReadElement(reader, "level"));
+            m_attackTime = XmlUtil.ParseFloat(XmlUtil.ReadElement(reader, "attack-time"));
+            m_releaseTime = XmlUtil.ParseFloat(XmlUtil.ReadElement(reader, "release-time"));
+            m_level = XmlUtil.ParseFloat(XmlUtil.ReadElement(reader, "level"));
             m_targetGroups = UInt32.Parse(XmlUtil.ReadElement(reader, "target-groups"));
-        }
-        private static float ParseFloat(string text)
-        {
-            float result;
-            if (Single.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out result))
-            {
-                return result;
-            }
-            return Single.Parse(text);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.IO;
 using System.Xml;
+using System.Globalization;
 using Pridaren.Utilities;
 
 namespace Banks
@@ -210,12 +211,12 @@ namespace Banks
 
             writer.WriteElementString("target-lfo", this.TargetLfo.ToString());
             writer.WriteElementString("shape", this.Shape.ToString());
-            writer.WriteElementString("duty-cycle", this.DutyCycle.ToString());
+            writer.WriteElementString("duty-cycle", this.DutyCycle.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("invert", this.Invert.ToString());
-            writer.WriteElementString("rate", this.Rate.ToString());
-            writer.WriteElementString("offset", this.Offset.ToString());
+            writer.WriteElementString("rate", this.Rate.ToString(CultureInfo.InvariantCulture));
+            writer.WriteElementString("offset", this.Offset.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("random-offset", this.RandomOffset.ToString());
-            writer.WriteElementString("depth", this.Depth.ToString());
+            writer.WriteElementString("depth", this.Depth.ToString(CultureInfo.InvariantCulture));
         }
         protected override void ReadXmlSub(XmlReader reader, Version fileVersion, IList<Waveform> waveforms, IList<StreamRef> streams)
         {
@@ -238,12 +239,12 @@ namespace Banks
             m_target = (LfoTarget)Enum.Parse(typeof(LfoTarget), target);
             m_targetLfo = Int32.Parse(XmlUtil.ReadElement(reader, "target-lfo"));
             m_shape = (LfoShape)Enum.Parse(typeof(LfoShape), XmlUtil.ReadElement(reader, "shape"));
-            m_dutyCycle = Single.Parse(XmlUtil.ReadElement(reader, "duty-cycle"));
+            m_dutyCycle = XmlUtil.ParseFloat(XmlUtil.ReadElement(reader, "duty-cycle"));
             m_invert = Boolean.Parse(XmlUtil.ReadElement(reader, "invert"));
-            m_rate = Single.Parse(XmlUtil.ReadElement(reader, "rate"));
-            m_offset = Single.Parse(XmlUtil.ReadElement(reader, "offset"));
+            m_rate = XmlUtil.ParseFloat(XmlUtil.ReadElement(reader, "rate"));
+            m_offset = XmlUtil.ParseFloat(XmlUtil.ReadElement(reader, "offset"));
             m_randomOffset = Boolean.Parse(XmlUtil.ReadElement(reader, "random-offset"));
-            m_depth = Single.Parse(XmlUtil.ReadElement(reader, "depth"));
+            m_depth = XmlUtil.ParseFloat(XmlUtil.ReadElement(reader, "depth"));
         }
     }
 }

@@ -494,9 +494,7 @@ namespace Banks
                 parsed = deltasStr.Split(' ');
                 for (int i = 0; i < m_deltas.Length; i++)
                 {
-                    // Files written before under a comma culture still read under that culture.
-                    if (!Single.TryParse(parsed[i], NumberStyles.Float, CultureInfo.InvariantCulture, out m_deltas[i]))
-                        m_deltas[i] = Single.Parse(parsed[i]);
+                    m_deltas[i] = XmlUtil.ParseFloat(parsed[i]);
                 }
 
                 var activeStr = XmlUtil.ReadElement(reader, "active");

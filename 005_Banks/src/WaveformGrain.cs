@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.IO;
 using System.Xml;
+using System.Globalization;
 using Pridaren.Utilities;
 using SoundFiles;
 
@@ -146,7 +147,7 @@ namespace Banks
                 // -1 is written when no waveform list is given or the waveform is not in it, and
                 // reads back as no waveform.
                 writer.WriteElementString("waveform-index", (waveforms != null ? waveforms.IndexOf(this.Waveform) : -1).ToString());
-                writer.WriteElementString("note-tune", this.NoteTune.ToString());
+                writer.WriteElementString("note-tune", this.NoteTune.ToString(CultureInfo.InvariantCulture));
                 writer.WriteElementString("pitch-bend-low", this.PitchBendLow.ToString());
                 writer.WriteElementString("pitch-bend-high", this.PitchBendHigh.ToString());
             }
@@ -159,7 +160,7 @@ namespace Banks
                 writer.WriteElementString("pan", this.Pan.ToString());
                 writer.WriteElementString("priority", this.Priority.ToString());
                 writer.WriteElementString("keep-voice", this.KeepVoice.ToString());
-                writer.WriteElementString("note-tune", this.NoteTune.ToString());
+                writer.WriteElementString("note-tune", this.NoteTune.ToString(CultureInfo.InvariantCulture));
                 writer.WriteElementString("pitch-bend-low", this.PitchBendLow.ToString());
                 writer.WriteElementString("pitch-bend-high", this.PitchBendHigh.ToString());
                 writer.WriteElementString("effects-routing", this.EffectsRouting.ToString());
@@ -187,7 +188,7 @@ namespace Banks
                 {
                     this.Waveform = null;
                 }
-                m_noteTune = Single.Parse(XmlUtil.ReadElement(reader, "note-tune"));
+                m_noteTune = XmlUtil.ParseFloat(XmlUtil.ReadElement(reader, "note-tune"));
                 m_pitchBendLow = Int32.Parse(XmlUtil.ReadElement(reader, "pitch-bend-low"));
                 m_pitchBendHigh = Int32.Parse(XmlUtil.ReadElement(reader, "pitch-bend-high"));
             }
@@ -208,7 +209,7 @@ namespace Banks
                 this.Pan = Int32.Parse(XmlUtil.ReadElement(reader, "pan"));
                 this.Priority = Int32.Parse(XmlUtil.ReadElement(reader, "priority"));
                 this.KeepVoice = Boolean.Parse(XmlUtil.ReadElement(reader, "keep-voice"));
-                m_noteTune = Single.Parse(XmlUtil.ReadElement(reader, "note-tune"));
+                m_noteTune = XmlUtil.ParseFloat(XmlUtil.ReadElement(reader, "note-tune"));
                 m_pitchBendLow = Int32.Parse(XmlUtil.ReadElement(reader, "pitch-bend-low"));
                 m_pitchBendHigh = Int32.Parse(XmlUtil.ReadElement(reader, "pitch-bend-high"));
                 this.EffectsRouting = (EffectsRouting)Enum.Parse(typeof(EffectsRouting), XmlUtil.ReadElement(reader, "effects-routing"));

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 namespace Banks {
@@ -78,6 +79,18 @@ namespace Banks {
 			// this depth, and stops on the first shallower node or at the end of the stream.
 			int depth = rdr.Depth;
 			while (rdr.Read() && rdr.Depth >= depth);
+		}
+
+		/// <summary>
+		/// Parses a float written with the invariant culture; text that earlier saves wrote under
+		/// a comma culture falls back to the current culture
+		/// </summary>
+		public static float ParseFloat(string text) {
+			float result;
+			if (Single.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out result)) {
+				return result;
+			}
+			return Single.Parse(text);
 		}
 	}
 }
