@@ -218,12 +218,12 @@ namespace DccObjectUpdate
 
         /// <summary>
         /// Mappings with quality zero carry no object material and take the scene textures as they
-        /// are. Any other mapping keeps the object's file for each slot both share and takes the
+        /// are, as does an object that lacks the mapped material. Any other mapping keeps the object's file for each slot both share and takes the
         /// scene file for slots only the scene has.
         /// </summary>
         public void SetMappingOnObjectDef(SceneInfo dccInfo, SceneInfo objectInfo, IObjectDef objectDef)
         {
-            if (_mappingQuality == kQuality_UseDccTextures)
+            if (_mappingQuality == kQuality_UseDccTextures || _objectMaterialId.GetMaterial(objectInfo) == null)
             {
                 AddMaterialIntoObjectDef(dccInfo.SceneName, _dccMaterialId.GetMaterial(dccInfo).TextureMaps, objectDef);
             }
