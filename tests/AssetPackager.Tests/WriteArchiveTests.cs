@@ -65,6 +65,20 @@ namespace AssetPackager.Tests
 			}
 		}
 
+		[Test]
+		public void AFindThatFailsReportsTheErrorAndStillCompletes()
+		{
+			var packager = new ScenePackager(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "level.scene"), Path.GetTempPath());
+			string error = null;
+			var completed = new System.Threading.ManualResetEvent(false);
+			packager.OnAssetFindProgress += msg => { if (msg.StartsWith("Error:")) error = msg; };
+			packager.OnAssetFindCompleted += () => completed.Set();
+			packager.FindAssetsAsync();
+
+			Assert.IsTrue(completed.WaitOne(10000));
+			Assert.That(() => error, Is.Not.Null.After(5000, 50));
+		}
+
 		static string[] Entries(string barFile)
 		{
 			var bar = new BARArchive(barFile, Path.GetDirectoryName(barFile));
