@@ -42,5 +42,22 @@ namespace CharacterComponent.Tests
             Assert.IsTrue(body.LodEnabled.LodEnabled1 && body.LodEnabled.LodEnabled3 && !body.LodEnabled.LodEnabled2);
             Directory.Delete(dir, true);
         }
+
+        [Test]
+        public void AModelMovedFromASubfolderToTheBuildFolderReadsBack()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            BuildPath.Path = dir;
+            string file = Path.Combine(dir, "components.xml");
+            File.WriteAllText(file, Manifest);
+            ComponentManifest manifest = new ComponentManifest();
+            manifest.Load(file);
+
+            Component body = manifest.GetComponentsByModel("chars/male/body.mdl")[0];
+            body.Model = "body.mdl";
+            Assert.AreEqual("body.mdl", body.Model);
+            Directory.Delete(dir, true);
+        }
     }
 }
