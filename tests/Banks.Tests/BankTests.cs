@@ -57,6 +57,25 @@ namespace Banks.Tests
             Assert.AreEqual(new Loop(2800, 14000), bank.Waveforms[0].Source.Loop);
         }
 
+        [Test]
+        public void FractionsSavedUnderACommaCultureLoadUnderADotCulture()
+        {
+            var bank = MakeBank();
+            bank.Sounds[0].Grains.Add(new DuckerGrain { AttackTime = 1.5f });
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                BankSerialization.WriteBank(bank, File("bank.xml"));
+                System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+                Assert.AreEqual(1.5f, ((DuckerGrain)BankSerialization.ReadBank(File("bank.xml")).Sounds[0].Grains[2]).AttackTime);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         [TestCase(Platform.PC, false)]
         [TestCase(Platform.PS3, true)]
         public void BinaryBankHoldsItsBlockInThePlatformsByteOrder(Platform platform, bool bigEndian)
