@@ -81,5 +81,31 @@ namespace Home.Tests
             Assert.That(loaded.GetResource("old"), Is.Null);
             Assert.That(loaded.GetResource("lod1"), Is.Not.Null);
         }
+
+        [Test]
+        public void CharSceneUpdatesEveryClothingUsingItsModelThoughEachLacksAMaterialOfTheOther()
+        {
+            var shirts = new List<IObjectDef>();
+            foreach (string[] sgType in new[] { new[] { "shirtSG", "cloth" }, new[] { "skinSG", "skin" } })
+            {
+                IObjectDef shirt = ObjectManager.Instance.CreateObject();
+                shirt.AddComponent(shirt.CreateComponent("clothing"));
+                ObjectBag model = shirt.AddObjectBag("model", (ObjectList)shirt.GetComponent("clothing").GetData("models"));
+                ObjectBag material = shirt.AddObjectBag("material", (ObjectList)model["materials"]);
+                material["shadingGroup"] = sgType[0];
+                material["type"] = sgType[1];
+                shirt.AddLocalResource(new ObjectLocalResource("lod1", "model", "characters/tops/vest_lod1.mdl", true));
+                shirt.Write();
+                shirts.Add(shirt);
+            }
+
+            new ObjectUpdater().DoObjectUpdate("Char", "characters/tops", "vest", ".ma", SceneInfo("male_vest",
+                "SEAT|NUM", "0", "MAT|NUM", "2",
+                "MAT|0|TYPE", "cloth", "MAT|0|SG", "shirtSG", "MAT|0|MAT", "cloth1", "MAT|0|colourMap", "tex/new_c.dds",
+                "MAT|1|TYPE", "skin", "MAT|1|SG", "skinSG", "MAT|1|MAT", "skin1", "MAT|1|colourMap", "tex/skin_c.dds"));
+
+            foreach (IObjectDef shirt in shirts)
+                Assert.That(ObjNavHelper.GetMaterialsObjectList(Reload(shirt)).Count, Is.EqualTo(2));
+        }
     }
 }
