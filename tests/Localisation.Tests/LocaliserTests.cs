@@ -21,11 +21,12 @@ namespace Localisation.Tests
             // The file is written by serialising the classes, as a tool that makes one would.
             Page gui = new Page { Name = "Gui", Phrases = new List<Phrase> { P("Title", "Export"), P("Help", "Press & go") } };
             Page french = new Page { Name = "Gui", Phrases = new List<Phrase> { P("Title", "Exporter") } };
+            Page gaps = new Page { Name = "Gaps", Phrases = new List<Phrase> { P("Title", ""), P("Help", "Press") } };
             Loc loc = new Loc
             {
                 Regions = new List<Region>
                 {
-                    new Region { Name = "English", Tools = new List<Tool> { new Tool { Name = "ExportWizard", Dictionary = new List<Page> { gui } } } },
+                    new Region { Name = "English", Tools = new List<Tool> { new Tool { Name = "ExportWizard", Dictionary = new List<Page> { gui, gaps } } } },
                     new Region { Name = "French", Tools = new List<Tool> { new Tool { Name = "ExportWizard", Dictionary = new List<Page> { french } } } }
                 }
             };
@@ -52,6 +53,14 @@ namespace Localisation.Tests
             List<KeyValuePair<string, string>> pairs = Localiser.GetLocalisationPairs("ExportWizard", "Gui", new List<string> { "Help", "Gone" });
             Assert.AreEqual("Press & go", pairs[0].Value);
             StringAssert.StartsWith("*NOT TRANSLATED*", pairs[1].Value);
+        }
+
+        [Test]
+        public void APhraseWithAnEmptyTranslationLeavesTheLaterPairsInLine()
+        {
+            List<KeyValuePair<string, string>> pairs = Localiser.GetStringPairs("ExportWizard", "Gaps");
+            StringAssert.StartsWith("*NOT TRANSLATED*", pairs[0].Value);
+            Assert.AreEqual(new KeyValuePair<string, string>("Help", "Press"), pairs[1]);
         }
     }
 }
