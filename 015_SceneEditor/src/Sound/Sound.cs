@@ -396,7 +396,7 @@ namespace SceneEditor.Sound
                 // node whose text equals the new sound name. It becomes null when no branch
                 // matches.
                 BankLister bankLister = (LevelEditorApplication.Plugins.GetPlugin<BankLister>());
-                string soundType = bankLister.GetRootType(e.NewValue.ToString());
+                string soundType = e.NewValue != null ? bankLister.GetRootType(e.NewValue.ToString()) : null;
                 InternalObject.SetAttribute("sound_type", soundType);
             }
 
