@@ -63,7 +63,7 @@ namespace SceneEditor.Sound
             if (e.MetaAttribute.Name == "sound")
             {
                 BankLister bankLister = LevelEditorApplication.Plugins.GetPlugin<BankLister>();
-                string rootType = bankLister.GetRootType(e.NewValue.ToString());
+                string rootType = e.NewValue != null ? bankLister.GetRootType(e.NewValue.ToString()) : null;
                 InternalObject.SetAttribute("sound_type", rootType);
             }
             
