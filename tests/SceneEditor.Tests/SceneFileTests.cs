@@ -5,6 +5,8 @@ using Pridaren.Dom;
 using Pridaren.Dom.Editors;
 using Pridaren.Editors.Host;
 using Pridaren.Games.Editors;
+using Pridaren.Games.Viewers;
+using Pridaren.VectorMath;
 using SceneEditor;
 using SceneEditor.Graphics;
 
@@ -54,6 +56,30 @@ namespace SceneEditor.Tests
             s_editor.Activate(new System.Windows.Forms.Control { Tag = opened });
             Assert.AreEqual(path.ToLower(), PathUtilities.GetActiveDocument(false));
             Assert.AreEqual("scenes/room.scene", PathUtilities.GetActiveDocument(true));
+            s_editor.CloseDocument(opened);
+        }
+
+        [Test]
+        public void APictureHooksMovedCameraKeepsItsPlaceWhenTheSceneIsOpenedAgain()
+        {
+            string path = Path.Combine(s_project, "build/scenes/hook.scene");
+            DomCollection collection = s_editor.CreateCollection(new Uri(path), true);
+            DomEditor.Repository.Add(collection);
+            var scene = (SceneDocument)s_editor.OpenDocument(collection, false);
+            var hook = new DomObject(Pridaren.Games.Editors.Internal.GameObjectFolder.GameObjectElement, PictureHook.Type);
+            hook.Construct();
+            scene.Recorder.DoLogicalCommand(() => scene.Game.GetFolder<IGameObjectFolder>().GameObjects.Add(hook.CreateInterface<IGameObject>()), "Add hook");
+            hook.CreateInterface<PictureHook>();
+            hook.GetChildren(PictureHook.CameraElement)[0].CreateInterface<IRenderableNode>().Translation = new Vec3F(1, 2, 3);
+            scene.Write();
+            s_editor.CloseDocument(scene);
+
+            DomCollection reread = s_editor.CreateCollection(new Uri(path), false);
+            DomEditor.Repository.Add(reread);
+            var opened = (SceneDocument)s_editor.OpenDocument(reread, true);
+            DomObject read = opened.Game.GetFolder<IGameObjectFolder>().GameObjects[0].InternalObject;
+            read.CreateInterface<PictureHook>();
+            Assert.AreEqual(new Vec3F(1, 2, 3), read.GetChildren(PictureHook.CameraElement)[0].CreateInterface<IRenderableNode>().Translation);
             s_editor.CloseDocument(opened);
         }
     }
