@@ -55,5 +55,21 @@ namespace HomeAnimRepertoire.Tests
             File.Delete(file);
             Assert.AreEqual("Actions | Sit | Action contains no States", parse.Errors.Single().Message);
         }
+
+        [Test]
+        public void DurationWithoutValueIsAParseErrorAndIsSavedAsItWas()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, Xml.Replace("<initial_state>Up</initial_state>", "<initial_state>Up</initial_state><duration/>"));
+            PluginResult parse = new PluginResult();
+            Repertoire rep = RepertoireSerializer.ReadFromFile(file, parse);
+            StringAssert.EndsWith("No value is specified", parse.Errors.Single().Message);
+
+            Assert.IsTrue(RepertoireSerializer.WriteToFile(rep, file));
+            parse = new PluginResult();
+            RepertoireSerializer.ReadFromFile(file, parse);
+            File.Delete(file);
+            StringAssert.EndsWith("No value is specified", parse.Errors.Single().Message);
+        }
     }
 }
