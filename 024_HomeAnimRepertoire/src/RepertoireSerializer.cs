@@ -198,7 +198,7 @@ namespace Home.Anim.Repertoire
 						return node.FirstChild.Value;
 					case "System.Single":
 					case "System.Nullable[System.Single]":
-						return Single.Parse(node.FirstChild.Value);
+						return Single.Parse(node.FirstChild.Value, System.Globalization.CultureInfo.InvariantCulture);
 					case "System.Int32":
 					case "System.Nullable[System.Int32]":
 						return Int32.Parse(node.FirstChild.Value);
@@ -249,9 +249,11 @@ namespace Home.Anim.Repertoire
 					// consistent, and Boolean.Parse accepts either form.
 					value = element.ToString().ToLower();
 					break;
-				case "System.String":
 				case "System.Single":
 				case "System.Nullable[System.Single]":
+					value = ((float)(object)element).ToString(System.Globalization.CultureInfo.InvariantCulture);
+					break;
+				case "System.String":
 				case "System.Int32":
 				case "System.Nullable[System.Int32]":
 					value = element.ToString();
