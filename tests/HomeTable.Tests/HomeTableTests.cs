@@ -51,6 +51,18 @@ namespace HomeTable.Tests
         }
 
         [Test]
+        public void SortingANumberColumnPutsAnEmptyCellFirst()
+        {
+            using (HomeTable table = Open())
+            {
+                ListView list = (ListView)table.Controls.Find("m_lvTable", true)[0];
+                list.Items.Cast<ListViewItem>().First(i => i.Text == "lamp").SubItems[1].Text = "";
+                typeof(ListView).GetMethod("OnColumnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(list, new object[] { new ColumnClickEventArgs(1) });
+                Assert.AreEqual(new[] { "lamp", "table", "chair" }, list.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray());
+            }
+        }
+
+        [Test]
         public void EveryPlaceholderOfAnActionIsReplacedByItsRowValue()
         {
             System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
