@@ -50,5 +50,11 @@ namespace IronPythonBootstrapper.Tests
             StringAssert.Contains(">>> No help for Missing", output);
             StringAssert.DoesNotContain("after exit", output);
         }
+
+        [Test]
+        public void InteractiveLoopEndsAtTheEndOfInput()
+        {
+            StringAssert.Contains(">>> 2.0", Run("", "Vector3(1, 2, 3).Y\n"));
+        }
     }
 }
