@@ -88,6 +88,17 @@ namespace HomeEditorsRepertoireEditorRunti.Tests
 		}
 
 		[Test]
+		public void ConditionsOfOnlyAGroupExportTheSameEachRoundTrip()
+		{
+			string groupOnly = Sample.Replace( "<condition><compare_register>speed</compare_register><compare_to type='number'>0</compare_to></condition>", "" )
+				.Replace( "<condition link='false' comparison='greater_than'><compare_register>is_sitting</compare_register><compare_to type='boolean'>True</compare_to></condition>", "" );
+			string first = Path.Combine( Path.GetTempPath(), "rep021.group1.xml" ), second = Path.Combine( Path.GetTempPath(), "rep021.group2.xml" );
+			Repertoire.Import( Write( "rep021.group.xml", groupOnly ), null ).Export( first );
+			Repertoire.Import( first, null ).Export( second );
+			Assert.AreEqual( File.ReadAllText( first ), File.ReadAllText( second ) );
+		}
+
+		[Test]
 		public void ImportRefusesBrokenFiles()
 		{
 			Assert.Throws<Exception>( () => Repertoire.Import( Write( "rep021.bad.xml", "<other/>" ), null ) );
