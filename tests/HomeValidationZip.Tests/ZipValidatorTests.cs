@@ -101,5 +101,27 @@ namespace Home.Tests.ValidationZip
             StringAssert.Contains("furniture/chair.mdl", bad.Errors[0].Message);
             Assert.That(Directory.GetFileSystemEntries(Path.GetDirectoryName(validator.ZipFile)), Is.EqualTo(new[] { validator.ZipFile }));
         }
+
+        [Test]
+        public void AnObjectWithoutItsUuidFolderFailsLeavingTheWorkingFolderAlone()
+        {
+            string upload = Path.Combine(m_top, "nouuid"), staging = Path.Combine(upload, "staging"), work = Path.Combine(m_top, "work");
+            Directory.CreateDirectory(staging);
+            Directory.CreateDirectory(work);
+            File.WriteAllText(Path.Combine(staging, "object.odc"), "<odc><uuid>" + Guid.NewGuid() + "</uuid></odc>");
+            File.WriteAllText(Path.Combine(staging, "metadata.xml"), "<metadata/>");
+            new FastZip().CreateZip(Path.Combine(upload, "x.zip"), staging, false, "");
+            Directory.Delete(staging, true);
+            File.WriteAllText(Path.Combine(work, "x.zip"), "mine");
+            string current = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = work;
+            RemotableZipValidator validator = new RemotableZipValidator();
+            validator.ZipFile = Path.Combine(upload, "x.zip");
+            validator.SceneType = "Home";
+            validator.DevFolder = TestContext.CurrentContext.TestDirectory;
+            try { Assert.That(validator.RunValidations().Results[0].Fatals, Has.Count.EqualTo(1)); }
+            finally { Environment.CurrentDirectory = current; }
+            Assert.AreEqual("mine", File.ReadAllText(Path.Combine(work, "x.zip")));
+        }
     }
 }
