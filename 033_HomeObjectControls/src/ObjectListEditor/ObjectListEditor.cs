@@ -229,7 +229,7 @@ namespace Home.Object.Controls.ObjectListEditor
         {
             foreach (Uuid uuid in GetSelectedUuids())
             {
-                string objectPath = ObjectManager.Instance.GetObject(uuid).Uri.AbsolutePath;
+                string objectPath = ObjectManager.Instance.GetObject(uuid).Uri.LocalPath;
                 Process.Start("explorer.exe", "\"" + objectPath.Replace("/", @"\").Replace("\"", "") + "\"");
                 break; // ignore all but the first object
             }
