@@ -25,7 +25,12 @@ namespace Home.Object.Controls.FacadeTable
         /// </summary>
         private void RefreshFacades()
         {
+            // The old facades are disposed, so they drop their handlers on the object.
+            Control[] oldFacades = new Control[facadeHolderPanel.Controls.Count];
+            facadeHolderPanel.Controls.CopyTo(oldFacades, 0);
             facadeHolderPanel.Controls.Clear();
+            foreach (Control oldFacade in oldFacades)
+                oldFacade.Dispose();
 
             if (facadeChooserListBox.SelectedIndex == -1)
             {
