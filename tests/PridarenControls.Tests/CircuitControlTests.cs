@@ -83,6 +83,16 @@ namespace PridarenControls.Tests
         }
 
         [Test]
+        public void ReloadReplacesTheElementControls()
+        {
+            m_a.Type = new ElementType { WithControl = true };
+            m_circuit.Reload();
+            int count = m_control.Controls.Count;
+            m_circuit.Reload();
+            Assert.AreEqual(count, m_control.Controls.Count);
+        }
+
+        [Test]
         public void HoverOverAnElementReportsItAndItsPin()
         {
             IElement hovered = null;

@@ -52,6 +52,8 @@ namespace PridarenControls.Tests
             ObjectRemoved?.Invoke(this, new ItemRemovedEventArgs<ICircuitObject>(-1, wire));
         }
 
+        public void Reload() => Reloaded?.Invoke(this, EventArgs.Empty);
+
         public event EventHandler<ItemInsertedEventArgs<ICircuitObject>> ObjectInserted;
         public event EventHandler<ItemRemovedEventArgs<ICircuitObject>> ObjectRemoved;
         public event EventHandler<ItemChangedEventArgs<ICircuitObject>> ObjectChanged;
@@ -61,7 +63,7 @@ namespace PridarenControls.Tests
     public class Element : IElement
     {
         public string Name { get; set; }
-        public IElementType Type => Circuit.StateType;
+        public IElementType Type { get; set; } = Circuit.StateType;
         public Point Position { get; set; }
         public bool Hidden => false;
         public IList<IWire> Inputs { get; } = new List<IWire>();
@@ -93,7 +95,8 @@ namespace PridarenControls.Tests
         public IPin[] InputPins => new IPin[] { Circuit.Pin };
         public IPin[] OutputPins => new IPin[] { Circuit.Pin };
         public Image Image { get; set; }
-        public Control GetElementControl(Rectangle bounds) => null;
+        public bool WithControl;
+        public Control GetElementControl(Rectangle bounds) => WithControl ? new Control() : null;
     }
 
     public class Pin : IPin
