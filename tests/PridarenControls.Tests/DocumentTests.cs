@@ -105,6 +105,18 @@ namespace PridarenControls.Tests
             Assert.IsEmpty(x.Outputs);
         }
 
+        [Test]
+        public void MovingAWiresOutputEndTakesItFromTheOldElementsOutputs()
+        {
+            var document = Open(new CircuitDocument(DomModel.Read(Wires), new FsmCircuitStyle(SystemFonts.DefaultFont), null));
+            ICircuit circuit = ((ICircuitDocument)document).Circuit;
+            IElement x = circuit.Elements[0], z = circuit.Elements[2];
+            IWire wire = circuit.Wires[0];
+            wire.OutputElement = z;
+            Assert.IsEmpty(x.Outputs);
+            CollectionAssert.AreEqual(new[] { wire }, z.Outputs);
+        }
+
         private class Editor : DomEditor
         {
         }
