@@ -45,6 +45,21 @@ namespace PridarenControls.Tests
                 OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, to.X, to.Y, 0));
                 OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, to.X, to.Y, 0));
             }
+
+            public void PaintOn(Graphics g) => OnPaint(new PaintEventArgs(g, ClientRectangle));
+        }
+
+        [Test]
+        public void PaintsAfterThePlotAreaShrinksToNothing()
+        {
+            using (var control = new TestCurveControl())
+            using (var bitmap = new Bitmap(200, 200))
+            using (Graphics g = Graphics.FromImage(bitmap))
+            {
+                control.Size = new Size(200, 200);
+                control.Size = new Size(32, 200);
+                Assert.DoesNotThrow(() => control.PaintOn(g));
+            }
         }
 
         [Test]
