@@ -54,5 +54,24 @@ namespace Home.Tests.ObjectControls
                 Assert.That(ActiveCollision(dialog).Checked, Is.False);
             }
         }
+
+        [Test, Apartment(System.Threading.ApartmentState.STA)]
+        public void AttachWithoutASceneLeavesUseActiveCollisionDisabled()
+        {
+            string tools = Path.Combine(ObjectsFolder.Top, "Tools");
+            File.Copy(Path.Combine(TestContext.CurrentContext.TestDirectory, "../../../../../050_HomeDccObjectIds/config/HomeIds.xml"),
+                Path.Combine(tools, "config/HomeIds.xml"), true);
+            Directory.CreateDirectory(Path.Combine(tools, "Config"));
+            File.WriteAllText(Path.Combine(tools, "Config/Localisation.xml"), "<Localisation><Regions><Region name=\"English\" /></Regions></Localisation>");
+            IObjectDef chair = ObjectManager.Instance.CreateObject();
+            SafeObjectAccess.ForceGetComponent(chair, "furniture");
+            chair.Write();
+
+            using (FacadeChooserDialog dialog = new FacadeChooserDialog())
+            {
+                dialog.Attach(chair.Uuid, null);
+                Assert.That(ActiveCollision(dialog).Enabled, Is.False);
+            }
+        }
     }
 }
