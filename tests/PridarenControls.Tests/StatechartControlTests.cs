@@ -48,6 +48,20 @@ namespace PridarenControls.Tests
         }
 
         [Test]
+        public void StateDroppedInAPannedViewMovesIntoTheRegionUnderThePointer()
+        {
+            State composite = m_chart.Top.Add("c", 0, 100, 300, 150);
+            var region = new Region(composite);
+            composite.Statecharts.Add(region);
+            State d = m_chart.Top.Add("d", 350, 150, 100, 60);
+            // chart (x, y) is at client (x, y - 100)
+            m_control.Pan = new Point(0, -100);
+            m_control.Drag(new Point(380, 80), new Point(150, 60));
+            CollectionAssert.AreEqual(new[] { d }, region.States);
+            Assert.AreEqual(1, composite.Statecharts.Count);
+        }
+
+        [Test]
         public void TransitionsAreDrawnBetweenBordersAndTheirEndsMoved()
         {
             // from a's right side to b's left side
