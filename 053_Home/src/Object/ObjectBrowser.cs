@@ -273,7 +273,7 @@ namespace Home.Object
 						// filter
 						m_finder.SearchFilters.Add(FilterComboBox.SelectedItem as SearchFilter);
 					}
-					else if (FilterComboBox.Text != "None")
+					else if (FilterComboBox.Text != ApplicationLocalisation.Instance.GetPhrase("None"))
 					{
 						// only apply a name filter if "None" hasn't been specified in the combo box
 						m_finder.SearchFilters.Add(new NameFilter(FilterComboBox.Text));
@@ -609,7 +609,7 @@ namespace Home.Object
 		private void FilterComboBox_TextChanged(object sender, EventArgs e)
 		{
 			ComboBox comboBoxSelector = sender as ComboBox;
-			if ((comboBoxSelector.SelectedItem == null) || ((!(comboBoxSelector.SelectedItem is SearchFilter)) && (comboBoxSelector.SelectedItem.ToString() != "None")))
+			if ((comboBoxSelector.SelectedItem == null) || ((!(comboBoxSelector.SelectedItem is SearchFilter)) && (comboBoxSelector.SelectedItem.ToString() != ApplicationLocalisation.Instance.GetPhrase("None"))))
 			{
 				UpdateNameFilter(sender, e);
 			}
