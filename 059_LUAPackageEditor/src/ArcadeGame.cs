@@ -151,9 +151,8 @@ namespace LUAPackageEditor
 			get { return m_LUABootFile; } 
 			set 
 			{ 
-				// Stored relative to the package root. A rooted value that lies outside the root
-				// is still cut by the root's length, so the result is only meaningful for paths
-				// inside the package folder.
+				// Stored relative to the package root; a rooted value outside the root is kept
+				// whole.
 				m_LUABootFile = AbsoluteToRelative(value);
 				Dirty = true; 
 			} 
@@ -260,11 +259,10 @@ namespace LUAPackageEditor
 			}
 			else
 			{
-				// Assumes a rooted path starts with rootPath. For example, root "C:\\pkg" and
-				// "C:\\pkg\\tex\\a.jpg" give "tex\\a.jpg". A path shorter than the root throws
-				// ArgumentOutOfRangeException.
-				string tempPath = FilePath.Substring( rootPath.Length );
-				return tempPath.TrimStart('\\');
+				// A rooted path under rootPath is made relative to it; any other rooted path is
+				// returned whole. For example, root "C:\\pkg" and "C:\\pkg\\tex\\a.jpg" give
+				// "tex\\a.jpg".
+				return FileUtils.GetRelativePath( rootPath, FilePath );
 			}
 		}
 

@@ -152,10 +152,9 @@ namespace LUAPackageEditor
 			}
 			else
 			{
-				// Assumes a rooted path starts with rootPath. A shorter path throws, and a path
-				// outside the root is cut at the wrong place.
-				string tempPath = FilePath.Substring( rootPath.Length );
-				return tempPath.TrimStart('\\');
+				// A rooted path under rootPath is made relative to it; any other rooted path is
+				// returned whole.
+				return FileUtils.GetRelativePath( rootPath, FilePath );
 			}
 		}
 
