@@ -1852,9 +1852,9 @@ namespace Home.ObjectDB
                 SQLiteTransaction trans = conn.BeginTransaction();
                 try
                 {
-                    // Rows are deleted while the reader over the same command is still open, after
-                    // the command text has been changed.
-                    string GetOrphanedRecords = "SELECT DISTINCT Resource.ID FROM Resource INNER JOIN Resource_2_Object ON Resource_2_Object.ResourceID = Resource.ID GROUP BY Resource.ID HAVING (Resource.ID <> Resource_2_Object.ResourceID)";
+                    // Resources without any link row are selected; each is deleted through a
+                    // command of its own while the reader stays open.
+                    string GetOrphanedRecords = "SELECT DISTINCT Resource.ID FROM Resource LEFT JOIN Resource_2_Object ON Resource_2_Object.ResourceID = Resource.ID WHERE Resource_2_Object.ResourceID IS NULL";
                     SQLiteCommand com = new SQLiteCommand(conn);
                     com.CommandText = GetOrphanedRecords;
                     SQLiteDataReader results = com.ExecuteReader();
@@ -1865,8 +1865,10 @@ namespace Home.ObjectDB
                         {
                             foreach (DbDataRecord record in results)
                             {
-                                com.CommandText = string.Format("DELETE FROM Resource WHERE ID = {0}", (int)record["ID"]);
-                                com.ExecuteNonQuery();
+                                SQLiteCommand delCom = new SQLiteCommand(conn);
+                                delCom.CommandText = string.Format("DELETE FROM Resource WHERE ID = {0}", (int)record["ID"]);
+                                delCom.ExecuteNonQuery();
+                                delCom.Dispose();
                             }
                         }
                         
@@ -1913,7 +1915,7 @@ namespace Home.ObjectDB
                 SQLiteTransaction trans = conn.BeginTransaction();
                 try
                 {
-                    string GetOrphanedRecords = "SELECT DISTINCT Metadata.ID FROM Metadata INNER JOIN Metadata_2_Object ON Metadata_2_Object.MetadataID = Metadata.ID GROUP BY Metadata.ID HAVING (Metadata.ID <> Metadata_2_Object.MetadataID)";
+                    string GetOrphanedRecords = "SELECT DISTINCT Metadata.ID FROM Metadata LEFT JOIN Metadata_2_Object ON Metadata_2_Object.MetadataID = Metadata.ID WHERE Metadata_2_Object.MetadataID IS NULL";
                     SQLiteCommand com = new SQLiteCommand(conn);
                     com.CommandText = GetOrphanedRecords;
                     SQLiteDataReader results = com.ExecuteReader();
@@ -1923,8 +1925,10 @@ namespace Home.ObjectDB
                         {
                             foreach (DbDataRecord record in results)
                             {
-                                com.CommandText = string.Format("DELETE FROM Metadata WHERE ID = {0}", (int)record["ID"]);
-                                com.ExecuteNonQuery();
+                                SQLiteCommand delCom = new SQLiteCommand(conn);
+                                delCom.CommandText = string.Format("DELETE FROM Metadata WHERE ID = {0}", (int)record["ID"]);
+                                delCom.ExecuteNonQuery();
+                                delCom.Dispose();
                             }
                         }
                     }
@@ -2281,10 +2285,11 @@ namespace Home.ObjectDB
                     {
                         if (!validLocalResourceIDS.Contains(objRset.ID))
                         {
-                            // The delete is keyed on ResourceID alone, so a resource dropped from
-                            // this object is unlinked from every object that shares it, not just
-                            // this one.
-                            comDelObjRset.CommandText = string.Format("DELETE FROM Resource_2_Object WHERE ResourceID = '{0}'", objRset.ID);
+                            // Only this object's link to the dropped resource is deleted.
+                            comDelObjRset.CommandText = "DELETE FROM Resource_2_Object WHERE ObjectID = ? AND ResourceID = ?";
+                            comDelObjRset.Parameters.Clear();
+                            comDelObjRset.Parameters.AddWithValue(null, objID);
+                            comDelObjRset.Parameters.AddWithValue(null, objRset.ID);
                             comDelObjRset.ExecuteNonQuery();
                         }
                     }
@@ -2411,10 +2416,11 @@ namespace Home.ObjectDB
                 {
                     if (!validExistingMetadata.Contains(md.ID))
                     {
-                        // The delete is keyed on MetadataID alone, so a metadata value dropped
-                        // from this object is unlinked from every object that shares the same name
-                        // and type.
-                        comDelObjMd.CommandText = string.Format("DELETE FROM Metadata_2_Object WHERE MetadataID = '{0}'", md.ID);
+                        // Only this object's link to the dropped metadata value is deleted.
+                        comDelObjMd.CommandText = "DELETE FROM Metadata_2_Object WHERE ObjectID = ? AND MetadataID = ?";
+                        comDelObjMd.Parameters.Clear();
+                        comDelObjMd.Parameters.AddWithValue(null, objID);
+                        comDelObjMd.Parameters.AddWithValue(null, md.ID);
                         comDelObjMd.ExecuteNonQuery();
                     }
                 }
@@ -2569,9 +2575,16 @@ namespace Home.ObjectDB
         private void DBRebuildComplete(IAsyncResult ar)
         {
             MethodInvokeDelegate d = (MethodInvokeDelegate)ar.AsyncState;
-            // EndInvoke rethrows any exception from Rebuild on this worker thread, and then the
-            // completion event is not posted.
-            d.EndInvoke(ar);
+            // EndInvoke rethrows any exception from Rebuild on this worker thread. It is logged
+            // and the completion event is still posted.
+            try
+            {
+                d.EndInvoke(ar);
+            }
+            catch (Exception ex)
+            {
+                HomeObjectDBManager.Instance.LogMessage("Error rebuilding database: {0}", ex.Message);
+            }
             // Invoke the progress complete event on the thread attached to calling thread
             SendOrPostCallback sendOrPostCallback;
             sendOrPostCallback = delegate(object state)
@@ -2608,10 +2621,9 @@ namespace Home.ObjectDB
             int ObjID = (int)record["ID"];
             string ObjUID = record["UID"].ToString();
             string ObjName = record["Name"].ToString();
-            // The catalogue flag is not read from the record; every HomeObject built here gets
-            // zero for it.
             int ObjInInventory = (int)record["InInventory"];
-            return new HomeObject(ObjID, ObjUID, ObjName, ObjInInventory, 0);
+            int ObjInCatalogue = (int)record["InCatalogue"];
+            return new HomeObject(ObjID, ObjUID, ObjName, ObjInInventory, ObjInCatalogue);
         }
 
         /// <summary>
