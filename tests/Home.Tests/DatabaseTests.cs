@@ -37,6 +37,25 @@ namespace Home.Tests
         }
 
         [Test]
+        public void DroppingASharedResourceKeepsTheOtherObjectsLink()
+        {
+            IObjectDef first = ObjectTests.CreateNamed("shelf_name", "Shelf");
+            first.AddLocalResource(first.CreateLocalResource("model", "furniture/shared_shelf.mdl"));
+            first.Write();
+            IObjectDef second = ObjectTests.CreateNamed("rack_name", "Rack");
+            second.AddLocalResource(second.CreateLocalResource("model", "furniture/shared_shelf.mdl"));
+            second.Write();
+
+            first.RemoveResource(first.GetResources("model")[0]);
+            first.Write();
+
+            HomeObjectDB db = HomeObjectDBManager.Instance.ActiveDatabase;
+            List<string> found = Uids(db.FindObjectsByResourcePath("shared_shelf.mdl", HomeDBSearchOptions.LikeMatch));
+            Assert.That(found, Does.Contain(second.Uuid.ToString()));
+            Assert.That(found, Does.Not.Contain(first.Uuid.ToString()));
+        }
+
+        [Test]
         public void FinderFindsObjectsByNameAsync()
         {
             IObjectDef desk = ObjectTests.CreateNamed("desk_name", "Writing desk");
