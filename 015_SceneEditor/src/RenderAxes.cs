@@ -36,8 +36,11 @@ namespace SceneEditor
 			m_node = this.As<IRenderableNode>();
 			m_boundable = this.As<IGameObject>() as IBoundable;
 	
-			// Allows rotation and removes scaling, so the marker keeps its 0.5 length. m_node is
-			// used before the null check on the return line.
+			// A node without IRenderableNode cannot be attached.
+			if ( m_node == null )
+				return false;
+
+			// Allows rotation and removes scaling, so the marker keeps its 0.5 length.
 			m_node.TransformationType |= TransformationTypes.Rotation; 
 			m_node.TransformationType &= ~TransformationTypes.Scale; 
 
