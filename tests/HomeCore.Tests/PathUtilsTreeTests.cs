@@ -24,6 +24,18 @@ namespace Home.Core.Tests
         }
 
         [Test]
+        public void RelativeDifferenceOfTwoRootedPathsIsRelative()
+        {
+            Assert.AreEqual("a/b.txt", PathUtils.GetRelativeDifference("/proj/build/", "/proj/build/a/b.txt"));
+        }
+
+        [Test]
+        public void FilenameNoExtIgnoresADotInAFolderName()
+        {
+            Assert.AreEqual("readme", PathUtils.GetFilenameNoExt("docs.v2/readme"));
+        }
+
+        [Test]
         public void CopyFileReplacesAReadOnlyTargetOnlyWhenTold()
         {
             string src = Write("a.txt", "new");
