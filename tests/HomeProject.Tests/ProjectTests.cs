@@ -64,6 +64,18 @@ namespace Home.Tests
         }
 
         [Test]
+        public void ASceneWithChildrenIsClosedByItsEndTag()
+        {
+            string file = Write("Nested", "<scene src=\"scenes/plaza.scene\"><file src=\"scenes/plaza.lua\"/></scene><file src=\"notes.txt\"/>", "");
+
+            Project prj = new ProjectReader().Read(file);
+
+            Assert.That(prj.Root.Nodes.Count, Is.EqualTo(2));
+            Assert.That(prj.Root.Nodes[0].Nodes.Count, Is.EqualTo(1));
+            Assert.That(((Node)prj.Root.Nodes[1]).Text, Is.EqualTo("notes.txt"));
+        }
+
+        [Test]
         public void AnObjectMissingFromTheRepositoryIsMarked()
         {
             string file = Write("Missing", "<object src=\"" + ObjectSrc("00000000-00000000-00000000-00000001") + "\"/>", "");
