@@ -97,6 +97,19 @@ namespace PridarenPipelines.Tests
             StringAssert.Contains("\tchar const* label;" + Environment.NewLine + "\tint32_t id;" + Environment.NewLine + "\tfloat weight;", header);
         }
 
+        [Test]
+        public void HeaderDefinesAParentBeforeATypeDerivedFromIt()
+        {
+            DomComplexType[] keys = DomSchemaRegistry.GetComplexTypes();
+            var types = new System.Collections.Generic.Dictionary<DomComplexType, MemoryImageType>();
+            types.Add(keys[0], new MemoryImageType("chairType", "seatType", new MemoryImageField[0]));
+            types.Add(keys[1], new MemoryImageType("seatType", "", new MemoryImageField[0]));
+
+            string header = CppHeaderFactory.EmitHeader(types.Values, new string[0], "SEATS_H", new MemoryImageTypeSet(types));
+
+            Assert.Less(header.IndexOf("struct seatType" + Environment.NewLine), header.IndexOf("struct chairType : public seatType"));
+        }
+
         private static int[] ReadInts(byte[] bytes, int offset, int count)
         {
             var result = new int[count];
