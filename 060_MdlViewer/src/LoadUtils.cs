@@ -24,7 +24,7 @@ internal static class LoadUtils
 
 	public static void ParseFloat(string s, out float v)
 	{
-		v = float.Parse(s);
+		v = float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public static void ParseUShort(string s, out ushort v)
