@@ -6,6 +6,26 @@ namespace ModifyXml.Tests
     [TestFixture]
     public class ModifyXmlTests
     {
+        [SetUp]
+        public void ClearSharedOptions()
+        {
+            // The options are one shared instance, and each -xpath is appended to it.
+            Options.Get.XPath.Clear();
+        }
+
+        [Test]
+        public void AMalformedXPathStopsWithoutSaving()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "<root><a><b>x</b></a></root>");
+
+            typeof(Options).Assembly.EntryPoint.Invoke(null, new object[] {
+                new[] { "-file", file, "-xpath", "a/b/text()", "-xpath", "[", "-value", "y" } });
+
+            Assert.AreEqual("<root><a><b>x</b></a></root>", File.ReadAllText(file));
+            File.Delete(file);
+        }
+
         [Test]
         public void SetsTheNodeFoundByChainedXPathsAndSavesInPlace()
         {
