@@ -20,5 +20,14 @@ namespace ProcessUtils.Tests
             Assert.IsTrue(SpinWait.SpinUntil(() => { lock (lines) return lines.Count == 2; }, 5000));
             CollectionAssert.AreEquivalent(new[] { "out:out", "err:err" }, lines);
         }
+
+        [Test, Timeout(30000)]
+        public void AMissingProgramFailsRunWithTheStartError()
+        {
+            ProcessRunner runner = new ProcessRunner("/no/such/tool", "");
+            System.Exception e = Assert.Throws<System.InvalidOperationException>(() => runner.Run());
+            // The start failure itself is passed on, not lost in the reader or run threads.
+            Assert.IsInstanceOf<System.ComponentModel.Win32Exception>(e.InnerException);
+        }
     }
 }
