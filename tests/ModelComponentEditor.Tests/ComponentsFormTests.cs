@@ -54,6 +54,17 @@ namespace ModelComponentEditor.Tests
         }
 
         [Test]
+        public void DeleteWithNoComponentLeftDoesNothing()
+        {
+            using (ComponentsForm form = Open())
+            {
+                ToolStrip bar = (ToolStrip)form.Controls.Find("toolStrip", true)[0];
+                bar.Items["deleteButton"].PerformClick();
+                Assert.DoesNotThrow(() => bar.Items["deleteButton"].PerformClick());
+            }
+        }
+
+        [Test]
         public void AnAddedComponentIsSavedWithTheSkinDefaultsOnApply()
         {
             using (ComponentsForm form = Open())
