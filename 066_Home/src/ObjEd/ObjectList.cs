@@ -102,7 +102,7 @@ namespace Home.Object
         {
             object o = m_list[index];
             m_list.RemoveAt(index);
-            OnRemoved(Name, index, o);
+            OnRemoved(m_childName, index, o);
         }
 
         public object this[int index]
