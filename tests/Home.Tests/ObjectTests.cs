@@ -47,6 +47,72 @@ namespace Home.Tests
         }
 
         [Test]
+        public void OdcIsReadBackWithItsDataGroupsAndIds()
+        {
+            Uuid uuid = ObjectManager.Instance.CreateObject().Uuid;
+            Directory.CreateDirectory(Path.Combine(ObjectsFolder.Objects, uuid.ToString()));
+            File.WriteAllText(Path.Combine(ObjectsFolder.Objects, uuid.ToString(), "object.odc"),
+                "<odc><version>1</version><uuid>" + uuid + "</uuid>" +
+                "<data component=\"header\"><element name=\"object_version\">1</element></data>" +
+                "<data component=\"furniture\"><element name=\"model\">m.mdl</element><element name=\"collision\">c.hkx</element></data>" +
+                "<entitlements><entitlement_id territory=\"SCEE\">E1</entitlement_id><entitlement_id territory=\"SCEA\">E2</entitlement_id>" +
+                "<category_id territory=\"SCEE\">C1</category_id></entitlements></odc>");
+
+            Odc odc = ObjectManager.LoadOdc(uuid);
+
+            Assert.That(odc.ComponentData.Count, Is.EqualTo(2));
+            Assert.That(odc.ComponentData[1].Elements[1].Value, Is.EqualTo("c.hkx"));
+            Assert.That(odc.Entitlements.GetEntitlementId("SCEA").Value, Is.EqualTo("E2"));
+            Assert.That(odc.Entitlements.GetCategoryId("SCEE").Value, Is.EqualTo("C1"));
+        }
+
+        [Test]
+        public void ListItemsChangedAndRemovedAreWritten()
+        {
+            IObjectDef coat = CreateNamed("coat_name", "Coat");
+            coat.AddComponent(coat.CreateComponent("clothing"));
+            ObjectList rigs = (ObjectList)coat.GetComponent("clothing").GetData("target_rigs");
+            rigs.Add("a");
+            rigs.Add("b");
+            coat.Write();
+
+            rigs[0] = "c";
+            coat.Write();
+            Assert.That(File.ReadAllText(Path.Combine(ObjectsFolder.Objects, coat.Uuid.ToString(), "object.xml")), Does.Contain(">c<"));
+            rigs.Remove("b");
+            coat.Write();
+
+            ObjectManager.Instance.ClearCache();
+            ObjectList loaded = (ObjectList)ObjectManager.Instance.GetObject(coat.Uuid).GetComponent("clothing").GetData("target_rigs");
+            Assert.That(loaded, Is.EqualTo(new[] { "c" }));
+        }
+
+        [Test]
+        public void RemovedLocalisedItemLeavesThePhraseThatSharesItsText()
+        {
+            IObjectDef lamp = CreateNamed("lamp2_name", "Lamp2");
+            ObjectLocalisedItem other = lamp.CreateLocalisedItem("Lamp2");
+            lamp.AddLocalisedItem(other);
+            lamp.Write();
+
+            lamp.RemoveLocalisedItem(other);
+            lamp.Write();
+
+            string written = File.ReadAllText(Path.Combine(ObjectsFolder.Objects, lamp.Uuid.ToString(), "localisation.xml"));
+            Assert.That(written, Does.Contain("\"REF\">lamp2_name<").And.Not.Contain("\"REF\">Lamp2<"));
+        }
+
+        [Test]
+        public void BlankReferenceOverABlankOneStaysBlank()
+        {
+            ObjectLocalisedItem item = ObjectManager.Instance.CreateObject().CreateLocalisedItem("");
+
+            item.SetReference("", " ");
+
+            Assert.That(item.Reference, Is.EqualTo(""));
+        }
+
+        [Test]
         public void CloneKeepsComponentsUnderANewUuid()
         {
             IObjectDef original = CreateNamed("sofa_name", "Sofa");
