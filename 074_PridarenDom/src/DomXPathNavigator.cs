@@ -281,6 +281,7 @@ namespace Pridaren.Dom
             {
                 m_domObject = domObj;
                 m_state = State.Element;
+                m_index = 0;
                 return true;
             }
 
