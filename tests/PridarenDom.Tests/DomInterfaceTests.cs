@@ -80,6 +80,42 @@ namespace PridarenDom.Tests
         }
 
         [Test]
+        public void AConstraintRemovedBeforeTheTickIsNotRun()
+        {
+            DomCollection collection = TestSchema.ReadDocument(TestSchema.Document);
+            DomObject a = collection.RootDomObject.GetChildren("shape")[0], b = collection.RootDomObject.GetChildren("shape")[1];
+            DomInterfaceRegistry.RegisterInterface<SameColor>(Shape.Type);
+            SameColor constraint = a.CreateInterface<SameColor>();
+            DomConstraintManager manager = collection.Repository.ConstraintManager;
+            constraint.Inputs.Add(a);
+            constraint.Outputs.Add(b);
+            manager.AddConstraint(constraint);
+            manager.RemoveConstraint(constraint);
+
+            manager.Tick();
+            Assert.AreEqual("red", b.GetAttribute("color"));
+        }
+
+        [Test]
+        public void ConstraintsThatFeedEachOtherTick()
+        {
+            DomCollection collection = TestSchema.ReadDocument(TestSchema.Document);
+            DomObject a = collection.RootDomObject.GetChildren("shape")[0], b = collection.RootDomObject.GetChildren("shape")[1];
+            DomInterfaceRegistry.RegisterInterface<SameColor>(Shape.Type);
+            SameColor toB = a.CreateInterface<SameColor>(), toA = b.CreateInterface<SameColor>();
+            DomConstraintManager manager = collection.Repository.ConstraintManager;
+            toB.Inputs.Add(a);
+            toB.Outputs.Add(b);
+            toA.Inputs.Add(b);
+            toA.Outputs.Add(a);
+            manager.AddConstraint(toB);
+            manager.AddConstraint(toA);
+
+            manager.Tick();
+            Assert.AreEqual(a.GetAttribute("color"), b.GetAttribute("color"));
+        }
+
+        [Test]
         public void BinaryPersisterWritesAttributesThenChildren()
         {
             DomCollection collection = TestSchema.ReadDocument(TestSchema.Document);

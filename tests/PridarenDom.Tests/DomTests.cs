@@ -54,6 +54,13 @@ namespace PridarenDom.Tests
         }
 
         [Test]
+        public void AnElementTheSchemaDoesNotKnowIsSkippedAlone()
+        {
+            DomObject root = TestSchema.ReadDocument(TestSchema.Document.Replace("<shape name='a'", "<note/><shape name='a'")).RootDomObject;
+            Assert.AreEqual(2, root.GetChildren("shape").Count);
+        }
+
+        [Test]
         public void UriAttributeResolvesToObjectById()
         {
             DomObject root = TestSchema.ReadDocument(TestSchema.Document).RootDomObject;
