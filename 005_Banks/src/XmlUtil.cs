@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 namespace Banks {
@@ -57,9 +58,11 @@ namespace Banks {
 		/// <param name="name">Name of element to read to</param>
 		public static void ReadEndElement(XmlReader rdr, string name) {
 			// Reads forward until the closing tag of the given name. If that closing tag never
-			// comes, Read stops advancing at the end of the stream and this loop never exits.
+			// comes, Read stops advancing at the end of the stream and an exception is thrown.
 			while (rdr.NodeType != XmlNodeType.EndElement || rdr.Name != name) {
-				rdr.Read();
+				if (!rdr.Read()) {
+					throw new ApplicationException("element not found");
+				}
 			}
 			rdr.ReadEndElement();
 		}
@@ -76,6 +79,18 @@ namespace Banks {
 			// this depth, and stops on the first shallower node or at the end of the stream.
 			int depth = rdr.Depth;
 			while (rdr.Read() && rdr.Depth >= depth);
+		}
+
+		/// <summary>
+		/// Parses a float written with the invariant culture; text that earlier saves wrote under
+		/// a comma culture falls back to the current culture
+		/// </summary>
+		public static float ParseFloat(string text) {
+			float result;
+			if (Single.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out result)) {
+				return result;
+			}
+			return Single.Parse(text);
 		}
 	}
 }

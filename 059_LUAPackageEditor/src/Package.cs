@@ -152,20 +152,19 @@ namespace LUAPackageEditor
 			}
 			else
 			{
-				// Assumes a rooted path starts with rootPath. A shorter path throws, and a path
-				// outside the root is cut at the wrong place.
-				string tempPath = FilePath.Substring( rootPath.Length );
-				return tempPath.TrimStart('\\');
+				// A rooted path under rootPath is made relative to it; any other rooted path is
+				// returned whole.
+				return FileUtils.GetRelativePath( rootPath, FilePath );
 			}
 		}
 
 		/// <summary>
-		/// m_PackageRoot is never set in this class, so rooted paths come back nearly whole, with
-		/// only the leading backslashes trimmed.
+		/// Uses the static FileUtils.PackageRoot, as the header does, since m_PackageRoot is never
+		/// set in this class.
 		/// </summary>
 		public string AbsoluteToRelative( string FilePath )
 		{
-			return GetRelativePath( m_PackageRoot, FilePath ).Replace("/","\\");
+			return FileUtils.AbsoluteToRelative( FilePath ).Replace("/","\\");
 		}
 
 		public void Save( string fileName )

@@ -180,6 +180,8 @@ namespace Home.Object.Controls.ObjectListEditor
             IObjectDef object_def = ObjectManager.Instance.CreateObject();
 
             _exportManager.SetExportType(object_def.Uuid, EditType.New);
+
+            RefreshToolStripButtons();
         }
 
         /// <summary>
@@ -227,7 +229,7 @@ namespace Home.Object.Controls.ObjectListEditor
         {
             foreach (Uuid uuid in GetSelectedUuids())
             {
-                string objectPath = ObjectManager.Instance.GetObject(uuid).Uri.AbsolutePath;
+                string objectPath = ObjectManager.Instance.GetObject(uuid).Uri.LocalPath;
                 Process.Start("explorer.exe", "\"" + objectPath.Replace("/", @"\").Replace("\"", "") + "\"");
                 break; // ignore all but the first object
             }
