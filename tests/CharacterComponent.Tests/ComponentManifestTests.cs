@@ -12,16 +12,24 @@ namespace CharacterComponent.Tests
             "<SKIN><MATERIAL type='Asian'><MAPS name='skin'><MAP type='colourMap'>c.dds</MAP></MAPS></MATERIAL></SKIN></COMPONENT>" +
             "</COMPONENT_GROUP><COMPONENT name='Hat'><MODEL file='chars/hat.mdl'/></COMPONENT></CUSTOM></COMPONENT_MANIFEST>";
 
-        [Test]
-        public void FindsByModelEditsWithEventsAndSavesWithNewUids()
+        /// <summary>The manifest above, written to components.xml in a new build folder and loaded.</summary>
+        private static ComponentManifest LoadManifest(out string dir, out string file)
         {
-            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
             BuildPath.Path = dir;
-            string file = Path.Combine(dir, "components.xml");
+            file = Path.Combine(dir, "components.xml");
             File.WriteAllText(file, Manifest);
             ComponentManifest manifest = new ComponentManifest();
             manifest.Load(file);
+            return manifest;
+        }
+
+        [Test]
+        public void FindsByModelEditsWithEventsAndSavesWithNewUids()
+        {
+            string dir, file;
+            ComponentManifest manifest = LoadManifest(out dir, out file);
 
             Component body = manifest.GetComponentsByModel("Chars/Male/Body.mdl")[0];
             Assert.AreEqual("chars/male/textures/c.dds", body.Materials[0].ColourMap);
@@ -46,13 +54,8 @@ namespace CharacterComponent.Tests
         [Test]
         public void AModelMovedFromASubfolderToTheBuildFolderReadsBack()
         {
-            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(dir);
-            BuildPath.Path = dir;
-            string file = Path.Combine(dir, "components.xml");
-            File.WriteAllText(file, Manifest);
-            ComponentManifest manifest = new ComponentManifest();
-            manifest.Load(file);
+            string dir, file;
+            ComponentManifest manifest = LoadManifest(out dir, out file);
 
             Component body = manifest.GetComponentsByModel("chars/male/body.mdl")[0];
             body.Model = "body.mdl";

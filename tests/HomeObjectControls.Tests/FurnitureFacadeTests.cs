@@ -15,20 +15,27 @@ namespace Home.Tests.ObjectControls
             return (CheckBox)parent.Controls.Find("activeCollisionCheckBox", true).Single();
         }
 
-        [Test, Apartment(System.Threading.ApartmentState.STA)]
-        public void UseActiveCollisionSetsTheSafeVolumeAndReadsItBackUntilUnticked()
+        /// <summary>A new, saved object with a furniture component, after the tools files the facades read.</summary>
+        private static IObjectDef NewChair()
         {
             string tools = Path.Combine(ObjectsFolder.Top, "Tools");
             File.Copy(Path.Combine(TestContext.CurrentContext.TestDirectory, "../../../../../050_HomeDccObjectIds/config/HomeIds.xml"),
                 Path.Combine(tools, "config/HomeIds.xml"), true);
             Directory.CreateDirectory(Path.Combine(tools, "Config"));
             File.WriteAllText(Path.Combine(tools, "Config/Localisation.xml"), "<Localisation><Regions><Region name=\"English\" /></Regions></Localisation>");
-            Directory.CreateDirectory(Path.Combine(ObjectsFolder.Root, "Build/art/chair"));
-            File.WriteAllText(Path.Combine(ObjectsFolder.Root, "Build/art/chair/active.hkx"), "");
-            SceneInfo scene = new SceneInfo(Path.Combine(ObjectsFolder.Root, "art/chair/chair.max"), "FurnitureFacadeTests");
             IObjectDef chair = ObjectManager.Instance.CreateObject();
             SafeObjectAccess.ForceGetComponent(chair, "furniture");
             chair.Write();
+            return chair;
+        }
+
+        [Test, Apartment(System.Threading.ApartmentState.STA)]
+        public void UseActiveCollisionSetsTheSafeVolumeAndReadsItBackUntilUnticked()
+        {
+            Directory.CreateDirectory(Path.Combine(ObjectsFolder.Root, "Build/art/chair"));
+            File.WriteAllText(Path.Combine(ObjectsFolder.Root, "Build/art/chair/active.hkx"), "");
+            SceneInfo scene = new SceneInfo(Path.Combine(ObjectsFolder.Root, "art/chair/chair.max"), "FurnitureFacadeTests");
+            IObjectDef chair = NewChair();
             string folder = Path.Combine(ObjectsFolder.Objects, chair.Uuid.ToString());
 
             foreach (bool tick in new[] { true, false })
@@ -58,14 +65,7 @@ namespace Home.Tests.ObjectControls
         [Test, Apartment(System.Threading.ApartmentState.STA)]
         public void AttachWithoutASceneLeavesUseActiveCollisionDisabled()
         {
-            string tools = Path.Combine(ObjectsFolder.Top, "Tools");
-            File.Copy(Path.Combine(TestContext.CurrentContext.TestDirectory, "../../../../../050_HomeDccObjectIds/config/HomeIds.xml"),
-                Path.Combine(tools, "config/HomeIds.xml"), true);
-            Directory.CreateDirectory(Path.Combine(tools, "Config"));
-            File.WriteAllText(Path.Combine(tools, "Config/Localisation.xml"), "<Localisation><Regions><Region name=\"English\" /></Regions></Localisation>");
-            IObjectDef chair = ObjectManager.Instance.CreateObject();
-            SafeObjectAccess.ForceGetComponent(chair, "furniture");
-            chair.Write();
+            IObjectDef chair = NewChair();
 
             using (FacadeChooserDialog dialog = new FacadeChooserDialog())
             {

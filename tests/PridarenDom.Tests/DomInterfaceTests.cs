@@ -60,17 +60,31 @@ namespace PridarenDom.Tests
             Assert.IsNull(circle.GetChild("label").CreateInterface<Shape>());
         }
 
+        /// <summary>The test document's two shapes, with SameColor registered on shapes; returns its constraint manager.</summary>
+        private static DomConstraintManager ReadShapes(out DomObject a, out DomObject b)
+        {
+            DomCollection collection = TestSchema.ReadDocument(TestSchema.Document);
+            a = collection.RootDomObject.GetChildren("shape")[0];
+            b = collection.RootDomObject.GetChildren("shape")[1];
+            DomInterfaceRegistry.RegisterInterface<SameColor>(Shape.Type);
+            return collection.Repository.ConstraintManager;
+        }
+
+        /// <summary>A constraint that gives <paramref name="to"/> the colour of <paramref name="from"/>.</summary>
+        private static SameColor SameColorAs(DomObject from, DomObject to)
+        {
+            SameColor constraint = from.CreateInterface<SameColor>();
+            constraint.Inputs.Add(from);
+            constraint.Outputs.Add(to);
+            return constraint;
+        }
+
         [Test]
         public void ConstraintsRunWhenTheirInputsChange()
         {
-            DomCollection collection = TestSchema.ReadDocument(TestSchema.Document);
-            DomObject a = collection.RootDomObject.GetChildren("shape")[0], b = collection.RootDomObject.GetChildren("shape")[1];
-            DomInterfaceRegistry.RegisterInterface<SameColor>(Shape.Type);
-            SameColor constraint = a.CreateInterface<SameColor>();
-            DomConstraintManager manager = collection.Repository.ConstraintManager;
-            constraint.Inputs.Add(a);
-            constraint.Outputs.Add(b);
-            manager.AddConstraint(constraint);
+            DomObject a, b;
+            DomConstraintManager manager = ReadShapes(out a, out b);
+            manager.AddConstraint(SameColorAs(a, b));
 
             manager.Tick();
             Assert.AreEqual("blue", b.GetAttribute("color"));
@@ -82,13 +96,9 @@ namespace PridarenDom.Tests
         [Test]
         public void AConstraintRemovedBeforeTheTickIsNotRun()
         {
-            DomCollection collection = TestSchema.ReadDocument(TestSchema.Document);
-            DomObject a = collection.RootDomObject.GetChildren("shape")[0], b = collection.RootDomObject.GetChildren("shape")[1];
-            DomInterfaceRegistry.RegisterInterface<SameColor>(Shape.Type);
-            SameColor constraint = a.CreateInterface<SameColor>();
-            DomConstraintManager manager = collection.Repository.ConstraintManager;
-            constraint.Inputs.Add(a);
-            constraint.Outputs.Add(b);
+            DomObject a, b;
+            DomConstraintManager manager = ReadShapes(out a, out b);
+            SameColor constraint = SameColorAs(a, b);
             manager.AddConstraint(constraint);
             manager.RemoveConstraint(constraint);
 
@@ -99,17 +109,10 @@ namespace PridarenDom.Tests
         [Test]
         public void ConstraintsThatFeedEachOtherTick()
         {
-            DomCollection collection = TestSchema.ReadDocument(TestSchema.Document);
-            DomObject a = collection.RootDomObject.GetChildren("shape")[0], b = collection.RootDomObject.GetChildren("shape")[1];
-            DomInterfaceRegistry.RegisterInterface<SameColor>(Shape.Type);
-            SameColor toB = a.CreateInterface<SameColor>(), toA = b.CreateInterface<SameColor>();
-            DomConstraintManager manager = collection.Repository.ConstraintManager;
-            toB.Inputs.Add(a);
-            toB.Outputs.Add(b);
-            toA.Inputs.Add(b);
-            toA.Outputs.Add(a);
-            manager.AddConstraint(toB);
-            manager.AddConstraint(toA);
+            DomObject a, b;
+            DomConstraintManager manager = ReadShapes(out a, out b);
+            manager.AddConstraint(SameColorAs(a, b));
+            manager.AddConstraint(SameColorAs(b, a));
 
             manager.Tick();
             Assert.AreEqual(a.GetAttribute("color"), b.GetAttribute("color"));

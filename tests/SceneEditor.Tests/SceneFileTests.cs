@@ -29,13 +29,19 @@ namespace SceneEditor.Tests
             host.Start();
         }
 
+        /// <summary>A new scene at the path, or the one saved there, opened in the editor.</summary>
+        private static SceneDocument OpenScene(string path, bool isNew)
+        {
+            DomCollection collection = s_editor.CreateCollection(new Uri(path), isNew);
+            DomEditor.Repository.Add(collection);
+            return (SceneDocument)s_editor.OpenDocument(collection, !isNew);
+        }
+
         [Test]
         public void SceneIsEditedSavedAndOpenedAgain()
         {
             string path = Path.Combine(s_project, "build/scenes/room.scene");
-            DomCollection collection = s_editor.CreateCollection(new Uri(path), true);
-            DomEditor.Repository.Add(collection);
-            var scene = (SceneDocument)s_editor.OpenDocument(collection, false);
+            SceneDocument scene = OpenScene(path, true);
             IGameObjectFolder objects = scene.Game.GetFolder<IGameObjectFolder>();
             var light = new DomObject(Pridaren.Games.Editors.Internal.GameObjectFolder.GameObjectElement, Light.Type);
             light.SetAttribute(Light.ColourElement, new float[] { 1, 0.5f, 0 });
@@ -45,9 +51,7 @@ namespace SceneEditor.Tests
 
             // the scene is written with resource-root links and reads back through the editor
             Assert.That(File.ReadAllText(path), Does.Contain("lightType").And.Contain("colour=\"1 0.5 0\""));
-            DomCollection reread = s_editor.CreateCollection(new Uri(path), false);
-            DomEditor.Repository.Add(reread);
-            var opened = (SceneDocument)s_editor.OpenDocument(reread, true);
+            SceneDocument opened = OpenScene(path, false);
             DomObject read = opened.Game.GetFolder<IGameObjectFolder>().GameObjects[0].InternalObject;
             Assert.AreEqual(Light.Type, read.Type);
             Assert.AreEqual(new float[] { 1, 0.5f, 0 }, read.GetAttribute(Light.ColourElement));
@@ -63,9 +67,7 @@ namespace SceneEditor.Tests
         public void APictureHooksMovedCameraKeepsItsPlaceWhenTheSceneIsOpenedAgain()
         {
             string path = Path.Combine(s_project, "build/scenes/hook.scene");
-            DomCollection collection = s_editor.CreateCollection(new Uri(path), true);
-            DomEditor.Repository.Add(collection);
-            var scene = (SceneDocument)s_editor.OpenDocument(collection, false);
+            SceneDocument scene = OpenScene(path, true);
             var hook = new DomObject(Pridaren.Games.Editors.Internal.GameObjectFolder.GameObjectElement, PictureHook.Type);
             hook.Construct();
             scene.Recorder.DoLogicalCommand(() => scene.Game.GetFolder<IGameObjectFolder>().GameObjects.Add(hook.CreateInterface<IGameObject>()), "Add hook");
@@ -74,9 +76,7 @@ namespace SceneEditor.Tests
             scene.Write();
             s_editor.CloseDocument(scene);
 
-            DomCollection reread = s_editor.CreateCollection(new Uri(path), false);
-            DomEditor.Repository.Add(reread);
-            var opened = (SceneDocument)s_editor.OpenDocument(reread, true);
+            SceneDocument opened = OpenScene(path, false);
             DomObject read = opened.Game.GetFolder<IGameObjectFolder>().GameObjects[0].InternalObject;
             read.CreateInterface<PictureHook>();
             Assert.AreEqual(new Vec3F(1, 2, 3), read.GetChildren(PictureHook.CameraElement)[0].CreateInterface<IRenderableNode>().Translation);
