@@ -218,8 +218,8 @@ namespace DccObjectUpdate
 
         /// <summary>
         /// Mappings with quality zero carry no object material and take the scene textures as they
-        /// are, as does an object that lacks the mapped material. Any other mapping keeps the object's file for each slot both share and takes the
-        /// scene file for slots only the scene has.
+        /// are, as does an object that lacks the mapped material. Any other mapping keeps the object's
+        /// file for each slot both share and takes the scene file for slots only the scene has.
         /// </summary>
         public void SetMappingOnObjectDef(SceneInfo dccInfo, SceneInfo objectInfo, IObjectDef objectDef)
         {
