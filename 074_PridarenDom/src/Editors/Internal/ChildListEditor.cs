@@ -176,8 +176,8 @@ namespace Pridaren.Dom.Editors.Internal
             }
 
             /// <summary>
-            /// Tries every child slot of the parent that accepts the object. The same move can
-            /// therefore run once for each matching slot.
+            /// Uses the first child slot of the parent that accepts the object, so the move runs
+            /// only once.
             /// </summary>
             protected virtual DomObject Insert(int index, DomObject domObject)
             {
@@ -216,6 +216,7 @@ namespace Pridaren.Dom.Editors.Internal
                         }, Localization.DragAndDrop);
                         Refresh();
                     }
+                    break;
                 }
                 return domObject;
             }
@@ -242,8 +243,9 @@ namespace Pridaren.Dom.Editors.Internal
                 // order.
                 int index = GetInsertionIndex(pt.Y);
                 var converted = Convert(e.Data);
-                foreach (var item in converted)
-                    Insert(index++, item);
+                if (converted != null)
+                    foreach (var item in converted)
+                        Insert(index++, item);
 
                 base.OnDragDrop(e);
             }
