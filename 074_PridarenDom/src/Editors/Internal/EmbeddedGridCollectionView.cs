@@ -297,12 +297,10 @@ namespace Pridaren.Dom.Editors.Internal
             DomEditor.Repository.ChildInserted += Repository_ChildInserted;
             DomEditor.Repository.ChildRemoved += Repository_ChildRemoved;
 
+            m_orientHorizontal = orientHorizontal;
             BindCollection();
 
             this.DoubleBuffered = true;
-            // The orientation is set after BindCollection, so layout during that first bind still
-            // uses the default vertical orientation.
-            m_orientHorizontal = orientHorizontal;
         }
 
         protected override void OnParentChanged(EventArgs e)
@@ -608,7 +606,7 @@ namespace Pridaren.Dom.Editors.Internal
                 int ns = s;
                 // Keys is a flags enum, so the test masks off modifier bits. Shift+Down also moves
                 // the selection.
-                if ((keyData & Keys.Down) == Keys.Down)
+                if ((keyData & Keys.KeyCode) == Keys.Down)
                 {
                     ns++;
                     // Moving past either end wraps around. A single row leaves ns equal to s, so
@@ -616,7 +614,7 @@ namespace Pridaren.Dom.Editors.Internal
                     if (ns >= r)
                         ns = 0; // Wrap to start
                 }
-                else if ((keyData & Keys.Up) == Keys.Up)
+                else if ((keyData & Keys.KeyCode) == Keys.Up)
                 {
                     ns--;
                     if (ns < 0)
