@@ -35,7 +35,7 @@ namespace Pridaren.Dom.Editors.Internal
                 return new DomUri(retn.ToString());
             }
 
-            return retn.ToString();
+            return retn != null ? retn.ToString() : null;
         }
 
         protected override void InitializeDialog(OpenFileDialog dialog)
