@@ -22,6 +22,8 @@ namespace Pridaren.Dom.Editors.Internal
         public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
             object retn = base.EditValue(context, provider, value);
+            if (retn == null)
+                return value;
             // Returns a DomUri only when the edited value already was one, so the property's type
             // is kept.
             if (value is DomUri)
