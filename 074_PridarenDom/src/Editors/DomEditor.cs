@@ -412,7 +412,8 @@ namespace Pridaren.Dom.Editors
                         // return different objects than it was given.
                         List<Path<DomObject>> list = new List<Path<DomObject>>(insertions.Count);
                         foreach (DomObject insertion in insertions)
-                            list.Add(new Path<DomObject>(insertion.GetPath()));
+                            if (insertion != null)
+                                list.Add(new Path<DomObject>(insertion.GetPath()));
                         // The main Selection is replaced with the inserted objects, whatever keys
                         // SelectionKeys holds.
                         Context.Selection.SetRange(list);

@@ -201,6 +201,8 @@ namespace Pridaren.Dom.Editors
 				    ILayer subLayer = domObject.CreateInterface<ILayer>();
                     if (subLayer != null)
 				    {
+					    if (layer.InternalObject.IsDescendantOf(domObject))
+						    return null;
 					    if (domObject.Parent != null)
 			    			domObject.Parent.RemoveChild(domObject);
 					    layer.Layers.Add(subLayer);
