@@ -137,7 +137,9 @@ namespace Pridaren.Dom.Editors.Projects
         {
             // Relies on a drag or mouse event having set m_lastHit first; if the hit is not a
             // layer, layer is null.
-            ILayer layer = m_lastHit.CreateInterface<ILayer>();
+            ILayer layer = m_lastHit != null ? m_lastHit.CreateInterface<ILayer>() : null;
+            if (layer == null)
+                return null;
             IDomObjectReference<IDomObjectInterface> reference;
             IVisible visible = domObject.CreateInterface<IVisible>();
             if (visible != null)
@@ -396,13 +398,15 @@ namespace Pridaren.Dom.Editors.Projects
             }
         }
         /// <summary>
-        /// Recursive, so nesting depth sets the stack depth; each reference's target must exist,
-        /// since InternalReference is dereferenced without a check.
+        /// Recursive, so nesting depth sets the stack depth; references whose target no longer
+        /// exists are skipped.
         /// </summary>
         private void ShowLayer(ILayer layer, Boolean show){   
             layer.Visible=show;
             foreach(IDomObjectReference orig in layer.References)
             {
+                 if (orig.InternalReference == null)
+                     continue;
                  IVisible v = orig.InternalReference.CreateInterface<IVisible>();
                  if(v !=  null)
                      v.Visible = show;
