@@ -452,7 +452,7 @@ namespace Pridaren.Dom.Editors.Projects
                 OnItemRemoved(new ItemRemovedEventArgs<object>(-1, e.OldChild, e.Parent));
 
                 // create slot?
-                IDomObjectReference reference = e.NewChild.CreateInterface<IDomObjectReference>();
+                IDomObjectReference reference = e.OldChild.CreateInterface<IDomObjectReference>();
                 if (reference != null)
                 {
                     DomObject parent = e.Parent;
