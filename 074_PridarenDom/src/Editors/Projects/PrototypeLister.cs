@@ -51,19 +51,23 @@ namespace Pridaren.Dom.Editors.Projects
 
         public override void Bind(DomEditorContext context)
         {
-            // Binds only when the document root has a prototype folder, so Insert can assume
-            // m_prototypeFolder is set.
+            // Binds only when the document root has a prototype folder; otherwise the tree is
+            // unloaded and CanInsert refuses, so Insert can assume m_prototypeFolder is set.
             if (context != null 
                 && context.MasterCollection.RootDomObject.CreateInterface<IPrototypeFolder>() != null)
             {
                 base.Bind(context);
                 Load();
             }
+            else
+            {
+                Unload();
+            }
         }
 
         public override bool CanInsert(DomObject domObject)
         {
-            return true;
+            return m_prototypeFolder != null;
         }
 
         /// <summary>
