@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Text;
 
 using Pridaren.Collections;
 using Pridaren.Editors.Models;
@@ -157,7 +158,8 @@ namespace Pridaren.Dom.Editors
             CheckEditor(editor);
 
             IList<DomObject> domObjectsForPasting;
-            if (EnableGlobalClipboard)
+            bool useGlobalClipboard = EnableGlobalClipboard && GlobalClipboardCanPaste(editor);
+            if (useGlobalClipboard)
             {
                 domObjectsForPasting = GetDomObjectsToPaste(editor);
             }
@@ -174,7 +176,7 @@ namespace Pridaren.Dom.Editors
 
             editor.Insert(clonesForPasting);
 
-            if (EnableGlobalClipboard 
+            if (useGlobalClipboard 
               && domObjectsForPasting.Count > 0)
             {
                 // Referenced objects go into the collection of the first pasted clone, after the
@@ -479,7 +481,7 @@ namespace Pridaren.Dom.Editors
                 if (attr.Type.Type == typeof(DomUri))// We need to resolve this reference before deserialize
                 {
                     DomUri uri = (DomUri)value;
-                    if (!uri.Resolved &&
+                    if (uri != null && !uri.Resolved &&
                         !uri.InternalUri.IsAbsoluteUri)
                         uri.Resolve();
                 }
@@ -523,7 +525,7 @@ namespace Pridaren.Dom.Editors
                     if (attr.Type.Type == typeof(DomUri))
                     {
                         DomUri uri = (DomUri)value;
-                        if (uri.ResolvedObject != null
+                        if (uri != null && uri.ResolvedObject != null
                            &&!addedObjects.Contains(uri.ResolvedObject))
                         {
                             addedObjects.Add(uri.ResolvedObject);
@@ -539,7 +541,7 @@ namespace Pridaren.Dom.Editors
                         if (attr.Type.Type == typeof(DomUri))
                         {
                             DomUri uri = (DomUri)value;
-                            if (uri.ResolvedObject != null
+                            if (uri != null && uri.ResolvedObject != null
                                &&!addedObjects.Contains(uri.ResolvedObject))
                             {
                                 addedObjects.Add(uri.ResolvedObject);
@@ -556,12 +558,10 @@ namespace Pridaren.Dom.Editors
 
         private void WriteString(MemoryStream stream, String str)
         {
-            for (int i = 0; i < str.Length; i++)
-            {
-                // Each char is written as a single byte, so only characters below 256 round-trip.
-                // ParseDomObject turns the text back into bytes the same way.
-                stream.WriteByte((byte)str[i]);
-            }
+            // The text is written as UTF-8, which is how DeserializeFromGlobalClipboard reads it.
+            // ParseDomObject turns the text back into bytes the same way.
+            byte[] bytes = Encoding.UTF8.GetBytes(str);
+            stream.Write(bytes, 0, bytes.Length);
         }
 
         private List<DomObject> GetPathToRootTypes(DomObject domObject)
@@ -650,7 +650,7 @@ namespace Pridaren.Dom.Editors
             // on-path child above the copied object. After the reverse, path[0] is the deepest
             // node reached and the last entry is the deserialized root. If a node has no children,
             // later steps add nothing.
-            while (current < level)
+            while (current < level - 1)
             {
                 foreach (DomObject child in parent.Children)
                 {
@@ -720,7 +720,7 @@ namespace Pridaren.Dom.Editors
                 {
                     DomUri x = (DomUri)objA.GetAttribute(attr);
                     DomUri y = (DomUri)objB.GetAttribute(attr);
-                    if (x.ToString() != y.ToString())
+                    if ((x == null) != (y == null) || (x != null && x.ToString() != y.ToString()))
                     {
                         return false;
                     }
@@ -762,11 +762,13 @@ namespace Pridaren.Dom.Editors
                             DomObject original = p.Parent;
                             // Same standalone test as in GlobalClipboardCanInsert. The first node
                             // on the path, from deepest upward, that the editor accepts is
-                            // inserted, and the rest are skipped.
+                            // inserted as a clone, and the rest are skipped.
                             p.SetParent(null, p.MetaElement);
                             if (editor.CanInsert(testHostObject))
                             {
-                                editor.Insert(testHostObject);
+                                IList<DomObject> clones = DomObject.Clone(testHostObject);
+                                p.SetParent(original, p.MetaElement);
+                                editor.Insert(clones);
                                 break;
                             }
                             p.SetParent(original, p.MetaElement);
@@ -910,11 +912,9 @@ namespace Pridaren.Dom.Editors
 
         private DomObject ParseDomObject(Uri uri, String elementContent)
         {
-            MemoryStream steram = new MemoryStream(elementContent.Length);
-            for (int i = 0; i < elementContent.Length; i++)
-            {
-                steram.WriteByte((byte)elementContent[i]);
-            }
+            byte[] bytes = Encoding.UTF8.GetBytes(elementContent);
+            MemoryStream steram = new MemoryStream(bytes.Length);
+            steram.Write(bytes, 0, bytes.Length);
             // The stream is rewound so DomPersister reads from the start of the bytes just
             // written.
             steram.Seek(0, SeekOrigin.Begin);
