@@ -308,9 +308,10 @@ namespace Pridaren.Dom.Editors
                         return null;
                     }
 
-                    // we have verified the object is safe, so put that fact in the cache...will
+                    // once we have verified the object is safe, put that fact in the cache...will
                     // check against this later
-                    m_lockFreeCache.Add(domObject);
+                    if (FindLockedAncestor(domObject) == null)
+                        m_lockFreeCache.Add(domObject);
                 }
             }
             ;
