@@ -71,7 +71,7 @@ namespace Pridaren.Games.Editors.DisplayProxies
                 RenderState renderState = new RenderState(renderAction.RenderState);
                 // The wireframe copy drops lighting, solid color and alpha, so the outline follows
                 // the scene's wire color.
-                renderState.RenderMode &= ~(RenderMode.Wireframe | RenderMode.Lit | RenderMode.SolidColor | RenderMode.Alpha);
+                renderState.RenderMode &= ~(RenderMode.Lit | RenderMode.SolidColor | RenderMode.Alpha);
 
                 // Unlike the base class, these nodes are newly allocated and not taken from the
                 // action's pool.
