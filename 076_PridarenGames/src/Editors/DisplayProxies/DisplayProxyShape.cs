@@ -244,7 +244,8 @@ namespace Pridaren.Games.Editors.DisplayProxies
                 Vec4F oldWireColor = shapeState.WireframeColor;
 
                 // clear mode bits we'll set
-                shapeState.RenderMode &= ~(RenderMode.Wireframe | RenderMode.Textured | RenderMode.Lit | RenderMode.SolidColor | RenderMode.Alpha);
+                shapeState.RenderMode &= ~(RenderMode.Smooth | RenderMode.Wireframe | RenderMode.Textured | RenderMode.Lit | RenderMode.SolidColor | RenderMode.Alpha);
+                shapeState.RenderMode |= RenderMode.Wireframe;
 
                 // show wireframe
                 if (!shapeWire)
