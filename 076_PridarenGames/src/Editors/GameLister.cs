@@ -463,7 +463,10 @@ namespace Pridaren.Games.Editors
                         this.sourceControl_StatusChanged;
 
                     // Reload, because it wasn't initialized when we started.
-                    this.Load();
+                    if (m_gameDocument != null)
+                    {
+                        this.Load();
+                    }
                 }
             }
         }
@@ -505,7 +508,7 @@ namespace Pridaren.Games.Editors
 
             // Find RootDomObject which holds Sequences inside its Children collection
             IGameObjectFolder folder = null;
-            // Assumes a document is bound. If CollectionReloaded or PluginLoaded fires before
+            // Assumes a document is bound. If CollectionReloaded fires before
             // Bind, m_gameDocument is null and this throws.
             IGame gameObject = m_gameDocument.MasterCollection.RootDomObject.CreateInterface<IGame>();
             if (gameObject != null)
@@ -972,7 +975,7 @@ namespace Pridaren.Games.Editors
                     new ItemRemovedEventArgs<object>(-1, e.OldChild, e.Parent));
 
                 // See if this removal has opened a slot.
-                IDomObjectReference refInterface = e.NewChild.CreateInterface<IDomObjectReference>();
+                IDomObjectReference refInterface = e.OldChild.CreateInterface<IDomObjectReference>();
                 if (refInterface != null)
                 {
                     DomObject parent = e.Parent;
