@@ -273,6 +273,10 @@ namespace Pridaren.Games.Editors.Internal
 				{
 					DomUri uri = InternalObject.GetAttribute(m_refAttribute) as DomUri;
 					// Null for a loaded object that has no collection, or for an empty ref.
+					if (uri == null)
+					{
+						return null;
+					}
 					if (uri.ResolvedObject != null && uri.ResolvedObject.Collection == null)
 					{
 						return null;
