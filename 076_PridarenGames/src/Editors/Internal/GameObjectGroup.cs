@@ -22,7 +22,7 @@ namespace Pridaren.Games.Editors.Internal
         /// <summary>
         /// A meta element to define a game object element
         /// </summary>
-        [DomMetaElement("gameObject", "gameObjectFolderType", "gap")]
+        [DomMetaElement("gameObject", "gameObjectGroupType", "gap")]
         public static DomMetaElement GameObjectElement;
 
         /// <summary>
