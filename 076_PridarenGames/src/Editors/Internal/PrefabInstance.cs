@@ -90,7 +90,11 @@ namespace Pridaren.Games.Editors.Internal
         {
             // Get the assets that are 'used' by this client object instance
             PrefabOverride po = base.GetChild<PrefabOverride>(OverrideElement);
-            // Relies on the override child being present.
+            // An instance without an override child has no references.
+            if (po == null)
+            {
+                return new List<DomObject>();
+            }
             return po.GetAllReferences();
         }
 
