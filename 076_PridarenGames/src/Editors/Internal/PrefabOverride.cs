@@ -45,7 +45,7 @@ namespace Pridaren.Games.Editors.Internal
             {
                 IPrefab result = null;
                 DomUri uri = InternalObject.GetAttribute(PrefabAttribute) as DomUri;
-                DomObject loadedObject = uri.Resolve();
+                DomObject loadedObject = uri != null ? uri.Resolve() : null;
                 if (loadedObject != null)
                 {
                     result = loadedObject.CreateInterface<IPrefab>();
@@ -398,8 +398,7 @@ namespace Pridaren.Games.Editors.Internal
 
         /// <summary>
         /// Creates one override per nested prefab, recursively, so the override tree mirrors the
-        /// prefab tree. Called from the setter, so each child's setter already builds its own
-        /// children before the recursive call runs.
+        /// prefab tree. Called from the setter, so each child's setter builds its own children.
         /// </summary>
         private void BuildSubOverrides(IPrefab prefab)
         {
@@ -408,7 +407,6 @@ namespace Pridaren.Games.Editors.Internal
                 PrefabOverride childOverride = CreateChild<PrefabOverride>(SubOverrideElement);
                 childOverride.PrefabReference = subPrefab;
                 InternalObject.AddChild(SubOverrideElement, childOverride.InternalObject);
-                childOverride.BuildSubOverrides(subPrefab);
             }
         }
 
