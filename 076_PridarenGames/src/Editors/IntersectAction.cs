@@ -40,8 +40,12 @@ namespace Pridaren.Games.Editors
                 // Starts from the parent's world transform because DoChild applies the object's
                 // own transform.
                 Matrix4F xform = CalcWorldSpaceTransform(obj.Parent);
+                Matrix4F worldToParentXform = new Matrix4F();
+                worldToParentXform.Invert(xform);
+                Ray3F parentRay = ray;
+                parentRay.Transform(worldToParentXform);
          
-                DoChild(obj, ray, backfaceCull, xform);
+                DoChild(obj, parentRay, backfaceCull, xform);
             }
             float closestToEyeSoFar = float.MaxValue;
             foreach (Vec3F point in m_intersections)
