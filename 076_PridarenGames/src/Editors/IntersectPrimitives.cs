@@ -33,6 +33,8 @@ namespace Pridaren.Games.Editors
                 // Reloads the position binding and buffer on every call, so edits to the mesh data
                 // are picked up without reattaching.
                 InitData(mesh);
+                if (m_primIndex == -1)
+                    return false;
                 int[] primitiveSizes = m_primitives.PrimitiveSizes;
                 int[] primitiveIndices = m_primitives.PrimitiveIndices;
                 int numPrims = primitiveSizes.Length;
@@ -117,6 +119,8 @@ namespace Pridaren.Games.Editors
             if (mesh != null)
             {
                 InitData(mesh);
+                if (m_primIndex == -1)
+                    return false;
                 int[] primitiveSizes = m_primitives.PrimitiveSizes;
                 int[] primitiveIndices = m_primitives.PrimitiveIndices;
                 int numPrims = primitiveSizes.Length;
