@@ -154,8 +154,9 @@ namespace Pridaren.Games.Editors.Linears
 			else
 			{
 				// On an exact hit, step forward so that index - 1 and index still bracket the
-				// value; t = 0 gives index 1.
-				index++;
+				// value; t = 0 gives index 1, and a hit on the last sample stays there.
+				if (index == 0 || index < lengths.Length - 1)
+					index++;
 			}
 
 			if (index < lengths.Length)
