@@ -180,8 +180,10 @@ namespace Pridaren.Games.Editors.Linears
 
                     // find the plane that all 3 points are on
                     s_planeNormal = Vec3F.Cross(p1 - p2, p3 - p2);
-                    // Collinear neighbours give a zero cross product, and the normal would then be
-                    // NaN.
+                    // Collinear neighbours give a zero cross product, so the plane then faces the
+                    // pick ray instead.
+                    if (s_planeNormal.Length == 0)
+                        s_planeNormal = TransformUtils.CreateRay(x, y, camera).Direction;
                     s_planeNormal /= s_planeNormal.Length;
                     s_planeDistance = -Vec3F.Dot(p2, s_planeNormal);
 
