@@ -346,7 +346,7 @@ namespace Pridaren.Games.Editors.Linears
                             s_pickAction.Clear();
                             s_node.Visible = true;
                             s_visible = true;
-                        } else if ((Control.ModifierKeys & Keys.Control) != 0)
+                        } else if ((Control.ModifierKeys & Keys.Control) != 0 && s_grid != null)
                         {
                             // project point on grid
                             Vec3F hit = new Vec3F();
@@ -395,8 +395,8 @@ namespace Pridaren.Games.Editors.Linears
             if (game != null)
             {
                 IGame currentGame = game.Game;                
-                // The grid is only set for game documents; Ctrl-dragging otherwise reads a null
-                // s_grid.
+                // The grid is only set for game documents; Ctrl-dragging otherwise falls back to
+                // the plane drag.
                 s_grid = currentGame.GridObject;
             }            
 
