@@ -59,7 +59,7 @@ namespace Pridaren.Games.Editors.Linears
 				
 				// If one interval is as long as or longer than the whole linear, nothing is
 				// rebuilt and the earlier instances remain.
-				if (t < 1.0f)
+				if (recordLength > 0.0f && t < 1.0f)
 				{
 					// Truncates, so length 10 and interval 3 give 3 instances at t = 0, 0.3 and
 					// 0.6, with no instance at the far end.
