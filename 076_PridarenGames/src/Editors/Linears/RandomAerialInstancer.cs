@@ -61,6 +61,12 @@ namespace Pridaren.Games.Editors.Linears
                         Vec3F cross = (Vec3F.Cross(poly.V1 - poly.V0, poly.V2 - poly.V0));
                         totalArea += cross.Length;
                     }
+                    if (totalArea <= 0.0f)
+                    {
+                        m_instances = new InstanceInfo[0];
+                        m_recalcInstances = false;
+                        return m_instances;
+                    }
 
                     
                     foreach (Triangle3F poly in polys)
