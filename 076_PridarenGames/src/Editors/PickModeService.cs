@@ -47,7 +47,7 @@ namespace Pridaren.Games.Editors
                 m_pickModes.AddRange(pickModePlugin.PickModes);
                 foreach (object pickModeKey in pickModePlugin.PickModes)
                 {
-                    m_plugins.Add(pickModeKey, pickModePlugin);
+                    m_plugins[pickModeKey] = pickModePlugin;
                 }
             }
 
