@@ -481,11 +481,11 @@ namespace Pridaren.Games.Editors
             Gl.glBegin(Gl.GL_POLYGON);
             Gl.glVertex3f(0, 0, 0);
             Vec3F vertex = new Vec3F();
-            // n + 1 points along the arc from v1 make a fan of 15 wedge steps from the center.
+            // n + 1 points along the arc from v0 make a fan of 15 wedge steps from the center.
             for (int i = 0; i <= n; i++)
             {
                 m.Set(new AngleAxisF(theta / n * i, axis));
-                m.Transform(v1, out vertex);
+                m.Transform(v0, out vertex);
                 Gl.glVertex3f(vertex.X, vertex.Y, vertex.Z);
             }
             Gl.glEnd();
