@@ -254,6 +254,10 @@ namespace Pridaren.Games.Viewers
             }
             handle.Free();
 
+            foreach (DrawCommand command in m_commands)
+                Gl.glDisableClientState(command.ClientState);
+            Gl.glBindBufferARB(Gl.GL_ARRAY_BUFFER, 0);
+
             Gl.glPopMatrix();
         }
 
