@@ -447,10 +447,10 @@ namespace Pridaren.Games.Viewers
                 {
                     Sphere3F childSphere = new Sphere3F();
                     childSphere.Extend(boundable.BoundingBox);
-                    // The box is taken in the leaf's parent space, so the transform accumulates
-                    // the path up to index Count - 2, the leaf's parent; for a path of 3 objects
-                    // that is indices 0 and 1.
-                    var transform = TransformUtils.CalcPathTransform(path, path.Count - 2);
+                    // The box is taken in the bounded object's parent space, so the transform
+                    // accumulates the path up to index i - 1, that object's parent; for a bounded
+                    // leaf of a path of 3 objects that is indices 0 and 1.
+                    var transform = TransformUtils.CalcPathTransform(path, i - 1);
                     childSphere.Transform(transform);
                     sphere.Extend(childSphere);
                 }
