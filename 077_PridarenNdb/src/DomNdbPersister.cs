@@ -90,9 +90,9 @@ namespace Pridaren.Ndb
 			// call. Read depends on ResolveUri having run first for the same document.
 			if (schemaUri.Scheme == Uri.UriSchemeFile)
 			{
-				// AbsolutePath keeps percent escapes, so a path with spaces reaches the importer
-				// still escaped.
-				m_pathName = schemaUri.AbsolutePath;
+				// LocalPath removes percent escapes, so a path with spaces reaches the importer
+				// as a real file name.
+				m_pathName = schemaUri.LocalPath;
 				return schemaUri;
 			}
 
