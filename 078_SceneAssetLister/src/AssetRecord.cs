@@ -203,11 +203,11 @@ namespace SceneAssetLister
             XmlSerializer serializer = new XmlSerializer(typeof(List<AssetRecord>));
 
             // FileMode.Create overwrites any existing file at this path.
-            FileStream stream = new FileStream( file, FileMode.Create, FileAccess.Write );
-
-            // The root element is the list itself, holding one element per record.
-            serializer.Serialize(stream, m_records);
-            stream.Close();
+            using (FileStream stream = new FileStream( file, FileMode.Create, FileAccess.Write ))
+            {
+                // The root element is the list itself, holding one element per record.
+                serializer.Serialize(stream, m_records);
+            }
         }
     }
 
