@@ -345,6 +345,8 @@ namespace SceneInterfaces
                 else
                 {
                     DomUri src = InternalObject.GetAttribute(RefAttribute) as DomUri;
+                    if (src == null)
+                        return null;
                     // A target already loaded but held in no collection has no file of its own, so
                     // the path is null.
                     if (src.ResolvedObject != null && src.ResolvedObject.Collection == null)
