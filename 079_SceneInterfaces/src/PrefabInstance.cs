@@ -82,10 +82,9 @@ namespace SceneInterfaces
 
         protected override List<DomObject> GetObjectRefs()
         {
-            // Unlike the Prefab getter, there is no null check, so an instance without an override
-            // child fails here.
+            // As in the Prefab getter, an instance without an override child has no references.
             PrefabOverride prefabOvr = base.GetChild<PrefabOverride>(OverrideElement);
-            return prefabOvr.GetAllReferences();
+            return prefabOvr != null ? prefabOvr.GetAllReferences() : new List<DomObject>();
         }
     }
 }
