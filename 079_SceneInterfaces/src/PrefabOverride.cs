@@ -45,9 +45,8 @@ namespace SceneInterfaces
 			{
 				var prefabUri = InternalObject.GetAttribute(PrefabAttribute) as DomUri;
 
-				// Assumes the prefab attribute holds a DomUri; a missing attribute makes prefabUri
-				// null and this call throws.
-				var dom = prefabUri.Resolve();
+				// Assumes the prefab attribute holds a DomUri; a missing attribute yields no prefab.
+				var dom = prefabUri != null ? prefabUri.Resolve() : null;
 
 				if (dom != null)
 					return dom.CreateInterface<IPrefab>();
@@ -197,16 +196,28 @@ namespace SceneInterfaces
 			// The reference's element name picks the matching element on the override type, which
 			// shares the prefab's type.
 			var name = ((DomMetaRef)reference.InternalObject.MetaElement).Name;
-			var prefabOverride = InternalObject.GetChild(OverrideDataElement);
-
-			if (prefabOverride == null)
-				prefabOverride = GetOverride(true);
-			else
-				prefabOverride.RemoveChild(reference.InternalObject);
+			var prefabOverride = GetOverride(true);
 		
 			var slot = prefabOverride.Type.GetChild(name);
 			var newRef = CreateRef(slot, domObject);
-			prefabOverride.AddChild(slot, newRef.InternalObject);
+
+			if (prefabOverride.GetChildren(slot).Count == 0)
+			{
+				// The first override for an element takes over the prefab's whole list, so the
+				// other prefab references are carried over alongside the replacement.
+				foreach (var prefabRef in Prefab.InternalObject.GetChildren(slot))
+				{
+					if (prefabRef == reference.InternalObject)
+						prefabOverride.AddChild(slot, newRef.InternalObject);
+					else
+						prefabOverride.AddChild(slot, CreateRef(slot, prefabRef.CreateInterface<IDomObjectReference>().InternalReference).InternalObject);
+				}
+			}
+			else
+			{
+				prefabOverride.RemoveChild(reference.InternalObject);
+				prefabOverride.AddChild(slot, newRef.InternalObject);
+			}
 		}
 
 		private void AddSlot(DomObject parent, DomMetaElement slot, DomObject domObject)
