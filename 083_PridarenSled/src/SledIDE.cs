@@ -1993,11 +1993,11 @@ namespace Pridaren.Sled
         private void Project_OnFolderRemoved(ISledProjectFilesFolderType folder)
         {
             // remove all of its files from this monster call
-            foreach (ISledProjectFilesFileType file in folder.Files)
+            foreach (ISledProjectFilesFileType file in new List<ISledProjectFilesFileType>(folder.Files))
             {
                 Project_FileRemove(file);
             }
-            foreach (ISledProjectFilesFolderType childFolder in folder.Folders)
+            foreach (ISledProjectFilesFolderType childFolder in new List<ISledProjectFilesFolderType>(folder.Folders))
             {
                 Project_FolderRemove(childFolder);
             }
@@ -2455,16 +2455,13 @@ namespace Pridaren.Sled
             {
                 // handle document cyclic ref
                 SledDocument sd = (SledDocument)control.Tag;
-                if (sd != null)
+                bool bClosed = m_documentService.Close((SledDocument)control.Tag, m_szFileFilter, this);
+                if (sd != null && bClosed)
                 {
                     if (sd.SledProjectFile != null)
                     {
                         sd.SledProjectFile.SledDocument = null;
                     }
-                }
-                bool bClosed = m_documentService.Close((SledDocument)control.Tag, m_szFileFilter, this);
-                if (sd != null)
-                {
                     sd.Editor.Dispose();
                 }
                 if (GetNumDocumentsOpen() <= 0)
