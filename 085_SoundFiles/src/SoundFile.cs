@@ -278,14 +278,14 @@ namespace SoundFiles {
       var end = (d1 + *size);
       *loopEnd = -1; *loopStart = -1;
       if (*size % 16 != 0) return null;
-      if (VagUtil.IsLeadIn(d1)) d1 += 16;
+      if (d1 < end && VagUtil.IsLeadIn(d1)) d1 += 16;
       {
         var d2 = end - 16;
-        if (VagUtil.IsLeadOut(d2)) {
+        if (d2 >= d1 && VagUtil.IsLeadOut(d2)) {
           do {
             end = d2;
             d2 = end - 16;
-          } while (VagUtil.IsLeadOut(d2));
+          } while (d2 >= d1 && VagUtil.IsLeadOut(d2));
         }
       }
 
