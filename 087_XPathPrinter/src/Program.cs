@@ -120,7 +120,7 @@ namespace XPathPrinter
                 { }
                 // A null node makes this throw, which Main catches, prints and turns into exit
                 // code 1.
-                results.Add(n.Value);
+                results.Add(n.InnerText);
             }
 
             return results;
