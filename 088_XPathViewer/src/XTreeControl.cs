@@ -37,14 +37,17 @@ namespace XPathViewer
 
         /// <summary>
         /// Each object is found by a depth-first search from the root, so the cost is one full tree
-        /// walk per object. An object that has no node throws on the null result.
+        /// walk per object. An object that has no node is skipped.
         /// </summary>
         public void HighlightObjects(List<T> objs)
         {
             foreach (T obj in objs)
             {
                 XTreeNode<T> node = FindObject(obj);
-                node.Highlighted = true;
+                if (node != null)
+                {
+                    node.Highlighted = true;
+                }
             }
         }
 
@@ -256,7 +259,7 @@ namespace XPathViewer
             {
                 // The query is evaluated with the document element as context, so relative paths
                 // start there. A match that has no node in the tree, for example the document node
-                // from "/", throws inside HighlightObjects and is reported as an error.
+                // from "/", is not highlighted but is still counted.
                 foreach (XmlNode node in (this.RootObj as XmlElement).SelectNodes(xpath))
                 {
                     resultNodes.Add(node);
