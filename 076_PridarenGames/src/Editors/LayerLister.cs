@@ -454,6 +454,8 @@ namespace Pridaren.Games.Editors
             IBoundable item;
             foreach (IDomObjectReference member in layer.Members)
             {
+                if (member.InternalReference == null)
+                    continue;
                 item = member.InternalReference.CreateInterface<IBoundable>();
                 // Members whose target is not boundable keep their visibility unchanged.
                 if (item != null) item.Visible = show;
