@@ -34,9 +34,44 @@ namespace PridarenDom.Tests
         }
     }
 
+    /// <summary>Makes shapes lockable; the locked ones are those in the list</summary>
+    public class LockableShape : DomObjectInterface, ILockable
+    {
+        public static readonly System.Collections.Generic.List<DomObject> Locked = new System.Collections.Generic.List<DomObject>();
+
+        public bool IsLocked { get { return Locked.Contains(InternalObject); } set { } }
+
+        public DomMetaAttribute LockedAttribute { get { return null; } }
+    }
+
     [TestFixture]
     public class EditorTests
     {
+        [Test, Order(1)]   // first: a second lock plug-in (HostedPlugins... starts one) would refuse them itself
+        public void EveryChildOfALockedShapeRefusesEdits()
+        {
+            var host = new ApplicationHostService("PridarenDomLocks");
+            host.Plugins.Add(new StandardLockCommands());
+            host.Start();
+            string path = Path.Combine(TestSchema.Folder, "locked.xml");
+            File.WriteAllText(path, TestSchema.Document);
+            DomInterfaceRegistry.RegisterInterface<LockableShape>(DomSchemaRegistry.GetComplexType(new System.Xml.XmlQualifiedName("shapeType", TestSchema.Ns)));
+            DomCollection collection = DomEditor.Repository.ReadCollection(new Uri(path));
+            DomEditor.Repository.Add(collection);
+            DomObject root = collection.RootDomObject;
+            LockableShape.Locked.Add(root);
+            try
+            {
+                foreach (DomObject shape in root.GetChildren("shape"))
+                    Assert.Throws<InvalidTransactionException>(() => shape.SetAttribute("name", "x"));
+            }
+            finally
+            {
+                LockableShape.Locked.Clear();
+                host.MainForm.Dispose();
+            }
+        }
+
         [Test]
         public void HostedPluginsOpenEditUndoSelectAndSaveADocument()
         {
