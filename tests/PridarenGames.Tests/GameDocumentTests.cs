@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using NUnit.Framework;
 using Pridaren.Collections;
 using Pridaren.Dom;
@@ -22,6 +23,7 @@ namespace PridarenGames.Tests
         private static GameEditor s_editor;
         private static StandardEditCommands s_editCommands;
         private static GroupCommands s_groupCommands;
+        private static ApplicationHostService s_host;
 
         [OneTimeSetUp]
         public void StartHost()
@@ -39,7 +41,9 @@ namespace PridarenGames.Tests
             host.Plugins.Add(s_editor);
             host.Plugins.Add(s_editCommands);
             host.Plugins.Add(s_groupCommands);
+            host.Plugins.Add(new Pridaren.Games.Editors.LayerLister());
             host.Start();
+            s_host = host;
         }
 
         private static GameDocument NewDocument(string name)
@@ -113,6 +117,33 @@ namespace PridarenGames.Tests
             new Pridaren.Dom.Rendering.SceneGraphBuilder().Build(rider.InternalObject, null);
             DomEditor.Repository.ConstraintManager.Tick();
             Assert.AreEqual(new Vec3F(2, 0, 0), rider.As<IRenderableNode>().Translation);
+        }
+
+        [Test]
+        public void ALayerWhoseMemberLostItsTargetIsUntickedInTheLayersTree()
+        {
+            string path = Path.Combine(s_folder, "layers.gap");
+            File.WriteAllText(path, "<gap:game xmlns:gap='gap' name='Game'><gap:layers name='Layers'><gap:ref ref='#gone'/></gap:layers>" +
+                "<gap:toc><gap:entry name='layers' location='#Layers'/></gap:toc></gap:game>");
+            var document = (GameDocument)s_editor.OpenDocument(s_editor.CreateCollection(new Uri(path), false), true);
+            s_editor.Activate(new System.Windows.Forms.Control { Tag = document });
+
+            // as a click on the layer's check box does
+            var tree = Controls(s_host.MainForm).OfType<Pridaren.Editors.Host.Internal.TreeModelControl<DomObject>>().Single(c => c.Name == "Layers");
+            var node = tree.Nodes[0];
+            node.Checked = false;
+            tree.OnAfterCheck(node);
+            Assert.IsFalse(document.Game.GetFolder<ILayer>().Visibility);
+        }
+
+        private static System.Collections.Generic.IEnumerable<System.Windows.Forms.Control> Controls(System.Windows.Forms.Control parent)
+        {
+            foreach (System.Windows.Forms.Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (System.Windows.Forms.Control grandChild in Controls(child))
+                    yield return grandChild;
+            }
         }
 
         [Test]
