@@ -147,6 +147,19 @@ namespace PridarenGames.Tests
         }
 
         [Test]
+        public void APrefabInstanceGetsOneOverridePerNestedPrefab()
+        {
+            var outer = new DomObject(Prefab.Type);
+            var middle = new DomObject(Prefab.Type);
+            middle.AddChild(Prefab.SubPrefabElement, new DomObject(Prefab.Type));
+            outer.AddChild(Prefab.SubPrefabElement, middle);
+
+            var instance = new DomObject(PrefabInstance.Type).CreateInterface<PrefabInstance>();
+            instance.PrefabReference = outer.CreateInterface<IPrefab>();
+            Assert.AreEqual(1, instance.PrefabOverride.SubOverrides[0].SubOverrides.Count);
+        }
+
+        [Test]
         public void GridSnapsToItsSubdivisionsInItsPlane()
         {
             Grid grid = (Grid)NewDocument("snap.gap").Game.GridObject;
