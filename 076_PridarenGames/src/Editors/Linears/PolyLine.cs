@@ -142,12 +142,13 @@ namespace Pridaren.Games.Editors.Linears
             }
             else
             {
-                // An exact hit on a point moves on to the following segment.
-                index++;
+                // An exact hit on a point moves on to the following segment; a hit on the last
+                // point stays on the last segment.
+                if (index == 0 || index < lengths.Length - 1)
+                    index++;
             }
 
-            // At t=1 the index passes the end and null is returned; callers must handle no
-            // transform.
+            // With fewer than two points the index passes the end and null is returned.
             if (index < lengths.Length)
             {
                 Vec3F start = ControlPoints[index - 1].Translation;
