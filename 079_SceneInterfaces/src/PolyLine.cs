@@ -154,12 +154,15 @@ namespace SceneInterfaces
             else
             {
                 // An exact hit on a stored length moves to the next segment, so t = 0 uses segment
-                // 0 to 1; an exact hit on the last length pushes index past the array.
-                index++;
+                // 0 to 1; an exact hit on the last length stays on the last segment.
+                if (index == 0 || index < lengths.Length - 1)
+                {
+                    index++;
+                }
             }
 
-            // Only when index is inside the array is a transform built; t at or past 1, or a path
-            // with fewer than two points, returns null.
+            // Only when index is inside the array is a transform built; t past 1, or a path with
+            // fewer than two points, returns null.
             if (index < lengths.Length)
             {
                 Vec3F p0 = this.ControlPoints[index - 1].Translation;
