@@ -286,6 +286,9 @@ namespace Pridaren.Games.Viewers
                 offset += m_sizes[i];
             }
             handle.Free();
+
+            foreach (DrawCommand command in m_commands)
+                Gl.glDisableClientState(command.ClientState);
         }
 
         // render just the vertices (no normals)
