@@ -9,6 +9,7 @@ using Pridaren.Editors.Host;
 using Pridaren.Editors.Services;
 using Pridaren.Games.Editors;
 using Pridaren.Games.Editors.Internal;
+using Pridaren.Games.Editors.Linears;
 using IGame = Pridaren.Games.Editors.IGame;
 using ILayer = Pridaren.Games.Editors.ILayer;
 using Pridaren.Games.Viewers;
@@ -165,6 +166,16 @@ namespace PridarenGames.Tests
             Grid grid = (Grid)NewDocument("snap.gap").Game.GridObject;
             grid.Subdivisions = 4;   // 100 / 4: steps of 25
             Assert.AreEqual(new Vec3F(25, 13, -50), grid.SnapPoint(new Vec3F(14, 13, -40)));
+        }
+
+        [Test]
+        public void ACurveAtItsEndGivesItsLastPoint()
+        {
+            Curve curve = new DomObject(Curve.Type).CreateInterface<Curve>();
+            curve.Construct();   // (0,0,0) to (1,0,0)
+            Matrix4F end = curve.Interpolate(1f);   // a constraint at param 1 reads it
+            Assert.IsNotNull(end);
+            Assert.AreEqual(1f, end.Translation.X, 1e-5f);
         }
     }
 }
