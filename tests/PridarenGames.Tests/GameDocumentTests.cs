@@ -177,5 +177,23 @@ namespace PridarenGames.Tests
             Assert.IsNotNull(end);
             Assert.AreEqual(1f, end.Translation.X, 1e-5f);
         }
+
+        private static T AddInstancer<T>(DomComplexType type, bool closed) where T : class
+        {
+            PolyLine line = new DomObject(PolyLine.Type).CreateInterface<PolyLine>();
+            line.Construct();   // (0,0,0) to (1,0,0)
+            line.IsClosed = closed;
+            var modifier = new DomObject(PolyLine.ModifierElement, type);
+            line.InternalObject.AddChild(PolyLine.ModifierElement, modifier);
+            return modifier.CreateInterface<T>();
+        }
+
+        [Test]
+        public void AnIntervalInstancerOfLengthZeroPlacesNoCopies()
+        {
+            var instancer = AddInstancer<IntervalInstancer>(IntervalInstancer.Type, false);
+            instancer.IntervalLength = 0f;
+            Assert.IsEmpty(instancer.GetAllInstances());
+        }
     }
 }
