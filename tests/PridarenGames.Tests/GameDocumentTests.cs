@@ -195,5 +195,12 @@ namespace PridarenGames.Tests
             instancer.IntervalLength = 0f;
             Assert.IsEmpty(instancer.GetAllInstances());
         }
+
+        [Test]
+        public void ARandomAerialInstancerOnAClosedLineOfTwoPointsPlacesNoCopies()
+        {
+            var instancer = AddInstancer<RandomAerialInstancer>(RandomAerialInstancer.Type, true);
+            Assert.IsEmpty(instancer.GetAllInstances());   // one copy asked for, no area
+        }
     }
 }
