@@ -97,6 +97,16 @@ namespace PridarenNdb.Tests
         }
 
         [Test]
+        public void AnNdbFileInAFolderWithASpaceOpens()
+        {
+            string path = Path.Combine(s_folder, "my scenes", "square.ndb");
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.Move(WriteSquare(), path);
+            DomCollection collection = new DomRepository().ReadCollection(new Uri(path));
+            Assert.AreEqual("square", collection.RootDomObject.CreateInterface<SceneDb>().Name);
+        }
+
+        [Test]
         public void ARayPicksTheRegionAtItsTriangle()
         {
             Camera camera;
