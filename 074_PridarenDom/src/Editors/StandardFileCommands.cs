@@ -210,7 +210,7 @@ namespace Pridaren.Dom.Editors
             if (DomDocument.ActiveDocument != null && !IsUntitled(DomDocument.ActiveDocument))
             {
                 m_fileDialogService.InitialDirectory = 
-                    Path.GetDirectoryName(DomDocument.ActiveDocument.MasterCollection.Uri.AbsolutePath);
+                    Path.GetDirectoryName(DomDocument.ActiveDocument.MasterCollection.Uri.LocalPath);
             }
             else if (editor.EditorInfo.InitialDirectory != null)
                 m_fileDialogService.InitialDirectory = editor.EditorInfo.InitialDirectory;
@@ -285,7 +285,7 @@ namespace Pridaren.Dom.Editors
             if (DomDocument.ActiveDocument != null && !IsUntitled(DomDocument.ActiveDocument))
             {
                 m_fileDialogService.InitialDirectory =
-                    Path.GetDirectoryName(DomDocument.ActiveDocument.MasterCollection.Uri.AbsolutePath);
+                    Path.GetDirectoryName(DomDocument.ActiveDocument.MasterCollection.Uri.LocalPath);
             }
             else if (document.Editor.EditorInfo.InitialDirectory != null)
                 m_fileDialogService.InitialDirectory = document.Editor.EditorInfo.InitialDirectory;
