@@ -23,6 +23,7 @@ namespace SceneInterfacesTests
             DomInterfaceRegistry.RegisterInterface<SceneInterfaces.Game>();
             DomInterfaceRegistry.RegisterInterface<SceneInterfaces.GameObjectFolder>();
             DomInterfaceRegistry.RegisterInterface<SceneInterfaces.GameObject>();
+            DomInterfaceRegistry.RegisterInterface<SceneInterfaces.PrefabInstance>();
             DomInterfaceRegistry.RegisterInterface<SceneInterfaces.AssetFolder>();
             DomInterfaceRegistry.RegisterInterface<SceneInterfaces.PrefabFolder>();
             DomInterfaceRegistry.RegisterInterface<SceneInterfaces.PrototypeFolder>();
@@ -51,6 +52,13 @@ namespace SceneInterfacesTests
             Camera back = game.RootBookmark.SubBookmarks[0].Camera;
             Assert.AreEqual(new Vec3F(0, 2, 10), back.Eye);
             Assert.AreEqual(new Vec3F(0, 2, 0), back.LookAtPoint);
+        }
+
+        [Test]
+        public void APlacedPrefabInstanceWithoutAnOverrideHasNoChildren()
+        {
+            var instance = new DomObject(SceneInterfaces.PrefabInstance.Type).CreateInterface<SceneInterfaces.PrefabInstance>();
+            CollectionAssert.IsEmpty(instance.GetChildren());
         }
 
         [Test]
