@@ -1207,8 +1207,10 @@ namespace Pridaren.Sled
                 }
             }
 
-            Close(sd.Control);
-            m_controlHostService.UnregisterControl(sd.Control);
+            if (Close(sd.Control))
+            {
+                m_controlHostService.UnregisterControl(sd.Control);
+            }
         }
 
         #endregion File Functions
@@ -2698,8 +2700,10 @@ namespace Pridaren.Sled
                 case SledCommand.FileClose:
                     // For file close: 1) Saves dirty document, 2) Closes document, and 3) removes it from the window
                     Control control = m_activeDocument.Control;
-                    Close(m_activeDocument.Control);
-                    m_controlHostService.UnregisterControl(control);
+                    if (Close(m_activeDocument.Control))
+                    {
+                        m_controlHostService.UnregisterControl(control);
+                    }
                     break;
                 case SledCommand.ProjectNew:
                     Project_New();
