@@ -3,9 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Xml.Schema;
 using NUnit.Framework;
+using Pridaren.Dom;
+using Pridaren.Editors.Host;
 using Pridaren.Sled.Shared;
 using Pridaren.Sled.Util;
 
@@ -90,6 +94,40 @@ namespace PridarenSled.Tests
                 Assert.That(SledUtil.FindAndConcatTokens(tokens[6], tokens), Is.EqualTo("player.stats.speed"));
                 Assert.That(SledUtil.FindAndConcatTokens(tokens[7], tokens), Is.Null);
             }
+        }
+
+        /// <summary>Removing a project folder removes each of its files and their breakpoints.</summary>
+        [Test]
+        public void RemovingAFolderRemovesTheBreakpointsOfAllItsFiles()
+        {
+            // Program.Init's project types and a project of one folder of two files; no language plug-ins
+            string dir = Path.Combine(Path.GetTempPath(), "sled-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(dir, "plugins"));
+            string project = Path.Combine(dir, "p.lpf");
+            File.WriteAllText(project, "<SledProjectFiles xmlns='lua' name='p' assetDirectory='" + dir + "/'><Folders name='scripts'>" +
+                "<Files name='a.lua' path='a.lua'><Breakpoints line='1'/></Files><Files name='b.lua' path='b.lua'><Breakpoints line='2'/></Files></Folders></SledProjectFiles>");
+            Assembly sled = typeof(ISledIDE).Assembly;
+            SledShared.DirectoryPath = dir;
+            XmlSchemaSet schemas = new XmlSchemaSet();
+            schemas.Add(XmlSchema.Read(sled.GetManifestResourceStream("Pridaren.Sled.Schemas.SledProjectFiles.xsd"), null));
+            DomSchemaRegistry.Register(schemas);
+            DomPersister.RegisterPersister(new DomXmlPersister("lpf"));
+            DomInterfaceRegistry.RegisterInterface<SledProjectFilesBaseType>();
+            DomInterfaceRegistry.RegisterInterface<SledProjectFilesBreakpointType>();
+            DomInterfaceRegistry.RegisterInterface<SledProjectFilesFileType>();
+            DomInterfaceRegistry.RegisterInterface<SledProjectFilesFolderType>();
+            DomInterfaceRegistry.RegisterInterface<SledProjectFilesType>();
+            SledShared.ProjectRepository = new DomRepository();
+            ApplicationHostService host = new ApplicationHostService("SLED");
+            object ide = Activator.CreateInstance(sled.GetType("Pridaren.Sled.SledIDE"), host.MainForm, host.Plugins, new string[0]);
+            ide.GetType().GetMethod("Project_Open").Invoke(ide, new object[] { project });
+
+            IList<ISledProjectFilesFileType> files = ((ISledIDE)ide).Project_GetFiles();
+            ((ISledIDE)ide).Project_FolderRemove(files[0].InternalObject.Parent.CreateInterface<SledProjectFilesFolderType>());
+
+            Assert.That(files.Count, Is.EqualTo(2));
+            Assert.That(files[0].Breakpoints.Count + files[1].Breakpoints.Count, Is.EqualTo(0));
+            host.MainForm.Dispose();
         }
 
         private static string Read(NetworkStream stream, string end)
