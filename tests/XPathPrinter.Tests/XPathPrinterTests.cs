@@ -28,5 +28,24 @@ namespace XPathPrinter.Tests
             Assert.AreEqual(1, rc);
             File.Delete(file);
         }
+
+        [Test]
+        public void PrintsTheTextOfASelectedElement()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "<root><name>Bob</name></root>");
+
+            TextWriter console = Console.Out;
+            StringWriter captured = new StringWriter();
+            Console.SetOut(captured);
+            Options.Get = new Options();
+            object rc = typeof(Options).Assembly.EntryPoint.Invoke(null, new object[] {
+                new[] { "-i", file, "-o", "Hi %0%", "-xpath", "name" } });
+            Options.Get = new Options();
+            Console.SetOut(console);
+            File.Delete(file);
+            Assert.AreEqual(0, rc);
+            Assert.AreEqual("Hi Bob", captured.ToString().Trim());
+        }
     }
 }
