@@ -44,6 +44,22 @@ namespace XPathViewer.Tests
         }
 
         [Test]
+        public void XPathThatAlsoSelectsTheDocumentHighlightsTheShownNodes()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "<a><b/><c/></a>");
+            XmlTreeControl tree = new XmlTreeControl();
+            string error = null;
+            tree.XPathChanged += delegate(int c, string e) { error = e; };
+            tree.LoadFile(file);
+            File.Delete(file);
+
+            tree.SelectNodes("/ | c");
+            Assert.That(error, Is.Empty);
+            Assert.That(tree.RootNode.Nodes[1].BackColor, Is.EqualTo(Color.Red));
+        }
+
+        [Test]
         public void SaveConfigWritesTheFileThatLoadConfigReads()
         {
             AppConfig.Get.LoadConfig();
