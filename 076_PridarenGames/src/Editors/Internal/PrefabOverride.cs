@@ -272,20 +272,26 @@ namespace Pridaren.Games.Editors.Internal
             // The element is looked up again by name on the target parent, because the override
             // data is a separate object whose meta element must be used when adding.
             string childName = ((DomMetaRef)reference.InternalObject.MetaElement).Name;          
-            DomObject parent = InternalObject.GetChild(OverrideDataElement);
-            if (parent == null)
+            DomObject parent = GetOrCreatePrefabOverride();
+            DomMetaElement child = parent.Type.GetChild(childName);
+            IDomObjectReference newReference = CreateRef(child, domObject);
+            if (parent.GetChildren(child).Count == 0)
             {
-                parent = GetOrCreatePrefabOverride();
+                // The first override for an element takes over the prefab's whole list, so the
+                // other prefab references are carried over alongside the replacement.
+                foreach (DomObject prefabRef in PrefabReference.InternalObject.GetChildren(child))
+                {
+                    if (prefabRef == reference.InternalObject)
+                        parent.AddChild(child, newReference.InternalObject);
+                    else
+                        parent.AddChild(child, CreateRef(child, prefabRef.CreateInterface<IDomObjectReference>().InternalReference).InternalObject);
+                }
             }
             else
             {
-                // The old reference is removed only when override data already exists; a freshly
-                // created override copy does not contain it.
                 parent.RemoveChild(reference.InternalObject);
+                parent.AddChild(child, newReference.InternalObject);
             }
-            DomMetaElement child = parent.Type.GetChild(childName);
-            IDomObjectReference newReference = CreateRef(child, domObject);
-            parent.AddChild(child, newReference.InternalObject);
         }
 
         #endregion
