@@ -182,8 +182,8 @@ namespace Pridaren.Games.Editors
 			bool snapGeomHit		= ((Control.ModifierKeys & s_snapGeometryKey) != Keys.None) ||
 										(Control.ModifierKeys == s_snapGeometryKey);
 
-			bool snapGridHit		= ((Control.ModifierKeys & s_snapGridKey) != Keys.None) ||
-										(Control.ModifierKeys == s_snapGridKey);
+			bool snapGridHit		= s_grid != null && (((Control.ModifierKeys & s_snapGridKey) != Keys.None) ||
+										(Control.ModifierKeys == s_snapGridKey));
 
 			bool snapVertex = s_editor.SnapVertex;
 
