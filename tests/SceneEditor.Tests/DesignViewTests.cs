@@ -556,6 +556,7 @@ namespace SceneEditor.Tests.Views
             scene.Selection.Set(new Pridaren.Collections.Path<DomObject>(tap.GetPath()));
             var grid = m_host.Plugins.GetPlugin<DomPropertyEditor>().PropertyGrid;
             m_host.Plugins.GetPlugin<IControlHostService>().Show(grid);
+            System.Threading.Thread.Sleep(50);   // the grid binds to the new selection on a 10 ms timer
             Application.DoEvents();
             var rows = grid.Controls.OfType<Pridaren.Controls.PropertyEditing.PropertyGridView>().Single();
 
