@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using NUnit.Framework;
 using Pridaren.Collections;
 using Pridaren.Dom;
@@ -8,6 +9,7 @@ using Pridaren.Editors.Host;
 using Pridaren.Editors.Services;
 using Pridaren.Games.Editors;
 using Pridaren.Games.Editors.Internal;
+using Pridaren.Games.Editors.Linears;
 using IGame = Pridaren.Games.Editors.IGame;
 using ILayer = Pridaren.Games.Editors.ILayer;
 using Pridaren.Games.Viewers;
@@ -22,6 +24,7 @@ namespace PridarenGames.Tests
         private static GameEditor s_editor;
         private static StandardEditCommands s_editCommands;
         private static GroupCommands s_groupCommands;
+        private static ApplicationHostService s_host;
 
         [OneTimeSetUp]
         public void StartHost()
@@ -39,7 +42,9 @@ namespace PridarenGames.Tests
             host.Plugins.Add(s_editor);
             host.Plugins.Add(s_editCommands);
             host.Plugins.Add(s_groupCommands);
+            host.Plugins.Add(new Pridaren.Games.Editors.LayerLister());
             host.Start();
+            s_host = host;
         }
 
         private static GameDocument NewDocument(string name)
@@ -116,11 +121,86 @@ namespace PridarenGames.Tests
         }
 
         [Test]
+        public void ALayerWhoseMemberLostItsTargetIsUntickedInTheLayersTree()
+        {
+            string path = Path.Combine(s_folder, "layers.gap");
+            File.WriteAllText(path, "<gap:game xmlns:gap='gap' name='Game'><gap:layers name='Layers'><gap:ref ref='#gone'/></gap:layers>" +
+                "<gap:toc><gap:entry name='layers' location='#Layers'/></gap:toc></gap:game>");
+            var document = (GameDocument)s_editor.OpenDocument(s_editor.CreateCollection(new Uri(path), false), true);
+            s_editor.Activate(new System.Windows.Forms.Control { Tag = document });
+
+            // as a click on the layer's check box does
+            var tree = Controls(s_host.MainForm).OfType<Pridaren.Editors.Host.Internal.TreeModelControl<DomObject>>().Single(c => c.Name == "Layers");
+            var node = tree.Nodes[0];
+            node.Checked = false;
+            tree.OnAfterCheck(node);
+            Assert.IsFalse(document.Game.GetFolder<ILayer>().Visibility);
+        }
+
+        private static System.Collections.Generic.IEnumerable<System.Windows.Forms.Control> Controls(System.Windows.Forms.Control parent)
+        {
+            foreach (System.Windows.Forms.Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (System.Windows.Forms.Control grandChild in Controls(child))
+                    yield return grandChild;
+            }
+        }
+
+        [Test]
+        public void APrefabInstanceGetsOneOverridePerNestedPrefab()
+        {
+            var outer = new DomObject(Prefab.Type);
+            var middle = new DomObject(Prefab.Type);
+            middle.AddChild(Prefab.SubPrefabElement, new DomObject(Prefab.Type));
+            outer.AddChild(Prefab.SubPrefabElement, middle);
+
+            var instance = new DomObject(PrefabInstance.Type).CreateInterface<PrefabInstance>();
+            instance.PrefabReference = outer.CreateInterface<IPrefab>();
+            Assert.AreEqual(1, instance.PrefabOverride.SubOverrides[0].SubOverrides.Count);
+        }
+
+        [Test]
         public void GridSnapsToItsSubdivisionsInItsPlane()
         {
             Grid grid = (Grid)NewDocument("snap.gap").Game.GridObject;
             grid.Subdivisions = 4;   // 100 / 4: steps of 25
             Assert.AreEqual(new Vec3F(25, 13, -50), grid.SnapPoint(new Vec3F(14, 13, -40)));
+        }
+
+        [Test]
+        public void ACurveAtItsEndGivesItsLastPoint()
+        {
+            Curve curve = new DomObject(Curve.Type).CreateInterface<Curve>();
+            curve.Construct();   // (0,0,0) to (1,0,0)
+            Matrix4F end = curve.Interpolate(1f);   // a constraint at param 1 reads it
+            Assert.IsNotNull(end);
+            Assert.AreEqual(1f, end.Translation.X, 1e-5f);
+        }
+
+        private static T AddInstancer<T>(DomComplexType type, bool closed) where T : class
+        {
+            PolyLine line = new DomObject(PolyLine.Type).CreateInterface<PolyLine>();
+            line.Construct();   // (0,0,0) to (1,0,0)
+            line.IsClosed = closed;
+            var modifier = new DomObject(PolyLine.ModifierElement, type);
+            line.InternalObject.AddChild(PolyLine.ModifierElement, modifier);
+            return modifier.CreateInterface<T>();
+        }
+
+        [Test]
+        public void AnIntervalInstancerOfLengthZeroPlacesNoCopies()
+        {
+            var instancer = AddInstancer<IntervalInstancer>(IntervalInstancer.Type, false);
+            instancer.IntervalLength = 0f;
+            Assert.IsEmpty(instancer.GetAllInstances());
+        }
+
+        [Test]
+        public void ARandomAerialInstancerOnAClosedLineOfTwoPointsPlacesNoCopies()
+        {
+            var instancer = AddInstancer<RandomAerialInstancer>(RandomAerialInstancer.Type, true);
+            Assert.IsEmpty(instancer.GetAllInstances());   // one copy asked for, no area
         }
     }
 }

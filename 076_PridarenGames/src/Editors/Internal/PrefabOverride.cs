@@ -45,7 +45,7 @@ namespace Pridaren.Games.Editors.Internal
             {
                 IPrefab result = null;
                 DomUri uri = InternalObject.GetAttribute(PrefabAttribute) as DomUri;
-                DomObject loadedObject = uri.Resolve();
+                DomObject loadedObject = uri != null ? uri.Resolve() : null;
                 if (loadedObject != null)
                 {
                     result = loadedObject.CreateInterface<IPrefab>();
@@ -272,20 +272,26 @@ namespace Pridaren.Games.Editors.Internal
             // The element is looked up again by name on the target parent, because the override
             // data is a separate object whose meta element must be used when adding.
             string childName = ((DomMetaRef)reference.InternalObject.MetaElement).Name;          
-            DomObject parent = InternalObject.GetChild(OverrideDataElement);
-            if (parent == null)
+            DomObject parent = GetOrCreatePrefabOverride();
+            DomMetaElement child = parent.Type.GetChild(childName);
+            IDomObjectReference newReference = CreateRef(child, domObject);
+            if (parent.GetChildren(child).Count == 0)
             {
-                parent = GetOrCreatePrefabOverride();
+                // The first override for an element takes over the prefab's whole list, so the
+                // other prefab references are carried over alongside the replacement.
+                foreach (DomObject prefabRef in PrefabReference.InternalObject.GetChildren(child))
+                {
+                    if (prefabRef == reference.InternalObject)
+                        parent.AddChild(child, newReference.InternalObject);
+                    else
+                        parent.AddChild(child, CreateRef(child, prefabRef.CreateInterface<IDomObjectReference>().InternalReference).InternalObject);
+                }
             }
             else
             {
-                // The old reference is removed only when override data already exists; a freshly
-                // created override copy does not contain it.
                 parent.RemoveChild(reference.InternalObject);
+                parent.AddChild(child, newReference.InternalObject);
             }
-            DomMetaElement child = parent.Type.GetChild(childName);
-            IDomObjectReference newReference = CreateRef(child, domObject);
-            parent.AddChild(child, newReference.InternalObject);
         }
 
         #endregion
@@ -398,8 +404,7 @@ namespace Pridaren.Games.Editors.Internal
 
         /// <summary>
         /// Creates one override per nested prefab, recursively, so the override tree mirrors the
-        /// prefab tree. Called from the setter, so each child's setter already builds its own
-        /// children before the recursive call runs.
+        /// prefab tree. Called from the setter, so each child's setter builds its own children.
         /// </summary>
         private void BuildSubOverrides(IPrefab prefab)
         {
@@ -408,7 +413,6 @@ namespace Pridaren.Games.Editors.Internal
                 PrefabOverride childOverride = CreateChild<PrefabOverride>(SubOverrideElement);
                 childOverride.PrefabReference = subPrefab;
                 InternalObject.AddChild(SubOverrideElement, childOverride.InternalObject);
-                childOverride.BuildSubOverrides(subPrefab);
             }
         }
 
