@@ -284,6 +284,7 @@ namespace Pridaren.Dom.Editors
             // Same walk as FindLockedAncestor, except that parents already known to be unlocked
             // end the search early. The starting object itself is never read from the cache or
             // added to it.
+            List<DomObject> passed = new List<DomObject>();
             while (domObject != null)
             {
                 ILockable locked = domObject.CreateInterface<ILockable>();
@@ -304,17 +305,19 @@ namespace Pridaren.Dom.Editors
                     if (m_lockFreeCache.Contains(domObject))
                     {
                         // this object is safe, meaning we will not encounter a locked object later;
-                        // hence, return null
-                        return null;
+                        // hence, the search ends
+                        break;
                     }
 
-                    // once we have verified the object is safe, put that fact in the cache...will
-                    // check against this later
-                    if (FindLockedAncestor(domObject) == null)
-                        m_lockFreeCache.Add(domObject);
+                    // the parent is cached only once the whole walk has found no lock
+                    passed.Add(domObject);
                 }
             }
             ;
+            // no locked object was found, so every parent passed is safe: put that fact in the
+            // cache...will check against this later
+            foreach (DomObject safe in passed)
+                m_lockFreeCache.Add(safe);
             return null;
         }
 
