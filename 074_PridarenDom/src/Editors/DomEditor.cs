@@ -102,22 +102,10 @@ namespace Pridaren.Dom.Editors
                 // do not affect this editor. A null value throws from the List constructor.
                 ReadOnlyCollection<object> keys = new ReadOnlyCollection<object>(new List<object>(value));
                 if (m_context != null)
-                {
-                    foreach (Multiselection<Path<DomObject>> selection in GetSelections())
-                    {
-                        selection.Changing -= context_SelectionChanging;
-                        selection.Changed -= context_SelectionChanged;
-                    }
-                }
+                    DetachSelectionHandlers();
                 m_selectionKeys = keys;
                 if (m_context != null)
-                {
-                    foreach (Multiselection<Path<DomObject>> selection in GetSelections())
-                    {
-                        selection.Changing += context_SelectionChanging;
-                        selection.Changed += context_SelectionChanged;
-                    }
-                }
+                    AttachSelectionHandlers();
                 // force a rebind to insure that the correct selection keys are being managed
                 Rebind();
             }
@@ -184,11 +172,7 @@ namespace Pridaren.Dom.Editors
                     // Handlers are detached from the old context's selections before m_context
                     // changes. GetSelections reads Context, so after the assignment it would reach
                     // the new context's selections instead.
-                    foreach (Multiselection<Path<DomObject>> selection in GetSelections())
-                    {
-                        selection.Changing -= context_SelectionChanging;
-                        selection.Changed -= context_SelectionChanged;
-                    }
+                    DetachSelectionHandlers();
                     Unbind();
                 }
                 // The new context is stored before Bind, so Bind and the GetSelections call after
@@ -197,12 +181,26 @@ namespace Pridaren.Dom.Editors
                 if (context != null)
                 {
                     Bind();
-                    foreach (Multiselection<Path<DomObject>> selection in GetSelections())
-                    {
-                        selection.Changing += context_SelectionChanging;
-                        selection.Changed += context_SelectionChanged;
-                    }
+                    AttachSelectionHandlers();
                 }
+            }
+        }
+
+        private void AttachSelectionHandlers()
+        {
+            foreach (Multiselection<Path<DomObject>> selection in GetSelections())
+            {
+                selection.Changing += context_SelectionChanging;
+                selection.Changed += context_SelectionChanged;
+            }
+        }
+
+        private void DetachSelectionHandlers()
+        {
+            foreach (Multiselection<Path<DomObject>> selection in GetSelections())
+            {
+                selection.Changing -= context_SelectionChanging;
+                selection.Changed -= context_SelectionChanged;
             }
         }
 
