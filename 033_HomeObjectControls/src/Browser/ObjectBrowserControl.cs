@@ -118,28 +118,22 @@ namespace Home.Object.Controls.Browser
                 m_watch.Stop();
                 TimeSpan ts = m_watch.Elapsed;
 
-                if ( args.Error != null )
+                // A failed search shows no results; the buttons below are re-enabled either way.
+                if ( args.Error == null )
                 {
-                    SearchController.SearchButton.Enabled = true;
-                    SearchController.ShowAllButton.Enabled = true;
+                    m_objectViewData = (args.Result as List<ObjectInfo>);
+                    ObjectBrowserPane.ObjectViewList = m_objectViewData;
+                    // Seconds are rounded to the nearest whole number, halves to even: 1.6 s shows as
+                    // 2 and 2.5 s as 2.
+                    SearchController.SetResultsFound( m_objectViewData.Count, Convert.ToInt32( ts.TotalSeconds ) );
 
-                    SearchController.SearchingAnimation.Visible = false;
-                    SearchController.SearchButton.Text = "Search";
-                    return;
+                    m_watch.Reset();
+                    m_watch.Start();
+                    ObjectBrowserPane.Initialise();
+                    m_watch.Stop();
+
+                    TimeSpan fs = m_watch.Elapsed;
                 }
-
-                m_objectViewData = (args.Result as List<ObjectInfo>);
-                ObjectBrowserPane.ObjectViewList = m_objectViewData;
-                // Seconds are rounded to the nearest whole number, halves to even: 1.6 s shows as
-                // 2 and 2.5 s as 2.
-                SearchController.SetResultsFound( m_objectViewData.Count, Convert.ToInt32( ts.TotalSeconds ) );
-
-                m_watch.Reset();
-                m_watch.Start();
-                ObjectBrowserPane.Initialise();
-                m_watch.Stop();
-
-                TimeSpan fs = m_watch.Elapsed;
 
                 // Re-enabling both buttons is what lets the next OnSearch past the guard above.
                 SearchController.SearchButton.Enabled = true;
