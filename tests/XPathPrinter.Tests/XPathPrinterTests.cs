@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using NUnit.Framework;
 
 namespace XPathPrinter.Tests
@@ -7,45 +8,48 @@ namespace XPathPrinter.Tests
     [TestFixture]
     public class XPathPrinterTests
     {
-        [Test]
-        public void PrintsTemplateWithEachXPathValueThenFailsOnMissingNode()
+        /// <summary>Runs the program on a file holding the XML, as its command line does; gives its exit code and what it printed.</summary>
+        private static object Run(string xml, out string printed, params string[] args)
         {
             string file = Path.GetTempFileName();
-            File.WriteAllText(file, "<root ver='2'><name>Bob</name></root>");
-
+            File.WriteAllText(file, xml);
             TextWriter console = Console.Out;
             StringWriter captured = new StringWriter();
             Console.SetOut(captured);
-            object rc = typeof(Options).Assembly.EntryPoint.Invoke(null, new object[] {
-                new[] { "-i", file, "-o", "%0% is at %1%", "-xpath", "name/text()", "-xpath", "@ver" } });
-            Assert.AreEqual(0, rc);
-            Assert.AreEqual("Bob is at 2", captured.ToString().Trim());
-
             Options.Get = new Options();
-            rc = typeof(Options).Assembly.EntryPoint.Invoke(null, new object[] {
-                new[] { "-i", file, "-o", "%0%", "-xpath", "missing" } });
-            Console.SetOut(console);
+            try
+            {
+                return typeof(Options).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "-i", file }.Concat(args).ToArray() });
+            }
+            finally
+            {
+                Options.Get = new Options();
+                Console.SetOut(console);
+                File.Delete(file);
+                printed = captured.ToString().Trim();
+            }
+        }
+
+        [Test]
+        public void PrintsTemplateWithEachXPathValueThenFailsOnMissingNode()
+        {
+            const string xml = "<root ver='2'><name>Bob</name></root>";
+            string printed;
+            object rc = Run(xml, out printed, "-o", "%0% is at %1%", "-xpath", "name/text()", "-xpath", "@ver");
+            Assert.AreEqual(0, rc);
+            Assert.AreEqual("Bob is at 2", printed);
+
+            rc = Run(xml, out printed, "-o", "%0%", "-xpath", "missing");
             Assert.AreEqual(1, rc);
-            File.Delete(file);
         }
 
         [Test]
         public void PrintsTheTextOfASelectedElement()
         {
-            string file = Path.GetTempFileName();
-            File.WriteAllText(file, "<root><name>Bob</name></root>");
-
-            TextWriter console = Console.Out;
-            StringWriter captured = new StringWriter();
-            Console.SetOut(captured);
-            Options.Get = new Options();
-            object rc = typeof(Options).Assembly.EntryPoint.Invoke(null, new object[] {
-                new[] { "-i", file, "-o", "Hi %0%", "-xpath", "name" } });
-            Options.Get = new Options();
-            Console.SetOut(console);
-            File.Delete(file);
+            string printed;
+            object rc = Run("<root><name>Bob</name></root>", out printed, "-o", "Hi %0%", "-xpath", "name");
             Assert.AreEqual(0, rc);
-            Assert.AreEqual("Hi Bob", captured.ToString().Trim());
+            Assert.AreEqual("Hi Bob", printed);
         }
     }
 }
