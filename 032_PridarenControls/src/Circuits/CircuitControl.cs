@@ -802,7 +802,7 @@ namespace Pridaren.Controls.Circuits
                     {
                         Cursor = Cursors.UpArrow;
                     }
-                    hoverPart = (m_pickedInput != null) ? (Object)m_pickedInput : m_pickedOutput;
+                    hoverPart = (m_pickedInput != null) ? m_pickedInput : m_pickedOutput;
                 }
                 else if (m_pickedWire != m_dragWire)
                 {

@@ -110,7 +110,7 @@ namespace Pridaren.Controls.Circuits
             object hoverPart = null;
             if (m_pickedElement != null)
             {
-                hoverPart = m_pickedInput != null ? m_pickedInput : (object)m_pickedOutput;
+                hoverPart = m_pickedInput != null ? m_pickedInput : m_pickedOutput;
             }
             else
             {

@@ -582,7 +582,7 @@ namespace Pridaren.Controls.Circuits
                     // Example: with offset 24 and route 1, the midpoint moves 24 pixels along the
                     // negative perpendicular, and the arc runs through both centres and that
                     // point.
-                    center = center - norm*(float) m_routeOffset*(route);
+                    center = center - norm*m_routeOffset*(route);
                     circle = new CircleF(outputBoundary.Center, center, inputBoundary.Center);
                     var throwAway = new Vec2F();
                     CircleF.Intersect(circle, outputBoundary, ref startPoint, ref throwAway);

@@ -159,7 +159,7 @@ namespace Pridaren.Controls.Statecharts
                             {
                                 // A nested chart is drawn as part of its owning state, so its
                                 // parent is reported as the state that changed.
-                                StateInserted(this, new ItemInsertedEventArgs<IStateBase>(-1, (IStateBase)statechart.Parent, (IStateBase)statechart.Parent));
+                                StateInserted(this, new ItemInsertedEventArgs<IStateBase>(-1, statechart.Parent, statechart.Parent));
                             }
                         }
                     }
@@ -206,7 +206,7 @@ namespace Pridaren.Controls.Statecharts
                             // Assume it's a child statechart and update the parent
                             if (StateRemoved != null)
                             {
-                                StateRemoved(this, new ItemRemovedEventArgs<IStateBase>(-1, (IStateBase)statechart.Parent, (IStateBase)statechart.Parent));
+                                StateRemoved(this, new ItemRemovedEventArgs<IStateBase>(-1, statechart.Parent, statechart.Parent));
                             }
                         }
                     }
@@ -262,7 +262,7 @@ namespace Pridaren.Controls.Statecharts
                     // Assume it's a child statechart and update the parent
                     if (StateChanged != null)
                     {
-                        StateChanged(this, new ItemChangedEventArgs<IStateBase>(-1, (IStateBase)statechart.Parent, (IStateBase)statechart.Parent));
+                        StateChanged(this, new ItemChangedEventArgs<IStateBase>(-1, statechart.Parent, statechart.Parent));
                     }
                 }
             }

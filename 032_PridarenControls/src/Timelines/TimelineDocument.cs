@@ -33,7 +33,7 @@ namespace Pridaren.Controls.Timelines
         {
             m_timeline = this.MasterCollection.RootDomObject.CreateInterface<ITimeline>();
 
-            ((Pridaren.Editors.Selection.Multiselection<IEvent>)m_selection).Clear();
+            m_selection.Clear();
         }
 
         public override System.Windows.Forms.Control Control
@@ -69,13 +69,9 @@ namespace Pridaren.Controls.Timelines
                 return m_selection;
             }
         }
-        /// <summary>
-        /// This throws InvalidCastException if the recorder is not a LogicalCommandRecorder over
-        /// DomObject paths.
-        /// </summary>
         public void DoLogicalCommand(System.Threading.ThreadStart command, string name)
         {
-            ((Pridaren.Editors.Commands.LogicalCommandRecorder<Pridaren.Collections.Path<DomObject>>)this.Recorder).DoLogicalCommand(command, name);
+            Recorder.DoLogicalCommand(command, name);
         }
 
         public void Select(Pridaren.Dom.IDomObjectInterface trackOrGroup)
