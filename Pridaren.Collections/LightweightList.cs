@@ -14,7 +14,7 @@ namespace Pridaren.Collections
         protected abstract IList<T> GetList();
         protected abstract void DestroyList();
 
-        private IList<T> Items { get { return GetList() ?? (IList<T>)new T[0]; } }
+        private IList<T> Items { get { return GetList() ?? new T[0]; } }
 
         public T this[int index]
         {
