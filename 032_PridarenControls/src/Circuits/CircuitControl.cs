@@ -1384,8 +1384,7 @@ namespace Pridaren.Controls.Circuits
             if (!IsDragOverInput())
                 return false;
 
-            var result = IsDragOverLegalInput(m_dragWire, m_pickedElement, m_pickedInput);
-            return result;
+            return IsDragOverLegalInput(m_dragWire, m_pickedElement, m_pickedInput);
         }
 
         private bool IsDragOverLegalOutput()
