@@ -802,7 +802,7 @@ namespace Pridaren.Controls.Circuits
                     {
                         Cursor = Cursors.UpArrow;
                     }
-                    hoverPart = (m_pickedInput != null) ? (Object)m_pickedInput : m_pickedOutput;
+                    hoverPart = (m_pickedInput != null) ? m_pickedInput : m_pickedOutput;
                 }
                 else if (m_pickedWire != m_dragWire)
                 {
@@ -1384,8 +1384,7 @@ namespace Pridaren.Controls.Circuits
             if (!IsDragOverInput())
                 return false;
 
-            var result = IsDragOverLegalInput(m_dragWire, m_pickedElement, m_pickedInput);
-            return result;
+            return IsDragOverLegalInput(m_dragWire, m_pickedElement, m_pickedInput);
         }
 
         private bool IsDragOverLegalOutput()
