@@ -18,7 +18,7 @@ public class BinReader
 
 	public byte ReadUChar()
 	{
-		return (byte)m_data[m_offset++];
+		return m_data[m_offset++];
 	}
 
 	public int ReadInt()

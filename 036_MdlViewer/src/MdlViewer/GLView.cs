@@ -303,7 +303,7 @@ namespace MdlViewer
                         m_elements.Add(mesh);
                         // The triangle count assumes one triangle per index past the first two, as
                         // in a strip. For example, 6 indices count as 4.
-                        Settings.numTriangles += (int)(ast.elements[i].indices.Length - 2);
+                        Settings.numTriangles += ast.elements[i].indices.Length - 2;
                         Settings.numVertices += (int)ast.elements[i].numVertices;
                     }
                 }
@@ -316,7 +316,7 @@ namespace MdlViewer
                 float cameraDist = 0.5f * Settings.CameraFov;
                 if (Height > Width)
                 {
-                    cameraDist *= (float)Width / (float)Height;
+                    cameraDist *= Width / (float)Height;
                 }
                 m_cameraFocus.X = x;
                 m_cameraFocus.Y = y;
@@ -504,9 +504,9 @@ namespace MdlViewer
         protected Vector3 VectorFromColor(Color c, float intensity)
         {
             return new Vector3(
-                            ((float)c.R) / 255.0f,
-                            ((float)c.G) / 255.0f,
-                            ((float)c.B) / 255.0f) * intensity;
+                            c.R / 255.0f,
+                            c.G / 255.0f,
+                            c.B / 255.0f) * intensity;
         }
 
         protected Vector3 VectorFromColor(Color c)
@@ -549,7 +549,7 @@ namespace MdlViewer
 
             Matrix4 projMat;
             Matrix4.CreatePerspectiveFieldOfView((Settings.CameraFov * (float)Math.PI / 180.0f),
-                                                 (float)Width / (float)Height,
+                                                 Width / (float)Height,
                                                  farDist, nearDist,
                                                  out projMat);
 

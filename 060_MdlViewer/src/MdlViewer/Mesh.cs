@@ -28,7 +28,7 @@ namespace MdlViewer
         public Mesh(ModelData.ElementData element, ModelData.MaterialData material)
         {
             m_numVertices = (int)element.numVertices;
-            m_numIndices = (int)element.indices.Length;
+            m_numIndices = element.indices.Length;
 
             m_origVertexData = new float[10 * m_numVertices];
             m_vertexData = new float[10 * m_numVertices];
