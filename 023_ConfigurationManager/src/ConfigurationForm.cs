@@ -440,8 +440,7 @@ namespace ConfigurationManager
                 return null;
             }
 
-            string[] recentProjects = recentProjectString.Split("|".ToArray());
-            return recentProjects;
+            return recentProjectString.Split("|".ToArray());
         }
 
         public void ClearRecentProjects()
