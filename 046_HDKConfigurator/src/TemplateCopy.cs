@@ -163,8 +163,7 @@ namespace HDKConfigurator
 			// Maps a source path onto the destination, e.g. root "A\", file "A\x\y.txt",
 			// destination "B\" gives "B\x\y.txt".
 			string relativeDiff = PathUtils.GetRelativeDifference( srcRt, src );
-			string targetPath = CopyUtils.CombinePaths( dst, relativeDiff );
-			return targetPath;
+			return CopyUtils.CombinePaths( dst, relativeDiff );
 		}
 	}
 }
