@@ -244,8 +244,7 @@ namespace Home.TargetComms
 			// the same completion path.
 			ConnectedDelegate delHandler = OnAsyncConnectCompleted;
 			PS3AsyncConnectWorker worker = new PS3AsyncConnectWorker(this.m_hId, delHandler, userConnectCallback);
-			IAsyncResult ar = worker.PerformAsyncConnect();
-			return ar;
+			return worker.PerformAsyncConnect();
 		}
 
 		/// <summary>

@@ -121,8 +121,7 @@ namespace Home.TargetComms
 
             // Errors from the connect itself arrive through the callbacks and OnConnectFailed
             // rather than as exceptions here.
-            IAsyncResult ar = target.ConnectAsync(userConnectCallback);
-            return ar;
+            return target.ConnectAsync(userConnectCallback);
         }
 
         private static PS3Target PreConnect(string targetName)
