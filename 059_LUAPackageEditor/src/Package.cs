@@ -55,8 +55,7 @@ namespace LUAPackageEditor
 		{
 			get 
 			{
-				bool retVal = m_Dirty;
-				return retVal;
+				return m_Dirty;
 			}
 			set { m_Dirty = value; }
 		}
