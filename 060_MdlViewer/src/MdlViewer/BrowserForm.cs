@@ -231,17 +231,17 @@ namespace MdlViewer
 
             // Known stream name hashes. Any other hash is shown in hex on its tab.
             Dictionary<uint, String> names = new Dictionary<uint, String>();
-            names.Add(0xd0333cc7, "position");
-            names.Add(0x58150554, "normal");
-            names.Add(0x8d93833b, "tex");
-            names.Add(0x3d00c784, "tangent");
-            names.Add(0x6c90458c, "blendIndices");
-            names.Add(0x76752daf, "blendWeights");
-            names.Add(0xf54a66c1, "ice");
-            names.Add(0x51ef6314, "lom");
-            names.Add(0x57c8bd5d, "rad0");
-            names.Add(0x20cf8dcb, "rad1");
-            names.Add(0xb9c6dc71, "rad2");
+            names.Add(ModelData.kINpositionHash, "position");
+            names.Add(ModelData.kINnormalHash, "normal");
+            names.Add(ModelData.kINtexCoordHash, "tex");
+            names.Add(ModelData.kINtangentHash, "tangent");
+            names.Add(ModelData.kINblendIndicesHash, "blendIndices");
+            names.Add(ModelData.kINblendWeightsHash, "blendWeights");
+            names.Add(ModelData.kINiceHash, "ice");
+            names.Add(ModelData.kINlomHash, "lom");
+            names.Add(ModelData.kINrad0Hash, "rad0");
+            names.Add(ModelData.kINrad1Hash, "rad1");
+            names.Add(ModelData.kINrad2Hash, "rad2");
 
             // add indices list columns
             indicesList.Columns.Add("index", 40, HorizontalAlignment.Left);

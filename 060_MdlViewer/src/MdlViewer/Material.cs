@@ -56,35 +56,35 @@ namespace MdlViewer
             {
                 Textures texture = new Textures();
 
-                if (material.textureHashes[i] == 0x64c24dd8) // TX1
+                if (material.textureHashes[i] == ModelData.kColourMapHash) // TX1
                 {
                     texture = Textures.ColourMap;
                 }
-                else if (material.textureHashes[i] == 0xca02fdf9) // TX2
+                else if (material.textureHashes[i] == ModelData.kNormalMapHash) // TX2
                 {
                     texture = Textures.NormalMap;
                 }
-                else if (material.textureHashes[i] == 0xbdc2afc4)// TX3
+                else if (material.textureHashes[i] == ModelData.kSpecularMapHash)// TX3
                 {
                     texture = Textures.SpecularMap;
                 }
-                else if (material.textureHashes[i] == 0xdd3912d2)// TX4
+                else if (material.textureHashes[i] == ModelData.kLighting0MapHash)// TX4
                 {
                     texture = Textures.Lighting0Map;
                 }
-                else if (material.textureHashes[i] == 0x658575b7)// TX5
+                else if (material.textureHashes[i] == ModelData.kLighting1MapHash)// TX5
                 {
                     texture = Textures.Lighting1Map;
                 }
-                else if (material.textureHashes[i] == 0x7730da59)// TX6
+                else if (material.textureHashes[i] == ModelData.kLighting2MapHash)// TX6
                 {
                     texture = Textures.Lighting2Map;
                 }
-                else if (material.textureHashes[i] == 0x9f4de916)// TX7
+                else if (material.textureHashes[i] == ModelData.kEmissiveMapHash)// TX7
                 {
                     texture = Textures.EmissiveMap;
                 }
-                else if (material.textureHashes[i] == 0x2af3c390)// TX8
+                else if (material.textureHashes[i] == ModelData.kEnvMapHash)// TX8
                 {
                     texture = Textures.EnvMap;
                 }
