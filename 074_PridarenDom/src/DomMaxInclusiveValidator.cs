@@ -93,7 +93,7 @@ namespace Pridaren.Dom
                 // falls through and is returned unchanged.
                 double v = (double)value;
                 if (v > m_maximum)
-                    value = (double)m_maximum;
+                    value = m_maximum;
             }
 
             return value;

@@ -92,7 +92,7 @@ namespace Pridaren.Dom
                 double v = (double)value;
                 // Types other than the ten listed, including null, are returned as they are.
                 if (v < m_minimum)
-                    value = (double)m_minimum;
+                    value = m_minimum;
             }
 
             return value;

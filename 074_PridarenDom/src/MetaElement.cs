@@ -11,7 +11,7 @@ namespace Pridaren.Dom
         /// Uses zero to one occurrences, with no default or fixed value.
         /// </summary>
         public DomMetaElement(XmlQualifiedName name, DomComplexType type, XmlNode[] annotation)
-            : this(name, type, (int)0, (int)1, null, null, annotation)
+            : this(name, type, 0, 1, null, null, annotation)
         {
         }
 

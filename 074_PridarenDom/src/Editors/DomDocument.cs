@@ -31,7 +31,7 @@ namespace Pridaren.Dom.Editors
                 // that ordering and the setter only changes the active context; null when no
                 // document is open.
                 foreach (DomDocument doc in OpenDocuments)
-                    return doc as DomDocument;
+                    return doc;
                 return null;
             }
             set { ActiveContext = value; }

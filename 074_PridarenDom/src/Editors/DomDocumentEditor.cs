@@ -189,7 +189,7 @@ namespace Pridaren.Dom.Editors
                 DomDocument.ActiveDocument = document;
 
                 if (m_documentService != null)
-                    m_documentService.ActiveDocument = (IDocument)document;
+                    m_documentService.ActiveDocument = document;
             }
             base.Activate(control);
         }

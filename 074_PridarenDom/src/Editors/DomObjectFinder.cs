@@ -905,7 +905,7 @@ namespace Pridaren.Dom.Editors
             m_control.ResumeLayout();
             // The built-in attribute finder is added before its column names are set. AddFinder
             // makes it the current finder, so the header reads these names.
-            AddFinder("Search Attribute", null, (SearchPredicate)DomAttributeFinder);
+            AddFinder("Search Attribute", null, DomAttributeFinder);
             SetFinderColumnNames("Search Attribute", new string[] { "Object", "Type name", "Attribute", "Value" });
 
             m_controlHostService = Singleton<PluginDictionary>.Instance.TryGetPlugin<Pridaren.Editors.Services.IControlHostService>();

@@ -482,7 +482,7 @@ namespace Pridaren.Dom.Editors
             if (commandTag is FileCommandTag)
             {
                 FileCommandTag fct = commandTag as FileCommandTag;
-                IDomDocumentEditor editor = fct.Editor as IDomDocumentEditor;
+                IDomDocumentEditor editor = fct.Editor;
                 // A startup document that was never edited is closed before another document is
                 // created or opened, so it does not linger as an empty extra.
                 CloseCleanAutoDocument();
