@@ -91,8 +91,7 @@ namespace Pridaren.Dom
             // Every call rebuilds the sibling names, so it also discards state left by
             // BeginAdding.
             InitNamerWithSiblings(domObject);
-            string uniqueName = m_namer.Name(desiredName);
-            return uniqueName;
+            return m_namer.Name(desiredName);
         }
 
         /// <summary>

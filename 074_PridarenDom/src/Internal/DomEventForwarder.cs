@@ -115,8 +115,7 @@ namespace Pridaren.Dom.Internal
         protected internal override DomObject GetListener()
         {
             // Null both when the target has been collected and when it was not a DomObject.
-            DomObject listener = m_reference.Target as DomObject;
-            return listener;
+            return m_reference.Target as DomObject;
         }
 
         private WeakReference m_reference;

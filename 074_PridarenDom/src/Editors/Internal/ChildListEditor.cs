@@ -105,8 +105,7 @@ namespace Pridaren.Dom.Editors.Internal
         /// <returns>Control that provides editing functionality for this property editor</returns>
         public virtual System.Windows.Forms.Control GetEditingControl(Pridaren.Controls.PropertyEditing.EditingControlContext context)
         {
-            var editor = new CollectionEditingControl(context);
-            return editor;
+            return new CollectionEditingControl(context);
         }
         #endregion
 

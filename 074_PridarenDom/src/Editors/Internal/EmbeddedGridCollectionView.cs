@@ -190,8 +190,7 @@ namespace Pridaren.Dom.Editors.Internal
             {
                 // Example: parent width 420 and 0.25 give (420 - 20) * 0.25 = 100 pixels. The
                 // result is truncated, so columns can end up a pixel short in total.
-                int colWidth = (int)((parentWidth - 20) * PercentageWidth);
-                return colWidth;
+                return (int)((parentWidth - 20) * PercentageWidth);
             }
 
             /// <summary>
@@ -1383,8 +1382,7 @@ namespace Pridaren.Dom.Editors.Internal
             int vScroll = -m_vScroll;
             // Maps a pixel y to a row index by control height only, without the +1 separator line
             // that layout uses per row, and subtracts one for the header row.
-            int coord = ((y - vScroll) / m_maxControlHeight) - 1;
-            return coord;
+            return ((y - vScroll) / m_maxControlHeight) - 1;
 
         }
 
