@@ -1544,7 +1544,7 @@ namespace Pridaren.Dom
                     // Bit 0 of a listener's Id selects attribute-change notifications. The
                     // forwarder Ids below are chosen so that their low bits pick the events they
                     // receive.
-                    if ((m_listeners[i].Id & 1) != 0)
+                    if ((m_listeners[i].Id & DomObjectListener.ReceivesOnAttributeChanged) != 0)
                     {
                         m_listeners[i].Listener.OnAttributeChanged(e);
                     }
@@ -1559,7 +1559,7 @@ namespace Pridaren.Dom
                 for (int i = 0; i < m_listeners.Count; i++)
                 {
                     // Bit 1 of the Id selects value-change notifications.
-                    if ((m_listeners[i].Id & 2) != 0)
+                    if ((m_listeners[i].Id & DomObjectListener.ReceivesOnValueChanged) != 0)
                     {
                         m_listeners[i].Listener.OnValueChanged(e);
                     }
@@ -1574,7 +1574,7 @@ namespace Pridaren.Dom
                 for (int i = 0; i < m_listeners.Count; i++)
                 {
                     // Bit 2 of the Id selects child-inserted notifications.
-                    if ((m_listeners[i].Id & 4) != 0)
+                    if ((m_listeners[i].Id & DomObjectListener.ReceivesOnChildInserted) != 0)
                     {
                         m_listeners[i].Listener.OnChildInserted(e);
                     }
@@ -1589,7 +1589,7 @@ namespace Pridaren.Dom
                 for (int i = 0; i < m_listeners.Count; i++)
                 {
                     // Bit 3 of the Id selects child-removed notifications.
-                    if ((m_listeners[i].Id & 8) != 0)
+                    if ((m_listeners[i].Id & DomObjectListener.ReceivesOnChildRemoved) != 0)
                     {
                         m_listeners[i].Listener.OnChildRemoved(e);
                     }
