@@ -148,20 +148,20 @@ namespace SceneAssetLister
             FileInfo[] files = di.GetFiles("*.mdl", System.IO.SearchOption.AllDirectories);
 
             //filter files to remove any that have the string "pc.mdl" at the end.
-            List<FileInfo> pcFiles = new List<FileInfo>();
+            List<FileInfo> nonPcFiles = new List<FileInfo>();
 
             foreach( FileInfo fi in files )
             {
                 // The match ignores case and skips any file name ending in "pc.mdl", not only a
                 // separate "pc" suffix.
                 if (fi.FullName.ToLower().EndsWith("pc.mdl")) continue;
-                pcFiles.Add(fi);
+                nonPcFiles.Add(fi);
             }
 
-            for (int i = 0; i < pcFiles.Count; ++i) {
-                FileInfo fi = pcFiles[i];
+            for (int i = 0; i < nonPcFiles.Count; ++i) {
+                FileInfo fi = nonPcFiles[i];
                 // The counter starts at 1 so the last line reads "n/n".
-                if (Options.Opts.Verbose) Console.WriteLine("Reading file " + (i+1) + "/" + pcFiles.Count + ":\t" + fi.FullName);
+                if (Options.Opts.Verbose) Console.WriteLine("Reading file " + (i+1) + "/" + nonPcFiles.Count + ":\t" + fi.FullName);
                 ParseMdlAndAddAssets(fi.FullName);
             }
 
