@@ -2540,8 +2540,8 @@ namespace Pridaren.Games.Editors
             int height = m_activeControl.Height;
             // Maps pixels to view-relative coordinates in the range -0.5..0.5, with v flipped so
             // up is positive. The centre pixel gives (0,0).
-            float u = (float)pt.X / (float)width - 0.5f;
-            float v = 1 - (float)pt.Y / (float)height - 0.5f;
+            float u = pt.X / (float)width - 0.5f;
+            float v = 1 - pt.Y / (float)height - 0.5f;
             return m_grid.Project(u, v, m_activeControl.Camera);
         }
 
@@ -2556,8 +2556,8 @@ namespace Pridaren.Games.Editors
         {
             int width = m_activeControl.Width;
             int height = m_activeControl.Height;
-            float u = (float)pt.X / (float)width - 0.5f;
-            float v = 1 - (float)pt.Y / (float)height - 0.5f;
+            float u = pt.X / (float)width - 0.5f;
+            float v = 1 - pt.Y / (float)height - 0.5f;
 
             Matrix4F transform = m_activeControl.Camera.ViewMatrix;
             Vec3F planeNormal = new Vec3F(0, 0, 1);

@@ -113,9 +113,7 @@ namespace Pridaren.Games.Editors
         {
             Matrix4F invMat = new Matrix4F();
             invMat.Invert(node.Transform);
-            // This assumes every IRenderableNode is also IBoundable; any other node makes this
-            // line throw NullReferenceException.
-            Box box = (node as IBoundable).BoundingBox;
+            Box box = node.BoundingBox;
             box.Transform(invMat);
             Vec3F newPivot = (box.Min + box.Max) * 0.5f;
             node.RotatePivot = newPivot;

@@ -54,8 +54,7 @@ namespace Pridaren.Games.Editors
 				constructible.Construct();
 			}
 
-			// The cast throws if the prefab does not also implement INameable.
-			instance.Name = ((INameable)prefab).Name;
+			instance.Name = prefab.Name;
 			instance.PrefabReference = prefab;
 
 			return instance;

@@ -43,13 +43,13 @@ namespace Pridaren.Games.Editors
             m_treeAdaptor = new PrototypeTreeAdaptor(imageService.GetImageList16());
             
             m_treeControl = controlService.GetTreeControl<DomObject>();
-            ((IControl)m_treeControl).Control.Text = Localization.List;
-            ((IControl)m_treeControl).Control.DragOver += new DragEventHandler(treeControl_DragOver);
-            ((IControl)m_treeControl).Control.DragDrop += new DragEventHandler(treeControl_DragDrop);
-            ((IControl)m_treeControl).Control.MouseDown += new MouseEventHandler(treeControl_MouseDown);
-            ((IControl)m_treeControl).Control.MouseUp += new MouseEventHandler(treeControl_MouseUp);
+            m_treeControl.Control.Text = Localization.List;
+            m_treeControl.Control.DragOver += new DragEventHandler(treeControl_DragOver);
+            m_treeControl.Control.DragDrop += new DragEventHandler(treeControl_DragDrop);
+            m_treeControl.Control.MouseDown += new MouseEventHandler(treeControl_MouseDown);
+            m_treeControl.Control.MouseUp += new MouseEventHandler(treeControl_MouseUp);
             m_treeControl.LabelEdited += new EventHandler<LabelEditedEventArgs<DomObject>>(treeControl_LabelEdited);
-            controlHostService.RegisterControl(((IControl)m_treeControl).Control, StandardControlGroup.Hierarchy,
+            controlHostService.RegisterControl(m_treeControl.Control, StandardControlGroup.Hierarchy,
                 imageService.GetImage("Pridaren.Games.Editors.Resources.factory.png"), this);
             return base.Init(plugins);
         }
@@ -133,7 +133,7 @@ namespace Pridaren.Games.Editors
             e.Effect = DragDropEffects.None;
             // Drag events report screen coordinates, so they are converted to client coordinates
             // before hit testing.
-            Point p = ((IControl)m_treeControl).Control.PointToClient(new Point(e.X, e.Y));
+            Point p = m_treeControl.Control.PointToClient(new Point(e.X, e.Y));
             m_lastHit = m_treeControl.GetItemAt(p);
             ICollection<DomObject> items = Convert(e.Data);
             if (items != null)
@@ -142,7 +142,7 @@ namespace Pridaren.Games.Editors
 
         private void treeControl_DragDrop(object sender, DragEventArgs e)
         {
-            Point p = ((IControl)m_treeControl).Control.PointToClient(new Point(e.X, e.Y));
+            Point p = m_treeControl.Control.PointToClient(new Point(e.X, e.Y));
             m_lastHit = m_treeControl.GetItemAt(p);
             // The hit item must be refreshed before Drop, because Insert reads m_lastHit.
             Drop(Convert(e.Data));
@@ -162,7 +162,7 @@ namespace Pridaren.Games.Editors
                 Point point = new Point(e.X, e.Y);
                 m_lastHit = m_treeControl.GetItemAt(point);
                 List<Object> tags = new List<Object>(GetPopupCommandTags(m_lastHit));
-                Point screenPoint = ((IControl)m_treeControl).Control.PointToScreen(point);
+                Point screenPoint = m_treeControl.Control.PointToScreen(point);
                 m_commandService.RunContextMenu(tags, screenPoint);
             }
         }
@@ -180,7 +180,7 @@ namespace Pridaren.Games.Editors
             {
                 try
                 {
-                    ((LogicalCommandRecorder<Path<DomObject>>)Context.Recorder).DoLogicalCommand(delegate() { nameable.Name = e.Label; }, Localization.Label);
+                    Context.Recorder.DoLogicalCommand(delegate() { nameable.Name = e.Label; }, Localization.Label);
                 }
                 catch (Exception ex)
                 {
@@ -212,7 +212,7 @@ namespace Pridaren.Games.Editors
         {
             Unload();
             m_prototypeFolder = null;
-            IGame game = ((DomEditorContext)m_gameDocument).MasterCollection.RootDomObject.CreateInterface<IGame>();
+            IGame game = m_gameDocument.MasterCollection.RootDomObject.CreateInterface<IGame>();
             if (game != null)
                 m_prototypeFolder = game.GetFolder<PrototypeFolder>();
 

@@ -36,7 +36,7 @@ namespace Pridaren.Games.Editors
         public override TraverseState Traverse(Stack<SceneNode> graphPath, IRenderAction action, Camera camera, ICollection<TraverseNode> list)
         {
             // A hidden node ends traversal here, so its children are skipped as well.
-            if (!(m_node as IVisible).Visible)
+            if (!m_node.Visible)
                 return TraverseState.TraverseComplete;
 
             // A visible node with the pivot flag off still lets traversal continue as the action

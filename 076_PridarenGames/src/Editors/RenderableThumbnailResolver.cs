@@ -42,7 +42,7 @@ namespace Pridaren.Games.Editors
 
         public virtual System.Drawing.Image Resolve(IAsset asset)
         {
-            DomRepository repository = (asset as IDomObjectInterface).InternalObject.Repository;
+            DomRepository repository = asset.InternalObject.Repository;
             if (repository == null)
                 return null;
 

@@ -52,7 +52,7 @@ namespace Pridaren.Games.Editors
 			ICollection<TraverseNode> traverseList)
 		{
 			// Don't draw if node is not visible
-			if (!((IVisible)s_node).Visible)
+			if (!s_node.Visible)
 				return TraverseState.Break;
 			
 			if(s_DontPickSelf)

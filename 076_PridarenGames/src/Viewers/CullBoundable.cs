@@ -42,9 +42,8 @@ namespace Pridaren.Games.Viewers
         /// <returns>The traverse state for the render page</returns>
         public override TraverseState Traverse(Stack<SceneNode> graphPath, IRenderAction action, Camera camera, ICollection<TraverseNode> list)
 		{
-			// Hidden objects are pruned before any bounds work. The boundable must also implement
-			// IVisible, or this cast throws InvalidCastException.
-			if (!((IVisible)m_boundable).Visible)
+			// Hidden objects are pruned before any bounds work.
+			if (!m_boundable.Visible)
 				return TraverseState.Prune;
 
 			//Normal case behavior

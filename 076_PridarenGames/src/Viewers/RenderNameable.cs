@@ -86,7 +86,7 @@ namespace Pridaren.Games.Viewers
             // A caption shows when visible and either the caption bit is set without ForcedOff or
             // ForcedOn is set. ForcedOn overrides the flag. No node is queued otherwise, so Render
             // is never reached.
-            if (((IVisible)m_boundable).Visible)
+            if (m_boundable.Visible)
             {
                 // Replicate flag condition here to avoid later creation of TraverseNode in Render event
 
@@ -154,7 +154,7 @@ namespace Pridaren.Games.Viewers
 
                 // Same bit test as in CanAttach, applied to the new value so the cached flag
                 // follows edits.
-                m_captionFlagSet = ((int)((ValueEventArgs)e).NewValue & 0x02) == 0 ? false : true;
+                m_captionFlagSet = ((int)e.NewValue & 0x02) == 0 ? false : true;
             }
         }
     }

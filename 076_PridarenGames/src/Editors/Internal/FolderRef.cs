@@ -130,12 +130,12 @@ namespace Pridaren.Games.Editors.Internal
 				DomCollection documentRoot = theUri.ResolvedObject.Collection;
 				if (documentRoot != null)
 				{
-					((DomMetaRef)this.InternalObject.MetaElement).Mutable = true;
+					this.InternalObject.MetaElement.Mutable = true;
 					// Unloads the referenced document, then re-inserts this node so its children
 					// disappear from the hierarchy.
 					documentRoot.Repository.Remove(documentRoot);
 					Reload();
-					((DomMetaRef)this.InternalObject.MetaElement).Mutable = false;
+					this.InternalObject.MetaElement.Mutable = false;
 				}
 			}
 		}
@@ -389,10 +389,10 @@ namespace Pridaren.Games.Editors.Internal
 			DomObject parent = this.InternalObject.Parent;
 			if (parent != null)
 			{
-				((DomMetaRef)this.InternalObject.MetaElement).Mutable = true;
+				this.InternalObject.MetaElement.Mutable = true;
 				parent.RemoveChild(this.InternalObject);
 				DomLogicalHierarchy.AddChild(parent, this.InternalObject);
-				((DomMetaRef)this.InternalObject.MetaElement).Mutable = false;
+				this.InternalObject.MetaElement.Mutable = false;
 			}
 		}
 

@@ -271,7 +271,7 @@ namespace Pridaren.Games.Editors.Internal
         {
             // The element is looked up again by name on the target parent, because the override
             // data is a separate object whose meta element must be used when adding.
-            string childName = ((DomMetaRef)reference.InternalObject.MetaElement).Name;          
+            string childName = reference.InternalObject.MetaElement.Name;          
             DomObject parent = GetOrCreatePrefabOverride();
             DomMetaElement child = parent.Type.GetChild(childName);
             IDomObjectReference newReference = CreateRef(child, domObject);

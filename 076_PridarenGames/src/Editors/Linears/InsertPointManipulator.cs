@@ -86,7 +86,7 @@ namespace Pridaren.Games.Editors.Linears
             {
                 // get control point matrix to world space
                 Matrix4F M = new Matrix4F();
-                M.Mul(((IRenderableNode)cp).Transform, action.TopMatrix);
+                M.Mul(cp.Transform, action.TopMatrix);
 
                 float w, h;
                 // The world width at the point's depth scales the handle so it keeps a roughly
@@ -97,7 +97,7 @@ namespace Pridaren.Games.Editors.Linears
                 // loadidentity since these are some oriented world axes with fixed length
                 // on screen
                 Matrix4F V = new Matrix4F();
-                V.Mul(((IRenderableNode)cp).Transform, W);
+                V.Mul(cp.Transform, W);
 
                 Gl.glPushMatrix();
                 // The modelview is rebuilt with only the point's view-space translation, so
@@ -136,7 +136,7 @@ namespace Pridaren.Games.Editors.Linears
             {
                 // get control point matrix to world space
                 Matrix4F M = new Matrix4F();
-                M.Mul(((IRenderableNode)cp).Transform, action.TopMatrix);
+                M.Mul(cp.Transform, action.TopMatrix);
 
                 float w, h;
                 TransformUtils.CalcWorldDimensions(camera, M, out w, out h);
@@ -145,7 +145,7 @@ namespace Pridaren.Games.Editors.Linears
                 // loadidentity since these are some oriented world axes with fixed length
                 // on screen
                 Matrix4F V = new Matrix4F();
-                V.Mul(((IRenderableNode)cp).Transform, W);
+                V.Mul(cp.Transform, W);
 
                 Gl.glPushMatrix();
                 Gl.glLoadIdentity();
@@ -256,7 +256,7 @@ namespace Pridaren.Games.Editors.Linears
                 // is ever pushed.
                 s_editPoint = s_linear.ControlPoints[hitPointIndex];
 
-                s_translation = ((IRenderableNode)s_editPoint).Translation;
+                s_translation = s_editPoint.Translation;
             }
             else
             {
@@ -339,7 +339,7 @@ namespace Pridaren.Games.Editors.Linears
                                 // The hit is in world space and is brought into the linear's local
                                 // space before it is assigned.
                                 s_invGlobalMatrix.Transform(hit, out hit);
-                                ((IRenderableNode)s_editPoint).Translation = hit;
+                                s_editPoint.Translation = hit;
                             }
                             // Visibility is restored even when nothing is struck, so the path
                             // never stays hidden after a miss.
@@ -353,12 +353,12 @@ namespace Pridaren.Games.Editors.Linears
                             hit = s_grid.Project(x, y, camera);
 
                             s_invGlobalMatrix.Transform(hit, out hit);
-                            ((IRenderableNode)s_editPoint).Translation = hit;
+                            s_editPoint.Translation = hit;
                         }
                         else
                         {                            
                             // get mouse position, find intersection with XY plane
-                            ((IRenderableNode)s_editPoint).Translation = CalcDragPoint(x, y, s_worldSpaceMatrix, camera);
+                            s_editPoint.Translation = CalcDragPoint(x, y, s_worldSpaceMatrix, camera);
                         }
                     },
                     Localization.InsertPoint
@@ -436,7 +436,7 @@ namespace Pridaren.Games.Editors.Linears
             if (ptNum < 0) ptNum = 0;
 
             // world space matrix of linear point
-            Vec3F tc = ((IRenderableNode)s_linear.ControlPoints[ptNum]).Translation;
+            Vec3F tc = s_linear.ControlPoints[ptNum].Translation;
             Matrix4F M = Matrix4F.CreateTranslation(tc);
             Matrix4F MW = new Matrix4F();
             MW.Mul(M, action.TopMatrix);

@@ -162,7 +162,7 @@ namespace Pridaren.Games.Editors.Linears
                 {
                     if (child.DomObject == local)
                     {
-                        node = child as SceneNode;
+                        node = child;
                         break;
                     }
                 }

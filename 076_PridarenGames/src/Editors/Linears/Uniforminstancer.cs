@@ -54,7 +54,7 @@ namespace Pridaren.Games.Editors.Linears
                 {
                     // The parameter runs from 0 up to but never reaching 1: with a count of 4 it
                     // takes 0, 0.25, 0.5 and 0.75, so no copy lands at t = 1.
-                    float t = (float)i / (float)count;
+                    float t = i / (float)count;
                     Matrix4F xform = instancee.Interpolate(t);
 
                     // Re-orient out the gradient along the curve

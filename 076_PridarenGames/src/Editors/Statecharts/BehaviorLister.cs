@@ -188,7 +188,7 @@ namespace Pridaren.Games.Editors.Statecharts
             // before hit-testing.
             Point location = m_treeControl.Control.PointToClient(new Point(e.X, e.Y));
             // The hit is stored so a later CanInsert or Insert knows the drop target.
-            m_lastHit = (DomObject)m_treeControl.GetItemAt(location);
+            m_lastHit = m_treeControl.GetItemAt(location);
             ICollection<DomObject> objs = Convert(e.Data);
             // Move is offered for any convertible data; whether it can be attached is decided
             // later by CanInsert.
@@ -202,7 +202,7 @@ namespace Pridaren.Games.Editors.Statecharts
             Point location = m_treeControl.Control.PointToClient(new Point(e.X, e.Y));
             // The hit is taken again at drop time, because the last DragOver may have seen another
             // item.
-            m_lastHit = (DomObject)m_treeControl.GetItemAt(location);
+            m_lastHit = m_treeControl.GetItemAt(location);
             ICollection<DomObject> objs = Convert(e.Data);
             Drop(objs);
         }
@@ -211,7 +211,7 @@ namespace Pridaren.Games.Editors.Statecharts
         {
             // Capture a target before displaying the menu.  This allows right-clicking to work on
             // something other than the selected element.
-            m_lastHit = (DomObject)m_treeControl.GetItemAt(new Point(e.X, e.Y));
+            m_lastHit = m_treeControl.GetItemAt(new Point(e.X, e.Y));
         }
 
         void treeControl_MouseUp(object sender, MouseEventArgs e)
@@ -222,7 +222,7 @@ namespace Pridaren.Games.Editors.Statecharts
                 Point location = new Point(e.X, e.Y);
                 // The context menu uses the item under the pointer, which can differ from the
                 // current selection.
-                DomObject selected = (DomObject)m_treeControl.GetItemAt(location);
+                DomObject selected = m_treeControl.GetItemAt(location);
 
                 // Generate a context menu
                 List<object> commandTags = new List<object>();
@@ -241,7 +241,7 @@ namespace Pridaren.Games.Editors.Statecharts
             // null dereference.
             MouseEventArgs mouse = e as MouseEventArgs;
             Point location = new Point(mouse.X, mouse.Y);
-            DomObject domObject = (DomObject)m_treeControl.GetItemAt(location);
+            DomObject domObject = m_treeControl.GetItemAt(location);
             if (domObject != null )
             {
                 IAsset asset = domObject.CreateInterface<IAsset>();
@@ -388,8 +388,8 @@ namespace Pridaren.Games.Editors.Statecharts
             if (game != null)
             {
                 // Find the folders
-                m_behaviorFolder = (IBehaviorFolder)game.GetFolder<IBehaviorFolder>();
-                m_assetFolder = (IAssetFolder)game.GetFolder<IAssetFolder>();
+                m_behaviorFolder = game.GetFolder<IBehaviorFolder>();
+                m_assetFolder = game.GetFolder<IAssetFolder>();
             }
 
             if (m_behaviorFolder != null)
