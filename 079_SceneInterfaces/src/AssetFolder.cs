@@ -49,7 +49,7 @@ namespace SceneInterfaces
         public IAsset CreateAsset()
         {
             DomObject domObject = InternalObject.CreateChild(AssetElement);
-            return (IAsset)domObject.CreateInterface<IAsset>();
+            return domObject.CreateInterface<IAsset>();
         }
         public IList<IAsset> Assets
         {
@@ -62,7 +62,7 @@ namespace SceneInterfaces
         public IAssetFolder CreateFolder()
         {
             DomObject domObject = InternalObject.CreateChild(FolderElement);
-            return (IAssetFolder)domObject.CreateInterface<IAssetFolder>();
+            return domObject.CreateInterface<IAssetFolder>();
         }
         public IList<IAssetFolder> Folders
         {

@@ -179,12 +179,12 @@ namespace SceneInterfaces
                 if (collection != null)
                 {
                     // Modify the DOM.
-                    (InternalObject.MetaElement as DomMetaRef).Mutable = true;
+                    InternalObject.MetaElement.Mutable = true;
                     // Removes the whole referenced collection from its repository. The meta ref is
                     // made mutable only around this change and the Refresh after it.
                     collection.Repository.Remove(collection);
                     Refresh();
-                    (InternalObject.MetaElement as DomMetaRef).Mutable = false;
+                    InternalObject.MetaElement.Mutable = false;
                 }
             }
         }
@@ -423,10 +423,10 @@ namespace SceneInterfaces
             DomObject parent = folderRef.Parent;
             if (parent != null)
             {
-                (folderRef.MetaElement as DomMetaRef).Mutable = true;
+                folderRef.MetaElement.Mutable = true;
                 parent.RemoveChild(folderRef);
                 DomLogicalHierarchy.AddChild(parent, folderRef);
-                (folderRef.MetaElement as DomMetaRef).Mutable = false;
+                folderRef.MetaElement.Mutable = false;
             }
         }
 

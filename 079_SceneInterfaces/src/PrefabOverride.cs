@@ -195,7 +195,7 @@ namespace SceneInterfaces
 		{
 			// The reference's element name picks the matching element on the override type, which
 			// shares the prefab's type.
-			var name = ((DomMetaRef)reference.InternalObject.MetaElement).Name;
+			var name = reference.InternalObject.MetaElement.Name;
 			var prefabOverride = GetOverride(true);
 		
 			var slot = prefabOverride.Type.GetChild(name);
