@@ -170,8 +170,7 @@ namespace Pridaren.Games.Editors
         /// <returns>An instance of GameDocument that represents the domDocument</returns>
         protected override DomDocument CreateDocument(DomCollection collection)
         {
-            DomDocument document = new GameDocument(collection, this);
-            return document;
+            return new GameDocument(collection, this);
         }
 
         /// <summary>

@@ -99,8 +99,7 @@ namespace Pridaren.Games.Editors.Linears
                 end = ControlPoints[segmentIndex + 1].Translation;
             }
             Vec3F delta = end - start;
-            Vec3F pos = start + (delta * t);
-            return pos;
+            return start + (delta * t);
         }
 
         public float GetLength()
