@@ -105,8 +105,7 @@ namespace SceneInterfaces
             Vec3F distance = p1 - p0;
             // Plain linear blend: t = 0 gives p0, t = 1 gives p1, and values outside 0..1
             // extrapolate along the segment.
-            Vec3F pos = p0 + (distance * t);
-            return pos;
+            return p0 + (distance * t);
         }
 
         public float GetLength()
