@@ -12,8 +12,6 @@ using Pridaren.VectorMath;
 using Sce.Atf.Applications;
 using Pridaren.Graphics;
 using Pridaren.Graphics.OpenGL;
-using Pridaren.Dom.Rendering;
-using Pridaren.Graphics.OpenGL;
 
 using Pridaren.Editors.Services;
 using Pridaren.Editors.Selection;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Sce.Atf;
 using Pridaren.Graphics;
-using Pridaren.Dom.Rendering;
 using Pridaren.VectorMath;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;

@@ -1,6 +1,5 @@
 using Sce.Atf;
 using Pridaren.Graphics;
-using Pridaren.Dom.Rendering;
 using Pridaren.VectorMath;
 
 using Pridaren.Dom;
