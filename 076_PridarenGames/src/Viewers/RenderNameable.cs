@@ -41,7 +41,7 @@ namespace Pridaren.Games.Viewers
                 {
                     // Bit 0x02 of displayFlags is the caption flag; a value of 3 sets it and 5
                     // clears it. Types without the attribute keep the default of true.
-                    m_captionFlagSet = ((int)domObject.GetAttribute(flags) & 0x02) == 0 ? false : true;
+                    m_captionFlagSet = ((int)domObject.GetAttribute(flags) & (int)DisplayFlags.Caption) == 0 ? false : true;
                 }
 
                 return true;
@@ -154,7 +154,7 @@ namespace Pridaren.Games.Viewers
 
                 // Same bit test as in CanAttach, applied to the new value so the cached flag
                 // follows edits.
-                m_captionFlagSet = ((int)e.NewValue & 0x02) == 0 ? false : true;
+                m_captionFlagSet = ((int)e.NewValue & (int)DisplayFlags.Caption) == 0 ? false : true;
             }
         }
     }
