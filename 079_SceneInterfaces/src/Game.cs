@@ -46,11 +46,6 @@ namespace SceneInterfaces
         #region Implementation
 
         /// <summary>
-        /// Returns the first table of contents entry whose location resolves to an object that
-        /// supports T. Returns null when there is no toc, no match, or no entry resolves. Each call
-        /// resolves every entry's location.
-        /// </summary>
-        /// <summary>
         /// The file folder is found through the toc, like the other folders.
         /// </summary>
         public IFileFolder ProjectFolder
@@ -58,6 +53,11 @@ namespace SceneInterfaces
             get { return GetFolder<IFileFolder>(); }
         }
 
+        /// <summary>
+        /// Returns the first table of contents entry whose location resolves to an object that
+        /// supports T. Returns null when there is no toc, no match, or no entry resolves. Each call
+        /// resolves every entry's location.
+        /// </summary>
         public T GetFolder<T>() where T : class, IDomObjectInterface
         {
             T result = default(T);

@@ -523,13 +523,13 @@ namespace SceneInterfaces
                 info.StateImageIndex = info.ImageList.Images.IndexOfKey( StandardIcon.Lock );
             }
         }
-        [SuppressMessage( "Microsoft.Design", "CA1006: Do not nest generic types in member signatures" )]
         /// <summary>A referenced object is rendered under this one when this one's type could hold it as a child.</summary>
         public bool IsRenderableChild(DomObject child)
         {
             return InternalObject.CanParent(child);
         }
 
+        [SuppressMessage( "Microsoft.Design", "CA1006: Do not nest generic types in member signatures" )]
         public virtual IEnumerable<ObjectSlot> GetSlots()
         {
             var slots = new List<ObjectSlot>();

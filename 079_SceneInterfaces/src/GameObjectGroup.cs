@@ -97,14 +97,14 @@ namespace SceneInterfaces
 
 		#endregion 
 
-		/// <summary>
-		/// Gets the game objects.
 		/// <summary>A referenced object is rendered under this one when this one's type could hold it as a child.</summary>
         public bool IsRenderableChild(DomObject child)
         {
             return InternalObject.CanParent(child);
         }
 
+		/// <summary>
+		/// Gets the game objects.
 		/// </summary>
 		public IList<IGameObject> GameObjects
 		{
