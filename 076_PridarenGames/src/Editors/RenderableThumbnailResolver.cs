@@ -29,10 +29,6 @@ namespace Pridaren.Games.Editors
 
         #region ===  IThumbnailResolver Members  ===
 
-        /// <summary>
-        /// A thumbnail is rebuilt when it is missing or older than the asset, and it is then loaded
-        /// from disk. Assets with another extension return null.
-        /// </summary>
         /// <summary>Documents of this resolver's extension are drawn here.</summary>
         public virtual bool CanResolve(IAsset asset)
         {
@@ -40,6 +36,10 @@ namespace Pridaren.Games.Editors
             return extension != null && extension.EndsWith(m_extension, StringComparison.InvariantCultureIgnoreCase);
         }
 
+        /// <summary>
+        /// A thumbnail is rebuilt when it is missing or older than the asset, and it is then loaded
+        /// from disk. Assets with another extension return null.
+        /// </summary>
         public virtual System.Drawing.Image Resolve(IAsset asset)
         {
             DomRepository repository = asset.InternalObject.Repository;
