@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Sce.Atf;
 using Pridaren.Graphics;
-using Pridaren.Dom.Rendering;
 using Pridaren.VectorMath;
 using Pridaren.Dom;
 using Pridaren.Dom.Editors;
@@ -36,7 +35,7 @@ namespace Pridaren.Games.Editors
         public override TraverseState Traverse(Stack<SceneNode> graphPath, IRenderAction action, Camera camera, ICollection<TraverseNode> list)
         {
             // A hidden node ends traversal here, so its children are skipped as well.
-            if (!(m_node as IVisible).Visible)
+            if (!m_node.Visible)
                 return TraverseState.TraverseComplete;
 
             // A visible node with the pivot flag off still lets traversal continue as the action
