@@ -30,13 +30,13 @@ namespace Banks
 		/// </summary>
 		public static void SampleRateMapAndFineToCenterAndFine(int sr, int map, int mfine, out int center, out int cfine)
 		{
-			double srcenterd = (double)sr;
+			double srcenterd = sr;
 			double cfined = 0.0d;
 			int chomp = 0;
 			while (srcenterd < 48000.0d) { srcenterd *= 1.0594630943592953; chomp++; }
 			cfined = (srcenterd - 48000.0d) / 2854.2285292461747;
 			center = map + chomp;
-			cfined += ((double)mfine / 100.0d);
+			cfined += (mfine / 100.0d);
 			if (cfined > 1.0d) { center--; cfined--; }
 			if (cfined < 0.0d) { center++; cfined++; }
 			cfine = (int)(127.0d * cfined);

@@ -200,7 +200,7 @@ namespace Banks
 					}
 				}
 			}
-            return isXml ? (SfxFile.ISfxBlock)new SfxFile4.SfxBlock(filename) : new SfxFile3.SfxBlock(filename);
+            return isXml ? new SfxFile4.SfxBlock(filename) : new SfxFile3.SfxBlock(filename);
 		}
 
 		//---------------------------------------------------------------------

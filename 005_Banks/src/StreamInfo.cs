@@ -109,11 +109,11 @@ namespace Banks
 		{
 			using (SoundFile soundFile = new SoundFile(filename))
 			{
-				m_channels = (int)soundFile.Channels;
+				m_channels = soundFile.Channels;
 				// Duration is frames over sample rate, so 88200 frames at 44100 Hz give 2.0
 				// seconds.
-				m_duration = (float)soundFile.Frames / (float)soundFile.SampleRate;
-				m_sampleRate = (int)soundFile.SampleRate;
+				m_duration = soundFile.Frames / (float)soundFile.SampleRate;
+				m_sampleRate = soundFile.SampleRate;
 			}
 		}
 
@@ -140,7 +140,7 @@ namespace Banks
 				m_channels = (int)Header.NumChannels;
 				// Each 16-byte block gives 28 samples, so a Size of 32 yields 56 samples.
 				uint numSamples = Header.Size * 28 / 16;	// from vpkinfo.cpp, assumes channels are interleaved
-				m_duration = (float)numSamples / (float)Header.SampleRate;
+				m_duration = numSamples / (float)Header.SampleRate;
 				m_sampleRate = (int)Header.SampleRate;
 			}
 		}
