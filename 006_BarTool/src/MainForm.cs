@@ -160,7 +160,7 @@ namespace BarTool
 				// This is the compressed size as a percentage of the original size. For example,
 				// 300 / 1200 * 100 = 25. Float division by a zero Size gives NaN or Infinity
 				// instead of throwing.
-				float ratio = ((float)entry.CompressedSize/(float)entry.Size) * 100;
+				float ratio = (entry.CompressedSize/(float)entry.Size) * 100;
 				item.SubItems.Add(new ListViewItem.ListViewSubItem(item, ratio.ToString()));
 				listViewFiles.Items.Add(item);
 				
