@@ -106,7 +106,7 @@ namespace ExportWizard
             PropertyDescriptor[] newProps = new PropertyDescriptor[this.Count];
             for (int i = 0; i < this.Count; i++)
             {
-                CustomProperty prop = (CustomProperty)this[i];
+                CustomProperty prop = this[i];
 
                 newProps[i] = new CustomPropertyDescriptor(ref prop, attributes);
 
