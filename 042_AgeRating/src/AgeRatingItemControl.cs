@@ -538,7 +538,7 @@ namespace AgeRating
 		private void m_minAgeTextBox_KeyPress(object sender, KeyPressEventArgs e)
 		{
 			// Allows digits and backspace (8) only.
-			if (char.IsNumber(e.KeyChar) == false && (int)e.KeyChar != 8)
+			if (char.IsNumber(e.KeyChar) == false && e.KeyChar != 8)
 			{
 				e.Handled = true;
 			}
