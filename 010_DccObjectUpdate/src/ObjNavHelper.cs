@@ -15,8 +15,7 @@ namespace DccObjectUpdate
             ObjectComponent clothingProperties = objectDef.Components["clothing"];
             ObjectList models = clothingProperties.GetData("models") as ObjectList;
             ObjectBag lod1 = models[0] as ObjectBag;
-            ObjectList materials = lod1["materials"] as ObjectList;
-            return materials;
+            return lod1["materials"] as ObjectList;
         }
 
         public static int GetNumMaterialsWithType(IObjectDef objectDef, string type)
