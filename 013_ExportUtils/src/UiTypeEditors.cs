@@ -33,8 +33,7 @@ namespace ExportUtils
 
         public static string GetLocalisedContent(string page, string content)
         {
-            string j = Localisation.Localiser.GetString("English", "ObjectOptions", page, content);
-            return j;
+            return Localisation.Localiser.GetString("English", "ObjectOptions", page, content);
         }
     }
 }
