@@ -105,7 +105,7 @@ namespace ExportWizard.OptionsForms
         /// </summary>
         private List<AnimCompressionControl> GetCompressionControls()
         {
-            List<AnimCompressionControl> controls = new List<AnimCompressionControl>(
+            return new List<AnimCompressionControl>(
                 new AnimCompressionControl[] {
                     headNeck_compressControl,
                     leftArm_compressControl,
@@ -120,7 +120,6 @@ namespace ExportWizard.OptionsForms
                     spine_compressControl,
                     pelvis_compressControl
                 });
-            return controls;
 
 
         }
@@ -131,7 +130,7 @@ namespace ExportWizard.OptionsForms
         /// </summary>
         private List<AnimCompressionControl> GetEnableCompressionControls_Head()
         {
-            List<AnimCompressionControl> controls = new List<AnimCompressionControl>(
+            return new List<AnimCompressionControl>(
                 new AnimCompressionControl[] {
                     leftArm_compressControl,
                     leftHand_compressControl,
@@ -145,7 +144,6 @@ namespace ExportWizard.OptionsForms
                     spine_compressControl,
                     pelvis_compressControl
                 });
-            return controls;
 
 
         }
@@ -157,14 +155,13 @@ namespace ExportWizard.OptionsForms
         /// </summary>
         private List<AnimCompressionControl> GetEnableCompressionControls_UpperBody()
         {
-            List<AnimCompressionControl> controls = new List<AnimCompressionControl>(
+            return new List<AnimCompressionControl>(
                 new AnimCompressionControl[] {
                     leftLeg_compressControl,
                     rightLeg_compressControl,
                     hips_compressControl,
                     pelvis_compressControl
                 });
-            return controls;
 
 
         }
@@ -176,7 +173,7 @@ namespace ExportWizard.OptionsForms
         /// </summary>
         private List<AnimCompressionControl> GetEnableCompressionControls_LowerBody()
         {
-            List<AnimCompressionControl> controls = new List<AnimCompressionControl>(
+            return new List<AnimCompressionControl>(
                 new AnimCompressionControl[] {
                     headNeck_compressControl,
                     leftArm_compressControl,
@@ -187,7 +184,6 @@ namespace ExportWizard.OptionsForms
                     rightFingers_compressControl,
                     pelvis_compressControl
                 });
-            return controls;
         }
 
 
@@ -197,7 +193,7 @@ namespace ExportWizard.OptionsForms
         /// </summary>
         private List<AnimCompressionControl> GetEnableCompressionControls_RightArmAndHead()
         {
-            List<AnimCompressionControl> controls = new List<AnimCompressionControl>(
+            return new List<AnimCompressionControl>(
                 new AnimCompressionControl[] {
                     leftArm_compressControl,
                     leftHand_compressControl,
@@ -207,7 +203,6 @@ namespace ExportWizard.OptionsForms
                     hips_compressControl,
                     pelvis_compressControl
                 });
-            return controls;
         }
 
         private void LoadPresetIntoGui(string preset)
