@@ -319,8 +319,7 @@ namespace AgeRating
 				{
 					return null;
 				}
-				Nullable<int> t = a;
-				return t;
+				return a;
 			}
 		}
 		
