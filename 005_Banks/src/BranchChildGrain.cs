@@ -32,7 +32,7 @@ namespace Banks
 
         public override byte GetRuntimeType(Platform platform)
         {
-            return 8;
+            return Runtime.SFX_GRAIN_TYPE_BRANCH;
         }
 
 		protected override void SetParams(ref Runtime.PlaySoundParams playSoundParams, Platform platform) {

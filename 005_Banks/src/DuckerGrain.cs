@@ -100,7 +100,7 @@ namespace Banks
         }
         public override byte GetRuntimeType(Platform platform)
         {
-            return 10; // CSound1::DUCKER
+            return Runtime.SFX_GRAIN_TYPE_DUCKER_SETUP; // CSound1::DUCKER
         }
         public override int GetPayloadSize(Platform platform)
         {

@@ -35,7 +35,7 @@ namespace Banks
 
         public override byte GetRuntimeType(Platform platform)
         {
-            return 26;
+            return Runtime.SFX_GRAIN_TYPE_RAND_DELAY;
         }
 
         protected override void SetSFXGrain2(ref Runtime.SFXGrain2 sfxGrain2, Platform platform, int waveformBaseAddr)
@@ -91,7 +91,7 @@ namespace Banks
 
         public override byte GetRuntimeType(Platform platform)
         {
-            return 32;
+            return Runtime.SFX_GRAIN_TYPE_INC_REGISTER;
         }
 
         protected override void SetSFXGrain2(ref Runtime.SFXGrain2 sfxGrain2, Platform platform, int waveformBaseAddr)
@@ -257,7 +257,7 @@ namespace Banks
             // PS2 has no extended opcode, so history mode falls back to the plain random opcode
             // and carries no payload. This must stay in step with GetPayloadSize.
             return (Mode == RandomMode.Random || platform == Platform.PS2)
-                ? (byte)37 : (byte)46;
+                ? (byte)Runtime.SFX_GRAIN_TYPE_GOTO_RANDOM_MARKER : (byte)Runtime.SFX_GRAIN_TYPE_GOTO_RANDOM_MARKER_EX;
         }
 
         public override int GetPayloadSize(Platform platform)
@@ -347,7 +347,7 @@ namespace Banks
 
         public override byte GetRuntimeType(Platform platform)
         {
-            return 29;
+            return Runtime.SFX_GRAIN_TYPE_ADD_PB;
         }
 
         protected override void SetSFXGrain2(ref Runtime.SFXGrain2 sfxGrain2, Platform platform, int waveformBaseAddr)

@@ -152,7 +152,7 @@ namespace Banks
         }
         public override byte GetRuntimeType(Platform platform)
         {
-            return 4; // CSound1::LFO
+            return Runtime.SFX_GRAIN_TYPE_LFO_SETTINGS; // CSound1::LFO
         }
         public override int GetPayloadSize(Platform platform)
         {

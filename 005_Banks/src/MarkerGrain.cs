@@ -31,7 +31,7 @@ namespace Banks
         }
         public override byte GetRuntimeType(Platform platform)
         {
-            return 35; // CSound1::MARKER
+            return Runtime.SFX_GRAIN_TYPE_MARKER; // CSound1::MARKER
         }
         protected override void SetSFXGrain2(ref Runtime.SFXGrain2 sfxGrain2, Platform platform, int waveformBaseAddr)
         {

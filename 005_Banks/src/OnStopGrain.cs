@@ -10,7 +10,7 @@ namespace Banks
         }
         public override byte GetRuntimeType(Platform platform)
         {
-            return 43; // CSound1::ON_STOP
+            return Runtime.SFX_GRAIN_TYPE_ON_STOP_MARKER; // CSound1::ON_STOP
         }
     }
 }

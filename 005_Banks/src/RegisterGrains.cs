@@ -48,7 +48,7 @@ namespace Banks
         }
         public override byte GetRuntimeType(Platform platform)
         {
-            return 44; // CSound1::COPY_REGISTER
+            return Runtime.SFX_GRAIN_TYPE_COPY_REGISTER; // CSound1::COPY_REGISTER
         }
         protected override void SetSFXGrain2(ref Runtime.SFXGrain2 sfxGrain2, Platform platform, int waveformBaseAddr)
         {
@@ -129,7 +129,7 @@ namespace Banks
         }
         public override byte GetRuntimeType(Platform platform)
         {
-            return 31; // CSound1::RANDOM_REGISTER
+            return Runtime.SFX_GRAIN_TYPE_SET_REGISTER_RAND; // CSound1::RANDOM_REGISTER
         }
         protected override void SetSFXGrain2(ref Runtime.SFXGrain2 sfxGrain2, Platform platform, int waveformBaseAddr)
         {

@@ -7,7 +7,7 @@ namespace Banks
     {
         public override byte GetRuntimeType(Platform platform)
         {
-            return 6;
+            return Runtime.SFX_GRAIN_TYPE_STOPCHILDSOUND;
         }
     }
 }

@@ -59,7 +59,7 @@ namespace Banks {
 		
 		public override byte GetRuntimeType(Platform platform) {
 			// This runtime opcode matches the Type that SfxExporter assigns to this grain.
-			return 34;
+			return Runtime.SFX_GRAIN_TYPE_TEST_REGISTER;
 		}
 		
 		protected override void SetSFXGrain2(ref Runtime.SFXGrain2 sfxGrain2,

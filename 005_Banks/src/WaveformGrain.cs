@@ -76,7 +76,7 @@ namespace Banks
         }
         public override byte GetRuntimeType(Platform platform)
         {
-            return 1; // CSound1::TONE
+            return Runtime.SFX_GRAIN_TYPE_TONE; // CSound1::TONE
         }
         public override int GetPayloadSize(Platform platform)
         {
