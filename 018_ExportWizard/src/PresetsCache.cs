@@ -97,8 +97,8 @@ namespace ExportWizard
 
         /// <summary>
         /// Fills in, in every preset, the pipelines its profile lists and it lacks, with their
-        /// defaults. (The object data of the source file comes from the object options of
-        /// ExportUtils, which wait for the object model.)
+        /// defaults. (The object data of the source file, which the object options of ExportUtils
+        /// hold, is left as it is.)
         /// </summary>
         public void ReplaceAddModifyObjectDataWithDefaults(PresetsCache cache, Profiles profiles, PipelineSetClass pipelines, ExportEnvironment ee)
         {
