@@ -16,7 +16,7 @@ namespace ExportConfigRunner
         /// <summary>Arguments passed to every run of the exporter (aliases, excludes, log).</summary>
         public string BaseAliases { get; set; }
         public string LogFile { get; set; }
-        public string IpcName { get; set; }
+        public string IpcFilename { get; set; }
         public string IpcSize { get; set; }
         public bool JustGetDccCommands { get; set; }
 
@@ -41,7 +41,7 @@ namespace ExportConfigRunner
                     case "homeexporter": HomeExporter = value; break;
                     case "basealiases": BaseAliases = value; break;
                     case "logfile": LogFile = value; break;
-                    case "ipcname": IpcName = value; break;
+                    case "ipcname": IpcFilename = value; break;
                     case "ipcsize": IpcSize = value; break;
                     default: --i; break;
                 }

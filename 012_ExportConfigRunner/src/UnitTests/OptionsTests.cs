@@ -25,7 +25,7 @@ namespace ExportConfigRunner.UnitTests
             Assert.AreEqual(@"Maya", options.Dcc);
             Assert.AreEqual(@"..\..\UnitTests\ExportConfig.out.xml", options.ExportConfigFile);
             Assert.AreEqual(@"D:/Online/hts/Tools/Development/ArtTools/DccShared/dialogs/HomeExporter.exe", options.HomeExporter);
-            Assert.AreEqual(@"HomeIpc", (options.IpcName));
+            Assert.AreEqual(@"HomeIpc", (options.IpcFilename));
             Assert.AreEqual(@"524288", (options.IpcSize));
             Assert.AreEqual(false, options.JustGetDccCommands);
             Assert.AreEqual(@"..\..\UnitTests\TestLog.xml", options.LogFile);
