@@ -132,7 +132,7 @@ namespace DccObjectUpdate
 
             // The texture ratio is truncated, so 0.95 adds 9 and only a ratio of 1.0 adds the full
             // 10.
-            _mappingQuality += (int)(bestMapMatchRatio * 10);
+            _mappingQuality += (int)(bestMapMatchRatio * kQuality_MatchedAllTextures);
         }
 
         private bool Criteria_SgMatches()
