@@ -175,11 +175,11 @@ namespace Banks
             if (Invert)
             {
                 // Bit 0x01 inverts the wave and bit 0x02 picks a random start offset.
-                lfoParams.flags |= 0x01;
+                lfoParams.flags |= Runtime.LFO_SETUP_FLAG_INVERT;
             }
             if (RandomOffset)
             {
-                lfoParams.flags |= 0x02;
+                lfoParams.flags |= Runtime.LFO_SETUP_FLAG_RAND_START_OFFSET;
             }
 
             // Rate is scaled by 2048/240 and stored as 16.16 fixed point; for example a rate of 1
