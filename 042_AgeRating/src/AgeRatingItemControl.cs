@@ -319,8 +319,7 @@ namespace AgeRating
 				{
 					return null;
 				}
-				Nullable<int> t = a;
-				return t;
+				return a;
 			}
 		}
 		
@@ -538,7 +537,7 @@ namespace AgeRating
 		private void m_minAgeTextBox_KeyPress(object sender, KeyPressEventArgs e)
 		{
 			// Allows digits and backspace (8) only.
-			if (char.IsNumber(e.KeyChar) == false && (int)e.KeyChar != 8)
+			if (char.IsNumber(e.KeyChar) == false && e.KeyChar != 8)
 			{
 				e.Handled = true;
 			}
