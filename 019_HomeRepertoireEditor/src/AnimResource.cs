@@ -25,7 +25,7 @@ namespace Home.RepertoireEditor
         {
             ObjResource = res;
             // Takes the name from the base ObjectResource rather than from the file path.
-            Name = ((ObjectResource)res).Name;
+            Name = res.Name;
             File = res.File;
         }
 

@@ -77,7 +77,7 @@ namespace Home.RepertoireEditor
                 m_locomotion.Resource = ResourceComboBox.SelectedItem as string;
                 m_locomotion.AnimationType = (Animation.AnimationType)AnimTypeComboBox.SelectedIndex;
                 m_locomotion.Speed = speed;
-                m_locomotion.Threshold = thresholdText.Length > 0 ? (float?)threshold : null;
+                m_locomotion.Threshold = thresholdText.Length > 0 ? threshold : null;
                 DialogResult = DialogResult.OK;
                 Close();
             }
