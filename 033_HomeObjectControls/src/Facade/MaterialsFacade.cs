@@ -54,7 +54,7 @@ namespace Home.Object.Controls.Facade
             List<string> texturePaths = new List<string>();
             foreach (ObjectLocalResource objectResource in objectDef.Resources)
             {
-                if (((ObjectResource)objectResource).Type == "texture")
+                if (objectResource.Type == "texture")
                 {
                     texturePaths.Add(objectResource.File);
                 }
