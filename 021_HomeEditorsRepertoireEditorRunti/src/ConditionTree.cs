@@ -287,8 +287,7 @@ namespace Home.Editors.RepertoireEditor.Runtime
             // A lone condition with no groups becomes the root itself, with no operator above it.
             if (groupConditions.Count == 0 && contitionConditions.Count == 1)
             {
-                ConditionNode result = ImportConditionNode(contitionConditions[0], repertoire);
-                return result;
+                return ImportConditionNode(contitionConditions[0], repertoire);
             }
 
             bool link = PeekIsLink(contitionConditions);
