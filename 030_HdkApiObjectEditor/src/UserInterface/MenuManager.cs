@@ -114,8 +114,7 @@ namespace HdkApi.ObjectEditor.UserInterface
             // Menu.AddMenuItem.
             string id = m_uniqueNamer.Name(m_scriptCommandId);
 
-            MenuItem item = new MenuItem(displayText, id);
-            return item;
+            return new MenuItem(displayText, id);
         }
     }
 }
