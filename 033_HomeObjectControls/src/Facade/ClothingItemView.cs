@@ -67,8 +67,7 @@ namespace Home.Object.Controls.Facade
             try
             {
                 string uuidString = SafeObjectAccess.SafeGetBagString(m_itemBag, "item_id", "");
-                var itemUuid = new Uuid(uuidString);
-                return itemUuid;
+                return new Uuid(uuidString);
             }
             catch (Exception)
             {
@@ -83,8 +82,7 @@ namespace Home.Object.Controls.Facade
         {
             try
             {
-                var thumbObj = ObjectManager.Instance.GetObject(GetClothingItemUuid());
-                return thumbObj;
+                return ObjectManager.Instance.GetObject(GetClothingItemUuid());
             }
             catch (Exception)
             {
