@@ -1,352 +1,221 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Xml;
-using System.Globalization;
+using Home.Object;
+using Home.Editors.RepertoireEditor.Runtime.Helpers;
 
 namespace Home.Editors.RepertoireEditor.Runtime
 {
-	/// <summary>
-	/// A register declared in the XML config; every setter throws, so these stay as loaded for the
-	/// life of the config.
-	/// </summary>
-	public class ConfigDefinedRegister : IRegister
-	{
-		/// <summary>
-		/// Shared message for every setter that rejects a change.
-		/// </summary>
-		private static string s_readOnlyException = "Core registers are read only and cannot be modified";
+    /// <summary>
+    /// Builds register definition tables keyed by register name, from object data or from XML.
+    /// </summary>
+    public class RepertoireRegisters
+    {
+        /// <summary>
+        /// Throws when the name is absent from the table rather than returning null, so callers
+        /// never get a register without a known type.
+        /// </summary>
+        public static Register CreateRegisterInstance(Dictionary<string, RepertoireRegister> registers, string name)
+        {
+            Register result = null;
+            if (registers.ContainsKey(name) == true)
+            {
+                result = new Register(name, registers[name].Type);
+            }
 
-		string m_name;
-		// This is the base type being manipulated by the register, if this type is a actual value then this should be the same as m_uiType
-		Type m_type;
-		// This is the type used within the UI, if this is a enum, it will be filled with the enum values via the xml
-		Type m_uiType;
-		// Indication of whether a user can read/write to it via the repertoire editor
-		bool m_repertoireRead;
-		bool m_repertoireWrite;
-		// Indication of whether Lua can read/write to it
-		bool m_luaRead;
-		bool m_luaWrite;
-		// Register is internal only
-		bool m_internalOnly;
-		// Maximum and minimum values that this register can be set with
-		object m_min;
-		object m_max;
-		string m_values;
+            if (result == null)
+            {
+                throw new Exception("Failed to create register from name " + name);
+            }
 
-		public ConfigDefinedRegister(string name, Type type, Type uiType, bool repertoireRead, bool repertoireWrite, bool luaRead, bool luaWrite, bool internalOnly, object min, object max, string values)
-		{
-			m_name = name;
-			m_type = type;
-			m_uiType = uiType;
-			m_repertoireRead = repertoireRead;
-			m_repertoireWrite = repertoireWrite;
-			m_luaRead = luaRead;
-			m_luaWrite = luaWrite;
-			m_min = min;
-			m_max = max;
-			m_values = values;
-			m_internalOnly = internalOnly;
-		}
 
-		public string Name
-		{
-			get { return m_name; }
-			// Core registers cannot be changed at runtime
-			set { throw new Exception(s_readOnlyException); }
-		}
+            return result;
+        }
 
-		public Type BaseType
-		{
-			get { return m_type; }
-			// Core registers cannot be changed at runtime
-			set { throw new Exception(s_readOnlyException); }
-		}
+        /// <summary>
+        /// Registered types win over registered enums when both contain the identifier; an
+        /// identifier found in neither gives null.
+        /// </summary>
+        private static Type ExtractTypeFromRegistered(string identifier, Dictionary<string, Type> registeredTypes, Dictionary<string, Type> registeredEnums)
+        {
+            Type type = null;
+            if (registeredTypes.ContainsKey(identifier) == true)
+            {
+                type = registeredTypes[identifier];
+            }
+            else if (registeredEnums.ContainsKey(identifier) == true)
+            {
+                type = registeredEnums[identifier];
+            }
+            return type;
+        }
 
-		public Type UIType
-		{
-			get { return m_uiType; }
-			// Core registers cannot be changed at runtime
-			set { throw new Exception(s_readOnlyException); }
-		}
+        /// <summary>
+        /// Returns an empty table for a null object definition or a missing "repertoire" component
+        /// or "anim_registers" bag; the four lists after that are cast and indexed directly, so
+        /// each must be present.
+        /// </summary>
+        public static Dictionary<string, RepertoireRegister> Import(IObjectDef objectDef)
+        {
+            const string REGISTER_NAME_IDENTIFIER = "name";
+            const string REGISTER_LUA_READ = "lua_read";
+            const string REGISTER_LUA_WRITE = "lua_write";
+            const string REGISTER_REPERTOIRE_READ = "repertoire_read";
+            const string REGISTER_REPERTOIRE_WRITE = "repertoire_write";
+            Dictionary<string, RepertoireRegister> registers = new Dictionary<string, RepertoireRegister>();
 
-		public bool RepertoireWrite
-		{
-			get { return m_repertoireWrite; }
-			// User cannot change this
-			set { throw new Exception(s_readOnlyException); }
-		}
+            if (objectDef != null)
+            {
+                ObjectComponent repertoireComponent = objectDef.GetComponent("repertoire");
+                if (repertoireComponent != null)
+                {
+                    ObjectBag animRegisters = (ObjectBag)repertoireComponent.GetData("anim_registers");
+                    if (animRegisters != null)
+                    {
+                        // Any missing flag defaults to false here, unlike the XML import, which
+                        // defaults every flag to true.
+                        ObjectList stringRegisters = (ObjectList)animRegisters["string_registers"];
+                        foreach (ObjectBag stringBag in stringRegisters)
+                        {
+                            string name = stringBag.ContainsKey(REGISTER_NAME_IDENTIFIER) == true ? (string)stringBag[REGISTER_NAME_IDENTIFIER] : string.Empty;
+                            bool luaRead = stringBag.ContainsKey(REGISTER_LUA_READ) == true ? (bool)stringBag[REGISTER_LUA_READ] : false;
+                            bool luaWrite = stringBag.ContainsKey(REGISTER_LUA_WRITE) == true ? (bool)stringBag[REGISTER_LUA_WRITE] : false;
+                            bool repertoireRead = stringBag.ContainsKey(REGISTER_REPERTOIRE_READ) == true ? (bool)stringBag[REGISTER_REPERTOIRE_READ] : false;
+                            bool repertoireWrite = stringBag.ContainsKey(REGISTER_REPERTOIRE_WRITE) == true ? (bool)stringBag[REGISTER_REPERTOIRE_WRITE] : false;
+                            string values = stringBag.ContainsKey("values") == true ? (string)stringBag["values"] : string.Empty;
+                            // Text registers always store StringValue; a values list only adds a
+                            // display enum in uiType.
+                            Type type = typeof(StringValue);
+                            Type uiType = null;
+                            if (string.IsNullOrEmpty(values) == false)
+                            {
+                                // The enum is looked up by name first, so a type already created
+                                // or loaded under "<name>_enum" is reused instead of built again.
+                                string enum_type_str = string.Format("{0}_enum", name);
+                                uiType = Type.GetType(enum_type_str);
+                                if (uiType == null)
+                                {
+                                    // The list is split on commas with no trimming, so "a, b"
+                                    // gives the entries "a" and " b".
+                                    uiType = RepertoireEnums.CreateEnum(enum_type_str, new List<string>(values.Split(new []{','})));
+                                }
+                            }
+                            // Assigning by key means a later entry with the same name replaces an
+                            // earlier one, across all four lists; a bag without a name is stored
+                            // under the empty string.
+                            registers[name] = new RepertoireRegister(name, type, uiType, repertoireRead, repertoireWrite, luaRead, luaWrite);
+                        }
 
-		public bool InternalOnly
-		{
-			get { return m_internalOnly; }
-			// User cannot change this
-			set { throw new Exception(s_readOnlyException); }
-		}
+                        ObjectList boolRegisters = (ObjectList)animRegisters["bool_registers"];
+                        foreach (ObjectBag boolBag in boolRegisters)
+                        {
+                            string name = boolBag.ContainsKey(REGISTER_NAME_IDENTIFIER) == true ? (string)boolBag[REGISTER_NAME_IDENTIFIER] : string.Empty;
+                            bool luaRead = boolBag.ContainsKey(REGISTER_LUA_READ) == true ? (bool)boolBag[REGISTER_LUA_READ] : false;
+                            bool luaWrite = boolBag.ContainsKey(REGISTER_LUA_WRITE) == true ? (bool)boolBag[REGISTER_LUA_WRITE] : false;
+                            bool repertoireRead = boolBag.ContainsKey(REGISTER_REPERTOIRE_READ) == true ? (bool)boolBag[REGISTER_REPERTOIRE_READ] : false;
+                            bool repertoireWrite = boolBag.ContainsKey(REGISTER_REPERTOIRE_WRITE) == true ? (bool)boolBag[REGISTER_REPERTOIRE_WRITE] : false;
+                            registers[name] = new RepertoireRegister(name, typeof(BooleanValue), null, repertoireRead, repertoireWrite, luaRead, luaWrite);
+                        }
 
-		/***
-		Core configuration that defines what can be done with the register
-		***/
+                        ObjectList floatRegisters = (ObjectList)animRegisters["number_registers"];
+                        foreach (ObjectBag floatBag in floatRegisters)
+                        {
 
-		public bool RepertoireRead
-		{
-			get { return m_repertoireRead; }
-			set { throw new Exception(s_readOnlyException); }
-		}
+                            string name = floatBag.ContainsKey(REGISTER_NAME_IDENTIFIER) == true ? (string)floatBag[REGISTER_NAME_IDENTIFIER] : string.Empty;
+                            bool luaRead = floatBag.ContainsKey(REGISTER_LUA_READ) == true ? (bool)floatBag[REGISTER_LUA_READ] : false;
+                            bool luaWrite = floatBag.ContainsKey(REGISTER_LUA_WRITE) == true ? (bool)floatBag[REGISTER_LUA_WRITE] : false;
+                            bool repertoireRead = floatBag.ContainsKey(REGISTER_REPERTOIRE_READ) == true ? (bool)floatBag[REGISTER_REPERTOIRE_READ] : false;
+                            bool repertoireWrite = floatBag.ContainsKey(REGISTER_REPERTOIRE_WRITE) == true ? (bool)floatBag[REGISTER_REPERTOIRE_WRITE] : false;
+                            // The bounds are converted and then discarded, so a value that cannot
+                            // convert still throws, but the limits are never kept on the register.
+                            if (floatBag.ContainsKey("min_value") == true) Convert.ToSingle(floatBag["min_value"]);
+                            if (floatBag.ContainsKey("max_value") == true) Convert.ToSingle(floatBag["max_value"]);
+                            registers[name] = new RepertoireRegister(name, typeof(NumberValue), null, repertoireRead, repertoireWrite, luaRead, luaWrite);
+                        }
 
-		public bool LuaRead
-		{
-			get { return m_luaRead; }
-			set { throw new Exception(s_readOnlyException); }
-		}
+                        ObjectList integerRegisters = (ObjectList)animRegisters["integer_registers"];
+                        foreach (ObjectBag integerBag in integerRegisters)
+                        {
+                            string name = integerBag.ContainsKey(REGISTER_NAME_IDENTIFIER) == true ? (string)integerBag[REGISTER_NAME_IDENTIFIER] : string.Empty;
+                            bool luaRead = integerBag.ContainsKey(REGISTER_LUA_READ) == true ? (bool)integerBag[REGISTER_LUA_READ] : false;
+                            bool luaWrite = integerBag.ContainsKey(REGISTER_LUA_WRITE) == true ? (bool)integerBag[REGISTER_LUA_WRITE] : false;
+                            bool repertoireRead = integerBag.ContainsKey(REGISTER_REPERTOIRE_READ) == true ? (bool)integerBag[REGISTER_REPERTOIRE_READ] : false;
+                            bool repertoireWrite = integerBag.ContainsKey(REGISTER_REPERTOIRE_WRITE) == true ? (bool)integerBag[REGISTER_REPERTOIRE_WRITE] : false;
+                            // As for number registers, the bounds are only converted, so a value
+                            // that is not a valid whole number throws, and nothing is stored.
+                            if (integerBag.ContainsKey("min_value") == true) Convert.ToInt32(integerBag["min_value"]);
+                            if (integerBag.ContainsKey("max_value") == true) Convert.ToInt32(integerBag["max_value"]);
+                            registers[name] = new RepertoireRegister(name, typeof(IntegerValue), null, repertoireRead, repertoireWrite, luaRead, luaWrite);
+                        }
+                    }
+                }
+            }
 
-		public bool LuaWrite
-		{
-			get { return m_luaWrite; }
-			set { throw new Exception(s_readOnlyException); }
-		}
+            return registers;
+        }
 
-		/***
-		Limits
-		***/
-
-		public object Min
-		{
-			get { return m_min; }
-			set { throw new Exception(s_readOnlyException); }
-		}
-
-		public object Max
-		{
-			get { return m_max; }
-			set { throw new Exception(s_readOnlyException); }
-		}
-
-		public string Values
-		{
-			get { return m_values; }
-			set { throw new Exception(s_readOnlyException); }
-		}
-
-		public bool IsCore
-		{
-			// All registers coming from the Xml config are core registers
-			get { return true; }
-		}
-
-		/// <summary>
-		/// Only NumberValue and IntegerValue count as numeric; an enum ui type over IntegerValue
-		/// still counts.
-		/// </summary>
-		public bool IsTypeNumeric()
-		{
-			if(m_type != null)
-			{
-				if (m_type == typeof(NumberValue) ||
-					m_type == typeof(IntegerValue))
-				{
-					return true;
-				}
-			}
-
-			return false;
-		}
-
-		/// <summary>
-		/// Checks whether a raw value or RepertoireValue can be compared against this register's
-		/// type.
-		/// </summary>
-		public bool CanCompare(object obj)
-		{
-			if(m_type == typeof(NumberValue))
-			{
-				if(obj is float || 
-					obj is double ||
-					obj is float)
-				{
-					return true;
-				}
-			}
-
-			if(m_type == typeof(IntegerValue))
-			{
-				if(obj is int)
-				{
-					// For enum-backed integers the value is an index into the enum names, e.g.
-					// three literals allow 0 to 2.
-					if (m_uiType != null && m_uiType.IsEnum)
-					{
-						string[] enumNames = Enum.GetNames(m_uiType);
-
-						int idx = Convert.ToInt32(obj);
-						if (idx < 0 || idx >= enumNames.Length)
-						{
-							// Out-of-range indices throw rather than returning false.
-							throw new Exception(string.Format("Index is out of range must be between {0}:{1}", 0, enumNames.Length - 1));
-						}
-					}
-
-					return true;
-				}
-			}
-
-			if(m_type == typeof(StringValue))
-			{
-				if(obj is string)
-				{
-					return true;
-				}
-			}
-
-			if(m_type == typeof(BooleanValue))
-			{
-				if(obj is bool)
-				{
-					return true;
-				}
-			}
-
-			// Reached for any type not matched above, or when the raw value had the wrong CLR
-			// type.
-			if(obj is RepertoireValue)
-			{
-				RepertoireValue value = obj as RepertoireValue;
-				return m_type != null && m_type.Equals(value.GetType());
-			}
-
-			return false;
-		}
-
-		public void Delete()
-		{
-			throw new Exception("Core registers cannot be deleted");
-		}
-	}
-
-	public class ConfigDefinedRegisterHelper
-	{
-		/// <summary>
-		/// Value types are checked before enums, so a name present in both resolves to the value
-		/// type.
-		/// </summary>
-		private static Type ExtractTypeFromRegistered(string identifier, Dictionary<string, Type> registeredTypes, Dictionary<string, Type> registeredEnums)
-		{
-			Type type = null;
-
-			if (registeredTypes.ContainsKey(identifier))
-			{
-				type = registeredTypes[identifier];
-			}
-			else if (registeredEnums.ContainsKey(identifier))
-			{
-				type = registeredEnums[identifier];
-			}
-
-			return type;
-		}
-
-		public static Dictionary<string, IRegister> Import(XmlNode node, Dictionary<string, Type> registeredTypes, Dictionary<string, Type> registeredEnums)
-		{
-			Dictionary<string, IRegister> registers = new Dictionary<string, IRegister>();
-
-			XmlNode registerNode = Helpers.XmlHelper.GetChildNode(node, "registers");
-
-			// This is an optional node in the xml so just return silently
-			if (registerNode != null)
-			{
-				List<XmlNode> childNodes = Helpers.XmlHelper.GetChildNodes(registerNode, "register");
-
-				foreach (XmlNode childNode in childNodes)
-				{
-					XmlAttribute nameAttribute = childNode.Attributes["name"];
-					XmlAttribute typeAttribute = childNode.Attributes["type"];
-					XmlAttribute uiTypeAttribute = childNode.Attributes["ui_type"];
-					XmlAttribute repertoireReadAttribute = childNode.Attributes["repertoire_read"];
-					XmlAttribute repertoireWriteAttribute = childNode.Attributes["repertoire_write"];
-					XmlAttribute luaReadAttribute = childNode.Attributes["lua_read"];
-					XmlAttribute luaWriteAttribute = childNode.Attributes["lua_write"];
-					XmlAttribute minAttribute = childNode.Attributes["min"];
-					XmlAttribute maxAttribute = childNode.Attributes["max"];
-					XmlAttribute internalAttribute = childNode.Attributes["internal"];
-
-					// Registers without name or type are skipped silently; an unresolvable type
-					// leaves BaseType null.
-					if (nameAttribute != null && typeAttribute != null)
-					{
-						string name = nameAttribute.Value;
-						Type type = ExtractTypeFromRegistered(typeAttribute.Value, registeredTypes, registeredEnums);
-						Type uiType = null;
-						// Permissions default to allowed when their attribute is absent.
-						bool repRead = true;
-						bool repWrite = true;
-						bool luaRead = true;
-						bool luaWrite = true;
-						object min = null;
-						object max = null;
-						string values = null;
-						bool internalOnly = false;
-
-						if (uiTypeAttribute != null)
-						{
-							// Values keeps the raw ui_type name even when it resolves to no type.
-							values = uiTypeAttribute.Value;
-							uiType = ExtractTypeFromRegistered(uiTypeAttribute.Value, registeredTypes, registeredEnums);
-						}
-
-						if(repertoireReadAttribute != null)
-						{
-							// TryParse writes false into the out variable when parsing fails, so a
-							// malformed flag turns the permission off rather than keeping the
-							// default.
-							bool.TryParse(repertoireReadAttribute.Value, out repRead);
-						}
-
-						if(repertoireWriteAttribute != null)
-						{
-							bool.TryParse(repertoireWriteAttribute.Value, out repWrite);
-						}
-
-						if(luaReadAttribute != null)
-						{
-							bool.TryParse(luaReadAttribute.Value, out luaRead);
-						}
-
-						if(luaWriteAttribute != null)
-						{
-							bool.TryParse(luaWriteAttribute.Value, out luaWrite);
-						}
-
-						if(minAttribute != null)
-						{
-							float minValue = 0;
-							// Limits are always stored as boxed floats; a malformed number becomes
-							// 0.
-							float.TryParse(minAttribute.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out minValue);
-							min = minValue;
-						}
-
-						if(maxAttribute != null)
-						{
-							float maxValue = 0;
-							float.TryParse(maxAttribute.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out maxValue);
-							max = maxValue;
-						}
-
-						if(internalAttribute != null)
-						{
-							// A malformed internal flag leaves the register visible to all
-							// profiles.
-							bool.TryParse(internalAttribute.Value, out internalOnly);
-						}
-
-						// A duplicate register name replaces the earlier one.
-						registers[name] = new ConfigDefinedRegister(name, type, uiType, repRead, repWrite, luaRead, luaWrite, internalOnly, min, max, values);
-					}
-				}
-			}
-
-			return registers;
-		}
-	}
+        /// <summary>
+        /// Returns an empty table when there is no "registers" child; register nodes lacking a name
+        /// or type attribute are skipped.
+        /// </summary>
+        public static Dictionary<string, RepertoireRegister> Import(XmlNode node, Dictionary<string, Type> registeredTypes, Dictionary<string, Type> registeredEnums)
+        {
+            Dictionary<string, RepertoireRegister> registers = new Dictionary<string, RepertoireRegister>();
+            XmlNode registersNode = XmlHelper.GetChildNode(node, "registers");
+            if (registersNode != null)
+            {
+                List<XmlNode> registerNodes = XmlHelper.GetChildNodes(registersNode, "register");
+                foreach (XmlNode registerNode in registerNodes)
+                {
+                    XmlAttribute nameAttribute = registerNode.Attributes["name"];
+                    XmlAttribute typeAttribute = registerNode.Attributes["type"];
+                    XmlAttribute uiTypeAttribute = registerNode.Attributes["ui_type"];
+                    XmlAttribute repertoireReadAttribute = registerNode.Attributes["repertoire_read"];
+                    XmlAttribute repertoireWriteAttribute = registerNode.Attributes["repertoire_write"];
+                    XmlAttribute luaReadAttribute = registerNode.Attributes["lua_read"];
+                    XmlAttribute luaWriteAttribute = registerNode.Attributes["lua_write"];
+                    if (nameAttribute != null &&
+                        typeAttribute != null)
+                    {
+                        string name = nameAttribute.Value;
+                        // A type identifier not found in either table leaves the register's type
+                        // null, which IsTypeNumeric reports as not numeric.
+                        Type type = ExtractTypeFromRegistered(typeAttribute.Value, registeredTypes, registeredEnums);
+                        Type uiType = null;
+                        // Flags default to true here, so an absent attribute grants the
+                        // permission.
+                        bool luaRead = true;
+                        bool luaWrite = true;
+                        bool repertoireRead = true;
+                        bool repertoireWrite = true;
+                        if (uiTypeAttribute != null)
+                        {
+                            uiType = ExtractTypeFromRegistered(uiTypeAttribute.Value, registeredTypes, registeredEnums);
+                        }
+                        if (repertoireReadAttribute != null)
+                        {
+                            // An unparsable value sets the flag to false, because TryParse writes
+                            // false on failure, not the true default.
+                            bool.TryParse(repertoireReadAttribute.Value, out repertoireRead);
+                        }
+                        if (repertoireWriteAttribute != null)
+                        {
+                            bool.TryParse(repertoireWriteAttribute.Value, out repertoireWrite);
+                        }
+                        if (luaReadAttribute != null)
+                        {
+                            bool.TryParse(luaReadAttribute.Value, out luaRead);
+                        }
+                        if (luaWriteAttribute != null)
+                        {
+                            bool.TryParse(luaWriteAttribute.Value, out luaWrite);
+                        }
+                        // A duplicate name replaces the earlier definition.
+                        registers[name] = new RepertoireRegister(name, type, uiType, repertoireRead, repertoireWrite, luaRead, luaWrite);
+                    }
+                }
+            }
+            return registers;
+        }
+    }
 }

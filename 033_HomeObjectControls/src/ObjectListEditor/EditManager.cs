@@ -1,534 +1,877 @@
-using System;
-using System.Collections.Generic;
-using System.Windows.Forms;
-using System.Text;
-using System.Security.Cryptography;
-using System.IO;
-using System.Drawing;
-using Home.Database;
-using Home.Editors;
-using Home.Dcc.Object;
-using Home.Object.Search;
-using Home.Object.Database;
-using Home.Undo;
-using Pridaren.Dom;
-
-
 namespace Home.Object.Controls.ObjectListEditor
 {
+    using Home.Dcc.Object;
+    using Home.Editors;
+    using Home.Object;
+    using Home.Object.Controls.Properties;
+    using Home.Object.Search;
+    using Pridaren.Dom;
+    using System;
+    using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Drawing;
+    using System.IO;
+    using System.Text;
+    using System.Windows.Forms;
+
+    /// <summary>
+    /// The center of the search and object editing process.  This class co-ordinates
+    /// the act of finding a list of UUIDs matching a search and loading them
+    /// into a bindable list, so the user knows which objects to edit.
+    ///
+    /// Also keeps track of what the user wants done with each object
+    /// (add, edit, delete, revert) and commits those changes through
+    /// the ObjectManager.
+    /// </summary>
     public class EditManager
     {
-        public delegate void SearchStartedEventHandler(object sender);
-        public delegate void SearchProgressChangedEventHandler(object sender, int percent);
-        public delegate void SearchCompletedEventHandler(object sender, int numFound, String phrase);
-
-        public delegate void ObjectAddingEventHandler(object sender, Uuid uuid);
-        public delegate void ObjectAddedEventHandler(object sender, Uuid uuid);
-        public delegate void ObjectDeletingEventHandler(object sender, Uuid uuid);
-        public delegate void ObjectDeletedEventHandler(object sender, Uuid uuid);
-        public delegate void ObjectEditedEventHandler(object sender, Uuid uuid);
-        public delegate void ObjectEditingEventHandler(object sender, Uuid uuid);
-        public delegate void ObjectRevertingEventHandler(object sender, Uuid uuid);
-        public delegate void ObjectRevertedEventHandler(object sender, Uuid uuid);
-
-        public delegate void ObjectLoadingEventHandler(object sender, Uuid uuid);
-        public delegate void ObjectLoadedEventHandler(object sender, Uuid uuid);
-        public delegate void ObjectAffectedEventHandler(object sender, Uuid uuid);
-
-        public delegate void AllObjectsCommittingEventHandler();
-        public delegate void AllObjectsCommittedEventHandler(object sender, List<Uuid> committedUuids);
-        public delegate void ObjectAddCommittingEventHandler(object sender, Uuid uuid);
-        public delegate void ObjectAddCommittedEventHandler(object sender, Uuid uuid);
-        public delegate void ObjectEditCommittingEventHandler(object sender, Uuid uuid);
-        public delegate void ObjectEditCommittedEventHandler(object sender, Uuid uuid);
-        public delegate void ObjectDeleteCommittingEventHandler(object sender, Uuid uuid);
-        public delegate void ObjectDeleteCommittedEventHandler(object sender, Uuid uuid);
-
-
-        public event SearchStartedEventHandler SearchStarted;
-        public event SearchProgressChangedEventHandler SearchProgressChanged;
-        public event SearchCompletedEventHandler SearchCompleted;
-
-        public event ObjectAddingEventHandler ObjectAdding;
-        public event ObjectAddedEventHandler ObjectAdded;
-        public event ObjectDeletingEventHandler ObjectDeleting;
-        public event ObjectDeletedEventHandler ObjectDeleted;
-        public event ObjectEditedEventHandler ObjectEdited;
-        public event ObjectEditingEventHandler ObjectEditing;
-        public event ObjectRevertingEventHandler ObjectReverting;
-        public event ObjectRevertedEventHandler ObjectReverted;
-
-        public event ObjectLoadingEventHandler ObjectLoading;
-        public event ObjectLoadedEventHandler ObjectLoaded;
-        public event ObjectAffectedEventHandler ObjectAffected;
-
-        public event AllObjectsCommittingEventHandler AllObjectsCommitting;
-        public event AllObjectsCommittedEventHandler AllObjectsCommitted;
-        public event ObjectAddCommittingEventHandler ObjectAddCommitting;
-        public event ObjectAddCommittedEventHandler ObjectAddCommitted;
-        public event ObjectEditCommittingEventHandler ObjectEditCommitting;
-        public event ObjectEditCommittedEventHandler ObjectEditCommitted;
-        public event ObjectDeleteCommittingEventHandler ObjectDeleteCommitting;
-        public event ObjectDeleteCommittedEventHandler ObjectDeleteCommitted;
-
-        private ObjectType _objectType;
-        private SortedBindingList<Edit> _exports = new SortedBindingList<Edit>();
         private BindingSource _bindingSource = new BindingSource();
+        private Home.Dcc.Object.ObjectType _objectType;
+        private SortedBindingList<Edit> _exports = new SortedBindingList<Edit>();
         private SearchInfo _currentSearchInfo = new SearchInfo();
+        private Finder _finder;
 
         /// <summary>
-        /// Any exception from binding setup or persister registration is discarded, so constructing
-        /// an EditManager never throws.
+        /// Type of object we're editing
         /// </summary>
-        public EditManager()
+        public Home.Dcc.Object.ObjectType ObjectType
         {
-            try
-            {
-                _bindingSource.DataSource = _exports;
-
-                DomPersister.RegisterPersister(new DomXmlPersister("oxml"));
-            }
-            catch (Exception)
-            {
-            }
+            get { return this._objectType; }
+            set { this._objectType = value; }
         }
 
         /// <summary>
-        /// Overwrites the file and writes one line per tracked entry, whatever its action: the
-        /// uuid, a tab, then the name.
+        /// We have to use a local _exports and then bind them here otherwise the form designer complains
         /// </summary>
-        public void WriteOut(String file)
-        {
-            StreamWriter sw = new StreamWriter(file, false);
-            StringBuilder sb = new StringBuilder();
-
-            foreach (Edit export in _exports)
-            {
-                sb.AppendLine(export.Uuid.ToString() + "\t" + export.Name);
-            }
-
-            sw.Write(sb.ToString());
-
-            sw.Close();
-        }
-
-        public ObjectType ObjectType
-        {
-            get { return _objectType; }
-            set { _objectType = value; }
-        }
-
         public BindingSource BindingSource
         {
-            get { return _bindingSource; } 
-            set { _bindingSource = value; }
+            get { return this._bindingSource; }
+            set { this._bindingSource = value; }
         }
 
         /// <summary>
-        /// Convert the collection of exports to a list of uuids (the non-edit-specific data 
-        /// that the collection contains)
+        /// Get a list of UUIDs in the current search
         /// </summary>
-        /// <returns></returns>
-        public List<Uuid> GetUuids()
+        public System.Collections.Generic.List<Uuid> GetUuids()
         {
-            List<Uuid> result = new List<Uuid>();
+            System.Collections.Generic.List<Uuid> uuids = new System.Collections.Generic.List<Uuid>();
 
-            foreach (Edit export in _exports)
+            // Uuids come back in the current order of the bound list.
+            foreach (Edit exportInfo in this._exports)
             {
-                result.Add(export.Uuid);
+                uuids.Add(exportInfo.Uuid);
             }
-
-            return result;
-        }
-
-        internal EditType GetExportType(Uuid uuid)
-        {
-            Edit export = Find(uuid);
-
-            if (export == null)
-            {
-                // Unknown uuids report Revert, so callers treat them as unchanged.
-                return EditType.Revert;  //anything not in the editmanager, returns the un-editted image
-            }
-
-            return export.Action;
-        }
-
-        internal String GetExtraInfo(Uuid uuid)
-        {
-            Edit export = Find(uuid);
-
-            if (export == null)
-            {
-                return "";
-            }
-
-            return export.ExtraInfo;
-        }
-
-        internal ExtraInfoType GetExtraType(Uuid uuid)
-        {
-            Edit export = Find(uuid);
-
-            if (export == null)
-            {
-                return ExtraInfoType.None;
-            }
-
-            return export.ExtraInfoType;
-        }
-
-
-        internal Image GetExtraInfoImage(Uuid uuid)
-        {
-            Edit export = Find(uuid);
-
-            if (export == null)
-            {
-                // Entries not tracked get this fixed resource image instead of a per-entry one.
-                return Properties.Resources.WinLogo32;
-            }
-
-            return export.ExtraInfoTypeImage;
+            return uuids;
         }
 
         /// <summary>
-        /// Get the counts of each type of edit (new, edit, delete)
+        /// Get a dictionary of the different types of stuff cached,
+        /// and the number of each type in the dictionary.
         /// </summary>
-        /// <returns></returns>
         public Dictionary<EditType, int> GetSummary()
         {
-            // Only actions that occur become keys, so an empty list gives an empty dictionary. For
-            // example, two New entries and one Delete give {New: 2, Delete: 1}.
-            Dictionary<EditType, int> result = new Dictionary<EditType, int>();
+            Dictionary<EditType, int> summary = new Dictionary<EditType, int>();
 
-            foreach (Edit export in _exports)
+            foreach (Edit exportInfo in this._exports)
             {
-
-                if (result.ContainsKey(export.Action))
-                {
-                    result[export.Action] = result[export.Action] + 1;
-                }
+                // Counts entries per action. An action with no entries is missing from the
+                // dictionary rather than present with a count of zero.
+                if (summary.ContainsKey(exportInfo.Action))
+                    summary[exportInfo.Action]++;
                 else
-                {
-                    result.Add(export.Action, 1);
-                }
+                    summary.Add(exportInfo.Action, 1);
             }
-            return result;
+            return summary;
         }
 
-        //re-do the last search
-        public void RedoSearch()
+        /// <summary>
+        /// routine to write out a file with the uuid and name of each entry
+        /// </summary>
+        public void WriteOut(string file)
         {
-            // With no stored search info there is nothing to repeat, so this returns without
-            // raising any event.
-            if (_currentSearchInfo == null)
-            {
-                return;
+            // Passing false overwrites any existing file rather than appending to it. Each line
+            // holds the uuid and the name separated by a tab.
+            System.IO.StreamWriter streamWriter = new StreamWriter(file, false);
+            StringBuilder output = new StringBuilder();
+
+            foreach (Edit exportInfo in this._exports)
+        {
+                output.AppendLine(exportInfo.Uuid.ToString() + "\t" + exportInfo.Name);
             }
 
-            Search(_currentSearchInfo);
+            streamWriter.Write(output.ToString());
+            streamWriter.Close();
+        }
+
+        public EditManager()
+        {
+            // Exceptions are swallowed so the designer can construct this class even when the DOM
+            // persister cannot be registered.
+            try
+            {
+                // Bind it
+                _bindingSource.DataSource = _exports;
+
+                // we need an xml persister
+                DomPersister.RegisterPersister(new DomXmlPersister("oxml"));
+            }
+            catch (Exception) { } // Just in case for the designer...
+        }
+
+        #region Events Handling
+        public delegate void SearchStartedEventHandler(object sender);
+        private SearchStartedEventHandler SearchStartedEvent;
+        public event SearchStartedEventHandler SearchStarted
+        {
+            add
+            {
+                // Locking covers only subscribing and unsubscribing. Events are raised without the
+                // lock, on the thread that calls the raising method.
+                lock (this)
+                {
+                    this.SearchStartedEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.SearchStartedEvent -= value;
+                }
+            }
+        }
+
+        public delegate void SearchProgressChangedEventHandler(object sender, int percent);
+        private SearchProgressChangedEventHandler SearchProgressChangedEvent;
+        public event SearchProgressChangedEventHandler SearchProgressChanged
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.SearchProgressChangedEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.SearchProgressChangedEvent -= value;
+                }
+            }
+        }
+
+        public delegate void SearchCompletedEventHandler(object sender, int numFound, string phrase);
+        private SearchCompletedEventHandler SearchCompletedEvent;
+        public event SearchCompletedEventHandler SearchCompleted
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.SearchCompletedEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.SearchCompletedEvent -= value;
+                }
+            }
+        }
+
+        public delegate void ObjectAddingEventHandler(object sender, Uuid uuid);
+        private ObjectAddingEventHandler ObjectAddingEvent;
+        public event ObjectAddingEventHandler ObjectAdding
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.ObjectAddingEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.ObjectAddingEvent -= value;
+                }
+            }
+        }
+
+        public delegate void ObjectAddedEventHandler(object sender, Uuid uuid);
+        private ObjectAddedEventHandler ObjectAddedEvent;
+        public event ObjectAddedEventHandler ObjectAdded
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.ObjectAddedEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.ObjectAddedEvent -= value;
+                }
+            }
+        }
+
+        public delegate void ObjectDeletingEventHandler(object sender, Uuid uuid);
+        private ObjectDeletingEventHandler ObjectDeletingEvent;
+        public event ObjectDeletingEventHandler ObjectDeleting
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.ObjectDeletingEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.ObjectDeletingEvent -= value;
+                }
+            }
+        }
+
+        public delegate void ObjectDeletedEventHandler(object sender, Uuid uuid);
+        private ObjectDeletedEventHandler ObjectDeletedEvent;
+        public event ObjectDeletedEventHandler ObjectDeleted
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.ObjectDeletedEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.ObjectDeletedEvent -= value;
+                }
+            }
+        }
+
+        public delegate void ObjectEditedEventHandler(object sender, Uuid uuid);
+        private ObjectEditedEventHandler ObjectEditedEvent;
+        public event ObjectEditedEventHandler ObjectEdited
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.ObjectEditedEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.ObjectEditedEvent -= value;
+                }
+            }
+        }
+
+        public delegate void ObjectEditingEventHandler(object sender, Uuid uuid);
+        private ObjectEditingEventHandler ObjectEditingEvent;
+        public event ObjectEditingEventHandler ObjectEditing
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.ObjectEditingEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.ObjectEditingEvent -= value;
+                }
+            }
+        }
+
+        public delegate void ObjectRevertingEventHandler(object sender, Uuid uuid);
+        private ObjectRevertingEventHandler ObjectRevertingEvent;
+        public event ObjectRevertingEventHandler ObjectReverting
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.ObjectRevertingEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.ObjectRevertingEvent -= value;
+                }
+            }
+        }
+
+        public delegate void ObjectRevertedEventHandler(object sender, Uuid uuid);
+        private ObjectRevertedEventHandler ObjectRevertedEvent;
+        public event ObjectRevertedEventHandler ObjectReverted
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.ObjectRevertedEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.ObjectRevertedEvent -= value;
+                }
+            }
+        }
+
+        public delegate void ObjectLoadingEventHandler(object sender, Uuid uuid);
+        private ObjectLoadingEventHandler ObjectLoadingEvent;
+        public event ObjectLoadingEventHandler ObjectLoading
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.ObjectLoadingEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.ObjectLoadingEvent -= value;
+                }
+            }
+        }
+
+        public delegate void ObjectLoadedEventHandler(object sender, Uuid uuid);
+        private ObjectLoadedEventHandler ObjectLoadedEvent;
+        public event ObjectLoadedEventHandler ObjectLoaded
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.ObjectLoadedEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.ObjectLoadedEvent -= value;
+                }
+            }
+        }
+
+        public delegate void ObjectAffectedEventHandler(object sender, Uuid uuid);
+        private ObjectAffectedEventHandler ObjectAffectedEvent;
+        public event ObjectAffectedEventHandler ObjectAffected
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.ObjectAffectedEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.ObjectAffectedEvent -= value;
+                }
+            }
+        }
+
+        public delegate void AllObjectsCommittingEventHandler();
+        private AllObjectsCommittingEventHandler AllObjectsCommittingEvent;
+        public event AllObjectsCommittingEventHandler AllObjectsCommitting
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.AllObjectsCommittingEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.AllObjectsCommittingEvent -= value;
+                }
+            }
+        }
+
+        public delegate void AllObjectsCommittedEventHandler(object sender, System.Collections.Generic.List<Uuid> committedUuids);
+        private AllObjectsCommittedEventHandler AllObjectsCommittedEvent;
+        public event AllObjectsCommittedEventHandler AllObjectsCommitted
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.AllObjectsCommittedEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.AllObjectsCommittedEvent -= value;
+                }
+            }
+        }
+
+        public delegate void ObjectAddCommittingEventHandler(object sender, Uuid uuid);
+        private ObjectAddCommittingEventHandler ObjectAddCommittingEvent;
+        public event ObjectAddCommittingEventHandler ObjectAddCommitting
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.ObjectAddCommittingEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.ObjectAddCommittingEvent -= value;
+                }
+            }
+        }
+
+        public delegate void ObjectAddCommittedEventHandler(object sender, Uuid uuid);
+        private ObjectAddCommittedEventHandler ObjectAddCommittedEvent;
+        public event ObjectAddCommittedEventHandler ObjectAddCommitted
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.ObjectAddCommittedEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.ObjectAddCommittedEvent -= value;
+                }
+            }
+        }
+
+        public delegate void ObjectEditCommittingEventHandler(object sender, Uuid uuid);
+        private ObjectEditCommittingEventHandler ObjectEditCommittingEvent;
+        public event ObjectEditCommittingEventHandler ObjectEditCommitting
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.ObjectEditCommittingEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.ObjectEditCommittingEvent -= value;
+                }
+            }
+        }
+
+        public delegate void ObjectEditCommittedEventHandler(object sender, Uuid uuid);
+        private ObjectEditCommittedEventHandler ObjectEditCommittedEvent;
+        public event ObjectEditCommittedEventHandler ObjectEditCommitted
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.ObjectEditCommittedEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.ObjectEditCommittedEvent -= value;
+                }
+            }
+        }
+
+        public delegate void ObjectDeleteCommittingEventHandler(object sender, Uuid uuid);
+        private ObjectDeleteCommittingEventHandler ObjectDeleteCommittingEvent;
+        public event ObjectDeleteCommittingEventHandler ObjectDeleteCommitting
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.ObjectDeleteCommittingEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.ObjectDeleteCommittingEvent -= value;
+                }
+            }
+        }
+
+        public delegate void ObjectDeleteCommittedEventHandler(object sender, Uuid uuid);
+        private ObjectDeleteCommittedEventHandler ObjectDeleteCommittedEvent;
+        public event ObjectDeleteCommittedEventHandler ObjectDeleteCommitted
+        {
+            add
+            {
+                lock (this)
+                {
+                    this.ObjectDeleteCommittedEvent += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    this.ObjectDeleteCommittedEvent -= value;
+                }
+            }
+        }
+        #endregion Events
+
+        public void RedoSearch()
+        {
+            // Before the first Search this repeats a search built from a default SearchInfo,
+            // because the field starts non-null.
+            if (this._currentSearchInfo != null)
+                this.Search(this._currentSearchInfo);
         }
 
         public void Search(SearchInfo searchInfo)
         {
-            // The stored copy is what RedoSearch and the completion handler read, including its
-            // ObjectType and FilterString.
-            _currentSearchInfo = searchInfo.Clone();
+            // The search info is cloned so that later changes to the caller's object do not change
+            // what RedoSearch repeats.
+            this._currentSearchInfo = searchInfo.Clone();
+            // A new finder is created for each search, and the progress and completion handlers
+            // are attached only to that finder.
+            _finder = Finder.Create(true);
+            this._objectType = searchInfo.ObjectType;
 
-            _objectType = searchInfo.ObjectType;
+            this._finder.SearchFilters.Add(new ResourceFilter(this._currentSearchInfo.FilterString));
+            this._finder.ProgressChanged += new Finder.ProgressChangedEventHandler(_asyncFinder_ProgressChanged);
+            this._finder.FinderComplete += new Finder.FinderCompleteEventHandler(asyncFinder_FinderComplete);
 
-            if (SearchStarted != null) SearchStarted(this);
+            if (SearchStartedEvent != null)
+                SearchStartedEvent(this);
 
-            ObjectManager.ObjectService.OnSearchComplete -= ObjectService_OnSearchComplete;
-            ObjectManager.ObjectService.OnSearchComplete += ObjectService_OnSearchComplete;
-
-            ObjectManager.ObjectService.PerformSearch(_currentSearchInfo.FilterString);
+            // The search runs asynchronously, and results come back in asyncFinder_FinderComplete.
+            // _exports is left unchanged until then.
+            this._finder.FindObjectInfosAsync();
         }
 
-        void ObjectService_OnSearchComplete(List<ObjectInfo> data)
+        private void _asyncFinder_ProgressChanged(FinderProgressChangedEventArgs e)
         {
-            List<Uuid> results = new List<Uuid>();
+            if (this.SearchProgressChangedEvent != null)
+                SearchProgressChangedEvent(this, e.ProgressPercentage);
+        }
 
-            foreach (ObjectInfo objectInfo in data)
+        private void asyncFinder_FinderComplete(FinderCompleteEventArgs e)
+        {
+            Uuid uuid;
+            List<Uuid> newUuids = new List<Uuid>();
+            for (int i = 0; i < this._finder.ObjectInfoList.Count; i++)
             {
-                IObjectDef objectRef = ObjectManager.Instance.GetObject(objectInfo.Uuid);
+                uuid = this._finder.ObjectInfoList[i].Uuid;
 
-                if (objectRef != null)
-                {
-                    // An object is kept only if its component map has a key equal to the
-                    // lowercased object type name. Objects that GetObject cannot return are
-                    // dropped.
-                    if (objectRef.Components.ContainsKey(_currentSearchInfo.ObjectType.ToString().ToLower()))
-                    {
-                        results.Add(objectInfo.Uuid);
-                    }
-                }
+                // Only keep objects that can be loaded and have a
+                // component that matches the objecttype that the user is searching for.
+                IObjectDef objectdef = ObjectManager.Instance.GetObject(uuid);
+                // Only objects that load and carry a component keyed by the searched object type
+                // in lower case are kept. For example, a type whose ToString is "Weapon" needs a
+                // "weapon" component key. A uuid that GetObject cannot load comes back null and is
+                // skipped without any event.
+                if (objectdef == null || !objectdef.Components.ContainsKey(this._currentSearchInfo.ObjectType.ToString().ToLower()))
+                    continue;
+
+                newUuids.Add(uuid);
             }
 
-            // Clearing here discards every pending New, Edit and Delete before the results are
-            // loaded.
-            _exports.Clear();
+            // Load appends to _exports, so the list is cleared first. Otherwise the results of an
+            // earlier search would stay mixed in with the new ones.
+            this._exports.Clear();
+            this.Load(newUuids);
 
-            Load(results);
-
-            // The count reported is the number of results after the component filter, not the
-            // number of raw search hits.
-            if (SearchCompleted != null) SearchCompleted(this, results.Count, _currentSearchInfo.FilterString);
+            // The count reported is the number of uuids kept after filtering, not the number of
+            // raw hits from the finder.
+            if (SearchCompletedEvent != null)
+                SearchCompletedEvent(this, newUuids.Count, this._currentSearchInfo.FilterString);
         }
 
-        void _asyncFinder_ProgressChanged(FinderProgressChangedEventArgs e)
-        {
-            if (SearchProgressChanged != null) SearchProgressChanged(this, e.ProgressPercentage);
-        }
-
-        void asyncFinder_FinderComplete(FinderCompleteEventArgs e)
-        {
-            List<Uuid> results = new List<Uuid>();
-
-            _exports.Clear();
-
-            Load(results);
-
-            if (SearchCompleted != null) SearchCompleted(this, results.Count, _currentSearchInfo.FilterString);
-        }
-
-        /// <summary>
-        /// Entries are appended without a duplicate check, so loading a uuid that is already
-        /// tracked lists it twice.
-        /// </summary>
         public void Load(List<Uuid> uuids)
         {
             foreach (Uuid uuid in uuids)
             {
-                // Trigger loading event
-                if (ObjectLoading != null) ObjectLoading(this, uuid);
+                if (ObjectLoadingEvent != null)
+                    ObjectLoadingEvent(this, uuid);
 
-                // Add the new export
-                _exports.Add(new Edit(uuid));
+                // Load does not check for duplicates the way Add does, so loading the same uuid
+                // twice gives two entries. Find then returns only the first of them.
+                this._exports.Add(new Edit(uuid));
 
-                // Trigger loaded event
-                if (ObjectLoaded != null) ObjectLoaded(this, uuid);
+                if (ObjectLoadedEvent != null)
+                    ObjectLoadedEvent(this, uuid);
             }
         }
 
-        public void SetExtraInfo(Uuid uuid, ExtraInfoType extraInfoType, String extraInfo)
+        /// <summary>
+        /// Linear scan that returns the first entry whose uuid matches, or null if none does.
+        /// </summary>
+        private Edit Find(Uuid uuid)
+        {
+            foreach (Edit check in this._exports)
+            {
+                if (check.Uuid == uuid)
+                    return check;
+            }
+            return null;
+        }
+
+        public void SetExtraInfo(Uuid uuid, ExtraInfoType extraInfoType, string extraInfo)
         {
             Edit export = Find(uuid);
-
+            // A uuid that is not in the list is ignored.
             if (export != null)
             {
                 export.ExtraInfoType = extraInfoType;
-                export.ExtraInfo = extraInfo;     
+                export.ExtraInfo = extraInfo;
             }
         }
 
         public void SetExportType(Uuid uuid, EditType exportType)
         {
-            // Values other than these four change nothing, but the bindings are still reset.
             switch (exportType)
             {
                 case EditType.New:
                     Add(uuid);
                     break;
+
                 case EditType.Delete:
                     Delete(uuid);
                     break;
+
                 case EditType.Edit:
                     Edit(uuid);
                     break;
+
                 case EditType.Revert:
                     Revert(uuid);
                     break;
             }
-
-            // The reset runs even when the call changed nothing, so bound views always redraw.
-            _bindingSource.ResetBindings(false);
-        }
-
-        private Edit Find(Uuid uuid)
-        {
-            // Linear scan that returns the first match. If Load added a uuid twice, later copies
-            // are never found.
-            foreach (Edit export in _exports)
-            {
-                if (export.Uuid == uuid)
-                {
-                    return export;
-                }
-            }
-
-            return null;
+            // The item values changed but the list structure did not, so false is passed. Bound
+            // controls refresh their values without re-reading the schema.
+            this._bindingSource.ResetBindings(false);
         }
 
         private void Add(Uuid uuid)
         {
-            // A uuid that is already tracked is ignored, and no events are raised.
-            if (Find(uuid) != null)
+            // A uuid already in the list, whatever its action, is not added again, and no events
+            // are raised for it.
+            if (Find(uuid) == null) // prevent dupes
             {
-                return;
+                if (ObjectAddingEvent != null)
+                    ObjectAddingEvent(this, uuid);
+
+                Edit export = new Edit(uuid);
+                export.Action = EditType.New;
+                this._exports.Add(export);
+
+                if (ObjectAddedEvent != null)
+                    ObjectAddedEvent(this, uuid);
+
+                if (ObjectAffectedEvent != null)
+                    ObjectAffectedEvent(this, uuid);
             }
-
-            if (ObjectAdding != null) ObjectAdding(this, uuid);
-
-            // Create a new edit object to track the export
-            Edit export = new Edit(uuid);
-
-            export.Action = EditType.New;
-
-            // Add the new export
-            _exports.Add(export);
-
-            if (ObjectAdded != null) ObjectAdded(this, uuid);
-            if (ObjectAffected != null) ObjectAffected(this, uuid);
         }
 
         private void Delete(Uuid uuid)
         {
             Edit export = Find(uuid);
-
-            if (export == null)
+            if (export != null)
             {
-                return;
-            }
+                switch (export.Action)
+                {
+                    // A New entry has not been committed, so taking it off the list is enough.
+                    // Only ObjectAffected is raised, not the Deleting or Deleted events.
+                    case EditType.New:
+                        // It was never added (unless somebody was doing something tricky outside the editor)
+                        this._exports.Remove(export);
 
-            // Rules: New is dropped from the list entirely, while None and Edit become Delete. An
-            // entry already marked Delete is left as it is.
-            switch (export.Action)
-            {
-                //If it was a new export, remove it from export collection
-                case EditType.New:
-                    // A never-committed object just disappears, so only ObjectAffected fires, not
-                    // ObjectDeleting or ObjectDeleted.
-                    _exports.Remove(export);
-                    if (ObjectAffected != null) ObjectAffected(this, uuid);
-                    break;
-                //Else make it an edit export and mark it for deletion
-                case EditType.None:
-                    {
-                        if (ObjectDeleting != null) ObjectDeleting(this, uuid);
-
-                        export.Action = EditType.Delete;
-
-                        if (ObjectDeleted != null) ObjectDeleted(this, uuid);
-                        if (ObjectAffected != null) ObjectAffected(this, uuid);
+                        if (ObjectAffectedEvent != null)
+                            ObjectAffectedEvent(this, uuid);
                         break;
-                    }
-                //set an object edit to be deleted
-                case EditType.Edit:
-                    export = Find(uuid);
-                    if (export != null)
-                    {
-                        if (ObjectDeleting != null) ObjectDeleting(this, uuid);
 
-                        // The cached copy with uncommitted edits is dropped before the entry is
-                        // marked for deletion.
-                        ObjectManager.Instance.ClearCache(uuid);
+                    // An untouched entry has nothing cached to discard, so it is only marked
+                    // Delete.
+                    case EditType.None:
+                        if (ObjectDeletingEvent != null)
+                            ObjectDeletingEvent(this, uuid);
+
                         export.Action = EditType.Delete;
 
-                        if (ObjectDeleted != null) ObjectDeleted(this, uuid);
-                        if (ObjectAffected != null) ObjectAffected(this, uuid);
-                    }
-                    break;
+                        if (ObjectDeletedEvent != null)
+                            ObjectDeletedEvent(this, uuid);
+
+                        if (ObjectAffectedEvent != null)
+                            ObjectAffectedEvent(this, uuid);
+                        break;
+
+                    // Pending in-memory changes are cleared before the entry is marked Delete. An
+                    // entry already marked Delete matches no case here and is left alone.
+                    case EditType.Edit:
+                        Edit checkForDelete = Find(uuid);
+                        if (checkForDelete != null)
+                        {
+                            if (ObjectDeletingEvent != null)
+                                ObjectDeletingEvent(this, uuid);
+
+                            ObjectManager.Instance.ClearCache(uuid);
+
+                            checkForDelete.Action = EditType.Delete;
+
+                            if (ObjectDeletedEvent != null)
+                                ObjectDeletedEvent(this, uuid);
+
+                            if (ObjectAffectedEvent != null)
+                                ObjectAffectedEvent(this, uuid);
+                        }
+                        break;
+                }
             }
         }
 
+        /// <summary>
+        /// Edit something on the list
+        /// </summary>
         private void Edit(Uuid uuid)
         {
             Edit export = Find(uuid);
-
-            if (export == null)
+            if (export != null)
             {
-                return;
-            }
+                switch (export.Action)
+                {
+                    // Only untouched entries move to Edit. Entries marked New, Delete or Edit keep
+                    // their action and raise no events.
+                    case EditType.None:
+                        if (ObjectEditingEvent != null)
+                            ObjectEditingEvent(this, uuid);
 
-            // Only an unchanged entry can become an edit. New and Delete entries keep their
-            // action.
-            switch (export.Action)
-            {
-                //If it is an object, mark it to be edited
-                case EditType.None:
-                    if (ObjectEditing != null) ObjectEditing(this, uuid);
-                    export.Action = EditType.Edit;
-                    if (ObjectEdited != null) ObjectEdited(this, uuid);
-                    if (ObjectAffected != null) ObjectAffected(this, uuid);
-                    break;
+                        export.Action = EditType.Edit;
+
+                        if (ObjectEditedEvent != null)
+                            ObjectEditedEvent(this, uuid);
+
+                        if (ObjectAffectedEvent != null)
+                            ObjectAffectedEvent(this, uuid);
+                        break;
+                }
             }
         }
 
         private void Revert(Uuid uuid)
         {
             Edit export = Find(uuid);
-
-            if (export == null)
+            if (export != null)
             {
-                return;
-            }
-
-            // Edit and Delete go back to None, New entries are removed, and an entry with None is
-            // left untouched.
-            switch(export.Action)
-            {
-                //If the export is an edit, revert it
-                case EditType.Edit:
-                case EditType.Delete:
+                switch (export.Action)
                 {
-                    if (ObjectReverting != null) ObjectReverting(this, uuid);
+                    // Clearing the cache drops unsaved changes, so the next GetObject reloads the
+                    // object. The entry stays in the list with its action set back to None.
+                    case EditType.Edit:
+                    case EditType.Delete:
+                        if (ObjectRevertingEvent != null)
+                            ObjectRevertingEvent(this, uuid);
 
-                    // Clearing the cache drops in-memory changes, so the object is read again in
-                    // its stored state.
-                    ObjectManager.Instance.ClearCache(uuid);
+                        ObjectManager.Instance.ClearCache(uuid);
+                        export.Action = EditType.None;
 
-                    export.Action = EditType.None;
+                        if (ObjectRevertedEvent != null)
+                            ObjectRevertedEvent(this, uuid);
 
-                    if (ObjectReverted != null) ObjectReverted(this, uuid);
-                    if (ObjectAffected != null) ObjectAffected(this, uuid);
-                    break;
-                }
-                case EditType.New:
-                {
-                    if (ObjectReverting != null) ObjectReverting(this, uuid);
+                        if (ObjectAffectedEvent != null)
+                            ObjectAffectedEvent(this, uuid);
+                        break;
 
-                    // The object behind a reverted New entry is deleted through the manager before
-                    // the entry leaves the list.
-                    ObjectManager.Instance.DeleteObject(uuid);
+                    // Reverting a New entry deletes the object through ObjectManager and removes
+                    // the entry from the list, so the uuid disappears from the list entirely.
+                    case EditType.New:
+                        if (ObjectRevertingEvent != null)
+                            ObjectRevertingEvent(this, uuid);
 
-                    _exports.Remove(export);
+                        ObjectManager.Instance.DeleteObject(uuid);
+                        this._exports.Remove(export);
 
-                    if (ObjectReverted != null) ObjectReverted(this, uuid);
-                    if (ObjectAffected != null) ObjectAffected(this, uuid);
-                    break;
+                        if (ObjectRevertedEvent != null)
+                            ObjectRevertedEvent(this, uuid);
+
+                        if (ObjectAffectedEvent != null)
+                            ObjectAffectedEvent(this, uuid);
+                        break;
                 }
             }
-        }
-
-        public void CommitAll()
-        {
-            if (AllObjectsCommitting != null) AllObjectsCommitting();
-
-            List<Uuid> committedUuids = new List<Uuid>();
-
-            // Now commit all the edits
-            foreach (Edit export in _exports)
-            {
-                // Entries are committed in list order. Commit reports true by action alone, so the
-                // list also holds uuids whose write failed or was skipped.
-                if (Commit(export))
-                {
-                    committedUuids.Add(export.Uuid);
-                }
-            }
-
-            if (AllObjectsCommitted != null) AllObjectsCommitted(this, committedUuids);
         }
 
         /// <summary>
-        /// None and Revert entries have nothing to write and return false.
+        /// The user has finished
         /// </summary>
+        public void CommitAll()
+        {
+            if (this.AllObjectsCommittingEvent != null)
+                AllObjectsCommittingEvent();
+
+            List<Uuid> committedUuids = new List<Uuid>();
+            // Commit does not reset Action, so entries keep their action afterwards. Calling
+            // CommitAll again repeats the same writes and deletes.
+            foreach (Edit export in this._exports)
+            {
+                // Only New, Delete and Edit entries are collected. None and any other action are
+                // skipped.
+                if (Commit(export))
+                    committedUuids.Add(export.Uuid);
+            }
+
+            if (AllObjectsCommittedEvent != null)
+                AllObjectsCommittedEvent(this, committedUuids);
+        }
+
         private bool Commit(Edit export)
         {
             switch (export.Action)
             {
+                // True is returned even when the write failed and an error box was shown.
+                // committedUuids therefore lists attempted commits, not successful ones.
                 case EditType.New:
                     CommitNew(export);
                     return true;
@@ -543,88 +886,148 @@ namespace Home.Object.Controls.ObjectListEditor
             }
         }
 
+        /// <summary>
+        /// Write out a new object and create its editor file
+        /// </summary>
         private void CommitNew(Edit export)
         {
-            if (ObjectAddCommitting != null) ObjectAddCommitting(this, export.Uuid);
+            Uuid uuid;
+            uuid = export.Uuid;
 
-            IObjectDef dccObjectDef = ObjectManager.Instance.GetObject(export.Uuid);
+            if (ObjectAddCommittingEvent != null)
+                ObjectAddCommittingEvent(this, uuid);
 
-            // No ObjectAddCommitted is raised here, yet CommitAll still counts this uuid as
-            // committed.
-            if (dccObjectDef == null)
-            {
+            IObjectDef objectDef = ObjectManager.Instance.GetObject(export.Uuid);
+            // An object that cannot be loaded ends the commit silently. There is no error box and
+            // ObjectAddCommitted is not raised, but the entry is still counted as committed.
+            if (objectDef == null)
                 return;
-            }
 
+            // Failures are reported one object at a time and are not rethrown, so CommitAll
+            // carries on with the remaining entries.
             try
             {
-                // Write comes first, so if it throws, the editor file is not created.
-                dccObjectDef.Write();
+                objectDef.Write();
+                // The editor file is created only if Write did not throw, because an exception
+                // jumps straight to the catch.
                 ObjectManager.Instance.CreateEditorFile(export.Uuid);
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
-                PopupErrorMessageBox(export.Uuid, "Error Creating Object", e);                
+                PopupErrorMessageBox(export.Uuid, "Error Creating Object", e);
             }
 
-            // Raised even after a failure that was shown in the message box.
-            if (ObjectAddCommitted != null) ObjectAddCommitted(this, export.Uuid);
+            // This event is raised whether or not the write succeeded.
+            if (ObjectAddCommittedEvent != null)
+                ObjectAddCommittedEvent(this, uuid);
         }
 
+        /// <summary>
+        /// Delete an object
+        /// </summary>
         private void CommitDelete(Edit export)
         {
-            if (ObjectDeleteCommitting != null) ObjectDeleteCommitting(this, export.Uuid);
+            Uuid uuid;
+            uuid = export.Uuid;
+
+            if (ObjectDeleteCommittingEvent != null)
+                ObjectDeleteCommittingEvent(this, uuid);
 
             try
             {
                 ObjectManager.Instance.DeleteObject(export.Uuid);
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
-                PopupErrorMessageBox(export.Uuid, "Error Deleting Object", e);      
+                PopupErrorMessageBox(export.Uuid, "Error Deleting Object", e);
             }
 
-            // Raised whether or not the delete succeeded.
-            if (ObjectDeleteCommitted != null) ObjectDeleteCommitted(this, export.Uuid);
+            // This event is raised even when DeleteObject threw and an error box was shown.
+            if (ObjectDeleteCommittedEvent != null)
+                ObjectDeleteCommittedEvent(this, uuid);
         }
 
+        /// <summary>
+        /// Commit the object so that it's written out
+        /// </summary>
         private void CommitEdit(Edit export)
         {
-            if (ObjectEditCommitting != null) ObjectEditCommitting(this, export.Uuid);
+            Uuid uuid;
+            uuid = export.Uuid;
 
-            IObjectDef dccObjectDef = ObjectManager.Instance.GetObject(export.Uuid);
+            if (ObjectEditCommittingEvent != null)
+                ObjectEditCommittingEvent(this, uuid);
 
-            if (dccObjectDef == null)
-            {
-                // Returns without raising ObjectEditCommitted, but the uuid is still counted as
-                // committed.
+            IObjectDef objectDef = ObjectManager.Instance.GetObject(export.Uuid);
+            // As with new objects, an unloadable object returns before ObjectEditCommitted is
+            // raised.
+            if (objectDef == null)
                 return;
-            }
 
             try
             {
-                dccObjectDef.Write();
+                objectDef.Write();
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
-                PopupErrorMessageBox(export.Uuid, "Error Writing Object", e);      
+                PopupErrorMessageBox(export.Uuid, "Error Writing Object", e);
             }
 
-            if (ObjectEditCommitted != null) ObjectEditCommitted(this, export.Uuid);
+            if (ObjectEditCommittedEvent != null)
+                ObjectEditCommittedEvent(this, uuid);
         }
 
-        private void PopupErrorMessageBox(Uuid uuid, String caption, Exception e)
+        private void PopupErrorMessageBox(Uuid uuid, string caption, System.Exception e)
         {
-            String message = e.Message;
-
-            // Only the first level of inner exception is added. The caption reads, for example,
-            // "Error Deleting Object " followed by the uuid.
+            string message = e.Message;
+            // Only one level of inner exception is added to the message. Deeper causes are not
+            // shown.
             if (e.InnerException != null)
-            {
                 message = message + "\n\n" + e.InnerException.Message;
-            }
 
-            MessageBox.Show(message, caption + " " + uuid.ToString(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            MessageBox.Show(message, caption + " " + uuid.ToString(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+        }
+
+        /// <summary>
+        /// This class never stores Revert as an action. Revert therefore marks a uuid that is not
+        /// in the list at all.
+        /// </summary>
+        internal EditType GetExportType(Uuid uuid)
+        {
+            Edit export = Find(uuid);
+            if (export == null)
+                return EditType.Revert;
+            else
+                return export.Action;
+        }
+
+        internal string GetExtraInfo(Uuid uuid)
+        {
+            Edit export = Find(uuid);
+            // A uuid that is not in the list gives an empty string rather than null.
+            if (export == null)
+                return "";
+
+            return export.ExtraInfo;
+        }
+
+        internal ExtraInfoType GetExtraType(Uuid uuid)
+        {
+            Edit export = Find(uuid);
+            if (export == null)
+                return ExtraInfoType.None;
+
+            return export.ExtraInfoType;
+        }
+
+        internal Image GetExtraInfoImage(Uuid uuid)
+        {
+            Edit export = Find(uuid);
+            // A uuid that is not in the list gets the default resource image.
+            if (export == null)
+                return Properties.Resources.WinLogo32;
+
+            return export.ExtraInfoTypeImage;
         }
     }
 }
