@@ -237,8 +237,8 @@ namespace SceneEditor
 
 		public bool Visible
 		{
-			get { return ((IVisible)m_boundable).Visible; }
-			set { ((IVisible)m_boundable).Visible = value; }
+			get { return m_boundable.Visible; }
+			set { m_boundable.Visible = value; }
 		}
 
 		#endregion

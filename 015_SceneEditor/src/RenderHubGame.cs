@@ -355,8 +355,8 @@ namespace SceneEditor
 		#region IVisible methods
 
 		public bool Visible {
-			get { return ( ( IVisible )m_boundable ).Visible; }
-			set { ( ( IVisible )m_boundable ).Visible = value; }
+			get { return m_boundable.Visible; }
+			set { m_boundable.Visible = value; }
 		}
 		#endregion IVisible methods
 

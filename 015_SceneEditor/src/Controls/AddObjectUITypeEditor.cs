@@ -98,7 +98,7 @@ namespace SceneEditor.Controls
 
         public Control GetEditingControl(EditingControlContext context)
         {
-            return GetEditingControl((object)context.LastSelected, context.Descriptor);
+            return GetEditingControl(context.LastSelected, context.Descriptor);
         }
 
         /// <summary>

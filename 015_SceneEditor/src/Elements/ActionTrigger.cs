@@ -43,7 +43,7 @@ namespace SceneEditor.Elements
 			if( e.MetaAttribute.Name == "shape" )
 			{
 				IRenderableNode irn = this.InternalObject.CreateInterface<IRenderableNode>();
-				if( (string)( e.NewValue.ToString() ) == "sphere" )
+				if( e.NewValue.ToString() == "sphere" )
 				{
 					// Sphere: free per-axis scaling is replaced by uniform scaling, taking X as
 					// the shared factor.

@@ -430,11 +430,11 @@ namespace SceneEditor.Sound
         {
             get
             {
-                return ((IVisible)m_boundable).Visible;
+                return m_boundable.Visible;
             }
             set
             {
-                ((IVisible)m_boundable).Visible = value;
+                m_boundable.Visible = value;
             }
         }
 

@@ -23,7 +23,7 @@ namespace SceneEditor.Sound
             IRenderableNode node = this.As<IRenderableNode>();
             node.TransformationType |= TransformationTypes.RotatePivot | TransformationTypes.ScalePivot;
 
-            m_zone = o.CreateInterface<SubSoundZone>() as SubSoundZone;
+            m_zone = o.CreateInterface<SubSoundZone>();
 
             return base.CanAttach(o);
         }

@@ -71,10 +71,10 @@ namespace SceneEditor.Controls.Converters
                 // Allocate 4 as we must support ARGB function.
                 float[] floats = new float[4];
                 // The order is A, R, G, B. For example, opaque red becomes {1, 1, 0, 0}.
-                floats[0] = (float)colour.A / 255.0f;
-                floats[1] = (float)colour.R / 255.0f;
-                floats[2] = (float)colour.G / 255.0f;
-                floats[3] = (float)colour.B / 255.0f;
+                floats[0] = colour.A / 255.0f;
+                floats[1] = colour.R / 255.0f;
+                floats[2] = colour.G / 255.0f;
+                floats[3] = colour.B / 255.0f;
                 return floats;
             }
 
