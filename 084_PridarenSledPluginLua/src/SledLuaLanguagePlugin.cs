@@ -366,7 +366,7 @@ namespace Pridaren.Sled.Plugin.Lua
 								break;
 							case "a":
 								{
-									SledLuaVarGlobalType sledVarGlobal = (SledLuaVarGlobalType)new DomObject(SledLuaVarGlobalType.Type).CreateInterface<SledLuaVarGlobalType>();
+									SledLuaVarGlobalType sledVarGlobal = new DomObject(SledLuaVarGlobalType.Type).CreateInterface<SledLuaVarGlobalType>();
 									sledVarGlobal.Name = e.Message[2];
 									sledVarGlobal.What = e.Message[3];
 									sledVarGlobal.Value = e.Message[4];
@@ -390,7 +390,7 @@ namespace Pridaren.Sled.Plugin.Lua
 								break;
 							case "n":
 								{
-									SledCallStackType sledCallStack = (SledCallStackType)new DomObject(SledCallStackType.Type).CreateInterface<SledCallStackType>();
+									SledCallStackType sledCallStack = new DomObject(SledCallStackType.Type).CreateInterface<SledCallStackType>();
 									sledCallStack.File = e.Message[2];
 									sledCallStack.LineDefined = int.Parse(e.Message[3]);
 									sledCallStack.LineEnd = int.Parse(e.Message[4]);
@@ -407,7 +407,7 @@ namespace Pridaren.Sled.Plugin.Lua
 								break;
 							case "l":
 								{
-									SledLuaVarLocalType local = (SledLuaVarLocalType)new DomObject(SledLuaVarLocalType.Type).CreateInterface<SledLuaVarLocalType>();
+									SledLuaVarLocalType local = new DomObject(SledLuaVarLocalType.Type).CreateInterface<SledLuaVarLocalType>();
 									local.Name = e.Message[2];
 									// Lua reports internal temporaries under names in parentheses.
 									// These are skipped before any other field is parsed.
@@ -429,7 +429,7 @@ namespace Pridaren.Sled.Plugin.Lua
 								break;
 							case "u":
 								{
-									SledLuaVarUpvalueType upvalue = (SledLuaVarUpvalueType)new DomObject(SledLuaVarUpvalueType.Type).CreateInterface<SledLuaVarUpvalueType>();
+									SledLuaVarUpvalueType upvalue = new DomObject(SledLuaVarUpvalueType.Type).CreateInterface<SledLuaVarUpvalueType>();
 									upvalue.Name = e.Message[2];
 									// Upvalue names in parentheses are skipped the same way as
 									// locals.
@@ -461,7 +461,7 @@ namespace Pridaren.Sled.Plugin.Lua
 
 							case "a":
 								{
-									SledProfileInfoType profileInfo = (SledProfileInfoType)new DomObject(SledProfileInfoType.Type).CreateInterface<SledProfileInfoType>();
+									SledProfileInfoType profileInfo = new DomObject(SledProfileInfoType.Type).CreateInterface<SledProfileInfoType>();
 									profileInfo.Function = e.Message[2];
 									profileInfo.TimeTotal = e.Message[3];
 									profileInfo.TimeAverage = e.Message[4];
@@ -483,7 +483,7 @@ namespace Pridaren.Sled.Plugin.Lua
 								break;
 							case "t":
 								{
-									SledProfileInfoType profileInfo = (SledProfileInfoType)new DomObject(SledProfileInfoType.Type).CreateInterface<SledProfileInfoType>();
+									SledProfileInfoType profileInfo = new DomObject(SledProfileInfoType.Type).CreateInterface<SledProfileInfoType>();
 									profileInfo.Function = e.Message[2];
 									profileInfo.NumCalls = int.Parse(e.Message[3]);
 									profileInfo.Line = int.Parse(e.Message[4]);
@@ -505,7 +505,7 @@ namespace Pridaren.Sled.Plugin.Lua
 
 							case "a":
 								{
-									SledMemoryTraceType memoryTrace = (SledMemoryTraceType)new DomObject(SledMemoryTraceType.Type).CreateInterface<SledMemoryTraceType>();
+									SledMemoryTraceType memoryTrace = new DomObject(SledMemoryTraceType.Type).CreateInterface<SledMemoryTraceType>();
 									// Order is a running counter shared by all trace entries.
 									// ToggleMemoryTracer resets it to 1 each time tracing is
 									// turned on.
@@ -846,7 +846,7 @@ namespace Pridaren.Sled.Plugin.Lua
 			if (global == null)
 			{
 				// add what is not already there
-				SledLuaVarGlobalType newWatchVar = (SledLuaVarGlobalType)new DomObject(SledLuaVarGlobalType.Type).
+				SledLuaVarGlobalType newWatchVar = new DomObject(SledLuaVarGlobalType.Type).
 														CreateInterface<SledLuaVarGlobalType>();
 				newWatchVar.UniqueName = name;
 				newWatchVar.SetNameFromUniqueName();
@@ -928,7 +928,7 @@ namespace Pridaren.Sled.Plugin.Lua
 			if (local == null)
 			{
 				// add what is not already there
-				SledLuaVarLocalType newWatchVar = (SledLuaVarLocalType)new DomObject(SledLuaVarLocalType.Type).
+				SledLuaVarLocalType newWatchVar = new DomObject(SledLuaVarLocalType.Type).
 														CreateInterface<SledLuaVarLocalType>();
 				newWatchVar.UniqueName = name;
 				newWatchVar.SetNameFromUniqueName();
@@ -1004,7 +1004,7 @@ namespace Pridaren.Sled.Plugin.Lua
 			if (upvalue == null)
 			{
 				// add what is not already there
-				SledLuaVarUpvalueType newWatchVar = (SledLuaVarUpvalueType)new DomObject(SledLuaVarUpvalueType.Type).
+				SledLuaVarUpvalueType newWatchVar = new DomObject(SledLuaVarUpvalueType.Type).
 														CreateInterface<SledLuaVarUpvalueType>();
 				newWatchVar.UniqueName = name;
 				newWatchVar.SetNameFromUniqueName();
@@ -1560,7 +1560,7 @@ namespace Pridaren.Sled.Plugin.Lua
 						// so a double-click can jump to where it is used.
 						foreach (SledLuaGlobalVariableParserEntry entry in m_parsedGlobals[varGlobal.Name])
 						{
-							SledVarLocationType sledLocation = (SledVarLocationType)new DomObject(SledVarLocationType.Type).CreateInterface<SledVarLocationType>();
+							SledVarLocationType sledLocation = new DomObject(SledVarLocationType.Type).CreateInterface<SledVarLocationType>();
 							sledLocation.File = entry.File;
 							sledLocation.Line = entry.Line;
 							sledLocation.Occurence = entry.Occurence;
@@ -2163,11 +2163,11 @@ namespace Pridaren.Sled.Plugin.Lua
 
 					LuaType kvType = LuaType.LUA_TNONE;
 					if (currentDotVar.Type == SledLuaVarGlobalType.Type)
-						kvType = (LuaType)SledLuaUtil.IntToLuaType(currentDotVar.CreateInterface<SledLuaVarGlobalType>().KeyType);
+						kvType = SledLuaUtil.IntToLuaType(currentDotVar.CreateInterface<SledLuaVarGlobalType>().KeyType);
 					else if (currentDotVar.Type == SledLuaVarLocalType.Type)
-						kvType = (LuaType)SledLuaUtil.IntToLuaType(currentDotVar.CreateInterface<SledLuaVarLocalType>().KeyType);
+						kvType = SledLuaUtil.IntToLuaType(currentDotVar.CreateInterface<SledLuaVarLocalType>().KeyType);
 					else if (currentDotVar.Type == SledLuaVarUpvalueType.Type)
-						kvType = (LuaType)SledLuaUtil.IntToLuaType(currentDotVar.CreateInterface<SledLuaVarUpvalueType>().KeyType);
+						kvType = SledLuaUtil.IntToLuaType(currentDotVar.CreateInterface<SledLuaVarUpvalueType>().KeyType);
 
 					if (!SledLuaVariable.CanModifyVariableType(kvType))
 					{
@@ -2460,7 +2460,7 @@ namespace Pridaren.Sled.Plugin.Lua
 
 			if (!bFound)
 			{
-				SledProjectFilesWatchType sledWatch = (SledProjectFilesWatchType)new DomObject(SledProjectFilesWatchType.Type).CreateInterface<SledProjectFilesWatchType>();
+				SledProjectFilesWatchType sledWatch = new DomObject(SledProjectFilesWatchType.Type).CreateInterface<SledProjectFilesWatchType>();
 				sledWatch.Name = szName;
 				m_project.Watches.Add(sledWatch);
 			}
