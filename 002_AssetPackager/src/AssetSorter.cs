@@ -68,8 +68,7 @@ namespace AssetPackager
         public List<string> GetAssets(string assetType)
         {
             // Returns null, not an empty list, for a category that was never registered.
-            List<string> assetList = (List<string>)m_assetHash[assetType];
-            return assetList;
+            return (List<string>)m_assetHash[assetType];
         }
 
         /// <summary>
