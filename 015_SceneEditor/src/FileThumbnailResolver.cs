@@ -69,8 +69,7 @@ namespace SceneEditor
                 imagePath = Path.Combine( Application.StartupPath, imagePath );
                 try
                 {
-                    Image image = Image.FromFile( imagePath );
-                    return image;
+                    return Image.FromFile( imagePath );
                 }
                 catch
                 {

@@ -106,14 +106,12 @@ namespace SceneEditor
 
         public static string GetSceneEditorResources()
         {
-            String artsource = System.IO.Path.Combine(GetResourceRoot(), "Artsource/Tools/SceneEditor");
-            return artsource;
+            return System.IO.Path.Combine(GetResourceRoot(), "Artsource/Tools/SceneEditor");
         }
 
         public static string GetArchiverPath()
         {
-            String archiver = System.IO.Path.Combine(GetResourceRoot(), "tools/utilities/archiver.jar");
-            return archiver;
+            return System.IO.Path.Combine(GetResourceRoot(), "tools/utilities/archiver.jar");
         }
 
         public static string GetArchiveDirectory()

@@ -73,8 +73,7 @@ namespace SceneEditor
 
         protected override DomDocument CreateDocument(DomCollection collection)
         {
-            SceneDocument document = new SceneDocument(collection, this);
-            return document;
+            return new SceneDocument(collection, this);
         }
 
         protected override void OnDocumentOpened(DomDocument document, bool read)

@@ -27,8 +27,7 @@ namespace SceneEditor.Controls
         /// common plugins.</param>
         protected override bool Init(PluginDictionary plugins)
         {
-            bool result = base.Init(plugins);
-            return result;
+            return base.Init(plugins);
         }
 
         protected override Pridaren.Dom.Editors.DomEditorContext SelectContext(IEnumerable<DomEditorContext> openContexts)

@@ -387,8 +387,7 @@ namespace SceneEditor.Sound
         /// </summary>
         private string GetDroppableAttribute(Pridaren.Dom.DomComplexType type)
         {
-            string attribute = type.FindAnnotation("sceneeditor.sound.acceptdrop", "attribute");
-            return attribute;
+            return type.FindAnnotation("sceneeditor.sound.acceptdrop", "attribute");
         }
 
         /// <summary>

@@ -548,8 +548,7 @@ namespace SceneEditor.Sound
         {
             // The sphere is centred on the origin, so the box is the radius either side on every
             // axis.
-            Box boundingBox = new Box(new Vec3F(-Radius, -Radius, -Radius), new Vec3F(Radius, Radius, Radius));
-            return boundingBox;
+            return new Box(new Vec3F(-Radius, -Radius, -Radius), new Vec3F(Radius, Radius, Radius));
         }		
 
         public RenderableSphere(string name, float radius, Vec4F colour)
@@ -629,8 +628,7 @@ namespace SceneEditor.Sound
             // Extents are full side lengths, since the unit cube is scaled by them; the box spans
             // half of each either side of the origin. Extents 4, 2, 6 give a box from (-2,-1,-3)
             // to (2,1,3).
-            Box boundingBox = new Box(new Vec3F(-m_extents[0]*0.5f, -m_extents[1]*0.5f, -m_extents[2]*0.5f), new Vec3F(m_extents[0]*0.5f, m_extents[1]*0.5f, m_extents[2]*0.5f));
-            return boundingBox;
+            return new Box(new Vec3F(-m_extents[0]*0.5f, -m_extents[1]*0.5f, -m_extents[2]*0.5f), new Vec3F(m_extents[0]*0.5f, m_extents[1]*0.5f, m_extents[2]*0.5f));
         }
     }
 
@@ -696,8 +694,7 @@ namespace SceneEditor.Sound
         {
             // The bounding box will not include the angle as it grows. 
             // Only calculated for when pointing down (z from -length up to 0, as drawn).
-            Box boundingBox = new Box(new Vec3F(-m_baseRadius, -m_baseRadius, -m_length), new Vec3F(m_baseRadius, m_baseRadius, 0));
-            return boundingBox;
+            return new Box(new Vec3F(-m_baseRadius, -m_baseRadius, -m_length), new Vec3F(m_baseRadius, m_baseRadius, 0));
         }
     }
 
@@ -740,8 +737,7 @@ namespace SceneEditor.Sound
         {
             // Unlike the sphere and cube, the cylinder box runs from z = 0 up to the height rather
             // than being centred on the origin.
-            Box boundingBox = new Box(new Vec3F(-m_radius, -m_radius, 0), new Vec3F(m_radius, m_radius, m_height));
-            return boundingBox;
+            return new Box(new Vec3F(-m_radius, -m_radius, 0), new Vec3F(m_radius, m_radius, m_height));
         }
 	
     }
