@@ -310,8 +310,7 @@ namespace HdkApi.SceneEditor
                 {
                     // A fresh wrapper is built on every read, so two reads are not the same object
                     // even for the same document.
-                    HomeScene scene = new HomeScene(document);                
-                    return scene;
+                    return new HomeScene(document);
                 }
             }
         }
@@ -338,8 +337,7 @@ namespace HdkApi.SceneEditor
 
             // The first argument is always false here; only the validate flag is under the
             // caller's control, and the result is passed back as is.
-            bool succeeded = m_sceneFileCommands.ExportToScene(false, validate);
-            return succeeded;
+            return m_sceneFileCommands.ExportToScene(false, validate);
         }
         #endregion
     }

@@ -106,8 +106,7 @@ namespace HdkApi.SceneEditor.UserInterface
             // An id is used up even if the item is never added to a menu. Ids are never reused in
             // the session.
             string itemId = m_uniqueNamer.Name(m_scriptCommandId);
-            MenuItem menuItem = new MenuItem(displayText, itemId);
-            return menuItem;
+            return new MenuItem(displayText, itemId);
         }
 
         private const string m_scriptMenuId = "ScriptMenuId";
