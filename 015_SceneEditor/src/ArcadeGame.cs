@@ -4,7 +4,6 @@ using Pridaren.Dom;
 using Pridaren.Graphics;
 using Pridaren.VectorMath;
 using SceneInterfaces;
-using SceneInterfaces;
 using Home.Object;
 using SceneEditor.Internal;
 
