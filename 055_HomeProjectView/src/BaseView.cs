@@ -948,7 +948,7 @@ namespace Home.Project.View
 
             for (int i = 0; i < length; i++)
             {
-                if ((object)target == sources[i].Tag) //same node
+                if (target == sources[i].Tag) //same node
                 {
                     return true;
                 }
