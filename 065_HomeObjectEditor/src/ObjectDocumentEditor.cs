@@ -558,10 +558,10 @@ namespace Home.ObjectEditor
             {
             // The object's uuid is taken from the master collection's URI; a URI yielding no uuid
             // stops the open with an exception.
-            Uuid uuid = ObjectManager.GetUuidFromObjectUri(((DomEditorContext)document).MasterCollection.Uri);
+            Uuid uuid = ObjectManager.GetUuidFromObjectUri(document.MasterCollection.Uri);
 
             if (uuid == null)
-                throw new InvalidOperationException(ApplicationLocalisation.Instance.GetPhrase("ErrorLoadingObject") + ((DomEditorContext)document).MasterCollection.Uri);
+                throw new InvalidOperationException(ApplicationLocalisation.Instance.GetPhrase("ErrorLoadingObject") + document.MasterCollection.Uri);
 
             // Get the object def and bind the tree
             m_currentObject = ObjectManager.Instance.GetObject(uuid);
@@ -580,7 +580,7 @@ namespace Home.ObjectEditor
             if (!read)
                 {
                 // If the document was not read-only, mark it dirty
-                ((DomEditorContext)document).Dirty = true;
+                document.Dirty = true;
                 }
 
             // Set the tags

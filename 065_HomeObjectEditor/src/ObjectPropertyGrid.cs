@@ -280,7 +280,7 @@ namespace Home.ObjectEditor
 
 			if(command.Success == true)
 			{
-				(ObjectEditorApplication.Editor as DomEditor).Context.CommandQueue.Add(command);
+				ObjectEditorApplication.Editor.Context.CommandQueue.Add(command);
 			}
 		}
 
@@ -380,7 +380,7 @@ namespace Home.ObjectEditor
 		{
 			ClearSelection();
 			// Component data must be a Dictionary<string, object>; the cast throws otherwise.
-			SelectedObject = new ObjectDictionaryPropertyGridAdaptor((Dictionary<string, object>) c.GetData(), c.Annotations, c.Type);
+			SelectedObject = new ObjectDictionaryPropertyGridAdaptor(c.GetData(), c.Annotations, c.Type);
 			m_selectedComponent = c;
 			toolTip1 = new ToolTip();
 			toolTip1.SetToolTip(this,"sdfsdfsdfsd");

@@ -137,9 +137,9 @@ namespace Home.ObjectEditor
 				ObjectEditorControlHost.HideControl<ResourceOverrideControl>();
 				ObjectEditorControlHost.ShowControl<PropertyContainer>();
 
-				if((ObjectEditorApplication.Editor as DomEditor).Context != null)
+				if(ObjectEditorApplication.Editor.Context != null)
 				{
-					(ObjectEditorApplication.Editor as DomEditor).Context.CommandQueue.Clear();
+					ObjectEditorApplication.Editor.Context.CommandQueue.Clear();
 				}
 			}
 
@@ -159,13 +159,13 @@ namespace Home.ObjectEditor
 				TreeNode node = m_componentNode.Nodes.Add(component.Key);
 
 				// Add the lists
-				foreach(KeyValuePair<string, object> pair in (Dictionary<string, object>) component.Value.GetData(typeof(ObjectList)))
+				foreach(KeyValuePair<string, object> pair in component.Value.GetData(typeof(ObjectList)))
 				{
 					BindObjectList(node, pair.Key, pair.Key, (ObjectList) pair.Value);
 				}
 
 				// Add the bags
-				foreach(KeyValuePair<string, object> pair in (Dictionary<string, object>) component.Value.GetData(typeof(ObjectBag)))
+				foreach(KeyValuePair<string, object> pair in component.Value.GetData(typeof(ObjectBag)))
 				{
 					BindObjectBag(node, pair.Key, pair.Key, (ObjectBag) pair.Value);
 				}
