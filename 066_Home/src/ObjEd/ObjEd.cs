@@ -777,7 +777,7 @@ namespace Home.Object
         {
             foreach (DomMetaElement element in Dom.DomLocalResourceList.Type.Children)
             {
-                if (((DomMetaRef)element).Name == resourceName)
+                if (element.Name == resourceName)
                 {
                     return true;
                 }
@@ -922,7 +922,7 @@ namespace Home.Object
                 int i = 0;
                 foreach (DomMetaElement element in Dom.DomLocalResourceList.Type.Children)
                 {
-                    allows[i] = ((DomMetaRef)element).Name;
+                    allows[i] = element.Name;
                     i++;
                 }
                 return allows;

@@ -558,7 +558,7 @@ namespace Home.Object
             {
                 // A progress callback can replace m_infoList while the view still shows the older
                 // items, so the index is checked against the current count.
-                int selectedIndex = (int)senderList.SelectedIndices[0];
+                int selectedIndex = senderList.SelectedIndices[0];
                 if (selectedIndex >= 0 && selectedIndex < this.m_infoList.Count)
                 {
                     m_selectedObjectUuid = this.m_infoList[selectedIndex].Uuid;

@@ -302,7 +302,7 @@ namespace Home.Object
 			// And create default nodes for this component
 			foreach (DomMetaElement e in comp.MetaElement.Type.Children)
 			{
-				if (exclusions != null && Array.IndexOf(exclusions, ((DomMetaRef)e).Name) >= 0)
+				if (exclusions != null && Array.IndexOf(exclusions, e.Name) >= 0)
 				{
 					continue;
 				}
@@ -314,19 +314,19 @@ namespace Home.Object
 				domchild.SetAttribute("type", Utils.GetBaseTypeName(domchild.MetaElement.Type));
 				// A member already held in the component's data keeps its value; only missing
 				// members get a bag, a list or the schema default.
-				if (!com.GetData().ContainsKey(((DomMetaRef)e).Name))
+				if (!com.GetData().ContainsKey(e.Name))
 				{
 					if (domchild.MetaElement.Type.BaseType == ComponentDataTypeBag.Type)
 					{
-						AddObjectBag(((DomMetaRef)domchild.MetaElement).Name, com);
+						AddObjectBag(domchild.MetaElement.Name, com);
 					}
 					else if (domchild.MetaElement.Type.BaseType == ComponentDataTypeList.Type)
 					{
-						AddObjectList(((DomMetaRef)domchild.MetaElement).Name, com);
+						AddObjectList(domchild.MetaElement.Name, com);
 					}
 					else if (e.DefaultValue != null)
 					{
-						com.SetValue(((DomMetaRef)e).Name, e.DefaultValue);	
+						com.SetValue(e.Name, e.DefaultValue);	
 					}
 				}
 			}
@@ -417,15 +417,15 @@ namespace Home.Object
 				{
 					// Nested bags and lists are created recursively, so a schema in which a bag
 					// contains itself would not end.
-					AddObjectBag(((DomMetaRef)child.MetaElement).Name, new_bag);
+					AddObjectBag(child.MetaElement.Name, new_bag);
 				}
 				else if (child.MetaElement.Type.BaseType == ComponentDataTypeList.Type)
 				{
-					AddObjectList(((DomMetaRef)child.MetaElement).Name, new_bag);
+					AddObjectList(child.MetaElement.Name, new_bag);
 				}
 				else if (domchild.DefaultValue != null)
 				{
-					new_bag.Add(((DomMetaRef)domchild).Name, domchild.DefaultValue);	
+					new_bag.Add(domchild.Name, domchild.DefaultValue);	
 				}
 			}
 			
@@ -446,7 +446,7 @@ namespace Home.Object
 			// A list's element name is taken from the first child of its schema type; the list
 			// type is assumed to define exactly one child.
 			ObjectList new_list = new ObjectList(name, 
-			                              ((DomMetaRef)d.Type.Children[0]).Name, parent, 
+			                              d.Type.Children[0].Name, parent, 
 			                              new ObjectAnnotations(d.Type));
 			
 			if (parent.GetType() == typeof(ObjectComponent))
@@ -480,11 +480,11 @@ namespace Home.Object
 			// and null is returned.
 			if (e.Type.BaseType == ComponentDataTypeBag.Type)
 			{
-				return AddObjectBag(((DomMetaRef)e).Name, list);
+				return AddObjectBag(e.Name, list);
 			}
 			else if (e.Type.BaseType == ComponentDataTypeList.Type)
 			{
-				return AddObjectList(((DomMetaRef)e).Name, list);
+				return AddObjectList(e.Name, list);
 			}
 			else if (e.DefaultValue != null)
 			{
@@ -1207,7 +1207,7 @@ namespace Home.Object
 				
 				// Changes in a collection can lead to a different type
 				// being used
-				domchild.SetAttribute("type", ((DomType)domchild.MetaElement.Type).Name.Name);
+				domchild.SetAttribute("type", domchild.MetaElement.Type.Name.Name);
 			}
 			
 			// Set the flags
@@ -1232,7 +1232,7 @@ namespace Home.Object
 				string def_loading = old_res.GetAttribute("deferred_loading").ToString();
 				// Using DomObject's meta element, find it's name, since it
 				// is a ref to a resource type
-				string name = ((DomMetaRef)old_res.MetaElement).Name;
+				string name = old_res.MetaElement.Name;
 				old_res_parent.RemoveChild(old_res);
 				DomObject newres = old_res_parent.CreateChild(name);
 				newres.SetAttribute("name", e.NewName);
@@ -1707,12 +1707,12 @@ namespace Home.Object
 		{
 			DomObject newdata = parent.CreateChild(name);
 			DomComplexType type = Utils.GetBaseType(newdata.MetaElement.Type);
-			newdata.SetAttribute("type", ((DomType)type).Name.Name);
+			newdata.SetAttribute("type", type.Name.Name);
 			IComponentDataType iface = newdata.CreateInterface<IComponentDataType>();
 			// For list or bag types value must be a Dictionary<string, object>; each entry becomes
 			// a child, recursively.
-			if ((((DomType)type).Name.Name == "list") ||
-			    (((DomType)type).Name.Name == "bag"))
+			if ((type.Name.Name == "list") ||
+			    (type.Name.Name == "bag"))
 			{
 				// We can be passed a dictionary here
 				Dictionary<string, object> dict = (Dictionary<string, object>)value;
@@ -1778,7 +1778,7 @@ namespace Home.Object
 							// out of the component's data.
 							if (iface != null)
 							{
-								oc.SetValue(((DomMetaRef)child.MetaElement).Name, iface.GetData(oc));
+								oc.SetValue(child.MetaElement.Name, iface.GetData(oc));
 							}
 						}
 						oc.Bind(this);
@@ -1806,7 +1806,7 @@ namespace Home.Object
 				foreach (DomObject ch in o.Children)
 				{
 					// Get the data
-					string type = ((DomMetaRef)ch.MetaElement).Name;
+					string type = ch.MetaElement.Name;
 					string name = ch.GetAttribute("name").ToString();
 					string file = ch.GetAttribute("file").ToString();
 					
@@ -1850,7 +1850,7 @@ namespace Home.Object
 				foreach (DomObject ch in o.Children)
 				{
 					// Get the data
-					string type = ((DomMetaRef)ch.MetaElement).Name;
+					string type = ch.MetaElement.Name;
 					string name = ch.GetAttribute("name").ToString();
 					string externalName = ch.GetAttribute("external_name").ToString();
 					Uuid uuid = new Uuid(ch.GetAttribute("object_uuid").ToString());

@@ -61,7 +61,7 @@ namespace Home.Object.ObjectCatalogue
             // new one goes last.
             for ( index = 0; index < entries.Count; ++index )
             {
-                DomObject entry = entries[index] as DomObject;
+                DomObject entry = entries[index];
                 if ( ( entry.GetAttribute( "uuid" ) ).ToString().ToLower() == uuid.ToString().ToLower() )
                 {
                     // This is the old entry, we'll insert this back in after the update once it has been deleted
