@@ -524,8 +524,7 @@ namespace Home.ObjectEditor
         /// <returns>A new DOM document.</returns>
         protected override DomDocument CreateDocument(DomCollection collection)
             {
-            ObjectDocument doc = new ObjectDocument(collection, this);
-            return doc;
+            return new ObjectDocument(collection, this);
             }
 
         /// <summary>

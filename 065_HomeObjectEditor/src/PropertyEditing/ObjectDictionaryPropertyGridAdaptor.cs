@@ -105,8 +105,7 @@ namespace Home.ObjectEditor.PropertyEditing
                 }
                 else if (m_annotations.IsFilename(propKey))
                 {
-                    BuildPathEditor bpe = new BuildPathEditor(true, true);
-                    return bpe;
+                    return new BuildPathEditor(true, true);
                 }
                 else if (m_annotations.IsObject(propKey))
                 {
