@@ -556,8 +556,7 @@ namespace Home.Object
             {
                 // The clone gets a new uuid and is neither cached nor written; callers must
                 // persist it.
-                ObjectDef clone = new ObjectDef(Uuid.NewUuid(), o as ObjectDef);
-                return clone;
+                return new ObjectDef(Uuid.NewUuid(), o as ObjectDef);
             }
             throw new Exception("Not clonable");
         }
@@ -1159,8 +1158,7 @@ namespace Home.Object
         {
             // The key is the folder path, which for the trailing-slash object uri is the object
             // folder itself.
-            string key = Path.GetDirectoryName(uri.LocalPath);
-            return key;
+            return Path.GetDirectoryName(uri.LocalPath);
         }
     }
 
