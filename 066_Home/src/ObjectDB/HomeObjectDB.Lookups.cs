@@ -4,7 +4,7 @@ using Home.Object;
 namespace Home.ObjectDB
 {
     /// <summary>
-    /// The lookups and the delete that the other copy of this class (053) added.
+    /// Header lookups by UUID, and deleting an object's records by its UID.
     /// </summary>
     public partial class HomeObjectDB
     {
