@@ -556,8 +556,7 @@ namespace Home.Object
             {
                 // The clone gets a new uuid and is neither cached nor written; callers must
                 // persist it.
-                ObjectDef clone = new ObjectDef(Uuid.NewUuid(), o as ObjectDef);
-                return clone;
+                return new ObjectDef(Uuid.NewUuid(), o as ObjectDef);
             }
             throw new Exception("Not clonable");
         }
@@ -777,7 +776,7 @@ namespace Home.Object
         {
             foreach (DomMetaElement element in Dom.DomLocalResourceList.Type.Children)
             {
-                if (((DomMetaRef)element).Name == resourceName)
+                if (element.Name == resourceName)
                 {
                     return true;
                 }
@@ -922,7 +921,7 @@ namespace Home.Object
                 int i = 0;
                 foreach (DomMetaElement element in Dom.DomLocalResourceList.Type.Children)
                 {
-                    allows[i] = ((DomMetaRef)element).Name;
+                    allows[i] = element.Name;
                     i++;
                 }
                 return allows;
@@ -1159,8 +1158,7 @@ namespace Home.Object
         {
             // The key is the folder path, which for the trailing-slash object uri is the object
             // folder itself.
-            string key = Path.GetDirectoryName(uri.LocalPath);
-            return key;
+            return Path.GetDirectoryName(uri.LocalPath);
         }
     }
 
