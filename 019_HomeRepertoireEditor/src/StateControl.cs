@@ -163,7 +163,7 @@ namespace Home.RepertoireEditor
             // EaseInOut defines. Checking the box raises CheckedChanged, which replaces
             // state.EaseIn with easeInControl.Tag. Leaving it unchecked raises nothing, since the
             // box starts unchecked.
-            bool enabled = state.EaseIn != null;
+            bool enabled = (object)state.EaseIn != null;
             easeInCheckBox.Checked = enabled;
             easeInControl.Enabled = enabled;
         }
@@ -173,7 +173,7 @@ namespace Home.RepertoireEditor
             State state = m_stateNode.Tag as State;
             easeOutControl.Initialize(state.EaseOut);
 
-            bool enabled = state.EaseOut != null;
+            bool enabled = (object)state.EaseOut != null;
             easeOutCheckBox.Checked = enabled;
             easeOutControl.Enabled = enabled;
         }
