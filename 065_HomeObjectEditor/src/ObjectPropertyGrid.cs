@@ -379,7 +379,6 @@ namespace Home.ObjectEditor
 		public void SelectItem(ObjectComponent c)
 		{
 			ClearSelection();
-			// Component data must be a Dictionary<string, object>; the cast throws otherwise.
 			SelectedObject = new ObjectDictionaryPropertyGridAdaptor(c.GetData(), c.Annotations, c.Type);
 			m_selectedComponent = c;
 			toolTip1 = new ToolTip();
