@@ -275,8 +275,7 @@ namespace Banks
 
         /// <summary>
         /// 128 entries with the same spacing as LinearInc, but shifted one code toward faster
-        /// values. Codes 107 to 126 are NaN and 127 is infinity. Entries 14 and 15 are not in
-        /// ascending order, so code that searches this table must not assume it is sorted.
+        /// values. Codes 107 to 126 are NaN and 127 is infinity.
         /// </summary>
         public static readonly float[] LinearDec = new float[]
         {
@@ -294,8 +293,8 @@ namespace Banks
             0.00029f,
             0.00036f,
             0.00041f,
-            0.00058f,
             0.00048f,
+            0.00058f,
             0.00073f,
             0.00083f,
             0.00097f,

@@ -109,6 +109,15 @@ namespace Banks.Tests
         }
 
         [Test]
+        public void LinearDecreaseRatesRiseWithTheirCode()
+        {
+            var adsr = new ADSR { SustainMode = SustainMode.LinDec, SustainRate = 14 };
+            Assert.AreEqual(0.00048f, adsr.SustainRateValue);
+            adsr.SustainRateValue = 0.00058f;
+            Assert.AreEqual(15, adsr.SustainRate);
+        }
+
+        [Test]
         public void HeaderAndTextListTheSounds()
         {
             var bank = MakeBank();
