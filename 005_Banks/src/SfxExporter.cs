@@ -286,7 +286,7 @@ namespace Banks {
 				// -1 means "leave unchanged" for each reverb setting whose Set flag is off.
 				dstGrain.ReverbType = grain.SetReverbType ? (int)grain.ReverbType : -1;
 				dstGrain.ReverbDepth = grain.SetDepth ? grain.Depth : -1;
-				dstGrain.ReverbDelay = grain.SetDelay ? grain.Delay : -1;
+				dstGrain.ReverbDelay = grain.SetDelay ? grain.ReverbDelay : -1;
 				dstGrain.ReverbFeedback = grain.SetFeedback ? grain.Feedback : -1;
 			} else if (srcGrain is SetPitchbendGrain) {
 				SetPitchbendGrain grain = (SetPitchbendGrain)srcGrain;

@@ -109,6 +109,15 @@ namespace Banks.Tests
         }
 
         [Test]
+        public void ReverbGrainDelayIsExportedToTheSfxFile()
+        {
+            var bank = MakeBank();
+            bank.Sounds[0].Grains.Add(new ReverbGrain { Delay = 5, SetDelay = true, ReverbDelay = 40 });
+            SfxExporter.Write(bank, File("bank.sfx"), true);
+            Assert.AreEqual(40, ((ReverbGrain)SfxImporter.Read(File("bank.sfx")).Sounds[0].Grains[2]).ReverbDelay);
+        }
+
+        [Test]
         public void LinearDecreaseRatesRiseWithTheirCode()
         {
             var adsr = new ADSR { SustainMode = SustainMode.LinDec, SustainRate = 14 };
