@@ -28,14 +28,13 @@ namespace ExtractSceneExtras
 
         public void Run(string atgifile, string scenefile)
         {
-            // Loaded before CheckVersions, so extractors receive the scene as it was before any
-            // upgrade.
-            XmlDocument inputDoc = OpenXmlFile(scenefile);
-
             if (!CheckVersions(atgifile, scenefile))
             {
                 return;
             }
+
+            // Loaded after CheckVersions, so extractors receive the scene as upgraded.
+            XmlDocument inputDoc = OpenXmlFile(scenefile);
 
             XmlDocument velvabexDoc = OpenXmlFile(atgifile);
 
