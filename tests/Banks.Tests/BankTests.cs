@@ -109,6 +109,24 @@ namespace Banks.Tests
         }
 
         [Test]
+        public void ReverbGrainDelayIsExportedToTheSfxFile()
+        {
+            var bank = MakeBank();
+            bank.Sounds[0].Grains.Add(new ReverbGrain { Delay = 5, SetDelay = true, ReverbDelay = 40 });
+            SfxExporter.Write(bank, File("bank.sfx"), true);
+            Assert.AreEqual(40, ((ReverbGrain)SfxImporter.Read(File("bank.sfx")).Sounds[0].Grains[2]).ReverbDelay);
+        }
+
+        [Test]
+        public void LinearDecreaseRatesRiseWithTheirCode()
+        {
+            var adsr = new ADSR { SustainMode = SustainMode.LinDec, SustainRate = 14 };
+            Assert.AreEqual(0.00048f, adsr.SustainRateValue);
+            adsr.SustainRateValue = 0.00058f;
+            Assert.AreEqual(15, adsr.SustainRate);
+        }
+
+        [Test]
         public void HeaderAndTextListTheSounds()
         {
             var bank = MakeBank();
