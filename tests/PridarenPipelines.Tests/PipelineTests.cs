@@ -21,6 +21,15 @@ namespace PridarenPipelines.Tests
   <xs:element name='list' type='listType'/>
 </xs:schema>";
 
+        private const string LinksXsd = @"<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema' xmlns='urn:test:links' targetNamespace='urn:test:links' elementFormDefault='qualified'>
+  <xs:complexType name='partType'><xs:attribute name='name' type='xs:string'/></xs:complexType>
+  <xs:complexType name='holderType'>
+    <xs:sequence><xs:element name='part' type='partType'/></xs:sequence>
+    <xs:attribute name='main' type='xs:anyURI'/>
+  </xs:complexType>
+  <xs:element name='holder' type='holderType'/>
+</xs:schema>";
+
         private string m_folder;
         private DomRepository m_repository;
 
@@ -30,9 +39,11 @@ namespace PridarenPipelines.Tests
             m_folder = Path.Combine(Path.GetTempPath(), "pipelines" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(m_folder);
             File.WriteAllText(Path.Combine(m_folder, "data.xsd"), DataXsd);
+            File.WriteAllText(Path.Combine(m_folder, "links.xsd"), LinksXsd);
             DomSchemaRegistry.SchemaResolver = new Pridaren.Utilities.FileStreamResolver(m_folder);
             DomSchemaRegistry.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schemas", "pipelines.xsd"));
             DomSchemaRegistry.Load("data.xsd");
+            DomSchemaRegistry.Load("links.xsd");
             DomPersister.RegisterPersister(new DomXmlPersister("xml"));
             DomInterfaceRegistry.RegisterInterface<Pipeline>();
             DomInterfaceRegistry.RegisterInterface<SchemaToMemoryImageNode>();
@@ -84,6 +95,25 @@ namespace PridarenPipelines.Tests
             // a second run writes the same image, not the first run's records again
             Pipeline.Do(m_repository);
             CollectionAssert.AreEqual(image, File.ReadAllBytes(Path.Combine(m_folder, "data.bin")));
+        }
+
+        [Test]
+        public void AChildAlreadyBuiltThroughAUriIsPointedAtNotBuiltAgain()
+        {
+            File.WriteAllText(Path.Combine(m_folder, "links.xml"), "<holder xmlns='urn:test:links' main='#p'><part name='p'/></holder>");
+            File.WriteAllText(Path.Combine(m_folder, "links-pipeline.xml"), @"<pipeline xmlns='pipelines' xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance'>
+  <node xsi:type='schemaToMemoryImageNodeType' name='types' namespace='urn:test:links'/>
+  <node xsi:type='buildMemoryImageNodeType' name='image' out='" + Path.Combine(m_folder, "links.bin") + @"'/>
+</pipeline>");
+            var repository = new DomRepository();
+            repository.Add(repository.ReadCollection(new Uri(Path.Combine(m_folder, "links-pipeline.xml"))));
+            repository.Add(repository.ReadCollection(new Uri(Path.Combine(m_folder, "links.xml"))));
+
+            repository[0].RootDomObject.CreateInterface<Pipeline>().Do(repository);
+            byte[] image = File.ReadAllBytes(Path.Combine(m_folder, "links.bin"));
+
+            // the holder's "main" and "part" slots point at the one part record
+            Assert.AreEqual(BitConverter.ToInt32(image, 0), BitConverter.ToInt32(image, 4));
         }
 
         [Test]

@@ -468,8 +468,8 @@ namespace Pridaren.Pipelines.MemoryImage
                 case MemoryImageFieldType.Reference:
                     {
                         MemoryImageObject referenceObject = null;
-                        // References may be DomObjects or DomUris. A DomUri is resolved and looked
-                        // up in m_imageMap, but a direct DomObject is not looked up there.
+                        // References may be DomObjects or DomUris. A DomUri is resolved first;
+                        // either way the object is looked up in m_imageMap.
                         DomObject referenceDomObject = value as DomObject;
                         if (referenceDomObject == null)
                         {
@@ -477,11 +477,11 @@ namespace Pridaren.Pipelines.MemoryImage
                             if (uri != null)
                             {
                                 referenceDomObject = uri.Resolve();
-                                if (referenceDomObject != null)
-                                {
-                                    m_imageMap.TryGetValue(referenceDomObject, out referenceObject);
-                                }
                             }
+                        }
+                        if (referenceDomObject != null)
+                        {
+                            m_imageMap.TryGetValue(referenceDomObject, out referenceObject);
                         }
                         // Building the target here gives it an address after the current record.
                         // If the target can't be built, the slot is left as zero with no
