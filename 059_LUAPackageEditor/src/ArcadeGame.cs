@@ -331,10 +331,13 @@ namespace LUAPackageEditor
 			System.IO.FileStream fileStream = null;
 			try
 			{
-				// FileMode.Create replaces an existing file in full, so no leftover bytes from a
+				// Serialized in memory first, so a failure leaves an existing file untouched.
+				// FileMode.Create then replaces the file in full, so no leftover bytes from a
 				// longer earlier file remain.
+				System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
+				xmlSerializer.Serialize( memoryStream, this );
 				fileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Create);
-				xmlSerializer.Serialize( fileStream, this );
+				memoryStream.WriteTo( fileStream );
 				m_FileName = fileName;
 				// Only reached when Serialize did not throw. After a failure, Dirty and the file
 				// name stay as they were.

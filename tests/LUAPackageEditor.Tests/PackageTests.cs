@@ -28,6 +28,30 @@ namespace LUAPackageEditor.Tests
         }
 
         [Test]
+        public void ArcadeGameKeepsItsSavedFileWhenASaveFails()
+        {
+            string dir = Path.GetTempPath();
+            ArcadeGame game = ArcadeGame.Create("Pong", dir);
+            game.Title = "Pong";
+            string file = Path.Combine(dir, "PongKept.xml");
+            game.Save(file);
+            string saved = File.ReadAllText(file);
+
+            // an arcade game cannot write an animation, so this save fails and shows its message
+            game.AddAsset("walk.anim", "Walk");
+            using (var closer = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                closer.Tick += delegate { foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToArray()) form.Close(); };
+                closer.Start();
+                game.Save(file);
+            }
+
+            string after = File.ReadAllText(file);
+            File.Delete(file);
+            Assert.That(after, Is.EqualTo(saved));
+        }
+
+        [Test]
         public void ArcadePackageSavesAnimationsAndModelsWithItsHeader()
         {
             ArcadePackage package = new ArcadePackage();
