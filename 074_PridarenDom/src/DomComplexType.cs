@@ -16,7 +16,7 @@ namespace Pridaren.Dom
     {
         /// <summary>
         /// Number of data slots for an instance: all attributes, then one slot for the value if
-        /// there is a value type, then one slot per child. Set by Define.
+        /// there is a value type, then one slot per child, inherited ones included. Set by Compile.
         /// </summary>
         internal int DataLength;
         internal int ValueIndex;
@@ -92,20 +92,6 @@ namespace Pridaren.Dom
                 m_children = new DomMetaElement[children.Count];
                 children.CopyTo(m_children, 0);
             }
-
-            // Data layout is attributes, then value, then children. For example 3 attributes, a
-            // value type and 2 children give ValueIndex 3, FirstChildIndex 4 and DataLength 6;
-            // with no value type ValueIndex stays -1 and FirstChildIndex is 3.
-            int dataIndex = m_attributes.Length;
-            ValueIndex = -1;
-            if (m_valueType != null)
-            {
-                ValueIndex = dataIndex;
-                dataIndex++;
-            }
-            FirstChildIndex = dataIndex;
-            dataIndex += m_children.Length;
-            DataLength = dataIndex;
 
             m_isAbstract = isAbstract;
             // Decided from this type's own lists before Compile merges in inherited attributes and
@@ -447,6 +433,21 @@ namespace Pridaren.Dom
                 }
                 m_children = allChildren.ToArray();
                 m_childIndex = new StringIndex(m_children);
+
+                // Data layout is all attributes, inherited ones first, then value, then all
+                // children. For example 3 attributes, a value type and 2 children give ValueIndex
+                // 3, FirstChildIndex 4 and DataLength 6; with no value type ValueIndex stays -1
+                // and FirstChildIndex is 3.
+                int dataIndex = m_attributes.Length;
+                ValueIndex = -1;
+                if (m_valueType != null)
+                {
+                    ValueIndex = dataIndex;
+                    dataIndex++;
+                }
+                FirstChildIndex = dataIndex;
+                dataIndex += m_children.Length;
+                DataLength = dataIndex;
                 // Marked compiled before the waiting subtypes compile, because they read this
                 // type's merged lists and check m_isCompiled.
                 m_isCompiled = true;

@@ -199,8 +199,8 @@ namespace Pridaren.Dom
                 valueType = simpleBase != null ? GetSimpleType(simpleBase) : GetBuiltInType(source.Datatype);
             }
 
-            // all attributes and children, inherited ones too, since the type's data layout is
-            // made from these lists; an inherited one is passed as the base type's own object
+            // all attributes and children, inherited ones too; an inherited one is passed as the
+            // base type's own object, so Compile gives it no second slot
             List<DomMetaAttribute> attributes = new List<DomMetaAttribute>();
             foreach (XmlSchemaAttribute attribute in source.AttributeUses.Values)
             {

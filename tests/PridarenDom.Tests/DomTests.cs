@@ -91,6 +91,22 @@ namespace PridarenDom.Tests
         }
 
         [Test]
+        public void SubtypeDefinedWithOwnAttributesOnlyKeepsInheritedOnesApart()
+        {
+            DomSimpleType text = new DomSimpleType(new XmlQualifiedName("text", TestSchema.Ns), new XmlNode[0], DomSimpleType.SimpleType.String, 1, null);
+            DomComplexType baseType = new DomComplexType(new XmlQualifiedName("baseOfTest", TestSchema.Ns), new XmlNode[0], null, null,
+                new[] { new DomMetaAttribute(new XmlQualifiedName("first"), text, null, null, false, new XmlNode[0]) }, null, false);
+            DomComplexType derived = new DomComplexType(new XmlQualifiedName("derivedOfTest", TestSchema.Ns), new XmlNode[0], baseType, null,
+                new[] { new DomMetaAttribute(new XmlQualifiedName("second"), text, null, null, false, new XmlNode[0]) }, null, false);
+
+            DomObject instance = new DomObject(derived);
+            instance.SetAttribute("first", "one");
+            instance.SetAttribute("second", "two");
+            Assert.AreEqual("one", instance.GetAttribute("first"));
+            Assert.AreEqual("two", instance.GetAttribute("second"));
+        }
+
+        [Test]
         public void UniqueNamerKeepsIdsUniqueInTheCollection()
         {
             DomCollection collection = TestSchema.ReadDocument(TestSchema.Document);
