@@ -295,6 +295,15 @@ namespace Pridaren.Dom
             // Replacing a slot with the same instance is a no-op with no events.
             if (oldCollection != item)
             {
+                // Checked and detached before anything changes, as in InsertItem, so a URI clash
+                // leaves the list as it was and no collection is in two repositories. The old
+                // collection's own URI may be reused, since it leaves the dictionary first.
+                DomCollection existingCollection = this[item.Uri];
+                if (existingCollection != null && existingCollection != oldCollection)
+                    throw new InvalidOperationException("Repository already contains a collection with that URI");
+                if (item.Repository != null)
+                    item.Repository.Remove(item);
+
                 CollectionEventArgs args = new CollectionEventArgs(index, oldCollection, oldCollection);
 
                 OnCollectionRemoving(args);
@@ -313,9 +322,6 @@ namespace Pridaren.Dom
                 CollectionEventArgs insertedArgs = new CollectionEventArgs(index, item, item);
                 OnCollectionInserting(insertedArgs);
                 item.SetRepository(this);
-                // This path skips the duplicate-URI check and does not detach the new collection
-                // from any other repository; if the URI is already in the dictionary, Add throws
-                // after the list has changed.
                 m_collections.Add(item.Uri, item);
 
                 OnCollectionInserted(insertedArgs);

@@ -107,6 +107,27 @@ namespace PridarenDom.Tests
         }
 
         [Test]
+        public void ReplacingACollectionWithOneWhoseUriIsTakenChangesNothing()
+        {
+            DomCollection first = TestSchema.ReadDocument(TestSchema.Document);
+            DomRepository repository = first.Repository;
+            XmlQualifiedName scene = new XmlQualifiedName("scene", TestSchema.Ns);
+            DomCollection second = new DomCollection(new Uri(first.Uri, "second.xml"), scene);
+            repository.Add(second);
+
+            Assert.Throws<InvalidOperationException>(() => repository[1] = new DomCollection(first.Uri, scene));
+            CollectionAssert.AreEqual(new[] { first, second }, repository);
+            Assert.AreSame(repository, second.Repository);
+
+            // a collection of another repository moves here, as Add moves it
+            DomCollection other = TestSchema.ReadDocument(TestSchema.Document);
+            DomRepository otherRepository = other.Repository;
+            repository[1] = other;
+            Assert.AreSame(repository, other.Repository);
+            Assert.AreEqual(0, otherRepository.Count);
+        }
+
+        [Test]
         public void UniqueNamerKeepsIdsUniqueInTheCollection()
         {
             DomCollection collection = TestSchema.ReadDocument(TestSchema.Document);
