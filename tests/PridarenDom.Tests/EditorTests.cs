@@ -154,6 +154,25 @@ namespace PridarenDom.Tests
             host.MainForm.Dispose();
         }
 
+        [Test]
+        public void ClosingADocumentWithNoClosingListenerClosesIt()
+        {
+            string path = Path.Combine(TestSchema.Folder, "closed.xml");
+            File.WriteAllText(path, TestSchema.Document);
+            var host = new ApplicationHostService("PridarenDomClose");
+            var editor = new ShapeEditor();
+            host.Plugins.Add(editor);
+            host.Start();
+
+            DomCollection collection = editor.CreateCollection(new Uri(path), false);
+            DomEditor.Repository.Add(collection);
+            var document = (DomDocument)editor.OpenDocument(collection, false);
+            Assert.IsTrue(editor.Close(new System.Windows.Forms.Control { Tag = document }));
+            CollectionAssert.DoesNotContain(DomDocument.OpenDocuments, document);
+            Assert.IsNull(collection.Repository);
+            host.MainForm.Dispose();
+        }
+
         private class ListContext : DomEditorContext
         {
             public ListContext(DomCollection collection) : base(collection) { }

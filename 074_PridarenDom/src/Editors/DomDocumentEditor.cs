@@ -312,7 +312,7 @@ namespace Pridaren.Dom.Editors
         /// Try to cancel the document closing request from a save dialog.
         /// If cancelled, document will not close</summary>
         /// <param name="document">Document to close</param>
-        /// <remarks>If there is no document closing listener, the document is not closed but closing is allowed</remarks>
+        /// <remarks>If there is no document closing listener, the document is closed</remarks>
         protected bool TryCloseDocument(IDomDocument document)
         {
             bool canClose = true;
@@ -326,13 +326,11 @@ namespace Pridaren.Dom.Editors
                 // When a listener cancels, the document stays open and the caller has to abort
                 // whatever it was doing.
                 canClose = !documentClosingEventArgs.Cancel;
-
-                if (canClose)
-                    CloseDocument(document);
             }
+
+            if (canClose)
+                CloseDocument(document);
             
-            // With no listeners, true is returned without closing the document, so a
-            // single-document open keeps the old documents.
             return canClose;
         }
 
