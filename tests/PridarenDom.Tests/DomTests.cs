@@ -107,6 +107,17 @@ namespace PridarenDom.Tests
         }
 
         [Test]
+        public void RefusedSingleChildLeavesTheOldChildInPlace()
+        {
+            DomObject root = TestSchema.ReadDocument(TestSchema.Document).RootDomObject;
+            DomObject circle = root.GetChildren("shape")[1];
+            DomObject label = circle.GetChild("label");
+            Assert.Throws<InvalidOperationException>(() => circle.AddChild("label", root.CreateChild("shape")));
+            Assert.AreSame(label, circle.GetChild("label"));
+            Assert.AreSame(circle, label.Parent);
+        }
+
+        [Test]
         public void ReplacingACollectionWithOneWhoseUriIsTakenChangesNothing()
         {
             DomCollection first = TestSchema.ReadDocument(TestSchema.Document);

@@ -25,6 +25,10 @@ namespace Pridaren.Dom.Internal
             // The single child is stored in the parent's child-list slot for this meta element,
             // not in this object, so it always reflects the parent's state.
             DomObject oldChild = (DomObject)m_domObject.GetChildListObject(m_metaElement.Index);
+            // Validated before the old child is removed, so a refused value leaves the list as it
+            // was; setting the present child again skips the check, since it is still parented.
+            if (value != null && value != oldChild)
+                m_domObject.ValidateAdd(value, m_metaElement);
             if (oldChild != null)
             {
                 DomObject parent = m_domObject;
@@ -46,9 +50,6 @@ namespace Pridaren.Dom.Internal
             if (value != null)
             {
                 DomObject parent = m_domObject;
-                // ValidateAdd runs after the old child has already been removed, so a failure here
-                // leaves the list empty.
-                parent.ValidateAdd(value, m_metaElement);
                 ChildEventArgs insertingEventArgs =
                     new ChildEventArgs(parent, m_metaElement, 0, value, value);
                 DomCollection collection = parent.Collection;
