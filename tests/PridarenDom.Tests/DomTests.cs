@@ -91,6 +91,54 @@ namespace PridarenDom.Tests
         }
 
         [Test]
+        public void SubtypeDefinedWithOwnAttributesOnlyKeepsInheritedOnesApart()
+        {
+            DomSimpleType text = new DomSimpleType(new XmlQualifiedName("text", TestSchema.Ns), new XmlNode[0], DomSimpleType.SimpleType.String, 1, null);
+            DomComplexType baseType = new DomComplexType(new XmlQualifiedName("baseOfTest", TestSchema.Ns), new XmlNode[0], null, null,
+                new[] { new DomMetaAttribute(new XmlQualifiedName("first"), text, null, null, false, new XmlNode[0]) }, null, false);
+            DomComplexType derived = new DomComplexType(new XmlQualifiedName("derivedOfTest", TestSchema.Ns), new XmlNode[0], baseType, null,
+                new[] { new DomMetaAttribute(new XmlQualifiedName("second"), text, null, null, false, new XmlNode[0]) }, null, false);
+
+            DomObject instance = new DomObject(derived);
+            instance.SetAttribute("first", "one");
+            instance.SetAttribute("second", "two");
+            Assert.AreEqual("one", instance.GetAttribute("first"));
+            Assert.AreEqual("two", instance.GetAttribute("second"));
+        }
+
+        [Test]
+        public void RefusedSingleChildLeavesTheOldChildInPlace()
+        {
+            DomObject root = TestSchema.ReadDocument(TestSchema.Document).RootDomObject;
+            DomObject circle = root.GetChildren("shape")[1];
+            DomObject label = circle.GetChild("label");
+            Assert.Throws<InvalidOperationException>(() => circle.AddChild("label", root.CreateChild("shape")));
+            Assert.AreSame(label, circle.GetChild("label"));
+            Assert.AreSame(circle, label.Parent);
+        }
+
+        [Test]
+        public void ReplacingACollectionWithOneWhoseUriIsTakenChangesNothing()
+        {
+            DomCollection first = TestSchema.ReadDocument(TestSchema.Document);
+            DomRepository repository = first.Repository;
+            XmlQualifiedName scene = new XmlQualifiedName("scene", TestSchema.Ns);
+            DomCollection second = new DomCollection(new Uri(first.Uri, "second.xml"), scene);
+            repository.Add(second);
+
+            Assert.Throws<InvalidOperationException>(() => repository[1] = new DomCollection(first.Uri, scene));
+            CollectionAssert.AreEqual(new[] { first, second }, repository);
+            Assert.AreSame(repository, second.Repository);
+
+            // a collection of another repository moves here, as Add moves it
+            DomCollection other = TestSchema.ReadDocument(TestSchema.Document);
+            DomRepository otherRepository = other.Repository;
+            repository[1] = other;
+            Assert.AreSame(repository, other.Repository);
+            Assert.AreEqual(0, otherRepository.Count);
+        }
+
+        [Test]
         public void UniqueNamerKeepsIdsUniqueInTheCollection()
         {
             DomCollection collection = TestSchema.ReadDocument(TestSchema.Document);
