@@ -101,7 +101,7 @@ namespace Pridaren.Ndb
            
             foreach (PrimSet ps in m_region.PrimSets)
             {
-                AddIntersections(ps, ray, intersections, nearestVerts, normals);
+                AddIntersections(ps, ray, backfaceCull, intersections, nearestVerts, normals);
             }
 
             float distIntersect = float.MaxValue;
@@ -193,7 +193,7 @@ namespace Pridaren.Ndb
         /// Uses the same index walk as IntersectFrustum, adding one entry per polygon the ray
         /// crosses.
         /// </summary>
-        private void AddIntersections(PrimSet ps, Ray3F ray, List<Vec3F> intersections, List<Vec3F> nearestVerts, List<Vec3F> normals)
+        private void AddIntersections(PrimSet ps, Ray3F ray, bool backfaceCull, List<Vec3F> intersections, List<Vec3F> nearestVerts, List<Vec3F> normals)
         {
 
             int itemSize = ps.ItemSize;
@@ -218,7 +218,7 @@ namespace Pridaren.Ndb
 
                 Vec3F intersectVec;
                 Vec3F nearestVert;
-                if (ray.IntersectPolygon(iVerts, out intersectVec, out nearestVert, true))
+                if (ray.IntersectPolygon(iVerts, out intersectVec, out nearestVert, backfaceCull))
                 {
                     intersections.Add(intersectVec);
                     nearestVerts.Add(nearestVert);

@@ -126,6 +126,20 @@ namespace PridarenNdb.Tests
         }
 
         [Test]
+        public void ARayFromBehindTheRegionHitsItOnlyWithoutBackfaceCulling()
+        {
+            DomCollection collection = new DomRepository().ReadCollection(new Uri(WriteSquare()));
+            IntersectRegion region = null;
+            DomObject.For(collection.RootDomObject, o => { if (region == null) region = o.CreateInterface<IntersectRegion>(); });
+
+            var ray = new Ray3F(new Vec3F(0.5f, 0.5f, -20), new Vec3F(0, 0, 1));   // facing the square's back
+            Vec3F hit;
+            Assert.IsFalse(region.IntersectRay(ray, true, out hit));
+            Assert.IsTrue(region.IntersectRay(ray, false, out hit));
+            Assert.AreEqual(-10, hit.Z, 1e-4);
+        }
+
+        [Test]
         public void TheBoxConstraintsSetTheRegionBoxThatARectanglePicksBy()
         {
             var repository = new DomRepository();
