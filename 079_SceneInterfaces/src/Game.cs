@@ -127,7 +127,8 @@ namespace SceneInterfaces
             // If this game has no such folder, GetFolder returns null and SetFolder fails on its
             // InternalObject.
             subGame.SetFolder("rootLayer", game.GetFolder<ILayer>());
-            subGame.SetFolder("bookmarks", game.GetFolder<IBookmark>());
+            // RootBookmark makes this game's bookmark folder first if it has none yet.
+            subGame.SetFolder("bookmarks", game.RootBookmark);
 
             IGrid subGridInterface = subGame.CreateChild<IGrid>("grid");
             subGridInterface.InternalObject.Construct();

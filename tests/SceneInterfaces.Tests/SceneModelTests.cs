@@ -55,6 +55,20 @@ namespace SceneInterfacesTests
         }
 
         [Test]
+        public void ASubDocumentOfANewSceneSharesItsBookmarks()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "SceneInterfacesTests" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            XmlResourceResolver.ResourceRoot = folder;
+            var collection = new DomCollection(new Uri(Path.Combine(folder, "scene.gap")), new XmlQualifiedName("game", "gap"));
+            collection.RootDomObject.Construct();
+            var game = collection.RootDomObject.CreateInterface<SceneInterfaces.Game>();
+
+            DomCollection sub = game.CreateSubDocumentCollection(Path.Combine(folder, "part.gap"));
+            Assert.AreEqual(game.RootBookmark, sub.RootDomObject.CreateInterface<IGame>().GetFolder<IBookmark>());
+        }
+
+        [Test]
         public void APlacedPrefabInstanceWithoutAnOverrideHasNoChildren()
         {
             var instance = new DomObject(SceneInterfaces.PrefabInstance.Type).CreateInterface<SceneInterfaces.PrefabInstance>();
