@@ -278,7 +278,7 @@ namespace Pridaren.Games.Editors
 
 			// if our drop object type is acceptable, set the DragEvent effect
 			ICollection<DomObject> domObjects = this.Convert(e.Data);
-			if (domObjects != null)
+			if (domObjects != null && m_lastHit != null)
 				e.Effect = DragDropEffects.Link;
 		}
 
@@ -306,11 +306,11 @@ namespace Pridaren.Games.Editors
 				return;
 			}
 
-			// A node that is not a bookmark yields null here, and a left click on it then fails
-			// when reading its camera.
+			// A node that is not a bookmark yields null here, and a left click on it leaves the
+			// view's camera as it is.
 			m_lastHit = domObject.CreateInterface<IBookmark>();
 
-			if (e.Button == MouseButtons.Left)
+			if (e.Button == MouseButtons.Left && m_lastHit != null)
 			{
 				
 				IRenderableView renderableView = this.Plugins.GetPlugin<IRenderableView>();
