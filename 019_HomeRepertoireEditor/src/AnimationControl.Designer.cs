@@ -74,6 +74,10 @@ namespace Home.RepertoireEditor
             AnimationForm f = new AnimationForm(item);
             if (System.Windows.Forms.DialogResult.OK == f.ShowDialog())
             {
+                if (m_state.Animations == null)
+                {
+                    m_state.Animations = new System.Collections.Generic.List<Home.Anim.Repertoire.Animation>();
+                }
                 m_state.Animations.Add(newAnimation);
             }
             else

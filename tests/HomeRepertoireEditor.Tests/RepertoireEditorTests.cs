@@ -73,5 +73,33 @@ namespace Home.Tests.RepertoireEditor
 			ObjectManager.Instance.ClearCache();
 			Assert.IsNull(ObjectManager.Instance.GetObject(created.Uuid).GetResource("walk"));
 		}
+
+		[Test]
+		public void AnimationAddedToAStateWithoutAnimationListIsStored()
+		{
+			State state = new State();
+			state.Animations = null;
+			using (AnimationControl control = new AnimationControl(state))
+			{
+				// the dialog the add button opens is confirmed as soon as it shows
+				Timer confirm = new Timer { Interval = 100 };
+				confirm.Tick += (s, e) =>
+				{
+					foreach (Form f in Application.OpenForms)
+					{
+						if (f is AnimationForm)
+						{
+							confirm.Stop();
+							f.DialogResult = DialogResult.OK;
+							return;
+						}
+					}
+				};
+				confirm.Start();
+				typeof(AnimationControl).GetMethod("addButton_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { null, null });
+				confirm.Dispose();
+			}
+			Assert.AreEqual(1, state.Animations.Count);
+		}
 	}
 }
