@@ -73,6 +73,7 @@ namespace Home.RepertoireEditor
                     PresetNameComboBox.Items.Add(s);
                 }
             }
+            if (PresetNameComboBox.Items.Count == 0) return;
 
             PresetNameComboBox.SelectedIndex = selected;
             PopulatePresetValueComboBox(PresetNameComboBox.SelectedItem as string);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Reflection;
@@ -100,6 +101,18 @@ namespace Home.Tests.RepertoireEditor
 				confirm.Dispose();
 			}
 			Assert.AreEqual(1, state.Animations.Count);
+		}
+
+		[Test]
+		public void AttributeFormOpensWhenEveryPresetNameIsTaken()
+		{
+			List<string> existing = RepertoireManager.Instance.GetAttributePresetNameList();
+			existing.Add("legacy");
+			using (AttributeForm form = new AttributeForm(new Attribute(), false, existing))
+			{
+				ComboBox names = (ComboBox)form.Controls.Find("PresetNameComboBox", true)[0];
+				Assert.AreEqual(0, names.Items.Count);
+			}
 		}
 	}
 }
