@@ -182,6 +182,12 @@ namespace Home.RepertoireEditor
 									{
 										newRes = new EmoteResource(res);
 										result.AddResult(newRes.Result);
+										// The reader reports an unreadable file as an error and
+										// gives no data, so that rig is skipped like one that threw.
+										if (newRes.Result.Errors.Count > 0)
+										{
+											continue;
+										}
 										m_emotes.Add(newRes);
 									}
 									catch (Exception e)
@@ -191,7 +197,7 @@ namespace Home.RepertoireEditor
 									}
 
 									// A rig whose emote data failed to load is skipped by the
-									// continue above, so it is never linked to a repertoire.
+									// continues above, so it is never linked to a repertoire.
 									if (rigBag.ContainsKey("repertoire_resource"))
 									{
 										string repName = (string)rigBag["repertoire_resource"];

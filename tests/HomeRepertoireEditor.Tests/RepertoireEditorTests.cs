@@ -114,5 +114,31 @@ namespace Home.Tests.RepertoireEditor
 				Assert.AreEqual(0, names.Items.Count);
 			}
 		}
+
+		[Test]
+		public void UnreadableEmoteFileIsReportedAndNotListed()
+		{
+			IObjectDef created = ObjectManager.Instance.CreateObject();
+			string emotes = Path.Combine(ObjectManager.BuildFolder, "anims", "gestures.emotes.xml");
+			using (RepertoireEditorForm form = new RepertoireEditorForm(created))
+			{
+				string file = Path.Combine(ObjectManager.BuildFolder, "anims", "gesturer.rep.xml");
+				Directory.CreateDirectory(Path.GetDirectoryName(file));
+				Assert.IsTrue(RepertoireManager.Instance.AddRepertoire("gesturer", file, RepertoireResource.RigType.Female, "Gesturer", false));
+				Assert.IsTrue(EmoteManager.Instance.AddEmoteData("gestures", emotes, RepertoireManager.Instance.Repertoires[0], false));
+				RepertoireManager.Instance.WriteObjectRepertoires();
+				EmoteManager.Instance.WriteObjectEmotes();
+				created.Write();
+			}
+			File.WriteAllText(emotes, "not xml");
+
+			ObjectManager.Instance.ClearCache();
+			IObjectDef loaded = ObjectManager.Instance.GetObject(created.Uuid);
+			PluginResult result = new PluginResult();
+			Assert.IsTrue(RepertoireManager.Instance.SelectObject(loaded, result));
+			Assert.IsTrue(EmoteManager.Instance.SelectObject(loaded, result));
+			Assert.AreEqual(1, result.Errors.Count);
+			Assert.AreEqual(0, EmoteManager.Instance.Emotes.Count);
+		}
 	}
 }
