@@ -267,8 +267,9 @@ namespace Home.RepertoireEditor
     }
 
     /// <summary>
-    /// Expects text that has already passed ValidateTypeValue for the current ValueType. Elements
-    /// are stored as typed, without trimming: "a, b" gives "a" and " b".
+    /// Expects text that has already passed ValidateTypeValue for the current ValueType. The
+    /// optional surrounding parentheses are dropped, as validation allows; elements are otherwise
+    /// stored as typed, without trimming: "(a, b)" gives "a" and " b".
     /// </summary>
     private void ParseValueTextBox()
     {
@@ -277,7 +278,7 @@ namespace Home.RepertoireEditor
       {
         case OutputItem.DataType.INTEGER_RANGE:
         case OutputItem.DataType.NUMBER_RANGE:
-          string[] parts = ValueTextBox.Text.Split(':');
+          string[] parts = ValueTextBox.Text.Trim(new char[] { '(', ')' }).Split(':');
           if (parts.Length != 2)
           {
             MessageBox.Show("Please enter a valid range, eg 0:2", "Invalid Range", MessageBoxButtons.OK);
@@ -291,7 +292,7 @@ namespace Home.RepertoireEditor
         case OutputItem.DataType.STRING_SELECTION:
         case OutputItem.DataType.INTEGER_SELECTION:
         case OutputItem.DataType.NUMBER_SELECTION:
-          string[] values = ValueTextBox.Text.Split(',');
+          string[] values = ValueTextBox.Text.Trim(new char[] { '(', ')' }).Split(',');
           outputItem.Values.Clear();
           foreach (string value in values)
           {
@@ -574,7 +575,7 @@ namespace Home.RepertoireEditor
       {
         case OutputItem.DataType.INTEGER_RANGE:
         case OutputItem.DataType.NUMBER_RANGE:
-          string[] parts = ValueTextBox.Text.Split(':');
+          string[] parts = ValueTextBox.Text.Trim(new char[] { '(', ')' }).Split(':');
           if (parts.Length != 2)
           {
             MessageBox.Show("Please enter a valid range, eg 0:2", "Invalid Range", MessageBoxButtons.OK);
@@ -588,7 +589,7 @@ namespace Home.RepertoireEditor
         case OutputItem.DataType.STRING_SELECTION:
         case OutputItem.DataType.INTEGER_SELECTION:
         case OutputItem.DataType.NUMBER_SELECTION:
-          string[] values = ValueTextBox.Text.Split(',');
+          string[] values = ValueTextBox.Text.Trim(new char[] { '(', ')' }).Split(',');
           outputItem.Values.Clear();
           foreach (string value in values)
           {

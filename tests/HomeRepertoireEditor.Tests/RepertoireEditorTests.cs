@@ -140,5 +140,26 @@ namespace Home.Tests.RepertoireEditor
 			Assert.AreEqual(1, result.Errors.Count);
 			Assert.AreEqual(0, EmoteManager.Instance.Emotes.Count);
 		}
+
+		[Test]
+		public void RangeAndSelectionInParenthesesAreStoredWithoutThem()
+		{
+			OutputItem output = new OutputItem();
+			output.ValueType = OutputItem.DataType.INTEGER_RANGE;
+			using (OutputItemForm form = new OutputItemForm(new ListViewItem { Tag = output }))
+			{
+				const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+				TextBox value = (TextBox)form.Controls.Find("ValueTextBox", true)[0];
+				value.Text = "(0:2)";
+				typeof(Control).GetMethod("OnKeyPress", flags).Invoke(value, new object[] { new KeyPressEventArgs('\r') });
+				CollectionAssert.AreEqual(new[] { "0", "2" }, output.Values);
+
+				ComboBox type = (ComboBox)form.Controls.Find("ValueTypeComboBox", true)[0];
+				type.SelectedIndex = (int)OutputItem.DataType.STRING_SELECTION;
+				value.Text = "(wave,bow)";
+				typeof(Control).GetMethod("OnLeave", flags).Invoke(value, new object[] { System.EventArgs.Empty });
+				CollectionAssert.AreEqual(new[] { "wave", "bow" }, output.Values);
+			}
+		}
 	}
 }
