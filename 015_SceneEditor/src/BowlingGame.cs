@@ -20,11 +20,15 @@ namespace SceneEditor
 
 		protected override void OnAfterAttach()
 		{
-			// Creates or fetches the seat four times with names "Seat 0" to "Seat 3"; if
-			// GetOrCreateChild returns the existing seat, only one exists.
+			// Fetches seat i, or creates it when missing, so there are four seats named "Seat 0"
+			// to "Seat 3" (a seat's name already set is kept).
 			for (int i = 0; i < 4; i++)
 			{
-				DomObject seat = InternalObject.GetOrCreateChild(SeatElement);
+				if (InternalObject.GetChildren(SeatElement).Count <= i)
+				{
+					InternalObject.AddChild(SeatElement, InternalObject.CreateChild(SeatElement));
+				}
+				DomObject seat = InternalObject.GetChildren(SeatElement)[i];
 				seat.SetAttributeIfDefault(seat.Type.GetAttribute("name"), "Seat " + i.ToString());
 			}
 			// Unlike the other games, player counts are always overwritten with 2 to 4 players and
