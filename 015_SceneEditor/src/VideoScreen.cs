@@ -61,7 +61,11 @@ namespace SceneEditor
 			};
 			for( int i = 0; i < 4; i++ )
 			{
-				DomObject point = InternalObject.GetOrCreateChild( PointElement );
+				if( InternalObject.GetChildren( PointElement ).Count <= i )
+				{
+					InternalObject.AddChild( PointElement, InternalObject.CreateChild( PointElement ) );
+				}
+				DomObject point = InternalObject.GetChildren( PointElement )[i];
 				DomMetaAttribute indexAttr = point.Type.GetAttribute( "index" );
 				if( point.IsAttributeSetToDefault( indexAttr ) )
 				{

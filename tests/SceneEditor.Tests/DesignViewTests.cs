@@ -523,6 +523,20 @@ namespace SceneEditor.Tests.Views
         }
 
         [Test]
+        public void ABowlingGameGetsItsFourSeatsAndAVideoScreenItsFourCorners()
+        {
+            SceneDocument scene = Open("corners.scene");
+            DomObject bowling = Add(scene, BowlingGame.Type);
+            bowling.CreateInterface<BowlingGame>();
+            Assert.That(bowling.GetChildren(BowlingGame.SeatElement).Select(s => s.GetAttribute("name")), Is.EqualTo(new[] { "Seat 0", "Seat 1", "Seat 2", "Seat 3" }));
+            DomObject screen = Add(scene, VideoScreen.Type);
+            IList<DomObject> points = screen.CreateInterface<VideoScreen>().Points;
+            Assert.That(points.Select(p => p.GetAttribute("index")), Is.EqualTo(new[] { 0, 1, 2, 3 }));
+            Assert.AreEqual(new float[] { 0.5f, 0, -0.5f }, points[3].Value);
+            m_editor.CloseDocument(scene);
+        }
+
+        [Test]
         public void EachShapedPointSoundsEmitterIsSizedByTheAttributesItsTypeNames()
         {
             SceneDocument scene = Open("sounds.scene");
