@@ -19,7 +19,8 @@ namespace SceneEditor
 
         /// <summary>
         /// Model references ending ".velvabex" under an "/intermediate/" folder are stored as the
-        /// ".mdl" under "/build/", e.g. "x/intermediate/a.velvabex" becomes "x/build/a.mdl".
+        /// ".mdl" under "/build/", e.g. "x/intermediate/a.velvabex" becomes "x/build/a.mdl"; other
+        /// ".velvabex" references are stored unchanged.
         /// </summary>
         protected override string GetPersistentForm(string path)
         {
@@ -31,11 +32,14 @@ namespace SceneEditor
                 builder.Append(Path.ChangeExtension(path, ".mdl"));
                 string intermediate = "/intermediate/";
                 string build = "/build/";
-                // The path must contain "/intermediate/" or IndexOf returns -1 and Remove throws.
+                // A path without "/intermediate/" has no built model and is kept as it is.
                 int index = lower.IndexOf(intermediate);
-                builder.Remove(index, intermediate.Length);
-                builder.Insert(index, build);
-                path = builder.ToString();
+                if (index >= 0)
+                {
+                    builder.Remove(index, intermediate.Length);
+                    builder.Insert(index, build);
+                    path = builder.ToString();
+                }
             }
             return base.GetPersistentForm(path);
         }

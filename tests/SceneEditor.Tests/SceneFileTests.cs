@@ -64,6 +64,24 @@ namespace SceneEditor.Tests
         }
 
         [Test]
+        public void AVelvabexModelIsSavedAsItsBuiltModelOnlyWhenItIsInTheIntermediateFolder()
+        {
+            string path = Path.Combine(s_project, "build/scenes/models.scene");
+            File.WriteAllText(path, "<gap:game xmlns='http://home.soltaza.net/schema/sceneeditor/1_3_0' xmlns:gap='gap' " +
+                "xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' name='Game'><gap:gameObjectFolder name='Game Objects'/><gap:assetFolder name='Assets'>" +
+                "<gap:asset xsi:type='gap:scriptedAssetType' name='chair' source='file://resource_root/intermediate/models/chair.velvabex'/>" +
+                "<gap:asset xsi:type='gap:scriptedAssetType' name='box' source='file://resource_root/models/box.velvabex'/></gap:assetFolder>" +
+                "<gap:grid/><gap:toc><gap:entry name='gameObjectFolder' location='#Game Objects'/><gap:entry name='assetFolder' location='#Assets'/></gap:toc></gap:game>");
+            SceneDocument scene = OpenScene(path, false);
+            scene.Dirty = true;
+            scene.Write();
+            s_editor.CloseDocument(scene);
+
+            Assert.That(File.ReadAllText(path), Does.Contain("source=\"file://resource_root/build/models/chair.mdl\"")
+                .And.Contain("source=\"file://resource_root/models/box.velvabex\""));
+        }
+
+        [Test]
         public void APictureHooksMovedCameraKeepsItsPlaceWhenTheSceneIsOpenedAgain()
         {
             string path = Path.Combine(s_project, "build/scenes/hook.scene");
