@@ -7,6 +7,8 @@ using Pridaren.Dom.Editors;
 using Pridaren.Games.Editors;
 
 using Pridaren.Editors.Plugins;
+using Game = Pridaren.Games.Editors.Internal.Game;
+using GameObjectFolder = Pridaren.Games.Editors.Internal.GameObjectFolder;
 
 using System.Xml;
 
@@ -98,6 +100,9 @@ namespace SceneEditor
                         // Set after Import so the id matches the name the lookup used, whatever
                         // Import wrote.
                         newObject.SetAttribute("name", name);
+                        // Added to the root game object folder, so the document keeps it and
+                        // the next import finds it by its id.
+                        collection.RootDomObject.CreateInterface<Game>().GetFolder<GameObjectFolder>().AddChild(newObject);
                     }
                     else
                     {
