@@ -298,9 +298,8 @@ namespace Pridaren.Dom
                 // Checked and detached before anything changes, as in InsertItem, so a URI clash
                 // leaves the list as it was and no collection is in two repositories. The old
                 // collection's own URI may be reused, since it leaves the dictionary first.
-                DomCollection existingCollection = this[item.Uri];
-                if (existingCollection != null && existingCollection != oldCollection)
-                    throw new InvalidOperationException("Repository already contains a collection with that URI");
+                if (this[item.Uri] != oldCollection)
+                    CheckForDuplicateUri(item.Uri);
                 if (item.Repository != null)
                     item.Repository.Remove(item);
 
