@@ -40,7 +40,12 @@ namespace Pridaren.Games.Editors
             // The asset URI is turned into a file path before loading. Bitmap throws if the file
             // is missing or cannot be read as an image.
             path = XmlResourceResolver.ResolvePath(uri);
-            return new Bitmap(path);
+            // The image is copied into memory and its file closed at once, so the asset's file can
+            // still be written while the thumbnail is shown.
+            using (Bitmap loaded = new Bitmap(path))
+            {
+                return new Bitmap(loaded);
+            }
         }
 
         private DomRepository GetRepository(IAsset asset)

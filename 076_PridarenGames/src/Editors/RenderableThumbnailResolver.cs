@@ -68,9 +68,12 @@ namespace Pridaren.Games.Editors
                     GenThumbnail(repository, assetPath, path);
                 }
 
-                // new Bitmap(path) holds the file open for as long as the image lives, which can
-                // block a later regeneration from writing the png.
-                icon = new Bitmap(path);
+                // The png is copied into memory and its file closed at once, so a later
+                // regeneration can write it.
+                using (Bitmap loaded = new Bitmap(path))
+                {
+                    icon = new Bitmap(loaded);
+                }
             }
 
             return icon;
