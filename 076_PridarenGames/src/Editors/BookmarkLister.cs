@@ -147,7 +147,9 @@ namespace Pridaren.Games.Editors
 
 		protected override bool CanInsert(DomObject domObject)
 		{
-			return domObject.CanCreateInterface<IBookmark>();
+			// Insert adds under m_lastHit, so nothing is taken (dropped or pasted) while no node or
+			// root folder is hit.
+			return m_lastHit != null && domObject.CanCreateInterface<IBookmark>();
 		}
 
 		protected override DomObject Insert(DomObject domObject)
