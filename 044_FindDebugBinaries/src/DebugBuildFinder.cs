@@ -73,7 +73,7 @@ namespace FindDebugBinaries
 
         /// <summary>
         /// Status is set to Finished in finally so a poller stops waiting even when the scan
-        /// throws, for example on a directory it cannot list.
+        /// throws; a directory it cannot list is skipped with a message instead.
         /// </summary>
         public void Run()
         {
@@ -107,7 +107,17 @@ namespace FindDebugBinaries
             m_ScanInfo.m_Directory = directoryRoot;
             DirectoryInfo directory = new DirectoryInfo(directoryRoot);
             String extension = null;
-            foreach(FileInfo file in directory.GetFiles())
+            FileInfo[] files;
+            try
+            {
+                files = directory.GetFiles();
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("Skipping {0} because of {1}", directoryRoot, ex.Message);
+                return;
+            }
+            foreach(FileInfo file in files)
             {
                 // grab the file name
                 String fileName = file.FullName;

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Xml;
 using NUnit.Framework;
 
@@ -24,6 +25,37 @@ namespace FindDebugBinaries.Tests
             XmlNodeList files = doc.SelectNodes("/DebugFileReport/file");
             Assert.AreEqual(1, files.Count);
             StringAssert.EndsWith("bad.dll", files[0].InnerText);
+            Directory.Delete(root, true);
+        }
+
+        [DllImport("libc")]
+        static extern int chmod(string path, int mode);
+        [DllImport("libc")]
+        static extern int setfsuid(int uid);
+
+        [Test]
+        public void SkipsADirectoryItCannotList()
+        {
+            string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            foreach (string sub in new[] { "a", "locked", "z" })
+                Directory.CreateDirectory(Path.Combine(root, sub));
+            File.WriteAllText(Path.Combine(root, "a", "bad.dll"), "MZ msvcp100d.dll");
+            File.WriteAllText(Path.Combine(root, "z", "bad.dll"), "MZ msvcr90d.dll");
+            chmod(Path.Combine(root, "locked"), 0);
+            DebugBuildFinder finder = new DebugBuildFinder(root);
+
+            // as root the mode is ignored, so this thread checks files as nobody while it scans
+            int user = setfsuid(65534);
+            try
+            {
+                finder.Run();
+            }
+            finally
+            {
+                setfsuid(user);
+            }
+
+            Assert.AreEqual(2, finder.DebugBuilds.Length);
             Directory.Delete(root, true);
         }
     }
