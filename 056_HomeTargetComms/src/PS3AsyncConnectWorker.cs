@@ -32,7 +32,7 @@ namespace Home.TargetComms
         {
             PerformConnectDelegate worker = new PerformConnectDelegate(ConnectAsync);
             // The delegate runs on a thread-pool thread; CallbackMethod runs on that same thread
-            // once ConnectAsync returns or throws.
+            // once ConnectAsync returns.
             IAsyncResult result = worker.BeginInvoke(new AsyncCallback(CallbackMethod), this);
 
             return result;
@@ -51,8 +51,17 @@ namespace Home.TargetComms
         /// </summary>
         private void ConnectAsync()
         {
-            PS3TMAPI.InitTargetComms();
-            m_result = PS3TMAPI.Connect(m_targetId, PS3TargetUtils.AppName);
+            // A throw is reported as a failed connect, not as the default SN_S_OK, and is not left
+            // for EndInvoke to rethrow on the worker thread, which would end the process.
+            try
+            {
+                PS3TMAPI.InitTargetComms();
+                m_result = PS3TMAPI.Connect(m_targetId, PS3TargetUtils.AppName);
+            }
+            catch (Exception)
+            {
+                m_result = SNRESULT.SN_E_NOT_CONNECTED;
+            }
         }
 
         private void CallbackMethod(IAsyncResult ar)
@@ -73,8 +82,8 @@ namespace Home.TargetComms
                 m_async.Post(connectedCallback, this);
             }
 
-            // EndInvoke is needed to finish the BeginInvoke call; it rethrows any exception raised
-            // by ConnectAsync, and this comes after the completion has been posted.
+            // EndInvoke is needed to finish the BeginInvoke call; ConnectAsync catches its own
+            // exceptions, so there is none for it to rethrow.
             del.EndInvoke(ar);
         }
 
