@@ -295,15 +295,6 @@ namespace ExportWizard
 			if (res == DialogResult.Cancel)
 				return;
 
-			// The rename and chooser refresh happen before the existence check, so they stay in
-			// effect even when no file is written.
-			_presetsCache.Current.PresetName = gpnl.PresetName;
-
-			// so that the cache sees it
-			_presetsCache.CurrentPresetName = gpnl.PresetName;
-
-			SyncPresetChooser_To_Cache();
-
 			FileInfo fi = new FileInfo(Options.Get.PresetDir + Path.DirectorySeparatorChar + gpnl.PresetFilename);
 
 			if (fi.Exists)
@@ -311,6 +302,14 @@ namespace ExportWizard
 				MessageBox.Show("File already exists: " + fi.FullName);
 				return;
 			}
+
+			// The rename and chooser refresh happen only once the file is known to be new.
+			_presetsCache.Current.PresetName = gpnl.PresetName;
+
+			// so that the cache sees it
+			_presetsCache.CurrentPresetName = gpnl.PresetName;
+
+			SyncPresetChooser_To_Cache();
 
 			_presetsCache.Current.SaveProfilePresetToFile(fi.FullName);
 		}

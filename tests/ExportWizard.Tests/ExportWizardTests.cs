@@ -92,6 +92,38 @@ namespace ExportWizard.Tests
             Assert.AreEqual("1", PipelinesToRun(Path.Combine(dir, "out.xml"))["Thumbnail"]);
             Assert.AreEqual("0", PipelinesToRun(Path.Combine(dir, "presets", "Prop_Low.xml"))["Thumbnail"]);
         }
+
+        [Test]
+        public void SavingACustomPresetUnderATakenFilenameKeepsItCustom()
+        {
+            using (ExportWizard wizard = Open())
+            {
+                Control panel = wizard.Controls.Find("pipelineListPanel", true)[0];
+                panel.Controls.Cast<SinglePipelinePanel>().First(p => p.PipelineId == "Build").CheckBox.Checked = false;
+                // the name dialog is answered "High" (Prop_High.xml exists), then the refusal is dismissed
+                System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 100 };
+                answer.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms)
+                    {
+                        if (f == wizard)
+                            continue;
+                        if (f is GetPresetNameAndLocation)
+                            f.Controls.OfType<TextBox>().First().Text = "High";
+                        f.DialogResult = f is GetPresetNameAndLocation ? DialogResult.OK : DialogResult.Cancel;
+                        return;
+                    }
+                };
+                answer.Start();
+                ((Button)wizard.Controls.Find("saveCustomPreset", true)[0]).PerformClick();
+                answer.Dispose();
+                ((Button)wizard.Controls.Find("exportButton", true)[0]).PerformClick();
+            }
+            XmlDocument doc = new XmlDocument();
+            doc.Load(Path.Combine(dir, "out.xml"));
+            Assert.AreEqual("Custom", doc.SelectSingleNode("/Obj/Param[@key='presetName']/@value").Value);
+            Assert.AreEqual("0", PipelinesToRun(Path.Combine(dir, "out.xml"))["Build"]);
+        }
     
         [Test]
         public void AJointGroupWithDescendantsReachesTheJointsBelowItsJoints()
