@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Diagnostics;
+using System.Globalization;
 using System.Xml;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -228,8 +229,8 @@ namespace Home.Video
                         try
                         {
                             // Groups 1 and 2 rebuild the number with its fraction: "12.5 mb" gives
-                            // "12" + ".5" = 12.5.
-                            decimal fileSize = decimal.Parse(match.Groups[1].Value + match.Groups[2].Value);
+                            // "12" + ".5" = 12.5. exiftool writes the dot in every culture.
+                            decimal fileSize = decimal.Parse(match.Groups[1].Value + match.Groups[2].Value, CultureInfo.InvariantCulture);
                             string unit = match.Groups[6].Value;
 
                             if (unit == "gb")
@@ -272,7 +273,8 @@ namespace Home.Video
                                 // rate entirely.
                                 decimal mbps = fileSize / seconds;
 
-                                VideoProperty bitRateProperty = new VideoProperty("Bit Rate", mbps.ToString("N2") + " Mbps");
+                                // Written with a dot, as the rule files' patterns read it.
+                                VideoProperty bitRateProperty = new VideoProperty("Bit Rate", mbps.ToString("N2", CultureInfo.InvariantCulture) + " Mbps");
                                 m_video.AddProperty(bitRateProperty);
                             }
 
@@ -437,7 +439,7 @@ namespace Home.Video
                             
                             try
                             {
-                                startValue = Convert.ToDecimal(innerValue);
+                                startValue = Convert.ToDecimal(innerValue, CultureInfo.InvariantCulture);
                             }
                             catch
                             {
@@ -448,7 +450,7 @@ namespace Home.Video
                                 
                             try
                             {
-                                endValue = Convert.ToDecimal(vProperty.ValueFromRegularExpression);
+                                endValue = Convert.ToDecimal(vProperty.ValueFromRegularExpression, CultureInfo.InvariantCulture);
                             }
                             catch
                             {
@@ -471,7 +473,7 @@ namespace Home.Video
 
                             try
                             {
-                                startValue = Convert.ToDecimal(innerValue);
+                                startValue = Convert.ToDecimal(innerValue, CultureInfo.InvariantCulture);
                             }
                             catch
                             {
@@ -482,7 +484,7 @@ namespace Home.Video
 
                             try
                             {
-                                endValue = Convert.ToDecimal(vProperty.ValueFromRegularExpression);
+                                endValue = Convert.ToDecimal(vProperty.ValueFromRegularExpression, CultureInfo.InvariantCulture);
                             }
                             catch
                             {
@@ -501,7 +503,7 @@ namespace Home.Video
                             
                             try
                             {
-                                startValue = Convert.ToDecimal(innerValue);
+                                startValue = Convert.ToDecimal(innerValue, CultureInfo.InvariantCulture);
                             }
                             catch
                             {
@@ -512,7 +514,7 @@ namespace Home.Video
 
                             try
                             {
-                                endValue = Convert.ToDecimal(vProperty.ValueFromRegularExpression);
+                                endValue = Convert.ToDecimal(vProperty.ValueFromRegularExpression, CultureInfo.InvariantCulture);
                             }
                             catch
                             {
@@ -532,7 +534,7 @@ namespace Home.Video
 
                             try
                             {
-                                startValue = Convert.ToDecimal(innerValue);
+                                startValue = Convert.ToDecimal(innerValue, CultureInfo.InvariantCulture);
                             }
                             catch
                             {
@@ -543,7 +545,7 @@ namespace Home.Video
 
                             try
                             {
-                                endValue = Convert.ToDecimal(vProperty.ValueFromRegularExpression);
+                                endValue = Convert.ToDecimal(vProperty.ValueFromRegularExpression, CultureInfo.InvariantCulture);
                             }
                             catch
                             {

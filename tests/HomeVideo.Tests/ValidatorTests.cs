@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Home.Video;
 using NUnit.Framework;
 
@@ -33,6 +35,31 @@ namespace HomeVideo.Tests
 
             Assert.AreEqual("", Validator.Instance.AnalyseFile(clip));
             Assert.AreEqual("0.13 Mbps", Validator.Instance.CurrentVideo.GetProperty("Bit Rate").Value);
+        }
+
+        [Test]
+        public void GivesTheBitRateOfAFractionalSizeWhereTheDecimalSeparatorIsAComma()
+        {
+            Assert.IsTrue(Validator.Instance.Init());
+            // clip.mp4 padded with zeros to 2.5 MB: 20 megabits over its 90 s, under 8 Mbps.
+            byte[] data = new byte[2500000];
+            File.ReadAllBytes(Path.Combine(TestContext.CurrentContext.TestDirectory, "clip.mp4")).CopyTo(data, 0);
+            string clip = Path.Combine(TestContext.CurrentContext.WorkDirectory, "clip2.5MB.mp4");
+            File.WriteAllBytes(clip, data);
+
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.AreEqual("", Validator.Instance.AnalyseFile(clip));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            VideoProperty bitRate = Validator.Instance.CurrentVideo.GetProperty("Bit Rate");
+            Assert.AreEqual("0.22 Mbps", bitRate.Value);
+            Assert.IsEmpty(bitRate.Warnings);
         }
     }
 }
