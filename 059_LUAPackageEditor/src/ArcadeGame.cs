@@ -192,8 +192,8 @@ namespace LUAPackageEditor
 			}
 			set
 			{
-				// The setter swaps the list as is. Assets in it get no change handler, so editing
-				// them does not set Dirty.
+				// The setter swaps the list as is. Assets in it get no change handler here;
+				// CreateFromFile gives loaded assets theirs.
 				m_AssetList = value;
 			}
 		}
@@ -303,6 +303,9 @@ namespace LUAPackageEditor
 				instance = (ArcadeGame) xmlSerializer.Deserialize( fileStream );
 				instance.m_FileName = filename;
 				instance.m_PackageRoot = System.IO.Path.GetDirectoryName(filename);
+				// Loaded assets get the change handler that AddAsset gives a new one.
+				foreach ( Asset asset in instance.m_AssetList )
+					asset.OnPropertyChanged +=new Asset.PropertyChangedDelegate(instance.OnAssetPropertyChanged);
 				// Cleared last, because the setters run during deserialization have already set
 				// Dirty.
 				instance.Dirty = false;

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Serialization;
 using LUAPackageEditor;
 using NUnit.Framework;
@@ -25,6 +26,23 @@ namespace LUAPackageEditor.Tests
             Assert.That(loaded.Title, Is.EqualTo("Pong"));
             Assert.That(loaded.Assets.Select(a => a.GetType().Name + " " + a.Name + " " + a.SourceFile), Is.EqualTo(new[]
                 { "TextureAsset BlackTex tex\\black.jpg", "SoundStreamAsset Boom boom.WAV", "SoundBankAsset Music music.bnk" }));
+        }
+
+        [Test]
+        public void EditingAnAssetOfALoadedArcadeGameMarksItChanged()
+        {
+            string dir = Path.GetTempPath();
+            ArcadeGame game = ArcadeGame.Create("Pong", dir);
+            game.AddAsset("tex\\black.jpg", "BlackTex");
+            string file = Path.Combine(dir, "PongEdited.xml");
+            game.Save(file);
+
+            ArcadeGame loaded = ArcadeGame.CreateFromFile(file);
+            File.Delete(file);
+            PropertyInfo dirty = typeof(ArcadeGame).GetProperty("Dirty", BindingFlags.NonPublic | BindingFlags.Instance);
+            bool afterLoad = (bool)dirty.GetValue(loaded);
+            loaded.Assets[0].Name = "WhiteTex";
+            Assert.That(new[] { afterLoad, (bool)dirty.GetValue(loaded) }, Is.EqualTo(new[] { false, true }));
         }
 
         [Test]
