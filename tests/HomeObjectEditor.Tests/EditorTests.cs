@@ -215,6 +215,22 @@ namespace HomeObjectEditor.Tests
         }
 
         [Test]
+        public void PastingAListOntoAComponentInsertsAList()
+        {
+            object[] seen = OnUi(() =>
+            {
+                ObjectComponent furniture = ObjectEditorApplication.Editor.CurrentObject.GetComponent("furniture");
+                ObjectList copied = (ObjectList)furniture.GetData("seats");
+                PasteItem paste = new PasteItem(furniture, copied);
+                paste.Do();
+                return new[] { furniture.GetData("seats"), paste.Copied, copied };
+            });
+            Assert.IsInstanceOf<ObjectList>(seen[0]);
+            Assert.AreSame(seen[0], seen[1]);
+            Assert.AreNotSame(seen[2], seen[1]);
+        }
+
+        [Test]
         public void ResourceOverridesAreWrittenAndTheirDeleteIsUndone()
         {
             string resources = OnUi(() =>

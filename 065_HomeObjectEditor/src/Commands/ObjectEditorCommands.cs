@@ -92,7 +92,8 @@ namespace Home.ObjectEditor.Commands
                 if (m_selected != null &&
                     (m_selected is ObjectComponent || m_selected is ObjectBag || m_selected is ObjectList))
                 {
-                    objEditor.CurrentObject.AddObjectBag(((ObjectList)m_copied).Name, m_selected);
+                    // As for a bag, the inserted list is kept: Undo, and a deletion redone, act on it.
+                    m_copied = objEditor.CurrentObject.AddObjectList(((ObjectList)m_copied).Name, m_selected);
                     objEditor.TreeLister.RefreshNodes();
                     m_success = true;
                 }
