@@ -370,8 +370,15 @@ namespace Home.Object.Search
             else if (m_rebuildingBackup)
             {
                 // The finished backup file is copied over the main database file, and the original
-                // file is overwritten.
-                ReplaceDbWithBackup();
+                // file is overwritten. A failed copy still ends the backup rebuild, so another can start.
+                try
+                {
+                    ReplaceDbWithBackup();
+                }
+                finally
+                {
+                    m_rebuildingBackup = false;
+                }
             }
 
             // Both flags are cleared whichever rebuild finished.
@@ -389,6 +396,9 @@ namespace Home.Object.Search
             // Pending searches are cancelled first so their results are reported as cancelled
             // rather than read from a file that is being replaced.
             CancelAllTasks();
+            // A closed connection keeps the file open until its undisposed commands are finalized.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             File.Copy(ms_objectDBBackupPath, ms_objectDBPath, true);
         }
 
