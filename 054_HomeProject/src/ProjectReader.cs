@@ -325,7 +325,7 @@ namespace Home.Project
 			{
 				// A src that names an object in the repository yields a uuid; other paths give
 				// null and keep the file name as the label.
-				Uuid uuid = ObjectManager.GetUuidFromRelativeObjectUri(new Uri(value, UriKind.Relative));
+				Uuid uuid = ObjectManager.GetUuidFromRelativeObjectUri(new Uri(value, UriKind.RelativeOrAbsolute));
 				if (uuid != null)
 				{
 					m_uuid = uuid.ToString();
