@@ -32,6 +32,14 @@ namespace PridarenDom.Tests
         {
             get { return typeof(DomDocument); }
         }
+
+        /// <summary>Every document any shape editor has closed, once per close</summary>
+        public static readonly System.Collections.Generic.List<DomDocument> Closed = new System.Collections.Generic.List<DomDocument>();
+
+        protected override void OnDocumentClosed(DomDocument document)
+        {
+            Closed.Add(document);
+        }
     }
 
     /// <summary>Makes shapes lockable; the locked ones are those in the list</summary>
@@ -168,6 +176,26 @@ namespace PridarenDom.Tests
             DomEditor.Repository.Add(collection);
             var document = (DomDocument)editor.OpenDocument(collection, false);
             Assert.IsTrue(editor.Close(new System.Windows.Forms.Control { Tag = document }));
+            CollectionAssert.DoesNotContain(DomDocument.OpenDocuments, document);
+            Assert.IsNull(collection.Repository);
+            host.MainForm.Dispose();
+        }
+
+        [Test]
+        public void ClosingADocumentInTheRepositoryClosesItOnce()
+        {
+            string path = Path.Combine(TestSchema.Folder, "closedonce.xml");
+            File.WriteAllText(path, TestSchema.Document);
+            var host = new ApplicationHostService("PridarenDomCloseOnce");
+            var editor = new ShapeEditor();
+            host.Plugins.Add(editor);
+            host.Start();
+
+            DomCollection collection = editor.CreateCollection(new Uri(path), false);
+            DomEditor.Repository.Add(collection);
+            var document = (DomDocument)editor.OpenDocument(collection, false);
+            editor.CloseDocument(document);
+            Assert.AreEqual(1, ShapeEditor.Closed.FindAll(closed => closed == document).Count);
             CollectionAssert.DoesNotContain(DomDocument.OpenDocuments, document);
             Assert.IsNull(collection.Repository);
             host.MainForm.Dispose();

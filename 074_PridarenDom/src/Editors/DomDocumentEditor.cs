@@ -169,14 +169,14 @@ namespace Pridaren.Dom.Editors
 
             UnregisterDocumentControl(domDocument);
 
+            // Closed first: removing the master collection raises CollectionRemoved, which then
+            // finds no open document for it and so does not close this one again.
+            DomEditorContext.CloseContext(domDocument);
+
             // Remove collection from repository
             DomCollection masterCollection = domDocument.MasterCollection;
-            // Removing the master collection raises CollectionRemoved, which finds no document
-            // because it is searched for by URI while the context is still open.
             if (masterCollection.Repository != null)
                 masterCollection.Repository.Remove(masterCollection);
-
-            DomEditorContext.CloseContext(domDocument);
 
             OnDocumentClosed(domDocument);
         }
