@@ -76,10 +76,10 @@ namespace Pridaren.Dom
             {
                 if (value == null)
                     throw new ArgumentNullException("value");
-                Uri oldUri = m_uri;
+                // Renamed in the repository first, so a refused URI leaves this one unchanged.
+                if (m_repository != null && m_uri != value)
+                    m_repository.RenameCollection(value, this);
                 m_uri = value;
-                if (m_repository != null && oldUri != value)
-                    m_repository.RenameCollection(oldUri, this);
             }
         }
 

@@ -463,15 +463,13 @@ namespace Pridaren.Dom
 
         /// <summary>
         /// Used by DomCollection to rename itself and update itself in the repository</summary>
-        internal void RenameCollection(Uri oldUri, DomCollection collection)
+        internal void RenameCollection(Uri newUri, DomCollection collection)
         {
-            // The old key is removed first, so a collection renamed to its own URI does not count
-            // as a duplicate of itself.
-            m_collections.Remove(oldUri);
-            // If the new URI is taken, this throws with the old entry already removed, so the
-            // collection is then missing from the URI index.
-            CheckForDuplicateUri(collection.Uri);
-            m_collections.Add(collection.Uri, collection);
+            // Checked before the old key is removed, so a taken URI throws with the index as it
+            // was. The collection still holds its old URI here, and is never renamed to it.
+            CheckForDuplicateUri(newUri);
+            m_collections.Remove(collection.Uri);
+            m_collections.Add(newUri, collection);
         }
 
         private void CheckForDuplicateUri(Uri collectionUri)

@@ -139,6 +139,21 @@ namespace PridarenDom.Tests
         }
 
         [Test]
+        public void RenamingACollectionToATakenUriChangesNothing()
+        {
+            DomCollection first = TestSchema.ReadDocument(TestSchema.Document);
+            DomRepository repository = first.Repository;
+            Uri secondUri = new Uri(first.Uri, "second.xml");
+            DomCollection second = new DomCollection(secondUri, new XmlQualifiedName("scene", TestSchema.Ns));
+            repository.Add(second);
+
+            Assert.Throws<InvalidOperationException>(() => second.Uri = first.Uri);
+            Assert.AreEqual(secondUri, second.Uri);
+            Assert.AreSame(second, repository[secondUri]);
+            Assert.AreSame(first, repository[first.Uri]);
+        }
+
+        [Test]
         public void UniqueNamerKeepsIdsUniqueInTheCollection()
         {
             DomCollection collection = TestSchema.ReadDocument(TestSchema.Document);
