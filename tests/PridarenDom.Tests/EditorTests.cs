@@ -140,6 +140,62 @@ namespace PridarenDom.Tests
             host.MainForm.Dispose();
         }
 
+        /// <summary>Pastes shapes into the document's root</summary>
+        private class PastingShapeEditor : ShapeEditor
+        {
+            protected override bool CanInsert(DomObject domObject)
+            {
+                return domObject.MetaElement.Name == "shape";
+            }
+
+            protected override DomObject Insert(DomObject domObject)
+            {
+                Context.MasterCollection.RootDomObject.AddChild("shape", domObject);
+                return domObject;
+            }
+        }
+
+        [Test]
+        public void GlobalClipboardPasteAlsoPastesTheObjectsACopiedShapeRefersTo()
+        {
+            string path = Path.Combine(TestSchema.Folder, "copied.xml");
+            File.WriteAllText(path, TestSchema.Document.Replace("<shape name='a'", "<shape name='a' target='#b'"));
+            var host = new ApplicationHostService("PridarenDomGlobalPaste");
+            var editor = new PastingShapeEditor();
+            var editCommands = new StandardEditCommands();
+            host.Plugins.Add(editor);
+            host.Plugins.Add(editCommands);
+            host.Start();
+            editCommands.EnableGlobalClipboard = true;
+            try
+            {
+                DomCollection source = editor.CreateCollection(new Uri(path), false);
+                DomEditor.Repository.Add(source);
+                var sourceDocument = (DomDocument)editor.OpenDocument(source, false);
+                editor.Activate(new System.Windows.Forms.Control { Tag = sourceDocument });
+                DomObject root = source.RootDomObject;
+                DomObject b = root.GetChildren("shape")[1];
+                ((DomUri)b.GetAttribute("target")).Resolve();       // as a view showing the reference does
+                sourceDocument.Selection.Set(new Path<DomObject>(new[] { root, b }));
+                editCommands.Copy(editor);      // shape b, which refers to shape a
+
+                DomCollection target = editor.CreateCollection(new Uri(Path.Combine(TestSchema.Folder, "pasted.xml")), true);
+                var targetDocument = (DomDocument)editor.OpenDocument(target, false);
+                editor.Activate(new System.Windows.Forms.Control { Tag = targetDocument });
+                editCommands.Paste(editor);
+
+                var pasted = target.RootDomObject.GetChildren("shape");
+                Assert.AreEqual(2, pasted.Count);
+                Assert.AreEqual("b", pasted[0].GetAttribute("name"));
+                Assert.AreEqual("a", pasted[1].GetAttribute("name"));
+            }
+            finally
+            {
+                editCommands.EnableGlobalClipboard = false;
+                host.MainForm.Dispose();
+            }
+        }
+
         [Test]
         public void ScriptEditorShowsAndSavesTheFileText()
         {

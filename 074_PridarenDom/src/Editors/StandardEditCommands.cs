@@ -789,6 +789,9 @@ namespace Pridaren.Dom.Editors
                 MemoryStream stream = (MemoryStream)oData;
                 if (stream != null)
                 {
+                    // Within this application the clipboard hands back the written stream (or a
+                    // copy of it) left at its end, so it is read from the start.
+                    stream.Position = 0;
                     StreamReader reader = new StreamReader(stream);
                     String timeStamp = reader.ReadLine();
                     // The maps are cleared only when new clipboard content arrives. Otherwise the
