@@ -393,7 +393,7 @@ namespace Pridaren.Dom
                 foreach (DomMetaAttribute attribute in m_attributes)
                 {
                     // An attribute with the same name as an inherited one adds no slot; it can
-                    // only override the default value.
+                    // only override the default value, and then takes the inherited slot.
                     DomMetaAttribute found = m_baseType.GetAttribute(attribute.Name);
                     if (found == null)
                     {
@@ -406,10 +406,10 @@ namespace Pridaren.Dom
                     {
                         // override default value
                         int index = allAttributes.FindIndex(attr => attr.Name == attribute.Name);
-                        // Writes into the base type's own attribute object, which this list
-                        // shares, so the new default is also seen through the base type and its
-                        // other subtypes.
-                        allAttributes[index].DefaultValue = attribute.DefaultValue;
+                        // This type's own attribute object replaces the shared inherited one, so
+                        // the base type and its other subtypes keep their default.
+                        attribute.Index = index;
+                        allAttributes[index] = attribute;
                     }
                 }
                 m_attributes = allAttributes.ToArray();

@@ -266,15 +266,17 @@ namespace Pridaren.Dom
         /// <returns>Internally-cached meta attribute from this object's complex type, or null if not found</returns>
         public DomMetaAttribute TryGetClassMetaAttribute(DomMetaAttribute metaAttribute)
         {
-            // This is an identity check on the index slot. A meta attribute from another type, or
-            // one with the same name but a different instance, is not found. The index bound keeps
-            // the lookup from throwing for foreign attributes.
-            if (metaAttribute != null && metaAttribute.Index < m_type.Attributes.Length)
+            // This is an identity check on the index slot, in this type or a base type: a type
+            // that overrides an inherited default holds its own attribute in that slot, which the
+            // inherited one finds. A meta attribute from another type, or one with the same name
+            // but a different instance, is not found. The index bound keeps the lookup from
+            // throwing for foreign attributes.
+            for (DomComplexType type = m_type; metaAttribute != null && type != null && metaAttribute.Index < type.Attributes.Length; type = type.BaseType)
             {
-                DomMetaAttribute cachedAttribute = m_type.Attributes[metaAttribute.Index];
+                DomMetaAttribute cachedAttribute = type.Attributes[metaAttribute.Index];
                 if (cachedAttribute == metaAttribute)
                 {
-                    return cachedAttribute;
+                    return m_type.Attributes[metaAttribute.Index];
                 }
             }
 

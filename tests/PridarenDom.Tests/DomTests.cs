@@ -107,6 +107,22 @@ namespace PridarenDom.Tests
         }
 
         [Test]
+        public void SubtypeDefaultOverrideLeavesTheBaseTypesDefault()
+        {
+            DomSimpleType text = new DomSimpleType(new XmlQualifiedName("text", TestSchema.Ns), new XmlNode[0], DomSimpleType.SimpleType.String, 1, null);
+            DomMetaAttribute color = new DomMetaAttribute(new XmlQualifiedName("color"), text, "red", null, false, new XmlNode[0]);
+            DomComplexType baseType = new DomComplexType(new XmlQualifiedName("paintedOfTest", TestSchema.Ns), new XmlNode[0], null, null,
+                new[] { color }, null, false);
+            DomComplexType derived = new DomComplexType(new XmlQualifiedName("bluePaintedOfTest", TestSchema.Ns), new XmlNode[0], baseType, null,
+                new[] { new DomMetaAttribute(new XmlQualifiedName("color"), text, "blue", null, false, new XmlNode[0]) }, null, false);
+
+            Assert.AreEqual("red", new DomObject(baseType).GetAttribute("color"));
+            DomObject blue = new DomObject(derived);
+            Assert.AreEqual("blue", blue.GetAttribute("color"));
+            Assert.AreEqual("blue", blue.GetAttribute(color));     // the base type's attribute reads the subtype's slot
+        }
+
+        [Test]
         public void RefusedSingleChildLeavesTheOldChildInPlace()
         {
             DomObject root = TestSchema.ReadDocument(TestSchema.Document).RootDomObject;
