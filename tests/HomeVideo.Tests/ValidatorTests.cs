@@ -23,15 +23,22 @@ namespace HomeVideo.Tests
             Assert.AreEqual("0.00 Mbps", video.GetProperty("Bit Rate").Value);
         }
 
+        /// <summary>Writes clip.mp4 padded with zeros to the given size, under the given name</summary>
+        private static string PaddedClip(int size, string name)
+        {
+            byte[] data = new byte[size];
+            File.ReadAllBytes(Path.Combine(TestContext.CurrentContext.TestDirectory, "clip.mp4")).CopyTo(data, 0);
+            string clip = Path.Combine(TestContext.CurrentContext.WorkDirectory, name);
+            File.WriteAllBytes(clip, data);
+            return clip;
+        }
+
         [Test]
         public void GivesTheBitRateOfAClipSizedInKilobytes()
         {
             Assert.IsTrue(Validator.Instance.Init());
             // clip.mp4 padded with zeros to 1500 kB: 12 megabits over its 90 s.
-            byte[] data = new byte[1500000];
-            File.ReadAllBytes(Path.Combine(TestContext.CurrentContext.TestDirectory, "clip.mp4")).CopyTo(data, 0);
-            string clip = Path.Combine(TestContext.CurrentContext.WorkDirectory, "clip1500kB.mp4");
-            File.WriteAllBytes(clip, data);
+            string clip = PaddedClip(1500000, "clip1500kB.mp4");
 
             Assert.AreEqual("", Validator.Instance.AnalyseFile(clip));
             Assert.AreEqual("0.13 Mbps", Validator.Instance.CurrentVideo.GetProperty("Bit Rate").Value);
@@ -42,10 +49,7 @@ namespace HomeVideo.Tests
         {
             Assert.IsTrue(Validator.Instance.Init());
             // clip.mp4 padded with zeros to 2.5 MB: 20 megabits over its 90 s, under 8 Mbps.
-            byte[] data = new byte[2500000];
-            File.ReadAllBytes(Path.Combine(TestContext.CurrentContext.TestDirectory, "clip.mp4")).CopyTo(data, 0);
-            string clip = Path.Combine(TestContext.CurrentContext.WorkDirectory, "clip2.5MB.mp4");
-            File.WriteAllBytes(clip, data);
+            string clip = PaddedClip(2500000, "clip2.5MB.mp4");
 
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");

@@ -232,26 +232,7 @@ namespace PridarenDom.Tests
             DomEditor.Repository.Add(collection);
             var document = (DomDocument)editor.OpenDocument(collection, false);
             Assert.IsTrue(editor.Close(new System.Windows.Forms.Control { Tag = document }));
-            CollectionAssert.DoesNotContain(DomDocument.OpenDocuments, document);
-            Assert.IsNull(collection.Repository);
-            host.MainForm.Dispose();
-        }
-
-        [Test]
-        public void ClosingADocumentInTheRepositoryClosesItOnce()
-        {
-            string path = Path.Combine(TestSchema.Folder, "closedonce.xml");
-            File.WriteAllText(path, TestSchema.Document);
-            var host = new ApplicationHostService("PridarenDomCloseOnce");
-            var editor = new ShapeEditor();
-            host.Plugins.Add(editor);
-            host.Start();
-
-            DomCollection collection = editor.CreateCollection(new Uri(path), false);
-            DomEditor.Repository.Add(collection);
-            var document = (DomDocument)editor.OpenDocument(collection, false);
-            editor.CloseDocument(document);
-            Assert.AreEqual(1, ShapeEditor.Closed.FindAll(closed => closed == document).Count);
+            Assert.AreEqual(1, ShapeEditor.Closed.FindAll(closed => closed == document).Count);     // closed once
             CollectionAssert.DoesNotContain(DomDocument.OpenDocuments, document);
             Assert.IsNull(collection.Repository);
             host.MainForm.Dispose();
